@@ -1,0 +1,21 @@
+using CommonLibrary;
+
+namespace AudioStreamerLibrary.Protocol.Barix.Standard.Commands
+{
+    /// <summary>
+    /// Common base for the standard commands, and it passes the request text to the base class as
+    /// it is.
+    /// </summary>
+    class BarixStandardCommand : BarixCommand
+    {
+        private const string className = "BarixStandardCommand";
+
+
+        public BarixStandardCommand(string data)
+            : base(data)
+        {
+            string thisMethod = "::BarixStandardCommand";
+            Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Verbose, Debugging.EVENT_CONSTRUCTOR, className + thisMethod);
+        }
+    }
+}

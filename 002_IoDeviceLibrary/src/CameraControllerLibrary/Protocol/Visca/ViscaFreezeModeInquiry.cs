@@ -1,0 +1,75 @@
+using CommonLibrary;
+using System;
+using System.Diagnostics;
+using System.Runtime.InteropServices;
+using CommonLibrary.Protocol;
+
+namespace CameraControllerLibrary.Protocol.Visca
+{
+    /// <summary>
+    /// Asks the camera whether the picture is frozen; the reply is decoded by ViscaModeInquiry into
+    /// ModeString and Mode.
+    /// </summary>
+    [ComVisible(false)]
+    public class ViscaFreezeModeInquiry : ViscaModeInquiry
+    {
+        protected const string className = "ViscaFreezeModeInquiry";
+
+        /// <summary>
+        /// Inquiry code written at byte 3 of the five-byte packet; the trailing comment shows the
+        /// full packet sent to camera address 1.
+        /// </summary>
+        public const Byte CAM_FREEZE_MODE_INQ = 0x62;	// 0x81, 09, 04, 62, FF
+
+        //----------------
+        // Standard Method
+        //----------------
+        #region constructor
+
+        public ViscaFreezeModeInquiry()
+            : base(CAM_FREEZE_MODE_INQ)
+        {
+            string methodName = "::ViscaFreezeModeInquiry";
+            Debugging.TRACE_EVENT(TraceEventType.Verbose, Debugging.DEBUG_LEVEL_VISCA_PACKET_PROCESS, className + methodName);
+        }
+        /// <summary>
+        /// Wraps a message that was already received, so no packet is built and CreateMessage is
+        /// not called here.
+        /// </summary>
+        public ViscaFreezeModeInquiry(CommonLibrary.Protocol.IDeviceMessage message)
+            : base(message)
+        {
+            string methodName = "::ViscaFreezeModeInquiry(IDeviceMessage)";
+            Debugging.TRACE_EVENT(TraceEventType.Verbose, Debugging.DEBUG_LEVEL_VISCA_PACKET_PROCESS, className + methodName);
+        }
+        #endregion
+
+        //-----------------
+        // Standard Methods
+        //-----------------
+        #region ToString
+
+        public override string ToString()
+        {
+            return "ViscaFreezeModeInquiry,ModeString=" + ModeString + ",Mode=" + Mode.ToString();
+        }
+        #endregion
+
+        //----------------------
+        // Overrides and Helpers
+        //----------------------
+        #region helper methods
+
+        protected override void CreateMessage()
+        {
+            string methodName = "::CreateMessage";
+            Debugging.TRACE_EVENT(TraceEventType.Verbose, Debugging.DEBUG_LEVEL_VISCA_PACKET_PROCESS, className + methodName);
+
+            // The label is appended before the base runs so the class name leads the text the base
+            // adds.
+            Message += "ViscaFreezeModeInquiry: ";
+            base.CreateMessage();
+        }
+        #endregion
+    }
+}

@@ -1,0 +1,75 @@
+using System;
+using System.Runtime.InteropServices;
+using System.Diagnostics;
+using CommonLibrary;
+using CommonLibrary.Protocol;
+
+namespace CameraControllerLibrary.Protocol.Visca
+{
+    /// <summary>
+    /// Asks the camera for its ICR mode; the reply is decoded by ViscaModeInquiry into ModeString
+    /// and Mode.
+    /// </summary>
+    [ComVisible(false)]
+    public class ViscaIcrModeInquiry : ViscaModeInquiry
+    {
+        protected const string className = "ViscaIcrModeInquiry";
+
+        /// <summary>
+        /// Inquiry code written at byte 3 of the five-byte packet; the trailing comment shows the
+        /// full packet sent to camera address 1.
+        /// </summary>
+        public const Byte CAM_ICRModeInq = 0x01;	// 0x81, 09, 04, 01, FF
+
+        //----------------
+        // Standard Method
+        //----------------
+        #region constructor
+
+        public ViscaIcrModeInquiry()
+            : base(CAM_ICRModeInq)
+        {
+            string methodName = "::ViscaIcrModeInquiry";
+            Debugging.TRACE_EVENT(TraceEventType.Verbose, Debugging.DEBUG_LEVEL_VISCA_PACKET_PROCESS, className + methodName);
+        }
+        /// <summary>
+        /// Wraps a message that was already received, so no packet is built and CreateMessage is
+        /// not called here.
+        /// </summary>
+        public ViscaIcrModeInquiry(CommonLibrary.Protocol.IDeviceMessage message)
+            : base(message)
+        {
+            string methodName = "::ViscaIcrModeInquiry(IDeviceMessage)";
+            Debugging.TRACE_EVENT(TraceEventType.Verbose, Debugging.DEBUG_LEVEL_VISCA_PACKET_PROCESS, className + methodName);
+        }
+        #endregion
+
+        //-----------------
+        // Standard Methods
+        //-----------------
+        #region ToString
+
+        public override string ToString()
+        {
+            return "ViscaIcrModeInquiry,ModeString=" + ModeString + ",Mode=" + Mode.ToString();
+        }
+        #endregion
+
+        //----------------------
+        // Overrides and Helpers
+        //----------------------
+        #region helper methods
+
+        protected override void CreateMessage()
+        {
+            string methodName = "::CreateMessage";
+            Debugging.TRACE_EVENT(TraceEventType.Verbose, Debugging.DEBUG_LEVEL_VISCA_PACKET_PROCESS, className + methodName);
+
+            // The label is appended before the base runs so the class name leads the text the base
+            // adds.
+            Message += "ViscaIcrModeInquiry: ";
+            base.CreateMessage();
+        }
+        #endregion
+    }
+}

@@ -1,0 +1,12 @@
+namespace CommonLibrary
+{
+    /// <summary>
+    /// Action taken when the target file already exists.
+    /// </summary>
+    public enum FileTransferOption
+    {
+        Abort,
+        Overwrite,
+        Rename
+    }
+}

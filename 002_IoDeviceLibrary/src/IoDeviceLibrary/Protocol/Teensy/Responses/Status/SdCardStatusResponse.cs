@@ -1,0 +1,34 @@
+using System;
+using CommonLibrary;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using IoDeviceLibrary.Protocol.Teensy.Responses.TeensyCommon;
+
+namespace IoDeviceLibrary.Protocol.Teensy.Responses.Status {
+    /// <summary>
+    /// Only JSON replies are accepted, and the payload must be a bare true or false.
+    /// </summary>
+    class SdCardStatusResponse : TeensyResponse {
+        private const string className = "SdCardStatusResponse";
+
+        public bool SdCardOk { get; private set; }
+
+        public SdCardStatusResponse(string message) : base(message) {
+            String METHOD = "::SdCardStatusResponse";
+            Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Verbose, 16, className + METHOD);
+        }
+
+        protected override void ParseJsonResponsePayload(string responsePayload) {
+            string METHOD = "::ParseJsonResponsePayload";
+            Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Verbose, 16, className + METHOD);
+
+            // bool.Parse accepts only "True" or "False" in any case, with surrounding whitespace
+            // allowed. Any other payload throws and is wrapped by the base class.
+            SdCardOk = bool.Parse(responsePayload);
+        }
+
+        protected override void ParseResponsePayload(string responsePayload) {
+            throw new NotSupportedException("CLI responses are not supported.");
+        }
+    }
+}

@@ -1,0 +1,60 @@
+using System.Diagnostics;
+using System.Linq;
+using System.Runtime.InteropServices;
+using CommonLibrary;
+using CommonLibrary.BaseTypes;
+
+using MassNotificationLibrary.Protocol;
+
+namespace MassNotificationLibrary.Protocol.Telvotec.Responses
+{
+  /// <summary>
+  /// Represents an Acoustic Hailing Device (AHD) command response to "Set Repeat State" command message.
+  /// </summary>
+  [ComVisible(false)]
+  public class SetRepeatState : ExtendedAcknowledgeResponse
+  {
+    #region Constants
+
+    /// <summary>
+    /// This class adds no fields; it fixes the command code to 55 on an extended acknowledge
+    /// response.
+    /// </summary>
+    private const string className = "SetRepeatState";
+
+    /// <summary>
+    /// Command code for "Set Repeat State" response message.
+    /// </summary>
+    private const byte COMMAND = 55;
+
+    #endregion Constants
+
+    #region Construction
+
+    /// <summary>
+    /// Initializes a new instance of the SetRepeatState class by copying from a base MassNotificationResponse.
+    /// </summary>
+    /// <param name="response">MassNotificationResponse object to create the instance from.</param>
+    public SetRepeatState(MassNotificationResponse response)
+      : base(response, COMMAND)
+    {
+      // Wraps a received response under command code 55.
+      string HEADER = "::SetRepeatState";
+      Debugging.TRACE_EVENT(TraceEventType.Verbose, 16, className + HEADER);
+    }
+
+    /// <summary>
+    /// Initializes a new instance of the SetRepeatState class.
+    /// </summary>
+    /// <param name="status">StatusType object.</param>
+    public SetRepeatState(StatusType status)
+      : base(COMMAND, status)
+    {
+      // Builds the reply from the status object given.
+      string HEADER = "::SetRepeatState";
+      Debugging.TRACE_EVENT(TraceEventType.Verbose, 16, className + HEADER);
+    }
+
+    #endregion Construction
+  }
+}

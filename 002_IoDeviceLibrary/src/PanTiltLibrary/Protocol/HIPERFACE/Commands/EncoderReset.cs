@@ -1,0 +1,23 @@
+using CommonLibrary.Protocol;
+
+using PanTiltLibrary.Protocol.HIPERFACE.Responses;
+
+namespace PanTiltLibrary.Protocol.HIPERFACE.Commands
+{   
+    internal class EncoderReset : HiperfaceCommand
+    {
+        private const string className = "EncoderReset";
+
+        public const byte COMMAND = 0x53;
+
+        public EncoderReset() : base(COMMAND)
+        {
+            string text = "::EncoderReset";
+
+            CommonLibrary.Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Verbose, 16, className + text);
+
+            // No reply is awaited after a reset, so the sender does not wait on this command.
+            WaitingForResponse = false;
+        }
+    }
+}

@@ -1,0 +1,230 @@
+using System;
+
+using CommonLibrary.HELPERS;
+using CommonLibrary.Protocol;
+
+using PanTiltLibrary.Protocol.HIPERFACE.Responses;
+
+namespace PanTiltLibrary.Protocol.HIPERFACE.Commands
+{
+    /// <summary>
+    /// Base for encoder commands. The frame is address, command code and then a one-byte XOR
+    /// checksum in the last position.
+    /// </summary>
+    internal class HiperfaceCommand : DeviceCommand
+    {
+        private const string className = "HiperfaceCommand";
+
+        #region access
+
+        /// <summary>
+        /// Gets or sets the address of the encoder.
+        /// </summary>
+        public byte Address
+        {
+            get
+            {
+                return Data[0];
+            }
+            set
+            {
+                Data[0] = value;
+            }
+        }
+
+        /// <summary>
+        /// Gets or sets the command code.
+        /// </summary>
+        public byte Command
+        {
+            get
+            {
+                return Data[1];
+            }
+            protected set
+            {
+                Data[1] = value;
+            }
+        }
+
+        /// <summary>
+        /// Gets or sets the checksum value.
+        /// </summary>
+        protected byte Checksum
+        {
+            get
+            {
+                // The checksum always sits in the last byte, so DataLength has to be set before
+                // this property is used.
+                return Data[DataLength - 1];
+            }
+            set
+            {
+                Data[DataLength - 1] = value;
+            }
+        }
+
+        public bool ResponseIsEcho { get; protected set; }
+
+        #endregion
+
+        #region overridden methods
+
+        public HiperfaceCommand(string text)
+            : base(text, false) // Not a text command.
+        {
+            string text2 = "::HiperfaceCommand";
+
+            CommonLibrary.Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Verbose, 16, className + text2);
+
+            // Any shorter text cannot hold both the address byte and the command byte.
+            if (text.Length < 2)
+            {
+                throw new ArgumentException("Invalid length: " + text);
+            }
+        }
+
+        public override int CreateResponse(byte[] dataBuffer, int startIndex, int dataLength)
+        {
+            string text = "::CreateResponse";
+
+            CommonLibrary.Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Verbose, 16, className + text);
+
+            // On a shared line the sent frame can come straight back. A reply of the same length
+            // with identical bytes is treated as that echo and consumed whole.
+            if (dataLength == DataLength)
+            {
+                int i = 0;
+                int k = startIndex;
+
+                while (i < DataLength)
+                {
+                    if (Data[i] != dataBuffer[k])
+                    {
+                        break;
+                    }
+
+                    i++;
+                    k++;
+                }
+
+                if (i == DataLength)// if we ran to the end of DataLength, then it's an echo.
+                {
+                    ResponseIsEcho = true;
+                    WaitingForResponse = false;
+
+                    return dataLength;
+                }
+            }
+
+            ResponseIsEcho = false;
+
+            // For example, with startIndex 10 and dataLength 3, endIndex is 12 and eorIndex is 12,
+            // so three bytes are enough to go on.
+            int endIndex = startIndex + dataLength - 1; // -1 because we are determining an index.
+            int eorIndex = startIndex + 3 - 1; // -1 because we are determining an index.
+
+            // Fewer than three bytes are available, so returning 0 tells the caller to wait for
+            // more.
+            if (eorIndex > endIndex)
+            {
+                return 0; // Need more data.
+            }
+            try
+            {
+                // The length passed here is eorIndex - startIndex, which is 2 and so one less than
+                // the three bytes checked for above.
+                Response = new HiperfaceResponse(dataBuffer, startIndex, eorIndex - startIndex);
+
+                WaitingForResponse = false;
+
+                return Response.DataLength;
+            }
+            catch (Exception ex)
+            {
+                CommonLibrary.Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Verbose, 16, className + text + ": Failed to find end of response byte. Failed to create response.");
+
+                throw ex;
+            }
+        }
+
+        public override bool IsEndOfResponseIndex(byte responseByte)
+        {
+            string text = "::IsEndOfResponseIndex";
+
+            CommonLibrary.Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Verbose, 16, className + text);
+
+            throw new NotImplementedException(className + text);
+        }
+
+        #endregion
+
+        protected HiperfaceCommand(byte command)
+        {
+            string text = "::HiperfaceCommand";
+
+            CommonLibrary.Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Verbose, 16, className + text);
+
+            // Broadcast frame: address 0xFF, the command code and the checksum over the first two
+            // bytes.
+            DataLength = 3;
+            Data = new byte[DataLength];
+
+            Address = 0xFF;
+            Command = command;
+            // The checksum has to be computed after Address and Command are written, because it
+            // covers both of them.
+            Checksum = CalculateChecksum(Data, 0, DataLength - 1);
+
+            // Message is built from Data, so it must be rebuilt whenever a byte of Data changes.
+            CreateMessageString();
+        }
+
+        protected void CreateMessageString()
+        {
+            string text = "::CreateMessageString";
+
+            CommonLibrary.Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Verbose, 16, className + text);
+
+            Message = string.Empty;
+
+            for (int i = 0; i < DataLength; i++)
+            {
+                // Each byte becomes two uppercase hex digits. For example, FF 42 BD gives
+                // "FF42BD".
+                Message += Data[i].ToString("X02");
+            }
+        }
+
+        protected override void InitializeProperties()
+        {
+            string text = "::InitializeProperties";
+
+            CommonLibrary.Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Verbose, 16, className + text);
+
+            base.InitializeProperties();
+
+            IsString = false;
+            ResponseIsEcho = false;
+        }
+
+        protected byte CalculateChecksum(byte[] buffer, int offset, int length)
+        {
+            string text = "::CalculateChecksum";
+
+            CommonLibrary.Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Verbose, 16, className + text);
+
+            byte bcc = 0;
+
+            int num = offset;
+
+            // XOR of every byte in the range. For 0xFF and 0x42 the result is 0xBD, and an empty
+            // range gives 0.
+            while (num < offset + length)
+            {
+                bcc ^= buffer[num++];
+            }
+            return bcc;
+        }
+    }
+}
