@@ -13,8 +13,6 @@ using CommonControls.Components;
 using CommonControls.Properties;
 using CommonLibrary;
 using CommonLibrary.Protocol.JSON;
-using Message = CommonLibrary.Protocol.Message;
-using CommonLibrary.Components;
 
 namespace CommonControls
 {

@@ -7,7 +7,6 @@ using System.Xml.Serialization;
 using CommonLibrary;
 using CommonLibrary.IO;
 using NAudio.Telvotec.AudioIo;
-using NAudio.Telvotec.Lang;
 
 namespace AudioStreamerLibrary.AudioIo {
     /// <summary>

@@ -4,7 +4,6 @@ using System.Runtime.InteropServices;
 
 using TimeSpan = System.TimeSpan;
 
-using AudioStreamerLibrary.Types;
 using CommonLibrary;
 using CommonLibrary.Devices;
 using AudioStreamerLibrary.Protocol.Barix;

@@ -173,7 +173,7 @@ namespace AudioStreamerLibrary.Devices
         /// ends with '&amp;', and an empty string means nothing changed. The assertions run before
         /// any comparison.
         /// </summary>
-        private string getCgiCommand(string remoteIpAddress, string subnetMask, string deviceName, string ipGatewayAddress, AddressConfigurationType dhcpConfiguration)
+        protected override string BuildCgiCommand(string remoteIpAddress, string subnetMask, string deviceName, string ipGatewayAddress, AddressConfigurationType dhcpConfiguration)
         {
             string m = "::getCgiCommand";
             Debugging.TRACE_EVENT(TraceEventType.Verbose, Debugging.CONSTRUCTOR_EVENT_ID, className + m);
@@ -221,7 +221,7 @@ namespace AudioStreamerLibrary.Devices
         /// <summary>
         /// Only changed URLs are included. Values are appended as given, with no URL encoding.
         /// </summary>
-        private string getCgiCommand(string url1, string url2, string url3)
+        protected override string BuildCgiCommand(string url1, string url2, string url3)
         {
             string m = "::getCgiCommand";
             Debugging.TRACE_EVENT(TraceEventType.Verbose, Debugging.CONSTRUCTOR_EVENT_ID, className + m);

@@ -126,7 +126,7 @@ namespace AudioStreamerLibrary.Devices
         /// the device's current ones. All four address and name arguments are checked first, so
         /// input that fails a check is handled by those Assert helpers before any text is built.
         /// </summary>
-        private string getCgiCommand(string remoteIpAddress, string subnetMask, string deviceName, string ipGatewayAddress, CommonLibrary.Devices.AddressConfigurationType dhcpConfiguration)
+        protected override string BuildCgiCommand(string remoteIpAddress, string subnetMask, string deviceName, string ipGatewayAddress, CommonLibrary.Devices.AddressConfigurationType dhcpConfiguration)
         {
             string qualifiedMethodName = "::getCgiCommand";
 
@@ -202,7 +202,7 @@ namespace AudioStreamerLibrary.Devices
         /// Overload for the stream addresses. It shares the method name and trace text with the
         /// network overload, so trace output does not tell the two apart.
         /// </summary>
-        private string getCgiCommand(string url1, string url2, string url3)
+        protected override string BuildCgiCommand(string url1, string url2, string url3)
         {
             string qualifiedMethodName = "::getCgiCommand";
 

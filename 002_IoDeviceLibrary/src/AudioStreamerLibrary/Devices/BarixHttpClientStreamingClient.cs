@@ -7,9 +7,7 @@ namespace AudioStreamerLibrary.Devices
 
     using CommonLibrary;
     using CommonLibrary.Devices;
-    using CommonLibrary.Types;
 
-    using AudioStreamerLibrary.Events;
 
     /// <summary>
     /// Streaming-client variant of BarixHttpClientDevice. It parses the status page into the cached

@@ -4,12 +4,12 @@ namespace AudioStreamerLibrary.Devices
     using AudioStreamerLibrary.Protocol.Barix;
     using AudioStreamerLibrary.Protocol.Barix.Custom;
     using CommonLibrary;
+    using DataManager = AudioStreamerLibrary.DataManager;
     using CommonLibrary.BaseTypes;
     using CommonLibrary.Devices;
     using CommonLibrary.IO;
     using CommonLibrary.Protocol;
     using CommonLibrary.Utilities;
-    using CommonLibrary.Utilities.SecureCommunication;
     using NAudio.Telvotec.AudioIo;
     using NAudio.Telvotec.Devices;
     using System;

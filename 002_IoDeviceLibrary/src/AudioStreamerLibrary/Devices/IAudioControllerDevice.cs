@@ -1,7 +1,6 @@
 using System.Runtime.InteropServices;
 using System.Xml.Serialization;
 using AudioStreamerLibrary.Protocol.Barix;
-using AudioStreamerLibrary.Protocol.Digigram;
 using CommonLibrary.Devices;
 using CommonLibrary.Protocol.JSON;
 using CommonLibrary.Utilities;

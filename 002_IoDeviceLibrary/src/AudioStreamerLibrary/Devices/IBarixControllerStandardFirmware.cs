@@ -3,7 +3,6 @@ using AudioStreamerLibrary.Protocol.Barix;
 using CommonLibrary.BaseTypes;
 using CommonLibrary.Devices;
 using NAudio.Telvotec.AudioIo;
-using WaveLib;
 
 namespace AudioStreamerLibrary.Devices
 {

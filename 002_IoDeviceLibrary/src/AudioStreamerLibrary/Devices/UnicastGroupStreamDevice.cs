@@ -1,12 +1,11 @@
 namespace AudioStreamerLibrary.Devices {
 	using CommonLibrary;
+	using DataManager = AudioStreamerLibrary.DataManager;
 	using CommonLibrary.BaseTypes;
 	using CommonLibrary.Devices;
 	using CommonLibrary.IO;
-	using CommonLibrary.Protocol.RTP;
 	using System;
 	using System.Collections.Generic;
-	using Speaker;
 	using System.Diagnostics;
 	using System.Windows.Forms;
 	using System.Linq;

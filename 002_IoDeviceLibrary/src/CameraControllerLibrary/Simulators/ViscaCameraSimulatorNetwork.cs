@@ -1,6 +1,6 @@
 using CommonLibrary;
 using CommonLibrary.BaseTypes;
-using CommonLibrary.Debugging;
+using static CommonLibrary.Debugging;
 using CommonLibrary.Devices;
 using CommonLibrary.IO;
 using CommonLibrary.Protocol;

@@ -1,6 +1,6 @@
 using CameraControllerLibrary.Protocol.Visca;
 using CommonLibrary;
-using CommonLibrary.Debugging;
+using static CommonLibrary.Debugging;
 using CommonLibrary.Devices;
 using CommonLibrary.IO;
 using System;

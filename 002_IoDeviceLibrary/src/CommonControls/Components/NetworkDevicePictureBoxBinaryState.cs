@@ -5,7 +5,6 @@ using System.Windows.Forms;
 using CommonControls.UserControls;
 using CommonLibrary;
 using CommonLibrary.Devices;
-using CommonLibrary.Media;
 
 namespace CommonControls.Components
 {

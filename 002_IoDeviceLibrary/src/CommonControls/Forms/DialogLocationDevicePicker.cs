@@ -1,7 +1,4 @@
-using CommonLibrary.Adapters;
-using CommonLibrary.Behavior;
 using CommonLibrary.Devices;
-using CommonLibrary.Status;
 using System;
 using System.ComponentModel;
 using System.Collections.Generic;

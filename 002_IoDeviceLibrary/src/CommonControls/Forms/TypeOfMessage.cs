@@ -7,6 +7,7 @@ namespace CommonControls.Forms
     {
         Success,
         Warning,
-        Error
+        Error,
+        Information
     }
 }

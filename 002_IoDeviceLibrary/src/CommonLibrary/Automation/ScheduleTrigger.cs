@@ -73,7 +73,7 @@ namespace CommonLibrary.Automation
 		{
             string traceMsg = "::ScheduleTrigger";
 			Debugging.TRACE_EVENT(TraceEventType.Verbose,
-				(uint)CommonLibrary.Automation.Debugging.TraceVerbosity.Automation_Method,
+				(uint)TraceVerbosity.Automation_Method,
 				className + traceMsg);
 
 			// initialize properties
@@ -98,7 +98,7 @@ namespace CommonLibrary.Automation
 		{
             string traceMsg = "::ScheduleTrigger";
 			Debugging.TRACE_EVENT(TraceEventType.Verbose,
-				(uint)CommonLibrary.Automation.Debugging.TraceVerbosity.Automation_Method,
+				(uint)TraceVerbosity.Automation_Method,
 				className + traceMsg);
 
 			// initialize properties
@@ -130,7 +130,7 @@ namespace CommonLibrary.Automation
 		{
             string traceMsg = "::ScheduleTrigger";
 			Debugging.TRACE_EVENT(TraceEventType.Verbose,
-				(uint)CommonLibrary.Automation.Debugging.TraceVerbosity.Automation_Method,
+				(uint)TraceVerbosity.Automation_Method,
 				className + traceMsg);
 
 			// initialize properties
@@ -159,7 +159,7 @@ namespace CommonLibrary.Automation
 		{
             string traceMsg = "::Dispose";
 			Debugging.TRACE_EVENT(TraceEventType.Verbose,
-				(uint)CommonLibrary.Automation.Debugging.TraceVerbosity.Automation_Method,
+				(uint)TraceVerbosity.Automation_Method,
 				className + traceMsg);
 
             if( timer != null )
@@ -278,7 +278,7 @@ namespace CommonLibrary.Automation
 		{
             string traceMsg = "::ToString";
 			Debugging.TRACE_EVENT(TraceEventType.Verbose,
-				(uint)CommonLibrary.Automation.Debugging.TraceVerbosity.Automation_Method, 
+				(uint)TraceVerbosity.Automation_Method, 
 				className + traceMsg);
 
 			string s = string.Empty;
@@ -313,7 +313,7 @@ namespace CommonLibrary.Automation
 		{
             string traceMsg = "::Parse";
 			Debugging.TRACE_EVENT(TraceEventType.Verbose,
-				(uint)CommonLibrary.Automation.Debugging.TraceVerbosity.Automation_Method,
+				(uint)TraceVerbosity.Automation_Method,
 				className + traceMsg);
 
 			if(string.IsNullOrEmpty(trigger))
@@ -401,7 +401,7 @@ namespace CommonLibrary.Automation
 		{
             string traceMsg = "::Clone";
 			Debugging.TRACE_EVENT(TraceEventType.Verbose,
-				(uint)CommonLibrary.Automation.Debugging.TraceVerbosity.Automation_Method, className + traceMsg);
+				(uint)TraceVerbosity.Automation_Method, className + traceMsg);
 
             // The clone copies only the schedule and Name. It has no timer and no TimerElapsed
             // handler, so it starts disarmed.
@@ -423,7 +423,7 @@ namespace CommonLibrary.Automation
         {
             string traceMsg = "::Arm";
 			Debugging.TRACE_EVENT(TraceEventType.Verbose,
-				(uint)CommonLibrary.Automation.Debugging.TraceVerbosity.Automation_Method,
+				(uint)TraceVerbosity.Automation_Method,
 				className + traceMsg);
 
 			if( timer != null )
@@ -471,7 +471,7 @@ namespace CommonLibrary.Automation
 				// warning only, we want to quickly schjedule next occurance
 				//
 				Debugging.TRACE_EVENT(TraceEventType.Warning,
-					(uint)CommonLibrary.Automation.Debugging.TraceVerbosity.Automation_Method,
+					(uint)TraceVerbosity.Automation_Method,
 					className + traceMsg + ": TotalSeconds < 1");
 			}
 
@@ -483,7 +483,7 @@ namespace CommonLibrary.Automation
 				// not an error, let them know, and let the timer roll forward every 50 days or so
 				//
 				Debugging.TRACE_EVENT(TraceEventType.Warning,
-					(uint)CommonLibrary.Automation.Debugging.TraceVerbosity.Automation_Warning,
+					(uint)TraceVerbosity.Automation_Warning,
 					className + traceMsg + ": timer interval out of range: " + timerTimeSpan.TotalMilliseconds.ToString() +
 					". Setting to max value.");
 
@@ -496,7 +496,7 @@ namespace CommonLibrary.Automation
                 " + " + timerTimeSpan.ToString() + "), day initially scheduled: " + ScheduleDateTime.DayOfWeek.ToString();
 
 			Debugging.TRACE_EVENT(TraceEventType.Critical,
-				(uint)CommonLibrary.Automation.Debugging.TraceVerbosity.Automation_Trigger,
+				(uint)TraceVerbosity.Automation_Trigger,
 				className + traceMsg + ": " + this.ToString() + ": next timer" + s);
 
             //
@@ -519,7 +519,7 @@ namespace CommonLibrary.Automation
             string traceMsg = "::Disarm";
             
 			Debugging.TRACE_EVENT(TraceEventType.Verbose,
-				(uint)CommonLibrary.Automation.Debugging.TraceVerbosity.Automation_Method,
+				(uint)TraceVerbosity.Automation_Method,
 				className + traceMsg);
 
 			if( timer == null )
@@ -531,7 +531,7 @@ namespace CommonLibrary.Automation
 			timer = null;
 
 			Debugging.TRACE_EVENT(TraceEventType.Critical,
-				(uint)CommonLibrary.Automation.Debugging.TraceVerbosity.Automation_Trigger,
+				(uint)TraceVerbosity.Automation_Trigger,
 				className + traceMsg + ": " + this.ToString());
         }
 		#endregion Disarm
@@ -548,7 +548,7 @@ namespace CommonLibrary.Automation
 		{
             string traceMsg = "::Execute";
 			Debugging.TRACE_EVENT(TraceEventType.Verbose,
-				(uint)CommonLibrary.Automation.Debugging.TraceVerbosity.Automation_Method,
+				(uint)TraceVerbosity.Automation_Method,
 				className + traceMsg);
 
 			return true;
@@ -565,7 +565,7 @@ namespace CommonLibrary.Automation
         {
             string traceMsg = "::WriteXml";
 			Debugging.TRACE_EVENT(TraceEventType.Verbose,
-				(uint)CommonLibrary.Automation.Debugging.TraceVerbosity.Automation_Method,
+				(uint)TraceVerbosity.Automation_Method,
 				className + traceMsg);
 
 			WriteString(writer, XML_ScheduleType, ((int)this.ScheduleType).ToString());
@@ -591,7 +591,7 @@ namespace CommonLibrary.Automation
         {
             string traceMsg = "::ParseXml";
 			Debugging.TRACE_EVENT(TraceEventType.Verbose,
-				(uint)CommonLibrary.Automation.Debugging.TraceVerbosity.Automation_Method,
+				(uint)TraceVerbosity.Automation_Method,
 				className + traceMsg);
 
 			string sValue = string.Empty;
@@ -604,7 +604,7 @@ namespace CommonLibrary.Automation
 					this.ScheduleType = (ScheduleType)int.Parse(sValue);
 
 					Debugging.TRACE_EVENT(TraceEventType.Information,
-						(uint)CommonLibrary.Automation.Debugging.TraceVerbosity.Automation_Method,
+						(uint)TraceVerbosity.Automation_Method,
 						className + traceMsg + ": " + reader.Name + ": " + sValue);
 					break;
 				case XML_ScheduleState:
@@ -615,13 +615,13 @@ namespace CommonLibrary.Automation
 						ScheduleDateTime = DateTime.Parse(sValue);
 
 						Debugging.TRACE_EVENT(TraceEventType.Information,
-							(uint)CommonLibrary.Automation.Debugging.TraceVerbosity.Automation_Method,
+							(uint)TraceVerbosity.Automation_Method,
 							className + traceMsg + ": " + reader.Name + ": " + sValue);
 					}
 					catch(Exception ex)
 					{
 						Debugging.TRACE_EVENT(TraceEventType.Error,
-							(uint)CommonLibrary.Automation.Debugging.TraceVerbosity.Automation_Error,
+							(uint)TraceVerbosity.Automation_Error,
 							className + traceMsg + ": can't parse DateTime: " + sValue + ", exception: " + ex.Message);
 					}
 					break;
@@ -632,7 +632,7 @@ namespace CommonLibrary.Automation
 					ScheduleInterval = uint.Parse(sValue);
 
 					Debugging.TRACE_EVENT(TraceEventType.Information,
-						(uint)CommonLibrary.Automation.Debugging.TraceVerbosity.Automation_Method,
+						(uint)TraceVerbosity.Automation_Method,
 						className + traceMsg + ": " + reader.Name + ": " + sValue);
 					break;
 
@@ -653,7 +653,7 @@ namespace CommonLibrary.Automation
 		{
             string traceMsg = "::ToHashtable";
 			Debugging.TRACE_EVENT(TraceEventType.Verbose,
-				(uint)CommonLibrary.Automation.Debugging.TraceVerbosity.Automation_Method,
+				(uint)TraceVerbosity.Automation_Method,
 				className + traceMsg);
 
 			hashtable.Add(XML_ScheduleType, (int)this.ScheduleType);
@@ -674,7 +674,7 @@ namespace CommonLibrary.Automation
 		{
             string traceMsg = "::FromHashtable";
 			Debugging.TRACE_EVENT(TraceEventType.Verbose,
-				(uint)CommonLibrary.Automation.Debugging.TraceVerbosity.Automation_Method,
+				(uint)TraceVerbosity.Automation_Method,
 				className + traceMsg);
 
 			string sValue = string.Empty;
@@ -696,7 +696,7 @@ namespace CommonLibrary.Automation
 					catch(Exception ex)
 					{
 						Debugging.TRACE_EVENT(TraceEventType.Error,
-							(uint)CommonLibrary.Automation.Debugging.TraceVerbosity.Automation_Error,
+							(uint)TraceVerbosity.Automation_Error,
 							className + traceMsg + ": can't parse DateTime: " + sValue + ", exception: " + ex.Message);
 					}
 					break;
@@ -727,7 +727,7 @@ namespace CommonLibrary.Automation
 		{
             string traceMsg = "::initializeProperties";
 			Debugging.TRACE_EVENT(TraceEventType.Verbose,
-				(uint)CommonLibrary.Automation.Debugging.TraceVerbosity.Automation_Method,
+				(uint)TraceVerbosity.Automation_Method,
 				className + traceMsg);
 
             // reset initial properties
@@ -752,7 +752,7 @@ namespace CommonLibrary.Automation
 		{
             string traceMsg = "::startTimer";
 			Debugging.TRACE_EVENT(TraceEventType.Verbose,
-				(uint)CommonLibrary.Automation.Debugging.TraceVerbosity.Automation_Method,
+				(uint)TraceVerbosity.Automation_Method,
 				className + traceMsg);
 
 			// A zero or negative wait starts no timer. This covers a past one_time schedule and
@@ -779,7 +779,7 @@ namespace CommonLibrary.Automation
 		{
             string traceMsg = "::timer_Elapsed";
 			Debugging.TRACE_EVENT(TraceEventType.Critical,
-				(uint)CommonLibrary.Automation.Debugging.TraceVerbosity.Automation_Method,
+				(uint)TraceVerbosity.Automation_Method,
 				className + traceMsg +  ": " + this.ToString());
         
             //
@@ -821,7 +821,7 @@ namespace CommonLibrary.Automation
 		{
             string traceMsg = "::getTicks";
 			Debugging.TRACE_EVENT(TraceEventType.Verbose,
-				(uint)CommonLibrary.Automation.Debugging.TraceVerbosity.Automation_Method,
+				(uint)TraceVerbosity.Automation_Method,
 				className + traceMsg);
 
 			DateTime scheduleDateTime = this.ScheduleDateTime;
@@ -896,13 +896,13 @@ namespace CommonLibrary.Automation
 					// scheduled events can be removed once they have been executed
 					//
 					Debugging.TRACE_EVENT(TraceEventType.Error,
-						(uint)CommonLibrary.Automation.Debugging.TraceVerbosity.Automation_Error,
+						(uint)TraceVerbosity.Automation_Error,
 						className + traceMsg + ": " + this.ScheduleType.ToString());
 					return -1;
 
 				default:
 					Debugging.TRACE_EVENT(TraceEventType.Error,
-						(uint)CommonLibrary.Automation.Debugging.TraceVerbosity.Automation_Error,
+						(uint)TraceVerbosity.Automation_Error,
 						className + traceMsg + ": " + this.ScheduleType.ToString());
 					return -1;
 			}

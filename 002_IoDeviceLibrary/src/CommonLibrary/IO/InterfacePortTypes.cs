@@ -15,26 +15,16 @@ namespace CommonLibrary.IO
     }
 
     [ComVisible(false)]
-    public enum AddressConfigurationType
-    {
-        /// <summary>
-        /// -1 marks a value that has not been read from the device yet.
-        /// </summary>
-        unknown = -1,
-        Static = 0,
-        DHCP = 1
-    }
-
-    [ComVisible(false)]
     public enum NetworkProtocolType
     {
         TCP,
         UDP,
         RTP,
         /// <summary>
-        /// Listed last, so the protocols keep their ordinals 0 to 2.
+        /// Listed after the protocols, so they keep their ordinals 0 to 2.
         /// </summary>
-        unknown
+        unknown,
+        None
     }
 
     [ComVisible(false)]

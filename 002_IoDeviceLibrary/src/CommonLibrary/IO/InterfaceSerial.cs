@@ -813,10 +813,10 @@ namespace CommonLibrary.IO
             hashtable.Add(XML_BaudRate,       BaudRate);
             hashtable.Add(XML_ConnectTimeout, ConnectTimeout);
             hashtable.Add(XML_DataBits,       DataBits);            
-            hashtable.Add(XML_Handshake,      Handshake);
-            hashtable.Add(XML_Parity,         Parity);
+            hashtable.Add(XML_Handshake,      (int)Handshake);
+            hashtable.Add(XML_Parity,         (int)Parity);
             hashtable.Add(XML_PortName,       PortName);
-            hashtable.Add(XML_StopBits,       StopBits);
+            hashtable.Add(XML_StopBits,       (int)StopBits);
         }
 
         /// <summary>Restores the InterfaceSerial member data from the Hashtable.</summary>
@@ -841,9 +841,8 @@ namespace CommonLibrary.IO
                     DataBits = (int)((double)entry.Value);
                     return;                    
                 case XML_Handshake:
-                    // Enums are stored as their numbers, while ToHashtable adds the enum values
-                    // themselves, so a table built by ToHashtable will not read back through these
-                    // casts.
+                    // Enums are stored as their numbers, as ToHashtable adds them, and read back
+                    // through these casts.
                     Handshake = (Handshake)(int)((double)entry.Value);
                     return;
                 case XML_Parity:

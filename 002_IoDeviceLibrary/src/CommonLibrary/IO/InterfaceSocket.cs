@@ -1233,7 +1233,7 @@ namespace CommonLibrary.IO
             // keys would make this fail.
             hashtable.Add(XML_RemoteIpAddress, this.RemoteIpAddress);
             hashtable.Add(XML_RemotePort, this.RemotePort);
-            hashtable.Add(XML_NetworkProtocol, this.NetworkProtocol);
+            hashtable.Add(XML_NetworkProtocol, (int)this.NetworkProtocol);
 
             hashtable.Add(XML_SocketTimeOut, this.SocketTimeOut);
             hashtable.Add(XML_SendBufferSize, this.SendBufferSize);

@@ -17,7 +17,6 @@ using System.Xml.Serialization;
 using CommonLibrary;
 using CommonLibrary.BaseTypes;
 using CommonLibrary.IO;
-using CommonLibrary.ServiceProcess;
 using CommonLibrary.Utilities;
 using CommonLibrary.Protocol;
 using CommonLibrary.Servers;

@@ -1,5 +1,4 @@
 using System;
-using Helpers;
 namespace CommonLibrary.Utilities
 {
     [System.Runtime.InteropServices.ComVisible(false) ]

@@ -8,14 +8,12 @@ using System.Windows.Forms;
 using System.Xml.Schema;
 using System.Xml.Serialization;
 using CommonLibrary;
-using CommonLibrary.Computer;
-using CommonLibrary.Configuration;
 using CommonLibrary.Devices;
-using CommonLibrary.Network.Discovery;
 using CommonLibrary.Protocol;
 using IoDeviceLibrary.Protocol.Barix.Commands;
 using IoDeviceLibrary.Protocol.Barix.Responses;
 using Version = IoDeviceLibrary.Protocol.Barix.Commands.Version;
+using Iolist = IoDeviceLibrary.Protocol.Barix.Commands.Iolist;
 
 namespace IoDeviceLibrary.Devices
 {

@@ -624,14 +624,14 @@ namespace IoDeviceLibrary.Devices
                 case (nameof(CommonLibrary.Devices.INetworkSocketDevice.RemotePort)):
                     OnPropertyChanged(nameof(CommonLibrary.Devices.INetworkSocketDevice.RemotePort));
                     break;
-                case (nameof(CommonLibrary.Devices.INetworkDevice.NetworkProtocol)):
-                    OnPropertyChanged(nameof(CommonLibrary.Devices.INetworkDevice.NetworkProtocol));
+                case (nameof(CommonLibrary.Devices.INetworkSocketDevice.NetworkProtocol)):
+                    OnPropertyChanged(nameof(CommonLibrary.Devices.INetworkSocketDevice.NetworkProtocol));
                     break;
-                case (nameof(CommonLibrary.Devices.INetworkDevice.SocketTimeOut)):
-                    OnPropertyChanged(nameof(CommonLibrary.Devices.INetworkDevice.SocketTimeOut));
+                case (nameof(CommonLibrary.Devices.INetworkSocketDevice.SocketTimeOut)):
+                    OnPropertyChanged(nameof(CommonLibrary.Devices.INetworkSocketDevice.SocketTimeOut));
                     break;
-                case (nameof(CommonLibrary.Devices.INetworkDevice.SendBufferSize)):
-                    OnPropertyChanged(nameof(CommonLibrary.Devices.INetworkDevice.SendBufferSize));
+                case (nameof(CommonLibrary.Devices.INetworkSocketDevice.SendBufferSize)):
+                    OnPropertyChanged(nameof(CommonLibrary.Devices.INetworkSocketDevice.SendBufferSize));
                     break;
                 default:
                     base.HandleInterfacePortPropertyChanged(sender, e);

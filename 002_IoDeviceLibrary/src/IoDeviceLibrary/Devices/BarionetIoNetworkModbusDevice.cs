@@ -1,6 +1,5 @@
 using CommonLibrary;
 using CommonLibrary.BaseTypes;
-using CommonLibrary.Debug;
 using CommonLibrary.Devices;
 using CommonLibrary.IO;
 using CommonLibrary.Protocol;

@@ -11,7 +11,6 @@ using CommonLibrary;
 using CommonLibrary.Devices;
 using CommonLibrary.IO;
 
-using LoggingDevice;
 
 using IoDeviceLibrary.Protocol.Barix;
 using System.Linq;

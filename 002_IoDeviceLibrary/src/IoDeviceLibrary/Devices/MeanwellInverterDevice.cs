@@ -1,10 +1,7 @@
 using CommonLibrary;
 using CommonLibrary.Devices;
-using CommonLibrary.Exceptions;
-using CommonLibrary.Message;
 using CommonLibrary.Protocol;
 using CommonLibrary.Protocol.JSON;
-using IoDeviceLibrary.Exceptions;
 using IoDeviceLibrary.Protocol.Meanwell;
 
 using System;

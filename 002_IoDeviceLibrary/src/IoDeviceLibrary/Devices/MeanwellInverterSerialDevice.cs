@@ -5,10 +5,9 @@ using CommonLibrary.Devices;
 using CommonLibrary.IO;
 using System.Windows;
 using System.IO.Ports;
-using CommonLibrary.Xml;
 using System.ComponentModel;
-using CommonLibrary.Xml.Linq;
 using System.Diagnostics;
+using static IoDeviceLibrary.Devices.Device;
 using System.Runtime.InteropServices;
 using CommonLibrary.Protocol.JSON;
 

@@ -13,16 +13,13 @@ using System.ComponentModel;
 using System.Runtime.InteropServices;
 
 using CommonLibrary;
-using StringEnum = CommonLibrary.StringEnum;
 
 using CommonLibrary.Devices;
 using CommonLibrary.IO;
 using CommonLibrary.Protocol;
-using CommonLibrary.Protocol.Onvif;
 using CommonLibrary.Protocol.JSON;
 using CommonLibrary.Utilities;
 
-using IoDeviceLibrary.Protocol.Enumerations;
 using IoDeviceLibrary.Protocol.Modbus;
 using IoDeviceLibrary.Protocol.Modbus.Commands;
 

@@ -149,6 +149,11 @@ namespace IoDeviceLibrary.Devices
 
 #region Properties
 
+      /// <summary>
+      /// The Modbus unit (slave) id the controller answers to; 1 unless set.
+      /// </summary>
+      public byte UnitIdentifier { get; set; } = 1;
+
       public Double BatteryVoltage
       {
          get

@@ -8,7 +8,6 @@ using System.Xml;
 using System.Xml.Serialization;
 
 using CommonLibrary;
-using CommonLibrary.Extensions;
 using CommonLibrary.BaseTypes;
 using CommonLibrary.Devices;
 using CommonLibrary.Protocol;

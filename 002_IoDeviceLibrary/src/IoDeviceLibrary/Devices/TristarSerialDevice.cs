@@ -5,7 +5,6 @@ using System.IO.Ports;
 using System.Xml.Serialization;
 
 using CommonLibrary;
-using CommonLibrary.Extensions;
 using CommonLibrary.BaseTypes;
 using CommonLibrary.Devices;
 using CommonLibrary.IO;

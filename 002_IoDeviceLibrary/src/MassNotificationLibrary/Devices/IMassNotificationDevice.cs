@@ -1,5 +1,4 @@
 using AudioAmplifierLibrary.Devices;
-using PoELibrary.Devices;
 using CommonLibrary.Devices;
 using CommonLibrary.Utilities;
 using IoDeviceLibrary.Protocol;

@@ -7,13 +7,14 @@ using CommonLibrary;
 using CommonLibrary.Devices;
 using CommonLibrary.Protocol;
 
-using MassNotificationLibrary.Communications;
 using MassNotificationLibrary.Protocol.Telvotec;
 using MassNotificationLibrary.Protocol.Telvotec.Responses;
 
 using IoDeviceLibrary.Devices;
 using IoDeviceLibrary.Protocol.Barix.Commands;
 using IoDeviceLibrary.Protocol.Barix.Responses;
+using Iolist = IoDeviceLibrary.Protocol.Barix.Commands.Iolist;
+using IoValues = IoDeviceLibrary.Protocol.Barix.Commands.IoValues;
 
 namespace MassNotificationLibrary.Devices {
 	/// <summary>
@@ -1035,8 +1036,8 @@ namespace MassNotificationLibrary.Devices {
 											(this.Build >= 31 && this.Revision >= 30))) || 
 										(this.Major >= 1 && this.Minor >= 6) ||
 										(this.Major > 1))) {
-											IoValues ioValues = new IoValues();
-											this.AddCommandToTransmitQueue(ioValues);
+											IoValues ioValuesQuery = new IoValues();
+											this.AddCommandToTransmitQueue(ioValuesQuery);
 									}
 									else {
 										// Get the value for each analog input

@@ -10,7 +10,6 @@ namespace MassNotificationLibrary.Devices
     using Microsoft.CSharp;
     using CommonLibrary;
     using CommonLibrary.Devices;
-    using CommonLibrary.Protocol.Common;
     using CommonLibrary.Protocol.JSON;
     using CommonLibrary.IO;
 
@@ -159,7 +158,7 @@ namespace MassNotificationLibrary.Devices
                 // This runs after InitializeProperties has set DEFAULT_CONNECT_TIMEOUT (3000), so
                 // the configured socket timeout replaces it. If loading fails, the error is only
                 // traced and the earlier values stay.
-                ConnectTimeout = DataManager.Instance.SettingDefaultSocketTimeout;
+                ConnectTimeout = MassNotificationLibrary.DataManager.Instance.SettingDefaultSocketTimeout;
             }
             catch (Exception ex)
             {

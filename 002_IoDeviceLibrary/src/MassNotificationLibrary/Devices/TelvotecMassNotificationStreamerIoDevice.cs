@@ -17,7 +17,6 @@ using CommonLibrary.BaseTypes;
 using CommonLibrary.Devices;
 using CommonLibrary.IO;
 using CommonLibrary.Utilities;
-using CommonLibrary.XmlExtensions;
 
 using AudioAmplifierLibrary.Devices;
 

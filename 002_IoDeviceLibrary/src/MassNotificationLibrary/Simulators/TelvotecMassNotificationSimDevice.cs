@@ -6,6 +6,8 @@ using MassNotificationLibrary.Devices;
 using MassNotificationLibrary.Protocol.Telvotec;
 using MassNotificationLibrary.Protocol.Telvotec.Commands;
 using MassNotificationLibrary.Protocol.Telvotec.Responses;
+using static MassNotificationLibrary.DiagnosticIds;
+using NAudio.Telvotec.AudioIo;
 using NAudio.Telvotec.Devices;
 using System;
 using System.Collections;
@@ -587,11 +589,11 @@ namespace MassNotificationLibrary.Simulators
             // clear.
             setStatus(
                 new StatusType(
-                    statusFlagsRaw: statusFlags.StatusFlagsRaw,
-                    deviceFaultsRaw: deviceFaults.DeviceFaultsRaw,
-                    attenuation: GAIN_MINIMUM,
-                    dioState: 0,
-                    dataAcquisitionState: 0));
+                    statusFlags: statusFlags.StatusFlagsRaw,
+                    faultFlags: deviceFaults.DeviceFaultsRaw,
+                    volume: GAIN_MINIMUM,
+                    endpointVolume: 0,
+                    reserved: 0));
 
 
             // An amplifier count of 2 makes setStatusDetails replace the empty list created above
@@ -599,17 +601,17 @@ namespace MassNotificationLibrary.Simulators
             setStatusDetails(
                 new StatusDetailsType(
                     dataAcquisitionModuleStatus: (DataAcquisitionModuleStatusType)0,
-                    dioAlertsValue: (DioAlertsValueType)0,
+                    dioState: (DioAlertsValueType)0,
                     temperature: TelvotecMassNotificationSimDevice.DEFAULT_TEMPERATURE,
                     batteryCharge: TelvotecMassNotificationSimDevice.DEFAULT_BATTERY_CHARGE,
                     amplifierCount: TelvotecMassNotificationSimDevice.DEFAULT_AMPLIFIER_COUNT,
-                    amplifierStatusMask: 1,
+                    amplifierStatus: new BitMask16(1),
                     driverCount: 7,
-                    driverStatusMask: 0,
+                    driverStatus: 0,
                     latitude: DEFAULT_LATTITUDE, 
                     longitude: DEFAULT_LONGITUDE,
                     heading: 0.0,
-                    speed:0.0));
+                    elevation:0.0));
 
             setConfiguration(new ConfigurationType());
 
@@ -695,7 +697,7 @@ namespace MassNotificationLibrary.Simulators
                 int bytesProcessed = 0;
                 String message;
 
-                if (dataBuffer[startIndexAbsolute] == (byte)EasternAcousticsProtocolSpecialCharacters.STX)
+                if (dataBuffer[startIndex] == (byte)EasternAcousticsProtocolSpecialCharacters.STX)
                 {
                     // Convert raw serial data into TELVOTEC message object.
 
@@ -776,29 +778,29 @@ namespace MassNotificationLibrary.Simulators
                     case EasternAcousticsMassNotificationCommands.EASTERN_ACOUSTICS_COMMAND_GET_STATUS:
                         // Get requests reply with a snapshot of the current state and change
                         // nothing.
-                        var getStatus = new GetStatus(Status);
+                        var getStatus = new Protocol.Telvotec.Responses.GetStatus(Status);
                         AddMessageToTransmitQueue(getStatus);
                         break;
 
                     case EasternAcousticsMassNotificationCommands.EASTERN_ACOUSTICS_COMMAND_GET_STATUS_DETAILS:
-                        var getStatusDetails = new GetStatusDetails(StatusDetails);
+                        var getStatusDetails = new Protocol.Telvotec.Responses.GetStatusDetails(StatusDetails);
                         AddMessageToTransmitQueue(getStatusDetails);
                         break;
 
                     case EasternAcousticsMassNotificationCommands.EASTERN_ACOUSTICS_COMMAND_GET_CONFIGURATION:
-                        var getConfiguration = new GetConfiguration(Configuration, EasternAcousticsMassNotificationCommands.EASTERN_ACOUSTICS_COMMAND_GET_CONFIGURATION);
+                        var getConfiguration = new Protocol.Telvotec.Responses.GetConfiguration(Configuration, EasternAcousticsMassNotificationCommands.EASTERN_ACOUSTICS_COMMAND_GET_CONFIGURATION);
                         AddMessageToTransmitQueue(getConfiguration);
                         break;
 
                     case EasternAcousticsMassNotificationCommands.EASTERN_ACOUSTICS_COMMAND_GET_FREE_SPACE:
                         // In an unchecked context the cast to ushort keeps only the low 16 bits;
                         // for example, 70000 is sent as 4464.
-                        var getFreeSpace = new GetFreespace((ushort)FreeSpace);
+                        var getFreeSpace = new Protocol.Telvotec.Responses.GetFreespace((ushort)FreeSpace);
                         AddMessageToTransmitQueue(getFreeSpace);
                         break;
 
                     case EasternAcousticsMassNotificationCommands.EASTERN_ACOUSTICS_COMMAND_GET_ALL_FILE_INFO:
-                        var getAllFileInfo = new GetAllFileInfo(audioFileInfoList, false);
+                        var getAllFileInfo = new Protocol.Telvotec.Responses.GetAllFileInfo(audioFileInfoList, false);
                         AddMessageToTransmitQueue(getAllFileInfo);
                         break;
 
@@ -815,13 +817,13 @@ namespace MassNotificationLibrary.Simulators
                     case EasternAcousticsMassNotificationCommands.EASTERN_ACOUSTICS_COMMAND_START_PLAYBACK:
                         // Playback commands are only acknowledged with the current Status; no flag
                         // of this device changes here.
-                        var playAudioFileByName = new PlayAudioFileByName(Status);
+                        var playAudioFileByName = new Protocol.Telvotec.Responses.PlayAudioFileByName(Status);
                         AddMessageToTransmitQueue(playAudioFileByName);
                         sendPropertyChanged = true;
                         break;
 
                     case EasternAcousticsMassNotificationCommands.EASTERN_ACOUSTICS_COMMAND_STOP_PLAYBACK:
-                        var stopPlayback = new StopPlayback(Status);
+                        var stopPlayback = new Protocol.Telvotec.Responses.StopPlayback(Status);
                         AddMessageToTransmitQueue(stopPlayback);
                         sendPropertyChanged = true;
                         break;

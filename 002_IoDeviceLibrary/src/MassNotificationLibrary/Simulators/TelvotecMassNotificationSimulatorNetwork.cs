@@ -8,14 +8,12 @@ using System.Xml.Serialization;
 
 using System.Collections;
 
-using Crc;
 
 using CommonLibrary;
 using CommonLibrary.BaseTypes;
 using CommonLibrary.Devices;
 using CommonLibrary.IO;
 using CommonLibrary.Protocol;
-using CommonLibrary.Util;
 
 namespace MassNotificationLibrary.Simulators
 {

@@ -24,6 +24,13 @@ namespace NmeaLibrary.Devices
         private const string className = "NmeaRadarDevice";
         public const string DEFAULT_DEVICE_DESCRIPTION = "Radar Device";
 
+        // trace event ids of the radar devices
+        protected const int MSGTYPE_START = (int)TraceEventType.Start;
+        protected const int MSGTYPE_ERROR = (int)TraceEventType.Error;
+        protected const int MSGTYPE_WARNING = (int)TraceEventType.Warning;
+        protected const int MSGTYPE_INFORMATION = (int)TraceEventType.Information;
+        protected const int MSGTYPE_VERBOSE = (int)TraceEventType.Verbose;
+
         // private member data
         private List<IRadarTargetData> radarTargets;
         private List<ILocationDevice> networkLocationDevices;

@@ -723,7 +723,7 @@ namespace NmeaLibrary.Devices
             // begin receiving data.
             DeviceCommand command = new DeviceCommand(new Byte[1], 0, 1);
 
-            InterfacePort.AddCommandToTransmitQueue(command);
+            ControlSocket.AddCommandToTransmitQueue(command);
 
             Debugging.TRACE_EVENT(TraceEventType.Start, MSGTYPE_START, EndpointDescription + ": " + className + THIS_METHOD + ": Waiting for data.");
 

@@ -1,6 +1,5 @@
 using System.Collections.ObjectModel;
 using System.Runtime.InteropServices;
-using MoxaDevice;
 using PanTiltLibrary.Protocol.Telvotec;
 
 namespace PanTiltLibrary.Devices

@@ -1,6 +1,5 @@
 using CommonLibrary;
 using CommonLibrary.BaseTypes;
-using CommonLibrary.EmbeddedFiles;
 using CommonLibrary.Protocol.JSON;
 using CommonLibrary.Protocol.XML;
 using System;

@@ -18,15 +18,11 @@ using System.ComponentModel;
 // Common modules
 using CommonLibrary;
 using CommonLibrary.BaseTypes;
-using CommonLibrary.CommandProtocol;
-using CommonLibrary.Communications;
 using CommonLibrary.Protocol.JSON;
 using CommonLibrary.Devices;
 
 // Local modules
 using PanTiltLibrary.Protocol.Telvotec;
-using PanTiltLibrary.Communications;
-using PanTiltLibrary.Database;
 
 namespace PanTiltLibrary.Devices
 {
@@ -209,7 +205,7 @@ namespace PanTiltLibrary.Devices
         throw new NotImplementedException(className + methodName + ": FindLimitsCommand is not supported by Moxa firmware version " + FirmwareRevision);
       }
 
-      FindLimitsCommand cmd = new FindLimitsCommand(FindLimitsType.FindPanLimits);
+      FindLimitsCommand cmd = new FindLimitsCommand(FindLimitsType.Find_pan_limits);
       AddCommandToTransmitQueue(cmd);
     }
 
@@ -223,7 +219,7 @@ namespace PanTiltLibrary.Devices
         throw new NotImplementedException(className + methodName + ": FindLimitsCommand is not supported by Moxa firmware version " + FirmwareRevision);
       }
 
-      FindLimitsCommand cmd = new FindLimitsCommand(FindLimitsType.FindTiltLimit);
+      FindLimitsCommand cmd = new FindLimitsCommand(FindLimitsType.Find_tilt_limits);
       AddCommandToTransmitQueue(cmd);
     }
 
@@ -237,7 +233,7 @@ namespace PanTiltLibrary.Devices
         throw new NotImplementedException(className + methodName + ": FindLimitsCommand is not supported by Moxa firmware version " + FirmwareRevision);
       }
 
-      FindLimitsCommand cmd = new FindLimitsCommand(FindLimitsType.FindPanAndTiltLimits);
+      FindLimitsCommand cmd = new FindLimitsCommand(FindLimitsType.Find_both_pan_and_tilt_limits);
       AddCommandToTransmitQueue(cmd);
     }
 

@@ -716,10 +716,10 @@ namespace PanTiltLibrary.Devices
                         // range is kept.
                         if (getAllSoftLimitsResponse.SoftLimitBoundariesAreValid)
                         {
-                            SoftlimitMaximumRaw = new PanTiltTuple<int,int>(receivedSoftLimits[(int)AxisDirectionType.Positive_Pan].AngleRaw.Maximum,
-                                                                            receivedSoftLimits[(int)AxisDirectionType.Positive_Tilt].AngleRaw.Maximum);
-                            SoftlimitMinimumRaw = new PanTiltTuple<int,int>(receivedSoftLimits[(int)AxisDirectionType.Negative_Pan].AngleRaw.Minimum,
-                                                                            receivedSoftLimits[(int)AxisDirectionType.Negative_Tilt].AngleRaw.Minimum);
+                            SoftlimitMaximumRaw = new PanTiltTuple<int,int>(receivedSoftLimits[(int)AxisDirectionType.Clockwise].AngleRaw.Maximum,
+                                                                            receivedSoftLimits[(int)AxisDirectionType.Up].AngleRaw.Maximum);
+                            SoftlimitMinimumRaw = new PanTiltTuple<int,int>(receivedSoftLimits[(int)AxisDirectionType.Counterclockwise].AngleRaw.Minimum,
+                                                                            receivedSoftLimits[(int)AxisDirectionType.Down].AngleRaw.Minimum);
                         }
                         // Each entry is rebuilt inside the current range and inserted at its
                         // axis/direction index. Insert needs each index to be no larger than

@@ -8,11 +8,7 @@ using System.Timers;
 using System.Xml.Serialization;
 using CommonLibrary;
 using CommonLibrary.Devices;
-using CommonLibrary.Security;
-using CommonLibrary.Types.MachineStatus.SoftwarePackage;
-using PanTiltLibrary.Exceptions;
 using PanTiltLibrary.Protocol.Telvotec;
-using CommonLibrary.Protocol.SAS;
 
 namespace PanTiltLibrary.Devices
 {

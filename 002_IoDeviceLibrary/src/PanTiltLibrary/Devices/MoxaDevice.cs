@@ -17,25 +17,12 @@ using Newtonsoft.Json.Linq;
 
 using CommonLibrary;
 using CommonLibrary.BaseTypes;
-using CommonLibrary.Controls;
 using CommonLibrary.Devices;
-using CommonLibrary.Dialogs;
-using CommonLibrary.Events;
-using CommonLibrary.Forms;
-using CommonLibrary.Helpers.Serialization.Xml;
-using CommonLibrary.Helpers.Text;
-using CommonLibrary.Helpers.Time;
 using CommonLibrary.IO;
 using CommonLibrary.Protocol;
-using CommonLibrary.Protocol.Common;
-using CommonLibrary.Protocol.FTP;
-using CommonLibrary.Protocol.JSON.Helpers;
 using CommonLibrary.Protocol.JSON;
-using CommonLibrary.Protocol.TELNET;
-using CommonLibrary.Protocol.Vscp;
 
 using PanTiltLibrary.Protocol.Telvotec;
-using PanTiltLibrary.Validation;
 
 namespace PanTiltLibrary.Devices
 {

@@ -6,7 +6,6 @@ using System.Runtime.InteropServices;
 
 using CommonLibrary;
 using CommonLibrary.Devices;
-using CommonLibrary.Net;
 
 using RouterLibrary;
 using RouterLibrary.Protocol.MikroTik;

@@ -301,9 +301,9 @@ namespace AudioStreamerLibrary.Protocol.Barix
 
             // load our configuration
             try {
-                this.DeviceDescription = AudioStreamerLibrary.Protocol.Barix.DataManager.Instance.SettingDefaultDeviceDescription;
-                this.ControlPort = AudioStreamerLibrary.Protocol.Barix.DataManager.Instance.SettingDefaultControlPort;
-                this.StreamPort = AudioStreamerLibrary.Protocol.Barix.DataManager.Instance.SettingDefaultStreamPort;
+                this.DeviceDescription = AudioStreamerLibrary.DataManager.Instance.SettingDefaultDeviceDescription;
+                this.ControlPort = AudioStreamerLibrary.DataManager.Instance.SettingDefaultControlPort;
+                this.StreamPort = AudioStreamerLibrary.DataManager.Instance.SettingDefaultStreamPort;
             }
             catch (Exception ex) {
                 CommonLibrary.Debugging.TRACE_EVENT(TraceEventType.Error, 2, className + methodName + ": Error loading option settings: " + ex.ToString());

@@ -309,7 +309,7 @@ namespace AudioStreamerLibrary.Protocol.Barix
         /// OK and ERROR is traced as OK.
         /// </summary>
         public BarixResponse(byte[] dataBuffer, int startIndex, int dataLength)
-            : base(dataBuffer, startIndex, dataLength)
+            : base(dataBuffer, startIndex, dataLength, true)
         {
             string methodId = "::BarixResponse";
             Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Verbose, 0x0010, className + methodId);

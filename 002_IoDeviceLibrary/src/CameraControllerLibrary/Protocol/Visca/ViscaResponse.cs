@@ -342,10 +342,10 @@ namespace CameraControllerLibrary.Protocol.Visca
             // Every value other than MODE_ON, including unknown ones, maps to false.
             switch (mode)
             {
-                case (int)ViscaConstants.ModeType.MODE_ON:
+                case (int)ViscaConstants.ModeType.On:
                     return true;
                    
-                case (int)ViscaConstants.ModeType.MODE_OFF:
+                case (int)ViscaConstants.ModeType.Off:
                     return false;
 
                 default:

@@ -1,5 +1,5 @@
 using CommonLibrary;
-using CommonLibrary.Debugging;
+using static CommonLibrary.Debugging;
 using CommonLibrary.Protocol;
 using System;
 using System.Diagnostics;
@@ -128,9 +128,9 @@ namespace CameraControllerLibrary.Protocol.Visca
             string methodName = "::BooleanToMode";
             TRACE_EVENT(TraceEventType.Verbose, 16, className + methodName);
             if (mode)
-                return (Byte)ViscaConstants.ModeType.Forward;
+                return (Byte)ViscaConstants.ModeType.On;
             else
-                return (Byte)ViscaConstants.ModeType.Reverse;
+                return (Byte)ViscaConstants.ModeType.Off;
         }
 
         protected void AssertValidPacket(byte[] packetBuffer, Int32 packetLength)

@@ -11,9 +11,7 @@ using CommonControls.Forms;
 using CommonControls.UserControls;
 
 using CommonLibrary;
-using CommunicationsLibrary;
 using CommonLibrary.Devices;
-using CommunicationsLibrary.IP;
 
 
 namespace CommonControls.Components.ToolStripControlHosts

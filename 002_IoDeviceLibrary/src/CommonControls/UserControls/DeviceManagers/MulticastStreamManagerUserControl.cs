@@ -15,7 +15,6 @@ using System.Xml.Serialization;
 using CommonLibrary;
 using CommonLibrary.BaseTypes;
 using CommonLibrary.Devices;
-using CommonLibrary.Streaming;
 
 
 namespace CommonControls.UserControls.DeviceManagers

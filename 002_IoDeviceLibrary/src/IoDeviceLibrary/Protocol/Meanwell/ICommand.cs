@@ -3,7 +3,6 @@ using System.Diagnostics;
 
 using CommonLibrary;
 using CommonLibrary.Protocol;
-using CommonLibrary.Xml;
 
 namespace IoDeviceLibrary.Protocol.Meanwell
 {

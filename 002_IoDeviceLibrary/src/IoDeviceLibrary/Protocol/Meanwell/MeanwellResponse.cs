@@ -193,6 +193,8 @@ namespace IoDeviceLibrary.Protocol.Meanwell
 
         protected const int
         MINIMUM_DATA_LENGTH = 2;
+        protected const byte
+        FIRST_ASCII = 0x20;
 
         #endregion // Constants
     }

@@ -6,9 +6,7 @@ using System.Xml;
 using System.Xml.Serialization;
 
 using CommonLibrary;
-using CommonLibrary.Collections;
 using CommonLibrary.Protocol;
-using CommonLibrary.Xml;
 
 using IoDeviceLibrary.Protocol;
 

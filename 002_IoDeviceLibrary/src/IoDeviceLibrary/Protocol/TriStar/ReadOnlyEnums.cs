@@ -51,7 +51,12 @@ namespace IoDeviceLibrary.Protocol.TriStar
         [LocalizedDescription("TRISTAR_FAULT_RTS_MODBUS_OFFLINE", typeof(DiscreteIoDescriptions))]
         Fault_14 = 16384,  //   bit 14
         [LocalizedDescription("TRISTAR_FAULT_OVVREG_BOOT_TIMEOUT", typeof(DiscreteIoDescriptions))]
-        Fault_15 = 32768   //   bit 15
+        Fault_15 = 32768,  //   bit 15
+        /// <summary>
+        /// The first bit past the controller's own faults (bits 0 to 11): TristarDevice counts a
+        /// fault word below it as a fault.
+        /// </summary>
+        payload_fault = Fault_12
     }
     /// <summary>
     /// Backed by uint because bits 16 to 23 do not fit in 16 bits; the value is built from the two

@@ -2,8 +2,6 @@ using System;
 using System.Configuration;
 using System.Collections;
 using CommonLibrary;
-using CommonLibrary.Serialization;
-using CommonLibrary.String;
 using CommonLibrary.Protocol.JSON;
 using System.Runtime.InteropServices;
 using System.Xml;

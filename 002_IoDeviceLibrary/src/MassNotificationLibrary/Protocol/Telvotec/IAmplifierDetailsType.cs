@@ -1,6 +1,5 @@
 using CommonLibrary.Protocol.JSON;
 using CommonLibrary.Protocol.XML;
-using CommonLibrary.Storage.XML;
 using MassNotificationLibrary.Protocol.Common;
 using System;
 using System.Runtime.InteropServices;

@@ -1,5 +1,4 @@
 using CommonLibrary;
-using CommonLibrary.Collections;
 using CommonLibrary.Devices;
 using CommonLibrary.IO;
 using CommonLibrary.Protocol;

@@ -9,7 +9,6 @@ using System.Diagnostics;
 using System.IO.Ports;
 using System.ComponentModel;
 using System.Net;
-using CommonLibrary.Protocol.ONVIF;
 
 namespace PanTiltLibrary.Devices.ServoDrives
 {

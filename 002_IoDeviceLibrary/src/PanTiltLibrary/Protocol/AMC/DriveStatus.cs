@@ -54,11 +54,11 @@ namespace PanTiltLibrary.Protocol.AMC
         /// </summary>
         /// 
         /// <seealso cref="DriveBridgeStatus"/>
-        public DriveBridgeStatus DriveBridgeStatus
+        public AMC.Registers.DriveBridgeStatus DriveBridgeStatus
         {
             // Returns null rather than throwing if slot 0 was replaced by a Word of a different
             // type through the collection constructor.
-            get { return this.Registers[0] as DriveBridgeStatus; }
+            get { return this.Registers[0] as AMC.Registers.DriveBridgeStatus; }
         }
 
         /// <summary>
@@ -66,9 +66,9 @@ namespace PanTiltLibrary.Protocol.AMC
         /// </summary>
         /// 
         /// <seealso cref="DriveProtectionStatus"/>
-        public DriveProtectionStatus DriveProtectionStatus
+        public AMC.Registers.DriveProtectionStatus DriveProtectionStatus
         {
-            get { return this.Registers[1] as DriveProtectionStatus; }
+            get { return this.Registers[1] as AMC.Registers.DriveProtectionStatus; }
         }
 
         /// <summary>
@@ -76,9 +76,9 @@ namespace PanTiltLibrary.Protocol.AMC
         /// </summary>
         /// 
         /// <seealso cref="SystemProtectionStatus"/>
-        public SystemProtectionStatus SystemProtectionStatus
+        public AMC.Registers.SystemProtectionStatus SystemProtectionStatus
         {
-            get { return this.Registers[2] as SystemProtectionStatus; }
+            get { return this.Registers[2] as AMC.Registers.SystemProtectionStatus; }
         }
 
         /// <summary>
@@ -86,9 +86,9 @@ namespace PanTiltLibrary.Protocol.AMC
         /// </summary>
         /// 
         /// <seealso cref="DriveSystemStatus1"/>
-        public DriveSystemStatus1 DriveSystemStatus1
+        public AMC.Registers.DriveSystemStatus1 DriveSystemStatus1
         {
-            get { return this.Registers[3] as DriveSystemStatus1; }
+            get { return this.Registers[3] as AMC.Registers.DriveSystemStatus1; }
         }
 
         /// <summary>
@@ -96,9 +96,9 @@ namespace PanTiltLibrary.Protocol.AMC
         /// </summary>
         /// 
         /// <seealso cref="DriveSystemStatus2"/>
-        public DriveSystemStatus2 DriveSystemStatus2
+        public AMC.Registers.DriveSystemStatus2 DriveSystemStatus2
         {
-            get { return this.Registers[4] as DriveSystemStatus2; }
+            get { return this.Registers[4] as AMC.Registers.DriveSystemStatus2; }
         }
 
         /// <summary>
@@ -106,9 +106,9 @@ namespace PanTiltLibrary.Protocol.AMC
         /// </summary>
         /// 
         /// <seealso cref="DriveSystemStatus3"/>
-        public DriveSystemStatus3 DriveSystemStatus3
+        public AMC.Registers.DriveSystemStatus3 DriveSystemStatus3
         {
-            get { return this.Registers[5] as DriveSystemStatus3; }
+            get { return this.Registers[5] as AMC.Registers.DriveSystemStatus3; }
         }
 
         /// <summary>
@@ -116,9 +116,9 @@ namespace PanTiltLibrary.Protocol.AMC
         /// </summary>
         /// 
         /// <seealso cref="ActiveConfigurationStatus"/>
-        public ActiveConfigurationStatus ActiveConfigurationStatus
+        public AMC.Registers.ActiveConfigurationStatus ActiveConfigurationStatus
         {
-            get { return this.Registers[6] as ActiveConfigurationStatus; }
+            get { return this.Registers[6] as AMC.Registers.ActiveConfigurationStatus; }
         }
 
         #endregion Class properties
@@ -152,13 +152,13 @@ namespace PanTiltLibrary.Protocol.AMC
             // first allocation.
             this.registers.Capacity = 7;
 
-            this.registers.Add(new DriveBridgeStatus());
-            this.registers.Add(new DriveProtectionStatus());
-            this.registers.Add(new SystemProtectionStatus());
-            this.registers.Add(new DriveSystemStatus1());
-            this.registers.Add(new DriveSystemStatus2());
-            this.registers.Add(new DriveSystemStatus3());
-            this.registers.Add(new ActiveConfigurationStatus());
+            this.registers.Add(new AMC.Registers.DriveBridgeStatus());
+            this.registers.Add(new AMC.Registers.DriveProtectionStatus());
+            this.registers.Add(new AMC.Registers.SystemProtectionStatus());
+            this.registers.Add(new AMC.Registers.DriveSystemStatus1());
+            this.registers.Add(new AMC.Registers.DriveSystemStatus2());
+            this.registers.Add(new AMC.Registers.DriveSystemStatus3());
+            this.registers.Add(new AMC.Registers.ActiveConfigurationStatus());
         }
 
         /// <summary>

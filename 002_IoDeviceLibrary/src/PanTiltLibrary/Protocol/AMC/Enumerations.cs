@@ -50,6 +50,7 @@ namespace PanTiltLibrary.Protocol.AMC
     [ComVisible(false)]
     public enum DriveControlWord0 : ushort
     {
+        None = 0x0000,
         Software_Disable = 0x0001,
         Zero_Position_Error = 0x0002,
         Phase_Detect = 0x0004,
@@ -69,6 +70,7 @@ namespace PanTiltLibrary.Protocol.AMC
     [ComVisible(false)]
     public enum DriveControlWord1 : ushort
     {
+        None = 0x0000,
         Gain_Parameters_Set = 0x0001,
         Command_Limiter_Parameters_Set = 0x0002,
         Command_Source_Modifier_Set = 0x0004,

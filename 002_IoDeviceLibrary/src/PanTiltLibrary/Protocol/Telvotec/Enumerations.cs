@@ -43,7 +43,7 @@ namespace PanTiltLibrary.Protocol.Telvotec
     /// past INDEX_OF_CMD.
     /// </summary>
     [ComVisible(false)]
-    public static class MoxaConstants
+    public static partial class MoxaConstants
     {
         private const string className = "MoxaConstants";
 

@@ -933,6 +933,8 @@ public class AngleCommand : MoxaCommand
 
     public const int COMMAND_DATA_LENGTH = 0x04;
 
+    protected const int COORDINATE_BYTE_LENGTH = 2;
+
     protected int indexOfPan;
 
     protected int indexOfTilt;

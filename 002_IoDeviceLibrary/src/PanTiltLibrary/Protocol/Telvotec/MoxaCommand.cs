@@ -16,6 +16,7 @@ namespace PanTiltLibrary.Protocol.Telvotec
         #region Constants and Readonly Fields
 
         private const string className = "MoxaCommand";
+        protected const int indexOfData = MoxaConstants.INDEX_OF_CMD_DATA;
 
         #endregion
 

@@ -13,7 +13,7 @@ namespace PanTiltLibrary.Protocol.Telvotec
     /// and the last byte is always 0x03.
     /// </summary>
     [System.Runtime.InteropServices.ComVisible(false)]
-    public class MoxaResponse : DeviceMessage
+    public partial class MoxaResponse : DeviceMessage
     {
         private const string className = "MoxaResponse";
 
@@ -37,6 +37,7 @@ namespace PanTiltLibrary.Protocol.Telvotec
         }
 
         private const int INDEX_OF_ERROR_CODE = 3;
+        protected const int COMMAND_DATA_INDEX = INDEX_OF_ERROR_CODE;
 
         private int indexOfEndOfMessage;
 

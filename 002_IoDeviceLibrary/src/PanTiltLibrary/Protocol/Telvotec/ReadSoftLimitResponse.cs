@@ -1,6 +1,5 @@
 using System;
 using System.Diagnostics;
-using PanTiltLibrary.BaseTypes;
 using CommonLibrary;
 using CommonLibrary.BaseTypes;
 

@@ -1,5 +1,4 @@
 using System.Diagnostics;
-using PanTiltLibrary.BaseTypes;
 using CommonLibrary;
 
 namespace PanTiltLibrary.Protocol.Telvotec

@@ -9,12 +9,10 @@ using RouterLibrary.Protocol.Pepwave.DTO.ResponsePayloads.auth.cmd_carrier_scan;
 using RouterLibrary.Protocol.Pepwave.DTO.ResponsePayloads.cmd_wan_cellular;
 using RouterLibrary.Protocol.Pepwave.DTO.ResponsePayloads.cmd_wifi_result;
 using RouterLibrary.Protocol.Pepwave.DTO.ResponsePayloads.cmd_wifi_scan;
-using RouterLibrary.Protocol.Pepwave.DTO.ResponsePayloads.cmd_wifi_status;
 using RouterLibrary.Protocol.Pepwave.DTO.ResponsePayloads.status_client;
 using RouterLibrary.Protocol.Pepwave.DTO.ResponsePayloads.status_lan_profile;
 using RouterLibrary.Protocol.Pepwave.DTO.ResponsePayloads.status_wan_connection;
 using RouterLibrary.Protocol.Pepwave.DTO.ResponsePayloads.status_wan_connection_signal;
-using RouterLibrary.Protocol.Pepwave.DTO.ResponsePayloads.status_website;
 
 namespace RouterLibrary.Devices.Pepwave
 {

@@ -9,7 +9,6 @@ using System.Web;
 
 using CommonLibrary;
 using CommonLibrary.Devices;
-using CommonLibrary.Net;
 
 namespace RouterLibrary.Devices.Pepwave
 {

@@ -141,8 +141,7 @@ namespace VideoStreamerControls.Onvif.Components
             }
         }
         
-        [DllImport("kernel32.dll", EntryPoint = "CopyMemory")]
-        public static extern void CopyMemory(IntPtr dest, IntPtr src, int count);
+        public static unsafe void CopyMemory(IntPtr dest, IntPtr src, int count) => Buffer.MemoryCopy((void*)src, (void*)dest, count, count);
 
         #region Construct/Copy/Destruct
 
@@ -877,7 +876,7 @@ namespace VideoStreamerControls.Onvif.Components
                             cancellationToken.WaitHandle.WaitOne(renderinterval)
                         ) using (var processingEvent = new ManualResetEventSlim())
                         {
-                            var uiTask = disp.BeginInvoke(() =>
+                            var uiTask = DispatcherExtensions.BeginInvoke(disp, () =>
                             {
                                 // The event is set when this block ends, even when cancellation
                                 // skips the draw, so the worker's Wait below always returns.

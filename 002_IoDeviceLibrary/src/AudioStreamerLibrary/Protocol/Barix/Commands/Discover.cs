@@ -72,9 +72,9 @@ namespace AudioStreamerLibrary.Protocol.Barix.Commands
           if (responseLength == dataLength ||
               dataBuffer[serverResponse] == '\0')
           {
-            // The third argument is the wrapped end index, not a length, so a response that wraps
-            // gives an end below startIndex.
-            base.Response = new BarixResponse(dataBuffer, startIndex, serverResponse);
+            // The response is the responseLength bytes read from startIndex, up to and including
+            // the terminator.
+            base.Response = new BarixResponse(dataBuffer, startIndex, responseLength);
 
             if (base.Response == null ||
                 String.IsNullOrEmpty(base.Response.Message))

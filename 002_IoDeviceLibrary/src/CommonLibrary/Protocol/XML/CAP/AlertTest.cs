@@ -8,7 +8,6 @@ using System.Xml;
 using System.Xml.Serialization;
 using System.Runtime.InteropServices;
 
-using CommonLibrary.Protocol.XML.XmlDSig;
 
 namespace CommonLibrary.Protocol.XML.CAP
 {

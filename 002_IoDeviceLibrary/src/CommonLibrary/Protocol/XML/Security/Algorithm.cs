@@ -9,7 +9,7 @@ using System.Text;
 using System.Xml;
 using System.Xml.Serialization;
 
-using Debugging = CommonLibrary.Protocol.Debugging;
+using Debugging = CommonLibrary.Debugging;
 
 namespace CommonLibrary.Protocol.XML.Security
 {

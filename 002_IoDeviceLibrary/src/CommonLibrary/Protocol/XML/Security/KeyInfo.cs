@@ -5,7 +5,6 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Text;
-using System.Web.Services;
 using System.Web.UI;
 using System.Xml;
 using System.Xml.Serialization;
@@ -33,7 +32,7 @@ namespace CommonLibrary.Protocol.XML.Security {
 		#region Private Constants
 		private const string className = "KeyInfo";
 		private const string XML_KeyName = "KeyName";
-		private const string XML_KeyValue = "keyValue";
+		private const string XML_KeyValue = "KeyValue";
 		private const string XML_RetrievalMethod = "RetrievalMethod";
 		private const string XML_X509Data = "X509Data";
 		private const string XML_PGPData = "PGPData";

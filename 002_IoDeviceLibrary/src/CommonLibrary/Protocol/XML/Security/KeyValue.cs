@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Diagnostics;
-using System.Web.Services;
 using System.Web.UI;
 using System.Xml;
 using System.Xml.Serialization;
@@ -21,9 +20,9 @@ namespace CommonLibrary.Protocol.XML.Security {
 	public class KeyValue : JsonSerializableBase {
 		#region Public Constants
 		/// <summary>
-		/// Represents the <keyValue> XML element.
+		/// Represents the <KeyValue> XML element.
 		/// </summary>
-		public const string XML_KeyValue = "keyValue";
+		public const string XML_KeyValue = "KeyValue";
 		#endregion
 
 		#region Private Constants

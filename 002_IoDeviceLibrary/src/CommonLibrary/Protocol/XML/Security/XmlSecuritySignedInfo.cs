@@ -11,7 +11,6 @@ namespace CommonLibrary.Protocol.XML.Security
 	using System.Linq;
 	using System.Runtime.InteropServices;
 
-	using CommonLibrary.Protocol.JSON.JavaScriptObjectNotation;
 
 	[XmlRoot("SignedInfo")]
 	[ComVisible(false)]

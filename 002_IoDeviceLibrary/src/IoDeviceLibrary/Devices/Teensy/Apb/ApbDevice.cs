@@ -7,8 +7,9 @@ using CommonLibrary;
 using CommonLibrary.Devices;
 using CommonLibrary.Protocol;
 using IoDeviceLibrary.Devices.Teensy;
-using IoDeviceLibrary.Devices.Teensy.Apb.Enums;
-using IoDeviceLibrary.Devices.Teensy.Apb.ProtocolMapping;
+using static IoDeviceLibrary.Devices.Teensy.Apb.Enums;
+using ApbAmpFaultCodeType = IoDeviceLibrary.Devices.Teensy.Apb.Enums.ApbAmpFaultCodesType;
+using FaultCodeType = IoDeviceLibrary.Devices.Teensy.Apb.Enums.ApbFaultCodesType;
 using IoDeviceLibrary.Devices.Teensy.TeensyCommon;
 using IoDeviceLibrary.Protocol.Teensy.Commands.Apb;
 using IoDeviceLibrary.Protocol.Teensy.Commands.TeensyCommon;
@@ -561,7 +562,7 @@ namespace IoDeviceLibrary.Devices.Teensy.Apb
             // The amplifier counts as active only when power, amp power and valid input voltage
             // are all on, it is not muted and an input mode is set. powerState is read here, not
             // the PowerState property, which maps to AmpPower.
-            bool status = (this.powerState && this.AmpPower && this.AmpMute == false && InputMode != ApbInputModeType.NONE && this.ValidVin == true);
+            bool status = (this.powerState && this.AmpPower && this.AmpMute == false && InputMode != ApbInputModeType.INPUTMODE_MUTE && this.ValidVin == true);
 
             return status;
 

@@ -11,15 +11,11 @@ namespace IoDeviceLibrary.Devices.Teensy.Apb
     using System.Xml.Serialization;
 
     using CommonLibrary;
-    using CommonLibrary.Player;
-	using CommonLibrary.TypeConverters;
     using CommonLibrary.Devices;
     using CommonLibrary.Protocol;
-    using CommonLibrary.Protocol.Jsmn;
     using CommonLibrary.Protocol.JSON;
     using CommonLibrary.IO;
     using CommonLibrary.BaseTypes;
-    using TextBox = CommonLibrary.Controls.ParameterWindow.TextBox;
 
     /// <summary>
     /// Summary description for <see cref="ApbNetworkDevice"/>

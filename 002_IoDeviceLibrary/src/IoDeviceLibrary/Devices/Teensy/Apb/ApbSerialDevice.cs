@@ -9,16 +9,12 @@ namespace IoDeviceLibrary.Devices.Teensy.Apb
 	using System.Xml.Serialization;
 
 	using CommonLibrary;
+	using DataManager = IoDeviceLibrary.DataManager;
 	using CommonLibrary.BaseTypes;
-	using CommonLibrary.Controls.ParameterWindow;
 	using CommonLibrary.Devices;
 	using CommonLibrary.IO;
 	using CommonLibrary.Protocol;
-	using CommonLibrary.Protocol.Jsmn;
 	using CommonLibrary.Protocol.JSON;
-	using CommonLibrary.TypeConverters;
-	using CommonLibrary.Player;
-	using TextBox = CommonLibrary.Controls.ParameterWindow.TextBox;
 
 	/// <summary>
 	/// Summary description for <see cref="ApbSerialDevice"/>

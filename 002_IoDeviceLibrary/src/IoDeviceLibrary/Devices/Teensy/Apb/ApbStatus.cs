@@ -1,6 +1,6 @@
 using System;
 using IoDeviceLibrary.Devices.Teensy.Shared;
-using IoDeviceLibrary.Devices.Teensy.TeensyCommon.Enums;
+using static IoDeviceLibrary.Devices.Teensy.TeensyCommon.Enums;
 using TeensyLibrary.Devices.TeensyCommon;
 
 namespace IoDeviceLibrary.Devices.Teensy.Apb

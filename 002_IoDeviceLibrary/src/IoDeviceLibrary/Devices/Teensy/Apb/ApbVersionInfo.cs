@@ -9,8 +9,8 @@ namespace IoDeviceLibrary.Devices.Teensy.Apb
     using IoDeviceLibrary.Devices.Teensy.TeensyCommon;
     using IoDeviceLibrary.Protocol.Teensy.Commands.Apb;
     using IoDeviceLibrary.Protocol.Teensy.Responses.Apb;
-    using IoDeviceLibrary.Protocol.Teensy.Responses.Apb.Enums;
-    using IoDeviceLibrary.Protocol.Teensy.Responses.TeensyCommon.Enums;
+    using static IoDeviceLibrary.Protocol.Teensy.Responses.Apb.Enums;
+    using static IoDeviceLibrary.Protocol.Teensy.Responses.TeensyCommon.Enums;
 
     using Shared;
 

@@ -1,9 +1,9 @@
-using IoDeviceLibrary.Devices.Teensy.Apb.Enums;
+using static IoDeviceLibrary.Devices.Teensy.Apb.Enums;
 using IoDeviceLibrary.Devices.Teensy.TeensyCommon;
 using IoDeviceLibrary.Protocol.Teensy.Commands.Apb;
 using IoDeviceLibrary.Protocol.Teensy.Responses.Apb;
-using IoDeviceLibrary.Protocol.Teensy.Responses.Apb.Enums;
-using IoDeviceLibrary.Protocol.Teensy.Responses.TeensyCommon.Enums;
+using static IoDeviceLibrary.Protocol.Teensy.Responses.Apb.Enums;
+using static IoDeviceLibrary.Protocol.Teensy.Responses.TeensyCommon.Enums;
 using System;
 
 namespace IoDeviceLibrary.Devices.Teensy.Apb

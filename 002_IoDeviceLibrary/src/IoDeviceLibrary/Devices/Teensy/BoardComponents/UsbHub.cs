@@ -1,6 +1,8 @@
 using CommonLibrary;
+using IoDeviceLibrary.Devices.Teensy.TeensyCommon;
 using IoDeviceLibrary.Protocol.Teensy.Commands.TeensyCommon;
 using IoDeviceLibrary.Protocol.Teensy.Responses.TeensyCommon;
+using IoDeviceLibrary.Protocol.Teensy.Responses.Status;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Diagnostics;

@@ -20,7 +20,7 @@ namespace IoDeviceLibrary.Devices.Teensy.Mpb
         /// <summary>
         /// Each peripheral maps one-to-one onto its POWER_ command parameter.
         /// </summary>
-        internal static CommandParameter ToCommandParameter(Enums.MpbPeripheralType source)
+        internal static CommandParameter ToCommandParameter(this Enums.MpbPeripheralType source)
         {
             switch (source)
             {
@@ -53,7 +53,7 @@ namespace IoDeviceLibrary.Devices.Teensy.Mpb
         /// Only these five gain channels have a command value; any other MpbInputGainMixerType
         /// throws.
         /// </summary>
-        internal static CommandGainParameter ToCommandParameter(Enums.MpbInputGainMixerType source)
+        internal static CommandGainParameter ToCommandParameter(this Enums.MpbInputGainMixerType source)
         {
             switch (source)
             {
@@ -76,7 +76,7 @@ namespace IoDeviceLibrary.Devices.Teensy.Mpb
         /// Only mute and USB are recognised in a response; any other reported mode throws rather
         /// than being coerced.
         /// </summary>
-        internal static Enums.MpbInputModeType FromResponse(ResponseParameter source)
+        internal static Enums.MpbInputModeType FromResponse(this ResponseParameter source)
         {
             switch (source)
             {
@@ -93,7 +93,7 @@ namespace IoDeviceLibrary.Devices.Teensy.Mpb
         /// The result type sits under the Responses namespace even though it is used as a command
         /// parameter; both mute and USB map by name.
         /// </summary>
-        internal static IoDeviceLibrary.Protocol.Teensy.Responses.TeensyCommon.Enums.InputModeParameterType ToCommandParameter(Enums.MpbInputModeType source)
+        internal static IoDeviceLibrary.Protocol.Teensy.Responses.TeensyCommon.Enums.InputModeParameterType ToCommandParameter(this Enums.MpbInputModeType source)
         {
             switch (source)
             {
@@ -112,7 +112,7 @@ namespace IoDeviceLibrary.Devices.Teensy.Mpb
         /// Builds a new chain each call by casting the four raw gain fields; no range checking is
         /// done here, so the casts decide how out-of-range values are handled.
         /// </summary>
-        internal static MixerChain FromResponse(ResponseStatus response)
+        internal static MixerChain FromResponse(this ResponseStatus response)
         {
             MixerChain result = new MixerChain();
             result.Usb = (AnalogProperty)response.GainUsbCh;

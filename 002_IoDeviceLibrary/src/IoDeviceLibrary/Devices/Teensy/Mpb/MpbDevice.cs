@@ -1,14 +1,9 @@
 using CommonLibrary;
-using IoDeviceLibrary.Devices.CameraServer;
 using IoDeviceLibrary.Devices.Teensy.BoardComponents;
-using IoDeviceLibrary.Devices.Teensy.CameraServer;
-using IoDeviceLibrary.Devices.Teensy.Interfaces;
-using IoDeviceLibrary.Devices.Teensy.Mpb.Enums;
-using IoDeviceLibrary.Devices.Teensy.PowerUpTasks;
+using static IoDeviceLibrary.Devices.Teensy.Mpb.Enums;
 using IoDeviceLibrary.Devices.Teensy.Shared;
-using IoDeviceLibrary.Devices.Teensy.Tasks;
 using IoDeviceLibrary.Devices.Teensy.TeensyCommon;
-using IoDeviceLibrary.Devices.Teensy.TeensyCommon.Enums;
+using static IoDeviceLibrary.Devices.Teensy.TeensyCommon.Enums;
 using IoDeviceLibrary.Protocol.Teensy.Commands.mpb;
 using IoDeviceLibrary.Protocol.Teensy.Commands.Mpb;
 using IoDeviceLibrary.Protocol.Teensy.Commands.TeensyCommon;

@@ -3,21 +3,10 @@ using System.ComponentModel;
 using System.Xml.Serialization;
 using System.Diagnostics;
 using System.IO.Ports;
-using IoDeviceLibrary.CommandMenusData;
-using IoDeviceLibrary.Controls;
-using IoDeviceLibrary.Models;
 
 using CommonLibrary;
-using CommonLibrary.Commands;
-using CommonLibrary.Components;
-using CommonLibrary.Controls;
 using CommonLibrary.Devices;
-using CommonLibrary.DevicesDiscovery;
-using CommonLibrary.DragDrop;
-using CommonLibrary.EventManagement;
-using CommonLibrary.Exceptions;
 using CommonLibrary.IO;
-using CommonLibrary.Models;
 
 namespace IoDeviceLibrary.Devices.Teensy.Mpb
 {

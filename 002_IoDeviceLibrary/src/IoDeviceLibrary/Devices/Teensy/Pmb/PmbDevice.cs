@@ -8,7 +8,7 @@ using IoDeviceLibrary.Devices.Teensy.Apb;
 using IoDeviceLibrary.Devices.Teensy.BoardComponents;
 using IoDeviceLibrary.Devices.Teensy.Shared;
 using IoDeviceLibrary.Devices.Teensy.TeensyCommon;
-using IoDeviceLibrary.Devices.Teensy.TeensyCommon.Enums;
+using static IoDeviceLibrary.Devices.Teensy.TeensyCommon.Enums;
 using IoDeviceLibrary.Protocol.Teensy.Commands.Pmb;
 using IoDeviceLibrary.Protocol.Teensy.Commands.TeensyCommon;
 using IoDeviceLibrary.Protocol.Teensy.Responses.Pmb;

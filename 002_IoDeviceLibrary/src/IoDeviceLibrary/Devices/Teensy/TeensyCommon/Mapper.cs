@@ -1,7 +1,7 @@
 using IoDeviceLibrary.Devices.Teensy.Apb;
 using IoDeviceLibrary.Protocol.Teensy.Commands.TeensyCommon;
 using IoDeviceLibrary.Protocol.Teensy.Responses.TeensyCommon;
-using IoDeviceLibrary.Protocol.Teensy.Responses.TeensyCommon.Enums;
+using static IoDeviceLibrary.Protocol.Teensy.Responses.TeensyCommon.Enums;
 using System;
 
 namespace IoDeviceLibrary.Devices.Teensy.TeensyCommon

@@ -11,8 +11,6 @@ namespace IoDeviceLibrary.Devices.Teensy.TeensyCommon {
 
     using Apb = IoDeviceLibrary.Devices.Teensy.Apb;
     using Debugging = CommonLibrary.Debugging;
-    using Enums = IoDeviceLibrary.Devices.Teensy.Enums;
-    using TeensyBoardConfiguration = IoDeviceLibrary.Devices.Teensy.TeensyCommon.TeensyBoardConfiguration;
     using StatusCommand = IoDeviceLibrary.Protocol.Teensy.Commands.TeensyCommon.StatusCommand;
     using TeensyCommand = IoDeviceLibrary.Protocol.Teensy.Commands.TeensyCommon.TeensyCommand;
     using IsInitCommand = IoDeviceLibrary.Protocol.Teensy.Commands.TeensyCommon.IsInitCommand;
@@ -21,20 +19,18 @@ namespace IoDeviceLibrary.Devices.Teensy.TeensyCommon {
     using RtcSetCommand = IoDeviceLibrary.Protocol.Teensy.Commands.TeensyCommon.RtcSetCommand;
     using ErrorResponse = IoDeviceLibrary.Protocol.Teensy.Responses.TeensyCommon.ErrorResponse;
     using IsInitResponse = IoDeviceLibrary.Protocol.Teensy.Responses.TeensyCommon.IsInitResponse;
-    using StatusResponse = IoDeviceLibrary.Protocol.Teensy.Responses.TeensyCommon.StatusResponse;
     using VersionResponse = IoDeviceLibrary.Protocol.Teensy.Responses.TeensyCommon.VersionResponse;
-    using BootResponse = IoDeviceLibrary.Protocol.Teensy.Responses.TeensyCommon.BootResponse;
     using LogGetResponse = IoDeviceLibrary.Protocol.Teensy.Responses.TeensyCommon.LogGetResponse;
     using RtcGetResponse = IoDeviceLibrary.Protocol.Teensy.Responses.TeensyCommon.RtcGetResponse;
     using ControlInterfaceDevice = CommonLibrary.Devices.ControlInterfaceDevice;
     using IInterfaceSerial = CommonLibrary.IO.InterfaceSerial;
     using ConnectionStateType = CommonLibrary.Devices.ConnectionStateType;
-    using PropertyDictionary = IoDeviceLibrary.Devices.Teensy.TeensyCommon.PropertyDictionary;
-    using IoDeviceLibrary.Devices.Teensy.Apb.Enums;
+    using static IoDeviceLibrary.Devices.Teensy.Apb.Enums;
     using IoDeviceLibrary.Devices.Teensy.Utils.TyCmdUtils;
     using CommonLibrary.Utilities;
     using IoDeviceLibrary.Devices.Teensy.BoardComponents;
     using IoDeviceLibrary.Protocol.Teensy.Responses.TeensyCommon;
+    using IoDeviceLibrary.Protocol.Teensy.Responses.Status;
     using ProtoResponse = IoDeviceLibrary.Protocol.Teensy.Responses;
     using IoDeviceLibrary.Protocol.Teensy.Commands.TeensyCommon;
     using CommonLibrary.Protocol;
@@ -225,7 +221,7 @@ namespace IoDeviceLibrary.Devices.Teensy.TeensyCommon {
         }
 
         protected virtual void logTeensyEvent(string eventDescription, TraceEventType eventType = TraceEventType.Warning) {
-            if(ControlPort != null) Debugging.TRACE_EVENT(eventType, (int)eventType, DeviceName + "Device (" + ((IInterfaceSerial)ControlPort).PortName + ") -> " + eventDescription);
+            if(ControlPort != null) Debugging.TRACE_EVENT(eventType, (int)eventType, DeviceName + "Device (" + (ControlPort as IInterfaceSerial)?.PortName + ") -> " + eventDescription);
             else Debugging.TRACE_EVENT(eventType, (int)eventType, DeviceName + "Device -> " + eventDescription);
         }
 
@@ -404,7 +400,7 @@ namespace IoDeviceLibrary.Devices.Teensy.TeensyCommon {
 
                 if(statusProperty != null) {
                     Debugging.TRACE_EVENT(TraceEventType.Verbose, (int)Debugging.ResultCodes.FUNCTION_ENTRY,
-                        DeviceName + "Device (" + ((IInterfaceSerial)ControlPort).PortName + ") StatusChanged -> " + Newtonsoft.Json.JsonConvert.SerializeObject(statusProperty, Newtonsoft.Json.Formatting.None));
+                        DeviceName + "Device (" + (ControlPort as IInterfaceSerial)?.PortName + ") StatusChanged -> " + Newtonsoft.Json.JsonConvert.SerializeObject(statusProperty, Newtonsoft.Json.Formatting.None));
                 } else if(noPreviousValue) {
                     logTeensyEvent("Property '" + propKey + "' changed from [] to [" + propValue.ToString() + "]", TraceEventType.Verbose);
                 } else {
@@ -532,7 +528,7 @@ namespace IoDeviceLibrary.Devices.Teensy.TeensyCommon {
                     responseText = "StatusCommand returned CMD_NOT_FOUND. Assuming invalid input voltage.";
                     logTeensyEvent(responseText, TraceEventType.Warning);
                     ValidVin = false;
-                } else if(((TeensyResponse)command.Response).ErrorCode != ErrorCodeType.SUCCESS) {
+                } else if(((TeensyResponse)command.Response).ErrorCode != ErrorCodeType.CMD_OK) {
                     CommandError = new TeensyCommandError("Teensy board returned an error code: " + ((TeensyResponse)command.Response).ErrorCode, null);
                     responseText = "Teensy board returned an error code: " + ((TeensyResponse)command.Response).ErrorCode;
                     logTeensyEvent(responseText, TraceEventType.Warning);
@@ -571,7 +567,7 @@ namespace IoDeviceLibrary.Devices.Teensy.TeensyCommon {
                 } else if(command.Response is SdCardTestResponse) {
                     Enums.TeensySdCardTestResultParameter testResult = Mapper.FromResponse(((SdCardTestResponse)command.Response).TestError);
                     string testDetails = ((SdCardTestResponse)command.Response).TestDetailJson;
-                    if(testResult != Enums.TeensySdCardTestResultParameter.NONE) {
+                    if(testResult != Enums.TeensySdCardTestResultParameter.NO_ERROR) {
                         responseText = "SD Card test FAILED. Result:" + testResult.ToString() + ", Detail:" + Environment.NewLine + testDetails;
                         logTeensyEvent(responseText, TraceEventType.Warning);
                     } else {

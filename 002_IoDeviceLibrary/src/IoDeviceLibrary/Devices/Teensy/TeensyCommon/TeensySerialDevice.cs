@@ -9,8 +9,6 @@ using System.Xml.Serialization;
 using CommonLibrary;
 using CommonLibrary.Devices;
 using CommonLibrary.IO;
-using CommonLibrary.Language;
-using CommonLibrary.Parsers;
 #endregion
 // ----------------------------------------------------------------------------------
 namespace IoDeviceLibrary.Devices.Teensy.TeensyCommon

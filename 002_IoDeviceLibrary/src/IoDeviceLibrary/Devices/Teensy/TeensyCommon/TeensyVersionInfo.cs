@@ -1,7 +1,7 @@
 using System;
 using System.Linq;
 
-using IoDeviceLibrary.Devices.Teensy.Apb.Enums;
+using static IoDeviceLibrary.Devices.Teensy.Apb.Enums;
 
 namespace IoDeviceLibrary.Devices.Teensy.TeensyCommon
 {

@@ -3,6 +3,7 @@ using System.Diagnostics;
 
 using CommonLibrary;
 using IoDeviceLibrary.Protocol.Modbus.Responses;
+using static IoDeviceLibrary.Protocol.Modbus.ModbusCrc;
 
 namespace IoDeviceLibrary.Protocol.Modbus.Commands
 {
@@ -19,6 +20,13 @@ namespace IoDeviceLibrary.Protocol.Modbus.Commands
 		protected const	int MINIMUM_SERIAL_DATA_LENGTH = 4;
 
 		public const int PORT = 502;
+
+		public const byte READ_COILS_COMMAND = ReadCoils.FUNCTION_CODE;
+		public const byte READ_DISCRETE_INPUTS_COMMAND = ReadDiscreteInputs.FUNCTION_CODE;
+		public const byte READ_MULTIPLE_HOLDING_REGISTERS_COMMAND = ReadMultipleHoldingRegisters.FUNCTION_CODE;
+		public const byte READ_INPUT_REGISTERS_COMMAND = ReadInputRegisters.FUNCTION_CODE;
+		public const byte WRITE_SINGLE_COIL_COMMAND = WriteSingleCoil.FUNCTION_CODE;
+		public const byte READ_WRITE_MULTIPLE_REGISTERS_COMMAND = ReadWriteMultipleRegisters.FUNCTION_CODE;
 
 		// offsets for Modbus TCP
 		private const	int indexOfTransactionIdentifier	= 0;

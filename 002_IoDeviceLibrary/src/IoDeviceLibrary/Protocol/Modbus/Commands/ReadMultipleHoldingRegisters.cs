@@ -24,15 +24,15 @@ namespace IoDeviceLibrary.Protocol.Modbus.Commands {
 		#endregion Properties
 
 		#region Constructor(s)
-		/// <param name="modbusProtocol">Enum defining Modbus protocol type</param>
-		public ReadMultipleHoldingRegisters(int startAddress, int count, ModbusProtocolType modbusProtocol = ModbusProtocolType.MODBUS_RTU, byte unitId = 1)
-			:	base(FUNCTION_CODE, GetValue(startAddress, count), modbusProtocol, unitId) {
+		/// <param name="modbusMode">Enum defining Modbus protocol type</param>
+		public ReadMultipleHoldingRegisters(int startAddress, int length, ModbusProtocolType modbusMode = ModbusProtocolType.MODBUS_RTU, byte unitIdentifier = 1)
+			:	base(FUNCTION_CODE, GetValue(startAddress, length), modbusMode, unitIdentifier) {
 			string	spparam = "::ReadMultipleHoldingRegisters";
 
 			Debugging.TRACE_EVENT(TraceEventType.Verbose, (int)Debugging.TraceLevel.DEVICE, className + spparam);
 
 			StartAddress	= startAddress;
-			Count			= count;
+			Count			= length;
 		}
 		#endregion Constructor(s)
 

@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 
 using CommonLibrary;
+using static IoDeviceLibrary.Protocol.Modbus.ModbusCrc;
 
 namespace IoDeviceLibrary.Protocol.Modbus.Responses {
 	/// <summary>

@@ -2,6 +2,7 @@ using CommonLibrary;
 using CommonLibrary.Protocol;
 using System;
 using System.Diagnostics;
+using static IoDeviceLibrary.Protocol.Modbus.ModbusCrc;
 
 namespace IoDeviceLibrary.Protocol.Modbus.Responses
 {

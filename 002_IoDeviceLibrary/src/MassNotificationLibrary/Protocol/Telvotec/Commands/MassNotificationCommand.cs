@@ -12,6 +12,8 @@ namespace MassNotificationLibrary.Protocol.Telvotec.Commands
     {
         private const String className = "MassNotificationCommand";
 
+        public const int MIN_COMMAND_LENGTH = MassNotificationConstants.MESSAGE_LENGTH_MINIMUM;
+
         #region Command Properties
 
         // Offset: 0

@@ -5,6 +5,7 @@ using System.Runtime.InteropServices;
 
 using CommonLibrary.Protocol;
 
+using NAudio.Telvotec.AudioIo;
 using NAudio.Telvotec.Devices;
 
 namespace MassNotificationLibrary.Protocol.Telvotec.Commands

@@ -1,8 +1,6 @@
 using CommonLibrary;
-using MassNotificationLibrary.Protocol.Telvotec.Requests;
 using System.Runtime.InteropServices;
 using MassNotificationLibrary.Protocol.Telvotec.Responses;
-using MassNotificationLibrary.Protocol.Telvotec.Requests;
 
 namespace MassNotificationLibrary.Protocol.Telvotec.Responses
 {

@@ -1,11 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using NAudio.Telvotec.AudioIo;
 using NAudio.Telvotec.Devices;
 using CommonLibrary;
 using System.Runtime.InteropServices;
 using MassNotificationLibrary.Protocol.Telvotec.Responses;
-using MassNotificationLibrary.Protocol.Telvotec.Requests;
 
 namespace MassNotificationLibrary.Protocol.Telvotec.Responses
 {

@@ -2,10 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using CommonLibrary;
-using MassNotificationLibrary.Protocol.Telvotec.Requests;
 using System.Runtime.InteropServices;
 using MassNotificationLibrary.Protocol.Telvotec.Responses;
-using MassNotificationLibrary.Protocol.Telvotec.Requests;
 
 namespace MassNotificationLibrary.Protocol.Telvotec.Responses
 {

@@ -1,9 +1,9 @@
 using System;
+using NAudio.Telvotec.AudioIo;
 using NAudio.Telvotec.Devices;
 using CommonLibrary;
 using System.Runtime.InteropServices;
 using MassNotificationLibrary.Protocol.Telvotec.Responses;
-using MassNotificationLibrary.Protocol.Telvotec.Requests;
 
 namespace MassNotificationLibrary.Protocol.Telvotec.Responses
 {

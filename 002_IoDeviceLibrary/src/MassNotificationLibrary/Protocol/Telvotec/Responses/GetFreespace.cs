@@ -1,9 +1,7 @@
 using System;
 using CommonLibrary;
-using MassNotificationLibrary.Protocol.Telvotec.Requests;
 using System.Runtime.InteropServices;
 using MassNotificationLibrary.Protocol.Telvotec.Responses;
-using MassNotificationLibrary.Protocol.Telvotec.Requests;
 
 namespace MassNotificationLibrary.Protocol.Telvotec.Responses
 {

@@ -232,7 +232,7 @@ namespace MassNotificationLibrary.Protocol.Telvotec.Responses
             NicIndex = (byte)nicIndex;
 
             // The checksum is computed last, after every field has been written.
-            Checksum = (ushort)MassNotificationConstants.CalculateChecksum(Data, 0, DataLength);
+            Checksum = (byte)MassNotificationConstants.CalculateChecksum(Data, 0, DataLength);
 
             UpdateDebugMessage();
         }

@@ -1,10 +1,8 @@
 using System;
 using System.Linq;
 using CommonLibrary;
-using MassNotificationLibrary.Protocol.Telvotec.Requests;
 using System.Runtime.InteropServices;
 using MassNotificationLibrary.Protocol.Telvotec.Responses;
-using MassNotificationLibrary.Protocol.Telvotec.Requests;
 using CommonLibrary.Protocol;
 using IoDeviceLibrary.Protocol;
 

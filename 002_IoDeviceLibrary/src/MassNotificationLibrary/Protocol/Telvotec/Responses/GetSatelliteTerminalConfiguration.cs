@@ -204,7 +204,7 @@ namespace MassNotificationLibrary.Protocol.Telvotec.Responses
             // they start.
             SwVersion       = getSwVersion(configuration, flags);
 
-            if ((byte)(flags & ConfigurationFlags.GetWifiSsid) == (byte)ConfigurationFlags.GetWifiSsid) {
+            if ((byte)(flags & ConfigurationFlags.IncludeWifiSsid) == (byte)ConfigurationFlags.IncludeWifiSsid) {
                 WifiSsid = Configuration.WifiSsid;
             }
             else {
@@ -212,7 +212,7 @@ namespace MassNotificationLibrary.Protocol.Telvotec.Responses
                 // it keep their positions.
                 Data[indexOfWifiSsid] = (byte)'\0';
             }
-            if ((byte)(flags & ConfigurationFlags.GetWifiPassword) == (byte)ConfigurationFlags.GetWifiPassword) {
+            if ((byte)(flags & ConfigurationFlags.IncludeWifiPassword) == (byte)ConfigurationFlags.IncludeWifiPassword) {
                 WifiPassword = Configuration.WifiPassword;
             }
             else {
@@ -229,9 +229,9 @@ namespace MassNotificationLibrary.Protocol.Telvotec.Responses
             Debugging.TRACE_EVENT(TraceEventType.Verbose, (int)DebuggingFlags.DATA, className + methodName);
 
             string lsSwVersion = configuration.SwVersion;
-            // Without GetAdditionalVersion, only the text after the last comma is kept, e.g.
+            // Without IncludeLongSwVersion, only the text after the last comma is kept, e.g.
             // "1.2,3.4" becomes "3.4".
-            if ((byte)(flags & ConfigurationFlags.GetAdditionalVersion) != (byte)ConfigurationFlags.GetAdditionalVersion) {
+            if ((byte)(flags & ConfigurationFlags.IncludeLongSwVersion) != (byte)ConfigurationFlags.IncludeLongSwVersion) {
                 if (lsSwVersion.Contains(",")) {
                     var piOffset = lsSwVersion.LastIndexOf(",") + 1;
                     lsSwVersion = lsSwVersion.Substring(piOffset, lsSwVersion.Length - piOffset);
@@ -264,13 +264,13 @@ namespace MassNotificationLibrary.Protocol.Telvotec.Responses
                 return dataLength;
             }
             else {
-                if ((byte)(flags & ConfigurationFlags.GetWifiSsid) == (byte)ConfigurationFlags.GetWifiSsid) {
+                if ((byte)(flags & ConfigurationFlags.IncludeWifiSsid) == (byte)ConfigurationFlags.IncludeWifiSsid) {
                     if (!string.IsNullOrEmpty(configuration.WifiSsid)) {
                         dataLength += configuration.WifiSsid.Length;
                     }
                     dataLength++;   // NULL terminate
                 }
-                if ((byte)(flags & ConfigurationFlags.GetWifiPassword) == (byte)ConfigurationFlags.GetWifiPassword) {
+                if ((byte)(flags & ConfigurationFlags.IncludeWifiPassword) == (byte)ConfigurationFlags.IncludeWifiPassword) {
                     if (!string.IsNullOrEmpty(configuration.WifiPassword)) {
                         dataLength += configuration.WifiPassword.Length;
                     }

@@ -6,7 +6,6 @@ using System.Runtime.InteropServices;
 
 using CommonLibrary;
 using CommonLibrary.Protocol;
-using CommonLibrary.Satellite;
 
 namespace MassNotificationLibrary.Protocol.Telvotec.Responses
 {

@@ -13,7 +13,7 @@ namespace MassNotificationLibrary.Protocol.Telvotec.Responses
     /// refused command and byte 5 the error code.
     /// </summary>
     [System.Runtime.InteropServices.ComVisible(false)]
-    public class MassNotificationResponse : DeviceMessage
+    public partial class MassNotificationResponse : DeviceMessage
     {
         #region ::CONSTANTS:
 

@@ -1,10 +1,8 @@
 using System;
 using System.Text;
 using CommonLibrary;
-using MassNotificationLibrary.Protocol.Telvotec.Requests;
 using System.Runtime.InteropServices;
 using MassNotificationLibrary.Protocol.Telvotec.Responses;
-using MassNotificationLibrary.Protocol.Telvotec.Requests;
 
 namespace MassNotificationLibrary.Protocol.Telvotec.Responses
 {

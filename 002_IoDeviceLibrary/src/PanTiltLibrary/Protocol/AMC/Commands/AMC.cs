@@ -58,7 +58,7 @@ namespace PanTiltLibrary.Protocol.AMC.Commands
         protected const int LENGTH = 7 * 2;
 
         public DriveStatusRead()
-            : base(COMMAND_READ, DriveStatusRead.INDEX, OFFSET_DriveBridgeStatus, LENGTH)
+            : base(CMD_READ, DriveStatusRead.INDEX, OFFSET_DriveBridgeStatus, LENGTH)
         {
             const string methodName = "::DriveStatusRead";
             CommonLibrary.Debugging.TRACE_EVENT(TraceEventType.Verbose, 16, className + methodName);
@@ -91,7 +91,7 @@ namespace PanTiltLibrary.Protocol.AMC.Commands
         public new const byte INDEX = 0x03;
 
         public DriveStatusHistoryRead()
-            : base(COMMAND_READ, INDEX, OFFSET_DriveBridgeStatus, LENGTH)
+            : base(CMD_READ, INDEX, OFFSET_DriveBridgeStatus, LENGTH)
         {
             const string methodName = "::DriveStatusHistoryRead";
             CommonLibrary.Debugging.TRACE_EVENT(TraceEventType.Verbose, 16, className + methodName);
@@ -118,7 +118,7 @@ namespace PanTiltLibrary.Protocol.AMC.Commands
         /// own INDEX.
         /// </summary>
         public DriveStatusHistoryClear()
-            : base(COMMAND_WRITE, DriveStatusHistoryRead.INDEX, OFFSET_DriveBridgeStatus, LENGTH)
+            : base(CMD_WRITE, DriveStatusHistoryRead.INDEX, OFFSET_DriveBridgeStatus, LENGTH)
         {
             const string methodName = "::DriveStatusHistoryClear";
             CommonLibrary.Debugging.TRACE_EVENT(TraceEventType.Verbose, 16, className + methodName);
@@ -128,7 +128,7 @@ namespace PanTiltLibrary.Protocol.AMC.Commands
         /// Addresses a single two-byte status word at the given offset instead of the whole block.
         /// </summary>
         public DriveStatusHistoryClear(DriveStatusOffsetType offset)
-            : base(COMMAND_READ, INDEX, (byte)offset, 2)
+            : base(CMD_READ, INDEX, (byte)offset, 2)
         {
             const string methodName = "::DriveStatusHistoryClear";
             CommonLibrary.Debugging.TRACE_EVENT(TraceEventType.Verbose, 16, className + methodName);
@@ -176,7 +176,7 @@ namespace PanTiltLibrary.Protocol.AMC.Commands
         public const int TOTAL_LENGTH = 7 * LENGTH;
 
         public GetPositionValues()
-            : base(COMMAND_READ, INDEX, OFFSET_GetPositionMeasured, TOTAL_LENGTH)
+            : base(CMD_READ, INDEX, OFFSET_GetPositionMeasured, TOTAL_LENGTH)
         {
             const string methodName = "::PositionValues";
             CommonLibrary.Debugging.TRACE_EVENT(TraceEventType.Verbose, 16, className + methodName);
@@ -186,7 +186,7 @@ namespace PanTiltLibrary.Protocol.AMC.Commands
         /// For subclasses that read a single position value at one of the OFFSET_ constants.
         /// </summary>
         protected GetPositionValues(byte offset, int length = LENGTH)
-            : base(COMMAND_READ, INDEX, offset, LENGTH)
+            : base(CMD_READ, INDEX, offset, LENGTH)
         {
             const string methodName = "::PositionValues";
             CommonLibrary.Debugging.TRACE_EVENT(TraceEventType.Verbose, 16, className + methodName);

@@ -62,7 +62,7 @@ namespace PanTiltLibrary.Protocol.AMC.Responses
 
             // Only the exact value 1 counts as enabled; any other byte, including 2 or 0xFF, reads
             // as disabled.
-            if (1 == Data[INDEX_OF_DATA])
+            if (1 == Data[INDEX_OF_DATA_FIELD])
                 BridgeIsEnabled = true;
             else
                 BridgeIsEnabled = false;

@@ -140,7 +140,7 @@ namespace PanTiltLibrary.Protocol.AMC.Responses
             // Each diagnostic value is a 16-bit word sent low byte first, so four words need eight
             // bytes after INDEX_OF_DATA.
             const int WORD_SIZE = 2;
-            int index = INDEX_OF_DATA;
+            int index = INDEX_OF_DATA_FIELD;
 
             // check for encoder sine value
 

@@ -1,10 +1,8 @@
 using System.Diagnostics;
 using System.Runtime.InteropServices;
 
-using CommonLibrary.HELPERS;
 using CommonLibrary.Protocol;
 
-using PanTiltLibrary.Enumerations;
 
 namespace PanTiltLibrary.Protocol.ELMO.Responses
 {   

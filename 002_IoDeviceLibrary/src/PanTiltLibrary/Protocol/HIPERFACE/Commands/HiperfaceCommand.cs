@@ -1,6 +1,5 @@
 using System;
 
-using CommonLibrary.HELPERS;
 using CommonLibrary.Protocol;
 
 using PanTiltLibrary.Protocol.HIPERFACE.Responses;

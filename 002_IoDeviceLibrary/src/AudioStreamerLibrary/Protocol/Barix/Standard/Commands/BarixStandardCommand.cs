@@ -10,6 +10,11 @@ namespace AudioStreamerLibrary.Protocol.Barix.Standard.Commands
     {
         private const string className = "BarixStandardCommand";
 
+        /// <summary>
+        /// Volume percent per device volume step: the device's 0 to 20 steps cover 0 to 100 %.
+        /// </summary>
+        public const int BARIX_PERCENT_INCREMENTS_PER_STEP = 5;
+
 
         public BarixStandardCommand(string data)
             : base(data)

@@ -12,6 +12,34 @@ namespace AudioStreamerLibrary.Protocol.Barix.Standard.Commands
 
         public const string COMMAND = "L=";
 
+        /// <summary>
+        /// Names of the acknowledgement files the device generates.
+        /// </summary>
+        public const string BALANCE_ACK = "balance.ack";
+        public const string BASS_ACK = "bass.ack";
+        public const string TREBLE_ACK = "treble.ack";
+        public const string VOLUME_ACK = "volume.ack";
+        public const string LOUDNESS_ACK = "loudness.ack";
+        public const string PITCH_ACK = "pitch.ack";
+        public const string RANDOM_ACK = "random.ack";
+        public const string REPEAT_ACK = "repeat.ack";
+        public const string FEEDBACK_IN_BYTES_ACK = "fbbyte.ack";
+        public const string FEEDBACK_IN_SECONDS_ACK = "fbsec.ack";
+        public const string GETACTPLAYLIST_ACK = "getactplaylist.ack";
+        public const string GETACTPLAYLISTNAME_ACK = "getactplaylistname.ack";
+        public const string GETCONFIG_ACK = "getconfig.ack";
+        public const string GETCTS_ACK = "getcts.ack";
+        public const string GETLASTCTS_ACK = "getlastcts.ack";
+        public const string GETLASTIR_ACK = "getlastir.ack";
+        public const string GETLASTPIO_ACK = "getlastpio.ack";
+        public const string GETPIO_ACK = "getpio.ack";
+        public const string GETPLAYLISTS_ACK = "getplaylists.ack";
+        public const string GETSONG_ACK = "getsong.ack";
+        public const string GETSONGPATH_ACK = "getsongpath.ack";
+        public const string GETSTATE_ACK = "getstate.ack";
+        public const string GETVIEWPLAYLIST_ACK = "getviewplaylist.ack";
+        public const string NOSUPPORT_ACK = "nosupport.ack";
+
         public string FileName { get; private set; }
 
         public GetDynFile(string fileName)

@@ -7,7 +7,7 @@ using System.Threading.Tasks;
 using IoDeviceLibrary.Devices.Teensy.TeensyCommon;
 using CommonLibrary;
 using CommonLibrary.Devices;
-using IoDeviceLibrary.Devices.Teensy.Apb.Enums;
+using static IoDeviceLibrary.Devices.Teensy.Apb.Enums;
 using System.Runtime.InteropServices;
 using System.Timers;
 
@@ -279,7 +279,7 @@ namespace IoDeviceLibrary.Devices.Teensy.Utils.TeensyDiscovery
                 case "versioninfo":
                     // We can only learn this once we have successfully connected...
                     // so this message is unlikely to be received.
-                    VersionInfo vinfo = teensy.VersionInfo;
+                    TeensyVersionInfo vinfo = teensy.VersionInfo;
                     OnScanProgress(new ScanProgressEventArgs(teensy.PortName, ScanProgressEventArgs.ScanProgressEventType.BOARD_FOUND, teensy, vinfo.Board, vinfo.Position));
                     // foundDevices is a plain list; it is added to here from the device's event
                     // thread without a lock.

@@ -1,5 +1,4 @@
 using System.Runtime.InteropServices;
-using IoDeviceLibrary.Devices.Teensy.Utils.TeensyFlashUtility.FirmwareReaders.JsonReader;
 
 namespace IoDeviceLibrary.Devices.Teensy.Utils.TeensyFlashUtility
 {

@@ -10,6 +10,7 @@ namespace IoDeviceLibrary.Devices.Teensy.Utils.TeensyFlashUtility
   using System.Runtime.InteropServices;
   using System.Threading.Tasks;
   using CommonLibrary;
+  using DataManager = IoDeviceLibrary.DataManager;
   using IoDeviceLibrary.Devices.Teensy.TeensyCommon;
 
   [ComVisible(false)]

@@ -1,7 +1,7 @@
 using CommonLibrary;
 using IoDeviceLibrary.Devices.Teensy.Apb;
 using IoDeviceLibrary.Devices.Teensy.Mpb;
-using IoDeviceLibrary.Devices.Teensy.Mpb.Enums;
+using static IoDeviceLibrary.Devices.Teensy.Mpb.Enums;
 using System;
 using System.Linq;
 using System.Runtime.InteropServices;

@@ -2,6 +2,7 @@ namespace IoDeviceLibrary.Protocol.Teensy.Commands.TeensyCommon
 {
     using CommonLibrary;
     using IoDeviceLibrary.Protocol.Teensy.Responses.TeensyCommon;
+    using IoDeviceLibrary.Protocol.Teensy.Responses.Status;
     using System.Collections.Generic;
     using System.Diagnostics;
 

@@ -3,6 +3,7 @@ namespace IoDeviceLibrary.Protocol.Teensy.Commands.TeensyCommon
     using CommonLibrary;
     using System.Collections.Generic;
     using IoDeviceLibrary.Protocol.Teensy.Responses.TeensyCommon;
+    using IoDeviceLibrary.Protocol.Teensy.Responses.Status;
     using System.Diagnostics;
 
     internal class UsbResetCommand : TeensyCommand

@@ -1,7 +1,7 @@
 using CommonLibrary;
 using IoDeviceLibrary.Protocol.Teensy.Commands.Apb;
 using IoDeviceLibrary.Protocol.Teensy.Responses.TeensyCommon;
-using IoDeviceLibrary.Protocol.Teensy.Responses.TeensyCommon.Enums;
+using static IoDeviceLibrary.Protocol.Teensy.Responses.TeensyCommon.Enums;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;

@@ -1,5 +1,5 @@
 using IoDeviceLibrary.Protocol.Teensy.Responses.TeensyCommon;
-using IoDeviceLibrary.Protocol.Teensy.Responses.TeensyCommon.Enums;
+using static IoDeviceLibrary.Protocol.Teensy.Responses.TeensyCommon.Enums;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;

@@ -20,17 +20,17 @@ namespace IoDeviceLibrary.Protocol.Teensy.Responses.TeensyCommon {
         private string responseMessage;
 
         /// <summary>
-        /// This abstract method must be implemented by any child responses that contain addtional fields.  Each derived
+        /// This method must be overridden by any child responses that contain addtional fields.  Each such derived
         /// class must implment this method to do the actual parseing.
         /// </summary>
         /// <param name="responsePayload">The payload of a JSON response.</param>
-        protected abstract void ParseResponsePayload(string responsePayload);
+        protected virtual void ParseResponsePayload(string responsePayload) { }
 
         /// <summary>
         /// This method is called when the payload of a json message is detected.
         /// </summary>
         /// <param name="responsePayload">The payload of a JSON response.</param>
-        protected abstract void ParseJsonResponsePayload(string responsePayload);
+        protected virtual void ParseJsonResponsePayload(string responsePayload) { }
 
         /// <summary>
         /// Gets or sets the error code

@@ -1,5 +1,5 @@
 using System;
-using IoDeviceLibrary.Protocol.Teensy.Responses.Apb.Enums;
+using static IoDeviceLibrary.Protocol.Teensy.Responses.Apb.Enums;
 
 using Newtonsoft.Json.Linq;
 

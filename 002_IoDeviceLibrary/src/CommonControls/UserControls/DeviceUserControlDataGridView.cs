@@ -1,0 +1,264 @@
+using System;
+using System.ComponentModel;
+using System.Diagnostics;
+using System.Drawing;
+using System.Globalization;
+using System.Windows.Forms;
+using CommonLibrary;
+using CommonLibrary.Devices;
+
+namespace CommonControls.UserControls
+{
+    /// <summary>
+    /// Base of the device status controls: a grid of rows "name | value" (DataGridViewMain) that
+    /// shows a device's properties. Rows are read and written by index; a row can be marked as
+    /// error or warning. The control follows the device's connection state (DataGridViewState)
+    /// and refreshes on every PropertyChanged of the device, on the UI thread.
+    /// </summary>
+    public class DeviceUserControlDataGridView : UserControlBase, IDeviceUserControl
+    {
+        private const string className = "DeviceUserControlDataGridView";
+        private const int VALUE_COLUMN = 1;
+
+        /// <summary>
+        /// No_Device: no device is set; otherwise the device's connection.
+        /// </summary>
+        public enum DataGridViewStateType
+        {
+            No_Device,
+            Not_Connected,
+            Connected
+        }
+
+        protected Panel PanelMain;
+        protected DataGridView DataGridViewMain;
+
+        private ICommunicationsDevice device;
+        private readonly PropertyChangedEventHandler eventHandlerDevicePropertyChanged;
+        private DataGridViewStateType dataGridViewState = DataGridViewStateType.No_Device;
+
+        public DeviceUserControlDataGridView()
+        {
+            eventHandlerDevicePropertyChanged = new PropertyChangedEventHandler(device_PropertyChanged);
+            ErrorColor = Color.Red;
+            WarningColor = Color.Yellow;
+            DefaultColor = Color.White;
+            initializeComponent();
+        }
+
+        [Browsable(false)]
+        [EditorBrowsable(EditorBrowsableState.Advanced)]
+        [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
+        public ICommunicationsDevice Device
+        {
+            get { return device; }
+            set
+            {
+                if (device == value)
+                    return;
+
+                if (device != null)
+                    device.PropertyChanged -= eventHandlerDevicePropertyChanged;
+                device = value;
+                if (device != null)
+                    device.PropertyChanged += eventHandlerDevicePropertyChanged;
+                HandleDeviceChanged();
+            }
+        }
+
+        public Color ErrorColor { get; set; }
+        public Color WarningColor { get; set; }
+        public Color DefaultColor { get; set; }
+
+        [Browsable(false)]
+        public DataGridViewStateType DataGridViewState
+        {
+            get { return dataGridViewState; }
+        }
+
+        #region Virtual Methods
+        /// <summary>
+        /// Builds the rows for the new device and shows its values.
+        /// </summary>
+        protected virtual void HandleDeviceChanged()
+        {
+            const string methodName = "::HandleDeviceChanged";
+            Debugging.TRACE_EVENT(TraceEventType.Verbose, (int)CommonControlsEventId.ProgramTrace, className + methodName);
+
+            InitializeDataGridView();
+            HandleDevicePropertyChanged(string.Empty);
+        }
+
+        /// <summary>
+        /// Follows the device's connection state.
+        /// </summary>
+        protected virtual void HandleDevicePropertyChanged(string propertyName)
+        {
+            DataGridViewStateType state = device == null ? DataGridViewStateType.No_Device
+                : device.ConnectionState == ConnectionStateType.Connected ? DataGridViewStateType.Connected
+                : DataGridViewStateType.Not_Connected;
+
+            if (state != dataGridViewState)
+            {
+                dataGridViewState = state;
+                OnDataGridViewStateChanged();
+            }
+        }
+
+        protected virtual void InitializeDataGridView()
+        {
+            DataGridViewMain.Rows.Clear();
+        }
+
+        protected virtual void OnDataGridViewStateChanged()
+        {
+        }
+        #endregion
+
+        #region Rows
+        protected string GetDataGridViewRowValue(int row)
+        {
+            if (row < 0 || row >= DataGridViewMain.RowCount)
+                return string.Empty;
+            object value = DataGridViewMain.Rows[row].Cells[VALUE_COLUMN].Value;
+            return value == null ? string.Empty : value.ToString();
+        }
+
+        protected int GetDataGridViewRowInt(int row)
+        {
+            int value;
+            return int.TryParse(GetDataGridViewRowValue(row), NumberStyles.Integer, CultureInfo.CurrentCulture, out value) ? value : 0;
+        }
+
+        protected double GetDataGridViewRowDouble(int row)
+        {
+            double value;
+            return double.TryParse(GetDataGridViewRowValue(row), NumberStyles.Float, CultureInfo.CurrentCulture, out value) ? value : 0;
+        }
+
+        protected bool GetDataGridViewRowBoolean(int row)
+        {
+            bool value;
+            return bool.TryParse(GetDataGridViewRowValue(row), out value) && value;
+        }
+
+        /// <summary>
+        /// Writes a row's value; rows that do not exist are skipped.
+        /// </summary>
+        protected void SetDataGridViewRowValue(int row, string value)
+        {
+            if (row < 0 || row >= DataGridViewMain.RowCount)
+                return;
+            DataGridViewCell cell = DataGridViewMain.Rows[row].Cells[VALUE_COLUMN];
+            if (!object.Equals(cell.Value, value))
+                cell.Value = value;
+        }
+
+        protected void SetDataGridViewRowErrorState(int row)
+        {
+            setRowColor(row, ErrorColor);
+        }
+
+        protected void SetDataGridViewRowWarningState(int row)
+        {
+            setRowColor(row, WarningColor);
+        }
+
+        protected void ClearDataGridViewRowErrorState(int row)
+        {
+            setRowColor(row, DefaultColor);
+        }
+
+        /// <summary>
+        /// Fits the grid's height to its rows.
+        /// </summary>
+        protected void AutoSizeDataGridViewHeight()
+        {
+            int height = DataGridViewMain.ColumnHeadersVisible ? DataGridViewMain.ColumnHeadersHeight : 0;
+            foreach (DataGridViewRow row in DataGridViewMain.Rows)
+                height += row.Height;
+            DataGridViewMain.Height = height + 2;
+        }
+
+        /// <summary>
+        /// Fits the columns' widths to their contents.
+        /// </summary>
+        protected void AutoSizeDataGridViewColumnWidth()
+        {
+            DataGridViewMain.AutoResizeColumns(DataGridViewAutoSizeColumnsMode.AllCells);
+        }
+
+        private void setRowColor(int row, Color color)
+        {
+            if (row < 0 || row >= DataGridViewMain.RowCount)
+                return;
+            DataGridViewMain.Rows[row].Cells[VALUE_COLUMN].Style.BackColor = color;
+        }
+        #endregion
+
+        #region Controls
+        protected void SetControlText(Control control, string text)
+        {
+            if (control != null && control.Text != text)
+                control.Text = text;
+        }
+
+        protected void SetControlVisibleState(Control control, bool visible)
+        {
+            if (control != null && control.Visible != visible)
+                control.Visible = visible;
+        }
+        #endregion
+
+        private void device_PropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            if (IsDisposed || Disposing)
+                return;
+
+            string propertyName = e != null ? e.PropertyName : string.Empty;
+            if (InvokeRequired)
+            {
+                if (IsHandleCreated)
+                    BeginInvoke(new Action<string>(HandleDevicePropertyChanged), propertyName);
+                return;
+            }
+            HandleDevicePropertyChanged(propertyName);
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing && device != null)
+                device.PropertyChanged -= eventHandlerDevicePropertyChanged;
+            base.Dispose(disposing);
+        }
+
+        private void initializeComponent()
+        {
+            this.PanelMain = new Panel();
+            this.DataGridViewMain = new DataGridView();
+            ((ISupportInitialize)this.DataGridViewMain).BeginInit();
+            this.PanelMain.SuspendLayout();
+            this.SuspendLayout();
+
+            this.DataGridViewMain.AllowUserToAddRows = false;
+            this.DataGridViewMain.AllowUserToDeleteRows = false;
+            this.DataGridViewMain.ReadOnly = true;
+            this.DataGridViewMain.RowHeadersVisible = false;
+            this.DataGridViewMain.ColumnHeadersVisible = false;
+            this.DataGridViewMain.Dock = DockStyle.Top;
+            this.DataGridViewMain.Name = "DataGridViewMain";
+            this.DataGridViewMain.Columns.Add("ColumnName", string.Empty);
+            this.DataGridViewMain.Columns.Add("ColumnValue", string.Empty);
+            this.DataGridViewMain.Columns[1].AutoSizeMode = DataGridViewAutoSizeColumnMode.Fill;
+
+            this.PanelMain.Dock = DockStyle.Fill;
+            this.PanelMain.Name = "PanelMain";
+            this.PanelMain.Controls.Add(this.DataGridViewMain);
+            this.Controls.Add(this.PanelMain);
+
+            ((ISupportInitialize)this.DataGridViewMain).EndInit();
+            this.PanelMain.ResumeLayout(false);
+            this.ResumeLayout(false);
+        }
+    }
+}

@@ -1,0 +1,15 @@
+using System.Collections.ObjectModel;
+using System.Runtime.InteropServices;
+
+namespace MassNotificationLibrary.Devices
+{
+    /// <summary>
+    /// A mass notification unit that also carries a discrete I/O board.
+    /// </summary>
+    [ComVisible(false)]
+    public interface ITelvotecMassNotificationIoDevice : IMassNotificationDevice
+    {
+        ReadOnlyCollection<bool> DigitalOutputs { get; }
+        int DigitalInputCount { get; }
+    }
+}

@@ -1,0 +1,19 @@
+using System.Collections.ObjectModel;
+using System.Runtime.InteropServices;
+using AudioStreamerLibrary.Devices;
+using CommonLibrary.Devices;
+
+namespace NAudio.Telvotec.Devices
+{
+    /// <summary>
+    /// An audio streamer joined with its control channel: it plays streams, takes control
+    /// commands and sets its volume.
+    /// </summary>
+    [ComVisible(false)]
+    public interface IAudioCompositeDevice : IAudioStreamerDevice, IControlDevice, IVolumeDevice
+    {
+        ExstreamerFirmwareType ExstreamerFirmware { get; }
+        ReadOnlyCollection<string> StreamSources { get; }
+        AddressConfigurationType DhcpConfiguration { get; }
+    }
+}

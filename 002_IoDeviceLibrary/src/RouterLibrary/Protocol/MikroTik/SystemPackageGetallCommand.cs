@@ -1,0 +1,61 @@
+using CommonLibrary;
+using System;
+using System.Diagnostics;
+
+namespace RouterLibrary.Protocol.MikroTik
+	{
+	/// <summary>
+	/// Reads the installed packages with "/system/package/getall".
+	/// </summary>
+	class SystemPackageGetallCommand : SystemCommand
+		{
+		#region Constants
+
+		private const String className = "SystemPackageGetallCommand";
+
+		#endregion
+
+		#region Access Properties
+		#endregion
+
+		#region Constructors and Destructor
+
+		public SystemPackageGetallCommand () : base ("/package/getall", true)
+			{
+			const String methodName = "::SystemPackageGetallCommand";
+			Debugging.TRACE_EVENT(TraceEventType.Verbose, (Int32)TracingEvents.FUNCTION_ENTRY_EXIT, className + methodName);
+			}
+
+		#endregion
+
+		#region Public Methods
+
+		public override int CreateResponse(Byte[] dataBuffer, int startIndex, int dataLength)
+			{
+			const String methodName = "::CreateResponse";
+			Debugging.TRACE_EVENT(TraceEventType.Verbose, (Int32)TracingEvents.FUNCTION_ENTRY_EXIT, className + methodName);
+
+			Response = new SystemPackageGetallResponse(dataBuffer, startIndex, dataLength);
+
+			if (Response.DataLength <= 0)
+				{
+				Debugging.TRACE_EVENT(TraceEventType.Information, (Int32)TracingEvents.PROTOCOL_EVENT, className + methodName + ": Partial response received");
+				WaitingForResponse = true;
+				return 0;
+				}
+
+			if ((Response.Success == false) && (Response.Error == false))
+				{
+				WaitingForResponse = true;
+				Debugging.TRACE_EVENT(TraceEventType.Information, (Int32)TracingEvents.PROTOCOL_EVENT, className + methodName + ": Partial response received");
+				return 0;
+				}
+
+			WaitingForResponse = false;
+			Debugging.TRACE_EVENT(TraceEventType.Information, (Int32)TracingEvents.PROTOCOL_EVENT, className + methodName + ": WaitingForResponse: " + WaitingForResponse.ToString());
+			return (Response.DataLength);
+			}
+
+		#endregion
+		}
+	}

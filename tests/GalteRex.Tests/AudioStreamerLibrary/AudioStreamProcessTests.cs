@@ -1,0 +1,163 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using AudioStreamerLibrary.AudioIo;
+using CommonLibrary.IO;
+using NAudio.Telvotec.AudioIo;
+using NAudio.Wave;
+using Stubs.AudioStreamerLibrary;
+using Xunit;
+
+namespace GalteRex.Tests.AudioStreamerLibrary
+{
+    public class AudioStreamProcessTests
+    {
+        private static string writeWave(int sampleRate, int channels, double seconds)
+        {
+            string path = Path.Combine(Path.GetTempPath(), "galterex_" + Guid.NewGuid().ToString("N") + ".wav");
+            using (WaveFileWriter writer = new WaveFileWriter(path, new WaveFormat(sampleRate, 16, channels)))
+            {
+                int frames = (int)(sampleRate * seconds);
+                for (int index = 0; index < frames; index++)
+                {
+                    short value = (short)(8000 * Math.Sin(2 * Math.PI * 440 * index / sampleRate));
+                    for (int channel = 0; channel < channels; channel++)
+                    {
+                        writer.WriteSample(value / 32768f);
+                    }
+                }
+            }
+            return path;
+        }
+
+        private static bool waitFor(Func<bool> condition, int milliseconds = 5000)
+        {
+            Stopwatch clock = Stopwatch.StartNew();
+            while (!condition() && clock.ElapsedMilliseconds < milliseconds)
+            {
+                Thread.Sleep(10);
+            }
+            return condition();
+        }
+
+        /// <summary>
+        /// Job: play an audio file to a speaker over RTP. The stream process hands its packets to
+        /// the device's send, here a UDP socket to the streamer stand-in.
+        /// </summary>
+        [Fact]
+        public void PlayFile_StreamsRtpPacketsToStreamer()
+        {
+            string path = writeWave(8000, 2, 0.2);
+            using (BarixStreamerSimulator streamer = new BarixStreamerSimulator())
+            using (UdpClient socket = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0)))
+            {
+                AudioStreamProcess process = new AudioStreamProcess();
+                socket.Connect(IPAddress.Loopback, streamer.RtpPort);
+                process.SendAudioPacket += (data, length) => socket.Send(data, length);
+                try
+                {
+                    process.Play(path);
+                    Assert.Equal(AudioStateType.Playing_File, process.AudioStreamState);
+                    Assert.True(waitFor(() => process.AudioStreamState == AudioStateType.Stopped));
+                    Assert.True(waitFor(() => streamer.RtpPacketCount == 10));
+
+                    // 0.2 s of 8 kHz audio mixed to mono: 10 packets of 20 ms, 2 bytes a sample.
+                    Assert.Equal(1600 * 2, streamer.RtpPayloadBytes);
+                    Assert.All(streamer.RtpPayloadTypes, type => Assert.Equal((int)RtpPayloadType.PCM16bitBigEndianMono8kHz, type));
+                    int first = streamer.RtpSequenceNumbers[0];
+                    Assert.Equal(Enumerable.Range(0, 10).Select(i => (first + i) & 0xFFFF), streamer.RtpSequenceNumbers);
+                    Assert.Equal(10, process.AudioStreamStatistics.CurrentStreamFrames);
+                }
+                finally
+                {
+                    process.Dispose();
+                    File.Delete(path);
+                }
+            }
+        }
+
+        [Fact]
+        public void Companding_SetsPayloadTypeAndOneBytePerSample()
+        {
+            string path = writeWave(8000, 1, 0.1);
+            AudioStreamProcess process = new AudioStreamProcess();
+            int packets = 0;
+            long bytes = 0;
+            int payloadType = -1;
+            process.SendAudioPacket += (data, length) => { packets++; bytes += length - 12; payloadType = data[1] & 0x7F; };
+            try
+            {
+                process.AudioCompanding = CompandingType.a_law;
+                process.Play(path);
+                Assert.True(waitFor(() => process.AudioStreamState == AudioStateType.Stopped));
+                Assert.Equal(5, packets);
+                Assert.Equal(800, bytes);
+                Assert.Equal((int)RtpPayloadType.a_law, payloadType);
+            }
+            finally
+            {
+                process.Dispose();
+                File.Delete(path);
+            }
+        }
+
+        [Fact]
+        public void NonRtpOutput_SendsBarePayload()
+        {
+            string path = writeWave(8000, 1, 0.1);
+            AudioStreamProcess process = new AudioStreamProcess();
+            long bytes = 0;
+            process.SendAudioPacket += (data, length) => bytes += length;
+            try
+            {
+                process.OutputStreamNetworkProtocol = NetworkProtocolType.UDP;
+                process.Play(path);
+                Assert.True(waitFor(() => process.AudioStreamState == AudioStateType.Stopped));
+                Assert.Equal(1600, bytes);
+            }
+            finally
+            {
+                process.Dispose();
+                File.Delete(path);
+            }
+        }
+
+        [Fact]
+        public void Stop_EndsRepeatingPlayback()
+        {
+            string path = writeWave(8000, 1, 0.1);
+            AudioStreamProcess process = new AudioStreamProcess();
+            int packets = 0;
+            process.SendAudioPacket += (data, length) => Interlocked.Increment(ref packets);
+            try
+            {
+                process.Play(path, 50, true);
+                Assert.True(waitFor(() => packets > 12));
+                Assert.Equal(AudioStateType.Playing_File, process.AudioStreamState);
+                process.Stop();
+                Assert.True(waitFor(() => process.AudioStreamState == AudioStateType.Stopped));
+                int stopped = packets;
+                Thread.Sleep(100);
+                Assert.Equal(stopped, packets);
+            }
+            finally
+            {
+                process.Dispose();
+                File.Delete(path);
+            }
+        }
+
+        [Fact]
+        public void Play_MissingFile_Throws()
+        {
+            AudioStreamProcess process = new AudioStreamProcess();
+            Assert.Throws<FileNotFoundException>(() => process.Play(Path.Combine(Path.GetTempPath(), "no_such_galterex.wav")));
+            Assert.Equal(AudioStateType.Stopped, process.AudioStreamState);
+            process.Dispose();
+        }
+    }
+}

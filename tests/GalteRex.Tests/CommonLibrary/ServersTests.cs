@@ -1,0 +1,244 @@
+using System;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+using CommonLibrary.IO;
+using CommonLibrary.Servers;
+using Xunit;
+
+namespace GalteRex.Tests.CommonLibrary
+{
+    /// <summary>
+    /// The servers serve and answer on 127.0.0.1: the network device server over TCP and UDP, the
+    /// web socket listener, and the web request client against a local HTTP listener.
+    /// </summary>
+    public class ServersTests
+    {
+        private static int freeTcpPort()
+        {
+            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            return port;
+        }
+
+        private static bool waitFor(Func<bool> condition, int milliseconds = 5000)
+        {
+            DateTime end = DateTime.Now.AddMilliseconds(milliseconds);
+            while (!condition())
+            {
+                if (DateTime.Now > end)
+                {
+                    return false;
+                }
+                Thread.Sleep(20);
+            }
+            return true;
+        }
+
+        private static byte[] readExactly(NetworkStream stream, int count)
+        {
+            byte[] buffer = new byte[count];
+            int read = 0;
+            while (read < count)
+            {
+                int n = stream.Read(buffer, read, count - read);
+                if (n <= 0)
+                {
+                    throw new EndOfStreamException();
+                }
+                read += n;
+            }
+            return buffer;
+        }
+
+        [Fact]
+        public void NetworkDeviceServerServesTcpClients()
+        {
+            int port = freeTcpPort();
+            NetworkDeviceServer server = new NetworkDeviceServer();
+            try
+            {
+                server.IpAddress = "127.0.0.1";
+                server.Port = port;
+                server.NetworkProtocol = NetworkProtocolType.TCP;
+                server.Encoding = Encoding.ASCII;
+                string received = null;
+                using (ManualResetEventSlim gotData = new ManualResetEventSlim())
+                {
+                    server.ClientDataReceived += (sender, e) =>
+                    {
+                        received = Encoding.ASCII.GetString(e.Data, 0, e.Length > 0 ? e.Length : e.Data.Length);
+                        gotData.Set();
+                    };
+                    server.Start();
+                    Assert.True(waitFor(() => server.IsListening), "server did not listen");
+
+                    using (TcpClient client = new TcpClient())
+                    {
+                        client.Connect(IPAddress.Loopback, port);
+                        client.ReceiveTimeout = 3000;
+                        NetworkStream stream = client.GetStream();
+                        Assert.True(waitFor(() => server.TcpListenerClients.Count == 1), "client not registered");
+
+                        byte[] request = Encoding.ASCII.GetBytes("STATUS?");
+                        stream.Write(request, 0, request.Length);
+                        Assert.True(gotData.Wait(5000), "no data received");
+                        Assert.Equal("STATUS?", received);
+
+                        server.SendStreamData("OK 42");
+                        Assert.Equal("OK 42", Encoding.ASCII.GetString(readExactly(stream, 5)));
+                    }
+                }
+                server.Stop();
+                Assert.False(server.IsRunning);
+            }
+            finally
+            {
+                server.Dispose();
+            }
+        }
+
+        [Fact]
+        public void NetworkDeviceServerReceivesUdpDatagrams()
+        {
+            NetworkDeviceServer server = new NetworkDeviceServer();
+            using (UdpClient client = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0)))
+            {
+                int port;
+                using (UdpClient probe = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0)))
+                {
+                    port = ((IPEndPoint)probe.Client.LocalEndPoint).Port;
+                }
+                try
+                {
+                    server.IpAddress = "127.0.0.1";
+                    server.Port = port;
+                    server.NetworkProtocol = NetworkProtocolType.UDP;
+                    byte[] received = null;
+                    object from = null;
+                    using (ManualResetEventSlim gotData = new ManualResetEventSlim())
+                    {
+                        server.ClientDataReceived += (sender, e) =>
+                        {
+                            received = e.Data;
+                            from = e.Sender;
+                            gotData.Set();
+                        };
+                        server.Start();
+                        Assert.True(waitFor(() => server.IsListening), "server did not listen");
+
+                        byte[] datagram = { 0x01, 0x02, 0xFE };
+                        client.Send(datagram, datagram.Length, new IPEndPoint(IPAddress.Loopback, port));
+                        Assert.True(gotData.Wait(5000), "no datagram received");
+                        Assert.Equal(datagram, received);
+                        Assert.Equal(((IPEndPoint)client.Client.LocalEndPoint).Port, ((IPEndPoint)from).Port);
+                    }
+                }
+                finally
+                {
+                    server.Dispose();
+                }
+            }
+        }
+
+        [Fact]
+        public void ServerWithoutProtocolDoesNotStart()
+        {
+            NetworkDeviceServer server = new NetworkDeviceServer();
+            server.Port = freeTcpPort();
+            Assert.Throws<NotSupportedException>(() => server.Start());
+            Assert.False(server.IsRunning);
+            server.Dispose();
+        }
+
+        [Fact]
+        public void WebSocketListenerUpgradesAndSendsFrames()
+        {
+            int port = freeTcpPort();
+            WebSocketListener listener = new WebSocketListener();
+            try
+            {
+                listener.Port = port;
+                listener.Encoding = Encoding.UTF8;
+                listener.Start();
+                Assert.True(waitFor(() => listener.IsListening), "listener did not start");
+
+                using (TcpClient client = new TcpClient())
+                {
+                    // IsListening is set when the start task runs; the socket binds a moment later.
+                    Assert.True(waitFor(() =>
+                    {
+                        try { client.Connect(IPAddress.Loopback, port); return true; }
+                        catch (SocketException) { return false; }
+                    }), "listener did not accept");
+                    client.ReceiveTimeout = 3000;
+                    NetworkStream stream = client.GetStream();
+                    // RFC 6455 section 1.3 example key and its accept value.
+                    byte[] upgrade = Encoding.ASCII.GetBytes("GET /events HTTP/1.1\r\nHost: 127.0.0.1\r\nUpgrade: websocket\r\nConnection: Upgrade\r\n" +
+                        "Sec-WebSocket-Key: dGhlIHNhbXBsZSBub25jZQ==\r\nSec-WebSocket-Version: 13\r\n\r\n");
+                    stream.Write(upgrade, 0, upgrade.Length);
+
+                    StringBuilder head = new StringBuilder();
+                    while (!head.ToString().EndsWith("\r\n\r\n"))
+                    {
+                        head.Append((char)readExactly(stream, 1)[0]);
+                    }
+                    Assert.StartsWith("HTTP/1.1 101 Switching Protocols", head.ToString());
+                    Assert.Contains("Sec-WebSocket-Accept: s3pPLMBiTxaQ9kYGzzhZRbK+xOo=", head.ToString());
+                    Assert.True(waitFor(() => listener.TcpListenerClients.Count == 1), "client not registered");
+
+                    listener.SendStreamData("alarm on");
+                    byte[] frame = readExactly(stream, 2);
+                    Assert.Equal(0x81, frame[0]);
+                    Assert.Equal(8, frame[1]);
+                    Assert.Equal("alarm on", Encoding.UTF8.GetString(readExactly(stream, 8)));
+                }
+            }
+            finally
+            {
+                listener.Stop();
+                listener.Dispose();
+            }
+        }
+
+        [Fact]
+        public void WebRequestClientPostsAndReadsTheAnswer()
+        {
+            int port = freeTcpPort();
+            using (HttpListener http = new HttpListener())
+            {
+                http.Prefixes.Add("http://127.0.0.1:" + port + "/api/");
+                http.Start();
+                string body = null;
+                Thread serverThread = new Thread(() =>
+                {
+                    HttpListenerContext context = http.GetContext();
+                    using (StreamReader reader = new StreamReader(context.Request.InputStream))
+                    {
+                        body = reader.ReadToEnd();
+                    }
+                    byte[] answer = Encoding.UTF8.GetBytes("{\"result\":\"accepted\"}");
+                    context.Response.ContentType = "application/json";
+                    context.Response.OutputStream.Write(answer, 0, answer.Length);
+                    context.Response.Close();
+                });
+                serverThread.IsBackground = true;
+                serverThread.Start();
+
+                using (WebRequestClient client = new WebRequestClient())
+                {
+                    client.Uri = new Uri("http://127.0.0.1:" + port + "/api/play");
+                    client.Encoding = Encoding.UTF8;
+                    string answer = client.PostDataSynchronously("{\"play\":\"siren.wav\"}");
+                    Assert.Equal("{\"result\":\"accepted\"}", answer);
+                }
+                Assert.True(serverThread.Join(5000));
+                Assert.Equal("{\"play\":\"siren.wav\"}", body);
+            }
+        }
+    }
+}

@@ -1,0 +1,54 @@
+using global::IoDeviceLibrary.Devices;
+using Stubs.IoDeviceLibrary;
+using Xunit;
+
+namespace GalteRex.Tests.IoDeviceLibrary
+{
+    public class BarionetIoDeviceTests
+    {
+        [Fact]
+        public void BarionetNetworkDeviceReadsItsIoListAndInputsAndSwitchesARelay()
+        {
+            using (var standIn = new BarionetStandIn(relays: 2, digitalOutputs: 0, digitalInputs: 2, analogInputs: 0))
+            using (var device = new BarionetIoNetworkDevice())
+            {
+                standIn[202] = 1;
+                device.RemoteIpAddress = "127.0.0.1";
+                device.RemotePort = standIn.Port;
+                device.Connect();
+
+                Assert.True(TestWait.Until(() => device.StartupComplete));
+                Assert.Equal(2, device.RelayCount);
+                Assert.Equal(2, device.DigitalInputCount);
+                Assert.False(device.DigitalInputs[0]);
+                Assert.True(device.DigitalInputs[1]);
+
+                device.SetRelay(2, true);
+                Assert.True(TestWait.Until(() => standIn[2] == 1 && device.Relays[1]));
+                Assert.Contains("setio,2,1", standIn.Received);
+            }
+        }
+
+        [Fact]
+        public void BarionetOverModbusReadsCoilsAndInputsAndWritesARelayCoil()
+        {
+            using (var standIn = new ModbusTcpStandIn())
+            using (var device = new BarionetIoNetworkModbusDevice())
+            {
+                standIn.Coils[1] = true;
+                standIn.DiscreteInputs[202] = true;
+                device.RemoteIpAddress = "127.0.0.1";
+                device.RemotePort = standIn.Port;
+                device.Connect();
+
+                // The startup poll reads the relay coils, the input and output bits and the
+                // analog registers; the register reply completes startup.
+                Assert.True(TestWait.Until(() => device.StartupComplete && device.Relays[1] && device.DigitalInputs[2]));
+                Assert.False(device.Relays[0]);
+
+                device.SetRelay(1, true);
+                Assert.True(TestWait.Until(() => standIn.Coils[0]));
+            }
+        }
+    }
+}

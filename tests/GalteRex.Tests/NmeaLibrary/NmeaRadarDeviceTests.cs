@@ -1,0 +1,66 @@
+using System;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+using CommonLibrary.BaseTypes;
+using CommonLibrary.IO;
+using NmeaLibrary.Devices;
+using NmeaLibrary.Protocol;
+using Xunit;
+
+namespace GalteRex.Tests.NmeaLibrary
+{
+    public class NmeaRadarDeviceTests
+    {
+        private static byte[] sentence(string body)
+        {
+            int sum = 0;
+            foreach (char c in body) { sum ^= (byte)c; }
+            return Encoding.ASCII.GetBytes("$" + body + "*" + sum.ToString("X2") + "\r\n");
+        }
+
+        [Fact]
+        public void RadarSentencesSentOverUdpBecomeRadarTargets()
+        {
+            // The radar sends its sentences to this machine: for a loopback address the device
+            // binds the radar's port and listens there.
+            int port;
+            using (UdpClient probe = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0)))
+            {
+                port = ((IPEndPoint)probe.Client.LocalEndPoint).Port;
+            }
+            using (UdpClient radar = new UdpClient())
+            using (NmeaRadarNetworkDevice device = new NmeaRadarNetworkDevice())
+            {
+                device.NetworkProtocol = NetworkProtocolType.UDP;
+                device.RemoteEndPoint = new NetworkDeviceEndPoint("127.0.0.1", port);
+                device.Connect();
+                IPEndPoint deviceEndPoint = new IPEndPoint(IPAddress.Loopback, port);
+                // The start message gets no answer: its response time runs out first.
+                Thread.Sleep((int)device.ResponseTimeoutTimerInterval + 500);
+
+                byte[] ttm = sentence("RATTM,07,1.2,045.0,T,3.5,180.0,T,0.4,2.0,N,TANKER,T,,101500.00,A");
+                radar.Send(ttm, ttm.Length, deviceEndPoint);
+                Thread.Sleep(200);
+                byte[] gga = sentence("IIGGA,101500,5230.000,N,00410.000,E,1,07,1.0,3.0,M,47.0,M,,");
+                radar.Send(gga, gga.Length, deviceEndPoint);
+
+                DateTime end = DateTime.Now.AddSeconds(5);
+                while ((device.RadarTargets == null || device.RadarTargets.Count == 0 || device.Latitude == 0.0) && DateTime.Now < end)
+                {
+                    Thread.Sleep(50);
+                }
+
+                Assert.Single(device.RadarTargets);
+                Assert.Equal(7, device.RadarTargets[0].TargetNumber);
+                Assert.Equal("TANKER", device.RadarTargets[0].TargetName);
+                Assert.Equal(TargetStatusDataType.Tracking, device.RadarTargets[0].TargetStatus);
+                Assert.Equal(5230.0, device.Latitude, 3);
+                Assert.Equal(410.0, device.Longitude, 3);
+
+                device.Close("test done");
+            }
+        }
+    }
+}

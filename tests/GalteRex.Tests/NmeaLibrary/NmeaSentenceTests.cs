@@ -1,0 +1,71 @@
+using System;
+using System.Text;
+using NmeaLibrary.Protocol;
+using NmeaLibrary.Protocol.GPS;
+using NmeaLibrary.Protocol.Radar;
+using Xunit;
+
+namespace GalteRex.Tests.NmeaLibrary
+{
+    public class NmeaSentenceTests
+    {
+        // The radar device reads each received line this way: the bytes become a sentence first,
+        // then the sentence identifier picks the class that reads its fields.
+        internal static Nmea0183Protocol Receive(string body, string checksum = null)
+        {
+            int sum = 0;
+            foreach (char c in body) { sum ^= (byte)c; }
+            byte[] data = Encoding.ASCII.GetBytes("$" + body + "*" + (checksum ?? sum.ToString("X2")));
+            return new Nmea0183Protocol(data, 0, data.Length);
+        }
+
+        [Fact]
+        public void GpsFixDataIsReadFromGgaSentence()
+        {
+            Nmea0183Protocol sentence = Receive("GPGGA,123519.00,4807.038,S,01131.000,E,1,08,0.9,545.4,M,46.9,M,,");
+            Assert.Equal(Nmea0183Protocol.TalkerIdentifierCodesType.GP, sentence.TalkerIdentifier);
+            Assert.Equal(GlobalPositioningSystemFixData.SENTENCE_IDENTIFIER, sentence.SentenceIdentifier);
+
+            GlobalPositioningSystemFixData fix = new GlobalPositioningSystemFixData(sentence);
+            Assert.Equal(-4807.038, fix.Latitude, 3);
+            Assert.Equal(1131.0, fix.Longitude, 3);
+            Assert.Equal(GpsQualityIndicatorType.GpsFix, fix.GpsQualityIndicator);
+            Assert.Equal(8, fix.NumberOfSatellites);
+            Assert.Equal(545.4, fix.Altitude, 1);
+            Assert.Equal(new TimeSpan(12, 35, 19), fix.UtcTime.TimeOfDay);
+        }
+
+        [Fact]
+        public void TrackedTargetIsReadFromTtmSentence()
+        {
+            TrackedTargetMessageSentence target = new TrackedTargetMessageSentence(
+                Receive("RATTM,11,0.5,273.5,T,5.2,90.0,T,0.3,1.5,N,BUOY,Q,R,123519.50,A"));
+            Assert.Equal(11, target.TargetNumber);
+            Assert.Equal("BUOY", target.TargetName);
+            Assert.Equal(TargetStatusDataType.Query, target.TargetStatus);
+            Assert.True(target.IsReferenceTarget);
+
+            IRadarTargetData copy = target.Clone();
+            Assert.Equal(11, copy.TargetNumber);
+            Assert.Equal(TargetStatusDataType.Query, copy.TargetStatus);
+        }
+
+        [Fact]
+        public void MalformedSentencesAreHandledAsTheParserSays()
+        {
+            // No checksum at all: refused.
+            byte[] data = Encoding.ASCII.GetBytes("$RATTM,11,0.5,273.5");
+            Assert.Throws<DataMisalignedException>(() => new Nmea0183Protocol(data, 0, data.Length));
+
+            // A wrong checksum is only traced: the sentence is still read.
+            Nmea0183Protocol wrongSum = Receive("GPGGA,123519,4807.038,N,01131.000,E,1,08,0.9,545.4,M,46.9,M,,", "00");
+            Assert.Equal("00", wrongSum.Checksum);
+            Assert.Equal(4807.038, new GlobalPositioningSystemFixData(wrongSum).Latitude, 3);
+
+            // Too few fields leaves the defaults instead of throwing.
+            TrackedTargetMessageSentence shortTarget = new TrackedTargetMessageSentence(Receive("RATTM,11,0.5,"));
+            Assert.Equal(0, shortTarget.TargetNumber);
+            Assert.Equal(TargetStatusDataType.Lost, shortTarget.TargetStatus);
+        }
+    }
+}

@@ -1,0 +1,133 @@
+using System;
+using System.Threading;
+using PanTiltLibrary.Devices;
+using PanTiltLibrary.Protocol.Telvotec;
+using Stubs.PanTiltLibrary;
+using Xunit;
+
+namespace GalteRex.Tests.PanTiltLibrary
+{
+    /// <summary>
+    /// The MOXA pan-tilt device talks over TCP on 127.0.0.1 to the pan-tilt controller stand-in.
+    /// </summary>
+    public class MoxaDeviceTests : IDisposable
+    {
+        private const int TIMEOUT = 5000;
+
+        private readonly TelvotecPanTiltStandIn standIn;
+        private readonly MoxaDevice device;
+
+        public MoxaDeviceTests()
+        {
+            standIn = new TelvotecPanTiltStandIn();
+            standIn.Start();
+
+            device = new MoxaDevice();
+            device.Connect("127.0.0.1", standIn.Port);
+            waitFor(() => device.StartupComplete);
+        }
+
+        public void Dispose()
+        {
+            device.Close("test done");
+            device.Dispose();
+            standIn.Dispose();
+        }
+
+        private static void waitFor(Func<bool> condition)
+        {
+            DateTime end = DateTime.Now.AddMilliseconds(TIMEOUT);
+            while (!condition())
+            {
+                Assert.True(DateTime.Now < end, "timed out");
+                Thread.Sleep(20);
+            }
+        }
+
+        [Fact]
+        public void ConnectReadsIdentityLimitsAndStatus()
+        {
+            Assert.Equal("SIM00001", device.SerialNumber);
+            Assert.Equal("Rev_4.2C", device.FirmwareRevision);
+            Assert.Equal(PanTiltServoDriveType.Elmo, device.PanTiltServoDrive);
+            Assert.Equal(250, device.SpeedLimits.Pan.Value);
+            Assert.Equal(60.0f, device.SpeedLimits.PanSpeed.Value);
+            Assert.False(device.MoveStatus);
+            Assert.Equal(MoxaDevice.PanTiltErrorStatusType.None, device.ErrorStatus);
+            Assert.Equal(SoftLimitType.DEFAULT_RAW_PAN_MAXIMUM, device.SoftLimits[(int)AxisDirectionType.Clockwise].AngleRaw.Value);
+        }
+
+        [Fact]
+        public void MoveToCoordinatesHomeAndStow()
+        {
+            device.MoveToCoordinates(10.0f, -5.0f);
+            waitFor(() => standIn.RawPan == 1000 && standIn.RawTilt == -500);
+            waitFor(() => !device.MoveStatus && device.OffsetCoordinates.Pan.Value == 10.0f && device.OffsetCoordinates.Tilt.Value == -5.0f);
+
+            device.SetHomeCoordinates(2.0f, 3.0f);
+            device.MoveToHome();
+            waitFor(() => standIn.RawPan == 200 && standIn.RawTilt == 300);
+            Assert.Equal(new[] { 200, 300 }, standIn.GetSetpoint(31));
+
+            device.MoveToStow();
+            waitFor(() => standIn.RawPan == 0 && standIn.RawTilt == -9000);
+        }
+
+        [Fact]
+        public void JogMovesUntilImmediateStop()
+        {
+            device.SetJogPercent(50.0f, 0.0f);
+            waitFor(() => standIn.JogPan == 63 && standIn.RawPan > 100);
+            waitFor(() => device.MoveStatus);
+
+            device.ImmediateStop();
+            waitFor(() => standIn.ImmediateStops == 1 && !standIn.Moving);
+            int stoppedAt = standIn.RawPan;
+            Thread.Sleep(100);
+            Assert.Equal(stoppedAt, standIn.RawPan);
+            waitFor(() => !device.MoveStatus);
+        }
+
+        [Fact]
+        public void SpeedAccelerationDecelerationLimitsAndOffsets()
+        {
+            device.SetSpeedLimits(30.0f, 15.0f);
+            waitFor(() => standIn.SpeedLimitPan == 125 && standIn.SpeedLimitTilt == 62);
+            waitFor(() => device.SpeedLimits.PanSpeed.Value == 30.0f);
+
+            device.SetAccelerationLimitPercentages(50, 100);
+            waitFor(() => standIn.AccelerationLimitPan == 125 && standIn.AccelerationLimitTilt == 250);
+            device.SetDecelerationLimitPercentages(20, 40);
+            waitFor(() => standIn.DecelerationLimitPan == 50 && standIn.DecelerationLimitTilt == 100);
+
+            device.OffsetUserCoordinatesOriginByAngles(1.5f, -2.0f);
+            waitFor(() => standIn.OffsetPan == 150 && standIn.OffsetTilt == -200);
+            waitFor(() => device.OffsetAngle.Pan.Value == 1.5f && device.OffsetAngle.Tilt.Value == -2.0f);
+            device.ClearOffsetCenter();
+            waitFor(() => standIn.OffsetPan == 0 && device.OffsetAngle.Pan.Value == 0.0f);
+        }
+
+        [Fact]
+        public void DriveCurrentIsPolledWhileMonitored()
+        {
+            standIn.PanDriveCurrent = 1.25;
+            standIn.TiltDriveCurrent = 0.5;
+            device.MonitorPanDriveCurrent = true;
+            device.MonitorTiltDriveCurrent = true;
+            device.MoveToCoordinates(20.0f, 0.0f);
+            waitFor(() => device.PanDriveCurrent == 1.25 && device.TiltDriveCurrent == 0.5);
+        }
+
+        [Fact]
+        public void ResetIsSentAndStatusPollingGoesOn()
+        {
+            device.Reset();
+            waitFor(() => standIn.Resets == 1);
+            int polls = standIn.ReceivedCommands.Count;
+            device.MoveToCoordinates(-3.0f, 1.0f);
+            waitFor(() => standIn.RawPan == -300 && standIn.RawTilt == 100);
+            waitFor(() => device.OffsetCoordinates.Pan.Value == -3.0f);
+            Assert.True(standIn.ReceivedCommands.Count > polls);
+        }
+    }
+}

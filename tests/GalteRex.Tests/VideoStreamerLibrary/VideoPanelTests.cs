@@ -1,0 +1,176 @@
+using System;
+using System.Collections.Concurrent;
+using System.Drawing;
+using System.Threading;
+using System.Windows.Forms;
+using Stubs.VideoStreamer;
+using VideoStreamerControls.Onvif.Components;
+using VideoStreamerLibrary.Devices;
+using Xunit;
+
+namespace GalteRex.Tests.VideoStreamerLibrary
+{
+    /// <summary>
+    /// Live video: the streamer device's play and stop requests drive the ONVIF video panel, which
+    /// draws the frames of a stand-in camera source on 127.0.0.1.
+    /// </summary>
+    public class VideoPanelTests
+    {
+        /// <summary>
+        /// Runs body on the tests' UI thread, in a shown form holding panel; body gets a poll
+        /// function that pumps messages and posted work until its condition holds or time runs
+        /// out. The thread's SynchronizationContext posts to its own work queue (Mono's WinForms
+        /// context posts to whichever thread used WinForms first).
+        /// </summary>
+        private static void runInForm(Action<Form, VideoPanelControl, Func<Func<bool>, bool>> body)
+        {
+            Exception failure = null;
+            ManualResetEventSlim done = new ManualResetEventSlim();
+            uiWork.Add(() =>
+            {
+                try
+                {
+                    using (Form form = new Form())
+                    using (VideoPanelControl panel = new VideoPanelControl())
+                    {
+                        panel.Dock = DockStyle.Fill;
+                        form.Controls.Add(panel);
+                        form.Show();
+                        Func<Func<bool>, bool> poll = condition =>
+                        {
+                            DateTime end = DateTime.UtcNow.AddSeconds(10);
+                            while (!condition() && DateTime.UtcNow < end)
+                            {
+                                Application.DoEvents();
+                                Action posted;
+                                while (uiWork.TryTake(out posted))
+                                {
+                                    posted();
+                                }
+                                Thread.Sleep(10);
+                            }
+                            return condition();
+                        };
+                        body(form, panel, poll);
+                        form.Close();
+                    }
+                }
+                catch (Exception e)
+                {
+                    failure = e;
+                }
+                finally
+                {
+                    done.Set();
+                }
+            });
+            Assert.True(done.Wait(30000), "the UI thread did not finish");
+            if (failure != null)
+            {
+                throw new Exception("UI thread failed", failure);
+            }
+        }
+
+        private static readonly BlockingCollection<Action> uiWork = startUiThread();
+
+        private static BlockingCollection<Action> startUiThread()
+        {
+            BlockingCollection<Action> work = new BlockingCollection<Action>();
+            Thread thread = new Thread(() =>
+            {
+                SynchronizationContext.SetSynchronizationContext(new QueueContext(work));
+                while (true)
+                {
+                    Action action;
+                    if (work.TryTake(out action, 50))
+                    {
+                        action();
+                    }
+                    Application.DoEvents();
+                }
+            });
+            thread.IsBackground = true;
+            thread.SetApartmentState(ApartmentState.STA);
+            thread.Start();
+            return work;
+        }
+
+        private sealed class QueueContext : SynchronizationContext
+        {
+            private readonly BlockingCollection<Action> work;
+
+            public QueueContext(BlockingCollection<Action> work)
+            {
+                this.work = work;
+            }
+
+            public override void Post(SendOrPostCallback d, object state)
+            {
+                work.Add(() => d(state));
+            }
+
+            public override SynchronizationContext CreateCopy()
+            {
+                return this;
+            }
+        }
+
+        [Fact]
+        public void DevicePlayShowsTheSourceFramesAndStopEndsThem()
+        {
+            using (OnvifCameraSource source = new OnvifCameraSource(0, 32, 24))
+            {
+                runInForm((form, panel, poll) =>
+                {
+                    OnvifVideoStreamer streamer = new OnvifVideoStreamer();
+                    streamer.RemoteIpAddress = "127.0.0.1";
+                    streamer.RemotePort = source.Port;
+                    panel.VideoStreamer = streamer;
+
+                    streamer.Play();
+
+                    Assert.True(poll(() => panel.IsPlaying && panel.Image != null && panel.FramesDrawn > 2), "no frames drawn");
+                    Assert.Equal(new Size(32, 24), panel.VideoResolution);
+                    Assert.True(streamer.IsPlaying);
+                    Assert.True(streamer.VideoPanelIsPlaying);
+                    Color pixel = ((Bitmap)panel.Image).GetPixel(16, 12);
+                    Assert.Equal(0x80, pixel.G);
+                    Assert.Equal(0xFF, pixel.A);
+
+                    streamer.Stop();
+
+                    Assert.True(poll(() => !panel.IsPlaying), "still playing after stop");
+                    Assert.False(streamer.IsPlaying);
+                    Assert.False(streamer.VideoPanelIsPlaying);
+                    Assert.Null(panel.Image);
+                    panel.VideoStreamer = null;
+                    streamer.Dispose();
+                });
+            }
+        }
+
+        [Fact]
+        public void StreamerAccountIsGivenToTheSource()
+        {
+            using (OnvifCameraSource source = new OnvifCameraSource(0, 16, 16, "operator", "secret"))
+            {
+                runInForm((form, panel, poll) =>
+                {
+                    OnvifVideoStreamer streamer = new OnvifVideoStreamer();
+                    streamer.RemoteIpAddress = "127.0.0.1";
+                    streamer.RemotePort = source.Port;
+                    streamer.UserName = "operator";
+                    streamer.Password = "secret";
+                    panel.VideoStreamer = streamer;
+
+                    panel.Play();
+
+                    Assert.True(poll(() => panel.FramesDrawn > 0), "the source refused the streamer's account");
+                    panel.Stop();
+                    panel.VideoStreamer = null;
+                    streamer.Dispose();
+                });
+            }
+        }
+    }
+}
