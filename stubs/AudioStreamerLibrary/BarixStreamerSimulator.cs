@@ -1,8 +1,9 @@
-// Stand-in for a Barix audio streamer (Exstreamer box running the custom firmware), which the
-// library has no simulator for. On 127.0.0.1 it answers the custom firmware's line commands over
-// TCP and UDP control (formats of AudioStreamerLibrary.Protocol.Barix.Custom.Commands), serves the
-// status page and setup CGI that the Barix HTTP clients read and write, and receives the RTP audio
-// stream that AudioStreamProcess sends.
+// Stand-in for a Barix audio streamer (Exstreamer box), which the library has no simulator for.
+// On 127.0.0.1 it answers, from the formats of AudioStreamerLibrary.Protocol.Barix, the control
+// lines of the standard firmware (c=N, v=N, L=FILE, discover), the streaming client files, the SIP
+// client status and the custom firmware commands over TCP and UDP control; it serves the status
+// pages and setup CGI that the Barix HTTP clients read and write, answers the binary discovery
+// query, and receives the RTP audio stream that AudioStreamProcess sends.
 namespace Stubs.AudioStreamerLibrary
 {
     using System;
@@ -23,6 +24,10 @@ namespace Stubs.AudioStreamerLibrary
         private readonly List<Thread> threads = new List<Thread>();
         private readonly object sync = new object();
         private volatile bool running = true;
+        private readonly Dictionary<string, string> settings = new Dictionary<string, string>();
+        private readonly List<string> commands = new List<string>();
+        private readonly List<int> rtpPayloadTypes = new List<int>();
+        private readonly List<int> rtpSequenceNumbers = new List<int>();
 
         public BarixStreamerSimulator(int controlPort = 0, int httpPort = 0, int rtpPort = 0)
         {
@@ -37,10 +42,8 @@ namespace Stubs.AudioStreamerLibrary
             Url1 = "rtp://127.0.0.1:4040";
             Url2 = string.Empty;
             Url3 = string.Empty;
-            Settings = new Dictionary<string, string>();
-            Commands = new List<string>();
-            RtpPayloadTypes = new List<int>();
-            RtpSequenceNumbers = new List<int>();
+
+
 
             controlListener = new TcpListener(IPAddress.Loopback, controlPort);
             controlListener.Start();
@@ -73,23 +76,29 @@ namespace Stubs.AudioStreamerLibrary
         public string Url2 { get; set; }
         public string Url3 { get; set; }
         public int Volume { get; private set; }
+
+        public void SetVolume(int volume)
+        {
+            Volume = volume;
+        }
         public string SipUserId { get; set; }
         public string FirmwareType { get; set; }
         public string FirmwareVersion { get; set; }
         public string MacAddress { get; set; }
         public byte Inputs { get; set; }
         public byte Relays { get; set; }
+        public byte Outputs { get; set; }
         public string PlayingFile { get; private set; }
 
-        /// <summary>Pairs received by setup.cgi, by name.</summary>
-        public Dictionary<string, string> Settings { get; private set; }
-        /// <summary>Control lines received, in order.</summary>
-        public List<string> Commands { get; private set; }
+        /// <summary>Pairs received by setup.cgi, by name (a copy).</summary>
+        public Dictionary<string, string> Settings { get { lock (sync) { return new Dictionary<string, string>(settings); } } }
+        /// <summary>Control lines received, in order (a copy).</summary>
+        public List<string> Commands { get { lock (sync) { return new List<string>(commands); } } }
 
         public int RtpPacketCount { get; private set; }
         public long RtpPayloadBytes { get; private set; }
-        public List<int> RtpPayloadTypes { get; private set; }
-        public List<int> RtpSequenceNumbers { get; private set; }
+        public List<int> RtpPayloadTypes { get { lock (sync) { return new List<int>(rtpPayloadTypes); } } }
+        public List<int> RtpSequenceNumbers { get { lock (sync) { return new List<int>(rtpSequenceNumbers); } } }
 
         public void Dispose()
         {
@@ -107,7 +116,8 @@ namespace Stubs.AudioStreamerLibrary
 
         private void start(ThreadStart body)
         {
-            Thread thread = new Thread(() => { try { body(); } catch (Exception) { if (running) throw; } }) { IsBackground = true };
+            // A client that drops its connection, or Dispose closing the sockets, ends the loop.
+            Thread thread = new Thread(() => { try { body(); } catch (Exception) { } }) { IsBackground = true };
             threads.Add(thread);
             thread.Start();
         }
@@ -121,7 +131,13 @@ namespace Stubs.AudioStreamerLibrary
         {
             lock (sync)
             {
-                Commands.Add(line);
+                commands.Add(line);
+            }
+            // Standard firmware: "v=N" sets the volume, "c=N" runs command N, "L=FILE" asks for
+            // a generated file; several may be joined with '&'.
+            if (line.StartsWith("v=") || line.StartsWith("L=") || (line.StartsWith("c=") && line != "c=65535"))
+            {
+                return answerStandard(line);
             }
             string[] parts = line.Split(new[] { ' ' }, 2);
             string command = parts[0];
@@ -149,6 +165,20 @@ namespace Stubs.AudioStreamerLibrary
                     return new[] { "ACK volume", "volume=" + Volume.ToString(), "OK volume" };
                 case "reset":
                     return new[] { "OK reset" };
+                case "getio":
+                    // "getio DI=n" or "getio DO=n": the level follows the input/output name.
+                    int number = parameter.Length > 3 ? parameter[3] - '0' : 0;
+                    byte levels = parameter.StartsWith("DI=") ? Inputs : Outputs;
+                    string name = parameter.StartsWith("DI=") ? "DI" : "DO";
+                    return new[] { "ACK getio", name + number.ToString(), ((levels >> (number - 1)) & 1).ToString(), "OK getio" };
+                case "setio":
+                    // "setio DOn=v"
+                    if (parameter.Length >= 5)
+                    {
+                        int output = parameter[2] - '0';
+                        Outputs = (parameter[4] == '1') ? (byte)(Outputs | (1 << (output - 1))) : (byte)(Outputs & ~(1 << (output - 1)));
+                    }
+                    return new[] { "OK setio" };
                 case "c=65535":
                     // Discover: the EXSTREAMER document of AudioStreamerLibrary.Protocol.Barix.DiscoverType on one line.
                     return new[] { "<?xml version=\"1.0\" encoding=\"UTF-8\" ?><EXSTREAMER><HWTYPE>Exstreamer 100</HWTYPE><FIRMWARE>" + FirmwareType
@@ -159,6 +189,39 @@ namespace Stubs.AudioStreamerLibrary
                 default:
                     return new[] { "ERR " + command };
             }
+        }
+
+        private IEnumerable<string> answerStandard(string line)
+        {
+            string file = null;
+            foreach (string pair in line.Split('&'))
+            {
+                int volume;
+                if (pair.StartsWith("v=") && int.TryParse(pair.Substring(2), out volume))
+                {
+                    Volume = volume;
+                }
+                else if (pair.StartsWith("L="))
+                {
+                    file = pair.Substring(2);
+                }
+            }
+            switch (file)
+            {
+                case "volume.ack":
+                    return new[] { "<VOLUME>" + Volume.ToString() + "</VOLUME>" };
+                case "buffer.ack":
+                    return new[] { "<BUFFER></BUFFER>" };
+                case "deviceinfo.ack":
+                    return new[] { "<DEVICEINFO></DEVICEINFO>" };
+                case "lradextensions.ack":
+                    return new[] { "<TELVOTEC></TELVOTEC>" };
+                case "config.ack":
+                    return new[] { "<CONFIGURATION><NETWORK><IP>" + IpAddress + "</IP><NETMASK>" + Netmask + "</NETMASK><GATEWAY>" + Gateway
+                                   + "</GATEWAY><NAME>" + DhcpHostName + "</NAME><WEBSERVERPORT>" + HttpPort.ToString() + "</WEBSERVERPORT></NETWORK>"
+                                   + "<STREAMING><URL1>" + Url1 + "</URL1><URL2>" + Url2 + "</URL2><URL3>" + Url3 + "</URL3></STREAMING></CONFIGURATION>" };
+            }
+            return new[] { file == null ? "ACK" : "<NOSUPPORT/>" };
         }
 
         private void acceptControl()
@@ -248,7 +311,7 @@ namespace Stubs.AudioStreamerLibrary
                             string[] nameValue = pair.Split(new[] { '=' }, 2);
                             lock (sync)
                             {
-                                Settings[nameValue[0]] = nameValue.Length > 1 ? Uri.UnescapeDataString(nameValue[1]) : string.Empty;
+                                settings[nameValue[0]] = nameValue.Length > 1 ? Uri.UnescapeDataString(nameValue[1]) : string.Empty;
                             }
                         }
                     }
@@ -369,8 +432,8 @@ namespace Stubs.AudioStreamerLibrary
                 {
                     RtpPacketCount++;
                     RtpPayloadBytes += packet.Length - 12;
-                    RtpPayloadTypes.Add(packet[1] & 0x7F);
-                    RtpSequenceNumbers.Add((packet[2] << 8) | packet[3]);
+                    rtpPayloadTypes.Add(packet[1] & 0x7F);
+                    rtpSequenceNumbers.Add((packet[2] << 8) | packet[3]);
                 }
             }
         }

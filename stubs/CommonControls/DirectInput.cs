@@ -16,6 +16,18 @@ namespace Microsoft.DirectX.DirectInput
         GameControl = 4
     }
 
+    public enum DeviceType
+    {
+        Device = 17,
+        Mouse = 18,
+        Keyboard = 19,
+        Joystick = 20,
+        Gamepad = 21,
+        Driving = 22,
+        Flight = 23,
+        FirstPerson = 24
+    }
+
     [Flags]
     public enum EnumDevicesFlags
     {
@@ -71,7 +83,7 @@ namespace Microsoft.DirectX.DirectInput
         public Guid FFDriverGuid { get; set; }
         public string InstanceName { get; set; }
         public string ProductName { get; set; }
-        public int DeviceType { get; set; }
+        public DeviceType DeviceType { get; set; }
         public int DeviceSubType { get; set; }
         public short Usage { get; set; }
         public short UsagePage { get; set; }

@@ -97,7 +97,7 @@ namespace Stubs.IoDeviceLibrary
         {
         }
 
-        public void Dispose()
+        public virtual void Dispose()
         {
             running = false;
             listener.Stop();

@@ -49,6 +49,9 @@ namespace Stubs.IoDeviceLibrary
         public DateTime Rtc { get; private set; }
         public Dictionary<string, double> Gains { get; private set; }
 
+        /// <summary>When set, every reply carries a CRC one off the right one (a corrupted frame).</summary>
+        public bool CorruptReplyCrc { get; set; }
+
         /// <summary>The commands received, as "name param param ...".</summary>
         public List<string> Received { get; } = new List<string>();
 
@@ -105,7 +108,7 @@ namespace Stubs.IoDeviceLibrary
                 reply["errorText"] = errorCode == CMD_OK ? "" : "command not found";
                 if (response != null) reply["response"] = response;
             }
-            reply["crc"] = crcOf(reply);
+            reply["crc"] = crcOf(reply) + (CorruptReplyCrc ? 1u : 0u);
             return reply.ToString(Formatting.None);
         }
 

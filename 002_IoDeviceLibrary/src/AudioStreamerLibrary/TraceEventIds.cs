@@ -44,3 +44,19 @@ namespace AudioStreamerLibrary
         AudioStreamerLibrary = (int)System.Diagnostics.TraceEventType.Verbose
     }
 }
+
+namespace AudioStreamerLibrary
+{
+    /// <summary>
+    /// Trace event ids of the custom firmware's HTTP client (named CommonLibrary.Console.EventIdNumber
+    /// there at first; a CommonLibrary.Console would hide System.Console in CommonLibrary).
+    /// </summary>
+    public static class EventIdNumber
+    {
+        public const int TraceEventCallStack = (int)System.Diagnostics.TraceEventType.Verbose;
+        public const int TraceEventWarning = (int)System.Diagnostics.TraceEventType.Warning;
+        public const int TraceEventError = (int)System.Diagnostics.TraceEventType.Error;
+        public const int TraceEvent_ObservableChanged = (int)System.Diagnostics.TraceEventType.Information;
+        public const int TraceEvent_StatusFileReceived = (int)System.Diagnostics.TraceEventType.Critical;
+    }
+}

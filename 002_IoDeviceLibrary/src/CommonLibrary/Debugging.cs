@@ -25,6 +25,12 @@ namespace CommonLibrary
 			TRACE_EVENT(eventType, unchecked((int)id), message);
 		}
 
+		/// <summary>Writes a trace event whose id is a long number.</summary>
+		public static void TRACE_EVENT(TraceEventType eventType, long id, string message)
+		{
+			TRACE_EVENT(eventType, unchecked((int)id), message);
+		}
+
 		/// <summary>Writes a trace event whose id is an enumeration value.</summary>
 		public static void TRACE_EVENT(TraceEventType eventType, Enum id, string message)
 		{
@@ -387,6 +393,14 @@ namespace CommonLibrary
 		{
 			/// <summary>Event type of the verbose trace events that an owner of this set writes.</summary>
 			public TraceEventType Verbose { get { return TraceEventType.Verbose; } }
+			/// <summary>The event ids an owner of this set writes its method events with.</summary>
+			public TraceEventIds TRACE_EVENT_ID { get { return new TraceEventIds(); } }
+			public class TraceEventIds
+			{
+				public int ENTER_METHOD { get { return (int)TraceEventType.Verbose; } }
+				public int LOAD_SETTINGS { get { return (int)TraceEventType.Information; } }
+				public int CATCH_EXCEPTION { get { return (int)TraceEventType.Error; } }
+			}
 			public const int Detail = (int)TraceEventType.Verbose;
 			public const int Exception = (int)TraceEventType.Error;
 			public const int Exceptions = (int)TraceEventType.Error;
@@ -395,6 +409,9 @@ namespace CommonLibrary
 			public const int Testing = (int)TraceEventType.Verbose;
 			public const int Warnings = (int)TraceEventType.Warning;
 			public const int Xml_Event = (int)TraceEventType.Verbose;
+			public const int TraceError = (int)TraceEventType.Error;
+			public const int TraceInformation = (int)TraceEventType.Information;
+			public const int TraceWarning = (int)TraceEventType.Warning;
 		}
 		public class TraceId
 		{

@@ -14,6 +14,17 @@ namespace RouterLibrary
 	}
 
 	/// <summary>
+	/// Trace event ids of the MikroTik print field parsers.
+	/// </summary>
+	[System.Runtime.InteropServices.ComVisible(false)]
+	public enum TraceEvents
+	{
+		Verbose1 = TraceEventType.Verbose,
+		WarningError = TraceEventType.Warning,
+		Error1 = TraceEventType.Error,
+	}
+
+	/// <summary>
 	/// Trace filters of the MikroTik command and response classes.
 	/// </summary>
 	[System.Runtime.InteropServices.ComVisible(false)]

@@ -1,8 +1,10 @@
 using System;
 using System.Diagnostics;
+using System.Linq;
 using System.Reflection;
 using System.Threading;
 using AudioStreamerLibrary.Devices;
+using AudioStreamerLibrary.Protocol.Barix.Custom;
 using AudioStreamerLibrary.Protocol.Barix.SipClient.Responses;
 using Stubs.AudioStreamerLibrary;
 using Xunit;
@@ -55,6 +57,105 @@ namespace GalteRex.Tests.AudioStreamerLibrary
                 finally
                 {
                     controller.Dispose();
+                }
+            }
+        }
+
+        /// <summary>
+        /// Job: custom firmware commands through the controller: startup reads the configuration
+        /// and the digital inputs; playback and outputs are set with the firmware's commands.
+        /// </summary>
+        [Fact]
+        public void CustomFirmware_StartupAndCommands()
+        {
+            using (BarixStreamerSimulator streamer = new BarixStreamerSimulator { Inputs = 0x01 })
+            {
+                IAudioControllerDevice found = create<IAudioControllerDevice>("BarixControlDevice");
+                found.GetType().GetProperty("ExstreamerFirmware").SetValue(found, ExstreamerFirmwareType.TELVOTEC_Custom_Firmware);
+                IBarixControllerCustomTelvotecFirmware controller = create<IBarixControllerCustomTelvotecFirmware>("BarixControllerCustomTelvotecFirmware", found);
+                try
+                {
+                    controller.Connect("127.0.0.1", streamer.ControlPort);
+                    Assert.True(waitFor(() => controller.StartupComplete && controller.PIO11));
+                    Assert.Equal("config", streamer.Commands[0]);
+                    Assert.Equal("barix", controller.ConfigureData.DhcpHostName);
+                    Assert.False(controller.PIO17);
+
+                    controller.SetDigitalOutput(BarixCustomFirmwareDigitalOutput.PIO30, true);
+                    Assert.True(waitFor(() => controller.PIO30));
+                    Assert.Equal(0x02, streamer.Outputs);
+
+                    controller.StartPlayback("alert.mp3");
+                    controller.ShowStatus();
+                    Assert.True(waitFor(() => controller.Status == BarixCustomFirmwareStatus.playing_local_file));
+                    Assert.Equal("alert.mp3", streamer.PlayingFile);
+                }
+                finally
+                {
+                    controller.Dispose();
+                    found.Dispose();
+                }
+            }
+        }
+
+        /// <summary>
+        /// Job: control a streamer with the standard firmware: the controller reads the volume
+        /// file on startup and a new volume percentage goes out as the device's volume step.
+        /// </summary>
+        [Fact]
+        public void StandardFirmware_ReadsAndSetsVolume()
+        {
+            using (BarixStreamerSimulator streamer = new BarixStreamerSimulator { FirmwareType = "Exstreamer" })
+            {
+                streamer.SetVolume(12);
+                IAudioControllerDevice found = create<IAudioControllerDevice>("BarixControlDevice");
+                found.GetType().GetProperty("ExstreamerFirmware").SetValue(found, ExstreamerFirmwareType.Standard_Firmware);
+                IAudioControllerDevice controller = create<IAudioControllerDevice>("BarixControllerStandardFirmware", found);
+                try
+                {
+                    controller.Connect("127.0.0.1", streamer.ControlPort);
+                    Assert.True(waitFor(() => controller.StartupComplete && controller.VolumePercentage == 60));
+
+                    controller.VolumePercentage = 40;
+                    Assert.True(waitFor(() => streamer.Volume == 8));
+                    Assert.Contains("v=8&L=volume.ack", streamer.Commands);
+                }
+                finally
+                {
+                    controller.Dispose();
+                    found.Dispose();
+                }
+            }
+        }
+
+        /// <summary>
+        /// Job: control a streamer with the streaming client firmware: on startup the controller
+        /// discovers the device and reads the volume, extension, buffer, device and configuration
+        /// files; the configuration
+        /// gives the device name, addresses and stream sources.
+        /// </summary>
+        [Fact]
+        public void StreamingClient_ReadsConfiguration()
+        {
+            using (BarixStreamerSimulator streamer = new BarixStreamerSimulator { DhcpHostName = "hall", Url2 = "rtp://127.0.0.1:4042" })
+            {
+                streamer.SetVolume(10);
+                IAudioControllerDevice found = create<IAudioControllerDevice>("BarixControlDevice");
+                found.GetType().GetProperty("ExstreamerFirmware").SetValue(found, ExstreamerFirmwareType.TELVOTEC_Streaming_Client_Firmware);
+                IBarixControllerStreamingClient controller = create<IBarixControllerStreamingClient>("BarixControllerStreamingClient", found);
+                try
+                {
+                    controller.Connect("127.0.0.1", streamer.ControlPort);
+                    Assert.True(waitFor(() => controller.StartupComplete));
+                    Assert.Equal(new[] { "c=65535", "L=volume.ack", "L=lradextensions.ack", "L=buffer.ack", "L=deviceinfo.ack", "L=config.ack" }, streamer.Commands.Take(6));
+                    Assert.Equal("hall", controller.DeviceName);
+                    Assert.Equal("127.0.0.254", controller.ConfigureData.IpGatewayAddress);
+                    Assert.Equal("rtp://127.0.0.1:4042", controller.StreamSources[1]);
+                }
+                finally
+                {
+                    controller.Dispose();
+                    found.Dispose();
                 }
             }
         }

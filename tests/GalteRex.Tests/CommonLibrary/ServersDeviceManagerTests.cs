@@ -42,7 +42,7 @@ namespace GalteRex.Tests.CommonLibrary
             Assert.Equal(0, manager.SelectedDeviceIndex);
 
             manager.SelectedDeviceIndex = 2;
-            manager.MoveDeviceUp(2);
+            manager.MoveDeviceDown(2);
             Assert.Equal(new[] { "a", "c", "b", "d" }, names());
             Assert.Equal("c", manager.SelectedDevice.DeviceName);
 
@@ -51,7 +51,7 @@ namespace GalteRex.Tests.CommonLibrary
             Assert.Equal(new[] { "c", "d" }, names());
             Assert.Equal("c", manager.SelectedDevice.DeviceName);
 
-            manager.MoveDeviceDown(1);
+            manager.MoveDeviceUp(1);
             Assert.Equal(new[] { "c", "d" }, names());
             Assert.Throws<ArgumentOutOfRangeException>(() => manager.SelectedDeviceIndex = 2);
             Assert.Throws<NotSupportedException>(() => manager.AddDevice((global::CommonLibrary.Protocol.IDiscoveryResponse)null));

@@ -26,5 +26,27 @@ namespace GalteRex.Tests.IoDeviceLibrary
                 Assert.Equal(180.5 * 2457 / 32768, device.BatteryVoltage, 3);
             }
         }
+
+        [Fact]
+        public void BatteryMonitorNetworkDeviceReadsTheMonitorsDataStream()
+        {
+            using (var standIn = new BatteryMonitorStandIn())
+            using (var device = new BatteryMonitorNetworkDevice())
+            {
+                // The monitor never answers the wake-up byte sent at startup; a short reply
+                // timeout lets its data stream through sooner.
+                device.ResponseTimeoutTimerInterval = 200;
+                device.ResponseTimeoutRetries = 0;
+                device.RemoteIpAddress = "127.0.0.1";
+                device.RemotePort = standIn.Port;
+                device.Connect();
+
+                Assert.True(TestWait.Until(() => device.StartupComplete && device.Voltage > 0 && device.Power > 0));
+                Assert.Equal(44.39, device.Voltage, 2);
+                Assert.Equal(44.43, device.FilteredVoltage, 2);
+                Assert.Equal(92.2, device.Current, 1);
+                Assert.Equal(96u, device.PercentFull);
+            }
+        }
     }
 }

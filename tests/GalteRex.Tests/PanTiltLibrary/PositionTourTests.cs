@@ -39,31 +39,35 @@ namespace GalteRex.Tests.PanTiltLibrary
         [Fact]
         public void TourVisitsEnabledPointsUntilStopped()
         {
-            using (TelvotecPanTiltStandIn standIn = new TelvotecPanTiltStandIn())
-            using (MoxaDevice device = new MoxaDevice())
-            using (PanTiltFormTour tour = new PanTiltFormTour())
+            // The tour form is made on the tests' one UI thread.
+            global::GalteRex.Tests.CommonControls.UiThread.Run(() =>
             {
-                standIn.Start();
-                device.Connect("127.0.0.1", standIn.Port);
-                waitFor(() => device.StartupComplete);
+                using (TelvotecPanTiltStandIn standIn = new TelvotecPanTiltStandIn())
+                using (MoxaDevice device = new MoxaDevice())
+                using (PanTiltFormTour tour = new PanTiltFormTour())
+                {
+                    standIn.Start();
+                    device.Connect("127.0.0.1", standIn.Port);
+                    waitFor(() => device.StartupComplete);
 
-                addPoint(tour.TourTable, 5.0f, 2.0f, true);
-                addPoint(tour.TourTable, 40.0f, 40.0f, false);
-                addPoint(tour.TourTable, -5.0f, -2.0f, true);
-                tour.PanTilt = device;
-                tour.StartTour();
-                Assert.True(device.TourIsRunning);
+                    addPoint(tour.TourTable, 5.0f, 2.0f, true);
+                    addPoint(tour.TourTable, 40.0f, 40.0f, false);
+                    addPoint(tour.TourTable, -5.0f, -2.0f, true);
+                    tour.PanTilt = device;
+                    tour.StartTour();
+                    Assert.True(device.TourIsRunning);
 
-                waitFor(() => standIn.RawPan == 500 && standIn.RawTilt == 200);
-                waitFor(() => standIn.RawPan == -500 && standIn.RawTilt == -200);
-                waitFor(() => standIn.RawPan == 500);
-                Assert.NotEqual(4000, standIn.GetSetpoint(0)[0]);
+                    waitFor(() => standIn.RawPan == 500 && standIn.RawTilt == 200);
+                    waitFor(() => standIn.RawPan == -500 && standIn.RawTilt == -200);
+                    waitFor(() => standIn.RawPan == 500);
+                    Assert.NotEqual(4000, standIn.GetSetpoint(0)[0]);
 
-                tour.StopTour();
-                Assert.False(device.TourIsRunning);
-                waitFor(() => standIn.ImmediateStops == 1 && !standIn.Moving);
-                device.Close("test done");
-            }
+                    tour.StopTour();
+                    Assert.False(device.TourIsRunning);
+                    waitFor(() => standIn.ImmediateStops == 1 && !standIn.Moving);
+                    device.Close("test done");
+                }
+            });
         }
 
         [Fact]

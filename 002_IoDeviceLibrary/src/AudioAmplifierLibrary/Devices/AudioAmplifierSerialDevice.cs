@@ -1,3 +1,4 @@
+using CommonLibrary;
 using CommonLibrary.Protocol.JSON;
 using System;
 using System.ComponentModel;

@@ -15,19 +15,18 @@ using AudioAmplifierLibrary.Protocol.Sam;
 using AudioAmplifierLibrary.Devices;
 using CommonLibrary;
 using CommonLibrary.Devices;
-using CommonLibrary.Helpers;
 using CommonLibrary.Protocol;
 using CommonLibrary.Simulators;
 
 
-namespace AudioAmplifierLibrary.Simulators
+namespace AudioAmplifierLibrary.Devices
 {
     /// <summary>
     /// A simulator to respond with data representative of the Audio Amplifier Control Boards
     /// </summary>
     [XmlRoot("AudioAmplifierSimulator")]
     [ComVisible(false)]
-    public abstract class AudioAmplifierSimulator : SimulatorDevice, IAudioAmplifierDevice
+    public abstract class AudioAmplifierDevice : SimulatorDevice, IAudioAmplifierDevice
     {
         /// <summary>
         /// the class name, used for debug messages
@@ -487,7 +486,7 @@ namespace AudioAmplifierLibrary.Simulators
         #region Constructor
 
         //-----------------------------------------------------
-        public AudioAmplifierSimulator()
+        public AudioAmplifierDevice()
         {
             string API_NAME = "::AudioAmplifierSimulator";
             Debugging.TRACE_EVENT(
@@ -525,9 +524,18 @@ namespace AudioAmplifierLibrary.Simulators
 
             // This divides the one-meter maximum plus Gain (a negative attenuation) by the
             // distance. With the defaults (153, a gain of -119, a distance of 1 m) it gives 34.
-            var maximumSpl = (MaximumSplAtOneMeter + Gain) / SplTargetDistance;
+            var maximumSpl = GetSpl(SplTargetDistance, Gain, MaximumSplAtOneMeter);
 
             return maximumSpl;
+        }
+
+        //-----------------------------------------------------
+        /// <summary>
+        /// The Sound Pressure Level (in dB) at a distance (in meters) for a gain and a maximum SPL at one meter
+        /// </summary>
+        public static double GetSpl(int distance, int gain, double maximumSplAtOneMeter)
+        {
+            return (maximumSplAtOneMeter + gain) / distance;
         }
 
         //-----------------------------------------------------
@@ -704,7 +712,9 @@ namespace AudioAmplifierLibrary.Simulators
                 Debugging.MSG_ENTERING,
                 className + API_NAME);
 
-            // Virtual method override - no actions
+            // Identify the board, then read its status (the status reply completes the startup)
+            AddCommandToTransmitQueue(new GetIdRequest());
+            AddCommandToTransmitQueue(new GetStatusRequest());
         }
 
         //-----------------------------------------------------
@@ -832,7 +842,7 @@ namespace AudioAmplifierLibrary.Simulators
                 switch (samResponse.Command)
                 {
                     //--------------------
-                    case (byte)SamCommandRequestType.Request_GetIdResponse:
+                    case (byte)SAM_COMMAND_IDS.GET_ID_REQUEST:
                         {
                             // Read the packet
                             GetIdRequestResponse response = new GetIdRequestResponse(samResponse);
@@ -888,7 +898,7 @@ namespace AudioAmplifierLibrary.Simulators
                         break;
 
                     //--------------------
-                    case (byte)SamCommandRequestType.Request_GetStatusResponse:
+                    case (byte)SAM_COMMAND_IDS.GET_STATUS_REQUEST:
                         {
                             // Read the packet
                             GetStatusRequestResponse response = new GetStatusRequestResponse(samResponse);
@@ -902,7 +912,7 @@ namespace AudioAmplifierLibrary.Simulators
                         break;
 
                     //--------------------
-                    case (byte)SamCommandRequestType.Request_SetMuteStateResponse:
+                    case (byte)SAM_COMMAND_IDS.SET_MUTE_STATE_REQUEST:
                         {
                             // Read the packet
                             SetMuteStateRequestResponse response = new SetMuteStateRequestResponse(samResponse);
@@ -913,7 +923,7 @@ namespace AudioAmplifierLibrary.Simulators
                         break;
 
                     //--------------------
-                    case (byte)SamCommandRequestType.Request_SetAttenuationResponse:
+                    case (byte)SAM_COMMAND_IDS.SET_ATTENUATION_REQUEST:
                         {
                             // Read the packet
                             SetAttenuationRequestResponse response = new SetAttenuationRequestResponse(samResponse);
@@ -924,7 +934,7 @@ namespace AudioAmplifierLibrary.Simulators
                         break;
 
                     //--------------------
-                    case (byte)SamCommandRequestType.Request_IncrementAttenuationResponse:
+                    case (byte)SAM_COMMAND_IDS.INCREMENT_ATTENUATION_REQUEST:
                         {
                             // Read the packet
                             IncrementAttenuationRequestResponse response = new IncrementAttenuationRequestResponse(samResponse);
@@ -935,7 +945,7 @@ namespace AudioAmplifierLibrary.Simulators
                         break;
 
                     //--------------------
-                    case (byte)SamCommandRequestType.Request_DecrementAttenuationResponse:
+                    case (byte)SAM_COMMAND_IDS.DECREMENT_ATTENUATION_REQUEST:
                         {
                             // Read the packet
                             DecrementAttenuationRequestResponse response = new DecrementAttenuationRequestResponse(samResponse);
@@ -946,11 +956,11 @@ namespace AudioAmplifierLibrary.Simulators
                         break;
                         
                     //--------------------
-                    case (byte)SamCommandRequestType.Request_GetRegisterValueAmp0Response:
+                    case (byte)SAM_COMMAND_IDS.GET_REGISTER_VALUE_AMP0:
                         {
                             // Read the packet
                             GetRegisterValueAmpRequestResponse response = new GetRegisterValueAmpRequestResponse(
-                                (byte)SamCommandRequestType.Request_GetRegisterValueAmp0Response, 
+                                (byte)SAM_COMMAND_IDS.GET_REGISTER_VALUE_AMP0, 
                                 samResponse);
 
                             AudioAmplifierNumberType amplifierType = AudioAmplifierNumberType.Amplifier_0;
@@ -977,11 +987,11 @@ namespace AudioAmplifierLibrary.Simulators
                         break;
 
                     //--------------------
-                    case (byte)SamCommandRequestType.Request_GetRegisterValueAmp1Response:
+                    case (byte)SAM_COMMAND_IDS.GET_REGISTER_VALUE_AMP1:
                         {
                             // Read the packet
                             GetRegisterValueAmpRequestResponse response = new GetRegisterValueAmpRequestResponse(
-                                (byte)SamCommandRequestType.Request_GetRegisterValueAmp1Response,
+                                (byte)SAM_COMMAND_IDS.GET_REGISTER_VALUE_AMP1,
                                 samResponse);
 
                             AudioAmplifierNumberType amplifierType = AudioAmplifierNumberType.Amplifier_1;
@@ -1000,11 +1010,11 @@ namespace AudioAmplifierLibrary.Simulators
                         break;
 
                     //--------------------
-                    case (byte)SamCommandRequestType.Request_SetRegisterValueAmp0Response:
+                    case (byte)SAM_COMMAND_IDS.CMD_SET_REGISTER_VALUE_AMP0:
                         {
                             // Read the packet
                             GetRegisterValueAmpRequestResponse response = new GetRegisterValueAmpRequestResponse(
-                                (byte)SamCommandRequestType.Request_SetRegisterValueAmp0Response,
+                                (byte)SAM_COMMAND_IDS.CMD_SET_REGISTER_VALUE_AMP0,
                                 samResponse);
 
                             AudioAmplifierNumberType amplifierType = AudioAmplifierNumberType.Amplifier_0;
@@ -1024,11 +1034,11 @@ namespace AudioAmplifierLibrary.Simulators
                         break;
 
                     //--------------------
-                    case (byte)SamCommandRequestType.Request_SetRegisterValueAmp1Response:
+                    case (byte)SAM_COMMAND_IDS.CMD_SET_REGISTER_VALUE_AMP1:
                         {
                             // Read the packet
                             GetRegisterValueAmpRequestResponse response = new GetRegisterValueAmpRequestResponse(
-                                (byte)SamCommandRequestType.Request_SetRegisterValueAmp1Response,
+                                (byte)SAM_COMMAND_IDS.CMD_SET_REGISTER_VALUE_AMP1,
                                 samResponse);
 
                             AudioAmplifierNumberType amplifierType = AudioAmplifierNumberType.Amplifier_1;
@@ -1047,7 +1057,7 @@ namespace AudioAmplifierLibrary.Simulators
                         break;
 
                     //--------------------
-                    case (byte)SamCommandRequestType.Request_GetSensorCurrentResponse:
+                    case (byte)SAM_COMMAND_IDS.GET_SENSOR_CURRENT:
                         {
                             // Read the packet
                             GetSensorCurrentRequestResponse response = new GetSensorCurrentRequestResponse(samResponse);
@@ -1092,7 +1102,7 @@ namespace AudioAmplifierLibrary.Simulators
                 Debugging.MSG_ENTERING,
                 className + API_NAME);
 
-            // Virtual method override - no actions
+            AddCommandToTransmitQueue(new GetStatusRequest());
         }
 
         //-----------------------------------------------------

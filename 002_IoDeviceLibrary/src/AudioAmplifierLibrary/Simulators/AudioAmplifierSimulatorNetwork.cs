@@ -15,7 +15,7 @@ namespace AudioAmplifierLibrary.Simulators
 {
     [XmlRoot("AudioAmplifierSimulatorNetwork")]
     [System.Runtime.InteropServices.ComVisible(false)]
-    public sealed class AudioAmplifierSimulatorNetwork : AudioAmplifierSimulator, IAudioAmplifierSimulatorNetwork
+    public sealed class AudioAmplifierSimulatorNetwork : AudioAmplifierLibrary.Devices.AudioAmplifierDevice, IAudioAmplifierSimulatorNetwork
     {
         const string className = "AudioAmplifierSimulatorNetwork";
 

@@ -7,7 +7,6 @@ using System.Runtime.InteropServices;
 using System.IO;
 using System.Text;
 using System.Diagnostics;
-using CommonLibrary.Reflection;
 using CommonLibrary;
 using CommonControls.Forms;
 using AudioStreamerLibrary;
@@ -15,7 +14,6 @@ using AudioStreamerLibrary.Devices;
 using AudioStreamerLibrary.Protocol.Barix.Custom;
 using AudioStreamerControls.UserControls.Network;
 using AudioStreamerControls.Properties;
-using CommonLibrary.Forms;
 
 namespace AudioStreamerControls.Forms
 {
@@ -132,7 +130,7 @@ namespace AudioStreamerControls.Forms
 			// user.
 			dialogProgress = new DialogProgress("Synchronizing FTP Properties...", true, true);
 
-			var transferFileList = DataManager.Instance.SettingAudioFileListRemote;
+			var transferFileList = AudioStreamerLibrary.DataManager.Instance.SettingAudioFileListRemote;
 
 			// With no audio files to transfer, only the server settings are sent. The progress
 			// window then waits for the device to echo them back.

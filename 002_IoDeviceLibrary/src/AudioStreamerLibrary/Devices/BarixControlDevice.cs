@@ -120,11 +120,6 @@ namespace AudioStreamerLibrary.Devices {
         protected const double DEFAULT_STATUS_TIMER_INTERVAL = 5000;
 
         /// <summary>
-        /// Constant representing the default time to wait for a reply to a command.
-        /// </summary>
-        protected const double DEFAULT_RESPONSE_TIMEOUT_TIMER_INTERVAL = 3000;
-
-        /// <summary>
         /// Constant representing the default socket send buffer size.
         /// </summary>
         public const int DEFAULT_SOCKET_SEND_BUFFER_SIZE = 1024;
@@ -793,7 +788,7 @@ namespace AudioStreamerLibrary.Devices {
             // the socket, so that queued traffic cannot follow it. That command is sent only to
             // standard firmware and only while the socket is still connected.
             if ((this.ControlSocket != null) && (this.ControlSocket.Connected)) {
-                this.ClearTransmitBuffer();
+                this.ClearTransmitQueue();
                 if (this.ExstreamerFirmware == ExstreamerFirmwareType.Standard_Firmware) {
                     Protocol.Barix.BarixCommand prgFeedbackOff = new Protocol.Barix.Standard.Commands.PrgFeedbackOff();
                     this.ControlSocket.Write(prgFeedbackOff.Data, 0, prgFeedbackOff.DataLength);

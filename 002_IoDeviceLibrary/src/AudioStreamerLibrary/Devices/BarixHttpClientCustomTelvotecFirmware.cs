@@ -91,7 +91,7 @@ namespace AudioStreamerLibrary.Devices
             #region Debugging
 
             string MethodName = "::BarixHttpClientCustomTelvotecFirmware()";
-            Debugging.TRACE_EVENT(TraceEventType.Verbose, CommonLibrary.Console.EventIdNumber.TraceEventCallStack, className + MethodName);
+            Debugging.TRACE_EVENT(TraceEventType.Verbose, EventIdNumber.TraceEventCallStack, className + MethodName);
 
             #endregion
 
@@ -119,7 +119,7 @@ namespace AudioStreamerLibrary.Devices
             #region Debugging
 
             string MethodName = "::UpdateConfiguration";
-            Debugging.TRACE_EVENT(TraceEventType.Verbose, CommonLibrary.Console.EventIdNumber.TraceEventCallStack, className + MethodName);
+            Debugging.TRACE_EVENT(TraceEventType.Verbose, EventIdNumber.TraceEventCallStack, className + MethodName);
 
             #endregion
 
@@ -131,7 +131,7 @@ namespace AudioStreamerLibrary.Devices
             #region Debugging
 
             string MethodName = "::UpdateConfiguration";
-            Debugging.TRACE_EVENT(TraceEventType.Verbose, CommonLibrary.Console.EventIdNumber.TraceEventCallStack, className + MethodName);
+            Debugging.TRACE_EVENT(TraceEventType.Verbose, EventIdNumber.TraceEventCallStack, className + MethodName);
 
             #endregion
 
@@ -143,7 +143,7 @@ namespace AudioStreamerLibrary.Devices
             #region Debugging
 
             string MethodName = "::UpdateConfiguration";
-            Debugging.TRACE_EVENT(TraceEventType.Verbose, CommonLibrary.Console.EventIdNumber.TraceEventCallStack, className + MethodName);
+            Debugging.TRACE_EVENT(TraceEventType.Verbose, EventIdNumber.TraceEventCallStack, className + MethodName);
 
             #endregion
 
@@ -159,7 +159,7 @@ namespace AudioStreamerLibrary.Devices
             #region Debugging
 
             string MethodName = "::ProcessResponse";
-            Debugging.TRACE_EVENT(TraceEventType.Verbose, CommonLibrary.Console.EventIdNumber.TraceEventCallStack, className + MethodName);
+            Debugging.TRACE_EVENT(TraceEventType.Verbose, EventIdNumber.TraceEventCallStack, className + MethodName);
 
             #endregion
 
@@ -176,7 +176,7 @@ namespace AudioStreamerLibrary.Devices
 
                 // The whole status page goes to the trace at Critical level, so it is recorded
                 // even when verbose tracing is off.
-                Debugging.TRACE_EVENT(TraceEventType.Critical, CommonLibrary.Console.EventIdNumber.TraceEvent_StatusFileReceived, className + MethodName + ":" + Environment.NewLine + response);
+                Debugging.TRACE_EVENT(TraceEventType.Critical, EventIdNumber.TraceEvent_StatusFileReceived, className + MethodName + ":" + Environment.NewLine + response);
 
                 #endregion
 
@@ -206,7 +206,7 @@ namespace AudioStreamerLibrary.Devices
 
                     // At most the first 100 characters of the response are logged in every warning
                     // here, which keeps trace lines bounded on large pages.
-                    Debugging.TRACE_EVENT(TraceEventType.Warning, CommonLibrary.Console.EventIdNumber.TraceEventWarning, EndpointDescription + ": " + className + MethodName + ": response.Length < 100: " + response.Substring(0, Math.Min(100, response.Length)));
+                    Debugging.TRACE_EVENT(TraceEventType.Warning, EventIdNumber.TraceEventWarning, EndpointDescription + ": " + className + MethodName + ": response.Length < 100: " + response.Substring(0, Math.Min(100, response.Length)));
 
                     #endregion
                 }
@@ -225,7 +225,7 @@ namespace AudioStreamerLibrary.Devices
                     {
                         #region Debugging
 
-                        Debugging.TRACE_EVENT(TraceEventType.Warning, CommonLibrary.Console.EventIdNumber.TraceEventWarning, EndpointDescription + ": " + className + MethodName + ": can't find Network Settings field: " + response.Substring(0, Math.Min(100, response.Length)));
+                        Debugging.TRACE_EVENT(TraceEventType.Warning, EventIdNumber.TraceEventWarning, EndpointDescription + ": " + className + MethodName + ": can't find Network Settings field: " + response.Substring(0, Math.Min(100, response.Length)));
 
                         #endregion
                     }
@@ -241,7 +241,7 @@ namespace AudioStreamerLibrary.Devices
                         {
                             #region Debugging
 
-                            Debugging.TRACE_EVENT(TraceEventType.Warning, CommonLibrary.Console.EventIdNumber.TraceEventWarning, EndpointDescription + ": " + className + MethodName + ": can't find IP Address field: " + response.Substring(0, Math.Min(100, response.Length)));
+                            Debugging.TRACE_EVENT(TraceEventType.Warning, EventIdNumber.TraceEventWarning, EndpointDescription + ": " + className + MethodName + ": can't find IP Address field: " + response.Substring(0, Math.Min(100, response.Length)));
 
                             #endregion
                         }
@@ -260,7 +260,7 @@ namespace AudioStreamerLibrary.Devices
                             {
                                 #region Debugging
 
-                                Debugging.TRACE_EVENT(TraceEventType.Warning, CommonLibrary.Console.EventIdNumber.TraceEventWarning, EndpointDescription + ": " + className + MethodName + ": can't find Netmask field: " + response.Substring(0, Math.Min(100, response.Length)));
+                                Debugging.TRACE_EVENT(TraceEventType.Warning, EventIdNumber.TraceEventWarning, EndpointDescription + ": " + className + MethodName + ": can't find Netmask field: " + response.Substring(0, Math.Min(100, response.Length)));
 
                                 #endregion
                             }
@@ -276,7 +276,7 @@ namespace AudioStreamerLibrary.Devices
                                 {
                                     #region Debugging
 
-                                    Debugging.TRACE_EVENT(TraceEventType.Warning, CommonLibrary.Console.EventIdNumber.TraceEventWarning, EndpointDescription + ": " + className + MethodName + ": can't find Gateway field: " + response.Substring(0, Math.Min(100, response.Length)));
+                                    Debugging.TRACE_EVENT(TraceEventType.Warning, EventIdNumber.TraceEventWarning, EndpointDescription + ": " + className + MethodName + ": can't find Gateway field: " + response.Substring(0, Math.Min(100, response.Length)));
 
                                     #endregion
                                 }
@@ -297,7 +297,7 @@ namespace AudioStreamerLibrary.Devices
                                     {
                                         #region Debugging
 
-                                        Debugging.TRACE_EVENT(TraceEventType.Warning, CommonLibrary.Console.EventIdNumber.TraceEventWarning, EndpointDescription + ": " + className + MethodName + ": can't find DHCP Host Name field: " + response.Substring(0, Math.Min(100, response.Length)));
+                                        Debugging.TRACE_EVENT(TraceEventType.Warning, EventIdNumber.TraceEventWarning, EndpointDescription + ": " + className + MethodName + ": can't find DHCP Host Name field: " + response.Substring(0, Math.Min(100, response.Length)));
 
                                         #endregion
                                     }
@@ -316,7 +316,7 @@ namespace AudioStreamerLibrary.Devices
                                         {
                                             #region Debugging
 
-                                            Debugging.TRACE_EVENT(TraceEventType.Warning, CommonLibrary.Console.EventIdNumber.TraceEventWarning, EndpointDescription + ": " + className + MethodName + ": can't find Web Server Port field: " + response.Substring(0, Math.Min(100, response.Length)));
+                                            Debugging.TRACE_EVENT(TraceEventType.Warning, EventIdNumber.TraceEventWarning, EndpointDescription + ": " + className + MethodName + ": can't find Web Server Port field: " + response.Substring(0, Math.Min(100, response.Length)));
 
                                             #endregion
                                         }
@@ -351,7 +351,7 @@ namespace AudioStreamerLibrary.Devices
                                                 {
                                                     #region Debugging
 
-                                                    Debugging.TRACE_EVENT(TraceEventType.Warning, CommonLibrary.Console.EventIdNumber.TraceEventWarning, EndpointDescription + ": " + className + MethodName + ": " + error.Message);
+                                                    Debugging.TRACE_EVENT(TraceEventType.Warning, EventIdNumber.TraceEventWarning, EndpointDescription + ": " + className + MethodName + ": " + error.Message);
 
                                                     #endregion
                                                 }
@@ -368,7 +368,7 @@ namespace AudioStreamerLibrary.Devices
                                                 {
                                                     #region Debugging
 
-                                                    Debugging.TRACE_EVENT(TraceEventType.Warning, CommonLibrary.Console.EventIdNumber.TraceEventWarning, EndpointDescription + ": " + className + MethodName + ": " + error.Message);
+                                                    Debugging.TRACE_EVENT(TraceEventType.Warning, EventIdNumber.TraceEventWarning, EndpointDescription + ": " + className + MethodName + ": " + error.Message);
 
                                                     #endregion
                                                 }
@@ -385,7 +385,7 @@ namespace AudioStreamerLibrary.Devices
                                                 {
                                                     #region Debugging
 
-                                                    Debugging.TRACE_EVENT(TraceEventType.Warning, CommonLibrary.Console.EventIdNumber.TraceEventWarning, EndpointDescription + ": " + className + MethodName + ": " + error.Message);
+                                                    Debugging.TRACE_EVENT(TraceEventType.Warning, EventIdNumber.TraceEventWarning, EndpointDescription + ": " + className + MethodName + ": " + error.Message);
 
                                                     #endregion
                                                 }
@@ -402,7 +402,7 @@ namespace AudioStreamerLibrary.Devices
                                                 {
                                                     #region Debugging
 
-                                                    Debugging.TRACE_EVENT(TraceEventType.Warning, CommonLibrary.Console.EventIdNumber.TraceEventWarning, EndpointDescription + ": " + className + MethodName + ": " + error.Message);
+                                                    Debugging.TRACE_EVENT(TraceEventType.Warning, EventIdNumber.TraceEventWarning, EndpointDescription + ": " + className + MethodName + ": " + error.Message);
 
                                                     #endregion
                                                 }
@@ -419,7 +419,7 @@ namespace AudioStreamerLibrary.Devices
                                                 {
                                                     #region Debugging
 
-                                                    Debugging.TRACE_EVENT(TraceEventType.Warning, CommonLibrary.Console.EventIdNumber.TraceEventWarning, EndpointDescription + ": " + className + MethodName + ": " + error.Message);
+                                                    Debugging.TRACE_EVENT(TraceEventType.Warning, EventIdNumber.TraceEventWarning, EndpointDescription + ": " + className + MethodName + ": " + error.Message);
 
                                                     #endregion
                                                 }
@@ -433,7 +433,7 @@ namespace AudioStreamerLibrary.Devices
                                             {
                                                 #region Debugging
 
-                                                Debugging.TRACE_EVENT(TraceEventType.Critical, CommonLibrary.Console.EventIdNumber.TraceEvent_ObservableChanged, EndpointDescription + ": " + className + MethodName +
+                                                Debugging.TRACE_EVENT(TraceEventType.Critical, EventIdNumber.TraceEvent_ObservableChanged, EndpointDescription + ": " + className + MethodName +
                                                     ": OwnIpAddress=" + OwnIpAddress + ", Netmask=" + Netmask + ", IpGatewayAddress=" + IpGatewayAddress + ", DhcpHostName=" + DhcpHostName + ", WebServerPort=" + WebServerPort.ToString() + 
                                                     ", Url1=" + Url1 + ", Url2=" + Url2 + ", Url3=" + Url3);
 
@@ -467,7 +467,7 @@ namespace AudioStreamerLibrary.Devices
             #region Debugging
 
             string MethodName = "::BuildCgiCommand";
-            Debugging.TRACE_EVENT(TraceEventType.Verbose, CommonLibrary.Console.EventIdNumber.TraceEventCallStack, className + MethodName);
+            Debugging.TRACE_EVENT(TraceEventType.Verbose, EventIdNumber.TraceEventCallStack, className + MethodName);
 
             #endregion
 
@@ -496,7 +496,7 @@ namespace AudioStreamerLibrary.Devices
                     {
                         #region Debugging
 
-                        Debugging.TRACE_EVENT(TraceEventType.Error, CommonLibrary.Console.EventIdNumber.TraceEventError, EndpointDescription + ": " + className + MethodName + ": temp == null || temp.Length != 2");
+                        Debugging.TRACE_EVENT(TraceEventType.Error, EventIdNumber.TraceEventError, EndpointDescription + ": " + className + MethodName + ": temp == null || temp.Length != 2");
 
                         #endregion
                     }
@@ -518,7 +518,7 @@ namespace AudioStreamerLibrary.Devices
                     {
                         #region Debugging
 
-                        Debugging.TRACE_EVENT(TraceEventType.Error, CommonLibrary.Console.EventIdNumber.TraceEventError, EndpointDescription + ": " + className + MethodName + ": temp == null || temp.Length != 2");
+                        Debugging.TRACE_EVENT(TraceEventType.Error, EventIdNumber.TraceEventError, EndpointDescription + ": " + className + MethodName + ": temp == null || temp.Length != 2");
 
                         #endregion
                     }
@@ -540,7 +540,7 @@ namespace AudioStreamerLibrary.Devices
                     {
                         #region Debugging
 
-                        Debugging.TRACE_EVENT(TraceEventType.Error, CommonLibrary.Console.EventIdNumber.TraceEventError, EndpointDescription + ": " + className + MethodName + ": temp == null || temp.Length != 2");
+                        Debugging.TRACE_EVENT(TraceEventType.Error, EventIdNumber.TraceEventError, EndpointDescription + ": " + className + MethodName + ": temp == null || temp.Length != 2");
 
                         #endregion
                     }

@@ -218,7 +218,9 @@ namespace AudioStreamerLibrary.Devices
                 NetworkStreamInterfaceDevice socket = new NetworkStreamInterfaceDevice(endPoint.AddressString, endPoint.Port, NetworkProtocol)
                 {
                     MulticastAdapterIndex = MulticastAdapterIndex,
-                    MulticastTimeToLive = MulticastTimeToLive
+                    MulticastTimeToLive = MulticastTimeToLive,
+                    SocketTimeOut = SocketTimeOut,
+                    SendBufferSize = SendBufferSize
                 };
                 endPointList.Insert(index, endPoint);
                 multicastSocketList.Insert(index, socket);

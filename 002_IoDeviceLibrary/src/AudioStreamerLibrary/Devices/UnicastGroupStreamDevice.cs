@@ -654,7 +654,7 @@ namespace AudioStreamerLibrary.Devices {
 			var innerClassName = @"::OpenConnection";
 			Debugging.TRACE_EVENT(TraceEventType.Verbose, Debugging.CONSTRUCTOR_TRACE_FILTER, className + innerClassName);
 			// Fails before any base socket is opened when the protocol has not been chosen.
-			if (this.NetworkProtocol == NetworkProtocolType.none || this.NetworkProtocol == NetworkProtocolType.unknown) {
+			if (this.NetworkProtocol == NetworkProtocolType.None || this.NetworkProtocol == NetworkProtocolType.unknown) {
 				throw new ArgumentException(@"Invalid NetworkProtocol: " + NetworkProtocol.ToString());
 			}
 

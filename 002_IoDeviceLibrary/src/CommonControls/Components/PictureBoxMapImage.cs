@@ -18,7 +18,7 @@ namespace CommonControls.Components
         private const string className = "PictureBoxMapImage";
         private const int MINIMUM_ZOOM_LEVEL = 1;
 
-        private MapProperties mapProperties = new MapProperties();
+        private readonly MapProperties mapProperties = new MapProperties();
         private Image mapImage;
         private int zoomLevel = MapProperties.DEFAULT_ZOOM_LEVEL;
         private Point dragStart;
@@ -76,14 +76,15 @@ namespace CommonControls.Components
         }
 
         /// <summary>
-        /// Shows the map: its image (if the file exists), zoom and location.
+        /// Shows the map: its image (if the file exists), zoom and location; the map's anchors
+        /// give the conversion between places and pixels (null: an empty map).
         /// </summary>
         public void InitializeProperties(MapProperties map)
         {
             const string methodName = "::InitializeProperties";
             Debugging.TRACE_EVENT(TraceEventType.Verbose, (int)CommonControlsEventId.ProgramTrace, className + methodName);
 
-            mapProperties = map ?? new MapProperties();
+            mapProperties.InitializeProperties(map);
 
             Image image = null;
             try

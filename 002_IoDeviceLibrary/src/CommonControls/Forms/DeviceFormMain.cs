@@ -35,6 +35,7 @@ namespace CommonControls.Forms
         private IDeviceManager deviceManager;
         private ICommunicationsDevice selectedDevice;
         private IDeviceEventLogger deviceEventLogger;
+        private bool settingsLoadPending;
         private readonly List<IDeviceMenuStripMain> deviceMenuStrips = new List<IDeviceMenuStripMain>();
         private readonly List<IDeviceNavigator> deviceNavigators = new List<IDeviceNavigator>();
 
@@ -105,6 +106,13 @@ namespace CommonControls.Forms
                     deviceManager.DeviceEventLogger = deviceEventLogger;
                 SubscribeDeviceManagerEvents(deviceManager);
                 HandleDeviceManagerChanged();
+
+                // Settings waiting for a device manager are loaded as soon as there is one.
+                if (settingsLoadPending && deviceManager != null)
+                {
+                    settingsLoadPending = false;
+                    LoadSettings();
+                }
             }
         }
 
@@ -218,7 +226,7 @@ namespace CommonControls.Forms
         public bool Restarting { get; set; }
 
         /// <summary>
-        /// The program closes to switch its mode; no question is asked before closing.
+        /// The program closes to switch its mode (the Mode menu item).
         /// </summary>
         [Browsable(false)]
         public bool SwitchMode { get; set; }
@@ -866,10 +874,26 @@ namespace CommonControls.Forms
                 {
                     Debugging.TRACE_EVENT(TraceEventType.Error, (int)CommonControlsEventId.ProgramException, className + fcn + ": " + ex.Message);
                 }
-                LoadSettings();
+                // The settings start the device manager's services, so without a device manager
+                // they wait for one (or for the window being shown).
+                if (deviceManager != null)
+                    LoadSettings();
+                else
+                    settingsLoadPending = true;
             }
 
             base.OnLoad(e);
+        }
+
+        protected override void OnShown(EventArgs e)
+        {
+            if (settingsLoadPending)
+            {
+                settingsLoadPending = false;
+                LoadSettings();
+            }
+
+            base.OnShown(e);
         }
 
         protected override void OnFormClosing(FormClosingEventArgs e)

@@ -131,9 +131,9 @@ namespace CommonControls.Forms
             // and unsubscribing always refer to the same handler.
             eventHandlerDeviceManagerPropertyChanged = new PropertyChangedEventHandler(deviceManager_PropertyChanged);
 
-            buttonCancel.Text = CommonLibrary.Status.StringResourceManager.Instance.Cancel;
-            buttonOk.Text = CommonLibrary.Status.StringResourceManager.Instance.OK;
-            Text = CommonLibrary.Status.StringResourceManager.Instance.SelectDevice;
+            buttonCancel.Text = StringResourceManager.Instance.Cancel;
+            buttonOk.Text = StringResourceManager.Instance.OK;
+            Text = StringResourceManager.Instance.SelectDevice;
 
             // All four coordinate fields start out editable. Callers can lock them through the
             // ReadOnly properties.
@@ -415,7 +415,7 @@ namespace CommonControls.Forms
             this.buttonOk.Name = "buttonOk";
             this.buttonOk.Size = new System.Drawing.Size(70, 23);
             this.buttonOk.TabIndex = 29;
-            this.buttonOk.Text = CommonLibrary.Status.StringResourceManager.Instance.OK;
+            this.buttonOk.Text = StringResourceManager.Instance.OK;
             this.buttonOk.UseVisualStyleBackColor = true;
             // 
             // buttonCancel
@@ -427,7 +427,7 @@ namespace CommonControls.Forms
             this.buttonCancel.Name = "buttonCancel";
             this.buttonCancel.Size = new System.Drawing.Size(70, 23);
             this.buttonCancel.TabIndex = 28;
-            this.buttonCancel.Text = CommonLibrary.Status.StringResourceManager.Instance.Cancel;
+            this.buttonCancel.Text = StringResourceManager.Instance.Cancel;
             this.buttonCancel.UseVisualStyleBackColor = true;
             // 
             // userControlSpatialCoordinate
@@ -446,7 +446,7 @@ namespace CommonControls.Forms
             this.CancelButton = this.buttonCancel;
             this.ClientSize = new System.Drawing.Size(199, 273);
             this.Name = "DialogLocationDevicePicker";
-            this.Text = CommonLibrary.Status.StringResourceManager.Instance.SelectDevice;
+            this.Text = StringResourceManager.Instance.SelectDevice;
             this.PanelMain.ResumeLayout(false);
             this.ResumeLayout(false);
 

@@ -118,5 +118,22 @@ namespace CommonControls.Forms
             base.OnFormClosing(e);
             IsFormClosing = !e.Cancel;
         }
+
+        /// <summary>
+        /// Enables or disables one control, on the UI thread.
+        /// </summary>
+        protected void SetControlEnableState(Control control, bool enabled)
+        {
+            if (control == null || control.Enabled == enabled)
+                return;
+
+            if (InvokeRequired && IsHandleCreated)
+            {
+                BeginInvoke(new Action<Control, bool>(SetControlEnableState), control, enabled);
+                return;
+            }
+
+            control.Enabled = enabled;
+        }
     }
 }

@@ -15,7 +15,7 @@ namespace CommonControls.Properties
         }
 
         /// <summary>
-        /// How automation runs: 0 abort, 1 execute, 2 ask with a dialog (AutomationExecuteDialogType).
+        /// The automation dialog choice (AutomationExecuteDialogType: 0 abort, 1 execute, 2 none).
         /// </summary>
         [global::System.Configuration.UserScopedSettingAttribute()]
         [global::System.Configuration.DefaultSettingValueAttribute("2")]
@@ -139,9 +139,10 @@ namespace CommonControls.Properties
         }
 
         /// <summary>
-        /// One entry per map (MapProperties list); empty at first.
+        /// One entry per map (MapProperties list); an empty list at first.
         /// </summary>
         [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("<?xml version=\"1.0\" encoding=\"utf-16\"?>\r\n<ArrayOfString xmlns:xsi=\"http://www.w3.org/2001/XMLSchema-instance\" xmlns:xsd=\"http://www.w3.org/2001/XMLSchema\" />")]
         public global::System.Collections.Specialized.StringCollection SettingMapProperties
         {
             get { return ((global::System.Collections.Specialized.StringCollection)(this["SettingMapProperties"])); }

@@ -126,6 +126,31 @@ namespace CommonControls.ToolStrips
         }
 
         /// <summary>
+        /// Whether one item is enabled.
+        /// </summary>
+        protected bool GetControlEnableState(ToolStripItem item)
+        {
+            return (item != null) && item.Enabled;
+        }
+
+        /// <summary>
+        /// Shows or hides a control, on the UI thread.
+        /// </summary>
+        protected void SetControlVisibleState(Control control, bool visible)
+        {
+            if (control == null)
+                return;
+
+            if (control.InvokeRequired && control.IsHandleCreated)
+            {
+                control.BeginInvoke(new Action<Control, bool>(SetControlVisibleState), control, visible);
+                return;
+            }
+
+            control.Visible = visible;
+        }
+
+        /// <summary>
         /// Shows a message dialog over the form of this control and returns the button chosen.
         /// </summary>
         public virtual DialogResult ShowMessageDialog(string text, string caption, MessageBoxButtons buttons, MessageBoxIcon icon)
@@ -134,6 +159,14 @@ namespace CommonControls.ToolStrips
             {
                 return dialog.ShowDialog(FindForm());
             }
+        }
+
+        /// <summary>
+        /// Places the form over the centre of this tool strip's form.
+        /// </summary>
+        protected void SetChildFormStartPosition(Form form)
+        {
+            UserControlBase.SetChildFormStartPosition(this, form);
         }
     }
 }

@@ -30,7 +30,6 @@ namespace CommonControls.UserControls
             Connected
         }
 
-        protected Panel PanelMain;
         protected DataGridView DataGridViewMain;
 
         private ICommunicationsDevice device;
@@ -196,20 +195,6 @@ namespace CommonControls.UserControls
         }
         #endregion
 
-        #region Controls
-        protected void SetControlText(Control control, string text)
-        {
-            if (control != null && control.Text != text)
-                control.Text = text;
-        }
-
-        protected void SetControlVisibleState(Control control, bool visible)
-        {
-            if (control != null && control.Visible != visible)
-                control.Visible = visible;
-        }
-        #endregion
-
         private void device_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
             if (IsDisposed || Disposing)
@@ -234,7 +219,6 @@ namespace CommonControls.UserControls
 
         private void initializeComponent()
         {
-            this.PanelMain = new Panel();
             this.DataGridViewMain = new DataGridView();
             ((ISupportInitialize)this.DataGridViewMain).BeginInit();
             this.PanelMain.SuspendLayout();
@@ -251,10 +235,7 @@ namespace CommonControls.UserControls
             this.DataGridViewMain.Columns.Add("ColumnValue", string.Empty);
             this.DataGridViewMain.Columns[1].AutoSizeMode = DataGridViewAutoSizeColumnMode.Fill;
 
-            this.PanelMain.Dock = DockStyle.Fill;
-            this.PanelMain.Name = "PanelMain";
             this.PanelMain.Controls.Add(this.DataGridViewMain);
-            this.Controls.Add(this.PanelMain);
 
             ((ISupportInitialize)this.DataGridViewMain).EndInit();
             this.PanelMain.ResumeLayout(false);

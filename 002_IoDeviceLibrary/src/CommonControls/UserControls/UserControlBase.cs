@@ -11,6 +11,21 @@ namespace CommonControls.UserControls
     {
         private const string className = "UserControlBase";
 
+        /// <summary>
+        /// The panel that holds the control's own controls.
+        /// </summary>
+        protected Panel PanelMain;
+
+        public UserControlBase()
+        {
+            this.PanelMain = new Panel();
+            this.SuspendLayout();
+            this.PanelMain.Name = "PanelMain";
+            this.PanelMain.Dock = DockStyle.Fill;
+            this.Controls.Add(this.PanelMain);
+            this.ResumeLayout(false);
+        }
+
         public virtual void Disable()
         {
             const string methodName = "::Disable";
@@ -61,6 +76,60 @@ namespace CommonControls.UserControls
             }
 
             control.Enabled = enabled;
+        }
+
+        protected void SetControlText(Control control, string text)
+        {
+            if (control != null && control.Text != text)
+                control.Text = text;
+        }
+
+        protected void SetControlVisibleState(Control control, bool visible)
+        {
+            if (control != null && control.Visible != visible)
+                control.Visible = visible;
+        }
+
+        /// <summary>
+        /// Creates a form of the given type, owned by the form of this control.
+        /// </summary>
+        protected Form CreateNewChildForm(System.Type formType)
+        {
+            Form form = (Form)System.Activator.CreateInstance(formType);
+            if (form is CommonControls.Forms.FormBase)
+                ((CommonControls.Forms.FormBase)form).ChildForm = true;
+            form.StartPosition = FormStartPosition.CenterParent;
+            return form;
+        }
+
+        /// <summary>
+        /// Places the form over the centre of this control's form.
+        /// </summary>
+        protected void SetChildFormStartPosition(Form form)
+        {
+            SetChildFormStartPosition(this, form);
+        }
+
+        internal static void SetChildFormStartPosition(Control owner, Form form)
+        {
+            Form ownerForm = owner.FindForm();
+            if (form == null || ownerForm == null)
+                return;
+
+            form.StartPosition = FormStartPosition.Manual;
+            form.Location = new System.Drawing.Point(
+                System.Math.Max(0, ownerForm.Location.X + (ownerForm.Width - form.Width) / 2),
+                System.Math.Max(0, ownerForm.Location.Y + (ownerForm.Height - form.Height) / 2));
+        }
+
+        protected void ShowWarningDialog(string text)
+        {
+            ShowMessageDialog(text, StringResourceManager.Instance.Error, MessageBoxButtons.OK, MessageBoxIcon.Warning);
+        }
+
+        protected void ShowNotImplementedDialog()
+        {
+            ShowMessageDialog("This function is not available for the selected device.", Text, MessageBoxButtons.OK, MessageBoxIcon.Information);
         }
     }
 }

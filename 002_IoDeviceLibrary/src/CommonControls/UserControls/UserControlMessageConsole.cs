@@ -16,7 +16,6 @@ namespace CommonControls.UserControls
         private const string className = "UserControlMessageConsole";
         private const string TIME_STAMP_FORMAT = "HH:mm:ss.fff";
 
-        protected Panel PanelMain;
         protected Panel PanelBottom;
         protected TextBox TextBoxMessageConsole;
         protected Button ButtonPause;
@@ -119,7 +118,6 @@ namespace CommonControls.UserControls
 
         private void InitializeComponent()
         {
-            this.PanelMain = new Panel();
             this.PanelBottom = new Panel();
             this.TextBoxMessageConsole = new TextBox();
             this.ButtonPause = new Button();
@@ -165,12 +163,9 @@ namespace CommonControls.UserControls
             this.PanelBottom.Controls.Add(this.ButtonSave);
             this.PanelBottom.Controls.Add(this.CheckBoxTimeStamp);
 
-            this.PanelMain.Dock = DockStyle.Fill;
-            this.PanelMain.Name = "PanelMain";
             this.PanelMain.Controls.Add(this.TextBoxMessageConsole);
             this.PanelMain.Controls.Add(this.PanelBottom);
 
-            this.Controls.Add(this.PanelMain);
             this.Size = new Size(590, 355);
             this.PanelBottom.ResumeLayout(false);
             this.PanelMain.ResumeLayout(false);

@@ -341,6 +341,11 @@ namespace CommonLibrary.Devices
             }
             StartupComplete = false;
             applyResponseTimeoutRetries();
+            // The startup query talks to the device, so the device counts as connected from here.
+            if (InterfacePortConnected)
+            {
+                ConnectionState = ConnectionStateType.Connected;
+            }
             StartupQuery();
             if ((StatusTimerInterval > 0) && !statusTimerDisabled && InterfacePortConnected)
             {

@@ -465,14 +465,22 @@ namespace CommonLibrary.Devices
 			OnPropertyChanged(nameof(DeviceList));
 		}
 
+		/// <summary>
+		/// Moves the device one place up the list's numbering (to the next index); the device
+		/// list control's Down button uses it.
+		/// </summary>
 		public void MoveDeviceUp(int deviceIndex)
 		{
-			MoveDevice(deviceIndex, deviceIndex - 1);
+			MoveDevice(deviceIndex, deviceIndex + 1);
 		}
 
+		/// <summary>
+		/// Moves the device one place down the numbering (to the previous index), towards the top
+		/// of the list as it is shown; the device list control's Up button uses it.
+		/// </summary>
 		public void MoveDeviceDown(int deviceIndex)
 		{
-			MoveDevice(deviceIndex, deviceIndex + 1);
+			MoveDevice(deviceIndex, deviceIndex - 1);
 		}
 
 		public void MoveDevice(int deviceIndex, int targetIndex)

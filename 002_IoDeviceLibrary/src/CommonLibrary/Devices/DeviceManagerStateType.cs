@@ -11,5 +11,10 @@ namespace CommonLibrary.Devices
         Connecting,
         Connected,
         Power_Off,
+        Created,
+        Opened,
+        Ready,
+        Streaming,
+        Closing,
     }
 }

@@ -39,6 +39,8 @@ namespace CommonLibrary.Devices
         Multicast,
         Broadcast,
         Geocast,
-        Anycast
+        Anycast,
+        TelvotecIndividual,
+        TelvotecGroup
     }
 }

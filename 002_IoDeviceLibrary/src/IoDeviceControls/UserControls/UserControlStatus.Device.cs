@@ -1,8 +1,6 @@
 using CommonLibrary;
 using CommonLibrary.Devices;
-using CommonLibrary.ErrorAndMessageLogging;
 using CommonControls;
-using CommonControls.Dialogs;
 using CommonControls.UserControls;
 using System.Windows.Forms;
 using IoDeviceLibrary.Devices;

@@ -287,6 +287,11 @@ namespace MassNotificationLibrary.Devices
         [XmlIgnore]
         public double RapidStatusTimerInterval { get; set; }
 
+        /// <summary>
+        /// What the unit is playing from, as the playback statistics name it.
+        /// </summary>
+        public string AudioPlaybackStatisticsSource { get; protected set; }
+
         public int FtpPort { get; set; }
 
         public int TelnetPort { get; set; }

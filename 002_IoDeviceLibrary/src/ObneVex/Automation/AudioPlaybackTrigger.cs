@@ -1,7 +1,6 @@
 using CommonLibrary;
 using CommonLibrary.Automation;
 using CommonLibrary.Devices;
-using CommonLibrary.Properties;
 using AudioStreamerLibrary.AudioIo;
 using AudioStreamerLibrary.Devices;
 using ObneVex.Devices;

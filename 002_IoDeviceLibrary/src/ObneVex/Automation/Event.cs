@@ -1,4 +1,3 @@
-using ObneVex.Constants;
 using System;
 using System.Diagnostics;
 using System.Runtime.InteropServices;

@@ -1,5 +1,4 @@
 using CommonLibrary.Devices;
-using ObneVex.Constants;
 using ObneVex.Devices;
 using System;
 using System.Collections;

@@ -1,4 +1,3 @@
-using ObneVex.Constants;
 using System;
 using System.Collections;
 using System.Diagnostics;

@@ -1,14 +1,12 @@
 using AudioStreamerLibrary.AudioIo;
 using ObneVex;
 using NAudio.Telvotec.Devices;
-using NAudio.Telvotec.FormatConversion;
 using System.Xml.Serialization;
 using System.Runtime.InteropServices;
 using CommonLibrary.BaseTypes;
 using CommonLibrary.Protocol.JSON;
 using AudioStreamerLibrary.Devices;
 using CommonLibrary.Devices;
-using NAudio.Telvotec.Enumerations;
 
 namespace ObneVex.Devices
 {

@@ -14,13 +14,11 @@ using CommonLibrary.BaseTypes;
 using CommonLibrary.Devices;
 using CommonLibrary.IO;
 using CommonLibrary.Protocol;
-using CommonLibrary.Tools;
 using Ionic.Zip;
 using Newtonsoft.Json.Linq;
 using PanTiltLibrary;
 using PanTiltLibrary.Devices;
 using PanTiltLibrary.Protocol.Telvotec;
-using video.player.media;
 
 namespace ObneVex.Devices
 {

@@ -6,8 +6,6 @@ using System.Xml.Serialization;
 using CommonLibrary;
 using CommonLibrary.BaseTypes;
 using CommonLibrary.Devices;
-using CommonLibrary.Hardware;
-using CommonLibrary.MiscellaneousUtilities;
 using CommonLibrary.Protocol;
 using ObneVex.Protocol.Telvotec;
 using MassNotificationLibrary.Protocol.Telvotec.Commands;

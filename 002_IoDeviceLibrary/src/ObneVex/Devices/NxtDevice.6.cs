@@ -9,19 +9,13 @@ using System.Net.Sockets;
 using System.Xml;
 using System.Xml.Serialization;
 using CommonLibrary;
-using CommonLibrary.Communication;
 using CommonLibrary.Devices;
 using CommonLibrary.IO;
-using CommonLibrary.Mail;
-using CommonLibrary.Protocol.HL7;
 using CommonLibrary.Protocol.JSON;
 using CommonLibrary.Utilities;
 using PanTiltLibrary.Devices;
 using PanTiltLibrary.Protocol;
 using PanTiltLibrary.Protocol.Telvotec;
-using CommonLibrary.Diagnostics;
-using PanTiltLibrary.Telvotec;
-using MassNotificationLibrary.Protocol.Generic;
 
 namespace ObneVex.Devices
 {

@@ -13,9 +13,7 @@ using System.Collections.ObjectModel;
 using CommonLibrary;
 using CommonLibrary.BaseTypes;
 using CommonLibrary.Protocol;
-using CommonLibrary.Common;
 using CommonLibrary.Devices;
-using CommonLibrary.EndpointType;
 using CommonLibrary.Protocol.JSON;
 
 using PanTiltLibrary.Protocol.Telvotec;

@@ -12,17 +12,11 @@ using Microsoft.Win32;
 
 using CommonLibrary;
 using CommonLibrary.BaseTypes;
-using CommonLibrary.Diagnostics;
 using CommonLibrary.Devices;
-using CommonLibrary.FileFormatParsing.MotorolaS;
-using CommonLibrary.Protocol.Telnet;
-using utils.wpf.visuals;
 
 using PanTiltLibrary.Devices;
-using PanTiltLibrary.Diagnostics;
 using PanTiltLibrary.Protocol.Telvotec;
 
-using ObneVex.Protocol.Telnet;
 
 namespace ObneVex.Devices
 {

@@ -6,7 +6,6 @@ using CommonLibrary.Protocol;
 using MassNotificationLibrary;
 using MassNotificationLibrary.Protocol.Telvotec;
 using AudioStreamerLibrary.Protocol.Barix;
-using RouterLibrary.Interfaces;
 using CommonLibrary.Devices;
 using PanTiltLibrary.Devices;
 using VideoStreamerLibrary.Devices;

@@ -24,16 +24,14 @@ using CommonLibrary.Utilities;
 using IoDeviceLibrary.Devices;
 using MassNotificationLibrary.Devices;
 using MassNotificationLibrary.Protocol.Telvotec;
+using DiscoveryResponse = MassNotificationLibrary.Protocol.Telvotec.DiscoveryResponse;
+using StatusType = MassNotificationLibrary.Protocol.Telvotec.StatusType;
 using NAudio.Telvotec.AudioIo;
 using NAudio.Telvotec.Devices;
 using PanTiltLibrary.Devices;
 using RouterLibrary.Devices;
 using RouterLibrary.Protocol.MikroTik;
-using SatCommLibrary.Devices;
-using SatCommLibrary.Protocol;
 using SpotlightLibrary.Devices;
-using SpotlightLibrary.Models.Priletra;
-using SpotlightLibrary.Models.MaxaBeam;
 using VideoStreamerLibrary.Devices;
 using VideoStreamerLibrary.Protocol.Axis;
 

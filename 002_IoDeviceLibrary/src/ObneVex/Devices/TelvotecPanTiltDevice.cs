@@ -20,17 +20,13 @@ using CommonLibrary.Devices;
 using CommonLibrary.IO;
 using CommonLibrary.Protocol;
 using CommonLibrary.Protocol.JSON;
-using CommonLibrary.Services;
 using CommonLibrary.Utilities;
 
 using AudioStreamerLibrary.Devices;
 using AudioStreamerLibrary.Protocol.Barix;
-using AudioStreamerLibrary.Protocol.Telvotec;
 
 using VideoStreamerLibrary.Devices;
 using VideoStreamerLibrary.Protocol.Axis;
-using VideoStreamerLibrary.Protocol.Generic;
-using VideoStreamerLibrary.Protocol.Telvotec;
 
 using IoDeviceLibrary.Devices;
 using IoDeviceLibrary.Protocol.Lantronix;

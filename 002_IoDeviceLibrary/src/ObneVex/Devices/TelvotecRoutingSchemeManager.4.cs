@@ -20,6 +20,7 @@ using PanTiltLibrary.Protocol.Telvotec;
 using PanTiltLibrary.Devices;
 using ObneVex.Automation;
 using NAudio.Telvotec.Devices;
+using NAudio.Telvotec.AudioIo;
 
 using VideoStreamerLibrary;
 

@@ -7,25 +7,19 @@ using System.Linq;
 using System.Net;
 using AudioStreamerLibrary.AudioIo;
 using AudioStreamerLibrary.Devices;
-using AudioStreamerLibrary.Protocol.Axis;
 using AudioStreamerLibrary.Protocol.Barix;
-using BroadcastLibrary.BaseTypes;
 using CommonLibrary;
 using CommonLibrary.BaseTypes;
 using CommonLibrary.Devices;
 using CommonLibrary.Protocol;
-using ConfigurationLibrary.Protocol;
 using IoDeviceLibrary.Protocol.Lantronix;
 using ObneVex.Automation;
-using ObneVex.License;
 using ObneVex.Protocol;
 using NAudio.Telvotec.AudioIo;
 using NAudio.Telvotec.Devices;
 using PanTiltLibrary.Devices;
 using RouterLibrary.Protocol.MikroTik;
 using VideoStreamerLibrary.Protocol.Axis;
-using VideoStreamerLibrary.Protocol.Hanwha;
-using VideoStreamerLibrary.Protocol.Sony;
 
 
 namespace ObneVex.Devices

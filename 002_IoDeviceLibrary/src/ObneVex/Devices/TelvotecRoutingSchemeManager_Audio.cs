@@ -2,7 +2,6 @@ namespace ObneVex.Devices
 {
     using AudioStreamerLibrary.Devices;
     using CommonLibrary.Devices;
-    using CsvWrapperLibrary.Csv;
     using NAudio.Telvotec.AudioIo;
     using NAudio.Telvotec.Devices;
     using PanTiltLibrary.Protocol.Telvotec;

@@ -21,7 +21,6 @@ using CameraControllerLibrary.Devices;
 using CommonLibrary;
 using CommonLibrary.BaseTypes;
 using CommonLibrary.Devices;
-using CommonLibrary.Extensions.NETFramework.ObjectExt;
 using CommonLibrary.IO;
 using CommonLibrary.Protocol;
 using CommonLibrary.Utilities;

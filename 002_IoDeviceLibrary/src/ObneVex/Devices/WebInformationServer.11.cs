@@ -11,28 +11,21 @@ using CommonLibrary.Protocol.XML.CAP;
 using ObneVex.Protocol.Everbridge;
 using ObneVex.Utilities;
 using AudioStreamerLibrary.Devices;
-using Telvotec.Protocol.OnVif;
 using NAudio.Telvotec.Devices;
 
 namespace ObneVex.Devices
 {
-    [System.Runtime.InteropServices.ComVisible ( false )]
-    public class WebInformationServer : CommonLibrary.Servers.WebInformationServer
+    public partial class WebInformationServer : CommonLibrary.Servers.WebInformationServer
 	{
         #region constants
 
-        private const string className = "WebInformationServer";
 
-        private const string CAP_PLAY_AUDIO_REMOTE = "PlayAudioRemote";
-        private const string CAP_PLAY_AUDIO_STREAM = "PlayAudioStream";
 
         #endregion
 
         #region properties
 
-        protected TelvotecGroupManager TelvotecGroupManager { get; }
 
-        protected MulticastAudioStreamDevice AudioMulticaster { get; }
 
         #endregion
 

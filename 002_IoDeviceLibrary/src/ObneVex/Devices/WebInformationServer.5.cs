@@ -2,14 +2,10 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Collections.Specialized;
-using CommonLibrary.Delegates;
-using CommonLibrary.Debugging;
+using static CommonLibrary.Debugging;
 using CommonLibrary.Devices;
-using CommonLibrary.Evaluate;
 using CommonLibrary.Protocol.JSON;
 using CommonLibrary.Servers;
-using CommonLibrary.Tools;
-using DaySchedule;
 using ObneVex.Devices;
 using ObneVex.Utilities;
 using System.Diagnostics;
@@ -18,13 +14,8 @@ using System.Net;
 using System.Runtime.InteropServices;
 using System.Web;
 using System.Management;
-using CommonLibrary.Network;
-using CommonLibrary.Software;
-using ObneVex.AudioStreaming;
 using CommonLibrary.Utilities;
-using ObneVex.LocalAudio;
 using System.Reflection;
-using CommonLibrary.Audio;
 
 namespace ObneVex.Devices
 {

@@ -8,29 +8,15 @@ using System.IO;
 using Microsoft.Win32;
 using System.Diagnostics;
 using CommonLibrary;
-using CommonLibrary.Debugging;
+using static CommonLibrary.Debugging;
 using CommonLibrary.Devices;
-using CommonLibrary.Protocol.HTTP;
 using CommonLibrary.Protocol.JSON;
-using CommonLibrary.SSDP;
 using CommonLibrary.Utilities;
-using NAudio.Telvotec.LXE;
-using NAudio.Telvotec.LXE.Amplifiers;
-using NAudio.Telvotec.LXE.AudioFrameCreators;
-using NAudio.Telvotec.LXE.AudioMutators;
-using NAudio.Telvotec.LXE.AudioSources;
-using NAudio.Telvotec.LXE.AudioTransports;
-using NAudio.Telvotec.LXE.AudioTransports.FMAC;
-using NAudio.Telvotec.Utilities;
-using ObneVex.GPIO;
-using ObneVex.Eventss;
-using RestSharp;
 using System.Media;
 using ObneVex.Utilities;
 
 namespace ObneVex.Devices
 {
-    [ComVisible(false)]
     public partial class WebInformationServer : CommonLibrary.Servers.WebInformationServer
     {
         private string createAudioFileFromResource(Hashtable hashtable)

@@ -1,4 +1,4 @@
-using CommonLibrary.Debugging;
+using static CommonLibrary.Debugging;
 using CommonLibrary.Protocol.JSON;
 using ObneVex;
 using ObneVex.Utilities;

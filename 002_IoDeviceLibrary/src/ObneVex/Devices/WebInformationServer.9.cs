@@ -13,7 +13,6 @@ using CommonLibrary.Protocol;
 using CommonLibrary.Protocol.JSON;
 using CommonLibrary.Devices;
 using NAudio.Telvotec.AudioIo;
-using IoDeviceLibrary.Protocol.VersalinkVML3xx;
 using IoDeviceLibrary.Devices;
 using IoDeviceLibrary.Protocol;
 using System.Net;
@@ -22,7 +21,6 @@ using AudioStreamerLibrary.Protocol.Barix.Custom;
 using AudioStreamerLibrary.Devices;
 using MassNotificationLibrary.Protocol;
 using NAudio.Telvotec.Devices;
-using AudioLibrary.Devices;
 using MassNotificationLibrary.Protocol.Telvotec;
 
 namespace ObneVex.Devices

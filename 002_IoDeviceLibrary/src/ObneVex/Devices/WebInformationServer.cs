@@ -22,15 +22,10 @@ using CommonLibrary.Protocol.JSON;
 using CommonLibrary.BaseTypes;
 using CommonLibrary.Protocol;
 
-using PortAudioLibrary.GlobalResource.Device;
 
-using NAudio.Telvotec.WaveSystem;
 using NAudio.Telvotec.Devices;
-using NAudio.Telvotec.Devices.Enumerations;
 using NAudio.Telvotec.AudioIo;
-using NAudio.Wave.L16.Devices;
 using NAudio.Utils;
-using NAudio.ILasEncoder.Devices;
 
 using AudioStreamerLibrary.Devices;
 
@@ -39,6 +34,7 @@ using PanTiltLibrary.Protocol.Telvotec;
 
 using VideoStreamerLibrary.Devices;
 using VideoStreamerLibrary.Protocol.Axis;
+using StatusType = MassNotificationLibrary.Protocol.Telvotec.StatusType;
 
 using IoDeviceLibrary.Protocol;
 
@@ -48,7 +44,6 @@ using MassNotificationLibrary.Protocol.Telvotec;
 using RouterLibrary.Devices;
 using RouterLibrary.Protocol.MikroTik;
 
-using MediaFinderLibrary.Devices;
 
 #pragma warning disable 436
 

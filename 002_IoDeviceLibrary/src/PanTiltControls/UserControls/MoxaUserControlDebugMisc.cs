@@ -2,7 +2,6 @@ using System;
 using System.Diagnostics;
 using System.Windows.Forms;
 using PanTiltLibrary.Devices;
-using PanTiltLibrary.Utility;
 using CommonLibrary;
 using CommonLibrary.Devices;
 using CommonControls;

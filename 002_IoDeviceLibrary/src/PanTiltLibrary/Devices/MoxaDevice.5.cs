@@ -594,7 +594,7 @@ namespace PanTiltLibrary.Devices
                             = new AccelerationLimitsType((int)readMachineDecelerationLimitsResponse.DecelerationLimits.Pan,
                                                          DecelerationMaximum.Pan,
                                                          (int)readMachineDecelerationLimitsResponse.DecelerationLimits.Tilt,
-                                                         AccelerationMaximum.Tilt);
+                                                         DecelerationMaximum.Tilt);
                         deviceMessage = ": ReadMachineDecelerationLimitsResponse: "
                                       + "DecelerationLimits: " + DecelerationLimits.ToLongString()
                                       + ", " + command.Message;

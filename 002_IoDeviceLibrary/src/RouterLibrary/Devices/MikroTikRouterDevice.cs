@@ -1165,8 +1165,8 @@ namespace RouterLibrary.Devices
           base.InitializeProperties();
           // Identical commands, such as repeated status polls and shared argument words, must all
           // be sent, so duplicates are kept.
-          ControlSocket.DiscardDuplicateCommands = false;
-          ControlSocket.ResendCommand += new EventHandler<DeviceMessageEventArgs>(controlSocket_ResendCommand);
+          ControlPort.DiscardDuplicateCommands = false;
+          ControlPort.ResendCommand += new EventHandler<DeviceMessageEventArgs>(controlSocket_ResendCommand);
           DeviceDescription = DEFAULT_DEVICE_DESCRIPTION;
           ResponseTimeoutTimerInterval = DEFAULT_RESPONSE_TIMEOUT_TIMER_INTERVAL;
           actualResponseTimeoutTimerInterval = DEFAULT_RESPONSE_TIMEOUT_TIMER_INTERVAL;
@@ -1286,7 +1286,7 @@ namespace RouterLibrary.Devices
           ResponseTimeoutTimerInterval = actualResponseTimeoutTimerInterval;
 
           if(ControlSocket != null)
-              ControlSocket.ClearReceiveBuffer();
+              ControlPort.ClearReceiveBuffer();
         }
 
         /// <summary>

@@ -1,10 +1,8 @@
 #region Using Directives
 
-using Extensions;
 using CommonLibrary;
 using CommonLibrary.Devices;
 using CommonLibrary.Utilities;
-using RouterLibrary.Devices.RouterSync;
 using RouterLibrary.Protocol.Viasat;
 using RouterLibrary.Protocol.Viasat.Commands;
 
@@ -21,7 +19,6 @@ using System.Net;
 using System.Net.Sockets;
 using System.ServiceModel;
 
-using Ionic.Zlib;
 
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;

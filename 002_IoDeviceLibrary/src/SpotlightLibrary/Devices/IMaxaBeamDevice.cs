@@ -1,7 +1,6 @@
 using CommonLibrary.Devices;
 using CommonLibrary.Protocol.JSON;
 using CommonLibrary.BaseTypes;
-using CommonLibrary.Logging;
 using SpotlightLibrary.Protocol.MaxaBeam;
 using System.Xml.Serialization;
 using System.Runtime.InteropServices;

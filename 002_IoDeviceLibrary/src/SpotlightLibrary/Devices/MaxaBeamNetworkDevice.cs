@@ -11,7 +11,6 @@ using CommonLibrary.BaseTypes;
 using CommonLibrary.Devices;
 using CommonLibrary.IO;
 using CommonLibrary.Protocol;
-using CommonLibrary.Properties;
 
 namespace SpotlightLibrary.Devices
 {

@@ -7,7 +7,6 @@ using System.Xml.Serialization;
 using CommonLibrary;
 using CommonLibrary.Devices;
 using CommonLibrary.IO;
-using CommonLibrary.Properties;
 
 namespace SpotlightLibrary.Devices
 {

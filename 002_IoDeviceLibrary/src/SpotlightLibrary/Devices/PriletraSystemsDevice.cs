@@ -13,9 +13,9 @@ using System.Collections;
 using CommonLibrary;
 using CommonLibrary.Protocol;
 using CommonLibrary.Devices;
-using CommonLibrary.Communications;
 
 using SpotlightLibrary.Protocol.PriletraSystems;
+using DataManager = SpotlightLibrary.DataManager;
 
 #endregion
 

@@ -92,6 +92,12 @@ namespace SpotlightLibrary.Simulators
 		}
 		
 		
+		/// <summary>
+		/// Temperature the simulated laser reports, in degrees Celsius.
+		/// </summary>
+		[XmlIgnore]
+		public int Temperature { get; set; }
+		
 		#region Construction
 
 		public PriletraSystemsSimulator()
@@ -211,7 +217,7 @@ namespace SpotlightLibrary.Simulators
 				if (command != null && command.DataLength > 0)
 				{
 					OnDeviceMessageReceived(command);
-					ProcessReceivedMessage(command as IDeviceCommand);
+					ProcessReceivedMessage(answerCommand(command));
 					return command.DataLength;
 				}
 			}
@@ -365,6 +371,40 @@ namespace SpotlightLibrary.Simulators
 		#endregion
 
 		#region Commanding
+
+		/// <summary>
+		/// Answers a command of the device as the laser does: "L 1\r" (power), "M 0\r" (modulation)
+		/// or "T  25\r" (temperature); a set command takes the new state first, an unknown command
+		/// gets "Err\r". Returns the command typed by its letter, with the answer as its response.
+		/// </summary>
+		private PriletraSystemsCommand answerCommand(PriletraSystemsCommand command)
+		{
+			string methodName = "::answerCommand";
+			Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Verbose, DebugCategories.Enter, className + methodName);
+			PriletraSystemsCommand typedCommand = command;
+			string answer = "Err\r";
+			bool query = (command.DataLength < 4) || (command.Data[3] == (byte)PriletraSystemsStateType.Query);
+			bool newState = (command.DataLength >= 4) && (command.Data[3] == (byte)PriletraSystemsStateType.On);
+			switch ((char)command.Data[1])
+			{
+				case 'L':
+					typedCommand = new PowerStateCommand(query ? PriletraSystemsStateType.Query : (PriletraSystemsStateType)command.Data[3]);
+					answer = "L " + ((query ? PowerState : newState) ? "1" : "0") + "\r";
+					break;
+				case 'M':
+					typedCommand = new ModulationStateCommand(query ? PriletraSystemsStateType.Query : (PriletraSystemsStateType)command.Data[3]);
+					answer = "M " + ((query ? modulationState : newState) ? "1" : "0") + "\r";
+					break;
+				case 'T':
+					typedCommand = new TemperatureCommand();
+					answer = "T  " + Temperature.ToString() + "\r";
+					break;
+			}
+			DeviceCommand answerMessage = new DeviceCommand(answer, false);
+			typedCommand.CreateResponse(answerMessage.Data, 0, answerMessage.DataLength);
+			AddCommandToTransmitQueue(answerMessage);
+			return typedCommand;
+		}
 
 		private void powerOff()
 		{

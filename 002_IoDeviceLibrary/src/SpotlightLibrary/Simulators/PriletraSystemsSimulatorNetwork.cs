@@ -12,9 +12,7 @@ using CommonLibrary;
 using CommonLibrary.BaseTypes;
 using CommonLibrary.Devices;
 using CommonLibrary.IO;
-using CommonLibrary.Network;
 using CommonLibrary.Protocol;
-using CommonLibrary.Protocol.Xml;
 
 using SpotlightLibrary.Devices;
 

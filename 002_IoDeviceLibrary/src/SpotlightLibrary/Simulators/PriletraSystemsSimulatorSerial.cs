@@ -8,7 +8,6 @@ using System.Xml.Serialization;
 using CommonLibrary;
 using CommonLibrary.Devices;
 using CommonLibrary.IO;
-using CommonLibrary.Network;
 using CommonLibrary.Protocol;
 using CommonLibrary.Protocol.JSON;
 

@@ -18,7 +18,7 @@ namespace AudioAmplifierLibrary.Protocol.Sam
         /// Built from a received frame; the base class decodes the status fields, so this subclass
         /// only fixes the command code.
         /// </summary>
-        internal SetAttenuationRequestResponse(SamResponse response) : base(SamCommands.SET_ATTENUATION, response)
+        internal SetAttenuationRequestResponse(SamResponse response) : base((byte)SAM_COMMAND_IDS.SET_ATTENUATION_REQUEST, response)
         {
             // parent base class handles data packet parsing
             string mName = "::SetAttenuationRequestResponse";
@@ -34,7 +34,7 @@ namespace AudioAmplifierLibrary.Protocol.Sam
                                              bool notAcknowledge = false,
                                              double fiveVolt = 5.0d, double twelveVolt = 12.0d, double fortyEightVolt = 48.0d,
                                              byte statusBits = 0, string gpio4 = "input is low", string gpio5 = "input is low") :
-            base(gain, temperature, mute, SamCommands.SET_ATTENUATION, notAcknowledge,
+            base(gain, temperature, mute, (byte)SAM_COMMAND_IDS.SET_ATTENUATION_REQUEST, notAcknowledge,
                  fiveVolt, twelveVolt, fortyEightVolt, statusBits, gpio4, gpio5)
         {
             string mName = "::SetAttenuationRequestResponse";
@@ -51,7 +51,7 @@ namespace AudioAmplifierLibrary.Protocol.Sam
         /// <summary>
         /// Same parsing as GetStatus; only the command code differs.
         /// </summary>
-        internal IncrementAttenuationRequestResponse(SamResponse response) : base(SamCommands.INCREMENT_ATTENUATION, response)
+        internal IncrementAttenuationRequestResponse(SamResponse response) : base((byte)SAM_COMMAND_IDS.INCREMENT_ATTENUATION_REQUEST, response)
         {
             // parent base class handles data packet parsing
             string mName = "::IncrementAttenuationRequestResponse";
@@ -65,7 +65,7 @@ namespace AudioAmplifierLibrary.Protocol.Sam
                                                    bool notAcknowledge = false,
                                                    double fiveVolt = 5.0d, double twelveVolt = 12.0d, double fortyEightVolt = 48.0d,
                                                    byte statusBits = 0, string gpio4 = "input is low", string gpio5 = "input is low") :
-            base(gain, temperature, mute, SamCommands.INCREMENT_ATTENUATION, notAcknowledge,
+            base(gain, temperature, mute, (byte)SAM_COMMAND_IDS.INCREMENT_ATTENUATION_REQUEST, notAcknowledge,
                  fiveVolt, twelveVolt, fortyEightVolt, statusBits, gpio4, gpio5)
         {
             string mName = "::IncrementAttenuationRequestResponse";
@@ -82,7 +82,7 @@ namespace AudioAmplifierLibrary.Protocol.Sam
         /// <summary>
         /// Same parsing as GetStatus; only the command code differs.
         /// </summary>
-        internal DecrementAttenuationRequestResponse(SamResponse response) : base(SamCommands.DECREMENT_ATTENUATION, response)
+        internal DecrementAttenuationRequestResponse(SamResponse response) : base((byte)SAM_COMMAND_IDS.DECREMENT_ATTENUATION_REQUEST, response)
         {
             // parent base class handles data packet parsing
             string mName = "::DecrementAttenuationRequestResponse";
@@ -96,7 +96,7 @@ namespace AudioAmplifierLibrary.Protocol.Sam
                                                    bool notAcknowledge = false,
                                                    double fiveVolt = 5.0d, double twelveVolt = 12.0d, double fortyEightVolt = 48.0d,
                                                    byte statusBits = 0, string gpio4 = "input is low", string gpio5 = "input is low") :
-            base(gain, temperature, mute, SamCommands.DECREMENT_ATTENUATION, notAcknowledge,
+            base(gain, temperature, mute, (byte)SAM_COMMAND_IDS.DECREMENT_ATTENUATION_REQUEST, notAcknowledge,
                  fiveVolt, twelveVolt, fortyEightVolt, statusBits, gpio4, gpio5)
         {
             string mName = "::DecrementAttenuationRequestResponse";
@@ -114,7 +114,7 @@ namespace AudioAmplifierLibrary.Protocol.Sam
         /// A register write is answered with the same layout as a register read, so all decoding is
         /// inherited.
         /// </summary>
-        public SetRegisterValueAmp0RequestResponse(SamResponse response) : base(SamCommands.SET_REGISTER_VALUE_AMP0, response)
+        public SetRegisterValueAmp0RequestResponse(SamResponse response) : base((byte)SAM_COMMAND_IDS.CMD_SET_REGISTER_VALUE_AMP0, response)
         {
             string mName = "::SetRegisterValueAmp0RequestResponse";
             Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Verbose, Debugging.UserDefinedEventId.Index, className + mName);
@@ -129,7 +129,7 @@ namespace AudioAmplifierLibrary.Protocol.Sam
         /// <summary>
         /// Same as the amp 0 write, but for amp 1.
         /// </summary>
-        public SetRegisterValueAmp1RequestResponse(SamResponse response) : base(SamCommands.SET_REGISTER_VALUE_AMP1, response)
+        public SetRegisterValueAmp1RequestResponse(SamResponse response) : base((byte)SAM_COMMAND_IDS.CMD_SET_REGISTER_VALUE_AMP1, response)
         {
             string mName = "::SetRegisterValueAmp1RequestResponse";
             Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Verbose, Debugging.UserDefinedEventId.Index, className + mName);
@@ -218,7 +218,7 @@ namespace AudioAmplifierLibrary.Protocol.Sam
         }
         public double Current { get; private set; }
         
-        public GetSensorCurrentRequestResponse(SamResponse response) : base(SamCommands.GET_SENSOR_CURRENT, response)
+        public GetSensorCurrentRequestResponse(SamResponse response) : base((byte)SAM_COMMAND_IDS.GET_SENSOR_CURRENT, response)
         {
             string mName = "::GetSensorCurrentRequestResponse";
             Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Verbose, Debugging.UserDefinedEventId.Index, className + mName);

@@ -1,5 +1,4 @@
 using AudioStreamerLibrary.AudioIo;
-using AudioStreamerLibrary.File;
 using CommonControls;
 using CommonControls.Components;
 using CommonControls.UserControls;

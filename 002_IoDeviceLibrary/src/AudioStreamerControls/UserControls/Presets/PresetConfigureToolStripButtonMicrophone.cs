@@ -1,6 +1,5 @@
 using System;
 using System.Windows.Forms;
-using AudioStreamerLibrary.Global;
 using AudioStreamerLibrary.AudioIo;
 using CommonLibrary;
 using System.Drawing;

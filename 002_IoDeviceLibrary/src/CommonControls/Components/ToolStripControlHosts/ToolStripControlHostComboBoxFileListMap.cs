@@ -46,10 +46,13 @@ namespace CommonControls.Components.ToolStripControlHosts
             get { return comboBox; }
         }
 
+        /// <summary>
+        /// The index of the selected map; an index outside the list selects nothing.
+        /// </summary>
         public int SelectedIndex
         {
             get { return comboBox.SelectedIndex; }
-            set { comboBox.SelectedIndex = value; }
+            set { comboBox.SelectedIndex = value >= 0 && value < comboBox.Items.Count ? value : -1; }
         }
 
         /// <summary>

@@ -276,7 +276,7 @@ namespace CommonControls.UserControls.DeviceManagers
                 return;
 
             // show the properties
-            IRemoteDevice remoteDevice = DeviceManager.SelectedDevice;
+            ICommunicationsDevice remoteDevice = DeviceManager.SelectedDevice;
             // only handled for network devices
             INetworkDevice networkDevice = remoteDevice as INetworkDevice;
             if (networkDevice == null)

@@ -11,20 +11,15 @@ namespace CommonControls.UserControls.Map
     /// </summary>
     public class UserControlMapImage : UserControlBase
     {
-        protected Panel PanelMain;
         protected PictureBoxMapImage pictureBoxMapImage;
 
         public UserControlMapImage()
         {
-            this.PanelMain = new Panel();
             this.pictureBoxMapImage = new PictureBoxMapImage();
             this.SuspendLayout();
             this.pictureBoxMapImage.Name = "pictureBoxMapImage";
-            this.PanelMain.Name = "PanelMain";
-            this.PanelMain.Dock = DockStyle.Fill;
             this.PanelMain.AutoScroll = false;
             this.PanelMain.Controls.Add(this.pictureBoxMapImage);
-            this.Controls.Add(this.PanelMain);
             this.ContextMenuStrip = new ContextMenuStrip();
             this.pictureBoxMapImage.ContextMenuStrip = this.ContextMenuStrip;
             this.ResumeLayout(false);
@@ -37,6 +32,14 @@ namespace CommonControls.UserControls.Map
         {
             get { return pictureBoxMapImage.ZoomLevel; }
             set { pictureBoxMapImage.ZoomLevel = value; }
+        }
+
+        /// <summary>
+        /// Shows the map (null: an empty map).
+        /// </summary>
+        protected void InitializeProperties(MapProperties mapProperties)
+        {
+            pictureBoxMapImage.InitializeProperties(mapProperties ?? new MapProperties());
         }
 
         /// <summary>

@@ -77,9 +77,13 @@ namespace NAudio.Telvotec.AudioIo
             return new AudioFileInfoType(this);
         }
 
+        /// <summary>
+        /// Key, name and description, each followed by a separator: as long as the fields with
+        /// their terminators in the unit's file messages.
+        /// </summary>
         public override string ToString()
         {
-            return Key + "," + Name + "," + Description;
+            return Key + "," + Name + "," + Description + ",";
         }
 
         public override bool Equals(object obj)

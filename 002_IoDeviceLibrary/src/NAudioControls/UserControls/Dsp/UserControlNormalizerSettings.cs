@@ -1182,7 +1182,7 @@ namespace NAudioControls.UserControls.Dsp
             normalizer.OutputFormat = outputFormat;
             
             // -------- Update LowPassFilterTrackbar maximum
-            int filterMaximum = (int)(normalizer.OutputSampleRate / 2);
+            int filterMaximum = (int)normalizer.OutputSampleRate / 2;
             // The maximum is only written when it differs, which avoids resetting the trackbar on
             // every format change.
             if (filterBaseUserControlLpf.FilterCutoffFrequencyMaximum != filterMaximum)

@@ -154,9 +154,7 @@ namespace ObneVex.Protocol.Telvotec
                 case "Key":
                     Key = entry.Value as string;
                     break;
-                // The description is read from the entry keyed "Desc", while ToHashtable writes it
-                // under "Description".
-                case "Desc":
+                case "Description":
                     Description = entry.Value as string;
                     break;
                 default:

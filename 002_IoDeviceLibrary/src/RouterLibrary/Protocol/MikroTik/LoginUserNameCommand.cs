@@ -35,6 +35,7 @@ namespace RouterLibrary.Protocol.MikroTik
             {
             const String methodName = "::LoginUserNameCommand";
             Debugging.TRACE_EVENT(TraceEventType.Verbose, (Int32)TracingEvents.FUNCTION_ENTRY_EXIT, className + methodName);
+            Username = username;
             }
 
         #endregion

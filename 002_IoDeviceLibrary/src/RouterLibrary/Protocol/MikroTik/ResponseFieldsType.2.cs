@@ -19,6 +19,9 @@ namespace RouterLibrary.Protocol.MikroTik
         public const string RESPONSE_FATAL = "!fatal";
         public const string RESPONSE_TRAP = "!trap";
 
+        protected const int TRACE_FUNCTION = (int)TraceEventType.Verbose;
+        protected const int TRACE_ERROR = (int)TraceEventType.Error;
+
         protected virtual string ClassName
         {
             get { return className; }

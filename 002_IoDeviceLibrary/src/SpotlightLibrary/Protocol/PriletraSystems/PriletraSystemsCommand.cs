@@ -175,7 +175,7 @@ namespace SpotlightLibrary.Protocol.PriletraSystems
         {
             String functionName = "::PriletraSystemsCommand(IDeviceMessage)";
             Debugging.TRACE_EVENT(TraceEventType.Verbose, (int)(Debugging.Modules.TELVOTEC_PROTOCOL), className + functionName);
-
+            Response = (message as IDeviceCommand)?.Response;
         } // end constructor
 
         #endregion // constructor/destructor

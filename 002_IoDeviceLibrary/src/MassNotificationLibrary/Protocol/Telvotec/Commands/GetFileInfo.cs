@@ -41,9 +41,8 @@ namespace MassNotificationLibrary.Protocol.Telvotec.Commands {
         throw new FormatException( className + methodName );
 
       FileKey = string.Empty;
-      // Parsing starts at byte 5 although the builder writes the key from byte 4, so a message
-      // built here parses back without the key's first character.
-      for( int i = 5; i < DataLength - 2; ++i ) {
+      // The key runs from byte 4, where the builder writes it, up to its terminator.
+      for( int i = 4; i < DataLength - 2; ++i ) {
         FileKey += ( ( char )Data[i] ).ToString();
       }
     }

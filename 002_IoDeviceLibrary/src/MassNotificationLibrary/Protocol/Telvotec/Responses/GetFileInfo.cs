@@ -125,6 +125,7 @@ namespace MassNotificationLibrary.Protocol.Telvotec.Responses
                 {
                     Data[i++] = (byte)audioFileInfoType.Key[j++];
                 }
+                Data[i++] = 0;
             }
 
             if (string.IsNullOrEmpty(audioFileInfoType.Name))
@@ -140,6 +141,7 @@ namespace MassNotificationLibrary.Protocol.Telvotec.Responses
                 {
                     Data[i++] = (byte)audioFileInfoType.Name[j++];
                 }
+                Data[i++] = 0;
             }
 
             if (string.IsNullOrEmpty(audioFileInfoType.Description))
@@ -155,6 +157,7 @@ namespace MassNotificationLibrary.Protocol.Telvotec.Responses
                 {
                     Data[i++] = (byte)audioFileInfoType.Description[j++];
                 }
+                Data[i++] = 0;
             }
 
             // The checksum must be computed last, after every payload byte is in place.
@@ -165,20 +168,20 @@ namespace MassNotificationLibrary.Protocol.Telvotec.Responses
 
         private static int getDataLength(AudioFileInfoType audioFileInfo)
         {
-            // The -3 offsets the three separator bytes the length formula assumes. For example,
-            // key "A", name "BC" and description "D" give -3 + 2 + 3 + 2 = 4.
-            int length = -3;
+            // Each of the three fields is followed by its zero terminator. For example, key "A",
+            // name "BC" and description "D" give 3 + 1 + 2 + 1 = 7.
+            int length = 3;
             if (!string.IsNullOrEmpty(audioFileInfo.Key))
             {
-                length += audioFileInfo.Key.Length + 1;
+                length += audioFileInfo.Key.Length;
             }
             if (!string.IsNullOrEmpty(audioFileInfo.Name))
             {
-                length += audioFileInfo.Name.Length + 1;
+                length += audioFileInfo.Name.Length;
             }
             if (!string.IsNullOrEmpty(audioFileInfo.Description))
             {
-                length += audioFileInfo.Description.Length + 1;
+                length += audioFileInfo.Description.Length;
             }
 
             return length;

@@ -12,7 +12,7 @@ using CommonLibrary.Protocol.JSON;
 using IoDeviceLibrary.Devices.Teensy.Pmb;
 using IoDeviceLibrary.Devices.Teensy.Shared;
 using IoDeviceLibrary.Devices.Teensy.TeensyCommon;
-using IoDeviceLibrary.Devices.Teensy.TeensyCommon.Enums;
+using static IoDeviceLibrary.Devices.Teensy.TeensyCommon.Enums;
 
 namespace ObneVex.Protocol.Teensy.BaseClasses
 {

@@ -142,7 +142,7 @@ namespace IoDeviceLibrary.Protocol.Teensy.Commands.TeensyCommon
             {
                 // The command is built lazily on first access, so the timestamp and uuid reflect
                 // when the buffer was first read, not when the object was created.
-                if (base.Data == null)
+                if (base.Data == null || base.Data.Length == 0)
                 {
                     // DataBuffer not yet created; create it
                     getJsonCommand();
@@ -157,7 +157,7 @@ namespace IoDeviceLibrary.Protocol.Teensy.Commands.TeensyCommon
             {
                 // Reading the length alone also triggers building the command, so the timestamp
                 // and uuid are fixed at that point.
-                if (base.Data == null)
+                if (base.Data == null || base.Data.Length == 0)
                 {
                     // DataBuffer not yet created; create it
                     getJsonCommand();

@@ -1,0 +1,58 @@
+using System;
+using System.Windows.Forms;
+
+using CommonControls.Components.ToolStripControlHosts;
+
+using PanTiltLibrary.Devices;
+
+namespace PanTiltControls.Components
+{
+	/// <summary>
+	/// Tool strip item with a pan and a tilt angle box and a Go button that moves the pan-tilt
+	/// device to those coordinates.
+	/// </summary>
+	[System.Runtime.InteropServices.ComVisible( false )]
+	public class PanTiltMoveToCoordinatesToolStripControlHost : ToolStripControlHostBase
+	{
+		private readonly NumericUpDown numericUpDownPan;
+		private readonly NumericUpDown numericUpDownTilt;
+		private readonly Button buttonGo;
+
+		public PanTiltMoveToCoordinatesToolStripControlHost()
+		{
+			numericUpDownPan = new NumericUpDown { Minimum = -327, Maximum = 327, DecimalPlaces = 1, Width = 60, Name = "numericUpDownPan" };
+			numericUpDownTilt = new NumericUpDown { Minimum = -190, Maximum = 190, DecimalPlaces = 1, Width = 60, Name = "numericUpDownTilt" };
+			buttonGo = new Button { Text = "Go", AutoSize = true, Name = "buttonGo" };
+			buttonGo.Click += ( sender, e ) => MoveToCoordinates();
+			Add( new Label { Text = "Pan", AutoSize = true } );
+			Add( numericUpDownPan );
+			Add( new Label { Text = "Tilt", AutoSize = true } );
+			Add( numericUpDownTilt );
+			Add( buttonGo );
+		}
+
+		/// <summary>The device moved.</summary>
+		public IPanTiltDevice PanTilt { get; set; }
+
+		public decimal Pan
+		{
+			get { return numericUpDownPan.Value; }
+			set { numericUpDownPan.Value = value; }
+		}
+
+		public decimal Tilt
+		{
+			get { return numericUpDownTilt.Value; }
+			set { numericUpDownTilt.Value = value; }
+		}
+
+		/// <summary>Moves the device to the entered pan and tilt angles.</summary>
+		public void MoveToCoordinates()
+		{
+			if ( PanTilt != null )
+			{
+				PanTilt.MoveToCoordinates( (float)numericUpDownPan.Value, (float)numericUpDownTilt.Value );
+			}
+		}
+	}
+}

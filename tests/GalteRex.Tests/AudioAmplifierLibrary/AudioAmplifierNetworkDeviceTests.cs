@@ -1,0 +1,258 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using AudioAmplifierLibrary.Devices;
+using AudioAmplifierLibrary.Protocol.Sam;
+using AudioAmplifierLibrary.Simulators;
+using CommonLibrary.Protocol;
+using Xunit;
+
+namespace GalteRex.Tests.AudioAmplifierLibrary
+{
+    /// <summary>
+    /// The SAM amplifier network device over TCP on 127.0.0.1: the requests it sends for its id,
+    /// status, attenuation and mute state, and what it makes of the amplifier's replies.
+    /// </summary>
+    public class AudioAmplifierNetworkDeviceTests
+    {
+        /// <summary>
+        /// A SAM amplifier peer on 127.0.0.1 for one test. It reads each request frame (STX .. ETX)
+        /// with the part's own request classes, keeps gain and mute like the board does, and writes
+        /// back the reply frame built by the part's own response classes.
+        /// </summary>
+        private sealed class ScriptedAmplifier : IDisposable
+        {
+            private readonly TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+            private readonly List<SamCommand> requests = new List<SamCommand>();
+            private readonly Thread thread;
+            private TcpClient client;
+
+            public int Gain = -119;
+            public bool Mute;
+
+            public ScriptedAmplifier()
+            {
+                listener.Start();
+                thread = new Thread(serve) { IsBackground = true };
+                thread.Start();
+            }
+
+            public int Port
+            {
+                get { return ((IPEndPoint)listener.LocalEndpoint).Port; }
+            }
+
+            public List<SamCommand> Requests
+            {
+                get { lock (requests) return requests.ToList(); }
+            }
+
+            private SamResponse answer(byte[] frame)
+            {
+                SamCommand request = new SamCommand(frame, 0, frame.Length);
+                switch (request.Command)
+                {
+                    case GetIdRequest.GET_ID_REQUEST:
+                        return new GetIdRequestResponse(1, 4, 'b');
+                    case GetStatusRequest.GET_STATUS_REQUEST:
+                        return new GetStatusRequestResponse(Gain, 17.0, Mute);
+                    case SetAttenuationRequest.SET_ATTENUATION_REQUEST:
+                        Gain = new SetAttenuationRequest(frame, 0, frame.Length).Attenuation;
+                        return new SetAttenuationRequestResponse(Gain, 17.0, Mute);
+                    case SetMuteStateRequest.SET_MUTE_STATE_REQUEST:
+                        Mute = new SetMuteStateRequest(frame, 0, frame.Length).Mute;
+                        return new SetMuteStateRequestResponse(Gain, 17.0, Mute);
+                }
+                return null;
+            }
+
+            private void serve()
+            {
+                try
+                {
+                    client = listener.AcceptTcpClient();
+                    NetworkStream stream = client.GetStream();
+                    List<byte> frame = new List<byte>();
+                    int value;
+                    while ((value = stream.ReadByte()) >= 0)
+                    {
+                        if (value == SamConstants.START_OF_MESSAGE) frame.Clear();
+                        frame.Add((byte)value);
+                        if (value != SamConstants.END_OF_MESSAGE) continue;
+                        byte[] received = frame.ToArray();
+                        frame.Clear();
+                        SamResponse reply = answer(received);
+                        lock (requests) requests.Add(new SamCommand(received, 0, received.Length));
+                        if (reply != null) stream.Write(reply.Data, 0, reply.DataLength);
+                    }
+                }
+                catch (Exception)
+                {
+                }
+            }
+
+            public void Dispose()
+            {
+                listener.Stop();
+                if (client != null) client.Close();
+                thread.Join(2000);
+            }
+        }
+
+        private static AudioAmplifierNetworkDevice connect(int port, double responseTimeout = 500)
+        {
+            // The volume limit is a stored setting (the program sets 100 at start); a test may change it.
+            global::AudioAmplifierLibrary.DataManager.Instance.SettingDefaultVolumePercentageLimit = 100;
+            AudioAmplifierNetworkDevice device = new AudioAmplifierNetworkDevice();
+            device.StatusTimerInterval = 0;
+            device.ResponseTimeoutTimerInterval = responseTimeout;
+            device.ResponseTimeoutRetries = 0;
+            device.MuteOnClose = false;
+            device.RemoteIpAddress = "127.0.0.1";
+            device.RemotePort = port;
+            device.Connect();
+            return device;
+        }
+
+        private static bool waitUntil(Func<bool> condition)
+        {
+            DateTime end = DateTime.UtcNow.AddSeconds(5);
+            while (!condition() && DateTime.UtcNow < end)
+            {
+                Thread.Sleep(10);
+            }
+            return condition();
+        }
+
+        [Fact]
+        public void StartupReadsTheIdAndTheStatus()
+        {
+            using (ScriptedAmplifier amplifier = new ScriptedAmplifier { Gain = -60 })
+            using (AudioAmplifierNetworkDevice device = connect(amplifier.Port))
+            {
+                Assert.True(waitUntil(() => device.StartupComplete), "no status reply taken");
+                Assert.Equal("XYZVENDSAM,V1.4b", device.DeviceVersion);
+                Assert.True(device.CurrentSensorSupported);
+                Assert.Equal(-60, device.Gain);
+                Assert.False(device.Mute);
+                // The status reply's fixed ADC counts: 0x027C, 0x025F, 0x0258 and 0x00D7.
+                Assert.Equal(636 * 5.0 / 624.0, device.FiveVolt, 6);
+                Assert.Equal(607 * 12.0 / 624.0, device.TwelveVolt, 6);
+                Assert.Equal(600 * 48.0 / 624.0, device.FortyEightVolt, 6);
+                Assert.Equal(25 - 14 / 1.769, device.Temperature, 6);
+                Assert.Equal((-60 + 119) / 119.0 * 100, device.VolumePercentage, 6);
+            }
+        }
+
+        [Fact]
+        public void AttenuationIsSetRaisedAndLoweredAndTakenFromTheReply()
+        {
+            using (ScriptedAmplifier amplifier = new ScriptedAmplifier())
+            using (AudioAmplifierNetworkDevice device = connect(amplifier.Port))
+            {
+                Assert.True(waitUntil(() => device.StartupComplete), "no status reply taken");
+
+                // 50 % of the range [-119, 0] dB.
+                device.VolumePercentage = 50;
+                Assert.True(waitUntil(() => device.Gain == -60), "set attenuation not taken");
+                Assert.Equal(-60, amplifier.Gain);
+
+                device.Gain = -30;
+                Assert.True(waitUntil(() => device.Gain == -30), "raised gain not taken");
+                device.Gain = -90;
+                Assert.True(waitUntil(() => device.Gain == -90), "lowered gain not taken");
+
+                List<int> sent = amplifier.Requests
+                    .Where(request => request.Command == SetAttenuationRequest.SET_ATTENUATION_REQUEST)
+                    .Select(request => (int)(sbyte)request.Data[2]).ToList();
+                Assert.Equal(new[] { -60, -30, -90 }, sent);
+            }
+        }
+
+        [Fact]
+        public void GainOutsideTheOperatorRangeIsRefusedAndNotSent()
+        {
+            using (ScriptedAmplifier amplifier = new ScriptedAmplifier())
+            using (AudioAmplifierNetworkDevice device = connect(amplifier.Port))
+            {
+                Assert.True(waitUntil(() => device.StartupComplete), "no status reply taken");
+                device.VolumePercentageLimit = 50;
+                Assert.Equal(-60, device.GainMaximum);
+
+                Assert.Throws<ArgumentException>(() => device.Gain = -59);
+                Assert.Throws<ArgumentException>(() => device.VolumePercentage = 101);
+
+                device.Gain = -60;
+                Assert.True(waitUntil(() => device.Gain == -60), "gain at the limit not taken");
+                Assert.Single(amplifier.Requests, request => request.Command == SetAttenuationRequest.SET_ATTENUATION_REQUEST);
+            }
+            global::AudioAmplifierLibrary.DataManager.Instance.SettingDefaultVolumePercentageLimit = 100;
+            global::AudioAmplifierLibrary.DataManager.Instance.Save();
+        }
+
+        [Fact]
+        public void MuteHoldsTheGainBackUntilUnmute()
+        {
+            using (ScriptedAmplifier amplifier = new ScriptedAmplifier { Gain = -80 })
+            using (AudioAmplifierNetworkDevice device = connect(amplifier.Port))
+            {
+                Assert.True(waitUntil(() => device.StartupComplete), "no status reply taken");
+
+                device.Mute = true;
+                Assert.True(waitUntil(() => device.Mute), "mute not taken");
+                Assert.True(amplifier.Mute);
+
+                // While muted the new gain stays in the device.
+                device.Gain = -40;
+                Assert.Equal(-40, device.Gain);
+                Assert.Equal(-80, amplifier.Gain);
+
+                device.Mute = false;
+                Assert.True(waitUntil(() => !device.Mute), "unmute not taken");
+                Assert.Equal(-40, amplifier.Gain);
+                Assert.False(amplifier.Mute);
+
+                byte[] commands = amplifier.Requests.Select(request => request.Command).ToArray();
+                Assert.Equal(new byte[]
+                {
+                    GetIdRequest.GET_ID_REQUEST, GetStatusRequest.GET_STATUS_REQUEST,
+                    SetMuteStateRequest.SET_MUTE_STATE_REQUEST,
+                    SetAttenuationRequest.SET_ATTENUATION_REQUEST, SetMuteStateRequest.SET_MUTE_STATE_REQUEST
+                }, commands);
+            }
+        }
+
+        [Fact]
+        public void SimulatorReceivesTheDevicesRequestOverTcp()
+        {
+            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+
+            using (AudioAmplifierSimulatorNetwork simulator = new AudioAmplifierSimulatorNetwork())
+            {
+                List<string> received = new List<string>();
+                simulator.MessageReceived += (sender, e) =>
+                {
+                    if (e.Message == null) return;
+                    lock (received) received.Add(BitConverter.ToString(e.Message.Data, 0, e.Message.DataLength));
+                };
+                simulator.StatusTimerInterval = 0;
+                simulator.Connect("127.0.0.1", port);
+
+                // The simulator answers nothing (it holds the device's own logic), so the device's
+                // startup requests time out quickly.
+                using (AudioAmplifierNetworkDevice device = connect(port, 20))
+                {
+                    // GET ID: STX, FE, LRC FE, ETX.
+                    Assert.True(waitUntil(() => { lock (received) return received.Contains("02-FE-FE-03"); }), "the simulator got no request");
+                    Assert.False(device.StartupComplete);
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,103 @@
+using System;
+using System.Diagnostics;
+using System.Linq;
+using System.Threading;
+using System.Windows.Forms;
+using AudioStreamerControls.Forms;
+using AudioStreamerControls.UserControls.Network;
+using AudioStreamerLibrary.Devices;
+using CommonControls.Forms;
+using CommonLibrary.IO;
+using GalteRex.Tests.CommonControls;
+using Stubs.AudioStreamerLibrary;
+using Xunit;
+using Settings = AudioStreamerControls.Properties.Settings;
+
+namespace GalteRex.Tests.AudioStreamerControls
+{
+    public class FtpServerFormTests
+    {
+        /// <summary>
+        /// Job: the FTP server settings form: OK saves the server the user entered and sends it to
+        /// the custom-firmware streamer (its "server" command), with the progress window up until it
+        /// is closed.
+        /// </summary>
+        [Fact]
+        public void FtpServerForm_Ok_SavesAndSendsServer()
+        {
+            string localDirectory = Settings.Default.SettingLocalFtpServerDirectory;
+            string url = Settings.Default.SettingFtpServerUrl;
+            string user = Settings.Default.SettingFtpServerUserName;
+            string password = Settings.Default.SettingFtpServerPassword;
+            string folder = Settings.Default.SettingFtpServerFolder;
+            using (BarixStreamerSimulator speaker = new BarixStreamerSimulator())
+            {
+                BarixStreamingDevice streamer = new BarixStreamingDevice();
+                try
+                {
+                    Settings.Default.SettingLocalFtpServerDirectory = System.IO.Path.GetTempPath();
+                    streamer.SocketTimeOut = 300;
+                    streamer.Connect("127.0.0.1", speaker.RtpPort, NetworkProtocolType.RTP, speaker.ControlPort, NetworkProtocolType.TCP);
+                    Stopwatch clock = Stopwatch.StartNew();
+                    while (!streamer.StartupComplete && clock.ElapsedMilliseconds < 8000)
+                    {
+                        Thread.Sleep(10);
+                    }
+                    Assert.True(streamer.AudioController is IBarixControllerCustomTelvotecFirmware);
+
+                    bool progressShown = false;
+                    UiThread.Run(() =>
+                    {
+                        using (AudioStreamerFormFtpServer form = new AudioStreamerFormFtpServer())
+                        using (System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer())
+                        {
+                            form.AudioStreamer = streamer;
+                            form.Show();
+                            BarixUserControlFtpServer server = (BarixUserControlFtpServer)form.Controls.Find("barixUserControlFtpServer", true)[0];
+                            server.Url = "127.0.0.1";
+                            server.UserName = "audio";
+                            server.Password = "secret";
+                            server.Folder = "tones";
+
+                            // The user closes the progress window once the streamer has the command.
+                            timer.Interval = 20;
+                            timer.Tick += (sender, e) =>
+                            {
+                                DialogProgress progress = Application.OpenForms.OfType<DialogProgress>().FirstOrDefault();
+                                if (progress != null && speaker.Commands.Any(command => command.StartsWith("server ")))
+                                {
+                                    progressShown = true;
+                                    progress.Close();
+                                }
+                                else if (clock.ElapsedMilliseconds > 20000 && progress != null)
+                                {
+                                    progress.Close();
+                                }
+                            };
+                            clock.Restart();
+                            timer.Start();
+                            ((Button)form.Controls.Find("buttonOk", true)[0]).PerformClick();
+                            timer.Stop();
+                        }
+                    });
+
+                    Assert.True(progressShown);
+                    Assert.Contains("server url=127.0.0.1,user=audio,pass=secret,folder=tones", speaker.Commands);
+                    Assert.Equal("127.0.0.1", Settings.Default.SettingFtpServerUrl);
+                    Assert.Equal("audio", Settings.Default.SettingFtpServerUserName);
+                    Assert.Equal("tones", Settings.Default.SettingFtpServerFolder);
+                }
+                finally
+                {
+                    streamer.Dispose();
+                    Settings.Default.SettingLocalFtpServerDirectory = localDirectory;
+                    Settings.Default.SettingFtpServerUrl = url;
+                    Settings.Default.SettingFtpServerUserName = user;
+                    Settings.Default.SettingFtpServerPassword = password;
+                    Settings.Default.SettingFtpServerFolder = folder;
+                    Settings.Default.Save();
+                }
+            }
+        }
+    }
+}

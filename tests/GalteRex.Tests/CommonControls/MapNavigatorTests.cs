@@ -1,0 +1,88 @@
+using System.Collections.Generic;
+using System.Collections.Specialized;
+using System.Drawing;
+using System.Windows.Forms;
+using global::CommonControls;
+using global::CommonControls.Components;
+using global::CommonControls.UserControls.Map;
+using global::CommonLibrary.BaseTypes;
+using Xunit;
+using Settings = global::CommonControls.Properties.Settings;
+
+namespace GalteRex.Tests.CommonControls
+{
+    /// <summary>
+    /// The map navigator: it lists the saved maps, opens the user's map, places coordinates on the
+    /// map image through the map's anchors, and saves the chosen map.
+    /// </summary>
+    [Collection("CommonControls UI")]
+    public class MapNavigatorTests
+    {
+        private sealed class Navigator : UserControlMapDeviceNavigator
+        {
+            public PictureBoxMapImage Picture { get { return pictureBoxMapImage; } }
+        }
+
+        private static MapProperties map(string name, Point first, PointD firstPlace, Point second, PointD secondPlace)
+        {
+            MapProperties properties = new MapProperties();
+            properties.Name = name;
+            properties.AddMapAnchorPoint(new MapAnchorType(first, firstPlace));
+            properties.AddMapAnchorPoint(new MapAnchorType(second, secondPlace));
+            return properties;
+        }
+
+        [Fact]
+        public void OpensTheSavedMapAndPlacesCoordinatesThroughItsAnchors()
+        {
+            bool upgrade = global::CommonLibrary.DataManager.Instance.SettingUpgrade;
+            StringCollection savedMaps = Settings.Default.SettingMapProperties;
+            int savedIndex = Settings.Default.SettingMapIndex;
+            try
+            {
+                global::CommonLibrary.DataManager.Instance.SettingUpgrade = false;
+                ApplicationDataManager.Instance.SaveMaps(new List<MapProperties>
+                {
+                    map("coast", new Point(0, 0), new PointD(41.0, -76.0), new Point(100, 100), new PointD(40.0, -75.0)),
+                    map("inland", new Point(0, 0), new PointD(40.0, -75.0), new Point(200, 100), new PointD(39.0, -74.0)),
+                });
+                Settings.Default.SettingMapIndex = 1;
+
+                UiThread.Run(() =>
+                {
+                    using (Form form = new Form())
+                    using (Navigator navigator = new Navigator())
+                    {
+                        navigator.Dock = DockStyle.Fill;
+                        form.Controls.Add(navigator);
+                        form.Show();
+                        navigator.LoadOptionSettings();
+
+                        Assert.Equal(1, navigator.MapIndex);
+                        Assert.Equal("inland", navigator.Picture.MapProperties.Name);
+                        // 0.01 degrees of latitude and 0.005 of longitude per pixel, from the
+                        // top left corner at 40 N, 75 W.
+                        Assert.Equal(new Point(100, 50), navigator.Picture.CoordinateToPoint(39.5, -74.5));
+                        SpatialCoordinatesDataType place = navigator.Picture.PointToCoordinate(new Point(200, 100));
+                        Assert.Equal(39.0, place.Latitude, 6);
+                        Assert.Equal(-74.0, place.Longitude, 6);
+
+                        navigator.MapIndex = 0;
+                        Assert.Equal("coast", navigator.Picture.MapProperties.Name);
+                        navigator.SaveMapSettings();
+                        Assert.Equal(0, Settings.Default.SettingMapIndex);
+                    }
+                });
+                Assert.Equal(2, ApplicationDataManager.Instance.Maps.Count);
+                Assert.Equal("coast", ApplicationDataManager.Instance.Maps[0].Name);
+            }
+            finally
+            {
+                Settings.Default.SettingMapProperties = savedMaps;
+                Settings.Default.SettingMapIndex = savedIndex;
+                Settings.Default.Save();
+                global::CommonLibrary.DataManager.Instance.SettingUpgrade = upgrade;
+            }
+        }
+    }
+}

@@ -1,0 +1,51 @@
+using global::IoDeviceLibrary.Devices.Teensy.Apb;
+using Stubs.IoDeviceLibrary;
+using Xunit;
+
+namespace GalteRex.Tests.IoDeviceLibrary
+{
+    public class TeensyDeviceTests
+    {
+        [Fact]
+        public void ApbNetworkDeviceReadsVoltageVersionAndStatusAndSwitchesPower()
+        {
+            using (var standIn = new TeensyBoardStandIn("apb"))
+            using (var device = new ApbNetworkDevice(1))
+            {
+                device.RemoteIpAddress = "127.0.0.1";
+                device.RemotePort = standIn.Port;
+                device.Connect();
+
+                Assert.True(TestWait.Until(() => device.StartupComplete && device.ValidVin));
+                Assert.Equal("2.1.0", device.VersionInfo.Version);
+                Assert.Equal(24.0, (double)device.VdcIn, 1);
+                Assert.Contains("isinit", standIn.Received);
+
+                device.PowerState = true;
+                Assert.True(TestWait.Until(() => standIn.AmpPower && device.AmpPower));
+                Assert.Contains("amplifier power on", standIn.Received);
+
+                // The status poll answers with the board status the device keeps.
+                Assert.True(TestWait.Until(() => device.Status != null));
+                Assert.Contains("status", standIn.Received);
+            }
+        }
+
+        [Fact]
+        public void ReplyWithAWrongCrcIsRejectedAsACommandError()
+        {
+            using (var standIn = new TeensyBoardStandIn("apb") { CorruptReplyCrc = true })
+            using (var device = new ApbNetworkDevice(1))
+            {
+                device.RemoteIpAddress = "127.0.0.1";
+                device.RemotePort = standIn.Port;
+                device.Connect();
+
+                Assert.True(TestWait.Until(() => device.CommandError != null));
+                Assert.Contains("Invalid CRC", device.CommandError.ErrorDescription);
+                Assert.False(device.ValidVin);
+                Assert.False(device.StartupComplete);
+            }
+        }
+    }
+}

@@ -1,0 +1,182 @@
+using System;
+using System.Collections.Generic;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using CommonLibrary.BaseTypes;
+using MassNotificationLibrary.Devices;
+using MassNotificationLibrary.Protocol.Telvotec;
+using MassNotificationLibrary.Protocol.Telvotec.Responses;
+using MassNotificationLibrary.Simulators;
+using NAudio.Telvotec.AudioIo;
+using NAudio.Telvotec.Devices;
+using Xunit;
+
+namespace GalteRex.Tests.MassNotificationLibrary
+{
+    /// <summary>
+    /// The network mass notification device talks over TCP on 127.0.0.1 to the library's network
+    /// simulator, as the program joins a unit to its simulator.
+    /// </summary>
+    public class MassNotificationNetworkTests : IDisposable
+    {
+        private const int TIMEOUT = 5000;
+
+        private readonly TelvotecMassNotificationSimulatorNetwork simulator;
+        private readonly TelvotecMassNotificationNetworkDevice device;
+
+        public MassNotificationNetworkTests()
+        {
+            int port = freePort();
+            simulator = new TelvotecMassNotificationSimulatorNetwork();
+            simulator.AddAudioFile(new AudioFileInfoType("1", "alert.wav", "Alert"));
+            simulator.Connect("127.0.0.1", port);
+
+            device = new TelvotecMassNotificationNetworkDevice();
+            device.Connect("127.0.0.1", port);
+            waitFor(() => device.StartupComplete && device.RemoteAudioFiles.Count == 1 && device.FreeSpace > 0);
+        }
+
+        public void Dispose()
+        {
+            device.Close("test done");
+            device.Dispose();
+            simulator.Close("test done");
+            simulator.Dispose();
+        }
+
+        private static int freePort()
+        {
+            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return port;
+        }
+
+        private static void waitFor(Func<bool> condition)
+        {
+            DateTime end = DateTime.Now.AddMilliseconds(TIMEOUT);
+            while (!condition())
+            {
+                Assert.True(DateTime.Now < end, "timed out");
+                Thread.Sleep(20);
+            }
+        }
+
+        [Fact]
+        public void ConnectReadsConfigurationStatusAndFiles()
+        {
+            Assert.Equal(TelvotecMassNotificationSimulator.DEFAULT_FIRMWARE_VERSION, device.DeviceVersion);
+            Assert.Equal(TelvotecMassNotificationSimulator.DEFAULT_AMPLIFIER_COUNT, device.AmplifierCount);
+            Assert.Equal(TelvotecMassNotificationSimulator.DEFAULT_DRIVER_COUNT, device.DriverCount);
+            Assert.Equal(TelvotecMassNotificationSimulator.DEFAULT_FREE_SPACE, device.FreeSpace);
+            Assert.Equal("alert.wav", device.RemoteAudioFiles[0].Name);
+            Assert.False(device.AudioActive);
+            Assert.Equal(0u, (uint)device.DriversFaulted);
+            waitFor(() => device.AmplifierDetailsList.Count == TelvotecMassNotificationSimulator.DEFAULT_AMPLIFIER_COUNT);
+        }
+
+        [Fact]
+        public void PlayStopToneVolumeAndMute()
+        {
+            device.PlayRemoteFile("ALERT.WAV");
+            waitFor(() => device.AudioActive && device.RemotePlaybackActive);
+            device.Stop();
+            waitFor(() => !device.AudioActive);
+
+            device.PlayRemoteAudioFileByKey("1");
+            waitFor(() => device.AudioActive);
+            device.Stop();
+            waitFor(() => !device.AudioActive);
+
+            device.PlayTone(1000);
+            waitFor(() => device.AudioActive);
+            device.Stop();
+            waitFor(() => !device.AudioActive);
+
+            device.Gain = -20;
+            waitFor(() => device.Gain == -20);
+            device.Mute = true;
+            waitFor(() => device.Mute);
+            device.Repeat = true;
+            waitFor(() => device.Repeat);
+        }
+
+        [Fact]
+        public void RefusedCommandsLeaveTheStateAlone()
+        {
+            List<string> refusals = new List<string>();
+            device.MessageReceived += (sender, e) =>
+            {
+                MassNotificationResponse response = e.Message as MassNotificationResponse;
+                if (response != null && response.IsNak)
+                {
+                    lock (refusals) refusals.Add(response.ErrorCode);
+                }
+            };
+
+            // The unit refuses a file it does not store; the device keeps its status.
+            device.PlayRemoteAudioFileByName("missing.wav");
+            waitFor(() => refusals.Count == 1);
+            Assert.Contains("The file referenced is invalid", refusals[0]);
+            Assert.False(device.AudioActive);
+
+            // A name the device does not know is refused before anything is sent.
+            Assert.Throws<System.IO.FileNotFoundException>(() => device.PlayRemoteFile("missing.wav"));
+
+            // A tone while a file plays is refused (audio busy): the file keeps playing.
+            device.PlayRemoteAudioFileByName("alert.wav");
+            waitFor(() => device.AudioActive);
+            device.PlayTone(500);
+            waitFor(() => refusals.Count == 2);
+            Assert.Contains("An audio file playback is currently active", refusals[1]);
+            Assert.True(device.AudioActive);
+            device.Stop();
+            waitFor(() => !device.AudioActive);
+        }
+
+        [Fact]
+        public void DetailedStatusOfCpuAndNetwork()
+        {
+            device.QueryCpuDetailedStatus();
+            waitFor(() => device.CpuDetailedStatus.CpuCount == 1);
+            Assert.Equal(TelvotecMassNotificationSimulator.DEFAULT_CPU_PACKAGE_POWER, device.CpuDetailedStatus.CpuPackagePower);
+            Assert.Equal(TelvotecMassNotificationSimulator.DEFAULT_CPU_CLOCK_FREQUENCY, device.CpuDetailedStatus.ClockFrequencies[0]);
+
+            device.QueryNetworkGlobalStatistics();
+            waitFor(() => device.NetworkGlobalStatistics != null);
+            Assert.True(device.NetworkGlobalStatistics.ReceivedPackets >= 0);
+
+            device.QueryNetworkInterfaceStatistics(0);
+            waitFor(() => device.NetworkInterfaceStatistics.Count == 1 && device.NetworkInterfaceStatistics[0] != null);
+        }
+
+        [Fact]
+        public void PowerAndFileInfo()
+        {
+            device.SetDevicePower(BitFlag16.Bit1 | BitFlag16.Bit2);
+            device.QueryStatus();
+            waitFor(() => device.Status.StatusFlags.AmplifiersOn);
+            device.SetDevicePower(BitFlag16.None);
+            device.QueryStatus();
+            waitFor(() => !device.Status.StatusFlags.AmplifiersOn);
+
+            simulator.AddAudioFile(new AudioFileInfoType("2", "evacuate.wav", "Evacuate"));
+            device.QueryFileInfo("2");
+            waitFor(() => device.RemoteAudioFiles.Count == 2);
+            Assert.Equal("evacuate.wav", device.RemoteAudioFiles[1].Name);
+            Assert.Equal("Evacuate", device.RemoteAudioFiles[1].Description);
+        }
+
+        [Fact]
+        public void GainIsKeptWithinItsLimits()
+        {
+            device.Gain = 10;
+            waitFor(() => device.Gain == TelvotecMassNotificationDevice.GAIN_MAXIMUM);
+            device.Gain = -200;
+            waitFor(() => device.Gain == TelvotecMassNotificationDevice.GAIN_MINIMUM);
+            Assert.Equal(0.0, device.VolumePercentage);
+        }
+    }
+}

@@ -1,0 +1,71 @@
+using System;
+using MassNotificationLibrary.Protocol.Telvotec;
+using MassNotificationLibrary.Protocol.Telvotec.Commands;
+using MassNotificationLibrary.Protocol.Telvotec.Responses;
+using Xunit;
+using GetStatus = MassNotificationLibrary.Protocol.Telvotec.Commands.GetStatus;
+using GetStatusDetailsResponse = MassNotificationLibrary.Protocol.Telvotec.Responses.GetStatusDetails;
+using GetStatusResponse = MassNotificationLibrary.Protocol.Telvotec.Responses.GetStatus;
+using SetVolume = MassNotificationLibrary.Protocol.Telvotec.Commands.SetVolume;
+
+namespace GalteRex.Tests.MassNotificationLibrary
+{
+    /// <summary>
+    /// Framing of the mass notification protocol: start byte, command, little-endian length,
+    /// payload, checksum (sum of the bytes before it, modulo 256).
+    /// </summary>
+    public class MassNotificationProtocolTests
+    {
+        [Fact]
+        public void ChecksumWrapsAndFramesRoundTrip()
+        {
+            Assert.Equal(0x01, MassNotificationConstants.CalculateChecksum(new byte[] { 0xFF, 0x02 }, 0, 2));
+
+            SetVolume command = new SetVolume(-10);
+            Assert.Equal(6, command.DataLength);
+            Assert.Equal(MassNotificationConstants.START_OF_MESSAGE, command.Data[0]);
+            Assert.Equal(SetVolume.COMMAND, command.Data[1]);
+            Assert.Equal(6, command.Data[2] | (command.Data[3] << 8));
+            Assert.Equal(MassNotificationConstants.CalculateChecksum(command.Data, 0, 5), command.Checksum);
+            Assert.Equal(-10, new SetVolume(command).Attenuation);
+        }
+
+        [Fact]
+        public void DamagedOrForeignFramesAreRejected()
+        {
+            byte[] frame = (byte[])new GetStatus().Data.Clone();
+            frame[4]++;
+            Assert.Throws<FormatException>(() => new MassNotificationCommand(frame, 0, frame.Length));
+
+            Assert.Throws<ArgumentOutOfRangeException>(() => new GetStatusDetailsResponse(new MassNotificationResponse(new GetStatus().Data, 0, 5), false));
+
+            byte[] response = new NotAcknowledgeResponse(GetStatus.COMMAND, ErrorCodeType.INV_VOLUME).Data;
+            response[response.Length - 1]++;
+            Assert.Throws<ArgumentOutOfRangeException>(() => new MassNotificationResponse(response, 0, response.Length));
+        }
+
+        [Fact]
+        public void NakNamesTheRefusedCommandAndTheError()
+        {
+            NotAcknowledgeResponse nak = new NotAcknowledgeResponse(SetVolume.COMMAND, ErrorCodeType.INV_VOLUME);
+            MassNotificationResponse parsed = new MassNotificationResponse(nak.Data, 0, nak.DataLength);
+            Assert.True(parsed.IsNak);
+            Assert.Equal(SetVolume.COMMAND, parsed.CommandCode);
+            Assert.Equal("NAK, SetVolume (0x30), Attenuation value supplied is invalid (0xE6)", parsed.ErrorCode);
+        }
+
+        [Fact]
+        public void StatusSurvivesTheAcknowledgement()
+        {
+            StatusType status = new StatusType(0x03, 0x00000020, -30, 50, 0);
+            GetStatusResponse response = new GetStatusResponse(status);
+            Assert.Equal(GetStatusResponse.LENGTH, response.DataLength);
+            GetStatusResponse parsed = new GetStatusResponse(response.Data, 0, response.DataLength);
+            Assert.True(parsed.Status.StatusFlags.AudioActive);
+            Assert.True(parsed.Status.StatusFlags.MuteEnable);
+            Assert.Equal(-30, parsed.Status.Attenuation);
+            Assert.Equal(50, parsed.Status.EndpointVolume);
+            Assert.True(parsed.Status.DeviceFaults.DataAcquisitionModule);
+        }
+    }
+}

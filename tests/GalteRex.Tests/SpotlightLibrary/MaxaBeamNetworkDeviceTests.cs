@@ -1,0 +1,142 @@
+using System;
+using System.Threading;
+using SpotlightLibrary.Devices;
+using SpotlightLibrary.Protocol.MaxaBeam;
+using Stubs.SpotlightLibrary;
+using Xunit;
+
+namespace GalteRex.Tests.SpotlightLibrary
+{
+    /// <summary>
+    /// The MaxaBeam spotlight over TCP on 127.0.0.1, talking to the MaxaBeam stand-in: startup,
+    /// power, beam level, zoom (spot/flood) and strobe, as the spotlight toolbar drives them.
+    /// </summary>
+    public class MaxaBeamNetworkDeviceTests
+    {
+        internal static bool WaitUntil(Func<bool> condition)
+        {
+            DateTime end = DateTime.UtcNow.AddSeconds(5);
+            while (!condition() && DateTime.UtcNow < end)
+            {
+                Thread.Sleep(10);
+            }
+            return condition();
+        }
+
+        internal static MaxaBeamNetworkDevice Connect(int port)
+        {
+            MaxaBeamNetworkDevice device = new MaxaBeamNetworkDevice();
+            device.StatusTimerInterval = 0;
+            device.ResponseTimeoutTimerInterval = 500;
+            device.RemoteIpAddress = "127.0.0.1";
+            device.RemotePort = port;
+            device.Connect();
+            return device;
+        }
+
+        [Fact]
+        public void StartupReadsVersionBeamTemperatureAndZoom()
+        {
+            using (MaxaBeamStandIn spotlight = new MaxaBeamStandIn(0, false, 3.5f))
+            using (MaxaBeamNetworkDevice device = Connect(spotlight.Port))
+            {
+                Assert.True(WaitUntil(() => device.StartupComplete), "startup not complete");
+                Assert.Equal("3.5", device.DeviceVersion);
+                Assert.False(device.IsLaser);
+                Assert.False(device.PowerState);
+                Assert.Equal(SpotlightStateType.Off, device.SpotlightState);
+                Assert.True(WaitUntil(() => device.Temperature == "25˚ C"), "temperature not taken: " + device.Temperature);
+            }
+        }
+
+        [Fact]
+        public void PowerBeamZoomAndStrobeFollowTheSpotlight()
+        {
+            using (MaxaBeamStandIn spotlight = new MaxaBeamStandIn(0, false, 3.5f))
+            using (MaxaBeamNetworkDevice device = Connect(spotlight.Port))
+            {
+                Assert.True(WaitUntil(() => device.StartupComplete), "startup not complete");
+
+                device.PowerState = true;
+                Assert.True(WaitUntil(() => device.PowerState), "power not on");
+                Assert.Equal("Low", spotlight.BeamLevel);
+
+                device.BeamLevel = BeamLevelType.High;
+                Assert.True(WaitUntil(() => device.BeamLevel == BeamLevelType.High), "beam level not taken");
+                Assert.Equal("High", spotlight.BeamLevel);
+
+                device.ZoomPosition = 40;
+                Assert.True(WaitUntil(() => device.ZoomPosition == 40), "zoom position not taken");
+                device.GoToFullProgrammedFloodPosition();
+                Assert.Equal(0, device.ZoomPosition);
+                Assert.True(WaitUntil(() => spotlight.ZoomPosition == 0), "flood position not sent");
+
+                device.StrobeState = StrobeStateType.OnAt10Hz;
+                Assert.True(WaitUntil(() => device.StrobeRate == 10), "strobe rate not taken");
+                Assert.Equal(StrobeStateType.OnAt10Hz, device.StrobeState);
+                Assert.Equal("Strobe", spotlight.BeamLevel);
+
+                device.PowerState = false;
+                Assert.True(WaitUntil(() => !device.PowerState), "power not off");
+                Assert.Equal("Off", spotlight.BeamLevel);
+            }
+        }
+
+        [Fact]
+        public void ALaserAnsweringTheVersionEndsStartupAtOnce()
+        {
+            using (MaxaBeamStandIn laser = new MaxaBeamStandIn(0, true, 1.2f))
+            using (MaxaBeamNetworkDevice device = Connect(laser.Port))
+            {
+                Assert.True(WaitUntil(() => device.StartupComplete), "startup not complete");
+                Assert.True(device.IsLaser);
+                Assert.Equal(MaxaBeamDevice.DEVICE_DESCRIPTION_LASER, device.DeviceDescription);
+
+                // A laser is switched on at Normal, whatever beam level is stored.
+                device.PowerState = true;
+                Assert.True(WaitUntil(() => device.PowerState), "power not on");
+                Assert.Equal("Normal", laser.BeamLevel);
+            }
+        }
+
+        [Theory]
+        [InlineData(3.5f, StrobeStateType.OnAt49Hz)]
+        [InlineData(4.0f, StrobeStateType.OnAtRateXX)]
+        public void AStrobeRateOf23HzIsTheFixed49HzRateOnVersion35Only(float version, StrobeStateType expected)
+        {
+            using (MaxaBeamStandIn spotlight = new MaxaBeamStandIn(0, false, version))
+            using (MaxaBeamNetworkDevice device = Connect(spotlight.Port))
+            {
+                Assert.True(WaitUntil(() => device.StartupComplete), "startup not complete");
+                device.PowerState = true;
+                Assert.True(WaitUntil(() => device.PowerState), "power not on");
+
+                device.StrobeRate = 23;
+                Assert.True(WaitUntil(() => device.SpotlightState == SpotlightStateType.Strobe), "strobe not reported");
+                Assert.Equal(23, device.StrobeRate);
+                Assert.True(WaitUntil(() => device.StrobeState == expected), "strobe state: " + device.StrobeState);
+                Assert.Equal(BeamLevelType.Normal, device.BeamLevel);
+            }
+        }
+
+        [Fact]
+        public void ValuesOutOfRangeOrWithoutConnectionAreRefused()
+        {
+            using (MaxaBeamNetworkDevice device = new MaxaBeamNetworkDevice())
+            {
+                device.StatusTimerInterval = 0;
+                // Not connected: zoom commands are refused.
+                Assert.Throws<InvalidOperationException>(() => device.ZoomIn());
+                Assert.Throws<InvalidOperationException>(() => device.GoToPositionXX(10));
+                // Power off: strobe commands are refused, but settings are stored for power on.
+                Assert.Throws<InvalidOperationException>(() => device.StrobeOnAt5Hz());
+                device.StrobeRate = 20;
+                Assert.Equal(20, device.StrobeRate);
+                Assert.Throws<ArgumentOutOfRangeException>(() => device.StrobeRate = MaxaBeamDevice.STROBE_RATE_MAXIMUM + 1);
+                // The percentage range is checked before the power state.
+                Assert.Throws<ArgumentOutOfRangeException>(() => device.StrobeOnAtPercentageXX(MaxaBeamDevice.STROBE_PERCENTAGE_MINIMUM - 1));
+                Assert.Throws<ArgumentOutOfRangeException>(() => device.ZoomPosition = MaxaBeamDevice.ZOOM_POSITION_MAXIMUM + 1);
+            }
+        }
+    }
+}
