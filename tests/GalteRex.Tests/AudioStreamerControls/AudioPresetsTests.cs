@@ -30,6 +30,8 @@ namespace GalteRex.Tests.AudioStreamerControls
             {
                 global::CommonLibrary.DataManager.Instance.SettingUpgrade = false;
                 global::CommonLibrary.DataManager.Instance.SettingLoginEnabled = false;
+                // The presets manager shares its singleton with CommonControls\' base manager: start from none.
+                global::CommonControls.ApplicationDataManager.Instance.Dispose();
                 PresetDataManager manager = (PresetDataManager)PresetDataManager.Instance;
                 Assert.NotNull(manager);
 
@@ -94,6 +96,8 @@ namespace GalteRex.Tests.AudioStreamerControls
             {
                 global::CommonLibrary.DataManager.Instance.SettingUpgrade = false;
                 global::CommonLibrary.DataManager.Instance.SettingLoginEnabled = false;
+                // The presets manager shares its singleton with CommonControls\' base manager: start from none.
+                global::CommonControls.ApplicationDataManager.Instance.Dispose();
                 PresetDataManager manager = (PresetDataManager)PresetDataManager.Instance;
 
                 List<AudioPresetType> presets = new List<AudioPresetType>
