@@ -134,6 +134,23 @@ namespace CommonControls.ToolStrips
         }
 
         /// <summary>
+        /// Shows or hides one item, on the UI thread.
+        /// </summary>
+        protected void SetControlVisibleState(ToolStripItem item, bool visible)
+        {
+            if (item == null)
+                return;
+
+            if (InvokeRequired && IsHandleCreated)
+            {
+                BeginInvoke(new Action<ToolStripItem, bool>(SetControlVisibleState), item, visible);
+                return;
+            }
+
+            item.Visible = visible;
+        }
+
+        /// <summary>
         /// Shows or hides a control, on the UI thread.
         /// </summary>
         protected void SetControlVisibleState(Control control, bool visible)

@@ -117,9 +117,8 @@ namespace CommonControls.UserControls
         #region Rows
         protected string GetDataGridViewRowValue(int row)
         {
-            if (row < 0 || row >= DataGridViewMain.RowCount)
-                return string.Empty;
-            object value = DataGridViewMain.Rows[row].Cells[VALUE_COLUMN].Value;
+            DataGridViewCell cell = valueCell(row);
+            object value = cell == null ? null : cell.Value;
             return value == null ? string.Empty : value.ToString();
         }
 
@@ -146,10 +145,8 @@ namespace CommonControls.UserControls
         /// </summary>
         protected void SetDataGridViewRowValue(int row, string value)
         {
-            if (row < 0 || row >= DataGridViewMain.RowCount)
-                return;
-            DataGridViewCell cell = DataGridViewMain.Rows[row].Cells[VALUE_COLUMN];
-            if (!object.Equals(cell.Value, value))
+            DataGridViewCell cell = valueCell(row);
+            if (cell != null && !object.Equals(cell.Value, value))
                 cell.Value = value;
         }
 
@@ -189,9 +186,22 @@ namespace CommonControls.UserControls
 
         private void setRowColor(int row, Color color)
         {
-            if (row < 0 || row >= DataGridViewMain.RowCount)
-                return;
-            DataGridViewMain.Rows[row].Cells[VALUE_COLUMN].Style.BackColor = color;
+            DataGridViewCell cell = valueCell(row);
+            if (cell != null)
+                cell.Style.BackColor = color;
+        }
+
+        /// <summary>
+        /// The value cell of a field: one field a row in a two-column grid; in a four-column grid
+        /// (label, value, label, value) fields pair up, even ones in column 1, odd ones in column 3.
+        /// </summary>
+        private DataGridViewCell valueCell(int field)
+        {
+            bool paired = DataGridViewMain.ColumnCount >= 4;
+            int row = paired ? field / 2 : field;
+            if (field < 0 || row >= DataGridViewMain.RowCount)
+                return null;
+            return DataGridViewMain.Rows[row].Cells[paired ? VALUE_COLUMN + (field % 2) * 2 : VALUE_COLUMN];
         }
         #endregion
 

@@ -10,6 +10,7 @@ namespace CommonControls.UserControls
     public class UserControlBase : UserControl, IUserControlBase
     {
         private const string className = "UserControlBase";
+        protected const string STR_MethodSeparator = "::";
 
         /// <summary>
         /// The panel that holds the control's own controls.
@@ -120,6 +121,33 @@ namespace CommonControls.UserControls
             form.Location = new System.Drawing.Point(
                 System.Math.Max(0, ownerForm.Location.X + (ownerForm.Width - form.Width) / 2),
                 System.Math.Max(0, ownerForm.Location.Y + (ownerForm.Height - form.Height) / 2));
+        }
+
+        /// <summary>
+        /// The child forms of the hosting DeviceFormMain; null when the control is hosted elsewhere.
+        /// </summary>
+        protected System.Collections.Generic.List<Form> ChildFormList
+        {
+            get { return (FindForm() as CommonControls.Forms.DeviceFormMain)?.ChildFormList; }
+        }
+
+        /// <summary>
+        /// Hooked to a child dialog's FormClosed: takes the dialog out of ChildFormList.
+        /// </summary>
+        protected FormClosedEventHandler EventHandlerChildFormClosed
+        {
+            get { return childFormClosed; }
+        }
+
+        private void childFormClosed(object sender, FormClosedEventArgs e)
+        {
+            Form form = sender as Form;
+            if (form == null)
+                return;
+
+            form.FormClosed -= childFormClosed;
+            ChildFormList?.Remove(form);
+            (form.Owner as CommonControls.Forms.DeviceFormMain)?.ChildFormList.Remove(form);
         }
 
         protected void ShowWarningDialog(string text)

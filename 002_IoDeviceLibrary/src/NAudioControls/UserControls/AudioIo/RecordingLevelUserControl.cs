@@ -3,6 +3,7 @@ using CommonLibrary;
 using NAudio;
 using NAudio.Telvotec.AudioIo;
 using NAudio.Mixer;
+using DataManager = NAudio.DataManager;
 
 using System;
 using System.ComponentModel;

@@ -1,0 +1,44 @@
+using System;
+using System.Net;
+using System.Net.Sockets;
+using global::CommonLibrary.Servers;
+using Xunit;
+
+namespace GalteRex.Tests.CommonLibrary
+{
+    public class ServersWebListenerTests
+    {
+        [Fact]
+        public void WebListenerServerAnswersARequestOnThisMachine()
+        {
+            int port;
+            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+
+            WebListenerServer server = new WebListenerServer();
+            string received = null;
+            server.ClientRequestReceived += (sender, request, requestString) =>
+            {
+                received = request.HttpMethod + " " + request.Url.AbsolutePath;
+                server.PostResponse(200, "OK", "answer to " + received);
+            };
+            try
+            {
+                server.StartListening(new[] { "http://127.0.0.1:" + port + "/" });
+                using (WebClient client = new WebClient())
+                {
+                    string answer = client.DownloadString("http://127.0.0.1:" + port + "/api/v1/status");
+                    Assert.Equal("GET /api/v1/status", received);
+                    Assert.Equal("answer to GET /api/v1/status", answer);
+                }
+            }
+            finally
+            {
+                server.StopListening();
+                server.Dispose();
+            }
+        }
+    }
+}
