@@ -716,8 +716,9 @@ namespace CommonControls.UserControls.DeviceManagers
 
             // The list box selection follows the moved item before the rebuild, and
             // HandleDeviceListChanged then restores it.
-            DeviceManager.MoveDeviceDown(listBoxDeviceList.SelectedIndex);
-            listBoxDeviceList.SelectedIndex = listBoxDeviceList.SelectedIndex - 1;
+            int index = listBoxDeviceList.SelectedIndex;
+            DeviceManager.MoveDeviceDown(index);
+            listBoxDeviceList.SelectedIndex = index - 1;
             HandleDeviceListChanged();
         }
 
@@ -727,8 +728,9 @@ namespace CommonControls.UserControls.DeviceManagers
             TRACE_EVENT(TraceEventType.Verbose, (int)TraceEvents.General, className + methodName);
             if (DeviceManager == null) return;
 
-            DeviceManager.MoveDeviceUp(listBoxDeviceList.SelectedIndex);
-            listBoxDeviceList.SelectedIndex = listBoxDeviceList.SelectedIndex + 1;
+            int index = listBoxDeviceList.SelectedIndex;
+            DeviceManager.MoveDeviceUp(index);
+            listBoxDeviceList.SelectedIndex = index + 1;
             HandleDeviceListChanged();
         }
 

@@ -36,11 +36,9 @@ namespace NAudio.Telvotec.AudioIo
     /// it is recorded with. Two entries are equal when they name the same device.
     /// </summary>
     [ComVisible(false)]
-    public class MicrophoneProperties
+    public class MicrophoneProperties : AudioDeviceProperties
     {
-        public int DeviceNumber { get; private set; }
         public WaveInCapabilities WaveInCapabilities { get; private set; }
-        public string ProductName { get { return WaveInCapabilities.ProductName; } }
         public CompressionTypesSupportedType CompressionType { get; private set; }
         public SampleRatesSupportedType SampleRate { get; private set; }
 
@@ -54,6 +52,7 @@ namespace NAudio.Telvotec.AudioIo
         {
             DeviceNumber = deviceNumber;
             WaveInCapabilities = waveInCapabilities;
+            ProductName = waveInCapabilities.ProductName;
             CompressionType = CompressionTypesSupportedType.PCM;
             SampleRate = SampleRatesSupportedType.eightK;
             CompressionTypeSampleRates = new SampleRatesSupportedType[][]
@@ -73,17 +72,6 @@ namespace NAudio.Telvotec.AudioIo
         {
             CompressionType = compressionType;
             SampleRate = sampleRate;
-        }
-
-        public override bool Equals(object obj)
-        {
-            MicrophoneProperties other = obj as MicrophoneProperties;
-            return (other != null) && (other.DeviceNumber == DeviceNumber) && (other.ProductName == ProductName);
-        }
-
-        public override int GetHashCode()
-        {
-            return DeviceNumber;
         }
 
         public override string ToString()
