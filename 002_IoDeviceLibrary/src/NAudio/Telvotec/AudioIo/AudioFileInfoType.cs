@@ -86,6 +86,35 @@ namespace NAudio.Telvotec.AudioIo
             return Key + "," + Name + "," + Description + ",";
         }
 
+        /// <summary>
+        /// Key and name, each followed by a separator: as long as their fields with terminators.
+        /// </summary>
+        public string ToStringSuppressDescription()
+        {
+            return Key + "," + Name + ",";
+        }
+
+        /// <summary>
+        /// The key, name and (unless suppressed) description bytes, each followed by a 0, as the
+        /// unit's file messages carry them.
+        /// </summary>
+        public byte[] GetData(bool suppressDescription)
+        {
+            System.Collections.Generic.List<byte> data = new System.Collections.Generic.List<byte>();
+            string[] fields = suppressDescription
+                ? new string[] { Key, Name }
+                : new string[] { Key, Name, Description };
+            foreach (string field in fields)
+            {
+                foreach (char c in (field ?? string.Empty))
+                {
+                    data.Add((byte)c);
+                }
+                data.Add(0);
+            }
+            return data.ToArray();
+        }
+
         public override bool Equals(object obj)
         {
             AudioFileInfoType other = obj as AudioFileInfoType;
