@@ -1,10 +1,13 @@
 using System;
 using System.Collections.Concurrent;
 using System.Drawing;
+using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
 using Stubs.VideoStreamer;
 using VideoStreamerControls.Onvif.Components;
+using VideoStreamerControls.Onvif.Forms;
+using VideoStreamerControls.Onvif.ToolStrips;
 using VideoStreamerLibrary.Devices;
 using Xunit;
 
@@ -144,6 +147,41 @@ namespace GalteRex.Tests.VideoStreamerLibrary
                     Assert.False(streamer.VideoPanelIsPlaying);
                     Assert.Null(panel.Image);
                     panel.VideoStreamer = null;
+                    streamer.Dispose();
+                });
+            }
+        }
+
+        [Fact]
+        public void ToolStripPlaysInTheVideoWindowAndStops()
+        {
+            using (OnvifCameraSource source = new OnvifCameraSource(0, 32, 24))
+            {
+                runInForm((form, panel, poll) =>
+                {
+                    OnvifVideoStreamer streamer = new OnvifVideoStreamer();
+                    streamer.RemoteIpAddress = "127.0.0.1";
+                    streamer.RemotePort = source.Port;
+                    VideoStreamerToolStrip strip = new VideoStreamerToolStrip();
+                    form.Controls.Add(strip);
+                    strip.VideoStreamer = streamer;
+                    ToolStripItem play = strip.Items.Cast<ToolStripItem>().Single(i => i.Name == "toolStripButtonPlay");
+                    ToolStripItem window = strip.Items.Cast<ToolStripItem>().Single(i => i.Name.StartsWith("toolStripButtonVideoWindow"));
+                    Assert.False(play.Enabled);
+
+                    streamer.Connect();
+                    Assert.True(poll(() => play.Enabled), "play stays disabled when connected");
+                    window.PerformClick();
+                    VideoPanelForm videoForm = Application.OpenForms.OfType<VideoPanelForm>().Single();
+                    play.PerformClick();
+
+                    Assert.True(poll(() => streamer.IsPlaying && videoForm.VideoPanel.FramesDrawn > 2), "no frames in the video window");
+                    play.PerformClick();
+                    Assert.True(poll(() => !streamer.IsPlaying && !videoForm.VideoPanel.IsPlaying), "still playing after the second click");
+
+                    videoForm.Close();
+                    strip.VideoStreamer = null;
+                    strip.Dispose();
                     streamer.Dispose();
                 });
             }

@@ -178,6 +178,11 @@ namespace CommonControls.ToolStrips
             }
         }
 
+        protected void ShowNotImplementedDialog()
+        {
+            ShowMessageDialog("This function is not available for the selected device.", Text, MessageBoxButtons.OK, MessageBoxIcon.Information);
+        }
+
         /// <summary>
         /// Places the form over the centre of this tool strip's form.
         /// </summary>
