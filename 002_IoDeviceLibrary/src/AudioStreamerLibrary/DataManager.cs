@@ -57,6 +57,18 @@ namespace AudioStreamerLibrary
             get { return GetSetting("SettingAlertTonePath", string.Empty); }
             set { SetSetting("SettingAlertTonePath", value); }
         }
+        public string SettingTestTonePath
+        {
+            get { return GetSetting("SettingTestTonePath", string.Empty); }
+            set { SetSetting("SettingTestTonePath", value); }
+        }
+        /// <summary>
+        /// The built-in alert tone (a WAV file).
+        /// </summary>
+        public System.IO.UnmanagedMemoryStream AlertTone
+        {
+            get { return Properties.Resources.ALERT; }
+        }
         public StringCollection SettingAudioPresets
         {
             get { return GetSetting("SettingAudioPresets", (StringCollection)null); }

@@ -16,6 +16,14 @@ namespace CommonControls
 
         private static readonly StringResourceManager instance = new StringResourceManager();
 
+        /// <summary>
+        /// Strings whose text is not the words of their name (file dialog filters).
+        /// </summary>
+        private static readonly System.Collections.Generic.Dictionary<string, string> fixedTexts = new System.Collections.Generic.Dictionary<string, string>
+        {
+            { "StringFileDialogFilterTxt", "Text files (*.txt)|*.txt|All files (*.*)|*.*" },
+        };
+
         public static StringResourceManager Instance
         {
             get { return instance; }
@@ -36,6 +44,8 @@ namespace CommonControls
         {
             if (string.IsNullOrEmpty(name))
                 return string.Empty;
+            if (fixedTexts.ContainsKey(name))
+                return fixedTexts[name];
 
             string key = name.StartsWith(NAME_PREFIX, StringComparison.Ordinal) && name.Length > NAME_PREFIX.Length ? name.Substring(NAME_PREFIX.Length) : name;
             StringBuilder text = new StringBuilder();

@@ -171,7 +171,7 @@ namespace CommonLibrary
 			public const int Major = (int)TraceEventType.Critical;
 			public const int Standard = (int)TraceEventType.Information;
 		}
-		public const int EventType = (int)TraceEventType.Verbose;
+		public static SourceLevels EventType { get { return traceSource.Switch.Level; } }
 		public class Events
 		{
 			public const int ClassConstructor = (int)TraceEventType.Verbose;

@@ -186,6 +186,79 @@ namespace NAudio
             get { return GetSetting("SettingMicrophoneSampleRate", (int)SampleRatesSupportedType.twentyfourK); }
             set { SetSetting("SettingMicrophoneSampleRate", value); }
         }
+        public string SettingAudioInputDevice
+        {
+            get { return GetSetting("SettingAudioInputDevice", string.Empty); }
+            set { SetSetting("SettingAudioInputDevice", value); }
+        }
+        public string SettingAudioInputCompressionType
+        {
+            get { return GetSetting("SettingAudioInputCompressionType", "PCM"); }
+            set { SetSetting("SettingAudioInputCompressionType", value); }
+        }
+        public int SettingAudioInputSampleRate
+        {
+            get { return GetSetting("SettingAudioInputSampleRate", (int)SampleRatesSupportedType.twentyfourK); }
+            set { SetSetting("SettingAudioInputSampleRate", value); }
+        }
+        public string SettingAudioOutputDevice
+        {
+            get { return GetSetting("SettingAudioOutputDevice", string.Empty); }
+            set { SetSetting("SettingAudioOutputDevice", value); }
+        }
+        public string SettingAudioOutputCompressionType
+        {
+            get { return GetSetting("SettingAudioOutputCompressionType", "PCM"); }
+            set { SetSetting("SettingAudioOutputCompressionType", value); }
+        }
+        public int SettingAudioOutputSampleRate
+        {
+            get { return GetSetting("SettingAudioOutputSampleRate", (int)SampleRatesSupportedType.twentyfourK); }
+            set { SetSetting("SettingAudioOutputSampleRate", value); }
+        }
+        public double SettingAudioInputLevel
+        {
+            get { return GetSetting("SettingAudioInputLevel", 50.0); }
+            set { SetSetting("SettingAudioInputLevel", value); }
+        }
+        public string SettingVoiceGender
+        {
+            get { return GetSetting("SettingVoiceGender", "Male"); }
+            set { SetSetting("SettingVoiceGender", value); }
+        }
+        public string SettingVoiceAge
+        {
+            get { return GetSetting("SettingVoiceAge", "Adult"); }
+            set { SetSetting("SettingVoiceAge", value); }
+        }
+        public int SettingVoiceAlternate
+        {
+            get { return GetSetting("SettingVoiceAlternate", 2); }
+            set { SetSetting("SettingVoiceAlternate", value); }
+        }
+        public string SettingVoiceEmphasis
+        {
+            get { return GetSetting("SettingVoiceEmphasis", "None"); }
+            set { SetSetting("SettingVoiceEmphasis", value); }
+        }
+        public string SettingVoiceRate
+        {
+            get { return GetSetting("SettingVoiceRate", "Medium"); }
+            set { SetSetting("SettingVoiceRate", value); }
+        }
+        public string SettingVoiceVolume
+        {
+            get { return GetSetting("SettingVoiceVolume", "ExtraLoud"); }
+            set { SetSetting("SettingVoiceVolume", value); }
+        }
+        /// <summary>
+        /// The text-to-speech stream's encoding as its RTP payload number; -1 when none is stored.
+        /// </summary>
+        public int SettingVoiceEncodingFormat
+        {
+            get { return GetSetting("SettingVoiceEncodingFormat", -1); }
+            set { SetSetting("SettingVoiceEncodingFormat", value); }
+        }
         #endregion
     }
 }

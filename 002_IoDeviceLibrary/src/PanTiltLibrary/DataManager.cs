@@ -98,6 +98,16 @@ namespace PanTiltLibrary
             get { return GetSetting("SettingDefaultPort", 10100); }
             set { SetSetting("SettingDefaultPort", value); }
         }
+        public bool SettingDefaultMoxaDiscoveryEnabled
+        {
+            get { return GetSetting("SettingDefaultMoxaDiscoveryEnabled", true); }
+            set { SetSetting("SettingDefaultMoxaDiscoveryEnabled", value); }
+        }
+        public int SettingDefaultMoxaDiscoveryPort
+        {
+            get { return GetSetting("SettingDefaultMoxaDiscoveryPort", 4800); }
+            set { SetSetting("SettingDefaultMoxaDiscoveryPort", value); }
+        }
         public int SettingDefaultServoDrivePort
         {
             get { return GetSetting("SettingDefaultServoDrivePort", 52428); }

@@ -63,6 +63,16 @@ namespace VideoStreamerLibrary
             get { return GetSetting("SettingDefaultWebPagePort", 8061); }
             set { SetSetting("SettingDefaultWebPagePort", value); }
         }
+        public bool SettingDefaultAxisDiscoveryEnabled
+        {
+            get { return GetSetting("SettingDefaultAxisDiscoveryEnabled", true); }
+            set { SetSetting("SettingDefaultAxisDiscoveryEnabled", value); }
+        }
+        public int SettingDefaultAxisDiscoveryPort
+        {
+            get { return GetSetting("SettingDefaultAxisDiscoveryPort", 5353); }
+            set { SetSetting("SettingDefaultAxisDiscoveryPort", value); }
+        }
         public bool SettingMaintainAspectRatio
         {
             get { return GetSetting("SettingMaintainAspectRatio", true); }

@@ -30,7 +30,7 @@ namespace AudioStreamerLibrary.Devices
 
     [XmlRoot("BarixStreamingDevice")]
     [ComVisible(false)]
-    public sealed class BarixStreamingDevice : NetworkStreamInterfaceDevice, IAudioCompositeDevice
+    public sealed class BarixStreamingDevice : NetworkStreamInterfaceDevice, IAudioCompositeDevice, ILocationDevice, IConfigurableNetworkDevice
     {
         #region BarixStreamingDevice public constants
 

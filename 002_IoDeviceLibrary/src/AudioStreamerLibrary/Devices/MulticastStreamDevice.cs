@@ -285,6 +285,30 @@ namespace AudioStreamerLibrary.Devices
             OnListChanged(null);
         }
 
+        /// <summary>
+        /// The enable state of the end point that prints as endPoint (address:port); false when
+        /// there is none.
+        /// </summary>
+        public bool GetEndPointEnableState(string endPoint)
+        {
+            int index = endPointList.FindIndex(item => item.ToString() == endPoint);
+            return index >= 0 && GetEndPointEnableState(index);
+        }
+
+        public bool GetEndPointEnableState(NetworkDeviceEndPoint endPoint)
+        {
+            return GetEndPointEnableState(endPoint.ToString());
+        }
+
+        public void SetEndPointEnableState(NetworkDeviceEndPoint endPoint, bool value)
+        {
+            int index = endPointList.FindIndex(item => item.AddressString == endPoint.AddressString && item.Port == endPoint.Port);
+            if (index >= 0)
+            {
+                SetEndPointEnableState(index, value);
+            }
+        }
+
         public string GetEndPointGroupName(int index)
         {
             return endPointList[index].GroupName;

@@ -31,6 +31,8 @@ namespace CommonControls.UserControls
         }
 
         protected DataGridView DataGridViewMain;
+        protected DataGridViewTextBoxColumn Column1;
+        protected DataGridViewTextBoxColumn Column2;
 
         private ICommunicationsDevice device;
         private readonly PropertyChangedEventHandler eventHandlerDevicePropertyChanged;
@@ -93,6 +95,14 @@ namespace CommonControls.UserControls
         /// </summary>
         protected virtual void HandleDevicePropertyChanged(string propertyName)
         {
+            UpdateDataGridViewState();
+        }
+
+        /// <summary>
+        /// Re-reads DataGridViewState from the device.
+        /// </summary>
+        protected void UpdateDataGridViewState()
+        {
             DataGridViewStateType state = device == null ? DataGridViewStateType.No_Device
                 : device.ConnectionState == ConnectionStateType.Connected ? DataGridViewStateType.Connected
                 : DataGridViewStateType.Not_Connected;
@@ -147,6 +157,18 @@ namespace CommonControls.UserControls
         {
             DataGridViewCell cell = valueCell(row);
             if (cell != null && !object.Equals(cell.Value, value))
+                cell.Value = value;
+        }
+
+        /// <summary>
+        /// Writes the cell of a row in the given column; cells that do not exist are skipped.
+        /// </summary>
+        protected void SetDataGridViewRowValue(int row, int column, string value)
+        {
+            if (row < 0 || row >= DataGridViewMain.RowCount || column < 0 || column >= DataGridViewMain.ColumnCount)
+                return;
+            DataGridViewCell cell = DataGridViewMain.Rows[row].Cells[column];
+            if (!object.Equals(cell.Value, value))
                 cell.Value = value;
         }
 
@@ -241,8 +263,13 @@ namespace CommonControls.UserControls
             this.DataGridViewMain.ColumnHeadersVisible = false;
             this.DataGridViewMain.Dock = DockStyle.Top;
             this.DataGridViewMain.Name = "DataGridViewMain";
-            this.DataGridViewMain.Columns.Add("ColumnName", string.Empty);
-            this.DataGridViewMain.Columns.Add("ColumnValue", string.Empty);
+            this.Column1 = new DataGridViewTextBoxColumn();
+            this.Column1.Name = "Column1";
+            this.Column1.HeaderText = string.Empty;
+            this.Column2 = new DataGridViewTextBoxColumn();
+            this.Column2.Name = "Column2";
+            this.Column2.HeaderText = string.Empty;
+            this.DataGridViewMain.Columns.AddRange(new DataGridViewColumn[] { this.Column1, this.Column2 });
             this.DataGridViewMain.Columns[1].AutoSizeMode = DataGridViewAutoSizeColumnMode.Fill;
 
             this.PanelMain.Controls.Add(this.DataGridViewMain);

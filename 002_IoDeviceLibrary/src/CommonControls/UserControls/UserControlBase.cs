@@ -150,6 +150,11 @@ namespace CommonControls.UserControls
             (form.Owner as CommonControls.Forms.DeviceFormMain)?.ChildFormList.Remove(form);
         }
 
+        protected void ShowErrorDialog(string text)
+        {
+            ShowMessageDialog(text, StringResourceManager.Instance.Error, MessageBoxButtons.OK, MessageBoxIcon.Error);
+        }
+
         protected void ShowWarningDialog(string text)
         {
             ShowMessageDialog(text, StringResourceManager.Instance.Error, MessageBoxButtons.OK, MessageBoxIcon.Warning);

@@ -15,7 +15,7 @@ namespace CommonLibrary.Automation
 	[ComVisible(false)]
 	public class EventSchedule : Event
 	{
-		private const string className = "EventSchedule";
+		protected const string className = "EventSchedule";
 		private const string XML_ScheduleTrigger = "ScheduleTrigger";
 
 		public EventSchedule()
@@ -23,6 +23,13 @@ namespace CommonLibrary.Automation
 			Debugging.TRACE_EVENT(TraceEventType.Verbose, (uint)TraceVerbosity.Automation_Method, className + "::EventSchedule");
 
 			ReadXmlEndElementName = className;
+		}
+
+		/// <summary>An event on the given schedule (see ScheduleTrigger).</summary>
+		public EventSchedule(DateTime schedule, ScheduleType scheduleType = ScheduleType.one_time, uint scheduleInterval = 1)
+			: this()
+		{
+			Trigger = new ScheduleTrigger(schedule, scheduleType, scheduleInterval);
 		}
 
 		[XmlIgnore]

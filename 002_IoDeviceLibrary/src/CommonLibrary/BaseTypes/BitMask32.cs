@@ -59,6 +59,19 @@ namespace CommonLibrary.BaseTypes
         }
 
         /// <summary>
+        /// Compares the bits with a mask value; a null BitMask equals no value.
+        /// </summary>
+        public static bool operator ==(BitMask32 bitMask, uint mask)
+        {
+            return !ReferenceEquals(bitMask, null) && (uint)bitMask.Mask == mask;
+        }
+
+        public static bool operator !=(BitMask32 bitMask, uint mask)
+        {
+            return !(bitMask == mask);
+        }
+
+        /// <summary>
         /// The first count bits as bools (count is limited to Count).
         /// </summary>
         public ArrayList ToArrayList(int count)

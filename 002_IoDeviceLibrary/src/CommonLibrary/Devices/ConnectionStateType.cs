@@ -10,5 +10,7 @@ namespace CommonLibrary.Devices
         Not_Connected,
         Connected,
         Connecting,
+        Disconnected,
+        unknown,
     }
 }

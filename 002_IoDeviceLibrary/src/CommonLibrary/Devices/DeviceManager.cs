@@ -677,6 +677,16 @@ namespace CommonLibrary.Devices
 			}
 		}
 
+		/// <summary>Writes a line to the device event log (when one is set) and traces it with this type and id.</summary>
+		protected void WriteLine(TraceEventType traceEventType, int id, string line, string source)
+		{
+			Debugging.TRACE_EVENT(traceEventType, id, source + ": " + line);
+			if (deviceEventLogger != null)
+			{
+				deviceEventLogger.WriteLine(line);
+			}
+		}
+
 		#endregion
 
 		#region Event raisers

@@ -187,6 +187,15 @@ namespace CommonLibrary.Servers
             }
         }
 
+        /// <summary>Reads the resource at the URI (a file, or an HTTP or FTP address) into memory.</summary>
+        protected MemoryStream GetMemoryStreamFromUri(Uri uri)
+        {
+            using (WebClient client = new WebClient())
+            {
+                return new MemoryStream(client.DownloadData(uri));
+            }
+        }
+
         /// <summary>Traces a line and writes it to the event log, when one is set.</summary>
         protected void WriteLine(string line, TraceEventType eventType, int id)
         {

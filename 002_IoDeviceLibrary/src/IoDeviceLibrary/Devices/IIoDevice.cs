@@ -8,7 +8,7 @@ namespace IoDeviceLibrary.Devices
     /// Combines the general device contract with discrete I/O; it adds no members.
     /// </summary>
     [System.Runtime.InteropServices.ComVisibleAttribute(false)]
-    public interface IBarionetIoDevice : IIoDevice, IDiscreteIoDevice
+    public interface IBarionetIoDevice : IIoDevice, IDiscreteIoDevice, CommonLibrary.Devices.IControlDevice
     {
 
     }

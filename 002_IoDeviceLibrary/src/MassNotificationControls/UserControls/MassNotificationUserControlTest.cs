@@ -5,7 +5,6 @@ using MassNotificationLibrary.Devices;
 using MassNotificationLibrary.Protocol.Telvotec;
 using CommonLibrary;
 using CommonLibrary.BaseTypes;
-using CommonLibrary.Forms;
 using CommonLibrary.Protocol;
 using CommonLibrary.Utilities;
 using CommonControls;

@@ -64,6 +64,7 @@ namespace MassNotificationLibrary.Devices
         /// </summary>
         void PlayTone(ushort frequency);
         void PlayRemoteAudioFileByKey(string fileKey);
+        void Stop();
         void Reset();
         void RunDeviceDiagnostic(DeviceIndicatorType device);
         /// <summary>

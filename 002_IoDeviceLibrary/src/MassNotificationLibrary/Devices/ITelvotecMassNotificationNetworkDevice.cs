@@ -11,7 +11,7 @@ namespace MassNotificationLibrary.Devices
 {
     [ComVisible(false)]
     public interface ITelvotecMassNotificationNetworkDevice : IMassNotificationDevice,
-        IConfigurableNetworkDevice
+        IConfigurableNetworkDevice, ILocationDevice
     {
         #region Observable Properties
 

@@ -402,7 +402,7 @@ namespace MassNotificationLibrary.Devices
             AddCommandToTransmitQueue(new Protocol.Telvotec.Commands.StopPlayback());
         }
 
-        public void Reset()
+        public virtual void Reset()
         {
             string methodName = "::Reset";
             Debugging.TRACE_EVENT(TraceEventType.Verbose, TraceEventId.Command, className + methodName);
@@ -434,7 +434,7 @@ namespace MassNotificationLibrary.Devices
             AddCommandToTransmitQueue(new Protocol.Telvotec.Commands.GetConfiguration());
         }
 
-        public void QueryStatus()
+        public virtual void QueryStatus()
         {
             AddCommandToTransmitQueue(new Protocol.Telvotec.Commands.GetStatus());
         }
@@ -532,7 +532,7 @@ namespace MassNotificationLibrary.Devices
         /// <summary>
         /// True when the amplifier (0-based) is reported as working.
         /// </summary>
-        public bool IsAmplifierOn(byte ampIndex)
+        public virtual bool IsAmplifierOn(byte ampIndex)
         {
             if (statusDetails == null || ampIndex >= 16) return false;
             return (((ushort)statusDetails.AmplifierStatus >> ampIndex) & 1) != 0;
@@ -618,6 +618,40 @@ namespace MassNotificationLibrary.Devices
         [XmlIgnore]
         public double MaximumSplAtOneMeter { get; protected set; }
 
+        /// <summary>Position of the unit, as the location devices hold it (changes are raised).</summary>
+        [XmlIgnore]
+        public double Latitude
+        {
+            get { return latitude; }
+            set { if (latitude != value) { latitude = value; OnPropertyChanged("Latitude"); } }
+        }
+
+        [XmlIgnore]
+        public double Longitude
+        {
+            get { return longitude; }
+            set { if (longitude != value) { longitude = value; OnPropertyChanged("Longitude"); } }
+        }
+
+        [XmlIgnore]
+        public double Heading
+        {
+            get { return heading; }
+            set { if (heading != value) { heading = value; OnPropertyChanged("Heading"); } }
+        }
+
+        [XmlIgnore]
+        public double Elevation
+        {
+            get { return elevation; }
+            set { if (elevation != value) { elevation = value; OnPropertyChanged("Elevation"); } }
+        }
+
+        private double latitude;
+        private double longitude;
+        private double heading;
+        private double elevation;
+
         [XmlIgnore]
         public double MinimumSplAtOneMeter { get; protected set; }
 
@@ -625,7 +659,7 @@ namespace MassNotificationLibrary.Devices
         /// Sound pressure level at SplTargetDistance for the current volume (inverse square law:
         /// -20 log10 of the distance in meters).
         /// </summary>
-        public double GetSpl()
+        public virtual double GetSpl()
         {
             if (SplTargetDistance < 1)
             {
@@ -945,7 +979,7 @@ namespace MassNotificationLibrary.Devices
             {
                 MassNotificationResponse response = new MassNotificationResponse(dataBuffer, startIndex, messageLength);
                 OnDeviceMessageReceived(response);
-                processResponse(null, response);
+                ProcessReceivedMessage(response);
             }
             catch (Exception ex)
             {
@@ -981,7 +1015,7 @@ namespace MassNotificationLibrary.Devices
                 Debugging.TRACE_EVENT(TraceEventType.Warning, TraceEventId.Error, className + methodName + ": no response to " + command.Message);
                 return;
             }
-            processResponse(command, response);
+            ProcessReceivedMessage(response, command);
         }
 
         /// <summary>
@@ -1008,7 +1042,10 @@ namespace MassNotificationLibrary.Devices
             }
         }
 
-        private void processResponse(MassNotificationCommand command, MassNotificationResponse response)
+        /// <summary>
+        /// Applies a reply (command is null for a frame the unit sent unasked).
+        /// </summary>
+        protected virtual void ProcessReceivedMessage(MassNotificationResponse response, MassNotificationCommand command = null)
         {
             string methodName = "::processResponse";
             Debugging.TRACE_EVENT(TraceEventType.Verbose, TraceEventId.Command, className + methodName);
@@ -1100,28 +1137,7 @@ namespace MassNotificationLibrary.Devices
                     break;
 
                 case MassNotificationCommandConstants.COMMAND_GET_AMPLIFIER_DETAILED_STATUS:
-                    // An amplifier power board (APB) answers with its own, shorter form.
-                    GenericAmplifierDetailsType amplifierDetails;
-                    if (response.DataLength == GetApbDetailedStatusResponse.LENGTH)
-                    {
-                        amplifierDetails = new GetApbDetailedStatusResponse(response).ApbDetails;
-                    }
-                    else
-                    {
-                        amplifierDetails = new Protocol.Telvotec.Responses.GetAmplifierDetailedStatus(response).AmplifierDetails;
-                    }
-                    int amplifierNumber = amplifierDetails.AmplifierNumber;
-                    Protocol.Telvotec.Commands.GetAmplifierDetailedStatus query = command as Protocol.Telvotec.Commands.GetAmplifierDetailedStatus;
-                    if (query != null)
-                    {
-                        amplifierNumber = query.AmplifierNumber;
-                    }
-                    while (amplifierDetailsList.Count <= amplifierNumber)
-                    {
-                        amplifierDetailsList.Add(new AmplifierDetailsType());
-                    }
-                    amplifierDetailsList[amplifierNumber] = amplifierDetails;
-                    OnPropertyChanged("AmplifierDetailsList");
+                    processGetAmplifierDetailedStatus(response);
                     break;
 
                 case MassNotificationCommandConstants.COMMAND_GET_CPU_DETAILED_STATUS:
@@ -1151,6 +1167,65 @@ namespace MassNotificationLibrary.Devices
         }
 
         /// <summary>
+        /// Stores the details of the amplifier the reply names. An amplifier power board (APB)
+        /// answers with its own, shorter form.
+        /// </summary>
+        protected virtual void processGetAmplifierDetailedStatus(MassNotificationResponse response)
+        {
+            GenericAmplifierDetailsType amplifierDetails;
+            if (response.DataLength == GetApbDetailedStatusResponse.LENGTH)
+            {
+                amplifierDetails = new GetApbDetailedStatusResponse(response).ApbDetails;
+            }
+            else
+            {
+                amplifierDetails = new Protocol.Telvotec.Responses.GetAmplifierDetailedStatus(response).AmplifierDetails;
+            }
+            setAmplifierDetailsStatus(amplifierDetails.AmplifierNumber, amplifierDetails);
+            OnPropertyChanged("AmplifierDetailsList");
+        }
+
+        /// <summary>
+        /// An empty details entry of the kind this unit's amplifiers report.
+        /// </summary>
+        protected virtual GenericAmplifierDetailsType CreateAmplifierDetails()
+        {
+            return new AmplifierDetailsType();
+        }
+
+        /// <summary>
+        /// True from a new amplifier list until the last amplifier of the first pass has answered.
+        /// </summary>
+        protected bool logAmplifierDetails;
+
+        /// <summary>
+        /// A copy of the amplifier's details whose status shows the fault the last combined status
+        /// reports for that amplifier.
+        /// </summary>
+        protected GenericAmplifierDetailsType overrideAmplifierDetailsWithCombinedStatus(int amplifierNumber, GenericAmplifierDetailsType details)
+        {
+            GenericAmplifierDetailsType result = details.Clone();
+            if ((combinedStatus != null) && (combinedStatus.AmpsFaulted != null) && (amplifierNumber < 16) &&
+                combinedStatus.AmpsFaulted[amplifierNumber] && (result.Status < OperationalStatusType.FAULTED))
+            {
+                result.Status = OperationalStatusType.FAULTED;
+            }
+            return result;
+        }
+
+        /// <summary>
+        /// Stores the details of one amplifier, growing the list to hold it.
+        /// </summary>
+        protected void setAmplifierDetailsStatus(int amplifierNumber, GenericAmplifierDetailsType details)
+        {
+            while (amplifierDetailsList.Count <= amplifierNumber)
+            {
+                amplifierDetailsList.Add(CreateAmplifierDetails());
+            }
+            amplifierDetailsList[amplifierNumber] = details;
+        }
+
+        /// <summary>
         /// Keeps one entry per reported amplifier and asks for the details of each.
         /// </summary>
         private void updateAmplifierDetailsList()
@@ -1160,9 +1235,10 @@ namespace MassNotificationLibrary.Devices
                 return;
             }
             amplifierDetailsList = new List<GenericAmplifierDetailsType>();
+            logAmplifierDetails = true;
             for (int i = 0; i < AmplifierCount; i++)
             {
-                amplifierDetailsList.Add(new AmplifierDetailsType());
+                amplifierDetailsList.Add(CreateAmplifierDetails());
                 QueryAmplifierDetails(i);
             }
             OnPropertyChanged("AmplifierDetailsList");

@@ -38,7 +38,7 @@ using NAudio.Telvotec.Devices;
 namespace MassNotificationLibrary.Devices
 {
     [ComVisible(false)]
-    public class TelvotecMassNotificationStreamerIoDevice : TelvotecMassNotificationIoNetworkDevice, ITelvotecMassNotificationStreamerIoDevice
+    public class TelvotecMassNotificationStreamerIoDevice : TelvotecMassNotificationIoNetworkDevice, ITelvotecMassNotificationStreamerIoDevice, NAudio.Telvotec.Devices.IAudioCompositeDevice
     {
         #region Public Constants
 

@@ -59,7 +59,7 @@ namespace MassNotificationLibrary.Simulators
         private StatusDetailsType statusDetails;
         private ConfigurationType configuration;
         private List<AudioFileInfoType> audioFiles;
-        private List<AmplifierDetailsType> amplifierDetails;
+        private List<GenericAmplifierDetailsType> amplifierDetails;
         private ushort freeSpace;
         private CpuDetailedStatusType cpuDetailedStatus;
 
@@ -137,6 +137,19 @@ namespace MassNotificationLibrary.Simulators
                 audioFiles.Add(new AudioFileInfoType(audioFile));
             }
             OnPropertyChanged("RemoteAudioFiles");
+        }
+
+        /// <summary>
+        /// Sets what one amplifier of the simulated unit reports; an amplifier power board's
+        /// details (ApbDetailsType) are answered in the board's own, shorter form.
+        /// </summary>
+        public void SetAmplifierDetails(GenericAmplifierDetailsType details)
+        {
+            lock (stateLock)
+            {
+                amplifierDetails[details.AmplifierNumber] = details;
+            }
+            OnPropertyChanged("AmplifierDetails");
         }
 
         #endregion Simulated state
@@ -222,7 +235,7 @@ namespace MassNotificationLibrary.Simulators
                 configuration.AmplifierCount = DEFAULT_AMPLIFIER_COUNT;
                 configuration.DriverCount = DEFAULT_DRIVER_COUNT;
                 audioFiles = new List<AudioFileInfoType>();
-                amplifierDetails = new List<AmplifierDetailsType>();
+                amplifierDetails = new List<GenericAmplifierDetailsType>();
                 for (byte i = 0; i < DEFAULT_AMPLIFIER_COUNT; i++)
                 {
                     AmplifierDetailsType details = new AmplifierDetailsType();
@@ -283,7 +296,12 @@ namespace MassNotificationLibrary.Simulators
                         {
                             return new NotAcknowledgeResponse(command.CommandCode, ErrorCodeType.DEVICE_HW_ERROR);
                         }
-                        return new Protocol.Telvotec.Responses.GetAmplifierDetailedStatus(amplifierDetails[amplifierNumber]);
+                        Protocol.Teensy.Apb.BaseClasses.ApbDetailsType apbDetails = amplifierDetails[amplifierNumber] as Protocol.Teensy.Apb.BaseClasses.ApbDetailsType;
+                        if (apbDetails != null)
+                        {
+                            return new Protocol.Teensy.Apb.Responses.GetApbDetailedStatusResponse(apbDetails);
+                        }
+                        return new Protocol.Telvotec.Responses.GetAmplifierDetailedStatus((AmplifierDetailsType)amplifierDetails[amplifierNumber]);
 
                     case MassNotificationCommandConstants.COMMAND_SET_VOLUME:
                         sbyte attenuation = new Protocol.Telvotec.Commands.SetVolume(command).Attenuation;

@@ -9,7 +9,7 @@ namespace PanTiltLibrary.Devices
     /// plus the connection, statistics and settings of a network control device.
     /// </summary>
     [ComVisible(false)]
-    public interface IPanTiltDevice : IPanTiltController, INetworkControlDevice
+    public interface IPanTiltDevice : IPanTiltController, INetworkControlDevice, INetworkSocketDevice
     {
     }
 }

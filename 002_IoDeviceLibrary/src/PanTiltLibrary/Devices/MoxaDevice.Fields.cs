@@ -280,6 +280,22 @@ namespace PanTiltLibrary.Devices
         }
 
         /// <summary>
+        /// Jog speed is the jog in the units of SpeedMaximum (the inverse of SetJogSpeed's scaling).
+        /// </summary>
+        [XmlIgnore]
+        public PanTiltTuple<float, float> JogSpeed
+        {
+            get
+            {
+                if (jog == null)
+                {
+                    return new PanTiltTuple<float, float>(0.0f, 0.0f);
+                }
+                return new PanTiltTuple<float, float>(jog.Pan.Value * (float)SpeedMaximum.Pan / MAXIMUM_MACHINE_JOG, jog.Tilt.Value * (float)SpeedMaximum.Tilt / MAXIMUM_MACHINE_JOG);
+            }
+        }
+
+        /// <summary>
         /// Jog percent is the jog scaled as a signed float.  Expressed as a real number with a range of -1.0 to 1.0.
         /// Calculated from Jog.
         /// </summary>

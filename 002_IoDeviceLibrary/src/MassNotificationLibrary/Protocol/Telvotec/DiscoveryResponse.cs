@@ -202,6 +202,7 @@ namespace MassNotificationLibrary.Protocol.Telvotec
                 return;
             }
             maxIndex = index + ipAddressLength;
+            IpAddress = string.Empty;
             while (index < maxIndex)
             {
                 Message += data[index].ToString("X02");

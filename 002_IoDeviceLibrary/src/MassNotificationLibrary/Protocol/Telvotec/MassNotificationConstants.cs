@@ -60,6 +60,20 @@ namespace MassNotificationLibrary.Protocol.Telvotec
         // Constants used by the Continuum Protocol
         public const Byte START_OF_MESSAGE = 0x02; // start of message
 
+        /// <summary>
+        /// The header length (SOM, CMD, MSL): the payload starts at INDEX_OF_CMD_DATA.
+        /// </summary>
+        public const Int32 HEADER_LENGTH = INDEX_OF_CMD_DATA;
+
+        /// <summary>
+        /// The checksum length (one trailing byte).
+        /// </summary>
+        public const Int32 CHECKSUM_LENGTH = 1;
+
+        // Acknowledge bytes carried in the payload of encapsulated (pan-tilt) replies
+        public const Byte ACK = 0x06;
+        public const Byte NAK = 0x15;
+
         // Limit latitude, longitude, and heading to 6 decimal digits to avoid memory overrun
         public const Int32 LAT_LONG_HEADING_SCALE = 1000000;
 

@@ -74,5 +74,13 @@ namespace NAudio.Telvotec.AudioIo
         {
             return this.DeviceNumber;
         }
+
+        /// <summary>
+        /// "Device N: ProductName", the form the device combo boxes show and parse back.
+        /// </summary>
+        public override string ToString()
+        {
+            return "Device " + this.DeviceNumber.ToString() + ": " + this.ProductName;
+        }
     }
 }

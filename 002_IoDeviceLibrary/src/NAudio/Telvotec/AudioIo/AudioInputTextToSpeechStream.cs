@@ -190,9 +190,9 @@ namespace NAudio.Telvotec.AudioIo
 
 				DataManager.Instance.SettingVoiceVolume		= VoiceVolume.ToString() ;
 
-				// The encoding is stored as its integer value and read back in LoadOptionSettings
+				// The encoding is stored as its RTP payload number and read back in LoadOptionSettings
 				// as an RtpPayloadType.
-				DataManager.Instance.SettingVoiceEncodingFormat	= (Int32) EncodingFormat ;
+				DataManager.Instance.SettingVoiceEncodingFormat	= (Int32) RtpPayload ;
 
 				DataManager.Instance.Save() ;
 			}

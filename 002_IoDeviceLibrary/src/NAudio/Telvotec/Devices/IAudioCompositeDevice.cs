@@ -10,7 +10,7 @@ namespace NAudio.Telvotec.Devices
     /// commands and sets its volume.
     /// </summary>
     [ComVisible(false)]
-    public interface IAudioCompositeDevice : IAudioStreamerDevice, IControlDevice, IVolumeDevice
+    public interface IAudioCompositeDevice : IAudioStreamerDevice, INetworkControlDevice, IVolumeDevice
     {
         ExstreamerFirmwareType ExstreamerFirmware { get; }
         ReadOnlyCollection<string> StreamSources { get; }

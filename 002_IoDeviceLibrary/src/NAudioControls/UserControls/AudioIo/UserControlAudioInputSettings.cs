@@ -230,7 +230,7 @@ namespace NAudioControls.UserControls.AudioIo
         // Resetting the shared data store and then reloading makes the manager and the child
         // controls pick up the defaults. A failure is only logged, and the current settings stay
         // as they were.
-        DataManager.Instance.Reset();
+        NAudio.DataManager.Instance.Reset();
         this.LoadOptionSettings();
       }
       catch (Exception ex)

@@ -197,7 +197,7 @@ namespace NAudioControls.UserControls.AudioIo {
                 // The shared data store is reset first and the settings are then reloaded from it,
                 // so the manager and the advanced control pick up the defaults. Any failure is
                 // logged and the current values stay as they were.
-                DataManager.Instance.Reset();
+                NAudio.DataManager.Instance.Reset();
 
                 this.LoadOptionSettings();
             }

@@ -58,6 +58,13 @@ namespace IoDeviceLibrary.Devices.Teensy.TeensyCommon {
             protected set { UpdatePropertyValue("DiagnosticsActive", value); }
         }
         public DateTime? LastStatusCheck { get; protected set; }
+
+        /// <summary>
+        /// Name of the serial port the board is on (empty while none is set).
+        /// </summary>
+        public string PortName {
+            get { return portName ?? string.Empty; }
+        }
         public string FaultDescription {
             get { return properties.GetValueOrDefault<string>("FaultDescription"); }
             protected set { UpdatePropertyValue("FaultDescription", value); }

@@ -1,0 +1,26 @@
+namespace MassNotificationControls.Properties
+{
+    /// <summary>
+    /// User settings of the mass notification controls.
+    /// </summary>
+    internal sealed partial class Settings : global::System.Configuration.ApplicationSettingsBase
+    {
+        private static Settings defaultInstance = ((Settings)(global::System.Configuration.ApplicationSettingsBase.Synchronized(new Settings())));
+
+        public static Settings Default
+        {
+            get { return defaultInstance; }
+        }
+
+        /// <summary>
+        /// Interval, in milliseconds, at which the detailed status dialogs query the unit; 0 stops the polling.
+        /// </summary>
+        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("1000")]
+        public decimal SettingStatusDetailsPollRate
+        {
+            get { return ((decimal)(this["SettingStatusDetailsPollRate"])); }
+            set { this["SettingStatusDetailsPollRate"] = value; }
+        }
+    }
+}

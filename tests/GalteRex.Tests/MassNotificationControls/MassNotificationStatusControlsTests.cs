@@ -1,0 +1,210 @@
+using System;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using System.Windows.Forms;
+using CommonLibrary.Protocol;
+using global::MassNotificationControls.UserControls;
+using global::MassNotificationLibrary.Devices;
+using global::MassNotificationLibrary.Protocol.Teensy.Apb.BaseClasses;
+using global::MassNotificationLibrary.Protocol.Telvotec;
+using global::MassNotificationLibrary.Simulators;
+using Xunit;
+using UiThread = global::GalteRex.Tests.CommonControls.UiThread;
+
+namespace GalteRex.Tests.MassNotificationControls
+{
+    /// <summary>
+    /// The mass notification status controls, created as the program creates them and given a
+    /// network unit that talks over TCP on 127.0.0.1 to the library's network simulator.
+    /// </summary>
+    [Collection("CommonControls UI")]
+    public class MassNotificationStatusControlsTests : IDisposable
+    {
+        private readonly int port;
+        private readonly TelvotecMassNotificationSimulatorNetwork simulator;
+        private TelvotecMassNotificationNetworkDevice device;
+
+        public MassNotificationStatusControlsTests()
+        {
+            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+
+            simulator = new TelvotecMassNotificationSimulatorNetwork();
+            simulator.Connect("127.0.0.1", port);
+        }
+
+        public void Dispose()
+        {
+            if (device != null)
+            {
+                device.Close("test done");
+                device.Dispose();
+            }
+            simulator.Close("test done");
+            simulator.Dispose();
+        }
+
+        private static void waitFor(Func<bool> condition)
+        {
+            DateTime end = DateTime.Now.AddSeconds(5);
+            while (!condition() && DateTime.Now < end)
+            {
+                Thread.Sleep(20);
+            }
+            Assert.True(condition(), "timed out");
+        }
+
+        private T connect<T>(T unit) where T : TelvotecMassNotificationDevice, ITelvotecMassNotificationNetworkDevice
+        {
+            unit.Connect("127.0.0.1", port);
+            waitFor(() => unit.StartupComplete && unit.AmplifierDetailsList.Count == TelvotecMassNotificationSimulator.DEFAULT_AMPLIFIER_COUNT);
+            return unit;
+        }
+
+        private static string rowValue(Control control, string name)
+        {
+            return MassNotificationNetworkStatisticsDialogTests.RowValue(control, name);
+        }
+
+        /// <summary>
+        /// Job: the (detailed) status control shows the unit's status details once the unit has
+        /// reported them: module state, temperature, battery, amplifier and driver counts, free space.
+        /// </summary>
+        [Fact]
+        public void DetailedStatusControl_ShowsTheUnitsStatusDetails()
+        {
+            device = connect(new TelvotecMassNotificationNetworkDevice());
+            UiThread.Run(() =>
+            {
+                using (Form form = new Form())
+                using (MassNotificationUserControlDetailedStatus status = new MassNotificationUserControlDetailedStatus { Dock = DockStyle.Fill })
+                {
+                    form.Controls.Add(status);
+                    form.Show();
+                    status.MassNotifier = device;
+                    device.QueryStatusDetails();
+
+                    Assert.True(UiThread.Poll(() => status.FreeSpace == TelvotecMassNotificationSimulator.DEFAULT_FREE_SPACE.ToString()));
+                    Assert.Equal(DataAcquisitionModuleStatusType.Active.ToString(), status.DataAcquisitionModuleStatus);
+                    Assert.Equal(TelvotecMassNotificationSimulator.DEFAULT_TEMPERATURE + " °C", status.Temperature);
+                    Assert.Equal(TelvotecMassNotificationSimulator.DEFAULT_BATTERY_CHARGE + " %", status.BatteryCharge);
+                    Assert.Equal(TelvotecMassNotificationSimulator.DEFAULT_AMPLIFIER_COUNT, status.AmplifierCount);
+                    Assert.Equal(TelvotecMassNotificationSimulator.DEFAULT_DRIVER_COUNT, status.DriverCount);
+                    form.Close();
+                }
+            });
+        }
+
+        /// <summary>
+        /// Job: the amplifier-status control shows the details its amplifier reports: a faulted
+        /// amplifier's status, attenuation and temperature, and the power button offers power off.
+        /// </summary>
+        [Fact]
+        public void AmplifierStatusControl_ShowsTheAmplifiersDetails()
+        {
+            simulator.SetAmplifierDetails(new AmplifierDetailsType
+            {
+                AmplifierNumber = 1, Status = OperationalStatusType.FAULTED, FwVerMajor = 2, FwVerMinor = 1, Attenuation = -12, AmpTemperature = 25,
+            });
+            device = connect(new TelvotecMassNotificationNetworkDevice());
+            waitFor(() => device.AmplifierDetailsList[1].Status == OperationalStatusType.FAULTED);
+            UiThread.Run(() =>
+            {
+                using (Form form = new Form())
+                using (MassNotificationUserControlStatusAmplifier status = new MassNotificationUserControlStatusAmplifier { Dock = DockStyle.Fill, AmplifierNumber = 1 })
+                {
+                    form.Controls.Add(status);
+                    form.Show();
+                    status.MassNotifier = device;
+                    device.QueryStatus();
+
+                    Assert.True(UiThread.Poll(() => status.Status == OperationalStatusType.FAULTED.ToString()));
+                    Assert.Equal(-12, status.Attenuation);
+                    Assert.Equal("25 °C", status.AmpTemp);
+                    Assert.Equal(device.AmplifierDetailsList[1].FwVersion, status.FwVersion);
+                    Assert.Equal("Power Off", status.Controls.Find("buttonPower", true)[0].Text);
+                    form.Close();
+                }
+            });
+        }
+
+        /// <summary>
+        /// Job: the APB-status control shows what an amplifier power board reports (in the board's
+        /// own form): status, firmware, clip counter, mixer gain, and its power state on the button.
+        /// </summary>
+        [Fact]
+        public void ApbStatusControl_ShowsTheBoardsDetails()
+        {
+            device = connect(new TelvotecMassNotificationNetworkDevice());
+            for (byte amplifier = 0; amplifier < TelvotecMassNotificationSimulator.DEFAULT_AMPLIFIER_COUNT; amplifier++)
+            {
+                simulator.SetAmplifierDetails(new ApbDetailsType(amplifier, OperationalStatusType.ACTIVE, 3, 2, 1, 0, 0, -6, 0, 0, 0, 1, 1,
+                    new ApbMixerGainsType(), 42, (byte)(amplifier == 0 ? 0 : 1)));
+                device.QueryAmplifierDetails(amplifier);
+            }
+            waitFor(() => device.AmplifierDetailsList.All(details => details is ApbDetailsType));
+            UiThread.Run(() =>
+            {
+                using (Form form = new Form())
+                using (MassNotificationUserControlStatusApb status = new MassNotificationUserControlStatusApb { Dock = DockStyle.Fill, AmplifierNumber = 0 })
+                {
+                    form.Controls.Add(status);
+                    form.Show();
+                    status.Device = device;
+                    device.QueryStatus();
+
+                    Assert.True(UiThread.Poll(() => status.ClipCounter == "42"));
+                    Assert.Equal("3.2.1.0", status.FwVersion);
+                    Assert.Equal(OperationalStatusType.ACTIVE.ToString(), status.Status);
+                    Assert.Equal("0", status.MasterGain);
+                    // Board 0 reports its power off: the button offers to power it on.
+                    Assert.Equal("Power On", status.Controls.Find("buttonPower", true)[0].Text);
+                    form.Close();
+                }
+            });
+        }
+
+        /// <summary>
+        /// Job: the test control offers the driver self test and the sensor calibration while its
+        /// I/O unit is connected and reports no module fault, and takes them away once the unit
+        /// disconnects.
+        /// </summary>
+        [Fact]
+        public void TestControl_EnablesItsTestsWhileTheUnitIsConnected()
+        {
+            TelvotecMassNotificationIoNetworkDevice ioDevice = new TelvotecMassNotificationIoNetworkDevice();
+            ioDevice.Connect("127.0.0.1", port);
+            try
+            {
+                waitFor(() => !ioDevice.NotConnected && ioDevice.Status != null);
+                UiThread.Run(() =>
+                {
+                    using (Form form = new Form())
+                    using (MassNotificationUserControlTest test = new MassNotificationUserControlTest { Dock = DockStyle.Fill })
+                    {
+                        form.Controls.Add(test);
+                        form.Show();
+                        test.MassNotifier = ioDevice;
+                        Control selfTest = test.Controls.Find("buttonRunDriverSelfTest", true)[0];
+                        Control calibrate = test.Controls.Find("buttonCalibrateSensor", true)[0];
+
+                        ioDevice.QueryStatus();
+                        Assert.True(UiThread.Poll(() => selfTest.Enabled && calibrate.Enabled));
+
+                        ioDevice.Close("test done");
+                        Assert.True(UiThread.Poll(() => !selfTest.Enabled && !calibrate.Enabled));
+                        form.Close();
+                    }
+                });
+            }
+            finally
+            {
+                ioDevice.Dispose();
+            }
+        }
+    }
+}

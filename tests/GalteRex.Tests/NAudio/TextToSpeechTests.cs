@@ -1,0 +1,49 @@
+using NAudio.Telvotec.AudioIo;
+using Xunit;
+
+namespace GalteRex.Tests.NAudio
+{
+    public class TextToSpeechTests
+    {
+        /// <summary>
+        /// Job: text to speech. The stream takes its voice and encoding from the settings, opens
+        /// the spoken text ready to send (here, with no voice installed, it speaks no audio), and
+        /// stores its encoding so that a new stream reads the same one back.
+        /// </summary>
+        [Fact]
+        public void TextToSpeech_OpensTheSpokenTextAndKeepsItsEncoding()
+        {
+            global::NAudio.DataManager.Instance.Reset();
+            try
+            {
+                global::NAudio.DataManager.Instance.SettingVoiceEncodingFormat = (int)RtpPayloadType.a_law;
+                global::NAudio.DataManager.Instance.SettingVoiceRate = "Slow";
+                AudioInputTextToSpeechStream speech = new AudioInputTextToSpeechStream { TextToSpeech = "Please leave the building." };
+                speech.LoadOptionSettings();
+                Assert.Equal(RtpPayloadType.a_law, speech.RtpPayload);
+                Assert.Equal(SampleRatesSupportedType.eightK, speech.SampleRate);
+                Assert.Equal(System.Speech.Synthesis.PromptRate.Slow, speech.VoiceRate);
+
+                speech.Open();
+                Assert.True(speech.DataReady);
+                Assert.NotNull(speech.InputStream);
+                Assert.Equal(0.0, speech.TotalSeconds);
+                Assert.Equal(160, speech.FrameSize);
+                speech.Close();
+                Assert.Null(speech.InputStream);
+
+                speech.SaveOptionSettings();
+                global::NAudio.DataManager.Instance.SettingVoiceEncodingFormat = -1;
+                global::NAudio.DataManager.Instance.Load();
+                AudioInputTextToSpeechStream again = new AudioInputTextToSpeechStream();
+                again.LoadOptionSettings();
+                Assert.Equal(RtpPayloadType.a_law, again.RtpPayload);
+            }
+            finally
+            {
+                global::NAudio.DataManager.Instance.Reset();
+                global::NAudio.DataManager.Instance.Save();
+            }
+        }
+    }
+}
