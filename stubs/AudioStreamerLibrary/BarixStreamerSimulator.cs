@@ -89,6 +89,8 @@ namespace Stubs.AudioStreamerLibrary
         public byte Relays { get; set; }
         public byte Outputs { get; set; }
         public string PlayingFile { get; private set; }
+        /// <summary>The download server last set ("url=..,user=..,pass=..,folder=..").</summary>
+        public string FtpServer { get; private set; }
 
         /// <summary>Pairs received by setup.cgi, by name (a copy).</summary>
         public Dictionary<string, string> Settings { get { lock (sync) { return new Dictionary<string, string>(settings); } } }
@@ -163,6 +165,14 @@ namespace Stubs.AudioStreamerLibrary
                         Volume = volume;
                     }
                     return new[] { "ACK volume", "volume=" + Volume.ToString(), "OK volume" };
+                case "server":
+                    // Custom firmware: "server url=U,user=N,pass=P,folder=F" sets the download server.
+                    if (!parameter.StartsWith("url="))
+                    {
+                        return new[] { "ERR server" };
+                    }
+                    FtpServer = parameter;
+                    return new[] { "OK server" };
                 case "reset":
                     return new[] { "OK reset" };
                 case "getio":

@@ -19,8 +19,8 @@ namespace GalteRex.Tests.AudioStreamerControls
     {
         /// <summary>
         /// Job: the FTP server settings form: OK saves the server the user entered and sends it to
-        /// the custom-firmware streamer (its "server" command), with the progress window up until it
-        /// is closed.
+        /// the custom-firmware streamer (its "server" command), which takes it and reports it back,
+        /// with the progress window up until it is closed.
         /// </summary>
         [Fact]
         public void FtpServerForm_Ok_SavesAndSendsServer()
@@ -59,12 +59,12 @@ namespace GalteRex.Tests.AudioStreamerControls
                             server.Password = "secret";
                             server.Folder = "tones";
 
-                            // The user closes the progress window once the streamer has the command.
+                            // The user closes the progress window once the streamer has the server.
                             timer.Interval = 20;
                             timer.Tick += (sender, e) =>
                             {
                                 DialogProgress progress = Application.OpenForms.OfType<DialogProgress>().FirstOrDefault();
-                                if (progress != null && speaker.Commands.Any(command => command.StartsWith("server ")))
+                                if (progress != null && speaker.FtpServer != null)
                                 {
                                     progressShown = true;
                                     progress.Close();
@@ -82,6 +82,17 @@ namespace GalteRex.Tests.AudioStreamerControls
                     });
 
                     Assert.True(progressShown);
+                    Assert.Equal("url=127.0.0.1,user=audio,pass=secret,folder=tones", speaker.FtpServer);
+                    // The streamer took the server: its controller reports it back.
+                    IBarixControllerCustomTelvotecFirmware controller = (IBarixControllerCustomTelvotecFirmware)streamer.AudioController;
+                    clock.Restart();
+                    while (controller.BarixFtpServer.Url != "127.0.0.1" && clock.ElapsedMilliseconds < 3000)
+                    {
+                        Thread.Sleep(10);
+                    }
+                    BarixFtpServerType reported = controller.BarixFtpServer;
+                    Assert.Equal("127.0.0.1", reported.Url);
+                    Assert.Equal("tones", reported.Folder);
                     Assert.Contains("server url=127.0.0.1,user=audio,pass=secret,folder=tones", speaker.Commands);
                     Assert.Equal("127.0.0.1", Settings.Default.SettingFtpServerUrl);
                     Assert.Equal("audio", Settings.Default.SettingFtpServerUserName);

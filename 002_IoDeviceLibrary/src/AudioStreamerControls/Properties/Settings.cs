@@ -149,5 +149,16 @@ namespace AudioStreamerControls.Properties
             get { return ((string)(this["SettingLocalFtpServerDirectory"])); }
             set { this["SettingLocalFtpServerDirectory"] = value; }
         }
+
+        /// <summary>
+        /// Audio presets an older version kept here; at upgrade they move to AudioStreamerLibrary's
+        /// SettingAudioPresets and this copy is cleared. Null when never set.
+        /// </summary>
+        [global::System.Configuration.UserScopedSettingAttribute()]
+        public global::System.Collections.Specialized.StringCollection SettingAudioPresets
+        {
+            get { return ((global::System.Collections.Specialized.StringCollection)(this["SettingAudioPresets"])); }
+            set { this["SettingAudioPresets"] = value; }
+        }
     }
 }

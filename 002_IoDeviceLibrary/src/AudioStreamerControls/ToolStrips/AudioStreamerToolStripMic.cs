@@ -7,6 +7,7 @@ using AudioStreamerControls.Components;
 using AudioStreamerLibrary.AudioIo;
 
 using NAudio;
+using DataManager = NAudio.DataManager;
 using NAudio.Dsp;
 using NAudio.Telvotec.AudioIo;
 using NAudio.Mixer;
@@ -1130,7 +1131,7 @@ namespace AudioStreamerControls.ToolStrips
 				// at the preset level.
 				if (this.applicationDataManager.MicrophonePreset.SetVolume)
 				{
-					AudioStreamerLibrary.Devices.IAudioCompositeDevice audioDevice = this.AudioStreamer as AudioStreamerLibrary.Devices.IAudioCompositeDevice;
+					NAudio.Telvotec.Devices.IAudioCompositeDevice audioDevice = this.AudioStreamer as NAudio.Telvotec.Devices.IAudioCompositeDevice;
 					if (audioDevice != null)
 					{
 						audioDevice.Mute = false;

@@ -1,6 +1,7 @@
 using System;
 using System.ComponentModel;
 using System.Diagnostics;
+using System.Drawing;
 using System.Runtime.InteropServices;
 using AudioStreamerLibrary.Devices;
 using CommonControls.UserControls;
@@ -71,6 +72,14 @@ namespace AudioStreamerControls.UserControls
 
         protected virtual void HandleDevicePropertyChanged(string propertyName)
         {
+        }
+
+        /// <summary>
+        /// A copy of the image scaled to the percentage of its size (e.g. 150: one and a half times).
+        /// </summary>
+        protected Image ResizeImage(Image image, int percentage)
+        {
+            return new Bitmap(image, new Size(image.Width * percentage / 100, image.Height * percentage / 100));
         }
 
         private void audioStreamer_PropertyChanged(object sender, PropertyChangedEventArgs e)

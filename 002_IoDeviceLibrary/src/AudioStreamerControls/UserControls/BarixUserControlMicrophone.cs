@@ -16,6 +16,7 @@ using CommonLibrary;
 using CommonLibrary.Devices;
 
 using NAudio.Telvotec.AudioIo;
+using NAudio.Telvotec.Devices;
 
 
 namespace AudioStreamerControls.UserControls

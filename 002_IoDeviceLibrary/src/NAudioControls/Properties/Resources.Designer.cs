@@ -68,6 +68,20 @@ namespace NAudioControls.Properties {
             }
         }
         
+        public static System.Drawing.Bitmap mic_off_large {
+            get {
+                object obj = ResourceManager.GetObject("mic_off_large", resourceCulture);
+                return ((System.Drawing.Bitmap)(obj));
+            }
+        }
+        
+        public static System.Drawing.Bitmap mic_on_large {
+            get {
+                object obj = ResourceManager.GetObject("mic_on_large", resourceCulture);
+                return ((System.Drawing.Bitmap)(obj));
+            }
+        }
+        
         /// <summary>
         ///   Looks up a localized resource of type System.Drawing.Bitmap.
         /// </summary>

@@ -290,6 +290,11 @@ namespace AudioStreamerControls.UserControls.Presets
             // BeginInvoke without allocating a new delegate each time.
             eventHandlerLocalInputEventManagerKeyUp = new KeyEventHandler(localInputEventManager_KeyUp);
             eventHandlerLocalInputEventManagerKeyDown = new KeyEventHandler(localInputEventManager_KeyDown);
+            if (inputEventManager != null)
+            {
+                inputEventManager.KeyUp += eventHandlerLocalInputEventManagerKeyUp;
+                inputEventManager.KeyDown += eventHandlerLocalInputEventManagerKeyDown;
+            }
 
             // The hotkey row starts hidden. The key handlers also act only while textBoxHotkey has
             // focus.
@@ -412,6 +417,12 @@ namespace AudioStreamerControls.UserControls.Presets
         {
             const string methodName = "::dispose";
             Debugging.TRACE_EVENT(TraceEventType.Verbose, (int)Debugging.TracePoints.NO_TRACE, className + methodName);
+
+            if (inputEventManager != null)
+            {
+                inputEventManager.KeyUp -= eventHandlerLocalInputEventManagerKeyUp;
+                inputEventManager.KeyDown -= eventHandlerLocalInputEventManagerKeyDown;
+            }
         }
 
         private void updatePresetName()

@@ -220,6 +220,12 @@ namespace AudioStreamerControls.UserControls.Presets
 
             eventHandlerLocalInputEventManagerKeyDown = new System.Windows.Forms.KeyEventHandler(localInputEventManager_KeyDown);
 
+            if (inputEventManager != null)
+            {
+                inputEventManager.KeyUp += eventHandlerLocalInputEventManagerKeyUp;
+                inputEventManager.KeyDown += eventHandlerLocalInputEventManagerKeyDown;
+            }
+
             SetControlVisibleState(labelHotkey, false);
 
             SetControlVisibleState(textBoxHotkey, false);
@@ -322,6 +328,12 @@ namespace AudioStreamerControls.UserControls.Presets
 			string THIS = className + "::" + "dispose";
 
 			Debugging.TRACE_EVENT (TraceEventType.Verbose, 16, THIS);
+
+            if (inputEventManager != null)
+            {
+                inputEventManager.KeyUp -= eventHandlerLocalInputEventManagerKeyUp;
+                inputEventManager.KeyDown -= eventHandlerLocalInputEventManagerKeyDown;
+            }
         }
 
         #endregion

@@ -1,6 +1,5 @@
 using System;
 using System.Windows.Forms;
-using AudioStreamerLibrary.Global;
 using AudioStreamerControls.Utilities;
 using CommonControls.Utilities;
 using CommonLibrary;

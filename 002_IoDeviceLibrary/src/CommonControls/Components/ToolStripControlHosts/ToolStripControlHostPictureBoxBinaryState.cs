@@ -14,6 +14,15 @@ namespace CommonControls.Components.ToolStripControlHosts
             PictureBoxBinaryStateControl.Size = new Size(24, 24);
         }
 
+        /// <summary>
+        /// The cursor over the hosted button.
+        /// </summary>
+        public Cursor Cursor
+        {
+            get { return Control.Cursor; }
+            set { Control.Cursor = value; }
+        }
+
         public PictureBoxBinaryState PictureBoxBinaryStateControl
         {
             get { return (PictureBoxBinaryState)Control; }

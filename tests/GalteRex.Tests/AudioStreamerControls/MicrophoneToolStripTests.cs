@@ -1,0 +1,123 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.Specialized;
+using System.Diagnostics;
+using System.Threading;
+using System.Windows.Forms;
+using AudioStreamerControls.Components;
+using AudioStreamerControls.ToolStrips;
+using AudioStreamerLibrary.AudioIo;
+using AudioStreamerLibrary.Devices;
+using CommonControls.Components.ToolStripControlHosts;
+using CommonLibrary.IO;
+using GalteRex.Tests.CommonControls;
+using NAudio.Telvotec.AudioIo;
+using NAudio.Wave;
+using Stubs.AudioStreamerLibrary;
+using Xunit;
+using PresetDataManager = AudioStreamerControls.ApplicationDataManager;
+using StreamerDataManager = AudioStreamerLibrary.DataManager;
+
+namespace GalteRex.Tests.AudioStreamerControls
+{
+    [Collection("CommonControls UI")]
+    public class MicrophoneToolStripTests
+    {
+        private static Form findForm(string text)
+        {
+            foreach (Form open in Application.OpenForms)
+            {
+                if (open.Text == text)
+                {
+                    return open;
+                }
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// Job: the microphone tool strip. With a streamer connected to the Barix stand-in and a
+        /// microphone acquired, its button asks for the microphone (PlayAudio, with the preset's
+        /// SetVolume), sets the preset's volume on the streamer and starts the microphone stream;
+        /// a second click sends the streamer's stop and the button shows off. With no sound card
+        /// the streamer then asks whether to go on, and Cancel stops the stream.
+        /// </summary>
+        [Fact]
+        public void MicrophoneButton_SetsPresetVolumeStartsAndStops()
+        {
+            bool upgrade = global::CommonLibrary.DataManager.Instance.SettingUpgrade;
+            bool login = global::CommonLibrary.DataManager.Instance.SettingLoginEnabled;
+            StringCollection savedPresets = StreamerDataManager.Instance.SettingAudioPresets;
+            MicrophoneDeviceManager microphones = MicrophoneDeviceManager.Instance;
+            using (BarixStreamerSimulator speaker = new BarixStreamerSimulator())
+            {
+                BarixStreamingDevice streamer = new BarixStreamingDevice();
+                Form form = null;
+                try
+                {
+                    global::CommonLibrary.DataManager.Instance.SettingUpgrade = false;
+                    global::CommonLibrary.DataManager.Instance.SettingLoginEnabled = false;
+                    global::CommonControls.ApplicationDataManager.Instance.Dispose();
+                    PresetDataManager manager = (PresetDataManager)PresetDataManager.Instance;
+                    manager.SaveAudioPresets(new List<AudioPresetType>(), manager.AlertPreset,
+                        new AudioPresetType("Talk", string.Empty, 40, true, true, -1, true, "M", true, string.Empty));
+                    manager.LoadAudioPresets();
+
+                    streamer.SocketTimeOut = 300;
+                    streamer.Connect("127.0.0.1", speaker.RtpPort, NetworkProtocolType.RTP, speaker.ControlPort, NetworkProtocolType.TCP);
+                    Stopwatch clock = Stopwatch.StartNew();
+                    while (!streamer.StartupComplete && clock.ElapsedMilliseconds < 8000)
+                    {
+                        Thread.Sleep(10);
+                    }
+                    Assert.True(streamer.StartupComplete);
+
+                    UiThread.Run(() =>
+                    {
+                        form = new Form();
+                        AudioStreamerToolStripMic strip = new AudioStreamerToolStripMic();
+                        form.Controls.Add(strip);
+                        form.Show();
+                        // No sound card here: the microphone is picked once the strip is up (the
+                        // strip finds no mixer volume control for it and goes on without one).
+                        microphones.AcquireMicrophone(new MicrophoneProperties(0, new WaveInCapabilities()));
+                        strip.AudioStreamer = streamer;
+                        List<EventArgs> plays = new List<EventArgs>();
+                        strip.PlayAudio += (sender, e) => plays.Add(e);
+                        ToolStripControlHostPictureBoxBinaryState button = (ToolStripControlHostPictureBoxBinaryState)strip.Items["toolStripButtonMicrophone"];
+                        Assert.True(UiThread.Poll(() => button.Enabled));
+                        Assert.False(button.State);
+
+                        button.PerformClick();
+
+                        PlayAudioEventArgs play = Assert.IsType<PlayAudioEventArgs>(Assert.Single(plays));
+                        Assert.True(play.SetVolume);
+                        Assert.True(UiThread.Poll(() => streamer.VolumePercentage == 40));
+                        Assert.True(UiThread.Poll(() => button.State && streamer.AudioStreamState == AudioStateType.Mic_On));
+
+                        button.PerformClick();
+                        Assert.True(UiThread.Poll(() => !button.State && speaker.Commands.Contains("stop file=now")));
+                        Assert.Single(plays);
+
+                        // No sound card: the microphone does not open and the streamer asks the user
+                        // (from its stream thread); Cancel ends the stream.
+                        Form question = null;
+                        Assert.True(UiThread.Poll(() => (question = findForm("Compression type not supported")) != null));
+                        question.Invoke(new Action(() => question.Close()));
+                        Assert.True(UiThread.Poll(() => streamer.AudioStreamState == AudioStateType.Stopped));
+                    });
+                }
+                finally
+                {
+                    UiThread.Run(() => { if (form != null) form.Dispose(); });
+                    microphones.AcquireMicrophone(null);
+                    streamer.Dispose();
+                    StreamerDataManager.Instance.SettingAudioPresets = savedPresets;
+                    StreamerDataManager.Instance.Save();
+                    global::CommonLibrary.DataManager.Instance.SettingLoginEnabled = login;
+                    global::CommonLibrary.DataManager.Instance.SettingUpgrade = upgrade;
+                }
+            }
+        }
+    }
+}
