@@ -7,10 +7,7 @@ using CommonControls.Utilities;
 using CommonLibrary;
 using CommonLibrary.Devices;
 using CommonLibrary.Utilities;
-using CommonLibrary.Websites;
 using MeldeVo;
-using MeldeVo.Components;
-using MeldeVo.Devices;
 using MeldeVo.Forms;
 using MeldeVo.Utilities;
 using ObneVex.Automation;
@@ -73,7 +70,7 @@ namespace GalteRex
         protected TelvotecGlobalEventManager GlobalInputEventManager
         {
             get { return this.InputEventManager as TelvotecGlobalEventManager; }
-            set { this.InputEventManager = value as IInputEventManager; }
+            set { this.InputEventManager = value as CommonControls.Utilities.IInputEventManager; }
         }
 
         private MicrophoneDeviceManager microphoneManager = null;

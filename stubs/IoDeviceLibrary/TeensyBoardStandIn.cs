@@ -4,7 +4,8 @@
 // {"name","params"},"crc"} ended by CR LF) and answers each with the JSON reply the Teensy
 // responses parse: {"errorCode","errorText","response":{...},"crc"}, the CRC-32 of the compact
 // reply without its crc field (IoDeviceLibrary.Protocol.Teensy.Common.Crc32). A command whose CRC
-// does not match is answered with CMD_ERR_UNKNOWN; an unknown name with CMD_NOT_FOUND.
+// does not match is answered with CMD_ERR_UNKNOWN; an unknown name with CMD_NOT_FOUND. As an MPB
+// it keeps its peripheral outputs ("enable apb1", "disable apb1") and reports them in its status.
 namespace Stubs.IoDeviceLibrary
 {
     using System;
@@ -30,6 +31,7 @@ namespace Stubs.IoDeviceLibrary
             ValidVin = true;
             SdCardOk = true;
             Gains = new Dictionary<string, double>();
+            Peripherals = new Dictionary<string, bool>();
         }
 
         public string Board { get; set; }
@@ -48,6 +50,8 @@ namespace Stubs.IoDeviceLibrary
         public int LogLevel { get; private set; }
         public DateTime Rtc { get; private set; }
         public Dictionary<string, double> Gains { get; private set; }
+        /// <summary>The power of the MPB's peripheral outputs (apb1, apb2, cam, ...), set by enable/disable.</summary>
+        public Dictionary<string, bool> Peripherals { get; private set; }
 
         /// <summary>When set, every reply carries a CRC one off the right one (a corrupted frame).</summary>
         public bool CorruptReplyCrc { get; set; }
@@ -135,7 +139,7 @@ namespace Stubs.IoDeviceLibrary
                 case "isinit":
                     return new JObject { ["voltage"] = VoltageCentivolts, ["isValid"] = ValidVin };
                 case "status":
-                    return status();
+                    return Board == "mpb" ? mpbStatus() : status();
                 case "event":
                     switch (parameter(parameters, 0))
                     {
@@ -166,6 +170,10 @@ namespace Stubs.IoDeviceLibrary
                     if (parameter(parameters, 0) == "status") return new JValue(SdCardOk);
                     if (parameter(parameters, 0) == "test") return new JObject { ["testError"] = SdCardOk ? 0 : 122 };
                     return null;
+                case "enable":
+                case "disable":
+                    Peripherals[parameter(parameters, 0)] = name == "enable";
+                    return null;
                 case "reset":
                 case "ignorevin":
                 case "alarm":
@@ -173,8 +181,6 @@ namespace Stubs.IoDeviceLibrary
                 case "monitor":
                 case "usb":
                 case "blink":
-                case "enable":
-                case "disable":
                     return null;
                 default:
                     errorCode = CMD_NOT_FOUND;
@@ -209,6 +215,20 @@ namespace Stubs.IoDeviceLibrary
             for (int i = 1; i <= 5; i++)
                 json["mixer" + i] = Gains.ContainsKey("mixer" + i) ? Gains["mixer" + i] : 0.0;
             return json;
+        }
+
+        /// <summary>The MPB's status: an "enabled" and a "value" (volts) entry per peripheral output.</summary>
+        private JObject mpbStatus()
+        {
+            JObject enabled = new JObject { ["main"] = Power, ["sdCard"] = SdCardOk };
+            JObject value = new JObject { ["main"] = VoltageCentivolts / 100.0 };
+            foreach (string output in new[] { "apb1", "apb2", "maxa", "k300", "find", "dazz", "cam", "fan", "heater" })
+            {
+                bool on = Peripherals.ContainsKey(output) && Peripherals[output];
+                enabled[output] = on;
+                value[output] = on ? VoltageCentivolts / 100.0 : 0.0;
+            }
+            return new JObject { ["enabled"] = enabled, ["value"] = value, ["temp"] = 25.0, ["hum"] = 40.0 };
         }
     }
 }

@@ -272,6 +272,17 @@ namespace Stubs.PanTiltLibrary
                 case GetPositionAndMoveStatusCommand.COMMAND:
                     return new[] { (byte)(isMoving() ? MoxaConstants.BYTE.MOVE_STATUS_MOVE_ON : MoxaConstants.BYTE.MOVE_STATUS_MOVE_OFF),
                                    hi(RawPanInt()), lo(RawPanInt()), hi(RawTiltInt()), lo(RawTiltInt()) };
+                case GetStatusCommand.COMMAND:
+                    // Move status, position, machine status, pan and tilt drive detail status.
+                    return concat(new[] { (byte)(isMoving() ? MoxaConstants.BYTE.MOVE_STATUS_MOVE_ON : MoxaConstants.BYTE.MOVE_STATUS_MOVE_OFF),
+                                          hi(RawPanInt()), lo(RawPanInt()), hi(RawTiltInt()), lo(RawTiltInt()) },
+                                  concat(pair((int)(MACHINE_STATUS_ALL_PINGS_OK >> 16), (int)(MACHINE_STATUS_ALL_PINGS_OK & 0xFFFF)), new byte[8]));
+                case GetAllSoftLimitsCommand.COMMAND:
+                    // The four soft limits, then the bounds they may take.
+                    return concat(concat(pair(softLimits[(int)AxisDirectionType.Counterclockwise], softLimits[(int)AxisDirectionType.Clockwise]),
+                                         pair(softLimits[(int)AxisDirectionType.Down], softLimits[(int)AxisDirectionType.Up])),
+                                  concat(pair(SoftLimitType.DEFAULT_RAW_PAN_MINIMUM, SoftLimitType.DEFAULT_RAW_PAN_MAXIMUM),
+                                         pair(SoftLimitType.DEFAULT_RAW_TILT_MINIMUM, SoftLimitType.DEFAULT_RAW_TILT_MAXIMUM)));
                 case GetMachineStatusCommand.COMMAND:
                     return pair((int)(MACHINE_STATUS_ALL_PINGS_OK >> 16), (int)(MACHINE_STATUS_ALL_PINGS_OK & 0xFFFF));
                 case GetDriveDetailStatusCommand.COMMAND:

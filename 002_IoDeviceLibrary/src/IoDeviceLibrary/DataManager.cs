@@ -78,6 +78,7 @@ namespace IoDeviceLibrary
 
 		public string SettingMessageProtocolType { get { return get(nameof(SettingMessageProtocolType), "JSON"); } set { set(nameof(SettingMessageProtocolType), value); } }
 		public byte SettingTeensyFirmwareUpdatePolicy { get { return get(nameof(SettingTeensyFirmwareUpdatePolicy), (byte)1); } set { set(nameof(SettingTeensyFirmwareUpdatePolicy), value); } }
+		public string SettingTyCmdPath { get { return get(nameof(SettingTyCmdPath), @"c:\Program Files\TyTools\tycmd.exe"); } set { set(nameof(SettingTyCmdPath), value); } }
 
 		public string SettingDefaultApbDeviceName { get { return get(nameof(SettingDefaultApbDeviceName), "APB"); } set { set(nameof(SettingDefaultApbDeviceName), value); } }
 		public string SettingDefaultApbDeviceDescription { get { return get(nameof(SettingDefaultApbDeviceDescription), "APB Device"); } set { set(nameof(SettingDefaultApbDeviceDescription), value); } }

@@ -56,6 +56,15 @@ namespace CommonControls.Forms
         }
 
         /// <summary>
+        /// The message shown.
+        /// </summary>
+        public string Message
+        {
+            get { return this.labelMessage.Text; }
+            set { this.labelMessage.Text = value; }
+        }
+
+        /// <summary>
         /// State of the "show this dialog" check box.
         /// </summary>
         public bool ShowThisDialog

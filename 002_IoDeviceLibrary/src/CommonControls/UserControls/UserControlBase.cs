@@ -79,6 +79,23 @@ namespace CommonControls.UserControls
             control.Enabled = enabled;
         }
 
+        /// <summary>
+        /// Enables or disables one tool strip or menu item, on the UI thread.
+        /// </summary>
+        protected void SetControlEnableState(ToolStripItem item, bool enabled)
+        {
+            if (item == null || item.Enabled == enabled)
+                return;
+
+            if (InvokeRequired && IsHandleCreated)
+            {
+                BeginInvoke(new System.Action<ToolStripItem, bool>(SetControlEnableState), item, enabled);
+                return;
+            }
+
+            item.Enabled = enabled;
+        }
+
         protected void SetControlText(Control control, string text)
         {
             if (control != null && control.Text != text)

@@ -12,5 +12,6 @@ namespace CommonLibrary.Devices
         Connecting,
         Disconnected,
         unknown,
+        Unknown,
     }
 }

@@ -217,7 +217,17 @@ namespace CommonLibrary.IO
                 {
                     for (int i = 0; i < buffer.Length; i++)
                     {
-                        if (command.IsEndOfResponseIndex(buffer[i]) && (command.CreateResponse(buffer, 0, i + 1) > 0))
+                        bool isEnd;
+                        try
+                        {
+                            isEnd = command.IsEndOfResponseIndex(buffer[i]);
+                        }
+                        catch (NotImplementedException)
+                        {
+                            // The command has no end byte: it is framed by length (below).
+                            break;
+                        }
+                        if (isEnd && (command.CreateResponse(buffer, 0, i + 1) > 0))
                         {
                             used = i + 1;
                             break;

@@ -22,5 +22,13 @@ namespace MassNotificationControls.Properties
             get { return ((decimal)(this["SettingStatusDetailsPollRate"])); }
             set { this["SettingStatusDetailsPollRate"] = value; }
         }
+
+        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("True")]
+        public bool SettingMassNotifierToolStripAudioVisible
+        {
+            get { return ((bool)(this["SettingMassNotifierToolStripAudioVisible"])); }
+            set { this["SettingMassNotifierToolStripAudioVisible"] = value; }
+        }
     }
 }

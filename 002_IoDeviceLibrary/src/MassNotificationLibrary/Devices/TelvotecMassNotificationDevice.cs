@@ -503,6 +503,17 @@ namespace MassNotificationLibrary.Devices
         }
 
         /// <summary>
+        /// Sends a configuration update that changes only the driver mute mask (a set bit mutes that driver).
+        /// </summary>
+        public void SetDriverMuteState(BitMask32 muteBits)
+        {
+            string methodName = "::SetDriverMuteState";
+            Debugging.TRACE_EVENT(TraceEventType.Verbose, TraceEventId.Command, className + methodName);
+
+            UpdateConfiguration(new UpdateConfigurationEventArgs(updateDriverMuteMask: true, driverMuteMask: (uint)muteBits));
+        }
+
+        /// <summary>
         /// Starts a firmware update from the given file; UpdatingFirmware stays true until the unit
         /// answers the command.
         /// </summary>

@@ -29,6 +29,7 @@ namespace MeldeVo.Forms
         IAudioStreamerDevice AudioStreamer { get; set; }
         string SelectedAudioFile { get; set; }
         IDiscreteIoDevice Barionet { get; set; }
+        NAudio.Telvotec.Devices.IRemoteAudioPlayer RemotePlayer { get; set; }
         bool IsDisposed { get; }
         Form Owner { get; set; }
         bool Visible { get; set; }

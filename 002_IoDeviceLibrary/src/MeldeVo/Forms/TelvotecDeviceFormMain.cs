@@ -14,7 +14,6 @@ using CameraControllerLibrary.Devices;
 using CommonLibrary;
 using CommonLibrary.BaseTypes;
 using CommonLibrary.Devices;
-using CommonLibrary.NetworkUtilities;
 using CommonLibrary.Protocol;
 using IoDeviceLibrary.Devices;
 using ObneVex.Devices;

@@ -59,7 +59,7 @@ namespace MeldeVo.UserControls
             var methodName="::UpdateOtherFields";
             Debugging.TRACE_EVENT(TraceEventType.Verbose, 16, className + methodName);
 
-            if (control is VideoStreamerUserControlPanel)
+            if (control is VideoStreamerPanel)
             {
                 videoPanelUserControl = control as VideoStreamerPanel;
             }

@@ -857,7 +857,7 @@ namespace MeldeVo.UserControls
                     {
                         try
                         {
-                            IEvent evt = Event.Create(line);
+                            IEvent evt = ObneVex.Automation.Event.Create(line);
                             automationManager.AddEvent(evt);
                         }
                         catch (Exception ex)

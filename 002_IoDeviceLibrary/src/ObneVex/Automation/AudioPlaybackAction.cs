@@ -554,7 +554,7 @@ namespace ObneVex.Automation
 
             // Unknown is treated like broadcast, so an action loaded with an unset type plays to
             // all speakers.
-            if (this.AudioPlaybackType == AudioPlaybackType.Unknown || this.AudioPlaybackType == AudioPlaybackType.broadcast)
+            if (this.AudioPlaybackType == AudioPlaybackType.all || this.AudioPlaybackType == AudioPlaybackType.broadcast)
             {
                 device.RoutingScheme = RoutingSchemeType.Broadcast;
             }

@@ -17,6 +17,7 @@ using IoDeviceLibrary.Devices;
 using ObneVex.Devices;
 using MassNotificationLibrary.Devices;
 using NAudio.Telvotec.Devices;
+using NAudio.Telvotec.AudioIo;
 
 namespace ObneVex.Automation
 {

@@ -154,7 +154,7 @@ namespace ObneVex.Automation
             }
             OutputAction outputAction = Action as OutputAction;
 
-            string deviceGuid = outputAction.DeviceGuid;
+            Guid deviceGuid = outputAction.DeviceGuid;
 
             int iGroup = GetGroupIndex(deviceGuid);
             // A negative index means the device guid is in no group; otherwise the base class

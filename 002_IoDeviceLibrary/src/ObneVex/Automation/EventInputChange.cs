@@ -178,7 +178,7 @@ namespace ObneVex.Automation
             if (InputTrigger == null)
                 return;
 
-            string guid = InputTrigger.DeviceGuid;
+            Guid guid = InputTrigger.DeviceGuid;
 
             int iGroup = GetGroupIndex(InputTrigger.DeviceGuid);
             if (iGroup >= 0)

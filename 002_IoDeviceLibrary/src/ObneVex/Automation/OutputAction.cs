@@ -6,6 +6,7 @@ using System.Runtime.InteropServices;
 using System.Xml;
 using System.Xml.Serialization;
 using System.Diagnostics;
+using CommonLibrary;
 using CommonLibrary.Devices;
 using CommonLibrary.Automation;
 using ObneVex.Devices;

@@ -32,7 +32,7 @@ namespace ObneVex.Devices
     /// flag and a Connected flag.
     /// </summary>
     [System.Runtime.InteropServices.ComVisible(false)]
-    public interface ITelvotecDevice : ITelvotecBase, INetworkControlDevice, 
+    public interface ITelvotecDevice : ITelvotecBase, INetworkControlDevice, ITelvotecNetworkDevice,
                                    IVolumeDevice, ITelvotecNetworkAudioDevice, IAudioStreamPlayer
     {
         bool AudioActive { get; }

@@ -245,6 +245,14 @@ namespace ObneVex.Devices
 			AddCommandToTransmitQueue(command);
 		}
 
+		// The pan-tilt head knows no position of its own, so a GPS target cannot be turned into angles here.
+		public void MoveToGpsCoordinates(double latitude, double longitude, double elevation) {
+			String methodHandlerName = "::MoveToGpsCoordinates";
+			Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Verbose,16,className+methodHandlerName);
+
+			throw new NotSupportedException(className+methodHandlerName+": the pan-tilt head has no location of its own");
+		}
+
 		public void MoveToSetpoint(Int32 number) {
 			String methodHandlerName = "::MoveToSetpoint(int)";
 			Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Verbose,16,className+methodHandlerName);

@@ -313,7 +313,7 @@ namespace ObneVex.Devices
             if (PanTiltServoDrive == PanTiltServoDriveType.Elmo)
                 throw new NotImplementedException(className + METHOD_NAME + ": FindLimitsCommand is not supported by pan-tilt firmware version " + FirmwareRevision);
 
-            var command = new FindLimitsCommand(FindLimitsType.FindPanLimits);
+            var command = new FindLimitsCommand(FindLimitsType.Find_pan_limits);
             AddCommandToTransmitQueue(command);
         }
         public void FindTiltLimit()
@@ -324,7 +324,7 @@ namespace ObneVex.Devices
             if (PanTiltServoDrive == PanTiltServoDriveType.Elmo)
                 throw new NotImplementedException(className + METHOD_NAME + ": FindLimitsCommand is not supported by pan-tilt firmware version " + FirmwareRevision);
 
-            var command = new FindLimitsCommand(FindLimitsType.FindTiltLimit);
+            var command = new FindLimitsCommand(FindLimitsType.Find_tilt_limits);
             AddCommandToTransmitQueue(command);
         }
         public void FindPanAndTiltLimits()
@@ -335,7 +335,7 @@ namespace ObneVex.Devices
             if (PanTiltServoDrive == PanTiltServoDriveType.Elmo)
                 throw new NotImplementedException(className + METHOD_NAME + ": FindLimitsCommand is not supported by pan-tilt firmware version " + FirmwareRevision);
 
-            var command = new FindLimitsCommand(FindLimitsType.FindPanAndTiltLimits);
+            var command = new FindLimitsCommand(FindLimitsType.Find_both_pan_and_tilt_limits);
             AddCommandToTransmitQueue(command);
         }
         public void ReadLimitsTestStatus()

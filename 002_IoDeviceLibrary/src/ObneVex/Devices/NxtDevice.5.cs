@@ -27,11 +27,11 @@ namespace ObneVex.Devices
             ////////////////////////////////////////////
             // IPanTiltDevice property initializtions //
             ////////////////////////////////////////////
-            this.moxaStatusTimerInterval = this.DEFAULT_STATUS_TIMER_INTERVAL;
+            this.moxaStatusTimerInterval = DEFAULT_STATUS_TIMER_INTERVAL;
             // Both status-poll intervals are stored before base.InitializeProperties runs, so they
             // are already in place when the base class starts its own setup.
-            this.moxaStatusTimerIntervalWhileMoving = this.MOXA_STATUSTIMER_INTERVAL_WHILE_MOVING;
-            this.moxaStatusTimerIntervalWhileReseting = this.MOXA_STATUSTIMER_INTERVAL_WHILE_RESETING;
+            this.moxaStatusTimerIntervalWhileMoving = MOXA_STATUSTIMER_INTERVAL_WHILE_MOVING;
+            this.moxaStatusTimerIntervalWhileReseting = MOXA_STATUSTIMER_INTERVAL_WHILE_RESETING;
 
             base.InitializeProperties();
 
@@ -41,7 +41,7 @@ namespace ObneVex.Devices
 
             this.waitForOneMoreGetPositionAndMoveStatusResponse = false;
             this.restoringDefaults = false;
-            this.ResponseTimeoutTimerInterval = this.DEFAULT_RESPONSE_TIMEOUT_TIMER_INTERVAL;
+            this.ResponseTimeoutTimerInterval = DEFAULT_RESPONSE_TIMEOUT_TIMER_INTERVAL;
 
             this.WebPagePort = 8060;
             this.FtpPort = MOXA_FTP_PORT;
@@ -430,7 +430,7 @@ namespace ObneVex.Devices
 				MoxaCommand moxaCommand = (command as MoxaCommand);
 				if (moxaCommand == null)
 				{
-					throw new Exception(this.className + methodName + ": moxaCommand == null");
+					throw new Exception(className + methodName + ": moxaCommand == null");
 				}
 
 				try
@@ -504,7 +504,7 @@ namespace ObneVex.Devices
 				}
 
 				// if the response is not an Encapsulated type then fall back on base class method
-				if( massNotificationResponse.CommandCode != (int)MassNotificationMessageCodeType.Machine )
+				if( massNotificationResponse.CommandCode != PanTiltEncapsulatedResponse.COMMAND )
 				{
 					base.ProcessReceivedMessage(massNotificationResponse, command);
 					return;
@@ -582,7 +582,7 @@ namespace ObneVex.Devices
 						Debugging.TRACE_EVENT( System.Diagnostics.TraceEventType.Error, Debugging.TRACE_ERROR_ID, className + methodName + @": " + ex.Message);
 					}
 
-					NotAcknowledgeResponse nakResponse = new NotAcknowledgeResponse(panTiltEncapsulatedResponse.PanTiltCommand, errorCode);
+					PanTiltLibrary.Protocol.Telvotec.NotAcknowledgeResponse nakResponse = new PanTiltLibrary.Protocol.Telvotec.NotAcknowledgeResponse(panTiltEncapsulatedResponse.PanTiltCommand, errorCode);
 
 					// A rejection with no originating command has nothing to attach to, so it is
 					// dropped without logging.
@@ -648,14 +648,12 @@ namespace ObneVex.Devices
 					return;
 				}
 
-				// A non-acknowledge is ignored as an error for two commands. The firmware-revision
-				// reply carries text that looks like a non-acknowledge. A set-internal-address
-				// reply may lag while the new address takes effect.
+				// A non-acknowledge is ignored as an error for the firmware-revision read (a raw drive
+				// string, code 89), whose reply carries text that looks like a non-acknowledge.
 				bool nonAckForBoolOrNoneResponse = (
 					!moxaResponse.IsAcknowledge
-					&& moxaResponse.CommandCode != (int)MoxaCommand.CommandCodeType.GetFirmwareRevision /*responds with unit: e.g, "patch for NXT 350 firmware",
-																										  making it look like a non-Ack response for command 89*/
-					&& moxaResponse.CommandCode != (int)MoxaCommand.CommandCodeType.SetInternalIpaddress); /*newly changed address may take some time before first response expected to return*/
+					&& moxaResponse.CommandCode != SendRawElmoStringCommand.COMMAND /*responds with unit: e.g, "patch for NXT 350 firmware",
+																										  making it look like a non-Ack response for command 89*/);
 
 				if( nonAckForBoolOrNoneResponse )
 				{

@@ -16,6 +16,7 @@ using CommonLibrary.Utilities;
 using PanTiltLibrary.Devices;
 using PanTiltLibrary.Protocol;
 using PanTiltLibrary.Protocol.Telvotec;
+using static PanTiltLibrary.Devices.MoxaDevice;
 
 namespace ObneVex.Devices
 {

@@ -473,27 +473,27 @@ namespace ObneVex.Devices
                 Debugging.TRACE_EVENT( TraceEventType.Verbose, Debugging.TxMethodEnter,
                                        className + methodName );
 
-                // SoftLimits is indexed by SoftLimitEnum, so the array must hold an entry at each
-                // of Pan_high, Pan_low, Tilt_high and Tilt_low before any coordinate is checked.
-                if( pan > (float)this.SoftLimits[(int)PanTiltLibrary.Protocol.Telvotec.SoftLimitEnum.Pan_high].AngleFloat )
+                // SoftLimits is indexed by AxisDirectionType, so the array must hold an entry at each
+                // of Clockwise, Counterclockwise, Up and Down before any coordinate is checked.
+                if( pan > (float)this.SoftLimits[(int)AxisDirectionType.Clockwise].AngleFloat )
                     {
                     throw new ArgumentOutOfRangeException( "pan angle (" + pan.ToString()
-                        + ") exceeds soft limit: " + this.SoftLimits[(int)PanTiltLibrary.Protocol.Telvotec.SoftLimitEnum.Pan_high].AngleFloat.ToString() );
+                        + ") exceeds soft limit: " + this.SoftLimits[(int)AxisDirectionType.Clockwise].AngleFloat.ToString() );
                     }
-                else if( pan < (float)this.SoftLimits[(int)PanTiltLibrary.Protocol.Telvotec.SoftLimitEnum.Pan_low].AngleFloat )
+                else if( pan < (float)this.SoftLimits[(int)AxisDirectionType.Counterclockwise].AngleFloat )
                     {
                     throw new ArgumentOutOfRangeException( "pan angle (" + pan.ToString()
-                        + ") exceeds soft limit: " + this.SoftLimits[(int)PanTiltLibrary.Protocol.Telvotec.SoftLimitEnum.Pan_low].AngleFloat.ToString() );
+                        + ") exceeds soft limit: " + this.SoftLimits[(int)AxisDirectionType.Counterclockwise].AngleFloat.ToString() );
                     }
-                else if( tilt > (float)this.SoftLimits[(int)PanTiltLibrary.Protocol.Telvotec.SoftLimitEnum.Tilt_high].AngleFloat )
+                else if( tilt > (float)this.SoftLimits[(int)AxisDirectionType.Up].AngleFloat )
                     {
                     throw new ArgumentOutOfRangeException( "tilt angle (" + tilt.ToString()
-                        + ") exceeds soft limit: " + this.SoftLimits[(int)PanTiltLibrary.Protocol.Telvotec.SoftLimitEnum.Tilt_high].AngleFloat.ToString() );
+                        + ") exceeds soft limit: " + this.SoftLimits[(int)AxisDirectionType.Up].AngleFloat.ToString() );
                     }
-                else if( tilt < (float)this.SoftLimits[(int)PanTiltLibrary.Protocol.Telvotec.SoftLimitEnum.Tilt_low].AngleFloat )
+                else if( tilt < (float)this.SoftLimits[(int)AxisDirectionType.Down].AngleFloat )
                     {
                     throw new ArgumentOutOfRangeException( "tilt angle (" + tilt.ToString()
-                        + ") exceeds soft limit: " + this.SoftLimits[(int)PanTiltLibrary.Protocol.Telvotec.SoftLimitEnum.Tilt_low].AngleFloat.ToString() );
+                        + ") exceeds soft limit: " + this.SoftLimits[(int)AxisDirectionType.Down].AngleFloat.ToString() );
                     }
                 }
 
@@ -703,15 +703,15 @@ namespace ObneVex.Devices
                 // limits last read from the controller.
                 JogResponse jogResponse = new JogResponse( response, MachineSpeedLimits );
 
-                base.Jog = jogResponse.Jog;
-                string trace = ": JogResponse: Jog: " + base.Jog.ToString();
+                this.Jog = jogResponse.Jog;
+                string trace = ": JogResponse: Jog: " + this.Jog.ToString();
                 Debugging.TRACE_EVENT( TraceEventType.Critical, Debugging.TxCriticalEvent,
                                        className + methodName + trace );
 
                 // A jog of zero on both axes is a stop request, so MoveStatus is left unchanged.
                 // Any non-zero axis marks the mount as moving.
-                if( ( base.Jog.Pan == 0L )
-                  && ( base.Jog.Tilt == 0L ) )
+                if( ( this.Jog.Pan == 0L )
+                  && ( this.Jog.Tilt == 0L ) )
                     {
                     }
                 else

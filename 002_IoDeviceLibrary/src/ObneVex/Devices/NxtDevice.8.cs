@@ -664,12 +664,12 @@ namespace ObneVex.Devices
             softLimits.Clear();
 
             // Valid boundaries from the device replace the firmware defaults before the loop. Each
-            // rebuilt limit is then clamped to them. The pan maximum comes from PanRight and the
-            // minimum from PanLeft, and tilt uses TiltUp and TiltDown the same way.
+            // rebuilt limit is then clamped to them. The pan maximum comes from Clockwise and the
+            // minimum from Counterclockwise, and tilt uses Up and Down the same way.
             if (responseClass.SoftLimitBoundariesAreValid)
             {
-                SoftlimitMaximumRaw = new PanTiltTuple<Int32, Int32>(newValue[(int)AxisDirectionType.PanRight].AngleRaw.Maximum, newValue[(int)AxisDirectionType.TiltUp].AngleRaw.Maximum);
-                SoftlimitMinimumRaw = new PanTiltTuple<Int32, Int32>(newValue[(int)AxisDirectionType.PanLeft].AngleRaw.Minimum, newValue[(int)AxisDirectionType.TiltDown].AngleRaw.Minimum);
+                SoftlimitMaximumRaw = new PanTiltTuple<Int32, Int32>(newValue[(int)AxisDirectionType.Clockwise].AngleRaw.Maximum, newValue[(int)AxisDirectionType.Up].AngleRaw.Maximum);
+                SoftlimitMinimumRaw = new PanTiltTuple<Int32, Int32>(newValue[(int)AxisDirectionType.Counterclockwise].AngleRaw.Minimum, newValue[(int)AxisDirectionType.Down].AngleRaw.Minimum);
             }
             
             foreach (SoftLimitType softLimit in newValue)

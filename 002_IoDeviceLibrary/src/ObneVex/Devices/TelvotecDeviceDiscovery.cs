@@ -458,7 +458,7 @@ namespace ObneVex.Devices
                     discoveryResponse = telvotecDiscoveryResponse;
 
                     // a valid response must have an IP address and have a device type that specifies an access device
-                    if ((String.IsNullOrEmpty(discoveryResponse.IpAddress) == false) && (telvotecDiscoveryResponse.DeviceType >= DeviceTypes.Telvotec100i))
+                    if ((String.IsNullOrEmpty(discoveryResponse.IpAddress) == false) && (telvotecDiscoveryResponse.DeviceType >= DiscoveryDeviceType.Ixvilix_MNS))
                     {
                         this.AddDiscoveryResponseToList(discoveryResponse);
                         return;

@@ -17,6 +17,10 @@ namespace ObneVex.Devices
         TELVOTEC_IO,
         TELVOTEC_MNS_7U,
         Ixvilix_Edge,
-        TELVOTEC_NXT
+        TELVOTEC_NXT,
+        TELVOTEC_1000X,
+        Telvotec550Tx,
+        Telvotec2400Tx,
+        Telvotec450Tx
     }
 }

@@ -2664,7 +2664,7 @@ namespace ObneVex.Devices
 									{
 										activityList.Add("Amplifiers On");
 									}
-									else if (activity == true || customTelvotecFW.Status != BarixCustomFirmwareStatus.not_playing)
+									else if (activity == true || customTelvotecFW.Status != BarixCustomFirmwareStatus.idle)
 									{
 										activityList.Add("Amplifiers Off");
 									}
@@ -2701,7 +2701,7 @@ namespace ObneVex.Devices
 							}
 							else
 							{
-								if (AudioStreamProperties.State != AudioStateType.Not_Playing && AudioStreamProperties.State  != AudioStateType.Paused)
+								if (AudioStreamProperties.State != AudioStateType.Stopped && AudioStreamProperties.State  != AudioStateType.Paused)
 								{
 									activity = true;
 									activityList.Add("Playing Stream");
@@ -2796,7 +2796,7 @@ namespace ObneVex.Devices
 							{
 								ptcActivity.Add("moving");
 							}
-							if (PanTiltController.ErrorStatus != PanTiltErrorStatusType.none)
+							if (PanTiltController.ErrorStatus != MoxaDevice.PanTiltErrorStatusType.None)
 							{
 								ptcActivity.Add("error: " + PanTiltController.ErrorStatus.ToString().Replace('_', ' '));
 							}
@@ -2866,7 +2866,7 @@ namespace ObneVex.Devices
 							List<string> slActivity = new List<string>();
 
 							slActivity.Add("power on");
-							if (Spotlight.StrobeState != MaxaBeamStrobeStateType.off)
+							if (Spotlight.StrobeState != SpotlightLibrary.Protocol.MaxaBeam.StrobeStateType.Off)
 							{
 								slActivity.Add("strobe on");
 							}
@@ -3382,9 +3382,9 @@ namespace ObneVex.Devices
 
 			// A playing stream is stopped when the chosen terminate option's input becomes active,
 			// or when an alarm switch is on during file playback.
-			if (MassNotifierConnected && AudioStreamerConnected && (AudioStreamProperties.State != AudioStateType.Not_Playing))
+			if (MassNotifierConnected && AudioStreamerConnected && (AudioStreamProperties.State != AudioStateType.Stopped))
 			{
-				if (TerminateAudioStreamOption == TerminateAudioStreamOptionsType.Frequency_Change && MassNotifier.StatusDetails.DioAlerts.DoorOpen ||
+				if (TerminateAudioStreamOption == TerminateAudioStreamOptionsType.Case_Open && MassNotifier.StatusDetails.DioAlerts.DoorOpen ||
 					TerminateAudioStreamOption == TerminateAudioStreamOptionsType.Mp3_Player_On && MassNotifier.StatusDetails.DioAlerts.Mp3PlayerOn)
 				{
 					AudioStreamer.Stop();
@@ -3795,9 +3795,9 @@ namespace ObneVex.Devices
 				{
 					// A terminate input stops both the stream and any file playing. An alarm
 					// switch stops only the stream.
-					if (TerminateAudioStreamOption == TerminateAudioStreamOptionsType.Frequency_Change && MassNotifier.StatusDetails.DioAlerts.DoorOpen || TerminateAudioStreamOption == TerminateAudioStreamOptionsType.Mp3_Player_On && MassNotifier.StatusDetails.DioAlerts.Mp3PlayerOn)
+					if (TerminateAudioStreamOption == TerminateAudioStreamOptionsType.Case_Open && MassNotifier.StatusDetails.DioAlerts.DoorOpen || TerminateAudioStreamOption == TerminateAudioStreamOptionsType.Mp3_Player_On && MassNotifier.StatusDetails.DioAlerts.Mp3PlayerOn)
 					{
-						if (AudioStreamerConnected && AudioStreamProperties.State != AudioStateType.Not_Playing)
+						if (AudioStreamerConnected && AudioStreamProperties.State != AudioStateType.Stopped)
 						{
 							AudioStreamer.Stop();
 						}

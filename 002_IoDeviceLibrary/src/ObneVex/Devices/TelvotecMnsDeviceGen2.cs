@@ -260,7 +260,7 @@ namespace ObneVex.Devices
             [DebuggerStepThrough]
             get
             {
-                double speakerMaximumSpl = TelvotecDeviceBase.SpeakerMaxSpl[SpeakerType];
+                double speakerMaximumSpl = SpeakerMaxSpl[SpeakerType];
                 double volumePercentageOfMaximumSpl = 0.0;
                 try
                 {
@@ -474,7 +474,7 @@ namespace ObneVex.Devices
             [DebuggerStepThrough]
             get
             {
-                if (AudioStreamProperties.State != AudioStateType.Audio_Stopped)
+                if (AudioStreamProperties.State != AudioStateType.Stopped)
                 {
                     return true;
                 }
@@ -2856,7 +2856,7 @@ namespace ObneVex.Devices
                     }
                     else
                     {
-                        if (AudioStreamProperties.State != AudioStateType.Audio_Stopped)
+                        if (AudioStreamProperties.State != AudioStateType.Stopped)
                         {
                             activityRollupList.Add(AudioStreamProperties.State.ToString().Replace('_', ' '));
                         }
@@ -3220,11 +3220,11 @@ namespace ObneVex.Devices
             // playing is stopped as soon as the configured door-open or MP3-player condition
             // holds. It is also stopped when remote playback is running and either alarm switch is
             // active.
-            if (MassNotifierConnected && AudioStreamerConnected && AudioStreamProperties.State != AudioStateType.Audio_Stopped)
+            if (MassNotifierConnected && AudioStreamerConnected && AudioStreamProperties.State != AudioStateType.Stopped)
             {
                 // && binds tighter than ||, so each option is paired only with its own input. With
                 // the option Never, neither condition can stop the stream.
-                if (TerminateAudioStreamOption == TerminateAudioStreamOptionsType.DoorOpenAlert && MassNotifier.StatusDetails.DioAlerts.DoorOpen
+                if (TerminateAudioStreamOption == TerminateAudioStreamOptionsType.Case_Open && MassNotifier.StatusDetails.DioAlerts.DoorOpen
                     || TerminateAudioStreamOption == TerminateAudioStreamOptionsType.Mp3_Player_On && MassNotifier.StatusDetails.DioAlerts.Mp3PlayerOn)
                 {
                     AudioStreamer.Stop();
@@ -3244,10 +3244,10 @@ namespace ObneVex.Devices
             {
                 if (MassNotifierConnected)
                 {
-                    if (TerminateAudioStreamOption == TerminateAudioStreamOptionsType.DoorOpenAlert && MassNotifier.StatusDetails.DioAlerts.DoorOpen
+                    if (TerminateAudioStreamOption == TerminateAudioStreamOptionsType.Case_Open && MassNotifier.StatusDetails.DioAlerts.DoorOpen
                         || (TerminateAudioStreamOption == TerminateAudioStreamOptionsType.Mp3_Player_On && MassNotifier.StatusDetails.DioAlerts.Mp3PlayerOn))
                     {
-                        if (AudioStreamerConnected && AudioStreamProperties.State != AudioStateType.Audio_Stopped)
+                        if (AudioStreamerConnected && AudioStreamProperties.State != AudioStateType.Stopped)
                         {
                             AudioStreamer.Stop();
                         }

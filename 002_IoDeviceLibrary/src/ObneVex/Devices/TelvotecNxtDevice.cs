@@ -25,6 +25,7 @@ using MassNotificationLibrary.Protocol;
 using MassNotificationLibrary.Protocol.Telvotec;
 using DiscoveryResponse = MassNotificationLibrary.Protocol.Telvotec.DiscoveryResponse;
 using PanTiltLibrary.Protocol.Telvotec;
+using RouterLibrary.Devices;
 using RouterLibrary.Protocol.MikroTik;
 using SpotlightLibrary.Devices;
 using VideoStreamerLibrary.Devices;
@@ -37,12 +38,17 @@ namespace ObneVex.Devices
     /// </summary>
     [XmlRoot(className)]
     [ComVisible(false)]
-    public class TelvotecNxtDevice : TelvotecMnsDeviceGen2
+    public class TelvotecNxtDevice : TelvotecMnsDeviceGen2, ITelvotecRxDevice
     {
         /// <summary>
         /// The class name.
         /// </summary>
         public const string className = "TelvotecNxtDevice";
+
+        private static void TRACE_EVENT_VERBOSE(string text) { Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Verbose, Debugging.DefaultCategory, className + text); }
+        private static void TRACE_EVENT_WARNING(string text) { Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Warning, Debugging.DefaultCategory, className + text); }
+        private static void TRACE_EVENT_ERROR(string text) { Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Error, Debugging.DefaultCategory, className + text); }
+        private static void TRACE_EVENT_CRITICAL(string text) { Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Critical, Debugging.DefaultCategory, className + text); }
 
         /// <summary>
         /// The default device description.
@@ -727,6 +733,20 @@ namespace ObneVex.Devices
                 }
 
                 return PanTiltController.FirmwareRevision;
+            }
+        }
+
+        [XmlIgnore]
+        public string SerialNumber
+        {
+            get
+            {
+                if (!HasPanTilt)
+                {
+                    throw new InvalidOperationException("HasPanTilt == false");
+                }
+
+                return PanTiltController.SerialNumber;
             }
         }
 
@@ -3399,7 +3419,7 @@ namespace ObneVex.Devices
 
                             spotlightActivityList.Add("power on");
 
-                            if (Spotlight.StrobeState != StrobeState.Off)
+                            if (Spotlight.StrobeState != SpotlightLibrary.Protocol.MaxaBeam.StrobeStateType.Off)
                             {
                                 spotlightActivityList.Add("strobe on");
                             }
@@ -3688,7 +3708,7 @@ namespace ObneVex.Devices
                     }
                     else // Connected
                     {
-                        if (AudioStreamProperties.State != ExstreamerStateType.Idle)
+                        if (AudioStreamProperties.State != AudioStreamerLibrary.AudioIo.AudioStateType.Stopped)
                         {
                             var stateString = AudioStreamProperties.State.ToString().Replace('_', ' ');
                             activityList.Add(stateString);

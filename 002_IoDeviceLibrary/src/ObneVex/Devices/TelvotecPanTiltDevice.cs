@@ -444,7 +444,7 @@ namespace ObneVex.Devices
                 {
                     return ((PanTiltLibrary.Devices.MoxaDevice)PanTiltController).JogSpeed;
                 }
-                else if (PanTiltController is PanTiltLibrary.Devices.NxtDevice)
+                else if (PanTiltController is NxtDevice)
                 {
                     return ((NxtDevice)PanTiltController).JogSpeed;
                 }
@@ -631,6 +631,19 @@ namespace ObneVex.Devices
                     throw new InvalidOperationException("HasPanTilt == false");
                 }
                 return PanTiltController.PelcoPort;
+            }
+        }
+
+        [XmlIgnore]
+        public String SerialNumber
+        {
+            get
+            {
+                if (HasPanTilt == false)
+                {
+                    throw new InvalidOperationException("HasPanTilt == false");
+                }
+                return PanTiltController.SerialNumber;
             }
         }
         #endregion Public Properties
@@ -1748,7 +1761,7 @@ namespace ObneVex.Devices
                 else
                 {
                     // Every audio state except Undefined and Paused counts as playing.
-                    if ((AudioStreamProperties.State != AudioStreamerLibrary.AudioIo.AudioStateType.Undefined) &&
+                    if ((AudioStreamProperties.State != AudioStreamerLibrary.AudioIo.AudioStateType.Stopped) &&
                         (AudioStreamProperties.State != AudioStreamerLibrary.AudioIo.AudioStateType.Paused))
                     {
                         playing = true;

@@ -612,7 +612,7 @@ namespace ObneVex.Devices
             // An active multicast stream takes priority. Otherwise the first MNS or RX unit in
             // list order that is playing a stream supplies the properties. With none active,
             // default properties are set.
-            if (AudioMulticaster != null && AudioMulticaster.AudioStreamState != AudioStreamerLibrary.AudioIo.AudioStateType.S_IDLE)
+            if (AudioMulticaster != null && AudioMulticaster.AudioStreamState != AudioStreamerLibrary.AudioIo.AudioStateType.Stopped)
             {
                 AudioStreamProperties = AudioMulticaster.AudioStreamProperties;
                 return;
@@ -650,7 +650,7 @@ namespace ObneVex.Devices
 
             // Same priority order as the stream properties. 0 is returned when nothing is
             // streaming.
-            if (AudioMulticaster != null && AudioMulticaster.AudioStreamState != AudioStateType.S_IDLE)
+            if (AudioMulticaster != null && AudioMulticaster.AudioStreamState != AudioStateType.Stopped)
             {
                 return AudioMulticaster.AggregateMaxSample;
             }

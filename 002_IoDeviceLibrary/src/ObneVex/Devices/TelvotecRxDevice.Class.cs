@@ -3417,7 +3417,7 @@ namespace ObneVex.Devices
                     else
                     {
                         // Any stream state other than Ready or Paused counts as playing.
-                        if (AudioStreamProperties.State != AudioStateType.Ready && AudioStreamProperties.State != AudioStateType.Paused)
+                        if (AudioStreamProperties.State != AudioStateType.Stopped && AudioStreamProperties.State != AudioStateType.Paused)
                         {
                             _audioPlaying = true;
                             activityList.Add("Playing Stream");
@@ -3442,7 +3442,7 @@ namespace ObneVex.Devices
                                     {
                                         activityList.Add("Amplifiers On");
                                     }
-                                    else if (_audioPlaying || controller.Status != AudioStreamerLibrary.Protocol.Barix.Custom.BarixCustomFirmwareStatus.ready)
+                                    else if (_audioPlaying || controller.Status != AudioStreamerLibrary.Protocol.Barix.Custom.BarixCustomFirmwareStatus.idle)
                                     {
                                         statusList.Add("Amplifiers Off");
                                     }
@@ -3532,7 +3532,7 @@ namespace ObneVex.Devices
                             ptlist.Add("moving");
                         }
 
-                        if (PanTiltController.ErrorStatus != ErrorStatusType.NoErrors)
+                        if (PanTiltController.ErrorStatus != MoxaDevice.PanTiltErrorStatusType.None)
                         {
                             ptlist.Add("error: " + PanTiltController.ErrorStatus.ToString().Replace('_', ' '));
                         }
@@ -3632,7 +3632,7 @@ namespace ObneVex.Devices
                         List<string> slList = new List<string>();
                         slList.Add("power on");
 
-                        if (Spotlight.StrobeState != StrobeStateType.StrobeOff)
+                        if (Spotlight.StrobeState != SpotlightLibrary.Protocol.MaxaBeam.StrobeStateType.Off)
                         {
                             slList.Add("strobe on");
                         }

@@ -583,6 +583,7 @@ namespace ObneVex.Devices
 
         private class AudioPlaybackInfoTypeV1
         {
+            private const string className = "WebInformationServer";
             private int attenuation = 0;
             private bool repeat = false;
 

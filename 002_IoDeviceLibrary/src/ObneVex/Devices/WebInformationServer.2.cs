@@ -15,6 +15,7 @@ using CommonLibrary.Protocol;
 using PanTiltLibrary.Protocol.Telvotec;
 using MassNotificationLibrary.Protocol.Telvotec;
 using VideoStreamerLibrary.Protocol.Axis;
+using StatusType = MassNotificationLibrary.Protocol.Telvotec.StatusType;
 using IoDeviceLibrary.Protocol;
 using NAudio.Telvotec.AudioIo;
 

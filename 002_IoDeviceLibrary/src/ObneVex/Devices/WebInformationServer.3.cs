@@ -15,6 +15,7 @@ using NAudio.Telvotec.AudioIo;
 using PanTiltLibrary.Protocol.Telvotec;
 using RouterLibrary.Protocol.MikroTik;
 using VideoStreamerLibrary.Protocol.Axis;
+using StatusType = MassNotificationLibrary.Protocol.Telvotec.StatusType;
 
 #endregion
 

@@ -7,6 +7,7 @@ using System.Linq;
 using System.Web;
 using NAudio.Dsp;
 using NAudio.Telvotec.Devices;
+using NAudio.Telvotec.AudioIo;
 using AudioStreamerLibrary.Devices;
 using CommonLibrary;
 using CommonLibrary.Devices;

@@ -14,6 +14,7 @@ using ObneVex.Devices;
 using ObneVex.Utilities;
 
 using NAudio.Telvotec.Devices;
+using NAudio.Telvotec.AudioIo;
 
 #endregion
 

@@ -678,7 +678,7 @@ namespace ObneVex.Devices
                 else if (telvotec.AudioController is IAudioStreamerDevice)
                 {
                     IAudioStreamerDevice mns = telvotec.AudioController as IAudioStreamerDevice;
-                    if (mns.AudioStreamState != AudioStreamState.STREAM_IDLE)
+                    if (mns.AudioStreamState != AudioStreamerLibrary.AudioIo.AudioStateType.Stopped)
                     {
                         audioActive = true;
                     }

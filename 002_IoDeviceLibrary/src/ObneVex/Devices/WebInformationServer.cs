@@ -55,7 +55,7 @@ namespace ObneVex.Devices
 
 #region Private Fields
 
-    private const string className = "WebInformationServer";
+    private readonly string className = "WebInformationServer";
 
     private int counter;
     private System.Timers.Timer timer;
@@ -183,7 +183,7 @@ namespace ObneVex.Devices
 
       // DeviceIndex is used unchecked here; an index outside DeviceList throws before the later
       // bounds check on devicePropertyChangedFields.
-      IDevice device = DeviceList[e.DeviceIndex];
+      ICommunicationsDevice device = DeviceList[e.DeviceIndex];
 
       ITelvotecBase telvotec = device as ITelvotecBase;
       if (telvotec == null) {
@@ -287,7 +287,7 @@ namespace ObneVex.Devices
 
                 if (!this.devicePropertyChangedFields[e.DeviceIndex].Contains(e.PropertyName))
                 {
-                  if (!(TelvotecDevice.FileTransferStatus.RequestMethod == FileTransferRequestMethodType.PostFile &&
+                  if (!(TelvotecDevice.FileTransferStatus.RequestMethod == FileTransferRequestMethodTypes.Upload_File &&
                         TelvotecDevice.FileTransferStatus.Result        == FileTransferResultType.Null))
                   {
                     // After a successful transfer the device's file list is requested again so the

@@ -3,16 +3,20 @@ using System.Windows.Forms;
 
 using CommonControls.Components.ToolStripControlHosts;
 
+using CommonLibrary.Devices;
+
+using PanTiltControls.UserControls;
+
 using PanTiltLibrary.Devices;
 
 namespace PanTiltControls.Components
 {
 	/// <summary>
 	/// Tool strip item with a pan and a tilt angle box and a Go button that moves the pan-tilt
-	/// device to those coordinates.
+	/// device to those coordinates. Its tool strip hands it the strip's device.
 	/// </summary>
 	[System.Runtime.InteropServices.ComVisible( false )]
-	public class PanTiltMoveToCoordinatesToolStripControlHost : ToolStripControlHostBase
+	public class PanTiltMoveToCoordinatesToolStripControlHost : ToolStripControlHostBase, IPanTiltUserControl
 	{
 		private readonly NumericUpDown numericUpDownPan;
 		private readonly NumericUpDown numericUpDownTilt;
@@ -31,8 +35,15 @@ namespace PanTiltControls.Components
 			Add( buttonGo );
 		}
 
+		/// <summary>The device of the tool strip (DeviceToolStrip hands it on to its items).</summary>
+		public ICommunicationsDevice Device { get; set; }
+
 		/// <summary>The device moved.</summary>
-		public IPanTiltDevice PanTilt { get; set; }
+		public IPanTiltDevice PanTilt
+		{
+			get { return Device as IPanTiltDevice; }
+			set { Device = value; }
+		}
 
 		public decimal Pan
 		{
@@ -44,6 +55,13 @@ namespace PanTiltControls.Components
 		{
 			get { return numericUpDownTilt.Value; }
 			set { numericUpDownTilt.Value = value; }
+		}
+
+		/// <summary>The entered angles: pan as X, tilt as Y.</summary>
+		public System.Drawing.PointF Coordinate
+		{
+			get { return new System.Drawing.PointF( (float)Pan, (float)Tilt ); }
+			set { Pan = (decimal)value.X; Tilt = (decimal)value.Y; }
 		}
 
 		/// <summary>Moves the device to the entered pan and tilt angles.</summary>

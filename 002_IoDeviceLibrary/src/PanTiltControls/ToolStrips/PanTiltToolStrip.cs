@@ -695,9 +695,9 @@ namespace PanTiltControls.ToolStrips
 
 			const string fullMethodName = className + "::" + nameof( toolStripButtonSetPositivePanSoftLimit_Click );
 			Debugging.TRACE_EVENT( TraceEventType.Verbose, Debugging.LOG_FUNCTION_ENTRY, fullMethodName );
-			// In this class the positive pan limit is stored in the counterclockwise direction,
-			// and the negative pan limit is stored in the clockwise direction.
-			PanTilt.SavePresentPositionAsSoftLimit( AxisDirectionType.Counterclockwise );
+			// The positive pan limit is the clockwise one (the pan maximum), and the negative pan
+			// limit is the counterclockwise one (the pan minimum).
+			PanTilt.SavePresentPositionAsSoftLimit( AxisDirectionType.Clockwise );
 
 			#endregion
 		}
@@ -713,7 +713,7 @@ namespace PanTiltControls.ToolStrips
 
 			const string fullMethodName = className + "::" + nameof( toolStripButtonSetNegativePanSoftLimit_Click );
 			Debugging.TRACE_EVENT( TraceEventType.Verbose, Debugging.LOG_FUNCTION_ENTRY, fullMethodName );
-			PanTilt.SavePresentPositionAsSoftLimit( AxisDirectionType.Clockwise );
+			PanTilt.SavePresentPositionAsSoftLimit( AxisDirectionType.Counterclockwise );
 
 			#endregion
 		}

@@ -9,7 +9,7 @@ namespace RouterLibrary.Devices
     /// mask together.
     /// </summary>
     [ComVisible(false)]
-    public interface IRouterDevice : INetworkControlDevice
+    public interface IRouterDevice : INetworkControlDevice, INetworkSocketDevice
     {
         string SubnetMask { get; set; }
 

@@ -4,7 +4,7 @@ namespace IoDeviceLibrary.Devices.Teensy
 {
 	/// <summary>A Teensy board reached over a serial (USB) port.</summary>
 	[ComVisible(false)]
-	public interface ITeensySerialDevice
+	public interface ITeensySerialDevice : CommonLibrary.Devices.ISerialDevice
 	{
 	}
 }
@@ -25,7 +25,7 @@ namespace IoDeviceLibrary.Devices.Teensy.Apb
 
 	/// <summary>An audio power board reached over a serial (USB) port.</summary>
 	[ComVisible(false)]
-	public interface IApbSerialDevice : IApbDevice
+	public interface IApbSerialDevice : IApbDevice, CommonLibrary.Devices.ISerialDevice
 	{
 	}
 }
@@ -34,7 +34,7 @@ namespace IoDeviceLibrary.Devices.Teensy.Mpb
 {
 	/// <summary>A main processor board reached over a serial (USB) port.</summary>
 	[ComVisible(false)]
-	public interface IMpbSerialDevice
+	public interface IMpbSerialDevice : CommonLibrary.Devices.ISerialDevice
 	{
 	}
 }
@@ -43,7 +43,7 @@ namespace IoDeviceLibrary.Devices.Teensy.Pmb
 {
 	/// <summary>A power management board reached over a serial (USB) port.</summary>
 	[ComVisible(false)]
-	public interface IPmbSerialDevice
+	public interface IPmbSerialDevice : CommonLibrary.Devices.ISerialDevice
 	{
 	}
 }

@@ -1,6 +1,8 @@
+using System.Collections;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Diagnostics;
+using System.Linq;
 using System.Runtime.InteropServices;
 using CommonLibrary;
 
@@ -48,6 +50,35 @@ namespace MassNotificationLibrary.Protocol.Telvotec
             : this(value.CpuPackagePower, value.CpuCorePower, value.CpuTotalLoad, value.CpuBusSpeed, value.CpuCount,
                    new List<float>(value.Temperatures), new List<float>(value.Loads), new List<float>(value.ClockFrequencies))
         {
+        }
+
+        /// <summary>
+        /// Gets the differences between me and the value passed in (every field when it is null).
+        /// </summary>
+        /// <param name="data">The data to compare with.</param>
+        /// <returns>A Hashtable of my values of the items that are different, keyed by property name.</returns>
+        public Hashtable GetDifferences(CpuDetailedStatusType data)
+        {
+            Debugging.TRACE_EVENT(TraceEventType.Verbose, TraceEventId.Command, className + "::GetDifferences");
+
+            Hashtable output = new Hashtable();
+            if ((data == null) || (CpuPackagePower != data.CpuPackagePower))
+                output.Add("CpuPackagePower", CpuPackagePower);
+            if ((data == null) || (CpuCorePower != data.CpuCorePower))
+                output.Add("CpuCorePower", CpuCorePower);
+            if ((data == null) || (CpuTotalLoad != data.CpuTotalLoad))
+                output.Add("CpuTotalLoad", CpuTotalLoad);
+            if ((data == null) || (CpuBusSpeed != data.CpuBusSpeed))
+                output.Add("CpuBusSpeed", CpuBusSpeed);
+            if ((data == null) || (CpuCount != data.CpuCount))
+                output.Add("CpuCount", CpuCount);
+            if ((data == null) || !Temperatures.SequenceEqual(data.Temperatures))
+                output.Add("Temperatures", new ArrayList(Temperatures));
+            if ((data == null) || !Loads.SequenceEqual(data.Loads))
+                output.Add("Loads", new ArrayList(Loads));
+            if ((data == null) || !ClockFrequencies.SequenceEqual(data.ClockFrequencies))
+                output.Add("ClockFrequencies", new ArrayList(ClockFrequencies));
+            return output;
         }
     }
 }

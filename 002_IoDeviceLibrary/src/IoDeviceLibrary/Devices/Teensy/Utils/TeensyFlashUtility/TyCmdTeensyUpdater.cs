@@ -15,7 +15,7 @@ namespace IoDeviceLibrary.Devices.Teensy.Utils.TeensyFlashUtility
     public class TyCmdTeensyUpdater : ITeensyUpdater
     {
         const string className = nameof(TyCmdTeensyUpdater);
-        const string TYCMD_PATH = @"c:\Program Files\TyTools\tycmd.exe";
+        static string TYCMD_PATH { get { return IoDeviceLibrary.DataManager.Instance.SettingTyCmdPath; } }
         public void UpdateFirmware(TeensyDevice board, TeensyFirmware firmware)
         {
             string methodName = "::UpdateFirmware";

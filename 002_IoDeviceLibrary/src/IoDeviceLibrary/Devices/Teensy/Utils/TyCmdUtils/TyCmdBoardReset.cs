@@ -13,7 +13,7 @@ namespace IoDeviceLibrary.Devices.Teensy.Utils.TyCmdUtils
     public class TyCmdBoardReset
     {
         const string className = nameof(TyCmdBoardReset);
-        const string TYCMD_PATH = @"c:\Program Files\TyTools\tycmd.exe";
+        static string TYCMD_PATH { get { return IoDeviceLibrary.DataManager.Instance.SettingTyCmdPath; } }
 
         public void ResetBoard(string portName)
         {

@@ -1,0 +1,51 @@
+using System;
+using System.IO;
+using System.Threading;
+using global::CommonLibrary.IO;
+using global::IoDeviceLibrary.Devices.Teensy.Apb;
+using global::IoDeviceLibrary.Devices.Teensy.Mpb;
+using global::IoDeviceLibrary.Devices.Teensy.Utils.Watchdogs;
+using Stubs.IoDeviceLibrary;
+using Xunit;
+
+namespace GalteRex.Tests.IoDeviceLibrary
+{
+    public class ApbWatchdogTests
+    {
+        private static bool received(TeensyBoardStandIn standIn, string command)
+        {
+            lock (standIn.Received) return standIn.Received.Contains(command);
+        }
+
+        [Fact]
+        public void EveryFourthFailedConnectOfTheApbPowerCyclesTheApbsAndResetsTheUsbHub()
+        {
+            // Mono cannot open the MPB's serial port, so the MpbSerialDevice's port is swapped for
+            // a TCP control port to the stand-in on 127.0.0.1. The watched APB's serial port does
+            // not exist, so each Connect fails and counts a failed connect, as an unplugged APB does.
+            using (var standIn = new TeensyBoardStandIn("mpb"))
+            using (var mpb = new MpbSerialDevice())
+            using (var apb = new ApbSerialDevice(1) { PortName = Path.Combine(Path.GetTempPath(), "no-such-apb-port-" + Guid.NewGuid().ToString("N")) })
+            using (var watchdog = new ApbWatchdog { Enabled = true })
+            {
+                mpb.InterfacePort = new InterfaceSocketControl { NetworkProtocol = NetworkProtocolType.TCP, RemoteIpAddress = "127.0.0.1", RemotePort = standIn.Port };
+                mpb.Connect();
+                Assert.True(TestWait.Until(() => mpb.StartupComplete && mpb.ValidVin));
+                watchdog.AttachMpb(mpb);
+                watchdog.WatchApb(apb);
+
+                for (int i = 0; i < 3; i++)
+                {
+                    Assert.ThrowsAny<Exception>(() => apb.Connect());
+                }
+                Thread.Sleep(300);
+                Assert.False(received(standIn, "usb reset"));
+
+                Assert.ThrowsAny<Exception>(() => apb.Connect());
+                Assert.Equal(4, apb.FailedConnects);
+                // APB ports recorded as off are switched on first, then cycled off and on.
+                Assert.True(TestWait.Until(() => received(standIn, "usb reset") && received(standIn, "enable apb1") && received(standIn, "enable apb2")));
+            }
+        }
+    }
+}

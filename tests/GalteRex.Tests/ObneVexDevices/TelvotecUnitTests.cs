@@ -1,0 +1,204 @@
+using System;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Xml;
+using CommonLibrary.Devices;
+using IoDeviceLibrary.Devices;
+using MassNotificationLibrary.Simulators;
+using NAudio.Telvotec.AudioIo;
+using ObneVex.Devices;
+using Stubs.IoDeviceLibrary;
+using Xunit;
+
+namespace GalteRex.Tests.ObneVexDevices
+{
+    /// <summary>
+    /// The TELVOTEC units as the program joins them: each unit opens its parts, which talk over
+    /// 127.0.0.1 to the mass-notification simulator or to the Barionet stand-in.
+    /// </summary>
+    public class TelvotecUnitTests
+    {
+        private static int freePort()
+        {
+            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return port;
+        }
+
+        private static bool waitFor(Func<bool> condition, int timeoutMs = 5000)
+        {
+            DateTime end = DateTime.Now.AddMilliseconds(timeoutMs);
+            while (!condition())
+            {
+                if (DateTime.Now > end) return condition();
+                System.Threading.Thread.Sleep(20);
+            }
+            return true;
+        }
+
+        private static TelvotecMassNotificationSimulatorNetwork startSimulator(out int port)
+        {
+            port = freePort();
+            TelvotecMassNotificationSimulatorNetwork simulator = new TelvotecMassNotificationSimulatorNetwork();
+            simulator.AddAudioFile(new AudioFileInfoType("1", "alert.wav", "Alert"));
+            simulator.Connect("127.0.0.1", port);
+            return simulator;
+        }
+
+        [Fact]
+        public void EdgeUnitConnectsThroughItsNotifierAndReportsStatus()
+        {
+            int port;
+            using (TelvotecMassNotificationSimulatorNetwork simulator = startSimulator(out port))
+            using (TelvotecMnsDeviceGen2 unit = new TelvotecMnsDeviceGen2())
+            {
+                Assert.Equal(TelvotecDeviceTypes.Ixvilix_Edge, unit.TelvotecType);
+                Assert.Same(unit.MassNotifier, unit.GetDevice(0));
+                unit.MassNotifier.RemoteIpAddress = "127.0.0.1";
+                unit.MassNotifier.RemotePort = port;
+
+                int progress = -1;
+                bool completed = false;
+                unit.ConnectProgressChanged += (s, e) => progress = e.ProgressPercentage;
+                unit.ConnectionComplete += (s, e) => completed = e.Error == null;
+                unit.Connect();
+
+                Assert.True(completed);
+                Assert.Equal(100, progress);
+                // The unit follows its lead part, the notifier.
+                Assert.True(waitFor(() => unit.ConnectionState == ConnectionStateType.Connected && unit.RemoteAudioFiles.Count == 1));
+                Assert.NotEqual("Disconnected", unit.Status);
+                Assert.NotEqual(TelvotecStatusType.Critical, unit.ErrorState);
+
+                unit.Close("test done");
+                Assert.True(unit.NotConnected);
+                Assert.True(unit.MassNotifier.NotConnected);
+                Assert.Equal("Disconnected", unit.Status);
+                Assert.Equal(TelvotecStatusType.Critical, unit.ErrorState);
+                simulator.Close("test done");
+            }
+        }
+
+        [Fact]
+        public void EdgeUnitPlaysByKeySetsVolumeMuteAndPower()
+        {
+            int port;
+            using (TelvotecMassNotificationSimulatorNetwork simulator = startSimulator(out port))
+            using (TelvotecMnsDeviceGen2 unit = new TelvotecMnsDeviceGen2())
+            {
+                unit.MassNotifier.RemoteIpAddress = "127.0.0.1";
+                unit.MassNotifier.RemotePort = port;
+                unit.Connect();
+                Assert.True(waitFor(() => !unit.NotConnected && unit.RemoteAudioFiles.Count == 1));
+
+                unit.PlayRemoteFile("alert.wav");
+                Assert.True(waitFor(() => unit.AudioActive));
+                unit.Stop();
+                Assert.True(waitFor(() => !unit.AudioActive));
+
+                unit.VolumePercentage = 50;
+                Assert.True(waitFor(() => Math.Abs(unit.VolumePercentage - 50) < 5));
+                unit.Mute = true;
+                Assert.True(waitFor(() => unit.Mute));
+
+                // Power goes to the part that controls it; an Edge unit has none, so the unit only
+                // records the state.
+                Assert.False(unit.HasPowerControl);
+                unit.PowerState = false;
+                Assert.False(unit.PowerState);
+                unit.PowerState = true;
+                Assert.True(unit.PowerState);
+
+                unit.Close("test done");
+                simulator.Close("test done");
+            }
+        }
+
+        [Fact]
+        public void IoUnitReadsInputsAndSwitchesAnOutputThroughItsBarionet()
+        {
+            using (BarionetStandIn standIn = new BarionetStandIn(relays: 2, digitalOutputs: 0, digitalInputs: 2, analogInputs: 0))
+            using (TelvotecIoDevice unit = new TelvotecIoDevice(TelvotecDeviceTypes.Custom))
+            {
+                standIn[202] = 1;
+                unit.AddDevice(DeviceTypes.Barix_Barionet);
+                Assert.True(unit.HasIoDevice);
+                Assert.True(unit.Contains(unit.IoDevice));
+                BarionetIoNetworkDevice barionet = (BarionetIoNetworkDevice)unit.IoDevice;
+                barionet.RemoteIpAddress = "127.0.0.1";
+                barionet.RemotePort = standIn.Port;
+
+                unit.Connect();
+                Assert.True(waitFor(() => barionet.StartupComplete));
+                Assert.True(waitFor(() => unit.ConnectionState == ConnectionStateType.Connected));
+                Assert.True(barionet.DigitalInputs[1]);
+
+                barionet.SetRelay(2, true);
+                Assert.True(waitFor(() => standIn[2] == 1 && barionet.Relays[1]));
+
+                unit.Close("test done");
+                Assert.True(barionet.NotConnected);
+            }
+        }
+
+        [Fact]
+        public void UnitWithoutPartsCannotConnectAndUnitsSaveAndLoadTheirParts()
+        {
+            using (TelvotecIoDevice empty = new TelvotecIoDevice(TelvotecDeviceTypes.Custom))
+            {
+                RunWorkerCompletedEventArgsHolder holder = new RunWorkerCompletedEventArgsHolder();
+                empty.ConnectionComplete += (s, e) => holder.Args = e;
+                empty.Connect();
+                Assert.Equal(ConnectionStateType.Cannot_Connect, empty.ConnectionState);
+                Assert.Equal(ConnectionStateType.Cannot_Connect, holder.Args.Result);
+            }
+
+            using (TelvotecIoDevice unit = new TelvotecIoDevice(TelvotecDeviceTypes.Custom))
+            {
+                unit.AddDevice(DeviceTypes.Barix_Barionet);
+                unit.AddDevice(DeviceTypes.MikroTik_Router);
+                unit.IoDevice.DeviceName = "io-part";
+                unit.Router.RemoteIpAddress = "127.0.0.1";
+                unit.DeviceName = "unit";
+                unit.SetDeviceIndex(DeviceTypes.MikroTik_Router, 0);
+                Guid guid = unit.Guid;
+
+                StringWriter text = new StringWriter();
+                using (XmlWriter writer = XmlWriter.Create(text))
+                {
+                    writer.WriteStartElement("TelvotecIoDevice");
+                    unit.WriteXml(writer);
+                    writer.WriteEndElement();
+                }
+
+                using (TelvotecIoDevice copy = new TelvotecIoDevice(TelvotecDeviceTypes.Custom))
+                using (XmlReader reader = XmlReader.Create(new StringReader(text.ToString())))
+                {
+                    copy.ReadXml(reader);
+                    Assert.Equal(guid, copy.Guid);
+                    Assert.Equal("unit", copy.DeviceName);
+                    Assert.True(copy.HasIoDevice);
+                    Assert.True(copy.HasRouter);
+                    Assert.Equal("io-part", copy.IoDevice.DeviceName);
+                    Assert.Equal(2, copy.DeviceList.Count);
+                }
+
+                using (TelvotecIoDevice fromJson = new TelvotecIoDevice(TelvotecDeviceTypes.Custom))
+                {
+                    fromJson.ParseJson(unit.Stringify());
+                    Assert.Equal(guid, fromJson.Guid);
+                    Assert.True(fromJson.HasIoDevice && fromJson.HasRouter);
+                    Assert.Equal("io-part", fromJson.IoDevice.DeviceName);
+                }
+            }
+        }
+
+        private class RunWorkerCompletedEventArgsHolder
+        {
+            public System.ComponentModel.RunWorkerCompletedEventArgs Args;
+        }
+    }
+}

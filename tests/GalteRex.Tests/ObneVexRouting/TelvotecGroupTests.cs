@@ -1,0 +1,261 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using CommonLibrary.Devices;
+using CommonLibrary.Protocol.JSON;
+using MassNotificationLibrary.Simulators;
+using NAudio.Telvotec.AudioIo;
+using ObneVex.Devices;
+using Xunit;
+
+namespace GalteRex.Tests.ObneVexRouting
+{
+    /// <summary>
+    /// The TELVOTEC device list, group and web information server as the program joins them: an
+    /// Edge unit (TelvotecMnsDeviceGen2) whose notifier talks over 127.0.0.1 to the library's
+    /// mass-notification simulator.
+    /// </summary>
+    public class TelvotecGroupTests
+    {
+        private static int freePort()
+        {
+            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return port;
+        }
+
+        private static bool waitFor(Func<bool> condition, int timeoutMs = 5000)
+        {
+            DateTime end = DateTime.Now.AddMilliseconds(timeoutMs);
+            while (!condition())
+            {
+                if (DateTime.Now > end) return condition();
+                Thread.Sleep(20);
+            }
+            return true;
+        }
+
+        private static TelvotecMassNotificationSimulatorNetwork startSimulator(out int port)
+        {
+            port = freePort();
+            TelvotecMassNotificationSimulatorNetwork simulator = new TelvotecMassNotificationSimulatorNetwork();
+            simulator.AddAudioFile(new AudioFileInfoType("1", "alert.wav", "Alert"));
+            simulator.Connect("127.0.0.1", port);
+            return simulator;
+        }
+
+        private static TelvotecMnsDeviceGen2 edgeUnit(int port, string name)
+        {
+            TelvotecMnsDeviceGen2 unit = new TelvotecMnsDeviceGen2();
+            unit.DeviceName = name;
+            unit.MassNotifier.RemoteIpAddress = "127.0.0.1";
+            unit.MassNotifier.RemotePort = port;
+            return unit;
+        }
+
+        /// <summary>
+        /// Job: keep the device list (device list dialog, Save / next start): the saved list comes
+        /// back as the same kind of unit with its identity and address, and the restored unit
+        /// connects to its device.
+        /// </summary>
+        [Fact]
+        public void DeviceManager_SavesAndLoadsTheDeviceList()
+        {
+            string fileName = Path.Combine(Path.GetTempPath(), "obn-route-" + Guid.NewGuid().ToString("N") + ".json");
+            int port;
+            using (TelvotecMassNotificationSimulatorNetwork simulator = startSimulator(out port))
+            {
+                try
+                {
+                    TelvotecDeviceManager saving = new TelvotecDeviceManager { DeviceListFileName = fileName };
+                    TelvotecMnsDeviceGen2 unit = edgeUnit(port, "mast");
+                    saving.AddDevice(unit);
+                    saving.SaveDeviceList();
+
+                    TelvotecDeviceManager loading = new TelvotecDeviceManager { DeviceListFileName = fileName };
+                    loading.LoadDeviceList();
+                    TelvotecMnsDeviceGen2 loaded = Assert.IsType<TelvotecMnsDeviceGen2>(Assert.Single(loading.DeviceList));
+                    Assert.Equal(unit.Guid, loaded.Guid);
+                    Assert.Equal("mast", loaded.DeviceName);
+                    Assert.Equal(port, loaded.MassNotifier.RemotePort);
+
+                    loaded.Connect();
+                    Assert.True(waitFor(() => loaded.ConnectionState == ConnectionStateType.Connected));
+                    loaded.Close("test done");
+                    loading.Dispose();
+                    saving.Dispose();
+                    simulator.Close("test done");
+                }
+                finally
+                {
+                    File.Delete(fileName);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Job: play a stored message to the group (main window, group playback): the group
+        /// manager, connected, starts the file on its units and stops them again.
+        /// </summary>
+        [Fact]
+        public void GroupManager_PlaysRemoteFileToTheGroup()
+        {
+            int port;
+            using (TelvotecMassNotificationSimulatorNetwork simulator = startSimulator(out port))
+            {
+                TelvotecGroupManager group = new TelvotecGroupManager();
+                TelvotecMnsDeviceGen2 unit = edgeUnit(port, "mast");
+                group.AddDevice(unit);
+                group.SelectedDeviceIndex = 0;
+                group.RoutingScheme = RoutingSchemeType.Broadcast;
+                // The group's streamer, set up as in the multicast dialog: here to 127.0.0.1.
+                group.AudioUnicaster.RemoteIpAddress = "127.0.0.1";
+                group.AudioUnicaster.RemotePort = freePort();
+                group.AudioUnicaster.SocketTimeOut = 500;
+                try
+                {
+                    group.Connect();
+                    Assert.True(waitFor(() => group.Connected && unit.RemoteAudioFiles.Count == 1));
+
+                    group.PlayRemoteFile(new List<int> { 0 }, "alert.wav", false, 0, false, false);
+                    Assert.True(waitFor(() => unit.AudioActive));
+
+                    group.Stop(new List<int> { 0 });
+                    Assert.True(waitFor(() => !unit.AudioActive));
+                }
+                finally
+                {
+                    group.Close();
+                    group.Dispose();
+                    simulator.Close("test done");
+                }
+            }
+        }
+
+        /// <summary>
+        /// Job: answer the REST API (web information server): GET /telvotec/v1/devices on a free
+        /// 127.0.0.1 port lists the group's unit with its name and uid.
+        /// </summary>
+        [Fact]
+        public void WebInformationServer_AnswersDevicesRequest()
+        {
+            TelvotecGroupManager group = new TelvotecGroupManager();
+            TelvotecMnsDeviceGen2 unit = edgeUnit(freePort(), "mast");
+            group.AddDevice(unit);
+            WebInformationServer server = Assert.IsType<WebInformationServer>(group.WebInformationServer);
+            int port = freePort();
+            server.WebListenerHost = "127.0.0.1";
+            server.WebListenerPort = port.ToString();
+            server.StreamEnabled = false;
+            try
+            {
+                group.StartWebInformationServer();
+                Assert.True(group.WebInformationServerIsRunning);
+
+                string text;
+                using (WebClient client = new WebClient())
+                {
+                    text = client.DownloadString("http://127.0.0.1:" + port + "/telvotec/v1/devices?fields=DeviceName,Uid");
+                }
+                ArrayList devices = Assert.IsType<ArrayList>(Json.JsonDecode(text));
+                Hashtable device = Assert.IsType<Hashtable>(Assert.Single(devices));
+                Assert.Equal("mast", device["DeviceName"]);
+                Assert.Equal(unit.Guid.ToString(), device["Uid"]);
+            }
+            finally
+            {
+                group.StopWebInfomationServer();
+                group.Dispose();
+            }
+        }
+
+        private static int get(string url, out string body)
+        {
+            HttpWebRequest request = (HttpWebRequest)WebRequest.Create(url);
+            request.Timeout = 5000;
+            HttpWebResponse response;
+            try
+            {
+                response = (HttpWebResponse)request.GetResponse();
+            }
+            catch (WebException ex)
+            {
+                response = (HttpWebResponse)ex.Response;
+                Assert.NotNull(response);
+            }
+            using (response)
+            using (StreamReader reader = new StreamReader(response.GetResponseStream()))
+            {
+                body = reader.ReadToEnd();
+                return (int)response.StatusCode;
+            }
+        }
+
+        /// <summary>
+        /// The REST API's error answers: a route outside /telvotec is a bad request, a malformed
+        /// uid is reported with its own error code, an unknown uid is not found.
+        /// </summary>
+        [Fact]
+        public void WebInformationServer_AnswersBadRequestsWithTheirErrorCodes()
+        {
+            TelvotecGroupManager group = new TelvotecGroupManager();
+            group.AddDevice(edgeUnit(freePort(), "mast"));
+            WebInformationServer server = (WebInformationServer)group.WebInformationServer;
+            int port = freePort();
+            server.WebListenerHost = "127.0.0.1";
+            server.WebListenerPort = port.ToString();
+            server.StreamEnabled = false;
+            string root = "http://127.0.0.1:" + port;
+            try
+            {
+                group.StartWebInformationServer();
+                string body;
+
+                Assert.Equal(400, get(root + "/other/v1/devices", out body));
+
+                Assert.Equal(400, get(root + "/telvotec/v1/devices/not-a-uid", out body));
+                Hashtable error = Assert.IsType<Hashtable>(Json.JsonDecode(body));
+                Assert.Contains("Bad Guid format", (string)error["errorMsg"]);
+
+                Assert.Equal(404, get(root + "/telvotec/v1/devices/" + Guid.NewGuid(), out body));
+            }
+            finally
+            {
+                group.StopWebInfomationServer();
+                group.Dispose();
+            }
+        }
+
+        /// <summary>
+        /// The rules the device list rests on: only TELVOTEC units are listed, a unit whose uid is
+        /// already listed gets a new one, and the group plays nothing without a file or while not
+        /// connected.
+        /// </summary>
+        [Fact]
+        public void Managers_KeepUidsUniqueAndRefuseBadPlayback()
+        {
+            TelvotecDeviceManager manager = new TelvotecDeviceManager();
+            TelvotecMnsDeviceGen2 first = edgeUnit(freePort(), "first");
+            TelvotecMnsDeviceGen2 second = edgeUnit(freePort(), "second");
+            second.Guid = first.Guid;
+            manager.AddDevice(first);
+            manager.AddDevice(second);
+            Assert.Equal(2, manager.DeviceCount);
+            Assert.NotEqual(first.Guid, second.Guid);
+            Assert.Throws<NotSupportedException>(() => manager.AddDevice(new global::MassNotificationLibrary.Devices.TelvotecMassNotificationDevice()));
+
+            TelvotecGroupManager group = new TelvotecGroupManager();
+            group.AddDevice(edgeUnit(freePort(), "mast"));
+            Assert.Throws<ArgumentNullException>(() => group.PlayRemoteFile(new List<int> { 0 }, "", false, 0, false, false));
+            Assert.Throws<InvalidOperationException>(() => group.PlayRemoteFile(new List<int> { 0 }, "alert.wav", false, 0, false, false));
+            group.Dispose();
+            manager.Dispose();
+        }
+    }
+}
