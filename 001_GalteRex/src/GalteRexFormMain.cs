@@ -364,23 +364,15 @@ namespace GalteRex
                 {
                     switch (panTileController.ErrorStatus)
                     {
-                        case PanTiltLibrary.Devices.PanTiltErrorType.None:
+                        case PanTiltLibrary.Devices.MoxaDevice.PanTiltErrorStatusType.None:
                             //Hide the warning and error status.
                             HideWarningStatus();
                             HideErrorStatus();
                             break;
-                        // The pan and tilt lock, limit and speed faults count as warnings. Every
-                        // other non-None error status is shown as an error.
-                        case PanTiltLibrary.Devices.PanTiltErrorType.PanLockTimeout:
-                        case PanTiltLibrary.Devices.PanTiltErrorType.PanLimitAligning:
-                        case PanTiltLibrary.Devices.PanTiltErrorType.PanLimitTimeout:
-                        case PanTiltLibrary.Devices.PanTiltErrorType.PanLimitLoose:
-                        case PanTiltLibrary.Devices.PanTiltErrorType.PanSpeedExceeded:
-                        case PanTiltLibrary.Devices.PanTiltErrorType.TiltLockTimeout:
-                        case PanTiltLibrary.Devices.PanTiltErrorType.TiltLimitAligning:
-                        case PanTiltLibrary.Devices.PanTiltErrorType.TiltLimitTimeout:
-                        case PanTiltLibrary.Devices.PanTiltErrorType.TiltLimitLoose:
-                        case PanTiltLibrary.Devices.PanTiltErrorType.TiltSpeedExceeded:
+                        // The speed and soft limit faults (codes under 0x10) count as warnings.
+                        // Every other non-None error status is shown as an error.
+                        case PanTiltLibrary.Devices.MoxaDevice.PanTiltErrorStatusType.Zero_Speed_Fault:
+                        case PanTiltLibrary.Devices.MoxaDevice.PanTiltErrorStatusType.Soft_Limit_Fault:
                             //Update the warning status.
                             ShowWarningStatus(panTileController.ErrorStatus.ToString().Replace('_', ' '));
                             HideErrorStatus();
@@ -3221,7 +3213,8 @@ namespace GalteRex
             // 
             // toolStripContainerMain.TopToolStripPanel
             // 
-            this.toolStripContainerMain.TopToolStripPanel.BackColor = System.Drawing.Color.Transparent;
+            // Empty: the panel takes the container's colour (Mono's ToolStripPanel refuses Transparent).
+            this.toolStripContainerMain.TopToolStripPanel.BackColor = System.Drawing.Color.Empty;
             this.toolStripContainerMain.TopToolStripPanel.Controls.Add(this.telvotecToolStripDevice);
             this.toolStripContainerMain.TopToolStripPanel.Controls.Add(this.telvotecPanTiltToolStrip);
             this.toolStripContainerMain.TopToolStripPanel.Controls.Add(this.telvotecSpotlightToolStrip);

@@ -78,7 +78,8 @@ namespace GalteRex.Tests.ObneVexRouting
                     saving.AddDevice(unit);
                     saving.SaveDeviceList();
 
-                    TelvotecDeviceManager loading = new TelvotecDeviceManager { DeviceListFileName = fileName };
+                    // The main window's own manager reads the list back.
+                    TelvotecGroupManager loading = new TelvotecGroupManager { DeviceListFileName = fileName };
                     loading.LoadDeviceList();
                     TelvotecMnsDeviceGen2 loaded = Assert.IsType<TelvotecMnsDeviceGen2>(Assert.Single(loading.DeviceList));
                     Assert.Equal(unit.Guid, loaded.Guid);

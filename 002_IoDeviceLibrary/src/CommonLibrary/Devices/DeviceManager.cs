@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Linq;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
@@ -604,9 +605,27 @@ namespace CommonLibrary.Devices
 			return null;
 		}
 
-		/// <summary>Device for one saved entry ({"ClassName":{...}}); the base knows no device classes.</summary>
+		/// <summary>
+		/// Device for one saved entry ({"ClassName":{...}}): a device class of this library with that
+		/// name is created and reads the entry; null when there is none.
+		/// </summary>
 		protected virtual ICommunicationsDevice GetDeviceFromJson(Hashtable hashtable)
 		{
+			if (hashtable == null)
+			{
+				return null;
+			}
+			foreach (DictionaryEntry entry in hashtable)
+			{
+				Type type = typeof(DeviceManager).Assembly.GetTypes().FirstOrDefault(t => t.Name == (string)entry.Key
+					&& typeof(ICommunicationsDevice).IsAssignableFrom(t) && !t.IsAbstract && t.GetConstructor(Type.EmptyTypes) != null);
+				if (type != null && entry.Value is Hashtable)
+				{
+					ICommunicationsDevice device = (ICommunicationsDevice)Activator.CreateInstance(type);
+					device.FromHashtable((Hashtable)entry.Value);
+					return device;
+				}
+			}
 			return null;
 		}
 

@@ -59,6 +59,13 @@ namespace IoDeviceLibrary.Devices
             set { if (TelnetSocket != null) TelnetSocket.SendBufferSize = value; }
         }
 
+        [XmlIgnore]
+        public NetworkProtocolType NetworkProtocol
+        {
+            get { return TelnetSocket == null ? NetworkProtocolType.unknown : TelnetSocket.NetworkProtocol; }
+            set { if (TelnetSocket != null) TelnetSocket.NetworkProtocol = value; }
+        }
+
         public string MacAddress { get; set; }
 
         public int WebPagePort { get; set; }

@@ -16,7 +16,7 @@ namespace PanTiltControls.Forms
 	/// TourIsRunning is set.
 	/// </summary>
 	[System.Runtime.InteropServices.ComVisible( false )]
-	public class PanTiltFormTour : Form
+	public class PanTiltFormTour : CommonControls.Forms.DeviceDialog
 	{
 		private const string className = "PanTiltFormTour";
 

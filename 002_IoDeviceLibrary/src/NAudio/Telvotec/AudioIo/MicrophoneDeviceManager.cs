@@ -85,7 +85,7 @@ namespace NAudio.Telvotec.AudioIo
     /// read from the sound card on first use.
     /// </summary>
     [ComVisible(false)]
-    public sealed class MicrophoneDeviceManager
+    public sealed class MicrophoneDeviceManager : IDisposable
     {
         private const string className = "MicrophoneDeviceManager";
 
@@ -183,6 +183,14 @@ namespace NAudio.Telvotec.AudioIo
                 }
             }
             OnPropertyChanged();
+        }
+
+        /// <summary>
+        /// Releases the acquired microphone (recording stops).
+        /// </summary>
+        public void Dispose()
+        {
+            StopMetering();
         }
 
         private void StopMetering()
