@@ -23,7 +23,7 @@ namespace GalteRex.Tests.AudioAmplifierLibrary
         /// with the part's own request classes, keeps gain and mute like the board does, and writes
         /// back the reply frame built by the part's own response classes.
         /// </summary>
-        private sealed class ScriptedAmplifier : IDisposable
+        internal sealed class ScriptedAmplifier : IDisposable
         {
             private readonly TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
             private readonly List<SamCommand> requests = new List<SamCommand>();

@@ -106,6 +106,26 @@ namespace GalteRex.Tests.AudioStreamerLibrary
         }
 
         [Fact]
+        public void AlertTone_IsStreamedForItsTwoSeconds()
+        {
+            AudioStreamProcess process = new AudioStreamProcess();
+            int packets = 0;
+            process.SendAudioPacket += (data, length) => packets++;
+            try
+            {
+                process.PlayAlertTone();
+                Assert.Equal(AudioStateType.Playing_MemoryStream, process.AudioStreamState);
+                Assert.True(waitFor(() => process.AudioStreamState == AudioStateType.Stopped));
+                // 2 s of tone in 20 ms packets.
+                Assert.Equal(100, packets);
+            }
+            finally
+            {
+                process.Dispose();
+            }
+        }
+
+        [Fact]
         public void NonRtpOutput_SendsBarePayload()
         {
             string path = writeWave(8000, 1, 0.1);

@@ -24,7 +24,7 @@ namespace GalteRex.Tests.CameraControllerLibrary
         /// and writes back the reply the test gives for it; a packet the test gives none for gets
         /// ACK and completion (a command) or "not executable" (an inquiry).
         /// </summary>
-        private sealed class ScriptedCamera : IDisposable
+        internal sealed class ScriptedCamera : IDisposable
         {
             private readonly TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
             private readonly Func<byte[], byte[]> reply;

@@ -1,0 +1,65 @@
+using System;
+using System.Linq;
+using System.Threading;
+using CameraControllerLibrary.Devices;
+using CameraControllerLibrary.Protocol.Visca;
+using CommonLibrary.IO;
+using Xunit;
+
+namespace GalteRex.Tests.CameraControllerLibrary
+{
+    /// <summary>
+    /// The VISCA camera over serial, whose serial port mono cannot open: ViscaCameraSerialDevice
+    /// gets a TCP control port to the scripted camera peer on 127.0.0.1 instead, so its own VISCA
+    /// code runs end to end.
+    /// </summary>
+    public class ViscaCameraSerialDeviceTests
+    {
+        private static bool waitUntil(Func<bool> condition)
+        {
+            DateTime end = DateTime.UtcNow.AddSeconds(5);
+            while (!condition() && DateTime.UtcNow < end)
+            {
+                Thread.Sleep(10);
+            }
+            return condition();
+        }
+
+        /// <summary>A 16-bit position as the four nibble bytes VISCA carries it in.</summary>
+        private static byte[] nibbles(ushort value)
+        {
+            return new[] { (byte)(value >> 12), (byte)((value >> 8) & 0xF), (byte)((value >> 4) & 0xF), (byte)(value & 0xF) };
+        }
+
+        [Fact]
+        public void SerialCameraAnswersZoomInquiryAndTakesZoomAndFocus()
+        {
+            // Zoom position inquiry 81 09 04 47 FF is answered with 90 50 p p p p FF (5x optical).
+            Func<byte[], byte[]> reply = packet =>
+                packet.Length == 5 && packet[1] == 0x09 && packet[2] == 0x04 && packet[3] == ViscaZoomPositionInquiry.CAM_ZoomPosInq
+                    ? new byte[] { 0x90, 0x50 }.Concat(nibbles(ZoomConstants.RAW_ZOOM_OPTICAL[4])).Concat(new byte[] { 0xFF }).ToArray()
+                    : null;
+            using (ViscaCameraDeviceTests.ScriptedCamera camera = new ViscaCameraDeviceTests.ScriptedCamera(reply))
+            using (ViscaCameraSerialDevice device = new ViscaCameraSerialDevice())
+            {
+                device.StatusTimerInterval = 0;
+                device.ResponseTimeoutTimerInterval = 200;
+                device.ResponseTimeoutRetries = 0;
+                device.InterfacePort = new InterfaceSocketControl { NetworkProtocol = NetworkProtocolType.TCP, RemoteIpAddress = "127.0.0.1", RemotePort = camera.Port };
+                device.Connect();
+
+                device.QueryZoom();
+                Assert.True(waitUntil(() => device.OpticalZoomFactor == 5), "zoom position not taken");
+
+                device.OpticalZoomFactor = 10;
+                byte[] zoom = new byte[] { 0x81, 0x01, 0x04, 0x47 }.Concat(nibbles(ZoomConstants.RAW_ZOOM_OPTICAL[9])).Concat(new byte[] { 0xFF }).ToArray();
+                Assert.True(camera.WaitFor(packet => packet.SequenceEqual(zoom)), "no zoom direct packet");
+                Assert.True(waitUntil(() => device.OpticalZoomFactor == 10), "zoom not taken");
+
+                device.FocusFactor = 3;
+                Assert.True(camera.WaitFor(packet => packet.Length == 9 && packet[1] == 0x01 && packet[3] == 0x48), "no focus direct packet");
+                Assert.True(waitUntil(() => device.FocusFactor == 3), "focus not taken");
+            }
+        }
+    }
+}
