@@ -25,7 +25,7 @@ namespace GalteRex.Tests.IoDeviceLibrary
 
                 device.SetRelay(2, true);
                 Assert.True(TestWait.Until(() => standIn[2] == 1 && device.Relays[1]));
-                Assert.Contains("setio,2,1", standIn.Received);
+                Assert.Contains("setio,2,1", TestWait.Copy(standIn.Received));
             }
         }
 

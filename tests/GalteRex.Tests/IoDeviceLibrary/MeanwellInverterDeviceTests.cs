@@ -40,7 +40,7 @@ namespace GalteRex.Tests.IoDeviceLibrary
                 // The C answer makes the device poll its status again, which reports power off.
                 device.SetPower(false);
                 Assert.True(TestWait.Until(() => device.Flags.PowerOff));
-                Assert.Contains("C100000000000000", standIn.Received);
+                Assert.Contains("C100000000000000", TestWait.Copy(standIn.Received));
                 Assert.True(device.IsFaulted);
                 Assert.Equal(0.0, device.OutputVoltage);
             }

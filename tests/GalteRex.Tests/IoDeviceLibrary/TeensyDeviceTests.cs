@@ -19,15 +19,15 @@ namespace GalteRex.Tests.IoDeviceLibrary
                 Assert.True(TestWait.Until(() => device.StartupComplete && device.ValidVin));
                 Assert.Equal("2.1.0", device.VersionInfo.Version);
                 Assert.Equal(24.0, (double)device.VdcIn, 1);
-                Assert.Contains("isinit", standIn.Received);
+                Assert.Contains("isinit", TestWait.Copy(standIn.Received));
 
                 device.PowerState = true;
                 Assert.True(TestWait.Until(() => standIn.AmpPower && device.AmpPower));
-                Assert.Contains("amplifier power on", standIn.Received);
+                Assert.Contains("amplifier power on", TestWait.Copy(standIn.Received));
 
                 // The status poll answers with the board status the device keeps.
                 Assert.True(TestWait.Until(() => device.Status != null));
-                Assert.Contains("status", standIn.Received);
+                Assert.Contains("status", TestWait.Copy(standIn.Received));
             }
         }
 

@@ -59,7 +59,7 @@ namespace GalteRex.Tests.IoDeviceLibrary
                 board.RemoteIpAddress = "127.0.0.1";
                 board.RemotePort = standIn.Port;
                 board.Connect();
-                Assert.True(TestWait.Until(() => board.StartupComplete && board.VersionInfo != null));
+                Assert.True(TestWait.Until(() => board.StartupComplete && board.VersionInfo != null && board.VersionInfo.Version == "2.1.0"));
 
                 var progress = new List<FlashProgressEventArgs>();
                 var utility = new TeensyFlashUtility(new FirmwareReader(firmwareVersion));

@@ -17,5 +17,11 @@ namespace GalteRex.Tests.IoDeviceLibrary
             }
             return true;
         }
+
+        /// <summary>A copy of a stand-in's received list, taken under its lock (it grows while read).</summary>
+        public static System.Collections.Generic.List<string> Copy(System.Collections.Generic.List<string> received)
+        {
+            lock (received) return new System.Collections.Generic.List<string>(received);
+        }
     }
 }

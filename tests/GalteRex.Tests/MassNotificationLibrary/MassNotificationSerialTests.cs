@@ -106,8 +106,8 @@ namespace GalteRex.Tests.MassNotificationLibrary
             try
             {
                 connect(device, port);
-                waitFor(() => device.DeviceVersion == TelvotecMassNotificationSimulator.DEFAULT_FIRMWARE_VERSION);
-                Assert.Equal(TelvotecMassNotificationSimulator.DEFAULT_AMPLIFIER_COUNT, device.AmplifierCount);
+                waitFor(() => device.DeviceVersion == TelvotecMassNotificationSimulator.DEFAULT_FIRMWARE_VERSION
+                    && device.AmplifierCount == TelvotecMassNotificationSimulator.DEFAULT_AMPLIFIER_COUNT);
 
                 device.PlayRemoteAudioFileByKey("1");
                 waitFor(() => device.AudioActive);

@@ -34,9 +34,9 @@ namespace GalteRex.Tests.PanTiltLibrary
             standIn.Dispose();
         }
 
-        private static void waitFor(Func<bool> condition)
+        private static void waitFor(Func<bool> condition, int timeout = TIMEOUT)
         {
-            DateTime end = DateTime.Now.AddMilliseconds(TIMEOUT);
+            DateTime end = DateTime.Now.AddMilliseconds(timeout);
             while (!condition())
             {
                 Assert.True(DateTime.Now < end, "timed out");
@@ -125,7 +125,8 @@ namespace GalteRex.Tests.PanTiltLibrary
             waitFor(() => standIn.Resets == 1);
             int polls = standIn.ReceivedCommands.Count;
             device.MoveToCoordinates(-3.0f, 1.0f);
-            waitFor(() => standIn.RawPan == -300 && standIn.RawTilt == 100);
+            // The device holds its commands for the 5 s the head takes to reset.
+            waitFor(() => standIn.RawPan == -300 && standIn.RawTilt == 100, 3 * TIMEOUT);
             waitFor(() => device.OffsetCoordinates.Pan.Value == -3.0f);
             Assert.True(standIn.ReceivedCommands.Count > polls);
         }
