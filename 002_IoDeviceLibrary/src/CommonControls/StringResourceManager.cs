@@ -44,8 +44,9 @@ namespace CommonControls
         {
             if (string.IsNullOrEmpty(name))
                 return string.Empty;
-            if (fixedTexts.ContainsKey(name))
-                return fixedTexts[name];
+            string fixedText;
+            if (fixedTexts.TryGetValue(name, out fixedText))
+                return fixedText;
 
             string key = name.StartsWith(NAME_PREFIX, StringComparison.Ordinal) && name.Length > NAME_PREFIX.Length ? name.Substring(NAME_PREFIX.Length) : name;
             StringBuilder text = new StringBuilder();

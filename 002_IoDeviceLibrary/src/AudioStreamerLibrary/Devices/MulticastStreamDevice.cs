@@ -254,12 +254,20 @@ namespace AudioStreamerLibrary.Devices
         {
             lock (endPointLock)
             {
-                int index = endPointList.FindIndex(item => item.AddressString == endPoint.AddressString && item.Port == endPoint.Port);
+                int index = indexOf(endPoint);
                 if (index >= 0)
                 {
                     RemoveEndPoint(index);
                 }
             }
+        }
+
+        /// <summary>
+        /// The index of the end point with endPoint's address and port; -1 when there is none.
+        /// </summary>
+        private int indexOf(NetworkDeviceEndPoint endPoint)
+        {
+            return endPointList.FindIndex(item => item.AddressString == endPoint.AddressString && item.Port == endPoint.Port);
         }
 
         public bool GetEndPointEnableState(int index)
@@ -302,7 +310,7 @@ namespace AudioStreamerLibrary.Devices
 
         public void SetEndPointEnableState(NetworkDeviceEndPoint endPoint, bool value)
         {
-            int index = endPointList.FindIndex(item => item.AddressString == endPoint.AddressString && item.Port == endPoint.Port);
+            int index = indexOf(endPoint);
             if (index >= 0)
             {
                 SetEndPointEnableState(index, value);
