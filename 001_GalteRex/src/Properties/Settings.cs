@@ -5,15 +5,8 @@ namespace GalteRex.Properties
     /// window then uses its default split) and whether the power button and menu item are shown.
     /// </summary>
     [global::System.Runtime.InteropServices.ComVisible(false)]
-    public sealed partial class Settings : global::System.Configuration.ApplicationSettingsBase
+    public sealed partial class Settings : global::CommonLibrary.ApplicationSettingsSingleton<Settings>
     {
-        private static Settings defaultInstance = ((Settings)(global::System.Configuration.ApplicationSettingsBase.Synchronized(new Settings())));
-
-        public static Settings Default
-        {
-            get { return defaultInstance; }
-        }
-
         [global::System.Configuration.UserScopedSettingAttribute()]
         [global::System.Configuration.DefaultSettingValueAttribute("0")]
         public int SettingSplitterDistance

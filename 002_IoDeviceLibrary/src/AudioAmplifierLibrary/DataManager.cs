@@ -9,15 +9,10 @@ namespace AudioAmplifierLibrary
     /// creates and loads the store on first use.
     /// </summary>
     [ComVisible(false)]
-    public class DataManager : DataManagerBase
+    public class DataManager : DataManagerSingleton<DataManager>
     {
         #region Constants
         private const string STORE_NAME = "AudioAmplifierLibrary";
-        #endregion
-
-        #region Private data
-        private static DataManager instance = null;
-        private static readonly object instanceLock = new object();
         #endregion
 
         #region Construction
@@ -28,22 +23,6 @@ namespace AudioAmplifierLibrary
         #endregion
 
         #region Public properties
-        public static DataManager Instance
-        {
-            get
-            {
-                lock (instanceLock)
-                {
-                    if (instance == null)
-                    {
-                        instance = new DataManager();
-                        instance.Load();
-                    }
-                    return instance;
-                }
-            }
-        }
-
         public string SettingDefaultDeviceName
         {
             get { return GetSetting("SettingDefaultDeviceName", "Audio Amplifier"); }

@@ -12,15 +12,10 @@ namespace AudioStreamerLibrary
     /// Instance creates and loads the store on first use.
     /// </summary>
     [ComVisible(false)]
-    public class DataManager : DataManagerBase
+    public class DataManager : DataManagerSingleton<DataManager>
     {
         #region Constants
         private const string STORE_NAME = "AudioStreamerLibrary";
-        #endregion
-
-        #region Private data
-        private static DataManager instance = null;
-        private static readonly object instanceLock = new object();
         #endregion
 
         #region Construction
@@ -31,22 +26,6 @@ namespace AudioStreamerLibrary
         #endregion
 
         #region Public properties
-        public static DataManager Instance
-        {
-            get
-            {
-                lock (instanceLock)
-                {
-                    if (instance == null)
-                    {
-                        instance = new DataManager();
-                        instance.Load();
-                    }
-                    return instance;
-                }
-            }
-        }
-
         public bool SettingUpgrade
         {
             get { return GetSetting("SettingUpgrade", true); }

@@ -7,15 +7,10 @@ namespace CommonLibrary
     /// reconnection, default folders and location). Instance creates and loads the store on first use.
     /// </summary>
     [ComVisible(false)]
-    public class DataManager : DataManagerBase
+    public class DataManager : DataManagerSingleton<DataManager>
     {
         #region Constants
         private const string STORE_NAME = "CommonLibrary";
-        #endregion
-
-        #region Private data
-        private static DataManager instance = null;
-        private static readonly object instanceLock = new object();
         #endregion
 
         #region Construction
@@ -26,22 +21,6 @@ namespace CommonLibrary
         #endregion
 
         #region Public properties
-        public static DataManager Instance
-        {
-            get
-            {
-                lock (instanceLock)
-                {
-                    if (instance == null)
-                    {
-                        instance = new DataManager();
-                        instance.Load();
-                    }
-                    return instance;
-                }
-            }
-        }
-
         /// <summary>
         /// True until the program has upgraded the settings of an earlier version (first start);
         /// the upgrade sets it false.

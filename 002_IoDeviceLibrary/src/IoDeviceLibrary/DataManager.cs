@@ -9,27 +9,9 @@ namespace IoDeviceLibrary
 	/// raises PropertyChanged with its setting name.
 	/// </summary>
 	[ComVisible(false)]
-	public sealed class DataManager : DataManagerBase
+	public sealed class DataManager : DataManagerSingleton<DataManager>
 	{
 		private const string STORE_NAME = "IoDeviceLibrary";
-		private static DataManager instance = null;
-		private static readonly object instanceLock = new object();
-
-		public static DataManager Instance
-		{
-			get
-			{
-				lock (instanceLock)
-				{
-					if (instance == null)
-					{
-						instance = new DataManager();
-						instance.Load();
-					}
-					return instance;
-				}
-			}
-		}
 
 		private DataManager()
 			: base(STORE_NAME)

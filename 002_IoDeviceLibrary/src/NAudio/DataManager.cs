@@ -11,15 +11,10 @@ namespace NAudio
     /// normalizer's own. Instance creates and loads the store on first use.
     /// </summary>
     [ComVisible(false)]
-    public class DataManager : DataManagerBase
+    public class DataManager : DataManagerSingleton<DataManager>
     {
         #region Constants
         private const string STORE_NAME = "NAudio";
-        #endregion
-
-        #region Private data
-        private static DataManager instance = null;
-        private static readonly object instanceLock = new object();
         #endregion
 
         #region Construction
@@ -30,22 +25,6 @@ namespace NAudio
         #endregion
 
         #region Public properties
-        public static DataManager Instance
-        {
-            get
-            {
-                lock (instanceLock)
-                {
-                    if (instance == null)
-                    {
-                        instance = new DataManager();
-                        instance.Load();
-                    }
-                    return instance;
-                }
-            }
-        }
-
         public bool SettingLowPassFilterEnabled
         {
             get { return GetSetting("SettingLowPassFilterEnabled", true); }

@@ -9,15 +9,10 @@ namespace NmeaLibrary
     /// the radar devices load in LoadOptionSettings. Instance creates and loads the store on first use.
     /// </summary>
     [ComVisible(false)]
-    public class DataManager : DataManagerBase
+    public class DataManager : DataManagerSingleton<DataManager>
     {
         #region Constants
         private const string STORE_NAME = "NmeaLibrary";
-        #endregion
-
-        #region Private data
-        private static DataManager instance = null;
-        private static readonly object instanceLock = new object();
         #endregion
 
         #region Construction
@@ -28,22 +23,6 @@ namespace NmeaLibrary
         #endregion
 
         #region Public properties
-        public static DataManager Instance
-        {
-            get
-            {
-                lock (instanceLock)
-                {
-                    if (instance == null)
-                    {
-                        instance = new DataManager();
-                        instance.Load();
-                    }
-                    return instance;
-                }
-            }
-        }
-
         public bool SettingRadarEnabled
         {
             get { return GetSetting("SettingRadarEnabled", false); }

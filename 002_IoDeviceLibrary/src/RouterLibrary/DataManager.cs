@@ -11,15 +11,10 @@ namespace RouterLibrary
     /// the store on first use.
     /// </summary>
     [ComVisible(false)]
-    public class DataManager : DataManagerBase
+    public class DataManager : DataManagerSingleton<DataManager>
     {
         #region Constants
         private const string STORE_NAME = "RouterLibrary";
-        #endregion
-
-        #region Private data
-        private static DataManager instance = null;
-        private static readonly object instanceLock = new object();
         #endregion
 
         #region Construction
@@ -30,22 +25,6 @@ namespace RouterLibrary
         #endregion
 
         #region Public properties
-        public static DataManager Instance
-        {
-            get
-            {
-                lock (instanceLock)
-                {
-                    if (instance == null)
-                    {
-                        instance = new DataManager();
-                        instance.Load();
-                    }
-                    return instance;
-                }
-            }
-        }
-
         public bool SettingDefaultMikroTikDiscoveryEnabled
         {
             get { return GetSetting("SettingDefaultMikroTikDiscoveryEnabled", true); }

@@ -5,15 +5,8 @@ namespace AudioStreamerControls.Properties
     /// written by ApplicationDataManager) and the FTP server of the custom-firmware streamers.
     /// </summary>
     [global::System.Runtime.InteropServices.ComVisible(false)]
-    public sealed partial class Settings : global::System.Configuration.ApplicationSettingsBase
+    public sealed partial class Settings : global::CommonLibrary.ApplicationSettingsSingleton<Settings>
     {
-        private static Settings defaultInstance = ((Settings)(global::System.Configuration.ApplicationSettingsBase.Synchronized(new Settings())));
-
-        public static Settings Default
-        {
-            get { return defaultInstance; }
-        }
-
         [global::System.Configuration.UserScopedSettingAttribute()]
         [global::System.Configuration.DefaultSettingValueAttribute("True")]
         public bool SettingAlertPresetShow

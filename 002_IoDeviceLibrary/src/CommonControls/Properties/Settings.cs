@@ -5,15 +5,8 @@ namespace CommonControls.Properties
     /// tool strip, the map navigator and general options.
     /// </summary>
     [global::System.Runtime.InteropServices.ComVisible(false)]
-    public sealed partial class Settings : global::System.Configuration.ApplicationSettingsBase
+    public sealed partial class Settings : global::CommonLibrary.ApplicationSettingsSingleton<Settings>
     {
-        private static Settings defaultInstance = ((Settings)(global::System.Configuration.ApplicationSettingsBase.Synchronized(new Settings())));
-
-        public static Settings Default
-        {
-            get { return defaultInstance; }
-        }
-
         /// <summary>
         /// The automation dialog choice (AutomationExecuteDialogType: 0 abort, 1 execute, 2 none).
         /// </summary>

@@ -5,15 +5,8 @@ namespace IoDeviceControls.Properties
     /// position (a location of (0, 0) means "never placed"); the program upgrades and saves them at start.
     /// </summary>
     [global::System.Runtime.InteropServices.ComVisible(false)]
-    public sealed partial class Settings : global::System.Configuration.ApplicationSettingsBase
+    public sealed partial class Settings : global::CommonLibrary.ApplicationSettingsSingleton<Settings>
     {
-        private static Settings defaultInstance = ((Settings)(global::System.Configuration.ApplicationSettingsBase.Synchronized(new Settings())));
-
-        public static Settings Default
-        {
-            get { return defaultInstance; }
-        }
-
         [global::System.Configuration.UserScopedSettingAttribute()]
         [global::System.Configuration.DefaultSettingValueAttribute("True")]
         public bool SettingIoDeviceToolStripVisible

@@ -3,15 +3,8 @@ namespace MassNotificationControls.Properties
     /// <summary>
     /// User settings of the mass notification controls.
     /// </summary>
-    internal sealed partial class Settings : global::System.Configuration.ApplicationSettingsBase
+    internal sealed partial class Settings : global::CommonLibrary.ApplicationSettingsSingleton<Settings>
     {
-        private static Settings defaultInstance = ((Settings)(global::System.Configuration.ApplicationSettingsBase.Synchronized(new Settings())));
-
-        public static Settings Default
-        {
-            get { return defaultInstance; }
-        }
-
         /// <summary>
         /// Interval, in milliseconds, at which the detailed status dialogs query the unit; 0 stops the polling.
         /// </summary>

@@ -5,15 +5,8 @@ namespace MeldeVo.Properties
     /// position, and the tour dialog. A location of (0, 0) means "never placed".
     /// </summary>
     [global::System.Runtime.InteropServices.ComVisible(false)]
-    public sealed partial class Settings : global::System.Configuration.ApplicationSettingsBase
+    public sealed partial class Settings : global::CommonLibrary.ApplicationSettingsSingleton<Settings>
     {
-        private static Settings defaultInstance = ((Settings)(global::System.Configuration.ApplicationSettingsBase.Synchronized(new Settings())));
-
-        public static Settings Default
-        {
-            get { return defaultInstance; }
-        }
-
         [global::System.Configuration.UserScopedSettingAttribute()]
         [global::System.Configuration.DefaultSettingValueAttribute("False")]
         public bool SettingConnectOnStartup

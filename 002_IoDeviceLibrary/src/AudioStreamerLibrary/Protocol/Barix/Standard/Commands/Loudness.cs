@@ -1,14 +1,10 @@
-using System;
-
 namespace AudioStreamerLibrary.Protocol.Barix.Standard.Commands
 {
     /// <summary>
     /// Sets the loudness level, 0 to 20; for example 5 gives "l=5&L=loudness.ack".
     /// </summary>
-    internal class Loudness : BarixStandardCommand
+    internal class Loudness : BarixFileReplyCommand
     {
-        private const string className = nameof(Loudness);
-
         public const int MINIMUM = 0;
         public const int MAXIMUM = 20;
 
@@ -16,37 +12,13 @@ namespace AudioStreamerLibrary.Protocol.Barix.Standard.Commands
         public const string COMMAND = "l=";
 
         public Loudness(int loudnessValue)
-            : base(COMMAND + convert(loudnessValue))
+            : base(nameof(Loudness), COMMAND, FileName, MINIMUM, MAXIMUM, nameof(loudnessValue), loudnessValue)
         {
-            string location = "::" + nameof(Loudness);
-            CommonLibrary.Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Verbose, (int)TelvotecConsole.Program.TraceEvents.GENERAL, className + location);
-
-            Message += " (" + nameof(Loudness) + ")";
         }
 
-        public override int CreateResponse(byte[] dataBuffer, int startIndex, int dataLength)
+        protected override BarixResponse CreateReplyResponse(BarixResponse response)
         {
-            string location = "::" + nameof(CreateResponse);
-            CommonLibrary.Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Verbose, (int)TelvotecConsole.Program.TraceEvents.GENERAL, className + location);
-
-            int messageLength = base.CreateResponse(dataBuffer, startIndex, dataLength);
-
-            if (messageLength <= 0)
-            {
-                CommonLibrary.Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Information, (int)TelvotecConsole.Program.TraceEvents.RESPONSE, className + location + ": Failed to create response");
-                return 0;
-            }
-            Response = new AudioStreamerLibrary.Protocol.Barix.Standard.Responses.LoudnessResponse(this.Response);
-            return messageLength;
-        }
-
-        private static string convert(int value)
-        {
-            if (value < MINIMUM || value > MAXIMUM)
-            {
-                throw new ArgumentOutOfRangeException("loudnessValue out of range: " + value.ToString());
-            }
-            return value.ToString() + "&L=" + FileName;
+            return new AudioStreamerLibrary.Protocol.Barix.Standard.Responses.LoudnessResponse(response);
         }
     }
 }
