@@ -1668,6 +1668,11 @@ namespace GalteRex
                 microphoneManager = null;
             }
 
+            if (GlobalInputEventManager != null)
+            {
+                GlobalInputEventManager.JoystickButtonsChanged -= eventHandlerJoystickButtonsChanged;
+            }
+
             if (telvotecMenuStripMain != null)
             {
                 telvotecMenuStripMain.RemoveToolbar(telvotecToolStripDevice);
@@ -2213,6 +2218,7 @@ namespace GalteRex
                 else
                 {
                     eventHandlerJoystickButtonsChanged = new PropertyChangedEventHandler(globalInputEventManager_JoystickButtonsChanged);
+                    GlobalInputEventManager.JoystickButtonsChanged += eventHandlerJoystickButtonsChanged;
 
                     // The event logger is subscribed to the network manager here only if it
                     // already exists. It is created in the next block, which subscribes again.

@@ -19,8 +19,8 @@ namespace GalteRex.Tests.AudioStreamerControls
     {
         /// <summary>
         /// Job: the FTP server settings form: OK saves the server the user entered and sends it to
-        /// the custom-firmware streamer (its "server" command), which takes it and reports it back,
-        /// with the progress window up until it is closed.
+        /// the custom-firmware streamer (its "server" command), which takes it and reports it back;
+        /// the progress window closes by itself once the streamer reports the server back.
         /// </summary>
         [Fact]
         public void FtpServerForm_Ok_SavesAndSendsServer()
@@ -45,7 +45,7 @@ namespace GalteRex.Tests.AudioStreamerControls
                     }
                     Assert.True(streamer.AudioController is IBarixControllerCustomTelvotecFirmware);
 
-                    bool progressShown = false;
+                    bool progressClosedByTest = false;
                     UiThread.Run(() =>
                     {
                         using (AudioStreamerFormFtpServer form = new AudioStreamerFormFtpServer())
@@ -59,18 +59,14 @@ namespace GalteRex.Tests.AudioStreamerControls
                             server.Password = "secret";
                             server.Folder = "tones";
 
-                            // The user closes the progress window once the streamer has the server.
+                            // OK blocks in the progress window; nobody closes it unless it is still up after 10 s.
                             timer.Interval = 20;
                             timer.Tick += (sender, e) =>
                             {
                                 DialogProgress progress = Application.OpenForms.OfType<DialogProgress>().FirstOrDefault();
-                                if (progress != null && speaker.FtpServer != null)
+                                if (progress != null && clock.ElapsedMilliseconds > 10000)
                                 {
-                                    progressShown = true;
-                                    progress.Close();
-                                }
-                                else if (clock.ElapsedMilliseconds > 20000 && progress != null)
-                                {
+                                    progressClosedByTest = true;
                                     progress.Close();
                                 }
                             };
@@ -81,7 +77,7 @@ namespace GalteRex.Tests.AudioStreamerControls
                         }
                     });
 
-                    Assert.True(progressShown);
+                    Assert.False(progressClosedByTest, "the progress window stayed up after the streamer reported the server back");
                     Assert.Equal("url=127.0.0.1,user=audio,pass=secret,folder=tones", speaker.FtpServer);
                     // The streamer took the server: its controller reports it back.
                     IBarixControllerCustomTelvotecFirmware controller = (IBarixControllerCustomTelvotecFirmware)streamer.AudioController;

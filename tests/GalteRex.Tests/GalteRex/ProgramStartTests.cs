@@ -1,4 +1,7 @@
+using System;
+using System.Reflection;
 using global::GalteRex.Tests.CommonControls;
+using MeldeVo.Utilities;
 using ObneVex.Devices;
 using Xunit;
 
@@ -29,6 +32,34 @@ namespace GalteRex.Tests.GalteRex
                     form.Close();
                 }
             });
+        }
+
+        /// <summary>
+        /// The main window, created as Program.Main creates it, hands its joystick button handler
+        /// to the global input manager (which raises one change per joystick button) and takes it
+        /// back when it is disposed.
+        /// </summary>
+        [Fact]
+        public void MainWindowTakesJoystickButtonChanges()
+        {
+            UiThread.Run(() =>
+            {
+                global::GalteRex.GalteRexFormMain form = new global::GalteRex.GalteRexFormMain();
+                TelvotecGlobalEventManager manager;
+                using (form)
+                {
+                    manager = Assert.IsType<TelvotecGlobalEventManager>(form.InputEventManager);
+                    Assert.Contains(joystickButtonHandlers(manager), handler => handler.Target == form);
+                }
+                Assert.DoesNotContain(joystickButtonHandlers(manager), handler => handler.Target == form);
+            });
+        }
+
+        private static Delegate[] joystickButtonHandlers(TelvotecGlobalEventManager manager)
+        {
+            FieldInfo field = typeof(TelvotecGlobalEventManager).GetField("JoystickButtonsChanged", BindingFlags.Instance | BindingFlags.NonPublic);
+            Delegate handlers = (Delegate)field.GetValue(manager);
+            return handlers == null ? new Delegate[0] : handlers.GetInvocationList();
         }
     }
 }

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Reflection;
-using System.Windows.Forms;
 using MassNotificationLibrary.Protocol.Telvotec;
 
 namespace MassNotificationControls.Forms
@@ -10,12 +9,11 @@ namespace MassNotificationControls.Forms
     /// Non-modal dialog with the ADC readings of one amplifier (AmplifierNumber): one row a reading.
     /// </summary>
     [System.Runtime.InteropServices.ComVisible(false)]
-    public class MassNotificationDialogStatusAdcStatus : MassNotificationDialog
+    public class MassNotificationDialogStatusAdcStatus : MassNotificationDialogGrid
     {
         private const string className = "MassNotificationDialogStatusAdcStatus";
 
         private readonly List<PropertyInfo> readings = new List<PropertyInfo>();
-        private DataGridView dataGridViewAdcStatus;
         private int amplifierNumber;
 
         /// <summary>
@@ -35,14 +33,14 @@ namespace MassNotificationControls.Forms
         {
             CommonLibrary.Debugging.TRACE_EVENT(TraceEventType.Verbose, EventIDs.AdministrativeShell, className + "::MassNotificationDialogStatusAdcStatus");
 
-            InitializeComponent();
+            InitializeGrid(className, "dataGridViewAdcStatus", 262);
 
             foreach (PropertyInfo reading in typeof(AdcStatusType).GetProperties(BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly))
             {
                 if (reading.PropertyType == typeof(string))
                 {
                     readings.Add(reading);
-                    dataGridViewAdcStatus.Rows.Add(new object[] { reading.Name, string.Empty });
+                    AddRow(reading.Name);
                 }
             }
         }
@@ -64,33 +62,8 @@ namespace MassNotificationControls.Forms
             }
             for (int row = 0; row < readings.Count; row++)
             {
-                dataGridViewAdcStatus.Rows[row].Cells[1].Value = readings[row].GetValue(amplifierDetails.AdcStatus, null);
+                SetRowValue(row, readings[row].GetValue(amplifierDetails.AdcStatus, null));
             }
-        }
-
-        private void InitializeComponent()
-        {
-            this.dataGridViewAdcStatus = new DataGridView();
-            ((System.ComponentModel.ISupportInitialize)(this.dataGridViewAdcStatus)).BeginInit();
-            this.PanelMain.SuspendLayout();
-            this.SuspendLayout();
-            this.dataGridViewAdcStatus.AllowUserToAddRows = false;
-            this.dataGridViewAdcStatus.AllowUserToDeleteRows = false;
-            this.dataGridViewAdcStatus.ReadOnly = true;
-            this.dataGridViewAdcStatus.RowHeadersVisible = false;
-            this.dataGridViewAdcStatus.ColumnHeadersVisible = false;
-            this.dataGridViewAdcStatus.Dock = DockStyle.Fill;
-            this.dataGridViewAdcStatus.Name = "dataGridViewAdcStatus";
-            this.dataGridViewAdcStatus.Columns.Add("ColumnName", string.Empty);
-            this.dataGridViewAdcStatus.Columns.Add("ColumnValue", string.Empty);
-            this.dataGridViewAdcStatus.Columns[1].AutoSizeMode = DataGridViewAutoSizeColumnMode.Fill;
-            this.PanelMain.Controls.Add(this.dataGridViewAdcStatus);
-            this.ClientSize = new System.Drawing.Size(284, 262);
-            this.Name = className;
-            this.Text = CommonControls.StringResourceManager.Instance.DetailedStatus;
-            ((System.ComponentModel.ISupportInitialize)(this.dataGridViewAdcStatus)).EndInit();
-            this.PanelMain.ResumeLayout(false);
-            this.ResumeLayout(false);
         }
     }
 }

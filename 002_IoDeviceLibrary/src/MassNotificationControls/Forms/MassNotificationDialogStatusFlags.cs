@@ -1,6 +1,4 @@
-using System;
 using System.Diagnostics;
-using System.Windows.Forms;
 using MassNotificationLibrary.Protocol.Telvotec;
 
 namespace MassNotificationControls.Forms
@@ -9,22 +7,17 @@ namespace MassNotificationControls.Forms
     /// Non-modal dialog with the unit's status flags: one row a flag, with its state.
     /// </summary>
     [System.Runtime.InteropServices.ComVisible(false)]
-    public class MassNotificationDialogStatusFlags : MassNotificationDialog
+    public class MassNotificationDialogStatusFlags : MassNotificationDialogGrid
     {
         private const string className = "MassNotificationDialogStatusFlags";
-
-        private DataGridView dataGridViewStatusFlags;
 
         public MassNotificationDialogStatusFlags()
         {
             CommonLibrary.Debugging.TRACE_EVENT(TraceEventType.Verbose, EventIDs.AdministrativeShell, className + "::MassNotificationDialogStatusFlags");
 
-            InitializeComponent();
+            InitializeGrid(className, "dataGridViewStatusFlags", 230);
 
-            foreach (StatusFlagsValueType flag in Enum.GetValues(typeof(StatusFlagsValueType)))
-            {
-                dataGridViewStatusFlags.Rows.Add(new object[] { flag.ToString().Replace('_', ' '), string.Empty });
-            }
+            AddFlagRows(typeof(StatusFlagsValueType));
         }
 
         protected override void HandleDevicePropertyChanged()
@@ -37,38 +30,7 @@ namespace MassNotificationControls.Forms
             {
                 return;
             }
-            StatusFlagsValueType flags = MassNotifier.Status.StatusFlags.StatusFlags;
-            Array values = Enum.GetValues(typeof(StatusFlagsValueType));
-            for (int row = 0; row < values.Length; row++)
-            {
-                StatusFlagsValueType flag = (StatusFlagsValueType)values.GetValue(row);
-                dataGridViewStatusFlags.Rows[row].Cells[1].Value = ((flag == 0) ? (flags == 0) : ((flags & flag) == flag)).ToString();
-            }
-        }
-
-        private void InitializeComponent()
-        {
-            this.dataGridViewStatusFlags = new DataGridView();
-            ((System.ComponentModel.ISupportInitialize)(this.dataGridViewStatusFlags)).BeginInit();
-            this.PanelMain.SuspendLayout();
-            this.SuspendLayout();
-            this.dataGridViewStatusFlags.AllowUserToAddRows = false;
-            this.dataGridViewStatusFlags.AllowUserToDeleteRows = false;
-            this.dataGridViewStatusFlags.ReadOnly = true;
-            this.dataGridViewStatusFlags.RowHeadersVisible = false;
-            this.dataGridViewStatusFlags.ColumnHeadersVisible = false;
-            this.dataGridViewStatusFlags.Dock = DockStyle.Fill;
-            this.dataGridViewStatusFlags.Name = "dataGridViewStatusFlags";
-            this.dataGridViewStatusFlags.Columns.Add("ColumnName", string.Empty);
-            this.dataGridViewStatusFlags.Columns.Add("ColumnValue", string.Empty);
-            this.dataGridViewStatusFlags.Columns[1].AutoSizeMode = DataGridViewAutoSizeColumnMode.Fill;
-            this.PanelMain.Controls.Add(this.dataGridViewStatusFlags);
-            this.ClientSize = new System.Drawing.Size(284, 230);
-            this.Name = className;
-            this.Text = CommonControls.StringResourceManager.Instance.DetailedStatus;
-            ((System.ComponentModel.ISupportInitialize)(this.dataGridViewStatusFlags)).EndInit();
-            this.PanelMain.ResumeLayout(false);
-            this.ResumeLayout(false);
+            ShowFlags(MassNotifier.Status.StatusFlags.StatusFlags);
         }
     }
 }

@@ -30,16 +30,11 @@ namespace MassNotificationLibrary.Devices
     {
         public new const string className = "TelvotecMassNotificationIoNetworkDevice";
 
-        public const NetworkProtocolType DEFAULT_NETWORK_PROTOCOL = NetworkProtocolType.TCP;
-        public const int DEFAULT_CONTROL_PORT = 10000;
-        public const int DEFAULT_WEB_SERVER_PORT = 8060;
-
-        private const string XML_MacAddress = "MacAddress";
-        private const string XML_WebPagePort = "WebPagePort";
+        public const NetworkProtocolType DEFAULT_NETWORK_PROTOCOL = TelvotecMassNotificationNetworkState.DEFAULT_NETWORK_PROTOCOL;
+        public const int DEFAULT_CONTROL_PORT = TelvotecMassNotificationNetworkState.DEFAULT_CONTROL_PORT;
+        public const int DEFAULT_WEB_SERVER_PORT = TelvotecMassNotificationNetworkState.DEFAULT_WEB_SERVER_PORT;
 
         private TelvotecMassNotificationNetworkState network;
-        private string macAddress;
-        private int webPagePort;
 
         public TelvotecMassNotificationIoNetworkDevice()
         {
@@ -52,69 +47,69 @@ namespace MassNotificationLibrary.Devices
         [XmlIgnore]
         protected IInterfaceSocketControl ControlSocket
         {
-            get { return InterfacePort as IInterfaceSocketControl; }
+            get { return network.ControlSocket; }
         }
 
-        [XmlElement(XML_MacAddress, IsNullable = false)]
+        [XmlElement(TelvotecMassNotificationNetworkState.XML_MacAddress, IsNullable = false)]
         public string MacAddress
         {
-            get { return macAddress; }
-            set { macAddress = value; OnPropertyChanged(XML_MacAddress); }
+            get { return network.MacAddress; }
+            set { network.MacAddress = value; }
         }
 
-        [XmlElement(XML_WebPagePort, IsNullable = false)]
+        [XmlElement(TelvotecMassNotificationNetworkState.XML_WebPagePort, IsNullable = false)]
         public int WebPagePort
         {
-            get { return webPagePort; }
-            set { webPagePort = value; OnPropertyChanged(XML_WebPagePort); }
+            get { return network.WebPagePort; }
+            set { network.WebPagePort = value; }
         }
 
         [XmlIgnore]
         public EndPoint LocalEndPoint
         {
-            get { return (ControlSocket == null) ? null : ControlSocket.LocalEndPoint; }
+            get { return network.LocalEndPoint; }
         }
 
         [XmlIgnore]
         public NetworkDeviceEndPoint RemoteEndPoint
         {
-            get { return (ControlSocket == null) ? null : ControlSocket.RemoteEndPoint; }
-            set { if (ControlSocket != null) ControlSocket.RemoteEndPoint = value; }
+            get { return network.RemoteEndPoint; }
+            set { network.RemoteEndPoint = value; }
         }
 
         [XmlIgnore]
         public string RemoteIpAddress
         {
-            get { return (ControlSocket == null) ? string.Empty : ControlSocket.RemoteIpAddress; }
-            set { if (ControlSocket != null) ControlSocket.RemoteIpAddress = value; }
+            get { return network.RemoteIpAddress; }
+            set { network.RemoteIpAddress = value; }
         }
 
         [XmlIgnore]
         public int RemotePort
         {
-            get { return (ControlSocket == null) ? 0 : ControlSocket.RemotePort; }
-            set { if (ControlSocket != null) ControlSocket.RemotePort = value; }
+            get { return network.RemotePort; }
+            set { network.RemotePort = value; }
         }
 
         [XmlIgnore]
         public NetworkProtocolType NetworkProtocol
         {
-            get { return (ControlSocket == null) ? NetworkProtocolType.unknown : ControlSocket.NetworkProtocol; }
-            set { if (ControlSocket != null) ControlSocket.NetworkProtocol = value; }
+            get { return network.NetworkProtocol; }
+            set { network.NetworkProtocol = value; }
         }
 
         [XmlIgnore]
         public int SocketTimeOut
         {
-            get { return (ControlSocket == null) ? -1 : ControlSocket.SocketTimeOut; }
-            set { if (ControlSocket != null) ControlSocket.SocketTimeOut = value; }
+            get { return network.SocketTimeOut; }
+            set { network.SocketTimeOut = value; }
         }
 
         [XmlIgnore]
         public int SendBufferSize
         {
-            get { return (ControlSocket == null) ? -1 : ControlSocket.SendBufferSize; }
-            set { if (ControlSocket != null) ControlSocket.SendBufferSize = value; }
+            get { return network.SendBufferSize; }
+            set { network.SendBufferSize = value; }
         }
 
         /// <summary>
@@ -122,38 +117,17 @@ namespace MassNotificationLibrary.Devices
         /// </summary>
         public void Connect(string ipAddress, int port)
         {
-            string methodName = "::Connect(String, int)";
-            Debugging.TRACE_EVENT(TraceEventType.Verbose, TraceEventId.Command, className + methodName);
-
-            if (ControlSocket == null)
-            {
-                throw new NullReferenceException(className + methodName + ": ControlSocket == null");
-            }
-            if (ControlSocket.Connected)
-            {
-                throw new InvalidOperationException(className + methodName + ": ControlSocket.Connected == true");
-            }
-            RemoteIpAddress = ipAddress;
-            RemotePort = port;
-            Connect();
+            network.Connect(ipAddress, port);
         }
 
         public bool Equals(INetworkDevice value)
         {
-            if (value == null)
-            {
-                return false;
-            }
-            return (RemoteIpAddress == value.RemoteIpAddress) && (MacAddress == value.MacAddress);
+            return network.Equals(value);
         }
 
         public bool Equals(IDiscoveryResponse value)
         {
-            if (value == null)
-            {
-                return false;
-            }
-            return (RemoteIpAddress == value.IpAddress) && (RemotePort == value.ControlPort) && (MacAddress == value.MacAddress);
+            return network.Equals(value);
         }
 
         #endregion INetworkDevice
@@ -164,14 +138,14 @@ namespace MassNotificationLibrary.Devices
         public string InternalIpAddress
         {
             get { return network.InternalIpAddress; }
-            protected set { network.InternalIpAddress = value; OnPropertyChanged("InternalIpAddress"); }
+            protected set { network.InternalIpAddress = value; }
         }
 
         [XmlIgnore]
         public string SubnetMask
         {
             get { return network.SubnetMask; }
-            protected set { network.SubnetMask = value; OnPropertyChanged("SubnetMask"); }
+            protected set { network.SubnetMask = value; }
         }
 
         [XmlIgnore]
@@ -184,14 +158,14 @@ namespace MassNotificationLibrary.Devices
         public string IpGatewayAddress
         {
             get { return network.IpGatewayAddress; }
-            protected set { network.IpGatewayAddress = value; OnPropertyChanged("IpGatewayAddress"); }
+            protected set { network.IpGatewayAddress = value; }
         }
 
         [XmlIgnore]
         public AddressConfigurationType DhcpConfiguration
         {
             get { return network.DhcpConfiguration; }
-            protected set { network.DhcpConfiguration = value; OnPropertyChanged("DhcpConfiguration"); }
+            protected set { network.DhcpConfiguration = value; }
         }
 
         /// <summary>
@@ -199,11 +173,7 @@ namespace MassNotificationLibrary.Devices
         /// </summary>
         public void UpdateConfiguration(string internalIpAddress, string subnetMask, string deviceName, string ipGatewayAddress, AddressConfigurationType dhcpConfiguration)
         {
-            string methodName = "::UpdateConfiguration(String, String, String, String, AddressConfigurationType)";
-            Debugging.TRACE_EVENT(TraceEventType.Verbose, TraceEventId.Command, className + methodName);
-
-            UpdateConfiguration(new UpdateConfigurationEventArgs(updateDeviceName: true, deviceName: deviceName),
-                new UpdateNetworkConfigurationEventArgs(0, true, internalIpAddress, true, subnetMask, true, ipGatewayAddress));
+            network.UpdateConfiguration(internalIpAddress, subnetMask, deviceName, ipGatewayAddress, dhcpConfiguration);
         }
 
         #endregion IConfigurableNetworkDevice
@@ -236,30 +206,22 @@ namespace MassNotificationLibrary.Devices
 
         public void UpdateConfiguration(UpdateNetworkConfigurationEventArgs e)
         {
-            string methodName = "::UpdateConfiguration(UpdateNetworkConfigurationEventArgs)";
-            Debugging.TRACE_EVENT(TraceEventType.Verbose, TraceEventId.Command, className + methodName);
-
-            AddCommandToTransmitQueue(new Protocol.Telvotec.Commands.SetNetworkConfiguration(e));
-            QueryNetworkConfiguration(e.NicIndex);
+            network.UpdateConfiguration(e);
         }
 
         public void UpdateConfiguration(UpdateConfigurationEventArgs ucea, UpdateNetworkConfigurationEventArgs uncea)
         {
-            string methodName = "::UpdateConfiguration(UpdateConfigurationEventArgs, UpdateNetworkConfigurationEventArgs)";
-            Debugging.TRACE_EVENT(TraceEventType.Verbose, TraceEventId.Command, className + methodName);
-
-            UpdateConfiguration(ucea);
-            UpdateConfiguration(uncea);
+            network.UpdateConfiguration(ucea, uncea);
         }
 
         public void QueryNetworkGlobalStatistics()
         {
-            AddCommandToTransmitQueue(new Protocol.Telvotec.Commands.GetNetworkGlobalStatistics());
+            network.QueryNetworkGlobalStatistics();
         }
 
         public void QueryNetworkInterfaceStatistics(int nicIndex)
         {
-            AddCommandToTransmitQueue(new Protocol.Telvotec.Commands.GetNetworkInterfaceStatistics(nicIndex));
+            network.QueryNetworkInterfaceStatistics(nicIndex);
         }
 
         /// <summary>
@@ -267,7 +229,7 @@ namespace MassNotificationLibrary.Devices
         /// </summary>
         public void QueryNetworkConfiguration(int nicIndex)
         {
-            AddCommandToTransmitQueue(new Protocol.Telvotec.Commands.GetNetworkConfiguration(nicIndex));
+            network.QueryNetworkConfiguration(nicIndex);
         }
 
         #endregion ITelvotecMassNotificationNetworkDevice
@@ -276,42 +238,18 @@ namespace MassNotificationLibrary.Devices
 
         public override void LoadOptionSettings()
         {
-            string methodName = "::LoadOptionSettings";
-            Debugging.TRACE_EVENT(TraceEventType.Information, TraceEventId.Command, className + methodName);
-
-            try
-            {
-                base.LoadOptionSettings();
-
-                RemotePort = DataManager.Instance.SettingDefaultPort;
-                SendBufferSize = DataManager.Instance.SettingDefaultSendBufferSize;
-                SocketTimeOut = DataManager.Instance.SettingDefaultSocketTimeout;
-                WebPagePort = DataManager.Instance.SettingDefaultWebPagePort;
-
-                NetworkProtocolType networkProtocol = NetworkProtocolType.unknown;
-                Enum.TryParse(DataManager.Instance.SettingDefaultNetworkProtocol, true, out networkProtocol);
-                if ((networkProtocol == NetworkProtocolType.unknown) || (networkProtocol == NetworkProtocolType.RTP))
-                {
-                    networkProtocol = DEFAULT_NETWORK_PROTOCOL;
-                }
-                NetworkProtocol = networkProtocol;
-            }
-            catch (Exception ex)
-            {
-                Debugging.TRACE_EVENT(TraceEventType.Error, TraceEventId.Error, className + methodName + ": Error loading option settings: " + ex.ToString());
-            }
+            network.LoadOptionSettings(base.LoadOptionSettings);
         }
 
         public override string ToString()
         {
-            return base.ToString() + "," + RemoteIpAddress + "," + RemotePort.ToString() + "," + MacAddress;
+            return base.ToString() + network.ToStringSuffix();
         }
 
         public override void WriteXml(XmlWriter writer)
         {
             base.WriteXml(writer);
-            WriteString(writer, XML_MacAddress, MacAddress);
-            WriteString(writer, XML_WebPagePort, WebPagePort.ToString());
+            network.WriteXml(writer, WriteString);
         }
 
         protected override void InitializeProperties()
@@ -319,20 +257,10 @@ namespace MassNotificationLibrary.Devices
             string methodName = "::InitializeProperties";
             Debugging.TRACE_EVENT(TraceEventType.Verbose, TraceEventId.Command, className + methodName);
 
-            network = new TelvotecMassNotificationNetworkState(OnPropertyChanged);
+            network = new TelvotecMassNotificationNetworkState(className, this, OnPropertyChanged, AddCommandToTransmitQueue);
             DeviceDescription = DEFAULT_DEVICE_DESCRIPTION;
             base.InitializeProperties();
-
-            if ((InterfacePort == null) || InterfacePort.Disposed)
-            {
-                InterfacePort = new InterfaceSocketControl();
-            }
-            InterfacePortType = InterfacePortTypes.socket_interface;
-
-            RemotePort = DEFAULT_CONTROL_PORT;
-            NetworkProtocol = DEFAULT_NETWORK_PROTOCOL;
-            WebPagePort = DEFAULT_WEB_SERVER_PORT;
-            MacAddress = string.Empty;
+            network.InitializeProperties();
 
             ReadXmlEndElementName = className;
 
@@ -341,11 +269,8 @@ namespace MassNotificationLibrary.Devices
 
         protected override void ProcessReceivedMessage(MassNotificationCommand command)
         {
-            MassNotificationResponse response = command.Response as MassNotificationResponse;
-            string mac = macAddress;
-            if ((response != null) && network.Process(response, ref mac))
+            if (network.Process(command))
             {
-                macAddress = mac;
                 return;
             }
             base.ProcessReceivedMessage(command);
@@ -353,17 +278,12 @@ namespace MassNotificationLibrary.Devices
 
         internal override void ProcessGetConfigurationResponse(Protocol.Telvotec.Responses.GetConfiguration getConfiguration)
         {
-            bool firstConfiguration = !StartupComplete;
-            base.ProcessGetConfigurationResponse(getConfiguration);
-            if (firstConfiguration)
-            {
-                QueryNetworkConfiguration(0);
-            }
+            network.ProcessGetConfigurationResponse(getConfiguration, base.ProcessGetConfigurationResponse);
         }
 
         protected override void TransferAudioFile(string localFilePath, string remoteFileName)
         {
-            TelvotecMassNotificationNetworkState.Upload(localFilePath, RemoteIpAddress, FtpPort, Username, Password, remoteFileName);
+            network.Upload(localFilePath, remoteFileName);
         }
 
         protected override bool Equals(InterfaceDevice a, ICommunicationsDevice b)
@@ -378,45 +298,28 @@ namespace MassNotificationLibrary.Devices
             {
                 return false;
             }
-            return (networkA.RemoteIpAddress == networkB.RemoteIpAddress) && (networkA.RemotePort == networkB.RemotePort);
+            return networkA.network.HasSameRemoteEndPoint(networkB.network);
         }
 
         protected override void ParseXml(XmlReader reader)
         {
-            switch (reader.Name)
+            if (!network.ParseXml(reader, GetXmlText))
             {
-                case XML_MacAddress:
-                    MacAddress = GetXmlText(reader);
-                    break;
-                case XML_WebPagePort:
-                    WebPagePort = int.Parse(GetXmlText(reader));
-                    break;
-                default:
-                    base.ParseXml(reader);
-                    break;
+                base.ParseXml(reader);
             }
         }
 
         protected override void ToHashtable(Hashtable hashtable)
         {
             base.ToHashtable(hashtable);
-            hashtable.Add(XML_MacAddress, MacAddress);
-            hashtable.Add(XML_WebPagePort, WebPagePort);
+            network.ToHashtable(hashtable);
         }
 
         protected override void FromHashtable(DictionaryEntry entry)
         {
-            switch ((string)entry.Key)
+            if (!network.FromHashtable(entry))
             {
-                case XML_MacAddress:
-                    MacAddress = (string)entry.Value;
-                    break;
-                case XML_WebPagePort:
-                    WebPagePort = (int)(double)entry.Value;
-                    break;
-                default:
-                    base.FromHashtable(entry);
-                    break;
+                base.FromHashtable(entry);
             }
         }
 

@@ -37,6 +37,10 @@ namespace MeldeVo.ToolStrips
         private ToolStripControlHostAsynchronousTrackBar trackBarVolume;
         private readonly List<ToolStripButton> presetButtons = new List<ToolStripButton>();
 
+        private static readonly TelvotecToolStripSettings settings = new TelvotecToolStripSettings(
+            nameof(MeldeVo.Properties.Settings.SettingTelvotecAudioToolStripVisible),
+            nameof(MeldeVo.Properties.Settings.SettingTelvotecAudioToolStripLocation));
+
         private bool updatingControls = false;
         private bool hideVolumeControl = true;
 
@@ -213,56 +217,26 @@ namespace MeldeVo.ToolStrips
 
         public override void LoadSettings()
         {
-            const string methodName = "::LoadSettings";
-            Debugging.TRACE_EVENT(TraceEventType.Verbose, 16, className + methodName);
-
-            base.LoadSettings();
-            try
+            settings.LoadSettings(this, className, base.LoadSettings, () =>
             {
                 loadAudioFileList();
                 LoadAudioPresets();
-                this.Visible = MeldeVo.Properties.Settings.Default.SettingTelvotecAudioToolStripVisible;
-                this.LoadLocation();
-            }
-            catch (Exception exception)
-            {
-                Debugging.TRACE_EVENT(TraceEventType.Error, 2, className + methodName + ": Error loading settings: " + exception.ToString());
-            }
+            });
         }
 
         public override void SaveSettings()
         {
-            const string methodName = "::SaveSettings";
-            Debugging.TRACE_EVENT(TraceEventType.Verbose, 16, className + methodName);
-
-            try
-            {
-                MeldeVo.Properties.Settings.Default.SettingTelvotecAudioToolStripVisible = this.Visible;
-                this.SaveLocation();
-                MeldeVo.Properties.Settings.Default.Save();
-            }
-            catch (Exception exception)
-            {
-                Debugging.TRACE_EVENT(TraceEventType.Error, 2, className + methodName + ": Error saving settings: " + exception.ToString());
-            }
+            settings.SaveSettings(this, className);
         }
 
         public override void LoadLocation()
         {
-            this.SavedLocation = MeldeVo.Properties.Settings.Default.SettingTelvotecAudioToolStripLocation;
-            base.LoadLocation();
+            settings.LoadLocation(this, base.LoadLocation);
         }
 
-        /// <summary>
-        /// A strip that was never moved (PointZero) keeps its place unsaved.
-        /// </summary>
         public override void SaveLocation()
         {
-            if (this.Location != PointZero)
-            {
-                MeldeVo.Properties.Settings.Default.SettingTelvotecAudioToolStripLocation = this.Location;
-                base.SaveLocation();
-            }
+            settings.SaveLocation(this, base.SaveLocation);
         }
         #endregion
 

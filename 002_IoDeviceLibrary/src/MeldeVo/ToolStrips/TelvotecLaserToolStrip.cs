@@ -1,9 +1,8 @@
-using System;
 using System.ComponentModel;
 using System.Diagnostics;
 using System.Drawing;
-using CommonControls.Components.ToolStripControlHosts;
 using CommonLibrary;
+using CommonLibrary.Devices;
 using SpotlightControls.UserControls;
 using SpotlightLibrary.Devices;
 
@@ -15,11 +14,13 @@ namespace MeldeVo.ToolStrips
     /// a laser (or with the laser toolbar setting on).
     /// </summary>
     [System.Runtime.InteropServices.ComVisible(false)]
-    public class TelvotecLaserToolStrip : TelvotecDeviceToolStrip, ILaserUserControl
+    public class TelvotecLaserToolStrip : TelvotecPowerToolStrip, ILaserUserControl
     {
         private const string className = "TelvotecLaserToolStrip";
 
-        private ToolStripControlHostPictureBoxBinaryState toolStripButtonPower;
+        private static readonly TelvotecToolStripSettings settings = new TelvotecToolStripSettings(
+            nameof(MeldeVo.Properties.Settings.SettingTelvotecLaserToolStripVisible),
+            nameof(MeldeVo.Properties.Settings.SettingTelvotecLaserToolStripLocation));
 
         public TelvotecLaserToolStrip()
         {
@@ -28,14 +29,7 @@ namespace MeldeVo.ToolStrips
 
             this.SuspendLayout();
 
-            this.toolStripButtonPower = new ToolStripControlHostPictureBoxBinaryState();
-            this.toolStripButtonPower.Name = "toolStripButtonPower";
-            this.toolStripButtonPower.TrueStateImage = (Image)CommonControls.Properties.Resources.redcircle40x40x32;
-            this.toolStripButtonPower.FalseStateImage = (Image)CommonControls.Properties.Resources.bluecircle40x40x32;
-            this.toolStripButtonPower.TrueStateToolTipText = CommonControls.StringResourceManager.GetString("StringPowerOff");
-            this.toolStripButtonPower.FalseStateToolTipText = CommonControls.StringResourceManager.GetString("StringPowerOn");
-            this.toolStripButtonPower.Click += new EventHandler(toolStripButtonPower_Click);
-            this.Items.Add(this.toolStripButtonPower);
+            this.Items.Add(CreatePowerButton((Image)CommonControls.Properties.Resources.redcircle40x40x32));
 
             this.Text = CommonControls.StringResourceManager.Instance.Laser;
             this.ResumeLayout(false);
@@ -52,79 +46,29 @@ namespace MeldeVo.ToolStrips
             set { Device = value; }
         }
 
-        protected override void HandleDevicePropertyChanged(string propertyName)
+        protected override IControlInterfaceDevice PowerDevice
         {
-            const string methodName = "::HandleDevicePropertyChanged";
-            Debugging.TRACE_EVENT(TraceEventType.Verbose, 16, className + methodName);
-
-            base.HandleDevicePropertyChanged(propertyName);
-
-            // The toggle shows the power state the laser last reported.
-            toolStripButtonPower.State = DeviceConnected && Laser != null && Laser.PowerState;
-        }
-
-        private void toolStripButtonPower_Click(object sender, EventArgs e)
-        {
-            const string methodName = "::toolStripButtonPower_Click";
-            Debugging.TRACE_EVENT(TraceEventType.Verbose, 16, className + methodName);
-
-            if (Laser == null)
-            {
-                return;
-            }
-            Laser.PowerState = !Laser.PowerState;
+            get { return Laser; }
         }
 
         public override void LoadSettings()
         {
-            const string methodName = "::LoadSettings";
-            Debugging.TRACE_EVENT(TraceEventType.Verbose, 16, className + methodName);
-
-            base.LoadSettings();
-            try
-            {
-                this.Visible = MeldeVo.Properties.Settings.Default.SettingTelvotecLaserToolStripVisible;
-                this.LoadLocation();
-            }
-            catch (Exception exception)
-            {
-                Debugging.TRACE_EVENT(TraceEventType.Error, 2, className + methodName + ": Error loading settings: " + exception.ToString());
-            }
+            settings.LoadSettings(this, className, base.LoadSettings);
         }
 
         public override void SaveSettings()
         {
-            const string methodName = "::SaveSettings";
-            Debugging.TRACE_EVENT(TraceEventType.Verbose, 16, className + methodName);
-
-            try
-            {
-                MeldeVo.Properties.Settings.Default.SettingTelvotecLaserToolStripVisible = this.Visible;
-                this.SaveLocation();
-                MeldeVo.Properties.Settings.Default.Save();
-            }
-            catch (Exception exception)
-            {
-                Debugging.TRACE_EVENT(TraceEventType.Error, 2, className + methodName + ": Error saving settings: " + exception.ToString());
-            }
+            settings.SaveSettings(this, className);
         }
 
         public override void LoadLocation()
         {
-            this.SavedLocation = MeldeVo.Properties.Settings.Default.SettingTelvotecLaserToolStripLocation;
-            base.LoadLocation();
+            settings.LoadLocation(this, base.LoadLocation);
         }
 
-        /// <summary>
-        /// A strip that was never moved (PointZero) keeps its place unsaved.
-        /// </summary>
         public override void SaveLocation()
         {
-            if (this.Location != PointZero)
-            {
-                MeldeVo.Properties.Settings.Default.SettingTelvotecLaserToolStripLocation = this.Location;
-                base.SaveLocation();
-            }
+            settings.SaveLocation(this, base.SaveLocation);
         }
     }
 }

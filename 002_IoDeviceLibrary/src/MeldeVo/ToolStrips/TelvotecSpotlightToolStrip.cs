@@ -5,6 +5,7 @@ using System.Drawing;
 using System.Windows.Forms;
 using CommonControls.Components.ToolStripControlHosts;
 using CommonLibrary;
+using CommonLibrary.Devices;
 using SpotlightControls.UserControls;
 using SpotlightLibrary.Devices;
 
@@ -16,9 +17,13 @@ namespace MeldeVo.ToolStrips
     /// the selected unit's spotlight as IMaxaBeamUserControl.MaxaBeam.
     /// </summary>
     [System.Runtime.InteropServices.ComVisible(false)]
-    public class TelvotecSpotlightToolStrip : TelvotecDeviceToolStrip, IMaxaBeamUserControl
+    public class TelvotecSpotlightToolStrip : TelvotecPowerToolStrip, IMaxaBeamUserControl
     {
         private const string className = "TelvotecSpotlightToolStrip";
+
+        private static readonly TelvotecToolStripSettings settings = new TelvotecToolStripSettings(
+            nameof(MeldeVo.Properties.Settings.SettingTelvotecSpotlightToolStripVisible),
+            nameof(MeldeVo.Properties.Settings.SettingTelvotecSpotlightToolStripLocation));
 
         private ToolStripControlHostPictureBoxBinaryState toolStripButtonPower;
         private TschPictureBoxButton toolStripButtonBeamLevelUp;
@@ -33,13 +38,7 @@ namespace MeldeVo.ToolStrips
 
             this.SuspendLayout();
 
-            this.toolStripButtonPower = new ToolStripControlHostPictureBoxBinaryState();
-            this.toolStripButtonPower.Name = "toolStripButtonPower";
-            this.toolStripButtonPower.TrueStateImage = (Image)CommonControls.Properties.Resources.greencircle40x40x32;
-            this.toolStripButtonPower.FalseStateImage = (Image)CommonControls.Properties.Resources.bluecircle40x40x32;
-            this.toolStripButtonPower.TrueStateToolTipText = CommonControls.StringResourceManager.GetString("StringPowerOff");
-            this.toolStripButtonPower.FalseStateToolTipText = CommonControls.StringResourceManager.GetString("StringPowerOn");
-            this.toolStripButtonPower.Click += new EventHandler(toolStripButtonPower_Click);
+            this.toolStripButtonPower = CreatePowerButton((Image)CommonControls.Properties.Resources.greencircle40x40x32);
 
             this.toolStripButtonBeamLevelUp = createButton("toolStripButtonBeamLevelUp", CommonControls.Properties.Resources.up_orange, "StringBeamLevelUp");
             this.toolStripButtonBeamLevelUp.Click += new EventHandler(toolStripButtonBeamLevelUp_Click);
@@ -73,15 +72,9 @@ namespace MeldeVo.ToolStrips
             set { Device = value; }
         }
 
-        protected override void HandleDevicePropertyChanged(string propertyName)
+        protected override IControlInterfaceDevice PowerDevice
         {
-            const string methodName = "::HandleDevicePropertyChanged";
-            Debugging.TRACE_EVENT(TraceEventType.Verbose, 16, className + methodName);
-
-            base.HandleDevicePropertyChanged(propertyName);
-
-            // The power toggle shows the state the spotlight last reported.
-            toolStripButtonPower.State = DeviceConnected && MaxaBeam != null && MaxaBeam.PowerState;
+            get { return MaxaBeam; }
         }
 
         private TschPictureBoxButton createButton(string name, Image image, string toolTipName)
@@ -92,18 +85,6 @@ namespace MeldeVo.ToolStrips
             button.SizeMode = PictureBoxSizeMode.Zoom;
             button.ToolTipText = CommonControls.StringResourceManager.GetString(toolTipName);
             return button;
-        }
-
-        private void toolStripButtonPower_Click(object sender, EventArgs e)
-        {
-            const string methodName = "::toolStripButtonPower_Click";
-            Debugging.TRACE_EVENT(TraceEventType.Verbose, 16, className + methodName);
-
-            if (MaxaBeam == null)
-            {
-                return;
-            }
-            MaxaBeam.PowerState = !MaxaBeam.PowerState;
         }
 
         private void toolStripButtonBeamLevelUp_Click(object sender, EventArgs e)
@@ -148,54 +129,22 @@ namespace MeldeVo.ToolStrips
 
         public override void LoadSettings()
         {
-            const string methodName = "::LoadSettings";
-            Debugging.TRACE_EVENT(TraceEventType.Verbose, 16, className + methodName);
-
-            base.LoadSettings();
-            try
-            {
-                this.Visible = MeldeVo.Properties.Settings.Default.SettingTelvotecSpotlightToolStripVisible;
-                this.LoadLocation();
-            }
-            catch (Exception exception)
-            {
-                Debugging.TRACE_EVENT(TraceEventType.Error, 2, className + methodName + ": Error loading settings: " + exception.ToString());
-            }
+            settings.LoadSettings(this, className, base.LoadSettings);
         }
 
         public override void SaveSettings()
         {
-            const string methodName = "::SaveSettings";
-            Debugging.TRACE_EVENT(TraceEventType.Verbose, 16, className + methodName);
-
-            try
-            {
-                MeldeVo.Properties.Settings.Default.SettingTelvotecSpotlightToolStripVisible = this.Visible;
-                this.SaveLocation();
-                MeldeVo.Properties.Settings.Default.Save();
-            }
-            catch (Exception exception)
-            {
-                Debugging.TRACE_EVENT(TraceEventType.Error, 2, className + methodName + ": Error saving settings: " + exception.ToString());
-            }
+            settings.SaveSettings(this, className);
         }
 
         public override void LoadLocation()
         {
-            this.SavedLocation = MeldeVo.Properties.Settings.Default.SettingTelvotecSpotlightToolStripLocation;
-            base.LoadLocation();
+            settings.LoadLocation(this, base.LoadLocation);
         }
 
-        /// <summary>
-        /// A strip that was never moved (PointZero) keeps its place unsaved.
-        /// </summary>
         public override void SaveLocation()
         {
-            if (this.Location != PointZero)
-            {
-                MeldeVo.Properties.Settings.Default.SettingTelvotecSpotlightToolStripLocation = this.Location;
-                base.SaveLocation();
-            }
+            settings.SaveLocation(this, base.SaveLocation);
         }
     }
 }

@@ -1,6 +1,3 @@
-using System;
-using System.Diagnostics;
-using CommonLibrary;
 using VideoStreamerControls.Onvif.ToolStrips;
 
 namespace MeldeVo.ToolStrips
@@ -14,55 +11,32 @@ namespace MeldeVo.ToolStrips
     {
         private const string className = "TelvotecVideoToolStrip";
 
+        private static readonly TelvotecToolStripSettings settings = new TelvotecToolStripSettings(
+            nameof(MeldeVo.Properties.Settings.SettingTelvotecVideoToolStripVisible),
+            nameof(MeldeVo.Properties.Settings.SettingTelvotecVideoToolStripLocation));
+
+        /// <summary>
+        /// The video streamer tool strip's own LoadSettings is not run; the MeldeVo settings place
+        /// the strip.
+        /// </summary>
         public override void LoadSettings()
         {
-            const string methodName = "::LoadSettings";
-            Debugging.TRACE_EVENT(TraceEventType.Verbose, 16, className + methodName);
-
-            try
-            {
-                this.Visible = MeldeVo.Properties.Settings.Default.SettingTelvotecVideoToolStripVisible;
-                this.LoadLocation();
-            }
-            catch (Exception exception)
-            {
-                Debugging.TRACE_EVENT(TraceEventType.Error, 2, className + methodName + ": Error loading settings: " + exception.ToString());
-            }
+            settings.LoadSettings(this, className, null);
         }
 
         public override void SaveSettings()
         {
-            const string methodName = "::SaveSettings";
-            Debugging.TRACE_EVENT(TraceEventType.Verbose, 16, className + methodName);
-
-            try
-            {
-                MeldeVo.Properties.Settings.Default.SettingTelvotecVideoToolStripVisible = this.Visible;
-                this.SaveLocation();
-                MeldeVo.Properties.Settings.Default.Save();
-            }
-            catch (Exception exception)
-            {
-                Debugging.TRACE_EVENT(TraceEventType.Error, 2, className + methodName + ": Error saving settings: " + exception.ToString());
-            }
+            settings.SaveSettings(this, className);
         }
 
         public override void LoadLocation()
         {
-            this.SavedLocation = MeldeVo.Properties.Settings.Default.SettingTelvotecVideoToolStripLocation;
-            base.LoadLocation();
+            settings.LoadLocation(this, base.LoadLocation);
         }
 
-        /// <summary>
-        /// A strip that was never moved (PointZero) keeps its place unsaved.
-        /// </summary>
         public override void SaveLocation()
         {
-            if (this.Location != PointZero)
-            {
-                MeldeVo.Properties.Settings.Default.SettingTelvotecVideoToolStripLocation = this.Location;
-                base.SaveLocation();
-            }
+            settings.SaveLocation(this, base.SaveLocation);
         }
     }
 }

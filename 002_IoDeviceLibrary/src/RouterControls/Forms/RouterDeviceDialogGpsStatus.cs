@@ -1,8 +1,4 @@
-using System;
-using System.ComponentModel;
-using System.Drawing;
 using System.Text;
-using System.Windows.Forms;
 
 using RouterLibrary.Devices;
 
@@ -12,74 +8,27 @@ namespace RouterControls.Forms
     /// Shows the GPS state of a router: whether GPS is there, its settings and the position it reports. It follows the device's property changes while it is open.
     /// </summary>
     [System.Runtime.InteropServices.ComVisible(false)]
-    public class RouterDeviceDialogGpsStatus : Form
+    public class RouterDeviceDialogGpsStatus : DeviceStatusTextDialog<MikroTikRouterDevice>
     {
-        private readonly TextBox textBoxStatus;
-        private MikroTikRouterDevice router;
-
         public MikroTikRouterDevice Router
         {
-            get { return router; }
-            set
-            {
-                if (router != null)
-                {
-                    router.PropertyChanged -= device_PropertyChanged;
-                }
-                router = value;
-                if (router != null)
-                {
-                    router.PropertyChanged += device_PropertyChanged;
-                }
-                updateStatus();
-            }
+            get { return StatusDevice; }
+            set { StatusDevice = value; }
         }
 
         public RouterDeviceDialogGpsStatus()
+            : base("GPS Status")
         {
-            Text = "GPS Status";
-            ClientSize = new Size(420, 260);
-            FormBorderStyle = FormBorderStyle.SizableToolWindow;
-            textBoxStatus = new TextBox { Multiline = true, ReadOnly = true, Dock = DockStyle.Fill, ScrollBars = ScrollBars.Vertical };
-            Controls.Add(textBoxStatus);
         }
 
-        protected override void OnFormClosed(FormClosedEventArgs e)
+        protected override void AppendStatus(StringBuilder text, MikroTikRouterDevice device)
         {
-            Router = null;
-            base.OnFormClosed(e);
-        }
-
-        private void device_PropertyChanged(object sender, PropertyChangedEventArgs e)
-        {
-            if (IsDisposed)
-            {
-                return;
-            }
-            if (InvokeRequired)
-            {
-                BeginInvoke(new Action(updateStatus));
-                return;
-            }
-            updateStatus();
-        }
-
-        private void updateStatus()
-        {
-            MikroTikRouterDevice device = router;
-            if (device == null)
-            {
-                textBoxStatus.Text = string.Empty;
-                return;
-            }
-            StringBuilder text = new StringBuilder();
             text.AppendLine("GPS available: " + device.GpsAvailable);
             text.AppendLine("Settings: " + device.GpsPrintFields);
             text.AppendLine("Latitude: " + device.Latitude);
             text.AppendLine("Longitude: " + device.Longitude);
             text.AppendLine("Heading: " + device.Heading);
             text.AppendLine("Elevation: " + device.Elevation);
-            textBoxStatus.Text = text.ToString();
         }
     }
 }

@@ -26,10 +26,7 @@ namespace VideoStreamerControls.Onvif.Forms
             var thisMethod = "::VideoPanelForm";
             Debugging.TRACE_EVENT(TraceEventType.Verbose, TraceEventId.TraceMethod, className + thisMethod);
 
-            videoPanelControl = new VideoPanelControl();
-            videoPanelControl.Dock = DockStyle.Fill;
-            videoPanelControl.SizeMode = PictureBoxSizeMode.Zoom;
-            Controls.Add(videoPanelControl);
+            videoPanelControl = VideoPanelHosting.AddVideoPanel(this);
             ClientSize = new System.Drawing.Size(VideoStreamerPanel.DEFAULT_VIDEO_RESOLUTION_HORIZONTAL, VideoStreamerPanel.DEFAULT_VIDEO_RESOLUTION_VERTICAL);
         }
 

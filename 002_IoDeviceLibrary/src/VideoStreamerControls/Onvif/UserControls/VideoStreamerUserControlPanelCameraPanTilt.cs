@@ -1,7 +1,6 @@
 using System;
 using System.ComponentModel;
 using System.Diagnostics;
-using System.Windows.Forms;
 using CameraControllerControls.UserControls;
 using CameraControllerLibrary.Devices;
 using CommonControls.UserControls;
@@ -37,10 +36,7 @@ namespace VideoStreamerControls.Onvif.UserControls
 
         public VideoStreamerUserControlPanelCameraPanTilt()
         {
-            videoPanelControl = new VideoPanelControl();
-            videoPanelControl.Dock = DockStyle.Fill;
-            videoPanelControl.SizeMode = PictureBoxSizeMode.Zoom;
-            Controls.Add(videoPanelControl);
+            videoPanelControl = VideoPanelHosting.AddVideoPanel(this);
         }
 
         [Browsable(false)]
