@@ -45,5 +45,35 @@ namespace GalteRex.Tests.NAudio
                 global::NAudio.DataManager.Instance.Save();
             }
         }
+
+        /// <summary>
+        /// The stream's PCM defaults, 8 kHz 16-bit mono (its own, kept when no encoding is stored,
+        /// and those a stored encoding it cannot speak falls back to), send 20 ms frames of that
+        /// format, 320 bytes, as the same format chosen by its payload does.
+        /// </summary>
+        [Theory]
+        [InlineData(-1)]
+        [InlineData((int)RtpPayloadType.MPEG)]
+        public void TextToSpeech_PcmDefaultsSendFramesOfTheirFormat(int storedEncoding)
+        {
+            global::NAudio.DataManager.Instance.Reset();
+            try
+            {
+                global::NAudio.DataManager.Instance.SettingVoiceEncodingFormat = storedEncoding;
+                AudioInputTextToSpeechStream speech = new AudioInputTextToSpeechStream { TextToSpeech = "Please leave the building." };
+                speech.LoadOptionSettings();
+                Assert.Equal(RtpPayloadType.PCM16bitBigEndianMono8kHz, speech.RtpPayload);
+
+                speech.Open();
+                Assert.True(speech.DataReady);
+                Assert.Equal(8000 * 2 * AudioInputStream.FRAME_MILLISECONDS / 1000, speech.FrameSize);
+                speech.Close();
+            }
+            finally
+            {
+                global::NAudio.DataManager.Instance.Reset();
+                global::NAudio.DataManager.Instance.Save();
+            }
+        }
     }
 }

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.ComponentModel;
 using System.Diagnostics;
 using System.Runtime.InteropServices;
 using CommonLibrary;
@@ -17,7 +16,7 @@ namespace NAudio.Telvotec.AudioIo
     /// (MaximumCalculated, every tenth of a second) and FftLength-sample spectra (FftCalculated).
     /// </summary>
     [ComVisible(false)]
-    public sealed class AudioInputDeviceManager : IAudioDeviceManager
+    public sealed class AudioInputDeviceManager : AudioDeviceManagerBase
     {
         private const string className = "AudioInputDeviceManager";
 
@@ -26,26 +25,20 @@ namespace NAudio.Telvotec.AudioIo
         private static readonly object instanceLock = new object();
         private static AudioInputDeviceManager instance;
 
-        private List<IAudioDeviceProperties> audioDeviceList;
-        private IAudioDeviceProperties audioDeviceAcquired;
-        private CompressionTypesSupportedType compressionType;
-        private SampleRatesSupportedType sampleRate;
         private int fftLength;
         private WaveIn waveIn;
         private SampleAggregatorType sampleAggregator;
         private Complex[] fftBuffer;
         private int fftPosition;
 
-        public event PropertyChangedEventHandler PropertyChanged;
         public event EventHandler<WaveInEventArgs> DataAvailable;
         public event EventHandler<StoppedEventArgs> RecordingStopped;
         public event EventHandler<MaxSampleEventArgs> MaximumCalculated;
         public event EventHandler<FftEventArgs> FftCalculated;
 
         private AudioInputDeviceManager()
+            : base(className)
         {
-            compressionType = CompressionTypesSupportedType.PCM;
-            sampleRate = SampleRatesSupportedType.twentyfourK;
             fftLength = DEFAULT_FFT_LENGTH;
         }
 
@@ -60,65 +53,6 @@ namespace NAudio.Telvotec.AudioIo
                         instance = new AudioInputDeviceManager();
                     }
                     return instance;
-                }
-            }
-        }
-
-        /// <summary>
-        /// The sound card's inputs, read on first use.
-        /// </summary>
-        public List<IAudioDeviceProperties> AudioDeviceList
-        {
-            get
-            {
-                if (audioDeviceList == null)
-                {
-                    List<IAudioDeviceProperties> list = new List<IAudioDeviceProperties>();
-                    for (int device = 0; device < WaveIn.DeviceCount; device++)
-                    {
-                        list.Add(new AudioInputProperties(device, WaveIn.GetCapabilities(device)));
-                    }
-                    audioDeviceList = list;
-                }
-                return audioDeviceList;
-            }
-        }
-
-        public IAudioDeviceProperties AudioDeviceAcquired
-        {
-            get { return audioDeviceAcquired; }
-        }
-
-        public int AudioDeviceAcquiredIndex
-        {
-            get { return audioDeviceAcquired == null ? -1 : AudioDeviceList.IndexOf(audioDeviceAcquired); }
-        }
-
-        public CompressionTypesSupportedType CompressionType
-        {
-            get { return compressionType; }
-            set
-            {
-                if (compressionType != value)
-                {
-                    compressionType = value;
-                    OnPropertyChanged("CompressionType");
-                }
-            }
-        }
-
-        /// <summary>
-        /// The rate the acquired input is recorded at; it takes effect at the next StartRecording.
-        /// </summary>
-        public SampleRatesSupportedType SampleRate
-        {
-            get { return sampleRate; }
-            set
-            {
-                if (sampleRate != value)
-                {
-                    sampleRate = value;
-                    OnPropertyChanged("SampleRate");
                 }
             }
         }
@@ -145,17 +79,14 @@ namespace NAudio.Telvotec.AudioIo
             get { return waveIn != null; }
         }
 
-        public void Acquire(IAudioDeviceProperties audioDevice)
+        /// <summary>
+        /// A recording goes on from the newly acquired input.
+        /// </summary>
+        protected override void OnAcquire(IAudioDeviceProperties audioDevice)
         {
-            Debugging.TRACE_EVENT(TraceEventType.Information, className + "::Acquire: " + (audioDevice == null ? "none" : audioDevice.ToString()));
-            if (object.Equals(audioDeviceAcquired, audioDevice))
-            {
-                return;
-            }
             bool recording = IsRecording;
             StopRecording();
-            audioDeviceAcquired = audioDevice;
-            OnPropertyChanged("AudioDeviceAcquired");
+            base.OnAcquire(audioDevice);
             if (recording)
             {
                 StartRecording();
@@ -163,19 +94,19 @@ namespace NAudio.Telvotec.AudioIo
         }
 
         /// <summary>
-        /// Records the acquired input at SampleRate, 16 bits mono. Without an acquired input, or
-        /// when the sound card refuses it, nothing is recorded (traced).
+        /// Records the acquired input at SampleRate as it is then, 16 bits mono. Without an
+        /// acquired input, or when the sound card refuses it, nothing is recorded (traced).
         /// </summary>
         public void StartRecording()
         {
-            if (waveIn != null || audioDeviceAcquired == null)
+            if (waveIn != null || AudioDeviceAcquired == null)
             {
                 return;
             }
             fftBuffer = null;
             waveIn = new WaveIn(WaveCallbackInfo.FunctionCallback());
-            waveIn.DeviceNumber = audioDeviceAcquired.DeviceNumber;
-            waveIn.WaveFormat = new WaveFormat((int)sampleRate, 16, 1);
+            waveIn.DeviceNumber = AudioDeviceAcquired.DeviceNumber;
+            waveIn.WaveFormat = new WaveFormat((int)SampleRate, 16, 1);
             waveIn.DataAvailable += waveIn_DataAvailable;
             waveIn.RecordingStopped += waveIn_RecordingStopped;
             try
@@ -207,11 +138,11 @@ namespace NAudio.Telvotec.AudioIo
         /// </summary>
         public UnsignedMixerControl GetVolumeControl(string xpAudioInput)
         {
-            if (audioDeviceAcquired == null)
+            if (AudioDeviceAcquired == null)
             {
                 return null;
             }
-            MixerLine mixerLine = new MixerLine((IntPtr)audioDeviceAcquired.DeviceNumber, 0, MixerFlags.WaveIn);
+            MixerLine mixerLine = new MixerLine((IntPtr)AudioDeviceAcquired.DeviceNumber, 0, MixerFlags.WaveIn);
             IEnumerable<MixerControl> controls = mixerLine.Controls;
             if (!string.IsNullOrEmpty(xpAudioInput))
             {
@@ -233,39 +164,37 @@ namespace NAudio.Telvotec.AudioIo
             return null;
         }
 
-        /// <summary>
-        /// Acquires the input named in the settings (when the sound card has it) and takes its
-        /// compression and sample rate from them.
-        /// </summary>
-        public void LoadOptionSettings()
-        {
-            CompressionTypesSupportedType compression;
-            if (Enum.TryParse(NAudio.DataManager.Instance.SettingAudioInputCompressionType, out compression))
-            {
-                CompressionType = compression;
-            }
-            SampleRate = (SampleRatesSupportedType)NAudio.DataManager.Instance.SettingAudioInputSampleRate;
-            foreach (IAudioDeviceProperties audioDevice in AudioDeviceList)
-            {
-                if (audioDevice.ProductName == NAudio.DataManager.Instance.SettingAudioInputDevice)
-                {
-                    Acquire(audioDevice);
-                    break;
-                }
-            }
-        }
-
-        public void SaveOptionSettings()
-        {
-            NAudio.DataManager.Instance.SettingAudioInputDevice = audioDeviceAcquired == null ? string.Empty : audioDeviceAcquired.ProductName;
-            NAudio.DataManager.Instance.SettingAudioInputCompressionType = CompressionType.ToString();
-            NAudio.DataManager.Instance.SettingAudioInputSampleRate = (int)SampleRate;
-            NAudio.DataManager.Instance.Save();
-        }
-
-        public void Dispose()
+        public override void Dispose()
         {
             StopRecording();
+        }
+
+        protected override List<IAudioDeviceProperties> ReadAudioDeviceList()
+        {
+            List<IAudioDeviceProperties> list = new List<IAudioDeviceProperties>();
+            for (int device = 0; device < WaveIn.DeviceCount; device++)
+            {
+                list.Add(new AudioInputProperties(device, WaveIn.GetCapabilities(device)));
+            }
+            return list;
+        }
+
+        protected override string SettingAudioDevice
+        {
+            get { return NAudio.DataManager.Instance.SettingAudioInputDevice; }
+            set { NAudio.DataManager.Instance.SettingAudioInputDevice = value; }
+        }
+
+        protected override string SettingCompressionType
+        {
+            get { return NAudio.DataManager.Instance.SettingAudioInputCompressionType; }
+            set { NAudio.DataManager.Instance.SettingAudioInputCompressionType = value; }
+        }
+
+        protected override int SettingSampleRate
+        {
+            get { return NAudio.DataManager.Instance.SettingAudioInputSampleRate; }
+            set { NAudio.DataManager.Instance.SettingAudioInputSampleRate = value; }
         }
 
         private void waveIn_DataAvailable(object sender, WaveInEventArgs e)
@@ -280,7 +209,7 @@ namespace NAudio.Telvotec.AudioIo
                 sampleAggregator = new SampleAggregatorType();
                 sampleAggregator.MaximumCalculated += sampleAggregator_MaximumCalculated;
             }
-            sampleAggregator.NotificationCount = (int)sampleRate / 10;
+            sampleAggregator.NotificationCount = (int)SampleRate / 10;
             if (fftBuffer == null)
             {
                 fftBuffer = new Complex[fftLength];
@@ -322,15 +251,6 @@ namespace NAudio.Telvotec.AudioIo
             if (handler != null)
             {
                 handler(this, e);
-            }
-        }
-
-        private void OnPropertyChanged(string propertyName)
-        {
-            PropertyChangedEventHandler handler = PropertyChanged;
-            if (handler != null)
-            {
-                handler(this, new PropertyChangedEventArgs(propertyName));
             }
         }
     }

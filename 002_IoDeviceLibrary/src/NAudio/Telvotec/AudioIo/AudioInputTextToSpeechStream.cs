@@ -424,7 +424,7 @@ namespace NAudio.Telvotec.AudioIo
 
 			BytesPerSample			= 2 ;
 			ChannelCount			= 1 ;
-			AverageBytesPerSecond	= 48000 ;
+			AverageBytesPerSecond	= 16000 ;
 			BlockAlign				= 2 ;
 
 			TextToSpeech			= string.Empty ;
@@ -752,7 +752,7 @@ namespace NAudio.Telvotec.AudioIo
 					SampleRate				= SampleRatesSupportedType.eightK ;
 					BytesPerSample			= 2 ;
 					ChannelCount			= 1 ;
-					AverageBytesPerSecond	= 48000 ;
+					AverageBytesPerSecond	= 16000 ;
 					BlockAlign				= 2 ;
 
 					break ;
@@ -809,7 +809,7 @@ namespace NAudio.Telvotec.AudioIo
 					SampleRate				= SampleRatesSupportedType.eightK ;
 					BytesPerSample			= 2 ;
 					ChannelCount			= 1 ;
-					AverageBytesPerSecond	= 48000 ;
+					AverageBytesPerSecond	= 16000 ;
 					BlockAlign				= 2 ;
 
 					break ;
@@ -847,7 +847,7 @@ namespace NAudio.Telvotec.AudioIo
 					SampleRate				= SampleRatesSupportedType.eightK ;
 					BytesPerSample			= 2 ;
 					ChannelCount			= 1 ;
-					AverageBytesPerSecond	= 48000 ;
+					AverageBytesPerSecond	= 16000 ;
 					BlockAlign				= 2 ;
 
 					break ;

@@ -266,29 +266,29 @@ namespace NAudio.Telvotec.Dsp {
         // Row.
         Point p = DtmfFftIndexes [ j ];
         // Bins p.X - 1 and p.X are both read, so every row index in DtmfFftIndexes must be at
-        // least 1. The larger real part of the two is kept and only then made positive.
-        double d = e.Result [ p.X - 1 ].X;          // Re[1]
+        // least 1. The larger magnitude of the two is kept.
+        double d = magnitude ( e.Result [ p.X - 1 ] );
         for ( int i = 0; i < 2; i ++ ) {
-          d = Math.Max ( d, e.Result [ p.X - i ].X );
+          d = Math.Max ( d, magnitude ( e.Result [ p.X - i ] ) );
         }
         d = Math.Abs ( d );
-        double m = 0.0;
+        double m = int.MinValue;
         if ( d != 0.0 ) {
           // Converts to decibels with the window factor of 8. For example, d = 0.001 gives 10 *
-          // log10(0.008), about -21 dB, which passes the default -35 threshold. A zero bin stays
-          // at 0 rather than taking the log of zero.
+          // log10(0.008), about -21 dB, which passes the default -35 threshold. A zero bin
+          // (silence) stays at the lowest level rather than taking the log of zero.
           m = 10.0 * Math.Log10 ( kWindowLength * d );
         }
         Point pm = dtmfMagnitudes [ j ];
         pm.X = ( int ) Math.Round ( m );
         dtmfMagnitudes [ j ] = pm;
         // Col.
-        d = e.Result [ p.Y - 1 ].X;
+        d = magnitude ( e.Result [ p.Y - 1 ] );
         for ( int i = 0; i < 2; i ++ ) {
-          d = Math.Max ( d, e.Result [ p.Y - i ].X );
+          d = Math.Max ( d, magnitude ( e.Result [ p.Y - i ] ) );
         }
         d = Math.Abs ( d );
-        m = 0.0;
+        m = int.MinValue;
         if ( d != 0.0 ) {
           m = 10.0 * Math.Log10 ( kWindowLength * d );
         }
@@ -395,6 +395,11 @@ namespace NAudio.Telvotec.Dsp {
     #endregion
 
     #region PRIVATE METHODS
+
+    // The level of an FFT bin, whatever the phase of the tone in it.
+    private static double magnitude ( NAudio.Dsp.Complex c ) {
+      return Math.Sqrt ( c.X * c.X + c.Y * c.Y );
+    }
 
     // Frequency resolution = SampleRate / SignalBlockLength.
     private double Index_to_frequency ( int p_nBaseFreq, int p_nSamples, int p_nIndex ) {
