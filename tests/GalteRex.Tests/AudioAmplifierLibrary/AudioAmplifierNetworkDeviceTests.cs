@@ -8,6 +8,7 @@ using AudioAmplifierLibrary.Devices;
 using AudioAmplifierLibrary.Protocol.Sam;
 using AudioAmplifierLibrary.Simulators;
 using CommonLibrary.Protocol;
+using GalteRex.Tests.IoDeviceLibrary;
 using Xunit;
 
 namespace GalteRex.Tests.AudioAmplifierLibrary
@@ -33,6 +34,9 @@ namespace GalteRex.Tests.AudioAmplifierLibrary
             public int Gain = -119;
             public bool Mute;
 
+            /// <summary>Replies sent, in order, in place of the next requests' own replies.</summary>
+            public readonly Queue<SamResponse> Replies = new Queue<SamResponse>();
+
             public ScriptedAmplifier()
             {
                 listener.Start();
@@ -53,6 +57,10 @@ namespace GalteRex.Tests.AudioAmplifierLibrary
             private SamResponse answer(byte[] frame)
             {
                 SamCommand request = new SamCommand(frame, 0, frame.Length);
+                lock (Replies)
+                {
+                    if (Replies.Count > 0) return Replies.Dequeue();
+                }
                 switch (request.Command)
                 {
                     case GetIdRequest.GET_ID_REQUEST:
@@ -117,23 +125,13 @@ namespace GalteRex.Tests.AudioAmplifierLibrary
             return device;
         }
 
-        private static bool waitUntil(Func<bool> condition)
-        {
-            DateTime end = DateTime.UtcNow.AddSeconds(5);
-            while (!condition() && DateTime.UtcNow < end)
-            {
-                Thread.Sleep(10);
-            }
-            return condition();
-        }
-
         [Fact]
         public void StartupReadsTheIdAndTheStatus()
         {
             using (ScriptedAmplifier amplifier = new ScriptedAmplifier { Gain = -60 })
             using (AudioAmplifierNetworkDevice device = connect(amplifier.Port))
             {
-                Assert.True(waitUntil(() => device.StartupComplete), "no status reply taken");
+                Assert.True(TestWait.Until(() => device.StartupComplete), "no status reply taken");
                 Assert.Equal("XYZVENDSAM,V1.4b", device.DeviceVersion);
                 Assert.True(device.CurrentSensorSupported);
                 Assert.Equal(-60, device.Gain);
@@ -153,17 +151,17 @@ namespace GalteRex.Tests.AudioAmplifierLibrary
             using (ScriptedAmplifier amplifier = new ScriptedAmplifier())
             using (AudioAmplifierNetworkDevice device = connect(amplifier.Port))
             {
-                Assert.True(waitUntil(() => device.StartupComplete), "no status reply taken");
+                Assert.True(TestWait.Until(() => device.StartupComplete), "no status reply taken");
 
                 // 50 % of the range [-119, 0] dB.
                 device.VolumePercentage = 50;
-                Assert.True(waitUntil(() => device.Gain == -60), "set attenuation not taken");
+                Assert.True(TestWait.Until(() => device.Gain == -60), "set attenuation not taken");
                 Assert.Equal(-60, amplifier.Gain);
 
                 device.Gain = -30;
-                Assert.True(waitUntil(() => device.Gain == -30), "raised gain not taken");
+                Assert.True(TestWait.Until(() => device.Gain == -30), "raised gain not taken");
                 device.Gain = -90;
-                Assert.True(waitUntil(() => device.Gain == -90), "lowered gain not taken");
+                Assert.True(TestWait.Until(() => device.Gain == -90), "lowered gain not taken");
 
                 List<int> sent = amplifier.Requests
                     .Where(request => request.Command == SetAttenuationRequest.SET_ATTENUATION_REQUEST)
@@ -178,7 +176,7 @@ namespace GalteRex.Tests.AudioAmplifierLibrary
             using (ScriptedAmplifier amplifier = new ScriptedAmplifier())
             using (AudioAmplifierNetworkDevice device = connect(amplifier.Port))
             {
-                Assert.True(waitUntil(() => device.StartupComplete), "no status reply taken");
+                Assert.True(TestWait.Until(() => device.StartupComplete), "no status reply taken");
                 device.VolumePercentageLimit = 50;
                 Assert.Equal(-60, device.GainMaximum);
 
@@ -186,7 +184,7 @@ namespace GalteRex.Tests.AudioAmplifierLibrary
                 Assert.Throws<ArgumentException>(() => device.VolumePercentage = 101);
 
                 device.Gain = -60;
-                Assert.True(waitUntil(() => device.Gain == -60), "gain at the limit not taken");
+                Assert.True(TestWait.Until(() => device.Gain == -60), "gain at the limit not taken");
                 Assert.Single(amplifier.Requests, request => request.Command == SetAttenuationRequest.SET_ATTENUATION_REQUEST);
             }
             global::AudioAmplifierLibrary.DataManager.Instance.SettingDefaultVolumePercentageLimit = 100;
@@ -199,10 +197,10 @@ namespace GalteRex.Tests.AudioAmplifierLibrary
             using (ScriptedAmplifier amplifier = new ScriptedAmplifier { Gain = -80 })
             using (AudioAmplifierNetworkDevice device = connect(amplifier.Port))
             {
-                Assert.True(waitUntil(() => device.StartupComplete), "no status reply taken");
+                Assert.True(TestWait.Until(() => device.StartupComplete), "no status reply taken");
 
                 device.Mute = true;
-                Assert.True(waitUntil(() => device.Mute), "mute not taken");
+                Assert.True(TestWait.Until(() => device.Mute), "mute not taken");
                 Assert.True(amplifier.Mute);
 
                 // While muted the new gain stays in the device.
@@ -211,7 +209,7 @@ namespace GalteRex.Tests.AudioAmplifierLibrary
                 Assert.Equal(-80, amplifier.Gain);
 
                 device.Mute = false;
-                Assert.True(waitUntil(() => !device.Mute), "unmute not taken");
+                Assert.True(TestWait.Until(() => !device.Mute), "unmute not taken");
                 Assert.Equal(-40, amplifier.Gain);
                 Assert.False(amplifier.Mute);
 
@@ -226,21 +224,32 @@ namespace GalteRex.Tests.AudioAmplifierLibrary
         }
 
         [Fact]
+        public void RegisterRepliesAreTakenIntoTheAmplifierControlRegisters()
+        {
+            using (ScriptedAmplifier amplifier = new ScriptedAmplifier())
+            {
+                // Register number, then the 24-bit value low byte first. The program sends no
+                // register request, so the replies answer its startup requests.
+                amplifier.Replies.Enqueue(new SamResponse((byte)SAM_COMMAND_IDS.GET_REGISTER_VALUE_AMP0, new byte[] { 3, 0xEF, 0xCD, 0xAB }, false));
+                amplifier.Replies.Enqueue(new SamResponse((byte)SAM_COMMAND_IDS.GET_REGISTER_VALUE_AMP1, new byte[] { 1, 0x56, 0x34, 0x12 }, false));
+                using (AudioAmplifierNetworkDevice device = connect(amplifier.Port))
+                {
+                    Assert.True(TestWait.Until(() => device.AmplifierControlRegister[0].Register[3] == 0x00ABCDEF), "amplifier 0 register reply not taken");
+                    Assert.True(TestWait.Until(() => device.AmplifierControlRegister[1].Register[1] == 0x00123456), "amplifier 1 register reply not taken");
+                    Assert.Equal(AmplifierRegisterControlType.AMPLIFIER0_REGISTER1_VALUE_DEFAULT, device.AmplifierControlRegister[0].GetRegister(AudioAmplifierRegisterNumberType.Register_1));
+                    Assert.Equal(AmplifierRegisterControlType.AMPLIFIER1_REGISTER3_VALUE_DEFAULT, device.AmplifierControlRegister[1].GetRegister(AudioAmplifierRegisterNumberType.Register_3));
+                }
+            }
+        }
+
+        [Fact]
         public void SimulatorReceivesTheDevicesRequestOverTcp()
         {
-            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
+            int port = TestWait.FreePort();
 
             using (AudioAmplifierSimulatorNetwork simulator = new AudioAmplifierSimulatorNetwork())
             {
-                List<string> received = new List<string>();
-                simulator.MessageReceived += (sender, e) =>
-                {
-                    if (e.Message == null) return;
-                    lock (received) received.Add(BitConverter.ToString(e.Message.Data, 0, e.Message.DataLength));
-                };
+                List<string> received = TestWait.RecordReceived(simulator);
                 simulator.StatusTimerInterval = 0;
                 simulator.Connect("127.0.0.1", port);
 
@@ -249,7 +258,7 @@ namespace GalteRex.Tests.AudioAmplifierLibrary
                 using (AudioAmplifierNetworkDevice device = connect(port, 20))
                 {
                     // GET ID: STX, FE, LRC FE, ETX.
-                    Assert.True(waitUntil(() => { lock (received) return received.Contains("02-FE-FE-03"); }), "the simulator got no request");
+                    Assert.True(TestWait.Until(() => TestWait.Copy(received).Contains("02-FE-FE-03")), "the simulator got no request");
                     Assert.False(device.StartupComplete);
                 }
             }

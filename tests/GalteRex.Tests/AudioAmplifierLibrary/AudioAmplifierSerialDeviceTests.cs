@@ -1,9 +1,9 @@
 using System;
 using System.Linq;
-using System.Threading;
 using AudioAmplifierLibrary.Devices;
 using AudioAmplifierLibrary.Protocol.Sam;
 using CommonLibrary.IO;
+using GalteRex.Tests.IoDeviceLibrary;
 using Xunit;
 
 namespace GalteRex.Tests.AudioAmplifierLibrary
@@ -14,16 +14,6 @@ namespace GalteRex.Tests.AudioAmplifierLibrary
     /// </summary>
     public class AudioAmplifierSerialDeviceTests
     {
-        private static bool waitUntil(Func<bool> condition)
-        {
-            DateTime end = DateTime.UtcNow.AddSeconds(5);
-            while (!condition() && DateTime.UtcNow < end)
-            {
-                Thread.Sleep(10);
-            }
-            return condition();
-        }
-
         [Fact]
         public void SerialDeviceReadsIdAndStatusAndSetsTheAttenuation()
         {
@@ -38,13 +28,13 @@ namespace GalteRex.Tests.AudioAmplifierLibrary
                 device.InterfacePort = new InterfaceSocketControl { NetworkProtocol = NetworkProtocolType.TCP, RemoteIpAddress = "127.0.0.1", RemotePort = amplifier.Port };
                 device.Connect();
 
-                Assert.True(waitUntil(() => device.StartupComplete), "no status reply taken");
+                Assert.True(TestWait.Until(() => device.StartupComplete), "no status reply taken");
                 Assert.Equal("XYZVENDSAM,V1.4b", device.DeviceVersion);
                 Assert.Equal(-60, device.Gain);
                 Assert.False(device.Mute);
 
                 device.Gain = -30;
-                Assert.True(waitUntil(() => device.Gain == -30 && amplifier.Gain == -30), "set attenuation not taken");
+                Assert.True(TestWait.Until(() => device.Gain == -30 && amplifier.Gain == -30), "set attenuation not taken");
                 Assert.Equal(new byte[] { GetIdRequest.GET_ID_REQUEST, GetStatusRequest.GET_STATUS_REQUEST, SetAttenuationRequest.SET_ATTENUATION_REQUEST },
                     amplifier.Requests.Select(request => request.Command).ToArray());
             }

@@ -9,6 +9,7 @@ using CameraControllerLibrary.Devices;
 using CameraControllerLibrary.Protocol.Visca;
 using CameraControllerLibrary.Simulators;
 using CommonLibrary.Protocol;
+using GalteRex.Tests.IoDeviceLibrary;
 using Xunit;
 
 namespace GalteRex.Tests.CameraControllerLibrary
@@ -125,16 +126,6 @@ namespace GalteRex.Tests.CameraControllerLibrary
             return device;
         }
 
-        private static bool waitUntil(Func<bool> condition)
-        {
-            DateTime end = DateTime.UtcNow.AddSeconds(5);
-            while (!condition() && DateTime.UtcNow < end)
-            {
-                Thread.Sleep(10);
-            }
-            return condition();
-        }
-
         [Fact]
         public void ZoomAndFocusAreSentAndTakenOnCompletion()
         {
@@ -145,13 +136,13 @@ namespace GalteRex.Tests.CameraControllerLibrary
 
                 byte[] zoom = new byte[] { 0x81, 0x01, 0x04, 0x47 }.Concat(nibbles(ZoomConstants.RAW_ZOOM_OPTICAL[9])).Concat(new byte[] { 0xFF }).ToArray();
                 Assert.True(camera.WaitFor(packet => packet.SequenceEqual(zoom)), "no zoom direct packet");
-                Assert.True(waitUntil(() => device.OpticalZoomFactor == 10), "zoom not taken");
+                Assert.True(TestWait.Until(() => device.OpticalZoomFactor == 10), "zoom not taken");
                 Assert.Equal(10, device.CombinedZoomFactor);
 
                 device.FocusFactor = 3;
 
                 Assert.True(camera.WaitFor(packet => packet.Length == 9 && packet[1] == 0x01 && packet[3] == 0x48), "no focus direct packet");
-                Assert.True(waitUntil(() => device.FocusFactor == 3), "focus not taken");
+                Assert.True(TestWait.Until(() => device.FocusFactor == 3), "focus not taken");
             }
         }
 
@@ -172,9 +163,9 @@ namespace GalteRex.Tests.CameraControllerLibrary
                 device.QueryAutofocus();
                 device.QueryFlipHorizontal();
 
-                Assert.True(waitUntil(() => device.OpticalZoomFactor == 5), "zoom position not taken");
-                Assert.True(waitUntil(() => device.AutoFocus), "focus mode not taken");
-                Assert.True(waitUntil(() => device.FlipHorizontal), "left/right reverse not taken");
+                Assert.True(TestWait.Until(() => device.OpticalZoomFactor == 5), "zoom position not taken");
+                Assert.True(TestWait.Until(() => device.AutoFocus), "focus mode not taken");
+                Assert.True(TestWait.Until(() => device.FlipHorizontal), "left/right reverse not taken");
             }
         }
 
@@ -195,7 +186,7 @@ namespace GalteRex.Tests.CameraControllerLibrary
                 device.QueryZoom();
 
                 // 26x optical times 3x digital; the step counts digital multiples past the optical end.
-                Assert.True(waitUntil(() => device.CombinedZoomFactor == 78), "combine zoom position not taken");
+                Assert.True(TestWait.Until(() => device.CombinedZoomFactor == 78), "combine zoom position not taken");
                 Assert.Equal(26, device.OpticalZoomFactor);
                 Assert.Equal(28, device.CombinedZoomStep);
 
@@ -203,9 +194,35 @@ namespace GalteRex.Tests.CameraControllerLibrary
 
                 byte[] zoom = new byte[] { 0x81, 0x01, 0x04, 0x47 }.Concat(nibbles(ZoomConstants.RAW_ZOOM_DIGITAL_COMBINE_MODE_EX980S_SP_NTSC[4])).Concat(new byte[] { 0xFF }).ToArray();
                 Assert.True(camera.WaitFor(packet => packet.SequenceEqual(zoom)), "no 5x digital zoom packet");
-                Assert.True(waitUntil(() => device.CombinedZoomFactor == 130), "combine zoom not taken");
+                Assert.True(TestWait.Until(() => device.CombinedZoomFactor == 130), "combine zoom not taken");
                 Assert.Equal(5, device.DigitalZoomFactor);
                 Assert.Equal(30, device.CombinedZoomStep);
+            }
+        }
+
+        [Fact]
+        public void VersionReplySelectsTheModelsZoomRangeAndTables()
+        {
+            // Version inquiry 81 09 00 02 FF: vendor 0x0020, model 1135 (EV7520), ROM 0x0123, socket 2.
+            ushort raw = ZoomConstants.RAW_ZOOM_OPTICAL_HD[29];
+            Func<byte[], byte[]> reply = packet =>
+            {
+                if (isInquiry(packet, 0x00, ViscaVersionInquiry.CAM_VersionInq)) return inquiryReply(0x00, 0x20, 0x04, 0x6F, 0x01, 0x23, 0x02);
+                if (isInquiry(packet, 0x04, ViscaZoomPositionInquiry.CAM_ZoomPosInq)) return inquiryReply(nibbles(raw));
+                return null;
+            };
+            using (ScriptedCamera camera = new ScriptedCamera(reply))
+            using (ViscaCameraNetworkDevice device = connect(camera.Port))
+            {
+                Assert.True(TestWait.Until(() => device.IsHdCamera), "version reply not taken");
+                Assert.Equal(ViscaVersion.SonyModelIdType.EV7520, device.CameraVersion.SonyModelId);
+                Assert.Equal("Vendor: Sony, Model: FCB-EV7520, Version: 0x0123", device.DeviceVersion);
+                Assert.Equal(ViscaCameraDevice.ZOOM_FACTOR_OPTICAL_MAXIMUM, device.OpticalZoomFactorMax);
+                Assert.Equal(ViscaCameraDevice.HORIZONTAL_ANGLE_OF_VIEW_WIDE_END_EV7520, device.HorizontalAngleOfViewWideEnd);
+
+                // The 30x position is in the HD optical table only.
+                device.QueryZoom();
+                Assert.True(TestWait.Until(() => device.OpticalZoomFactor == 30), "HD zoom position not taken");
             }
         }
 
@@ -221,7 +238,7 @@ namespace GalteRex.Tests.CameraControllerLibrary
                 Assert.True(camera.WaitFor(packet => packet[1] == 0x01 && packet[3] == 0x47), "no zoom direct packet");
                 // Commands are answered in order, so once the next one is taken the error was handled.
                 device.FocusFactor = 4;
-                Assert.True(waitUntil(() => device.FocusFactor == 4), "focus not taken");
+                Assert.True(TestWait.Until(() => device.FocusFactor == 4), "focus not taken");
                 Assert.Equal(1, device.OpticalZoomFactor);
             }
         }
@@ -229,20 +246,11 @@ namespace GalteRex.Tests.CameraControllerLibrary
         [Fact]
         public void SimulatorReceivesTheDevicesPacketOverTcp()
         {
-            int port;
-            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
+            int port = TestWait.FreePort();
 
             using (ViscaCameraSimulatorNetwork simulator = new ViscaCameraSimulatorNetwork())
             {
-                List<string> received = new List<string>();
-                simulator.MessageReceived += (sender, e) =>
-                {
-                    if (e.Message == null) return;
-                    lock (received) received.Add(BitConverter.ToString(e.Message.Data, 0, e.Message.DataLength));
-                };
+                List<string> received = TestWait.RecordReceived(simulator);
                 simulator.StatusTimerInterval = 0;
                 simulator.Connect("127.0.0.1", port);
 
@@ -252,7 +260,7 @@ namespace GalteRex.Tests.CameraControllerLibrary
                     // Address set, broadcast to every camera: 88 30 01 FF.
                     device.SendCustomCommand("883001FF");
 
-                    Assert.True(waitUntil(() => { lock (received) return received.Contains("88-30-01-FF"); }), "the simulator got no packet");
+                    Assert.True(TestWait.Until(() => TestWait.Copy(received).Contains("88-30-01-FF")), "the simulator got no packet");
                 }
             }
         }

@@ -1,9 +1,9 @@
 using System;
 using System.Linq;
-using System.Threading;
 using CameraControllerLibrary.Devices;
 using CameraControllerLibrary.Protocol.Visca;
 using CommonLibrary.IO;
+using GalteRex.Tests.IoDeviceLibrary;
 using Xunit;
 
 namespace GalteRex.Tests.CameraControllerLibrary
@@ -15,16 +15,6 @@ namespace GalteRex.Tests.CameraControllerLibrary
     /// </summary>
     public class ViscaCameraSerialDeviceTests
     {
-        private static bool waitUntil(Func<bool> condition)
-        {
-            DateTime end = DateTime.UtcNow.AddSeconds(5);
-            while (!condition() && DateTime.UtcNow < end)
-            {
-                Thread.Sleep(10);
-            }
-            return condition();
-        }
-
         /// <summary>A 16-bit position as the four nibble bytes VISCA carries it in.</summary>
         private static byte[] nibbles(ushort value)
         {
@@ -49,16 +39,16 @@ namespace GalteRex.Tests.CameraControllerLibrary
                 device.Connect();
 
                 device.QueryZoom();
-                Assert.True(waitUntil(() => device.OpticalZoomFactor == 5), "zoom position not taken");
+                Assert.True(TestWait.Until(() => device.OpticalZoomFactor == 5), "zoom position not taken");
 
                 device.OpticalZoomFactor = 10;
                 byte[] zoom = new byte[] { 0x81, 0x01, 0x04, 0x47 }.Concat(nibbles(ZoomConstants.RAW_ZOOM_OPTICAL[9])).Concat(new byte[] { 0xFF }).ToArray();
                 Assert.True(camera.WaitFor(packet => packet.SequenceEqual(zoom)), "no zoom direct packet");
-                Assert.True(waitUntil(() => device.OpticalZoomFactor == 10), "zoom not taken");
+                Assert.True(TestWait.Until(() => device.OpticalZoomFactor == 10), "zoom not taken");
 
                 device.FocusFactor = 3;
                 Assert.True(camera.WaitFor(packet => packet.Length == 9 && packet[1] == 0x01 && packet[3] == 0x48), "no focus direct packet");
-                Assert.True(waitUntil(() => device.FocusFactor == 3), "focus not taken");
+                Assert.True(TestWait.Until(() => device.FocusFactor == 3), "focus not taken");
             }
         }
     }

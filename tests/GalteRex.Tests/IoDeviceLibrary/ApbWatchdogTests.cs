@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Threading;
 using global::CommonLibrary.IO;
 using global::IoDeviceLibrary.Devices.Teensy.Apb;
@@ -12,11 +13,6 @@ namespace GalteRex.Tests.IoDeviceLibrary
 {
     public class ApbWatchdogTests
     {
-        private static bool received(TeensyBoardStandIn standIn, string command)
-        {
-            lock (standIn.Received) return standIn.Received.Contains(command);
-        }
-
         [Fact]
         public void EveryFourthFailedConnectOfTheApbPowerCyclesTheApbsAndResetsTheUsbHub()
         {
@@ -39,12 +35,12 @@ namespace GalteRex.Tests.IoDeviceLibrary
                     Assert.ThrowsAny<Exception>(() => apb.Connect());
                 }
                 Thread.Sleep(300);
-                Assert.False(received(standIn, "usb reset"));
+                Assert.DoesNotContain("usb reset", TestWait.Copy(standIn.Received));
 
                 Assert.ThrowsAny<Exception>(() => apb.Connect());
                 Assert.Equal(4, apb.FailedConnects);
                 // APB ports recorded as off are switched on first, then cycled off and on.
-                Assert.True(TestWait.Until(() => received(standIn, "usb reset") && received(standIn, "enable apb1") && received(standIn, "enable apb2")));
+                Assert.True(TestWait.Until(() => new[] { "usb reset", "enable apb1", "enable apb2" }.All(TestWait.Copy(standIn.Received).Contains)));
             }
         }
     }

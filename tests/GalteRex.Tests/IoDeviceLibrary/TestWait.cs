@@ -18,6 +18,28 @@ namespace GalteRex.Tests.IoDeviceLibrary
             return true;
         }
 
+        /// <summary>A port that is free on 127.0.0.1 when asked.</summary>
+        public static int FreePort()
+        {
+            System.Net.Sockets.TcpListener probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((System.Net.IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            return port;
+        }
+
+        /// <summary>The list the device adds each received message to as hex ("02-FE-FE-03"), under the list's lock.</summary>
+        public static System.Collections.Generic.List<string> RecordReceived(global::CommonLibrary.Devices.ControlInterfaceDevice device)
+        {
+            System.Collections.Generic.List<string> received = new System.Collections.Generic.List<string>();
+            device.MessageReceived += (sender, e) =>
+            {
+                if (e.Message == null) return;
+                lock (received) received.Add(BitConverter.ToString(e.Message.Data, 0, e.Message.DataLength));
+            };
+            return received;
+        }
+
         /// <summary>A copy of a stand-in's received list, taken under its lock (it grows while read).</summary>
         public static System.Collections.Generic.List<string> Copy(System.Collections.Generic.List<string> received)
         {

@@ -22,12 +22,7 @@ namespace GalteRex.Tests.PanTiltLibrary
 
         private static void waitFor(Func<bool> condition)
         {
-            DateTime end = DateTime.Now.AddMilliseconds(TIMEOUT);
-            while (!condition())
-            {
-                Assert.True(DateTime.Now < end, "timed out");
-                Thread.Sleep(20);
-            }
+            Assert.True(global::GalteRex.Tests.IoDeviceLibrary.TestWait.Until(condition, TIMEOUT), "timed out");
         }
 
         private static void read(NetworkStream stream, byte[] buffer, int count)

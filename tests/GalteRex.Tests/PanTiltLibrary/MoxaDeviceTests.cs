@@ -36,12 +36,7 @@ namespace GalteRex.Tests.PanTiltLibrary
 
         private static void waitFor(Func<bool> condition, int timeout = TIMEOUT)
         {
-            DateTime end = DateTime.Now.AddMilliseconds(timeout);
-            while (!condition())
-            {
-                Assert.True(DateTime.Now < end, "timed out");
-                Thread.Sleep(20);
-            }
+            Assert.True(global::GalteRex.Tests.IoDeviceLibrary.TestWait.Until(condition, timeout), "timed out");
         }
 
         [Fact]

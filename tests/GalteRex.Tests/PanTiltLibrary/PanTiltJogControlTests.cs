@@ -2,8 +2,6 @@ using System;
 using System.Threading;
 using System.Windows.Forms;
 using PanTiltControls.UserControls;
-using PanTiltLibrary.Devices;
-using Stubs.PanTiltLibrary;
 using Xunit;
 
 namespace GalteRex.Tests.PanTiltLibrary
@@ -13,8 +11,6 @@ namespace GalteRex.Tests.PanTiltLibrary
     /// </summary>
     public class PanTiltJogControlTests
     {
-        private const int TIMEOUT = 5000;
-
         /// <summary>Hands a key message to the control the way its form passes key previews on.</summary>
         private class JogControl : PanTiltUserControlJog
         {
@@ -22,17 +18,6 @@ namespace GalteRex.Tests.PanTiltLibrary
             {
                 Message message = Message.Create(Handle, down ? 0x0100 : 0x0101, (IntPtr)key, IntPtr.Zero);
                 ProcessKeyPreview(ref message);
-            }
-        }
-
-        private static void waitFor(Func<bool> condition)
-        {
-            DateTime end = DateTime.Now.AddMilliseconds(TIMEOUT);
-            while (!condition())
-            {
-                Assert.True(DateTime.Now < end, "timed out");
-                Application.DoEvents();
-                Thread.Sleep(20);
             }
         }
 
@@ -55,58 +40,42 @@ namespace GalteRex.Tests.PanTiltLibrary
         [Fact]
         public void ButtonsAndKeysJogTheHead()
         {
-            // WinForms work runs on the tests' one UI thread.
-            global::GalteRex.Tests.CommonControls.UiThread.Run(() =>
+            PanTiltControlHost.WithControl<JogControl>((standIn, device, jog) =>
             {
-                using (TelvotecPanTiltStandIn standIn = new TelvotecPanTiltStandIn())
-                using (MoxaDevice device = new MoxaDevice())
-                using (Form form = new Form())
-                using (JogControl jog = new JogControl())
-                {
-                    standIn.Start();
-                    device.Connect("127.0.0.1", standIn.Port);
-                    waitFor(() => device.StartupComplete);
+                PanTiltControlHost.WaitFor(() => button(jog, "buttonJogRight").Enabled);
 
-                    jog.Dock = DockStyle.Fill;
-                    form.Controls.Add(jog);
-                    form.Show();
-                    jog.PanTilt = device;
-                    waitFor(() => button(jog, "buttonJogRight").Enabled);
+                button(jog, "buttonJogRight").PerformClick();
+                PanTiltControlHost.WaitFor(() => standIn.JogPan > 0 && standIn.JogTilt == 0);
+                // The stop button is enabled once the control has seen the head moving.
+                PanTiltControlHost.WaitFor(() => button(jog, "buttonStop").Enabled);
+                button(jog, "buttonStop").PerformClick();
+                PanTiltControlHost.WaitFor(() => standIn.ImmediateStops == 1 && !standIn.Moving);
+                PanTiltControlHost.WaitFor(() => device.JogPercent.Pan == 0.0f && !device.MoveStatus);
+                settle();
 
-                    button(jog, "buttonJogRight").PerformClick();
-                    waitFor(() => standIn.JogPan > 0 && standIn.JogTilt == 0);
-                    // The stop button is enabled once the control has seen the head moving.
-                    waitFor(() => button(jog, "buttonStop").Enabled);
-                    button(jog, "buttonStop").PerformClick();
-                    waitFor(() => standIn.ImmediateStops == 1 && !standIn.Moving);
-                    waitFor(() => device.JogPercent.Pan == 0.0f && !device.MoveStatus);
-                    settle();
+                jog.Key(Keys.W, true);
+                PanTiltControlHost.WaitFor(() => standIn.JogTilt > 0);
+                PanTiltControlHost.WaitFor(() => device.JogPercent.Tilt > 0.0f);
+                settle();
+                jog.Key(Keys.W, false);
+                PanTiltControlHost.WaitFor(() => standIn.JogTilt == 0);
+                PanTiltControlHost.WaitFor(() => device.JogPercent.Tilt == 0.0f);
+                settle();
 
-                    jog.Key(Keys.W, true);
-                    waitFor(() => standIn.JogTilt > 0);
-                    waitFor(() => device.JogPercent.Tilt > 0.0f);
-                    settle();
-                    jog.Key(Keys.W, false);
-                    waitFor(() => standIn.JogTilt == 0);
-                    waitFor(() => device.JogPercent.Tilt == 0.0f);
-                    settle();
+                jog.Key(Keys.Left, true);
+                PanTiltControlHost.WaitFor(() => standIn.JogPan < 0);
+                PanTiltControlHost.WaitFor(() => device.JogPercent.Pan < 0.0f);
+                settle();
+                jog.Key(Keys.Left, false);
+                PanTiltControlHost.WaitFor(() => standIn.JogPan == 0);
 
-                    jog.Key(Keys.Left, true);
-                    waitFor(() => standIn.JogPan < 0);
-                    waitFor(() => device.JogPercent.Pan < 0.0f);
-                    settle();
-                    jog.Key(Keys.Left, false);
-                    waitFor(() => standIn.JogPan == 0);
-
-                    // Other keys do nothing; while a tour runs the keys are ignored.
-                    jog.Key(Keys.Q, true);
-                    device.TourIsRunning = true;
-                    jog.Key(Keys.D, true);
-                    Thread.Sleep(200);
-                    Assert.Equal(0, standIn.JogPan);
-                    device.TourIsRunning = false;
-                    device.Close("test done");
-                }
+                // Other keys do nothing; while a tour runs the keys are ignored.
+                jog.Key(Keys.Q, true);
+                device.TourIsRunning = true;
+                jog.Key(Keys.D, true);
+                Thread.Sleep(200);
+                Assert.Equal(0, standIn.JogPan);
+                device.TourIsRunning = false;
             });
         }
     }

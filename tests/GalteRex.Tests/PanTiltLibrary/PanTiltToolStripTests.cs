@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Threading;
 using System.Windows.Forms;
 using PanTiltControls.Components;
 using PanTiltControls.ToolStrips;
@@ -17,19 +16,6 @@ namespace GalteRex.Tests.PanTiltLibrary
     /// </summary>
     public class PanTiltToolStripTests
     {
-        private const int TIMEOUT = 5000;
-
-        private static void waitFor(Func<bool> condition, [System.Runtime.CompilerServices.CallerLineNumber] int line = 0)
-        {
-            DateTime end = DateTime.Now.AddMilliseconds(TIMEOUT);
-            while (!condition())
-            {
-                Assert.True(DateTime.Now < end, "timed out at line " + line);
-                Application.DoEvents();
-                Thread.Sleep(20);
-            }
-        }
-
         [Fact]
         public void StripMovesStopsAndSetsSoftLimits()
         {
@@ -43,7 +29,7 @@ namespace GalteRex.Tests.PanTiltLibrary
                 {
                     standIn.Start();
                     device.Connect("127.0.0.1", standIn.Port);
-                    waitFor(() => device.StartupComplete);
+                    PanTiltControlHost.WaitFor(() => device.StartupComplete);
 
                     // Wide enough that no item goes to the overflow menu.
                     form.Width = 1600;
@@ -52,7 +38,7 @@ namespace GalteRex.Tests.PanTiltLibrary
                     strip.PanTilt = device;
                     // The strip hands its device on to the coordinate entry, which is then enabled.
                     PanTiltMoveToCoordinatesToolStripControlHost host = strip.Items.OfType<PanTiltMoveToCoordinatesToolStripControlHost>().Single();
-                    waitFor(() => strip.Items["toolStripButtonHome"].Enabled && host.Enabled);
+                    PanTiltControlHost.WaitFor(() => strip.Items["toolStripButtonHome"].Enabled && host.Enabled);
                     Assert.Same(device, host.PanTilt);
 
                     host.Pan = 12.5m;
@@ -60,24 +46,24 @@ namespace GalteRex.Tests.PanTiltLibrary
                     Button go = (Button)host.Controls["buttonGo"];
                     Assert.True(go.CanSelect, "the Go button is not shown");
                     go.PerformClick();
-                    waitFor(() => standIn.RawPan == 1250 && standIn.RawTilt == -400);
+                    PanTiltControlHost.WaitFor(() => standIn.RawPan == 1250 && standIn.RawTilt == -400);
 
                     device.SetHomeCoordinates(2.0f, 3.0f);
                     strip.Items["toolStripButtonHome"].PerformClick();
-                    waitFor(() => standIn.RawPan == 200 && standIn.RawTilt == 300);
+                    PanTiltControlHost.WaitFor(() => standIn.RawPan == 200 && standIn.RawTilt == 300);
 
                     // Stop is offered once the strip sees the head moving.
                     strip.Items["toolStripButtonStow"].PerformClick();
-                    waitFor(() => strip.Items["toolStripButtonStop"].Enabled);
+                    PanTiltControlHost.WaitFor(() => strip.Items["toolStripButtonStop"].Enabled);
                     strip.Items["toolStripButtonStop"].PerformClick();
-                    waitFor(() => standIn.ImmediateStops == 1 && !standIn.Moving);
+                    PanTiltControlHost.WaitFor(() => standIn.ImmediateStops == 1 && !standIn.Moving);
                     Assert.True(standIn.RawTilt > -9000);
-                    waitFor(() => !device.MoveStatus && !strip.Items["toolStripButtonStop"].Enabled);
+                    PanTiltControlHost.WaitFor(() => !device.MoveStatus && !strip.Items["toolStripButtonStop"].Enabled);
 
                     // The positive pan limit is the pan maximum (clockwise), the negative tilt limit the tilt minimum.
                     strip.Items["toolStripButtonSetPositivePanSoftLimit"].PerformClick();
                     strip.Items["toolStripButtonSetNegativeTiltSoftLimit"].PerformClick();
-                    waitFor(() => standIn.GetSoftLimit(AxisDirectionType.Clockwise) == standIn.RawPan
+                    PanTiltControlHost.WaitFor(() => standIn.GetSoftLimit(AxisDirectionType.Clockwise) == standIn.RawPan
                                && standIn.GetSoftLimit(AxisDirectionType.Down) == standIn.RawTilt);
                     Assert.Equal(SoftLimitType.DEFAULT_RAW_PAN_MINIMUM, standIn.GetSoftLimit(AxisDirectionType.Counterclockwise));
                     Assert.Equal(SoftLimitType.DEFAULT_RAW_TILT_MAXIMUM, standIn.GetSoftLimit(AxisDirectionType.Up));

@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Threading;
 using System.Xml;
 using PanTiltControls.Forms;
 using PanTiltLibrary.Devices;
@@ -19,12 +18,7 @@ namespace GalteRex.Tests.PanTiltLibrary
 
         private static void waitFor(Func<bool> condition)
         {
-            DateTime end = DateTime.Now.AddMilliseconds(TIMEOUT);
-            while (!condition())
-            {
-                Assert.True(DateTime.Now < end, "timed out");
-                Thread.Sleep(20);
-            }
+            Assert.True(global::GalteRex.Tests.IoDeviceLibrary.TestWait.Until(condition, TIMEOUT), "timed out");
         }
 
         private static void addPoint(PositionTourTable table, float pan, float tilt, bool enabled)

@@ -28,6 +28,8 @@ namespace PanTiltLibrary.Protocol.HIPERFACE.Commands
             set
             {
                 Data[0] = value;
+                Checksum = CalculateChecksum(Data, 0, DataLength - 1);
+                CreateMessageString();
             }
         }
 
@@ -131,9 +133,8 @@ namespace PanTiltLibrary.Protocol.HIPERFACE.Commands
             }
             try
             {
-                // The length passed here is eorIndex - startIndex, which is 2 and so one less than
-                // the three bytes checked for above.
-                Response = new HiperfaceResponse(dataBuffer, startIndex, eorIndex - startIndex);
+                // The reply is every byte received; its length differs by command.
+                Response = new HiperfaceResponse(dataBuffer, startIndex, dataLength);
 
                 WaitingForResponse = false;
 
