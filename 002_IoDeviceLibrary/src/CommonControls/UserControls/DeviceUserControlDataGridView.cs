@@ -1,4 +1,3 @@
-using System;
 using System.ComponentModel;
 using System.Diagnostics;
 using System.Drawing;
@@ -15,7 +14,7 @@ namespace CommonControls.UserControls
     /// error or warning. The control follows the device's connection state (DataGridViewState)
     /// and refreshes on every PropertyChanged of the device, on the UI thread.
     /// </summary>
-    public class DeviceUserControlDataGridView : UserControlBase, IDeviceUserControl
+    public class DeviceUserControlDataGridView : DeviceUserControl
     {
         private const string className = "DeviceUserControlDataGridView";
         private const int VALUE_COLUMN = 1;
@@ -34,37 +33,14 @@ namespace CommonControls.UserControls
         protected DataGridViewTextBoxColumn Column1;
         protected DataGridViewTextBoxColumn Column2;
 
-        private ICommunicationsDevice device;
-        private readonly PropertyChangedEventHandler eventHandlerDevicePropertyChanged;
         private DataGridViewStateType dataGridViewState = DataGridViewStateType.No_Device;
 
         public DeviceUserControlDataGridView()
         {
-            eventHandlerDevicePropertyChanged = new PropertyChangedEventHandler(device_PropertyChanged);
             ErrorColor = Color.Red;
             WarningColor = Color.Yellow;
             DefaultColor = Color.White;
             initializeComponent();
-        }
-
-        [Browsable(false)]
-        [EditorBrowsable(EditorBrowsableState.Advanced)]
-        [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
-        public ICommunicationsDevice Device
-        {
-            get { return device; }
-            set
-            {
-                if (device == value)
-                    return;
-
-                if (device != null)
-                    device.PropertyChanged -= eventHandlerDevicePropertyChanged;
-                device = value;
-                if (device != null)
-                    device.PropertyChanged += eventHandlerDevicePropertyChanged;
-                HandleDeviceChanged();
-            }
         }
 
         public Color ErrorColor { get; set; }
@@ -81,19 +57,19 @@ namespace CommonControls.UserControls
         /// <summary>
         /// Builds the rows for the new device and shows its values.
         /// </summary>
-        protected virtual void HandleDeviceChanged()
+        protected override void HandleDeviceChanged()
         {
             const string methodName = "::HandleDeviceChanged";
             Debugging.TRACE_EVENT(TraceEventType.Verbose, (int)CommonControlsEventId.ProgramTrace, className + methodName);
 
             InitializeDataGridView();
-            HandleDevicePropertyChanged(string.Empty);
+            base.HandleDeviceChanged();
         }
 
         /// <summary>
         /// Follows the device's connection state.
         /// </summary>
-        protected virtual void HandleDevicePropertyChanged(string propertyName)
+        protected override void HandleDevicePropertyChanged(string propertyName)
         {
             UpdateDataGridViewState();
         }
@@ -103,8 +79,8 @@ namespace CommonControls.UserControls
         /// </summary>
         protected void UpdateDataGridViewState()
         {
-            DataGridViewStateType state = device == null ? DataGridViewStateType.No_Device
-                : device.ConnectionState == ConnectionStateType.Connected ? DataGridViewStateType.Connected
+            DataGridViewStateType state = Device == null ? DataGridViewStateType.No_Device
+                : Device.ConnectionState == ConnectionStateType.Connected ? DataGridViewStateType.Connected
                 : DataGridViewStateType.Not_Connected;
 
             if (state != dataGridViewState)
@@ -226,28 +202,6 @@ namespace CommonControls.UserControls
             return DataGridViewMain.Rows[row].Cells[paired ? VALUE_COLUMN + (field % 2) * 2 : VALUE_COLUMN];
         }
         #endregion
-
-        private void device_PropertyChanged(object sender, PropertyChangedEventArgs e)
-        {
-            if (IsDisposed || Disposing)
-                return;
-
-            string propertyName = e != null ? e.PropertyName : string.Empty;
-            if (InvokeRequired)
-            {
-                if (IsHandleCreated)
-                    BeginInvoke(new Action<string>(HandleDevicePropertyChanged), propertyName);
-                return;
-            }
-            HandleDevicePropertyChanged(propertyName);
-        }
-
-        protected override void Dispose(bool disposing)
-        {
-            if (disposing && device != null)
-                device.PropertyChanged -= eventHandlerDevicePropertyChanged;
-            base.Dispose(disposing);
-        }
 
         private void initializeComponent()
         {

@@ -111,23 +111,13 @@ namespace CommonLibrary.Devices
         protected override void SubscribeInterfacePortEvents(IInterfacePort value)
         {
             base.SubscribeInterfacePortEvents(value);
-            IListenerPort listenerPort = value as IListenerPort;
-            if (listenerPort != null)
-            {
-                listenerPort.UnsolicitedDataReceived += listenerPort_UnsolicitedDataReceived;
-                listenerPort.DeviceMessageSent += listenerPort_DeviceMessageSent;
-            }
+            ListenerPortEvents.Subscribe(value, listenerPort_UnsolicitedDataReceived, listenerPort_DeviceMessageSent);
         }
 
         protected override void UnsubscribeInterfacePortEvents(IInterfacePort value)
         {
             base.UnsubscribeInterfacePortEvents(value);
-            IListenerPort listenerPort = value as IListenerPort;
-            if (listenerPort != null)
-            {
-                listenerPort.UnsolicitedDataReceived -= listenerPort_UnsolicitedDataReceived;
-                listenerPort.DeviceMessageSent -= listenerPort_DeviceMessageSent;
-            }
+            ListenerPortEvents.Unsubscribe(value, listenerPort_UnsolicitedDataReceived, listenerPort_DeviceMessageSent);
         }
 
         private void listenerPort_DeviceMessageSent(object sender, DeviceMessageEventArgs e)

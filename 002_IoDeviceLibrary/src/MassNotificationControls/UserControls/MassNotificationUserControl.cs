@@ -1,10 +1,8 @@
-using System;
 using System.ComponentModel;
 using System.Diagnostics;
 using System.Runtime.InteropServices;
 using CommonControls.UserControls;
 using CommonLibrary;
-using CommonLibrary.Devices;
 using MassNotificationLibrary.Devices;
 
 namespace MassNotificationControls.UserControls
@@ -14,34 +12,9 @@ namespace MassNotificationControls.UserControls
     /// (on the control's thread) and enables the control while the unit is connected.
     /// </summary>
     [ComVisible(false)]
-    public class MassNotificationUserControl : UserControlBase, IMassNotificationUserControl
+    public class MassNotificationUserControl : DeviceUserControl, IMassNotificationUserControl
     {
         private const string className = "MassNotificationUserControl";
-
-        private ICommunicationsDevice device;
-
-        [Browsable(false), DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden), EditorBrowsable(EditorBrowsableState.Advanced)]
-        public ICommunicationsDevice Device
-        {
-            get { return device; }
-            set
-            {
-                if (device == value)
-                {
-                    return;
-                }
-                if (device != null)
-                {
-                    device.PropertyChanged -= device_PropertyChanged;
-                }
-                device = value;
-                if (device != null)
-                {
-                    device.PropertyChanged += device_PropertyChanged;
-                }
-                HandleDeviceChanged();
-            }
-        }
 
         [Browsable(false), DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden), EditorBrowsable(EditorBrowsableState.Advanced)]
         public IMassNotificationDevice MassNotifier
@@ -50,15 +23,14 @@ namespace MassNotificationControls.UserControls
             set { Device = value; }
         }
 
-        protected virtual void HandleDeviceChanged()
+        protected override void HandleDeviceChanged()
         {
             Debugging.TRACE_EVENT(TraceEventType.Verbose, EventIDs.AdministrativeShell, className + "::HandleDeviceChanged");
 
-            // An empty property name re-evaluates the whole state.
-            HandleDevicePropertyChanged(string.Empty);
+            base.HandleDeviceChanged();
         }
 
-        protected virtual void HandleDevicePropertyChanged(string propertyName)
+        protected override void HandleDevicePropertyChanged(string propertyName)
         {
             if ((MassNotifier != null) && !MassNotifier.NotConnected)
             {
@@ -72,30 +44,11 @@ namespace MassNotificationControls.UserControls
 
         protected override void Dispose(bool disposing)
         {
-            if (disposing && device != null)
+            if (disposing)
             {
-                device.PropertyChanged -= device_PropertyChanged;
-                device = null;
+                ReleaseDevice(true);
             }
             base.Dispose(disposing);
-        }
-
-        private void device_PropertyChanged(object sender, PropertyChangedEventArgs e)
-        {
-            if (IsDisposed || Disposing)
-            {
-                return;
-            }
-            string propertyName = e != null ? e.PropertyName : string.Empty;
-            if (InvokeRequired)
-            {
-                if (IsHandleCreated)
-                {
-                    BeginInvoke(new Action<string>(HandleDevicePropertyChanged), propertyName);
-                }
-                return;
-            }
-            HandleDevicePropertyChanged(propertyName);
         }
     }
 }

@@ -1,4 +1,3 @@
-using System;
 using System.ComponentModel;
 using System.Diagnostics;
 using System.Windows.Forms;
@@ -17,34 +16,9 @@ namespace PanTiltControls.UserControls
     /// control's thread) and enables the control while the device is connected.
     /// </summary>
     [System.Runtime.InteropServices.ComVisible(false)]
-    public class PanTiltUserControl : UserControlBase, IPanTiltUserControl
+    public class PanTiltUserControl : DeviceUserControl, IPanTiltUserControl
     {
         private const string className = "PanTiltUserControl";
-
-        private ICommunicationsDevice device;
-
-        [Browsable(false), DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden), EditorBrowsable(EditorBrowsableState.Advanced)]
-        public ICommunicationsDevice Device
-        {
-            get { return device; }
-            set
-            {
-                if (device == value)
-                {
-                    return;
-                }
-                if (device != null)
-                {
-                    device.PropertyChanged -= device_PropertyChanged;
-                }
-                device = value;
-                if (device != null)
-                {
-                    device.PropertyChanged += device_PropertyChanged;
-                }
-                HandleDeviceChanged();
-            }
-        }
 
         [Browsable(false), DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden), EditorBrowsable(EditorBrowsableState.Advanced)]
         public IPanTiltDevice PanTilt
@@ -60,15 +34,14 @@ namespace PanTiltControls.UserControls
             get { return (Device != null) && (Device.ConnectionState == ConnectionStateType.Connected); }
         }
 
-        protected virtual void HandleDeviceChanged()
+        protected override void HandleDeviceChanged()
         {
             Debugging.TRACE_EVENT(TraceEventType.Verbose, Debugging.LOG_FUNCTION_ENTRY, className + "::HandleDeviceChanged");
 
-            // An empty property name re-evaluates the whole state.
-            HandleDevicePropertyChanged(string.Empty);
+            base.HandleDeviceChanged();
         }
 
-        protected virtual void HandleDevicePropertyChanged(string propertyName)
+        protected override void HandleDevicePropertyChanged(string propertyName)
         {
             if (DeviceConnected)
             {
@@ -87,23 +60,6 @@ namespace PanTiltControls.UserControls
                 Device = null;
             }
             base.Dispose(disposing);
-        }
-
-        private void device_PropertyChanged(object sender, PropertyChangedEventArgs e)
-        {
-            if (IsDisposed)
-            {
-                return;
-            }
-            if (InvokeRequired)
-            {
-                if (IsHandleCreated)
-                {
-                    BeginInvoke(new Action<string>(HandleDevicePropertyChanged), e.PropertyName);
-                }
-                return;
-            }
-            HandleDevicePropertyChanged(e.PropertyName);
         }
     }
 }

@@ -1,7 +1,6 @@
 using System;
 using System.Runtime.InteropServices;
 
-using CommonLibrary;
 using CommonLibrary.BaseTypes;
 
 namespace PanTiltLibrary.Protocol.Telvotec
@@ -11,7 +10,7 @@ namespace PanTiltLibrary.Protocol.Telvotec
     /// hundredths of a degree.
     /// </summary>
     [ComVisible(false)]
-    public class PanAngleCoordinateFloatType : ConstrainedFloatType
+    public class PanAngleCoordinateFloatType : AngleCoordinateFloatType
     {
         private const string className = "PanAngleCoordinateFloatType";
 
@@ -32,17 +31,8 @@ namespace PanTiltLibrary.Protocol.Telvotec
         /// Bounds outside the class limits are only traced, unless ignoreConstraints is set.
         /// </summary>
         public PanAngleCoordinateFloatType(float angle, float minimum, float maximum, bool ignoreConstraints = false)
-            : base(angle, assertBound(minimum, ignoreConstraints), assertBound(maximum, ignoreConstraints))
+            : base(className, angle, minimum, maximum, MINIMUM, MAXIMUM, ignoreConstraints)
         {
-        }
-
-        private static float assertBound(float value, bool ignoreConstraints)
-        {
-            if (!ignoreConstraints && (value < MINIMUM || value > MAXIMUM))
-            {
-                Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Warning, 4, className + "::assertBound: Value (" + value.ToString() + ") is outside the constraints (" + MINIMUM.ToString() + ", " + MAXIMUM.ToString() + ").");
-            }
-            return value;
         }
     }
 }
