@@ -1,5 +1,4 @@
 using System;
-using System.Collections;
 using System.Runtime.InteropServices;
 
 namespace CommonLibrary.BaseTypes
@@ -9,33 +8,16 @@ namespace CommonLibrary.BaseTypes
     /// the bits are bools in bit order.
     /// </summary>
     [ComVisible(false)]
-    public class BitMask16
+    public class BitMask16 : BitMask
     {
         private const string className = "BitMask16";
 
         public BitFlag16 Mask { get; set; }
 
-        /// <summary>
-        /// Number of bits.
-        /// </summary>
-        public int Count
+        protected override uint Bits
         {
-            get { return 16; }
-        }
-
-        public bool this[int index]
-        {
-            get
-            {
-                checkIndex(index);
-                return (((ushort)Mask >> index) & 1) != 0;
-            }
-            set
-            {
-                checkIndex(index);
-                ushort bit = (ushort)(1U << index);
-                Mask = (BitFlag16)(value ? ((ushort)Mask | bit) : ((ushort)Mask & ~bit));
-            }
+            get { return (ushort)Mask; }
+            set { Mask = (BitFlag16)value; }
         }
 
         public BitMask16()
@@ -44,6 +26,7 @@ namespace CommonLibrary.BaseTypes
         }
 
         public BitMask16(ushort mask)
+            : base(className, 16)
         {
             Mask = (BitFlag16)mask;
         }
@@ -71,38 +54,6 @@ namespace CommonLibrary.BaseTypes
             return !(bitMask == mask);
         }
 
-        /// <summary>
-        /// The first count bits as bools (count is limited to Count).
-        /// </summary>
-        public ArrayList ToArrayList(int count)
-        {
-            ArrayList list = new ArrayList();
-            for (int i = 0; (i < count) && (i < Count); i++)
-            {
-                list.Add(this[i]);
-            }
-            return list;
-        }
-
-        /// <summary>
-        /// Sets bit i from the i-th item of the list; items that are not bools, and items past
-        /// Count, leave the bits as they are.
-        /// </summary>
-        public void FromArrayList(ArrayList list)
-        {
-            if (list == null)
-            {
-                throw new ArgumentNullException("list", className + "::FromArrayList");
-            }
-            for (int i = 0; (i < list.Count) && (i < Count); i++)
-            {
-                if (list[i] is bool)
-                {
-                    this[i] = (bool)list[i];
-                }
-            }
-        }
-
         public override string ToString()
         {
             return "0x" + ((ushort)Mask).ToString("X4");
@@ -114,14 +65,6 @@ namespace CommonLibrary.BaseTypes
         public string ToString(string format)
         {
             return ((ushort)Mask).ToString(format);
-        }
-
-        private void checkIndex(int index)
-        {
-            if ((index < 0) || (index >= Count))
-            {
-                throw new ArgumentOutOfRangeException("index", className + ": bit " + index.ToString());
-            }
         }
     }
 }

@@ -1,5 +1,4 @@
 using System;
-using System.Collections;
 using System.Runtime.InteropServices;
 
 namespace CommonLibrary.BaseTypes
@@ -9,33 +8,16 @@ namespace CommonLibrary.BaseTypes
     /// the bits are bools in bit order.
     /// </summary>
     [ComVisible(false)]
-    public class BitMask32
+    public class BitMask32 : BitMask
     {
         private const string className = "BitMask32";
 
         public BitFlag32 Mask { get; set; }
 
-        /// <summary>
-        /// Number of bits.
-        /// </summary>
-        public int Count
+        protected override uint Bits
         {
-            get { return 32; }
-        }
-
-        public bool this[int index]
-        {
-            get
-            {
-                checkIndex(index);
-                return (((uint)Mask >> index) & 1) != 0;
-            }
-            set
-            {
-                checkIndex(index);
-                uint bit = (uint)(1U << index);
-                Mask = (BitFlag32)(value ? ((uint)Mask | bit) : ((uint)Mask & ~bit));
-            }
+            get { return (uint)Mask; }
+            set { Mask = (BitFlag32)value; }
         }
 
         public BitMask32()
@@ -44,6 +26,7 @@ namespace CommonLibrary.BaseTypes
         }
 
         public BitMask32(uint mask)
+            : base(className, 32)
         {
             Mask = (BitFlag32)mask;
         }
@@ -71,38 +54,6 @@ namespace CommonLibrary.BaseTypes
             return !(bitMask == mask);
         }
 
-        /// <summary>
-        /// The first count bits as bools (count is limited to Count).
-        /// </summary>
-        public ArrayList ToArrayList(int count)
-        {
-            ArrayList list = new ArrayList();
-            for (int i = 0; (i < count) && (i < Count); i++)
-            {
-                list.Add(this[i]);
-            }
-            return list;
-        }
-
-        /// <summary>
-        /// Sets bit i from the i-th item of the list; items that are not bools, and items past
-        /// Count, leave the bits as they are.
-        /// </summary>
-        public void FromArrayList(ArrayList list)
-        {
-            if (list == null)
-            {
-                throw new ArgumentNullException("list", className + "::FromArrayList");
-            }
-            for (int i = 0; (i < list.Count) && (i < Count); i++)
-            {
-                if (list[i] is bool)
-                {
-                    this[i] = (bool)list[i];
-                }
-            }
-        }
-
         public override string ToString()
         {
             return "0x" + ((uint)Mask).ToString("X8");
@@ -114,14 +65,6 @@ namespace CommonLibrary.BaseTypes
         public string ToString(string format)
         {
             return ((uint)Mask).ToString(format);
-        }
-
-        private void checkIndex(int index)
-        {
-            if ((index < 0) || (index >= Count))
-            {
-                throw new ArgumentOutOfRangeException("index", className + ": bit " + index.ToString());
-            }
         }
     }
 }

@@ -1,4 +1,3 @@
-using System;
 using System.Runtime.InteropServices;
 
 namespace CommonLibrary.BaseTypes
@@ -8,37 +7,13 @@ namespace CommonLibrary.BaseTypes
     /// an OverflowException. Converts implicitly to float.
     /// </summary>
     [ComVisible(false)]
-    public class ConstrainedFloatType
+    public class ConstrainedFloatType : ConstrainedType<float>
     {
         private const string className = "ConstrainedFloatType";
-        private float value;
-
-        public float Minimum { get; private set; }
-        public float Maximum { get; private set; }
-
-        public float Value
-        {
-            get { return value; }
-            set
-            {
-                if (float.IsNaN(value) || (value < Minimum) || (value > Maximum))
-                {
-                    throw new OverflowException(className + ": value " + value.ToString()
-                        + " is outside [" + Minimum.ToString() + ", " + Maximum.ToString() + "]");
-                }
-                this.value = value;
-            }
-        }
 
         public ConstrainedFloatType(float value, float minimum, float maximum)
+            : base(className, value, minimum, maximum)
         {
-            if (minimum > maximum)
-            {
-                throw new ArgumentException(className + ": minimum " + minimum.ToString() + " > maximum " + maximum.ToString());
-            }
-            Minimum = minimum;
-            Maximum = maximum;
-            Value = value;
         }
 
         public static implicit operator float(ConstrainedFloatType constrainedFloat)
@@ -46,27 +21,19 @@ namespace CommonLibrary.BaseTypes
             return constrainedFloat.Value;
         }
 
-        /// <summary>
-        /// Equal when value and bounds are equal.
-        /// </summary>
-        public override bool Equals(object obj)
+        protected override bool IsLess(float a, float b)
         {
-            ConstrainedFloatType other = obj as ConstrainedFloatType;
-            if ((object)other == null)
-            {
-                return false;
-            }
-            return (Value == other.Value) && (Minimum == other.Minimum) && (Maximum == other.Maximum);
+            return a < b;
         }
 
-        public override int GetHashCode()
+        protected override bool IsEqual(float a, float b)
         {
-            return Value.GetHashCode() ^ (Minimum.GetHashCode() << 8) ^ (Maximum.GetHashCode() << 16);
+            return a == b;
         }
 
-        public override string ToString()
+        protected override bool IsRefused(float value)
         {
-            return Value.ToString();
+            return float.IsNaN(value) || base.IsRefused(value);
         }
     }
 }

@@ -1,4 +1,3 @@
-using System;
 using System.Runtime.InteropServices;
 
 namespace CommonLibrary.BaseTypes
@@ -8,37 +7,13 @@ namespace CommonLibrary.BaseTypes
     /// OverflowException. Converts implicitly to int.
     /// </summary>
     [ComVisible(false)]
-    public class ConstrainedIntegerType
+    public class ConstrainedIntegerType : ConstrainedType<int>
     {
         private const string className = "ConstrainedIntegerType";
-        private int value;
-
-        public int Minimum { get; private set; }
-        public int Maximum { get; private set; }
-
-        public int Value
-        {
-            get { return value; }
-            set
-            {
-                if ((value < Minimum) || (value > Maximum))
-                {
-                    throw new OverflowException(className + ": value " + value.ToString()
-                        + " is outside [" + Minimum.ToString() + ", " + Maximum.ToString() + "]");
-                }
-                this.value = value;
-            }
-        }
 
         public ConstrainedIntegerType(int value, int minimum, int maximum)
+            : base(className, value, minimum, maximum)
         {
-            if (minimum > maximum)
-            {
-                throw new ArgumentException(className + ": minimum " + minimum.ToString() + " > maximum " + maximum.ToString());
-            }
-            Minimum = minimum;
-            Maximum = maximum;
-            Value = value;
         }
 
         public static implicit operator int(ConstrainedIntegerType constrainedInteger)
@@ -46,27 +21,14 @@ namespace CommonLibrary.BaseTypes
             return constrainedInteger.Value;
         }
 
-        /// <summary>
-        /// Equal when value and bounds are equal.
-        /// </summary>
-        public override bool Equals(object obj)
+        protected override bool IsLess(int a, int b)
         {
-            ConstrainedIntegerType other = obj as ConstrainedIntegerType;
-            if ((object)other == null)
-            {
-                return false;
-            }
-            return (Value == other.Value) && (Minimum == other.Minimum) && (Maximum == other.Maximum);
+            return a < b;
         }
 
-        public override int GetHashCode()
+        protected override bool IsEqual(int a, int b)
         {
-            return Value.GetHashCode() ^ (Minimum.GetHashCode() << 8) ^ (Maximum.GetHashCode() << 16);
-        }
-
-        public override string ToString()
-        {
-            return Value.ToString();
+            return a == b;
         }
     }
 }

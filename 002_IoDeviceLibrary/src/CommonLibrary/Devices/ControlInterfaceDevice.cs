@@ -1,8 +1,6 @@
 using System;
-using System.ComponentModel;
 using System.Diagnostics;
 using System.Runtime.InteropServices;
-using System.Threading;
 using System.Timers;
 using System.Xml.Serialization;
 
@@ -45,8 +43,6 @@ namespace CommonLibrary.Devices
         private int responseTimeoutRetries;
         private int responseTimeoutRetriesDuringStartup;
         private readonly Stopwatch startupQueryStopwatch = new Stopwatch();
-        /// <summary>True while this device closes its own port, which is no lost connection.</summary>
-        private bool closingConnection;
 
         public event EventHandler<DeviceMessageEventArgs> MessageSent;
         public event EventHandler<DeviceMessageEventArgs> MessageReceived;
@@ -357,15 +353,7 @@ namespace CommonLibrary.Devices
         {
             Debugging.TRACE_EVENT(TraceEventType.Verbose, Debugging.DefaultCategory, className + "::CloseConnection: " + reason);
             statusTimer.Enabled = false;
-            closingConnection = true;
-            try
-            {
-                base.CloseConnection(reason);
-            }
-            finally
-            {
-                closingConnection = false;
-            }
+            base.CloseConnection(reason);
             StartupComplete = false;
         }
 
@@ -439,18 +427,7 @@ namespace CommonLibrary.Devices
         /// <summary>Reconnects on a pool thread after ReconnectLostConnectionDelay milliseconds.</summary>
         protected void ReconnectInBackground()
         {
-            Debugging.TRACE_EVENT(TraceEventType.Information, Debugging.DefaultCategory, className + "::ReconnectInBackground: " + EndpointDescription);
-            ThreadPool.QueueUserWorkItem(state =>
-            {
-                try
-                {
-                    Reconnect(ReconnectLostConnectionDelay);
-                }
-                catch (Exception ex)
-                {
-                    Debugging.TRACE_EVENT(TraceEventType.Warning, Debugging.DefaultCategory, className + "::ReconnectInBackground: " + EndpointDescription + ": " + ex.Message);
-                }
-            });
+            ReconnectInBackground(ReconnectLostConnectionDelay);
         }
 
         /// <summary>Drops the commands still waiting in the transmit queue.</summary>
@@ -501,14 +478,8 @@ namespace CommonLibrary.Devices
         }
 
         /// <summary>A port that closes on its own is a lost connection: count it and reconnect if asked.</summary>
-        protected override void HandleInterfacePortPropertyChanged(object sender, PropertyChangedEventArgs e)
+        protected override void HandleLostConnection()
         {
-            bool wasConnected = (ConnectionState == ConnectionStateType.Connected);
-            base.HandleInterfacePortPropertyChanged(sender, e);
-            if ((e == null) || (e.PropertyName != "Connected") || !wasConnected || InterfacePortConnected || closingConnection)
-            {
-                return;
-            }
             statusTimer.Enabled = false;
             StartupComplete = false;
             disconnects++;

@@ -37,6 +37,8 @@ namespace CommonLibrary.Devices
         private string deviceName;
         private string deviceDescription;
         private bool reconnecting;
+        /// <summary>True while the device closes its own port, which is no lost connection.</summary>
+        private bool closingConnection;
 
         #endregion
 
@@ -358,7 +360,15 @@ namespace CommonLibrary.Devices
             Debugging.TRACE_EVENT(TraceEventType.Verbose, Debugging.DefaultCategory, className + "::CloseConnection: " + reason);
             if ((interfacePort != null) && !interfacePort.Disposed)
             {
-                interfacePort.Close(reason);
+                closingConnection = true;
+                try
+                {
+                    interfacePort.Close(reason);
+                }
+                finally
+                {
+                    closingConnection = false;
+                }
             }
         }
 
@@ -383,7 +393,8 @@ namespace CommonLibrary.Devices
 
         /// <summary>
         /// Follows the port's connection: a port that closes on its own leaves the device
-        /// Not_Connected; other port properties are raised again as device properties.
+        /// Not_Connected and is handed to HandleLostConnection; other port properties are raised
+        /// again as device properties.
         /// </summary>
         protected virtual void HandleInterfacePortPropertyChanged(object sender, PropertyChangedEventArgs e)
         {
@@ -396,10 +407,39 @@ namespace CommonLibrary.Devices
                 if (!InterfacePortConnected && (ConnectionState == ConnectionStateType.Connected))
                 {
                     ConnectionState = ConnectionStateType.Not_Connected;
+                    if (!InterfacePortConnected && !closingConnection)
+                    {
+                        HandleLostConnection();
+                    }
                 }
                 return;
             }
             OnPropertyChanged(e.PropertyName);
+        }
+
+        /// <summary>
+        /// The port closed on its own while the device was connected (the device did not close
+        /// it); the base does nothing more.
+        /// </summary>
+        protected virtual void HandleLostConnection()
+        {
+        }
+
+        /// <summary>Reconnects on a pool thread after delayBetweenAttempts milliseconds.</summary>
+        protected void ReconnectInBackground(int delayBetweenAttempts)
+        {
+            Debugging.TRACE_EVENT(TraceEventType.Information, Debugging.DefaultCategory, className + "::ReconnectInBackground: " + EndpointDescription);
+            ThreadPool.QueueUserWorkItem(state =>
+            {
+                try
+                {
+                    Reconnect(delayBetweenAttempts);
+                }
+                catch (Exception ex)
+                {
+                    Debugging.TRACE_EVENT(TraceEventType.Warning, Debugging.DefaultCategory, className + "::ReconnectInBackground: " + EndpointDescription + ": " + ex.Message);
+                }
+            });
         }
 
         /// <summary>Reports a failed open, an unanswered command or a lost connection.</summary>

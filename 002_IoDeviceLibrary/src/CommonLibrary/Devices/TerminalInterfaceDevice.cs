@@ -1,8 +1,6 @@
 using System;
-using System.ComponentModel;
 using System.Diagnostics;
 using System.Runtime.InteropServices;
-using System.Threading;
 using System.Timers;
 using System.Xml.Serialization;
 
@@ -32,7 +30,6 @@ namespace CommonLibrary.Devices
         private double responseTimeoutTimerInterval = DEFAULT_RESPONSE_TIMEOUT_TIMER_INTERVAL;
         private int responseTimeoutRetries;
         private bool startupComplete;
-        private bool closingConnection;
 
         public event EventHandler<TerminalDataEventArgs> TerminalDataSent;
         public event EventHandler<TerminalDataEventArgs> TerminalDataReceived;
@@ -174,15 +171,7 @@ namespace CommonLibrary.Devices
         {
             Debugging.TRACE_EVENT(TraceEventType.Verbose, Debugging.DefaultCategory, className + "::CloseConnection: " + reason);
             statusTimer.Enabled = false;
-            closingConnection = true;
-            try
-            {
-                base.CloseConnection(reason);
-            }
-            finally
-            {
-                closingConnection = false;
-            }
+            base.CloseConnection(reason);
             StartupComplete = false;
         }
 
@@ -234,30 +223,14 @@ namespace CommonLibrary.Devices
         }
 
         /// <summary>A terminal that closes on its own is reconnected when ReconnectLostConnection is set.</summary>
-        protected override void HandleInterfacePortPropertyChanged(object sender, PropertyChangedEventArgs e)
+        protected override void HandleLostConnection()
         {
-            bool wasConnected = (ConnectionState == ConnectionStateType.Connected);
-            base.HandleInterfacePortPropertyChanged(sender, e);
-            if ((e == null) || (e.PropertyName != "Connected") || !wasConnected || InterfacePortConnected || closingConnection)
-            {
-                return;
-            }
             statusTimer.Enabled = false;
             StartupComplete = false;
             OnDeviceCommunicationTimeout(new DeviceCommunicationTimeoutEventArgs(DeviceCommunicationTimeoutEventArgs.CommunicationTimeoutTypes.Remote_Socket_Connection_Closed, this, null));
             if (ReconnectLostConnection && !DeviceResetInProgress && !Disposed)
             {
-                ThreadPool.QueueUserWorkItem(state =>
-                {
-                    try
-                    {
-                        Reconnect(ReconnectLostConnectionDelay);
-                    }
-                    catch (Exception ex)
-                    {
-                        Debugging.TRACE_EVENT(TraceEventType.Warning, Debugging.DefaultCategory, className + "::reconnect: " + EndpointDescription + ": " + ex.Message);
-                    }
-                });
+                ReconnectInBackground(ReconnectLostConnectionDelay);
             }
         }
 

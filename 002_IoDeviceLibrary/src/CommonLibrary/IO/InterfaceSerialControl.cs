@@ -14,51 +14,38 @@ namespace CommonLibrary.IO
     /// </summary>
     [XmlRoot("InterfaceSerialControl")]
     [ComVisible(false)]
-    public class InterfaceSerialControl : InterfaceSerial, IInterfaceSerialControl
+    public class InterfaceSerialControl : QueuedInterfaceSerial, IInterfaceSerialControl
     {
         private const string className = "InterfaceSerialControl";
 
-        private PortMessageQueue messageQueue;
-        private SerialPortReader reader;
-
         public event EventHandler<DeviceMessageEventArgs> DeviceMessageReceived;
-        public event EventHandler<DeviceMessageEventArgs> DeviceMessageSent;
-        public event EventHandler<InterfaceTimeoutEventArgs> ResponseTimeout;
         public event EventHandler TransmitQueueEmpty;
-        public event EventHandler<UnsolicitedDataReceivedEventArgs> UnsolicitedDataReceived;
         public event EventHandler<DeviceMessageEventArgs> ResendCommand;
-
-        [XmlIgnore]
-        public double ResponseTimeoutTimerInterval
-        {
-            get { return messageQueue.ResponseTimeoutTimerInterval; }
-            set { messageQueue.ResponseTimeoutTimerInterval = value; }
-        }
 
         [XmlIgnore]
         public int ResponseTimeoutRetries
         {
-            get { return messageQueue.ResponseTimeoutRetries; }
-            set { messageQueue.ResponseTimeoutRetries = value; }
+            get { return MessageQueue.ResponseTimeoutRetries; }
+            set { MessageQueue.ResponseTimeoutRetries = value; }
         }
 
         [XmlIgnore]
         public int ResponseTimeoutCount
         {
-            get { return messageQueue.ResponseTimeoutCount; }
+            get { return MessageQueue.ResponseTimeoutCount; }
         }
 
         [XmlIgnore]
         public bool DiscardDuplicateCommands
         {
-            get { return messageQueue.DiscardDuplicateCommands; }
-            set { messageQueue.DiscardDuplicateCommands = value; }
+            get { return MessageQueue.DiscardDuplicateCommands; }
+            set { MessageQueue.DiscardDuplicateCommands = value; }
         }
 
         [XmlIgnore]
         public int TransmitQueueCount
         {
-            get { return messageQueue.TransmitQueueCount; }
+            get { return MessageQueue.TransmitQueueCount; }
         }
 
         public InterfaceSerialControl()
@@ -79,76 +66,40 @@ namespace CommonLibrary.IO
         {
             Debugging.TRACE_EVENT(TraceEventType.Verbose, (int)CommonTraceCEC.CONFIG, className + "::AddCommandToTransmitQueue");
             AssertConnection();
-            messageQueue.DelayBetweenTransmits = DelayBetweenTransmits;
-            messageQueue.Add(deviceCommand);
+            MessageQueue.DelayBetweenTransmits = DelayBetweenTransmits;
+            MessageQueue.Add(deviceCommand);
         }
 
         public void ClearTransmitBuffer()
         {
-            messageQueue.ClearTransmitBuffer();
+            MessageQueue.ClearTransmitBuffer();
         }
 
         public void ClearTransmitQueue()
         {
-            messageQueue.ClearTransmitQueue();
+            MessageQueue.ClearTransmitQueue();
         }
 
         public void ClearReceiveBuffer()
         {
-            messageQueue.ClearReceiveBuffer();
+            MessageQueue.ClearReceiveBuffer();
         }
 
         public void ResetConnectionStatistics()
         {
-            messageQueue.ResponseTimeoutCount = 0;
+            MessageQueue.ResponseTimeoutCount = 0;
             OnPropertyChanged(nameof(ResponseTimeoutCount));
-        }
-
-        public override void Dispose()
-        {
-            if (Disposed)
-            {
-                return;
-            }
-            base.Dispose();
-            messageQueue.Dispose();
         }
 
         protected override void InitializeProperties()
         {
             Debugging.TRACE_EVENT(TraceEventType.Verbose, (int)CommonTraceCEC.CONFIG, className + "::InitializeProperties");
             base.InitializeProperties();
-            messageQueue = new PortMessageQueue(Write, false);
-            messageQueue.MessageSent = m => DeviceMessageSent?.Invoke(this, new DeviceMessageEventArgs(m));
-            messageQueue.ResponseReceived = c => DeviceMessageReceived?.Invoke(this, new DeviceMessageEventArgs(c));
-            messageQueue.ResponseTimeout = ex => ResponseTimeout?.Invoke(this, new InterfaceTimeoutEventArgs(ex));
-            messageQueue.ResendCommand = m => ResendCommand?.Invoke(this, new DeviceMessageEventArgs(m));
-            messageQueue.TransmitQueueEmpty = () => TransmitQueueEmpty?.Invoke(this, EventArgs.Empty);
-            messageQueue.UnsolicitedDataReceived = (data, start, stop) => UnsolicitedDataReceived?.Invoke(this, new UnsolicitedDataReceivedEventArgs(data, start, stop));
+            CreateMessageQueue(false);
+            MessageQueue.ResponseReceived = c => DeviceMessageReceived?.Invoke(this, new DeviceMessageEventArgs(c));
+            MessageQueue.ResendCommand = m => ResendCommand?.Invoke(this, new DeviceMessageEventArgs(m));
+            MessageQueue.TransmitQueueEmpty = () => TransmitQueueEmpty?.Invoke(this, EventArgs.Empty);
             ReadXmlEndElementName = className;
-        }
-
-        protected override void OpenConnection()
-        {
-            Debugging.TRACE_EVENT(TraceEventType.Verbose, (int)CommonTraceCEC.CONFIG, className + "::OpenConnection");
-            base.OpenConnection();
-            messageQueue.Reset();
-            reader = new SerialPortReader(SerialPort, (data, count) => { RxBytes = count; messageQueue.Receive(data, 0, count); });
-        }
-
-        protected override void CloseConnection(string reason)
-        {
-            Debugging.TRACE_EVENT(TraceEventType.Verbose, (int)CommonTraceCEC.CONFIG, className + "::CloseConnection: " + reason);
-            if (reader != null)
-            {
-                reader.Stop();
-                reader = null;
-            }
-            base.CloseConnection(reason);
-            if (!Disposed)
-            {
-                messageQueue.Reset();
-            }
         }
     }
 }

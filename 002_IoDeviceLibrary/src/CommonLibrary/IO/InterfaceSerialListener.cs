@@ -14,23 +14,9 @@ namespace CommonLibrary.IO
     /// </summary>
     [XmlRoot("InterfaceSerialListener")]
     [ComVisible(false)]
-    public class InterfaceSerialListener : InterfaceSerial, IInterfaceSerialListener
+    public class InterfaceSerialListener : QueuedInterfaceSerial, IInterfaceSerialListener
     {
         private const string className = "InterfaceSerialListener";
-
-        private PortMessageQueue messageQueue;
-        private SerialPortReader reader;
-
-        public event EventHandler<DeviceMessageEventArgs> DeviceMessageSent;
-        public event EventHandler<InterfaceTimeoutEventArgs> ResponseTimeout;
-        public event EventHandler<UnsolicitedDataReceivedEventArgs> UnsolicitedDataReceived;
-
-        [XmlIgnore]
-        public double ResponseTimeoutTimerInterval
-        {
-            get { return messageQueue.ResponseTimeoutTimerInterval; }
-            set { messageQueue.ResponseTimeoutTimerInterval = value; }
-        }
 
         public InterfaceSerialListener()
         {
@@ -47,62 +33,26 @@ namespace CommonLibrary.IO
         public void AddMessageToTransmitQueue(IDeviceMessage deviceCommand)
         {
             Debugging.TRACE_EVENT(TraceEventType.Verbose, (int)CommonTraceCEC.CONFIG, className + "::AddMessageToTransmitQueue");
-            messageQueue.DelayBetweenTransmits = DelayBetweenTransmits;
-            messageQueue.Add(deviceCommand);
+            MessageQueue.DelayBetweenTransmits = DelayBetweenTransmits;
+            MessageQueue.Add(deviceCommand);
         }
 
         public void ConsumeUnsolicitedData()
         {
-            messageQueue.ClearReceiveBuffer();
+            MessageQueue.ClearReceiveBuffer();
         }
 
         public void ConsumeUnsolicitedData(int bytesProcessed)
         {
-            messageQueue.Consume(bytesProcessed);
-        }
-
-        public override void Dispose()
-        {
-            if (Disposed)
-            {
-                return;
-            }
-            base.Dispose();
-            messageQueue.Dispose();
+            MessageQueue.Consume(bytesProcessed);
         }
 
         protected override void InitializeProperties()
         {
             Debugging.TRACE_EVENT(TraceEventType.Verbose, (int)CommonTraceCEC.CONFIG, className + "::InitializeProperties");
             base.InitializeProperties();
-            messageQueue = new PortMessageQueue(Write, true);
-            messageQueue.MessageSent = m => DeviceMessageSent?.Invoke(this, new DeviceMessageEventArgs(m));
-            messageQueue.ResponseTimeout = ex => ResponseTimeout?.Invoke(this, new InterfaceTimeoutEventArgs(ex));
-            messageQueue.UnsolicitedDataReceived = (data, start, stop) => UnsolicitedDataReceived?.Invoke(this, new UnsolicitedDataReceivedEventArgs(data, start, stop));
+            CreateMessageQueue(true);
             ReadXmlEndElementName = className;
-        }
-
-        protected override void OpenConnection()
-        {
-            Debugging.TRACE_EVENT(TraceEventType.Verbose, (int)CommonTraceCEC.CONFIG, className + "::OpenConnection");
-            base.OpenConnection();
-            messageQueue.Reset();
-            reader = new SerialPortReader(SerialPort, (data, count) => { RxBytes = count; messageQueue.Receive(data, 0, count); });
-        }
-
-        protected override void CloseConnection(string reason)
-        {
-            Debugging.TRACE_EVENT(TraceEventType.Verbose, (int)CommonTraceCEC.CONFIG, className + "::CloseConnection: " + reason);
-            if (reader != null)
-            {
-                reader.Stop();
-                reader = null;
-            }
-            base.CloseConnection(reason);
-            if (!Disposed)
-            {
-                messageQueue.Reset();
-            }
         }
     }
 }

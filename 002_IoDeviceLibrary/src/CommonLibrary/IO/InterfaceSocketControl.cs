@@ -16,53 +16,38 @@ namespace CommonLibrary.IO
     /// </summary>
     [XmlRoot("InterfaceSocketControl")]
     [ComVisible(false)]
-    public class InterfaceSocketControl : InterfaceSocket, IInterfaceSocketControl
+    public class InterfaceSocketControl : QueuedInterfaceSocket, IInterfaceSocketControl
     {
         private const string className = "InterfaceSocketControl";
-        private const int RECEIVE_BUFFER_SIZE = 8192;
-
-        private PortMessageQueue messageQueue;
-        private Thread receiveThread;
-        private volatile bool receiving;
 
         public event EventHandler<DeviceMessageEventArgs> DeviceMessageReceived;
-        public event EventHandler<DeviceMessageEventArgs> DeviceMessageSent;
-        public event EventHandler<InterfaceTimeoutEventArgs> ResponseTimeout;
         public event EventHandler TransmitQueueEmpty;
-        public event EventHandler<UnsolicitedDataReceivedEventArgs> UnsolicitedDataReceived;
         public event EventHandler<DeviceMessageEventArgs> ResendCommand;
-
-        [XmlIgnore]
-        public double ResponseTimeoutTimerInterval
-        {
-            get { return messageQueue.ResponseTimeoutTimerInterval; }
-            set { messageQueue.ResponseTimeoutTimerInterval = value; }
-        }
 
         [XmlIgnore]
         public int ResponseTimeoutRetries
         {
-            get { return messageQueue.ResponseTimeoutRetries; }
-            set { messageQueue.ResponseTimeoutRetries = value; }
+            get { return MessageQueue.ResponseTimeoutRetries; }
+            set { MessageQueue.ResponseTimeoutRetries = value; }
         }
 
         [XmlIgnore]
         public int ResponseTimeoutCount
         {
-            get { return messageQueue.ResponseTimeoutCount; }
+            get { return MessageQueue.ResponseTimeoutCount; }
         }
 
         [XmlIgnore]
         public bool DiscardDuplicateCommands
         {
-            get { return messageQueue.DiscardDuplicateCommands; }
-            set { messageQueue.DiscardDuplicateCommands = value; }
+            get { return MessageQueue.DiscardDuplicateCommands; }
+            set { MessageQueue.DiscardDuplicateCommands = value; }
         }
 
         [XmlIgnore]
         public int TransmitQueueCount
         {
-            get { return messageQueue.TransmitQueueCount; }
+            get { return MessageQueue.TransmitQueueCount; }
         }
 
         public InterfaceSocketControl()
@@ -83,77 +68,45 @@ namespace CommonLibrary.IO
         {
             Debugging.TRACE_EVENT(TraceEventType.Verbose, (int)CommonTraceCEC.CONFIG, className + "::AddCommandToTransmitQueue");
             AssertConnection();
-            messageQueue.DelayBetweenTransmits = DelayBetweenTransmits;
-            messageQueue.Add(deviceCommand);
+            MessageQueue.DelayBetweenTransmits = DelayBetweenTransmits;
+            MessageQueue.Add(deviceCommand);
         }
 
         public void ClearTransmitBuffer()
         {
-            messageQueue.ClearTransmitBuffer();
+            MessageQueue.ClearTransmitBuffer();
         }
 
         public void ClearTransmitQueue()
         {
-            messageQueue.ClearTransmitQueue();
+            MessageQueue.ClearTransmitQueue();
         }
 
         public void ClearReceiveBuffer()
         {
-            messageQueue.ClearReceiveBuffer();
+            MessageQueue.ClearReceiveBuffer();
         }
 
         public void ResetConnectionStatistics()
         {
-            messageQueue.ResponseTimeoutCount = 0;
+            MessageQueue.ResponseTimeoutCount = 0;
             OnPropertyChanged(nameof(ResponseTimeoutCount));
-        }
-
-        public override void Dispose()
-        {
-            if (Disposed)
-            {
-                return;
-            }
-            base.Dispose();
-            messageQueue.Dispose();
         }
 
         protected override void InitializeProperties()
         {
             Debugging.TRACE_EVENT(TraceEventType.Verbose, (int)CommonTraceCEC.CONFIG, className + "::InitializeProperties");
             base.InitializeProperties();
-            messageQueue = new PortMessageQueue(Write, false);
-            messageQueue.MessageSent = m => DeviceMessageSent?.Invoke(this, new DeviceMessageEventArgs(m));
-            messageQueue.ResponseReceived = c => DeviceMessageReceived?.Invoke(this, new DeviceMessageEventArgs(c));
-            messageQueue.ResponseTimeout = ex => ResponseTimeout?.Invoke(this, new InterfaceTimeoutEventArgs(ex));
-            messageQueue.ResendCommand = m => ResendCommand?.Invoke(this, new DeviceMessageEventArgs(m));
-            messageQueue.TransmitQueueEmpty = () => TransmitQueueEmpty?.Invoke(this, EventArgs.Empty);
-            messageQueue.UnsolicitedDataReceived = (data, start, stop) => UnsolicitedDataReceived?.Invoke(this, new UnsolicitedDataReceivedEventArgs(data, start, stop));
+            CreateMessageQueue(false);
+            MessageQueue.ResponseReceived = c => DeviceMessageReceived?.Invoke(this, new DeviceMessageEventArgs(c));
+            MessageQueue.ResendCommand = m => ResendCommand?.Invoke(this, new DeviceMessageEventArgs(m));
+            MessageQueue.TransmitQueueEmpty = () => TransmitQueueEmpty?.Invoke(this, EventArgs.Empty);
             ReadXmlEndElementName = className;
         }
 
-        /// <summary>Opens the socket and starts reading from it.</summary>
-        protected override void OpenConnection()
+        private protected override ParameterizedThreadStart PrepareReceiving()
         {
-            Debugging.TRACE_EVENT(TraceEventType.Verbose, (int)CommonTraceCEC.CONFIG, className + "::OpenConnection");
-            base.OpenConnection();
-            messageQueue.Reset();
-            receiving = true;
-            receiveThread = new Thread(receiveLoop);
-            receiveThread.IsBackground = true;
-            receiveThread.Name = className + " " + RemoteIpAddress + ":" + RemotePort;
-            receiveThread.Start(Socket);
-        }
-
-        protected override void CloseConnection(string reason)
-        {
-            Debugging.TRACE_EVENT(TraceEventType.Verbose, (int)CommonTraceCEC.CONFIG, className + "::CloseConnection: " + reason);
-            receiving = false;
-            base.CloseConnection(reason);
-            if (!Disposed)
-            {
-                messageQueue.Reset();
-            }
+            return receiveLoop;
         }
 
         /// <summary>Reads until the socket closes; a remote close closes the port.</summary>
@@ -161,7 +114,7 @@ namespace CommonLibrary.IO
         {
             Socket socket = (Socket)state;
             byte[] buffer = new byte[RECEIVE_BUFFER_SIZE];
-            while (receiving)
+            while (Receiving)
             {
                 int count;
                 try
@@ -174,7 +127,7 @@ namespace CommonLibrary.IO
                     {
                         continue;
                     }
-                    if (receiving && NetworkProtocol != NetworkProtocolType.TCP)
+                    if (Receiving && NetworkProtocol != NetworkProtocolType.TCP)
                     {
                         // A datagram socket reports an unreachable peer and stays usable.
                         Debugging.TRACE_EVENT(TraceEventType.Warning, (int)CommonTraceCEC.ERROR, className + "::receiveLoop: " + ex.Message);
@@ -194,10 +147,9 @@ namespace CommonLibrary.IO
                     }
                     continue;
                 }
-                RxBytes = count;
-                messageQueue.Receive(buffer, 0, count);
+                Received(buffer, count);
             }
-            if (receiving && (socket == Socket))
+            if (Receiving && (socket == Socket))
             {
                 Debugging.TRACE_EVENT(TraceEventType.Information, (int)CommonTraceCEC.CONFIG, className + "::receiveLoop: remote end closed " + RemoteIpAddress + ":" + RemotePort);
                 try

@@ -19,27 +19,12 @@ namespace CommonLibrary.IO
     /// </summary>
     [XmlRoot("InterfaceSocketListener")]
     [ComVisible(false)]
-    public class InterfaceSocketListener : InterfaceSocket, IInterfaceSocketListener
+    public class InterfaceSocketListener : QueuedInterfaceSocket, IInterfaceSocketListener
     {
         private const string className = "InterfaceSocketListener";
-        private const int RECEIVE_BUFFER_SIZE = 8192;
 
-        private PortMessageQueue messageQueue;
-        private Thread receiveThread;
-        private volatile bool receiving;
         private Socket clientSocket;
         private EndPoint lastSender;
-
-        public event EventHandler<DeviceMessageEventArgs> DeviceMessageSent;
-        public event EventHandler<InterfaceTimeoutEventArgs> ResponseTimeout;
-        public event EventHandler<UnsolicitedDataReceivedEventArgs> UnsolicitedDataReceived;
-
-        [XmlIgnore]
-        public double ResponseTimeoutTimerInterval
-        {
-            get { return messageQueue.ResponseTimeoutTimerInterval; }
-            set { messageQueue.ResponseTimeoutTimerInterval = value; }
-        }
 
         public InterfaceSocketListener()
         {
@@ -56,18 +41,18 @@ namespace CommonLibrary.IO
         public void AddMessageToTransmitQueue(IDeviceMessage deviceCommand)
         {
             Debugging.TRACE_EVENT(TraceEventType.Verbose, (int)CommonTraceCEC.CONFIG, className + "::AddMessageToTransmitQueue");
-            messageQueue.DelayBetweenTransmits = DelayBetweenTransmits;
-            messageQueue.Add(deviceCommand);
+            MessageQueue.DelayBetweenTransmits = DelayBetweenTransmits;
+            MessageQueue.Add(deviceCommand);
         }
 
         public void ConsumeUnsolicitedData()
         {
-            messageQueue.ClearReceiveBuffer();
+            MessageQueue.ClearReceiveBuffer();
         }
 
         public void ConsumeUnsolicitedData(int bytesProcessed)
         {
-            messageQueue.Consume(bytesProcessed);
+            MessageQueue.Consume(bytesProcessed);
         }
 
         /// <summary>Sends to the connected client (TCP) or to the last sender (UDP).</summary>
@@ -111,53 +96,29 @@ namespace CommonLibrary.IO
             }
         }
 
-        public override void Dispose()
-        {
-            if (Disposed)
-            {
-                return;
-            }
-            base.Dispose();
-            messageQueue.Dispose();
-        }
-
         protected override void InitializeProperties()
         {
             Debugging.TRACE_EVENT(TraceEventType.Verbose, (int)CommonTraceCEC.CONFIG, className + "::InitializeProperties");
             base.InitializeProperties();
-            messageQueue = new PortMessageQueue(Write, true);
-            messageQueue.MessageSent = m => DeviceMessageSent?.Invoke(this, new DeviceMessageEventArgs(m));
-            messageQueue.ResponseTimeout = ex => ResponseTimeout?.Invoke(this, new InterfaceTimeoutEventArgs(ex));
-            messageQueue.UnsolicitedDataReceived = (data, start, stop) => UnsolicitedDataReceived?.Invoke(this, new UnsolicitedDataReceivedEventArgs(data, start, stop));
+            CreateMessageQueue(true);
             ReadXmlEndElementName = className;
         }
 
-        /// <summary>Binds (Loopback) or connects the socket and starts waiting for data.</summary>
-        protected override void OpenConnection()
+        /// <summary>The socket is bound (Loopback) or connected: waits for a client (TCP) or for data.</summary>
+        private protected override ParameterizedThreadStart PrepareReceiving()
         {
-            Debugging.TRACE_EVENT(TraceEventType.Verbose, (int)CommonTraceCEC.CONFIG, className + "::OpenConnection");
-            base.OpenConnection();
-            messageQueue.Reset();
             lastSender = null;
-            receiving = true;
             if (Loopback && (NetworkProtocol == NetworkProtocolType.TCP))
             {
                 Socket.Listen(1);
-                receiveThread = new Thread(acceptLoop);
+                return acceptLoop;
             }
-            else
-            {
-                receiveThread = new Thread(receiveLoop);
-            }
-            receiveThread.IsBackground = true;
-            receiveThread.Name = className + " " + RemoteIpAddress + ":" + RemotePort;
-            receiveThread.Start(Socket);
+            return receiveLoop;
         }
 
-        protected override void CloseConnection(string reason)
+        /// <summary>Lets the connected client go.</summary>
+        private protected override void StopReceiving()
         {
-            Debugging.TRACE_EVENT(TraceEventType.Verbose, (int)CommonTraceCEC.CONFIG, className + "::CloseConnection: " + reason);
-            receiving = false;
             Socket client = clientSocket;
             clientSocket = null;
             if (client != null)
@@ -171,18 +132,13 @@ namespace CommonLibrary.IO
                 }
                 client.Close();
             }
-            base.CloseConnection(reason);
-            if (!Disposed)
-            {
-                messageQueue.Reset();
-            }
         }
 
         /// <summary>Accepts one client at a time and reads from it until it leaves.</summary>
         private void acceptLoop(object state)
         {
             Socket listener = (Socket)state;
-            while (receiving)
+            while (Receiving)
             {
                 Socket client;
                 try
@@ -194,7 +150,7 @@ namespace CommonLibrary.IO
                     break;
                 }
                 clientSocket = client;
-                messageQueue.ClearReceiveBuffer();
+                MessageQueue.ClearReceiveBuffer();
                 Debugging.TRACE_EVENT(TraceEventType.Information, (int)CommonTraceCEC.CONFIG, className + "::acceptLoop: client " + client.RemoteEndPoint);
                 receiveLoop(client);
                 if (clientSocket == client)
@@ -216,7 +172,7 @@ namespace CommonLibrary.IO
             Socket socket = (Socket)state;
             byte[] buffer = new byte[RECEIVE_BUFFER_SIZE];
             bool datagram = (socket.SocketType == SocketType.Dgram);
-            while (receiving)
+            while (Receiving)
             {
                 int count;
                 try
@@ -234,7 +190,7 @@ namespace CommonLibrary.IO
                 }
                 catch (SocketException ex)
                 {
-                    if (datagram && receiving)
+                    if (datagram && Receiving)
                     {
                         Debugging.TRACE_EVENT(TraceEventType.Warning, (int)CommonTraceCEC.ERROR, className + "::receiveLoop: " + ex.Message);
                         continue;
@@ -253,8 +209,7 @@ namespace CommonLibrary.IO
                     }
                     return;
                 }
-                RxBytes = count;
-                messageQueue.Receive(buffer, 0, count);
+                Received(buffer, count);
             }
         }
     }
