@@ -2652,8 +2652,8 @@ namespace GalteRex
                 result = alarmDialog.DialogResult;
                 closeAlarmDialog();
             }
-            // Only OK stops playback. Any other result just dismisses the dialog.
-            if (result != DialogResult.OK)
+            // Abort (which the dialog reports however it is closed) stops playback.
+            if (result != DialogResult.Abort)
             {
                 return;
             }

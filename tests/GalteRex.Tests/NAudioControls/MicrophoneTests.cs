@@ -11,6 +11,7 @@ using Xunit;
 
 namespace GalteRex.Tests.NAudioControls
 {
+    [Collection("CommonControls UI")]
     public class MicrophoneTests
     {
         private static T Field<T>(object owner, string name)

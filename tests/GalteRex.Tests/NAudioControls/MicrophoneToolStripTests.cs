@@ -8,6 +8,7 @@ using Xunit;
 
 namespace GalteRex.Tests.NAudioControls
 {
+    [Collection("CommonControls UI")]
     public class MicrophoneToolStripTests
     {
         /// <summary>

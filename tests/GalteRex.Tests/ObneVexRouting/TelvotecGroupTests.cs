@@ -9,7 +9,9 @@ using CommonLibrary.Devices;
 using CommonLibrary.Protocol.JSON;
 using MassNotificationLibrary.Simulators;
 using NAudio.Telvotec.AudioIo;
+using IoDeviceLibrary.Devices;
 using ObneVex.Devices;
+using Stubs.IoDeviceLibrary;
 using Xunit;
 
 namespace GalteRex.Tests.ObneVexRouting
@@ -135,6 +137,95 @@ namespace GalteRex.Tests.ObneVexRouting
                     group.Close();
                     group.Dispose();
                     simulator.Close("test done");
+                }
+            }
+        }
+
+        /// <summary>
+        /// A group of one IO unit whose Barionet is the stand-in, with the group's streamer sending
+        /// to 127.0.0.1.
+        /// </summary>
+        private static TelvotecGroupManager ioGroup(BarionetStandIn standIn, out TelvotecIoDevice io)
+        {
+            TelvotecGroupManager group = new TelvotecGroupManager();
+            io = new TelvotecIoDevice(TelvotecDeviceTypes.Custom) { DeviceName = "io" };
+            io.AddDevice(DeviceTypes.Barix_Barionet);
+            BarionetIoNetworkDevice barionet = (BarionetIoNetworkDevice)io.IoDevice;
+            barionet.RemoteIpAddress = "127.0.0.1";
+            barionet.RemotePort = standIn.Port;
+            group.AddDevice(io);
+            group.AudioUnicaster.RemoteIpAddress = "127.0.0.1";
+            group.AudioUnicaster.RemotePort = freePort();
+            group.AudioUnicaster.SocketTimeOut = 300;
+            return group;
+        }
+
+        /// <summary>
+        /// An automation event of the group: when the group's stream starts, relay 2 of its IO
+        /// unit is switched on.
+        /// </summary>
+        [Fact]
+        public void GroupPlaybackEventSwitchesTheRelayOfOneUnit()
+        {
+            string path = Path.Combine(Path.GetTempPath(), "obn-route-" + Guid.NewGuid().ToString("N") + ".wav");
+            using (global::NAudio.Wave.WaveFileWriter writer = new global::NAudio.Wave.WaveFileWriter(path, new global::NAudio.Wave.WaveFormat(8000, 16, 1)))
+            {
+                writer.Write(new byte[3200], 0, 3200);
+            }
+            using (BarionetStandIn standIn = new BarionetStandIn(relays: 2, digitalOutputs: 0, digitalInputs: 2, analogInputs: 0))
+            {
+                TelvotecIoDevice io;
+                TelvotecGroupManager group = ioGroup(standIn, out io);
+                group.RoutingScheme = RoutingSchemeType.Broadcast;
+                try
+                {
+                    group.AutomationManager.ImportEvent("amplifier", "Audio playback initiated", "Activate relay 2 on io", " enabled");
+                    group.AutomationManager.ArmEvents();
+                    group.Connect();
+                    Assert.True(waitFor(() => group.Connected && io.ConnectionState == ConnectionStateType.Connected));
+
+                    group.Play(path);
+                    Assert.True(waitFor(() => standIn[2] == 1), "relay 2 not switched on");
+                    Assert.Equal(0, standIn[1]);
+                }
+                finally
+                {
+                    group.AutomationManager.DisarmEvents();
+                    group.Close();
+                    group.Dispose();
+                    File.Delete(path);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Closing the group ends its startup, so the units going down on the close do not open
+        /// the group's streamer again.
+        /// </summary>
+        [Fact]
+        public void GroupCloseDoesNotOpenTheStreamerAgain()
+        {
+            using (BarionetStandIn standIn = new BarionetStandIn(relays: 2, digitalOutputs: 0, digitalInputs: 2, analogInputs: 0))
+            {
+                TelvotecIoDevice io;
+                TelvotecGroupManager group = ioGroup(standIn, out io);
+                bool opened = false;
+                group.Multicaster.PropertyChanged += (s, e) =>
+                {
+                    if (e.PropertyName == "ConnectionState" && group.Multicaster.ConnectionState == ConnectionStateType.Connecting) opened = true;
+                };
+                try
+                {
+                    // The startup opens the streamer.
+                    group.Connect();
+                    Assert.True(waitFor(() => io.ConnectionState == ConnectionStateType.Connected && opened));
+
+                    group.Close();
+                    Assert.True(io.NotConnected);
+                }
+                finally
+                {
+                    group.Dispose();
                 }
             }
         }

@@ -265,6 +265,7 @@ namespace AudioStreamerLibrary.Devices
                 return;
             }
 
+            string[] changed = new string[0];
             if (barixCommand is GetConfig)
             {
                 GetConfig config = (GetConfig)barixCommand;
@@ -281,6 +282,7 @@ namespace AudioStreamerLibrary.Devices
                 Status = status.Status;
                 UsbDeviceConnected = status.UsbDeviceConnected;
                 AdditionalStatus = status.AdditionalStatus;
+                changed = new[] { "Status", "UsbDeviceConnected", "AdditionalStatus" };
             }
             else if (barixCommand is GetVolume)
             {
@@ -292,6 +294,7 @@ namespace AudioStreamerLibrary.Devices
             {
                 GetDigitalInput input = (GetDigitalInput)barixCommand;
                 bool high = input.InputLevel == BarixCustomFirmwareDigitalOutputState.high;
+                changed = new[] { input.InputNumber.ToString() };
                 if (input.InputNumber == BarixCustomFirmwareDigitalInput.PIO11)
                 {
                     PIO11 = high;
@@ -305,19 +308,26 @@ namespace AudioStreamerLibrary.Devices
             {
                 GetDigitalOutput output = (GetDigitalOutput)barixCommand;
                 setOutput(output.OutputNumber, output.OutputLevel);
+                changed = new[] { output.OutputNumber.ToString() };
             }
             else if (barixCommand is SetDigitalOutput)
             {
                 SetDigitalOutput output = (SetDigitalOutput)barixCommand;
                 setOutput(output.OutputNumber, output.OutputLevel);
+                changed = new[] { output.OutputNumber.ToString() };
             }
             else if (barixCommand is SetFtpServer)
             {
                 SetFtpServer ftp = (SetFtpServer)barixCommand;
                 BarixFtpServer = new BarixFtpServerType(ftp.Url, ftp.UserName, ftp.Password, ftp.Folder);
+                changed = new[] { "BarixFtpServer" };
             }
 
-            OnPropertyChanged(null);
+            // Each changed property is raised by its name, as the streaming device forwards them.
+            foreach (string name in changed)
+            {
+                OnPropertyChanged(name);
+            }
         }
 
         #endregion // Internal

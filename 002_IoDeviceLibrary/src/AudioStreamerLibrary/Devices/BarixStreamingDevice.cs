@@ -3336,7 +3336,6 @@ namespace AudioStreamerLibrary.Devices
                 if (e == null || string.IsNullOrEmpty(e.PropertyName))
                 {
                     Debugging.TRACE_EVENT(TraceEventType.Warning, 4, className + context);
-                    this.OnPropertyChanged(null);
                     return;
                 }
 

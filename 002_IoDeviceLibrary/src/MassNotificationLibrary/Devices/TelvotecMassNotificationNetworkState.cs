@@ -447,14 +447,12 @@ namespace MassNotificationLibrary.Devices
                     internalIpAddress = configuration.IpAddress.ToString();
                     subnetMask = configuration.SubnetMask.ToString();
                     ipGatewayAddress = configuration.IpGatewayAddress.ToString();
+                    macAddress = newMacAddress;
                     onPropertyChanged("MacAddress");
                     onPropertyChanged("DhcpConfiguration");
                     onPropertyChanged("InternalIpAddress");
                     onPropertyChanged("SubnetMask");
                     onPropertyChanged("IpGatewayAddress");
-                    // Stored after the changes are raised, as the devices stored it before this
-                    // class held it.
-                    macAddress = newMacAddress;
                     return true;
 
                 case MassNotificationCommandConstants.COMMAND_GET_NETWORK_GLOBAL_STATISTICS:

@@ -288,14 +288,14 @@ namespace ObneVex.Automation
 
             action = action.ToLower();
 
-            // Both stop phrases give the same state as the parameterless constructor, so a stop
-            // action round-trips through ToString's "Terminate audio playback".
+            // Both stop phrases give a stop of all playback (no end point), so a stop action
+            // round-trips through ToString's "Terminate audio playback".
             if (action == "stop all audio playback" || action == "terminate audio playback")
             {
                 EndPoint = new NetworkDeviceEndPoint();
                 AudioPlaybackState = false;
                 AudioPresetNumber = -1;
-                this.AudioPlaybackType = AudioPlaybackType.multicast;
+                this.AudioPlaybackType = AudioPlaybackType.all;
                 RemoteAudioPlayback = false;
                 Repeat = false;
             }

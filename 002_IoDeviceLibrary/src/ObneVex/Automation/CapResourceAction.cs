@@ -236,18 +236,11 @@ namespace ObneVex.Automation
 
             Int32 repeatCount = 0;
             String preSound = String.Empty;
-            if (action.Contains("preSoundRepeat"))
-            {
-                string repeatString = action.Substring(index1, action.IndexOf("preSoundRepeat", index1) - index1);
-                if (!Int32.TryParse(repeatString, out repeatCount))
-                {
-                    Debugging.TRACE_EVENT(TraceEventType.Warning, (Int32)TraceMasks.ERROR,
-                        className + METHOD + ": int.TryParse failed");
-                }
-            }
+            Boolean repeatPreSound = action.Contains("presoundrepeat");
             if (action.Contains("repeat "))
             {
-                string repeatString = action.Substring(index1, action.IndexOf("repeat ", index1) - index1);
+                Int32 index2 = action.IndexOf("repeat ", index1) + "repeat ".Length;
+                string repeatString = action.Substring(index2).Split(' ')[0];
                 if (!Int32.TryParse(repeatString, out repeatCount))
                 {
                     Debugging.TRACE_EVENT(TraceEventType.Warning, (Int32)TraceMasks.ERROR,
@@ -256,7 +249,8 @@ namespace ObneVex.Automation
             }
             if (action.Contains("presound "))
             {
-                preSound = action.Substring(index1, action.IndexOf("presound ", index1) - index1);
+                Int32 index2 = action.IndexOf("presound ", index1) + "presound ".Length;
+                preSound = action.Substring(index2).Replace(" presoundrepeat", String.Empty);
             }
 
             if (actionEndPoint == audioMulticaster.RemoteEndPoint.ToString())
@@ -266,6 +260,7 @@ namespace ObneVex.Automation
                     );
                 this.RepeatCount = repeatCount;
                 this.PrecursorSound = preSound;
+                this.RepeatPrecursorSound = repeatPreSound;
             }
             else
             {
@@ -277,6 +272,7 @@ namespace ObneVex.Automation
                         this.EndPoint = networkDevice;
                         this.RepeatCount = repeatCount;
                         this.PrecursorSound = preSound;
+                        this.RepeatPrecursorSound = repeatPreSound;
                         break;
                     }
                 }

@@ -139,8 +139,8 @@ namespace ObneVex.Automation
 		}   // Parse
 
         /// <summary>
-        /// Runs an OutputAction. Devices in a group are handed to the base ExecuteAction before the
-        /// trigger is checked here.
+        /// Runs an OutputAction on the device manager (group guid) or on the one device its guid
+        /// names.
         /// </summary>
         protected virtual bool ExecuteOutputAction(object sender, CommonLibrary.Devices.DevicePropertyChangedEventArgs e)
         {
@@ -157,10 +157,11 @@ namespace ObneVex.Automation
             Guid deviceGuid = outputAction.DeviceGuid;
 
             int iGroup = GetGroupIndex(deviceGuid);
-            // A negative index means the device guid is in no group; otherwise the base class
-            // handles the call.
+            // A group guid (index 0 or more) hands the action the device manager; a device guid
+            // hands it that device of the manager's list.
+            object target = DeviceManager;
             if (iGroup < 0)
-                return base.ExecuteAction(sender, e);
+                target = System.Linq.Enumerable.FirstOrDefault(DeviceManager.DeviceList, d => (d as ObneVex.Devices.ITelvotecBase)?.Guid == deviceGuid);
 
             // A failed trigger clears IsActive and copies the trigger's failure reason, so the
             // output state is tracked as released.
@@ -174,7 +175,7 @@ namespace ObneVex.Automation
 
             // Unlike the audio path there is no "already active" guard; a repeated trigger runs
             // the output action again.
-            if (Action.Execute(DeviceManager, e) == true)
+            if (Action.Execute(target, e) == true)
             {
                 OnActionExecuted();
                 IsActive = true;

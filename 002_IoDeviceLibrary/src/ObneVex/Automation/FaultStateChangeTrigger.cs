@@ -204,9 +204,9 @@ namespace ObneVex.Automation
 
             this.Armed = false;
 
-            // Any text after "fault " that does not end in "activated" means cleared, including
-            // typos. For example, "fault deactivated" also ends in "activated" and sets true.
-            if (trigger.EndsWith("activated")) // "activated" must be lower case
+            // Any text after "fault " that does not end in " activated" means cleared, including
+            // typos and "fault deactivated".
+            if (trigger.EndsWith(" activated")) // "activated" must be lower case
             {
                 this.FaultActiveState = true;
             }

@@ -1,0 +1,102 @@
+using System;
+using System.Collections.Generic;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using CommonLibrary.Devices;
+using CommonLibrary.IO;
+using MassNotificationLibrary.Devices;
+using MassNotificationLibrary.Protocol.Telvotec;
+using MassNotificationLibrary.Protocol.Telvotec.Commands;
+using MassNotificationLibrary.Protocol.Telvotec.Responses;
+using MassNotificationLibrary.Simulators;
+using Xunit;
+
+namespace GalteRex.Tests.MassNotificationLibrary
+{
+    /// <summary>
+    /// The network mass notification device reads the unit's IP configuration after its first
+    /// configuration reply. The library's simulator refuses that query, so the unit here is the
+    /// simulator answering it with the protocol's own reply.
+    /// </summary>
+    public class MassNotificationNetworkConfigurationTests
+    {
+        private const string MAC_ADDRESS = "00:1A:2B:3C:4D:5E";
+
+        private sealed class ConfiguredUnit : TelvotecMassNotificationSimulator
+        {
+            protected override void InitializeProperties()
+            {
+                base.InitializeProperties();
+                InterfacePort = new InterfaceSocketListener();
+                ((IInterfaceSocketListener)InterfacePort).NetworkProtocol = NetworkProtocolType.TCP;
+                ((IInterfaceSocketListener)InterfacePort).Loopback = true;
+            }
+
+            public void Connect(string ipAddress, int port)
+            {
+                ((IInterfaceSocketListener)InterfacePort).Connect(ipAddress, port);
+            }
+
+            protected override MassNotificationResponse ProcessReceivedCommand(MassNotificationCommand command)
+            {
+                if (command.CommandCode == MassNotificationCommandConstants.COMMAND_GET_NETWORK_CONFIGURATION)
+                {
+                    return new global::MassNotificationLibrary.Protocol.Telvotec.Responses.GetNetworkConfiguration("10.1.2.3", "255.255.255.0", "10.1.2.1", MAC_ADDRESS);
+                }
+                return base.ProcessReceivedCommand(command);
+            }
+        }
+
+        private static int freePort()
+        {
+            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return port;
+        }
+
+        /// <summary>
+        /// Each change the reply raises already finds the new values, the MAC address included.
+        /// </summary>
+        [Fact]
+        public void NetworkConfigurationReplyIsStoredBeforeItsChangesAreRaised()
+        {
+            int port = freePort();
+            using (ConfiguredUnit unit = new ConfiguredUnit())
+            using (TelvotecMassNotificationNetworkDevice device = new TelvotecMassNotificationNetworkDevice())
+            {
+                unit.Connect("127.0.0.1", port);
+                Dictionary<string, string> seen = new Dictionary<string, string>();
+                device.PropertyChanged += (sender, e) =>
+                {
+                    if (e.PropertyName == "MacAddress" || e.PropertyName == "IpGatewayAddress")
+                    {
+                        lock (seen) seen[e.PropertyName] = device.MacAddress + " " + device.InternalIpAddress;
+                    }
+                };
+                try
+                {
+                    device.Connect("127.0.0.1", port);
+                    DateTime end = DateTime.Now.AddSeconds(5);
+                    while (DateTime.Now < end && !(device.StartupComplete && seen.Count == 2))
+                    {
+                        Thread.Sleep(20);
+                    }
+                    lock (seen)
+                    {
+                        Assert.Equal(MAC_ADDRESS + " 10.1.2.3", seen["MacAddress"]);
+                        Assert.Equal(MAC_ADDRESS + " 10.1.2.3", seen["IpGatewayAddress"]);
+                    }
+                    Assert.Equal("255.255.255.0", device.SubnetMask);
+                }
+                finally
+                {
+                    device.Close("test done");
+                    unit.Close("test done");
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,90 @@
+using System;
+using System.Threading;
+using AudioStreamerLibrary.Devices;
+using CommonLibrary.Automation;
+using CommonLibrary.BaseTypes;
+using ObneVex.Automation;
+using ObneVex.Devices;
+using Xunit;
+
+namespace GalteRex.Tests.ObneVexAutomation
+{
+    /// <summary>
+    /// Automation events of the group manager as the event import and the event form build them:
+    /// from their trigger and action text, parsed against the group manager.
+    /// </summary>
+    public class AutomationEventTextTests
+    {
+        /// <summary>
+        /// The fault trigger texts of the automation editor: "Fault activated" waits for a fault,
+        /// "Fault deactivated" for the faults to clear.
+        /// </summary>
+        [Fact]
+        public void FaultTriggerTextGivesTheFaultStateToWaitFor()
+        {
+            using (TelvotecGroupManager group = new TelvotecGroupManager())
+            {
+                group.AutomationManager.ImportEvent("raised", "Fault activated", "Stop all audio playback", " enabled");
+                group.AutomationManager.ImportEvent("cleared", "Fault deactivated", "Stop all audio playback", " enabled");
+
+                Assert.True(((EventFaultStateChange)group.AutomationManager.Events[0]).FaultStateChangeTrigger.FaultActiveState);
+                Assert.False(((EventFaultStateChange)group.AutomationManager.Events[1]).FaultStateChangeTrigger.FaultActiveState);
+            }
+        }
+
+        /// <summary>
+        /// A CAP resource action's text (as the event list shows it) reads back with its repeat
+        /// count, precursor sound and precursor repeat.
+        /// </summary>
+        [Fact]
+        public void CapResourceActionTextReadsBackItsRepeatAndPrecursorSound()
+        {
+            using (TelvotecGroupManager group = new TelvotecGroupManager())
+            {
+                MulticastAudioStreamDevice multicaster = (MulticastAudioStreamDevice)group.Multicaster;
+                multicaster.RemoteIpAddress = "127.0.0.1";
+                multicaster.RemotePort = 5004;
+                CapResourceAction written = new CapResourceAction(
+                    new MulticastEndPoint(true, multicaster.DeviceName, multicaster.RemoteIpAddress, multicaster.RemotePort), 3, "siren", true);
+
+                group.AutomationManager.ImportEvent("cap", "CAP Alert: fire", written.ToString(), " enabled");
+
+                CapResourceAction read = Assert.IsType<CapResourceAction>(Assert.Single(group.AutomationManager.Events).Action);
+                Assert.Equal(3, read.RepeatCount);
+                Assert.Equal("siren", read.PrecursorSound);
+                Assert.True(read.RepeatPrecursorSound);
+                Assert.Equal(written.ToString(), read.ToString());
+            }
+        }
+
+        /// <summary>
+        /// A scheduled "Terminate audio playback" runs its stop on the group and leaves the
+        /// multicaster's groups as they are.
+        /// </summary>
+        [Fact]
+        public void ScheduledTerminateRunsItsStopAndKeepsTheMulticastGroups()
+        {
+            using (TelvotecGroupManager group = new TelvotecGroupManager())
+            {
+                MulticastAudioStreamDevice multicaster = (MulticastAudioStreamDevice)group.Multicaster;
+                multicaster.AddEndPoint(new MulticastEndPoint(true, "hall", "127.0.0.1", 5006));
+                string schedule = new ScheduleTrigger(DateTime.Now.AddSeconds(2.5), ScheduleType.one_time).ToString();
+                group.AutomationManager.ImportEvent("stop", schedule, "Terminate audio playback", " enabled");
+                global::ObneVex.Automation.EventSchedule stop = Assert.IsType<global::ObneVex.Automation.EventSchedule>(Assert.Single(group.AutomationManager.Events));
+
+                using (ManualResetEventSlim done = new ManualResetEventSlim())
+                {
+                    bool executed = false;
+                    stop.ActionExecuted += (s, e) => { executed = true; done.Set(); };
+                    stop.WriteEventLogLine += (s, e) => done.Set();
+                    group.AutomationManager.ArmEvents();
+
+                    Assert.True(done.Wait(10000), "the schedule did not fire");
+                    group.AutomationManager.DisarmEvents();
+                    Assert.True(executed, stop.LastFailure);
+                }
+                Assert.True(Assert.Single(multicaster.MulticastEndPoints).Enabled);
+            }
+        }
+    }
+}
