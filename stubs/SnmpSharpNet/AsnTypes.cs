@@ -126,6 +126,34 @@ namespace SnmpSharpNet
 			return length;
 		}
 
+		/// <summary>Writes an unsigned value in the fewest octets, with a leading zero octet where the top bit is set.</summary>
+		protected static void encodeUnsigned(MutableByte buffer, byte type, ulong value)
+		{
+			List<byte> octets = new List<byte>();
+			do
+			{
+				octets.Insert(0, (byte)(value & 0xFF));
+				value >>= 8;
+			} while (value != 0);
+			if ((octets[0] & 0x80) != 0)
+			{
+				octets.Insert(0, 0);
+			}
+			BuildHeader(buffer, type, octets.Count);
+			buffer.Append(octets.ToArray());
+		}
+
+		/// <summary>Reads length content octets at offset as one unsigned big-endian value.</summary>
+		protected static ulong decodeUnsigned(byte[] buffer, int offset, int length)
+		{
+			ulong value = 0;
+			for (int i = 0; i < length; i++)
+			{
+				value = (value << 8) | buffer[offset + i];
+			}
+			return value;
+		}
+
 		/// <summary>Decodes the value at offset into the matching SNMP type.</summary>
 		public static AsnType Parse(byte[] buffer, ref int offset)
 		{
@@ -206,22 +234,7 @@ namespace SnmpSharpNet
 		public UInteger32() { Type = GAUGE32; }
 		public UInteger32(uint value) : this() { Value = value; }
 
-		public override void encode(MutableByte buffer)
-		{
-			List<byte> octets = new List<byte>();
-			uint value = Value;
-			do
-			{
-				octets.Insert(0, (byte)(value & 0xFF));
-				value >>= 8;
-			} while (value != 0);
-			if ((octets[0] & 0x80) != 0)
-			{
-				octets.Insert(0, 0);
-			}
-			BuildHeader(buffer, Type, octets.Count);
-			buffer.Append(octets.ToArray());
-		}
+		public override void encode(MutableByte buffer) { encodeUnsigned(buffer, Type, Value); }
 
 		public override int decode(byte[] buffer, int offset)
 		{
@@ -235,12 +248,7 @@ namespace SnmpSharpNet
 			{
 				throw new SnmpDecodingException("Invalid unsigned integer length.");
 			}
-			ulong value = 0;
-			for (int i = 0; i < length; i++)
-			{
-				value = (value << 8) | buffer[offset + i];
-			}
-			Value = (uint)value;
+			Value = (uint)decodeUnsigned(buffer, offset, length);
 			return offset + length;
 		}
 
@@ -274,22 +282,7 @@ namespace SnmpSharpNet
 		public Counter64() { Type = COUNTER64; }
 		public Counter64(ulong value) : this() { Value = value; }
 
-		public override void encode(MutableByte buffer)
-		{
-			List<byte> octets = new List<byte>();
-			ulong value = Value;
-			do
-			{
-				octets.Insert(0, (byte)(value & 0xFF));
-				value >>= 8;
-			} while (value != 0);
-			if ((octets[0] & 0x80) != 0)
-			{
-				octets.Insert(0, 0);
-			}
-			BuildHeader(buffer, Type, octets.Count);
-			buffer.Append(octets.ToArray());
-		}
+		public override void encode(MutableByte buffer) { encodeUnsigned(buffer, Type, Value); }
 
 		public override int decode(byte[] buffer, int offset)
 		{
@@ -298,12 +291,7 @@ namespace SnmpSharpNet
 			{
 				throw new SnmpDecodingException("Invalid Counter64.");
 			}
-			ulong value = 0;
-			for (int i = 0; i < length; i++)
-			{
-				value = (value << 8) | buffer[offset + i];
-			}
-			Value = value;
+			Value = decodeUnsigned(buffer, offset, length);
 			return offset + length;
 		}
 

@@ -105,26 +105,28 @@ namespace SnmpSharpNet
 		}
 	}
 
-	/// <summary>RFC 1157 Message carrying a Trap-PDU.</summary>
-	public class SnmpV1TrapPacket : SnmpPacket
+	/// <summary>
+	/// Community based message (RFC 1157 / RFC 1901): SEQUENCE { version, community, data };
+	/// the subclass encodes and decodes its own kind of PDU as the data.
+	/// </summary>
+	public abstract class SnmpCommunityPacket : SnmpPacket
 	{
 		public OctetString Community { get; private set; }
-		public TrapPdu Pdu { get; private set; }
 
-		public SnmpV1TrapPacket() : base(SnmpVersion.Ver1)
+		protected SnmpCommunityPacket(SnmpVersion version) : base(version)
 		{
 			Community = new OctetString("public");
-			Pdu = new TrapPdu();
 		}
 
-		public SnmpV1TrapPacket(string community) : this() { Community.Set(community); }
+		protected abstract void encodePdu(MutableByte buffer);
+		protected abstract int decodePdu(byte[] buffer, int offset);
 
 		public override byte[] encode()
 		{
 			MutableByte content = new MutableByte();
 			new Integer32((int)Version).encode(content);
 			Community.encode(content);
-			Pdu.encode(content);
+			encodePdu(content);
 			return wrap(content);
 		}
 
@@ -134,7 +136,7 @@ namespace SnmpSharpNet
 			int end;
 			int offset = decodeHeader(data, out end);
 			offset = Community.decode(data, offset);
-			offset = Pdu.decode(data, offset);
+			offset = decodePdu(data, offset);
 			if (offset != end)
 			{
 				throw new SnmpDecodingException("Invalid message length.");
@@ -143,42 +145,36 @@ namespace SnmpSharpNet
 		}
 	}
 
-	/// <summary>RFC 1901 community based SNMPv2c message.</summary>
-	public class SnmpV2Packet : SnmpPacket
+	/// <summary>RFC 1157 Message carrying a Trap-PDU.</summary>
+	public class SnmpV1TrapPacket : SnmpCommunityPacket
 	{
-		public OctetString Community { get; private set; }
+		public TrapPdu Pdu { get; private set; }
+
+		public SnmpV1TrapPacket() : base(SnmpVersion.Ver1)
+		{
+			Pdu = new TrapPdu();
+		}
+
+		public SnmpV1TrapPacket(string community) : this() { Community.Set(community); }
+
+		protected override void encodePdu(MutableByte buffer) { Pdu.encode(buffer); }
+		protected override int decodePdu(byte[] buffer, int offset) { return Pdu.decode(buffer, offset); }
+	}
+
+	/// <summary>RFC 1901 community based SNMPv2c message.</summary>
+	public class SnmpV2Packet : SnmpCommunityPacket
+	{
 		public Pdu Pdu { get; private set; }
 
 		public SnmpV2Packet() : base(SnmpVersion.Ver2)
 		{
-			Community = new OctetString("public");
 			Pdu = new Pdu();
 		}
 
 		public SnmpV2Packet(string community) : this() { Community.Set(community); }
 
-		public override byte[] encode()
-		{
-			MutableByte content = new MutableByte();
-			new Integer32((int)Version).encode(content);
-			Community.encode(content);
-			Pdu.encode(content);
-			return wrap(content);
-		}
-
-		public override int decode(byte[] buffer, int length)
-		{
-			byte[] data = prefix(buffer, length);
-			int end;
-			int offset = decodeHeader(data, out end);
-			offset = Community.decode(data, offset);
-			offset = Pdu.decode(data, offset);
-			if (offset != end)
-			{
-				throw new SnmpDecodingException("Invalid message length.");
-			}
-			return end;
-		}
+		protected override void encodePdu(MutableByte buffer) { Pdu.encode(buffer); }
+		protected override int decodePdu(byte[] buffer, int offset) { return Pdu.decode(buffer, offset); }
 	}
 
 	/// <summary>msgFlags of an SNMPv3 message (RFC 3412 6.4).</summary>

@@ -24,12 +24,9 @@ namespace GalteRex.Tests.AudioAmplifierLibrary
         /// with the part's own request classes, keeps gain and mute like the board does, and writes
         /// back the reply frame built by the part's own response classes.
         /// </summary>
-        internal sealed class ScriptedAmplifier : IDisposable
+        internal sealed class ScriptedAmplifier : ScriptedPeer
         {
-            private readonly TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
             private readonly List<SamCommand> requests = new List<SamCommand>();
-            private readonly Thread thread;
-            private TcpClient client;
 
             public int Gain = -119;
             public bool Mute;
@@ -39,14 +36,7 @@ namespace GalteRex.Tests.AudioAmplifierLibrary
 
             public ScriptedAmplifier()
             {
-                listener.Start();
-                thread = new Thread(serve) { IsBackground = true };
-                thread.Start();
-            }
-
-            public int Port
-            {
-                get { return ((IPEndPoint)listener.LocalEndpoint).Port; }
+                Start();
             }
 
             public List<SamCommand> Requests
@@ -77,36 +67,21 @@ namespace GalteRex.Tests.AudioAmplifierLibrary
                 return null;
             }
 
-            private void serve()
+            protected override void Serve(NetworkStream stream)
             {
-                try
+                List<byte> frame = new List<byte>();
+                int value;
+                while ((value = stream.ReadByte()) >= 0)
                 {
-                    client = listener.AcceptTcpClient();
-                    NetworkStream stream = client.GetStream();
-                    List<byte> frame = new List<byte>();
-                    int value;
-                    while ((value = stream.ReadByte()) >= 0)
-                    {
-                        if (value == SamConstants.START_OF_MESSAGE) frame.Clear();
-                        frame.Add((byte)value);
-                        if (value != SamConstants.END_OF_MESSAGE) continue;
-                        byte[] received = frame.ToArray();
-                        frame.Clear();
-                        SamResponse reply = answer(received);
-                        lock (requests) requests.Add(new SamCommand(received, 0, received.Length));
-                        if (reply != null) stream.Write(reply.Data, 0, reply.DataLength);
-                    }
+                    if (value == SamConstants.START_OF_MESSAGE) frame.Clear();
+                    frame.Add((byte)value);
+                    if (value != SamConstants.END_OF_MESSAGE) continue;
+                    byte[] received = frame.ToArray();
+                    frame.Clear();
+                    SamResponse reply = answer(received);
+                    lock (requests) requests.Add(new SamCommand(received, 0, received.Length));
+                    if (reply != null) stream.Write(reply.Data, 0, reply.DataLength);
                 }
-                catch (Exception)
-                {
-                }
-            }
-
-            public void Dispose()
-            {
-                listener.Stop();
-                if (client != null) client.Close();
-                thread.Join(2000);
             }
         }
 

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using AudioAmplifierLibrary.Devices;
 using AudioAmplifierLibrary.Protocol.Sam;
-using CommonLibrary.IO;
 using GalteRex.Tests.IoDeviceLibrary;
 using Xunit;
 
@@ -25,7 +24,7 @@ namespace GalteRex.Tests.AudioAmplifierLibrary
                 device.ResponseTimeoutTimerInterval = 500;
                 device.ResponseTimeoutRetries = 0;
                 device.MuteOnClose = false;
-                device.InterfacePort = new InterfaceSocketControl { NetworkProtocol = NetworkProtocolType.TCP, RemoteIpAddress = "127.0.0.1", RemotePort = amplifier.Port };
+                device.InterfacePort = TestWait.TcpPortTo(amplifier.Port);
                 device.Connect();
 
                 Assert.True(TestWait.Until(() => device.StartupComplete), "no status reply taken");

@@ -7,28 +7,16 @@ using AudioStreamerControls.Components;
 using AudioStreamerLibrary.AudioIo;
 using AudioStreamerLibrary.Devices;
 using CommonLibrary.BaseTypes;
+using GalteRex.Tests.AudioStreamerLibrary;
 using GalteRex.Tests.CommonControls;
-using NAudio.Wave;
 using Stubs.AudioStreamerLibrary;
 using Xunit;
 
 namespace GalteRex.Tests.AudioStreamerControls
 {
+    [Collection("CommonControls UI")]
     public class AudioBarsTests
     {
-        private static string writeWave(double seconds)
-        {
-            string path = Path.Combine(Path.GetTempPath(), "galterex_" + Guid.NewGuid().ToString("N") + ".wav");
-            using (WaveFileWriter writer = new WaveFileWriter(path, new WaveFormat(8000, 16, 1)))
-            {
-                for (int index = 0; index < (int)(8000 * seconds); index++)
-                {
-                    writer.WriteSample(0.2f * (float)Math.Sin(2 * Math.PI * 440 * index / 8000));
-                }
-            }
-            return path;
-        }
-
         /// <summary>
         /// Job: the status strip's playback bar (as the main window adds it) follows a streamer
         /// playing a file to a speaker over RTP: it moves while the file plays and drops back to
@@ -37,7 +25,7 @@ namespace GalteRex.Tests.AudioStreamerControls
         [Fact]
         public void PlaybackBar_FollowsStreamerPlayingFile()
         {
-            string path = writeWave(1.5);
+            string path = TestAudio.WriteTone(1.5);
             Form form = null;
             TschProgressBarAudioPlayback bar = null;
             using (BarixStreamerSimulator speaker = new BarixStreamerSimulator())

@@ -1,11 +1,9 @@
 using System;
 using System.Collections.Generic;
-using System.Collections.Specialized;
 using System.IO;
 using AudioStreamerLibrary.AudioIo;
 using Xunit;
 using PresetDataManager = AudioStreamerControls.ApplicationDataManager;
-using StreamerDataManager = AudioStreamerLibrary.DataManager;
 
 namespace GalteRex.Tests.AudioStreamerControls
 {
@@ -14,70 +12,62 @@ namespace GalteRex.Tests.AudioStreamerControls
         /// <summary>
         /// Job: audio presets are saved, loaded and edited through the presets' ApplicationDataManager
         /// (the program's preferences store): the preset list, the alert and the microphone preset come
-        /// back as saved, an edit is seen as a change and saved over the old one, and a preset whose
-        /// file is gone loads without its button.
+        /// back as saved (every setting of a preset survives its JSON form), an edit is seen as a change
+        /// and saved over the old one, and a preset whose file is gone loads without its button.
         /// </summary>
         [Fact]
         public void Presets_SaveLoadEdit_ThroughApplicationDataManager()
         {
-            bool upgrade = global::CommonLibrary.DataManager.Instance.SettingUpgrade;
-            bool login = global::CommonLibrary.DataManager.Instance.SettingLoginEnabled;
-            StringCollection savedPresets = StreamerDataManager.Instance.SettingAudioPresets;
-            string savedAlertPath = StreamerDataManager.Instance.SettingAlertTonePath;
             string wave = Path.Combine(Path.GetTempPath(), "galterex_" + Guid.NewGuid().ToString("N") + ".wav");
             File.WriteAllBytes(wave, new byte[44]);
             try
             {
-                global::CommonLibrary.DataManager.Instance.SettingUpgrade = false;
-                global::CommonLibrary.DataManager.Instance.SettingLoginEnabled = false;
-                // The presets manager shares its singleton with CommonControls\' base manager: start from none.
-                global::CommonControls.ApplicationDataManager.Instance.Dispose();
-                PresetDataManager manager = (PresetDataManager)PresetDataManager.Instance;
-                Assert.NotNull(manager);
-
-                List<AudioPresetType> presets = new List<AudioPresetType>
+                using (PresetSettings settings = new PresetSettings())
                 {
-                    new AudioPresetType("Evacuate", wave, 80, true, true, 0, true, "F5", false, string.Empty),
-                    new AudioPresetType("Gone", wave + ".missing", 40, false, true, 1, false, "F6", true, string.Empty),
-                };
-                AudioPresetType alert = new AudioPresetType("Alarm", wave, 65, true, true, -1, false, "F9", true, string.Empty);
-                AudioPresetType mic = new AudioPresetType("Talk", string.Empty, 55, true, false, -1, true, "F10", false, string.Empty);
+                    PresetDataManager manager = settings.Manager;
+                    Assert.NotNull(manager);
 
-                manager.SaveAudioPresets(presets, alert, mic);
-                manager.LoadAudioPresets();
+                    List<AudioPresetType> presets = new List<AudioPresetType>
+                    {
+                        new AudioPresetType("Evacuate", wave, 80, true, true, 0, true, "F5", false, "siren"),
+                        new AudioPresetType("Gone", wave + ".missing", 40, false, true, 1, false, "F6", true, string.Empty),
+                    };
+                    AudioPresetType alert = new AudioPresetType("Alarm", wave, 65, true, true, -1, false, "F9", true, string.Empty);
+                    AudioPresetType mic = new AudioPresetType("Talk", string.Empty, 55, true, false, -1, true, "F10", false, string.Empty);
 
-                Assert.Equal(2, manager.AudioPresets.Count);
-                Assert.Equal("Evacuate", manager.AudioPresets[0].Name);
-                Assert.Equal(80, manager.AudioPresets[0].Volume);
-                Assert.Equal("F5", manager.AudioPresets[0].Hotkey);
-                Assert.True(manager.AudioPresets[0].ShowButton);
-                Assert.False(manager.AudioPresets[1].ShowButton);
-                Assert.Equal("Alarm", manager.AlertPreset.Name);
-                Assert.Equal(wave, manager.AlertPreset.FilePath);
-                Assert.Equal(65, manager.AlertPreset.Volume);
-                Assert.Equal("F9", manager.AlertPreset.Hotkey);
-                Assert.Equal("Talk", manager.MicrophonePreset.Name);
-                Assert.Equal(55, manager.MicrophonePreset.Volume);
-                Assert.Equal("F10", manager.MicrophonePreset.Hotkey);
+                    manager.SaveAudioPresets(presets, alert, mic);
+                    manager.LoadAudioPresets();
 
-                List<AudioPresetType> edited = new List<AudioPresetType>(manager.AudioPresets);
-                Assert.False(manager.CheckForAudioPresetsChange(edited, manager.AlertPreset, manager.MicrophonePreset));
-                edited[0] = new AudioPresetType("Evacuate now", wave, 30, true, true, 0, true, "F5", false, string.Empty);
-                Assert.True(manager.CheckForAudioPresetsChange(edited, manager.AlertPreset, manager.MicrophonePreset));
+                    Assert.Equal(2, manager.AudioPresets.Count);
+                    // Every setting survives the preset's JSON form, the hotkey included.
+                    Assert.Equal(presets[0], manager.AudioPresets[0]);
+                    Assert.Equal("Evacuate", manager.AudioPresets[0].Name);
+                    Assert.Equal(80, manager.AudioPresets[0].Volume);
+                    Assert.Equal("F5", manager.AudioPresets[0].Hotkey);
+                    Assert.True(manager.AudioPresets[0].ShowButton);
+                    Assert.False(manager.AudioPresets[1].ShowButton);
+                    Assert.Equal("Alarm", manager.AlertPreset.Name);
+                    Assert.Equal(wave, manager.AlertPreset.FilePath);
+                    Assert.Equal(65, manager.AlertPreset.Volume);
+                    Assert.Equal("F9", manager.AlertPreset.Hotkey);
+                    Assert.Equal("Talk", manager.MicrophonePreset.Name);
+                    Assert.Equal(55, manager.MicrophonePreset.Volume);
+                    Assert.Equal("F10", manager.MicrophonePreset.Hotkey);
 
-                manager.SaveAudioPresets(edited, manager.AlertPreset, manager.MicrophonePreset);
-                manager.LoadAudioPresets();
-                Assert.Equal("Evacuate now", manager.AudioPresets[0].Name);
-                Assert.Equal(30, manager.AudioPresets[0].Volume);
-                Assert.Equal(65, manager.AlertPreset.Volume);
+                    List<AudioPresetType> edited = new List<AudioPresetType>(manager.AudioPresets);
+                    Assert.False(manager.CheckForAudioPresetsChange(edited, manager.AlertPreset, manager.MicrophonePreset));
+                    edited[0] = new AudioPresetType("Evacuate now", wave, 30, true, true, 0, true, "F5", false, string.Empty);
+                    Assert.True(manager.CheckForAudioPresetsChange(edited, manager.AlertPreset, manager.MicrophonePreset));
+
+                    manager.SaveAudioPresets(edited, manager.AlertPreset, manager.MicrophonePreset);
+                    manager.LoadAudioPresets();
+                    Assert.Equal("Evacuate now", manager.AudioPresets[0].Name);
+                    Assert.Equal(30, manager.AudioPresets[0].Volume);
+                    Assert.Equal(65, manager.AlertPreset.Volume);
+                }
             }
             finally
             {
-                StreamerDataManager.Instance.SettingAudioPresets = savedPresets;
-                StreamerDataManager.Instance.SettingAlertTonePath = savedAlertPath;
-                StreamerDataManager.Instance.Save();
-                global::CommonLibrary.DataManager.Instance.SettingLoginEnabled = login;
-                global::CommonLibrary.DataManager.Instance.SettingUpgrade = upgrade;
                 File.Delete(wave);
             }
         }
@@ -89,16 +79,9 @@ namespace GalteRex.Tests.AudioStreamerControls
         [Fact]
         public void Presets_WithoutFile_FirstKeptAsPlaceholderLaterDropped()
         {
-            bool upgrade = global::CommonLibrary.DataManager.Instance.SettingUpgrade;
-            bool login = global::CommonLibrary.DataManager.Instance.SettingLoginEnabled;
-            StringCollection savedPresets = StreamerDataManager.Instance.SettingAudioPresets;
-            try
+            using (PresetSettings settings = new PresetSettings())
             {
-                global::CommonLibrary.DataManager.Instance.SettingUpgrade = false;
-                global::CommonLibrary.DataManager.Instance.SettingLoginEnabled = false;
-                // The presets manager shares its singleton with CommonControls\' base manager: start from none.
-                global::CommonControls.ApplicationDataManager.Instance.Dispose();
-                PresetDataManager manager = (PresetDataManager)PresetDataManager.Instance;
+                PresetDataManager manager = settings.Manager;
 
                 List<AudioPresetType> presets = new List<AudioPresetType>
                 {
@@ -111,13 +94,6 @@ namespace GalteRex.Tests.AudioStreamerControls
                 Assert.Equal(1, manager.AudioPresets.Count);
                 Assert.Equal("First", manager.AudioPresets[0].Name);
                 Assert.Equal(AudioPresetType.DEFAULT_AUDIO_PRESET_FILE_PATH, manager.AudioPresets[0].FilePath);
-            }
-            finally
-            {
-                StreamerDataManager.Instance.SettingAudioPresets = savedPresets;
-                StreamerDataManager.Instance.Save();
-                global::CommonLibrary.DataManager.Instance.SettingLoginEnabled = login;
-                global::CommonLibrary.DataManager.Instance.SettingUpgrade = upgrade;
             }
         }
     }

@@ -1,9 +1,7 @@
-using System.Diagnostics;
-using System.Threading;
 using AudioStreamerControls.UserControls;
 using AudioStreamerLibrary.Devices;
 using CommonLibrary.Devices;
-using CommonLibrary.IO;
+using GalteRex.Tests.AudioStreamerLibrary;
 using Stubs.AudioStreamerLibrary;
 using Xunit;
 
@@ -24,13 +22,7 @@ namespace GalteRex.Tests.AudioStreamerControls
                 BarixStreamingDevice streamer = new BarixStreamingDevice();
                 try
                 {
-                    streamer.SocketTimeOut = 300;
-                    streamer.Connect("127.0.0.1", speaker.RtpPort, NetworkProtocolType.RTP, speaker.ControlPort, NetworkProtocolType.TCP);
-                    Stopwatch clock = Stopwatch.StartNew();
-                    while (!streamer.StartupComplete && clock.ElapsedMilliseconds < 8000)
-                    {
-                        Thread.Sleep(10);
-                    }
+                    TestAudio.Connect(streamer, speaker);
                     Assert.True(streamer.StartupComplete);
                     streamer.Latitude = 40.5;
                     streamer.Longitude = -75.25;

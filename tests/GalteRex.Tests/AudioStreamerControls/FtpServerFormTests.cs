@@ -7,7 +7,7 @@ using AudioStreamerControls.Forms;
 using AudioStreamerControls.UserControls.Network;
 using AudioStreamerLibrary.Devices;
 using CommonControls.Forms;
-using CommonLibrary.IO;
+using GalteRex.Tests.AudioStreamerLibrary;
 using GalteRex.Tests.CommonControls;
 using Stubs.AudioStreamerLibrary;
 using Xunit;
@@ -15,6 +15,7 @@ using Settings = AudioStreamerControls.Properties.Settings;
 
 namespace GalteRex.Tests.AudioStreamerControls
 {
+    [Collection("CommonControls UI")]
     public class FtpServerFormTests
     {
         /// <summary>
@@ -36,13 +37,8 @@ namespace GalteRex.Tests.AudioStreamerControls
                 try
                 {
                     Settings.Default.SettingLocalFtpServerDirectory = System.IO.Path.GetTempPath();
-                    streamer.SocketTimeOut = 300;
-                    streamer.Connect("127.0.0.1", speaker.RtpPort, NetworkProtocolType.RTP, speaker.ControlPort, NetworkProtocolType.TCP);
-                    Stopwatch clock = Stopwatch.StartNew();
-                    while (!streamer.StartupComplete && clock.ElapsedMilliseconds < 8000)
-                    {
-                        Thread.Sleep(10);
-                    }
+                    TestAudio.Connect(streamer, speaker);
+                    Stopwatch clock = new Stopwatch();
                     Assert.True(streamer.AudioController is IBarixControllerCustomTelvotecFirmware);
 
                     bool progressClosedByTest = false;

@@ -1,22 +1,18 @@
 using System;
 using System.Collections.Generic;
-using System.Collections.Specialized;
-using System.Diagnostics;
-using System.Threading;
 using System.Windows.Forms;
 using AudioStreamerControls.Components;
 using AudioStreamerControls.ToolStrips;
 using AudioStreamerLibrary.AudioIo;
 using AudioStreamerLibrary.Devices;
 using CommonControls.Components.ToolStripControlHosts;
-using CommonLibrary.IO;
+using GalteRex.Tests.AudioStreamerLibrary;
 using GalteRex.Tests.CommonControls;
 using NAudio.Telvotec.AudioIo;
 using NAudio.Wave;
 using Stubs.AudioStreamerLibrary;
 using Xunit;
 using PresetDataManager = AudioStreamerControls.ApplicationDataManager;
-using StreamerDataManager = AudioStreamerLibrary.DataManager;
 
 namespace GalteRex.Tests.AudioStreamerControls
 {
@@ -45,31 +41,21 @@ namespace GalteRex.Tests.AudioStreamerControls
         [Fact]
         public void MicrophoneButton_SetsPresetVolumeStartsAndStops()
         {
-            bool upgrade = global::CommonLibrary.DataManager.Instance.SettingUpgrade;
-            bool login = global::CommonLibrary.DataManager.Instance.SettingLoginEnabled;
-            StringCollection savedPresets = StreamerDataManager.Instance.SettingAudioPresets;
             MicrophoneDeviceManager microphones = MicrophoneDeviceManager.Instance;
             using (BarixStreamerSimulator speaker = new BarixStreamerSimulator())
             {
                 BarixStreamingDevice streamer = new BarixStreamingDevice();
                 Form form = null;
+                PresetSettings settings = null;
                 try
                 {
-                    global::CommonLibrary.DataManager.Instance.SettingUpgrade = false;
-                    global::CommonLibrary.DataManager.Instance.SettingLoginEnabled = false;
-                    global::CommonControls.ApplicationDataManager.Instance.Dispose();
-                    PresetDataManager manager = (PresetDataManager)PresetDataManager.Instance;
+                    settings = new PresetSettings();
+                    PresetDataManager manager = settings.Manager;
                     manager.SaveAudioPresets(new List<AudioPresetType>(), manager.AlertPreset,
                         new AudioPresetType("Talk", string.Empty, 40, true, true, -1, true, "M", true, string.Empty));
                     manager.LoadAudioPresets();
 
-                    streamer.SocketTimeOut = 300;
-                    streamer.Connect("127.0.0.1", speaker.RtpPort, NetworkProtocolType.RTP, speaker.ControlPort, NetworkProtocolType.TCP);
-                    Stopwatch clock = Stopwatch.StartNew();
-                    while (!streamer.StartupComplete && clock.ElapsedMilliseconds < 8000)
-                    {
-                        Thread.Sleep(10);
-                    }
+                    TestAudio.Connect(streamer, speaker);
                     Assert.True(streamer.StartupComplete);
 
                     UiThread.Run(() =>
@@ -112,10 +98,7 @@ namespace GalteRex.Tests.AudioStreamerControls
                     UiThread.Run(() => { if (form != null) form.Dispose(); });
                     microphones.AcquireMicrophone(null);
                     streamer.Dispose();
-                    StreamerDataManager.Instance.SettingAudioPresets = savedPresets;
-                    StreamerDataManager.Instance.Save();
-                    global::CommonLibrary.DataManager.Instance.SettingLoginEnabled = login;
-                    global::CommonLibrary.DataManager.Instance.SettingUpgrade = upgrade;
+                    if (settings != null) settings.Dispose();
                 }
             }
         }

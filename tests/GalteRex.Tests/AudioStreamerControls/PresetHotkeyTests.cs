@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Collections.Specialized;
 using System.Windows.Forms;
 using AudioStreamerControls.UserControls.Presets;
 using AudioStreamerLibrary.AudioIo;
@@ -8,7 +7,6 @@ using CommonLibrary.Utilities;
 using GalteRex.Tests.CommonControls;
 using Xunit;
 using PresetDataManager = AudioStreamerControls.ApplicationDataManager;
-using StreamerDataManager = AudioStreamerLibrary.DataManager;
 
 namespace GalteRex.Tests.AudioStreamerControls
 {
@@ -30,15 +28,9 @@ namespace GalteRex.Tests.AudioStreamerControls
         [Fact]
         public void TypedKey_ReachesMicrophonePresetAsHotkey()
         {
-            bool upgrade = global::CommonLibrary.DataManager.Instance.SettingUpgrade;
-            bool login = global::CommonLibrary.DataManager.Instance.SettingLoginEnabled;
-            StringCollection savedPresets = StreamerDataManager.Instance.SettingAudioPresets;
-            try
+            using (PresetSettings settings = new PresetSettings())
             {
-                global::CommonLibrary.DataManager.Instance.SettingUpgrade = false;
-                global::CommonLibrary.DataManager.Instance.SettingLoginEnabled = false;
-                global::CommonControls.ApplicationDataManager.Instance.Dispose();
-                PresetDataManager manager = (PresetDataManager)PresetDataManager.Instance;
+                PresetDataManager manager = settings.Manager;
                 AudioPresetType mic = new AudioPresetType("Talk", string.Empty, 55, true, true, -1, true, "M", true, string.Empty);
                 manager.SaveAudioPresets(new List<AudioPresetType>(), manager.AlertPreset, mic);
                 manager.LoadAudioPresets();
@@ -83,13 +75,6 @@ namespace GalteRex.Tests.AudioStreamerControls
                         Assert.Single(changes);
                     }
                 });
-            }
-            finally
-            {
-                StreamerDataManager.Instance.SettingAudioPresets = savedPresets;
-                StreamerDataManager.Instance.Save();
-                global::CommonLibrary.DataManager.Instance.SettingLoginEnabled = login;
-                global::CommonLibrary.DataManager.Instance.SettingUpgrade = upgrade;
             }
         }
     }

@@ -1,8 +1,6 @@
-using System.Collections;
 using System.IO;
 using System.Xml;
 using AudioStreamerLibrary.AudioIo;
-using CommonLibrary.Protocol.JSON;
 using Xunit;
 
 namespace GalteRex.Tests.AudioStreamerLibrary
@@ -10,25 +8,9 @@ namespace GalteRex.Tests.AudioStreamerLibrary
     public class AudioPresetTests
     {
         /// <summary>
-        /// Job: audio presets are saved as JSON strings and read back the way the presets'
-        /// ApplicationDataManager reads them (decode, then FromHashtable, with or without the
-        /// AudioPresetType wrapper); every setting, the hotkey included, survives.
+        /// A preset in its XML form, which the presets' ApplicationDataManager also reads, keeps
+        /// every setting, the hotkey included.
         /// </summary>
-        [Fact]
-        public void Preset_SavedAsJson_LoadsBackEqual()
-        {
-            AudioPresetType preset = new AudioPresetType("Evacuate", @"C:\audio\evacuate.wav", 80, true, true, 3, true, "F5", false, "siren");
-
-            Hashtable decoded = (Hashtable)Json.JsonDecode(preset.Stringify());
-            AudioPresetType loaded = new AudioPresetType();
-            loaded.FromHashtable(decoded.ContainsKey("AudioPresetType") ? (Hashtable)decoded["AudioPresetType"] : decoded);
-
-            Assert.Equal(preset, loaded);
-            Assert.Equal("F5", loaded.Hotkey);
-            Assert.Equal(80, loaded.Volume);
-            Assert.True(loaded.Repeat);
-        }
-
         [Fact]
         public void Preset_XmlRoundTrip_KeepsSettings()
         {

@@ -1,5 +1,4 @@
 using System;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -7,8 +6,8 @@ using System.Net.Sockets;
 using System.Threading;
 using AudioStreamerLibrary.AudioIo;
 using CommonLibrary.IO;
+using GalteRex.Tests.IoDeviceLibrary;
 using NAudio.Telvotec.AudioIo;
-using NAudio.Wave;
 using Stubs.AudioStreamerLibrary;
 using Xunit;
 
@@ -16,34 +15,6 @@ namespace GalteRex.Tests.AudioStreamerLibrary
 {
     public class AudioStreamProcessTests
     {
-        private static string writeWave(int sampleRate, int channels, double seconds)
-        {
-            string path = Path.Combine(Path.GetTempPath(), "galterex_" + Guid.NewGuid().ToString("N") + ".wav");
-            using (WaveFileWriter writer = new WaveFileWriter(path, new WaveFormat(sampleRate, 16, channels)))
-            {
-                int frames = (int)(sampleRate * seconds);
-                for (int index = 0; index < frames; index++)
-                {
-                    short value = (short)(8000 * Math.Sin(2 * Math.PI * 440 * index / sampleRate));
-                    for (int channel = 0; channel < channels; channel++)
-                    {
-                        writer.WriteSample(value / 32768f);
-                    }
-                }
-            }
-            return path;
-        }
-
-        private static bool waitFor(Func<bool> condition, int milliseconds = 5000)
-        {
-            Stopwatch clock = Stopwatch.StartNew();
-            while (!condition() && clock.ElapsedMilliseconds < milliseconds)
-            {
-                Thread.Sleep(10);
-            }
-            return condition();
-        }
-
         /// <summary>
         /// Job: play an audio file to a speaker over RTP. The stream process hands its packets to
         /// the device's send, here a UDP socket to the streamer stand-in.
@@ -51,7 +22,7 @@ namespace GalteRex.Tests.AudioStreamerLibrary
         [Fact]
         public void PlayFile_StreamsRtpPacketsToStreamer()
         {
-            string path = writeWave(8000, 2, 0.2);
+            string path = TestAudio.WriteTone(0.2, 8000, 2);
             using (BarixStreamerSimulator streamer = new BarixStreamerSimulator())
             using (UdpClient socket = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0)))
             {
@@ -62,8 +33,8 @@ namespace GalteRex.Tests.AudioStreamerLibrary
                 {
                     process.Play(path);
                     Assert.Equal(AudioStateType.Playing_File, process.AudioStreamState);
-                    Assert.True(waitFor(() => process.AudioStreamState == AudioStateType.Stopped));
-                    Assert.True(waitFor(() => streamer.RtpPacketCount == 10));
+                    Assert.True(TestWait.Until(() => process.AudioStreamState == AudioStateType.Stopped));
+                    Assert.True(TestWait.Until(() => streamer.RtpPacketCount == 10));
 
                     // 0.2 s of 8 kHz audio mixed to mono: 10 packets of 20 ms, 2 bytes a sample.
                     Assert.Equal(1600 * 2, streamer.RtpPayloadBytes);
@@ -83,7 +54,7 @@ namespace GalteRex.Tests.AudioStreamerLibrary
         [Fact]
         public void Companding_SetsPayloadTypeAndOneBytePerSample()
         {
-            string path = writeWave(8000, 1, 0.1);
+            string path = TestAudio.WriteTone(0.1);
             AudioStreamProcess process = new AudioStreamProcess();
             int packets = 0;
             long bytes = 0;
@@ -93,7 +64,7 @@ namespace GalteRex.Tests.AudioStreamerLibrary
             {
                 process.AudioCompanding = CompandingType.a_law;
                 process.Play(path);
-                Assert.True(waitFor(() => process.AudioStreamState == AudioStateType.Stopped));
+                Assert.True(TestWait.Until(() => process.AudioStreamState == AudioStateType.Stopped));
                 Assert.Equal(5, packets);
                 Assert.Equal(800, bytes);
                 Assert.Equal((int)RtpPayloadType.a_law, payloadType);
@@ -115,7 +86,7 @@ namespace GalteRex.Tests.AudioStreamerLibrary
             {
                 process.PlayAlertTone();
                 Assert.Equal(AudioStateType.Playing_MemoryStream, process.AudioStreamState);
-                Assert.True(waitFor(() => process.AudioStreamState == AudioStateType.Stopped));
+                Assert.True(TestWait.Until(() => process.AudioStreamState == AudioStateType.Stopped));
                 // 2 s of tone in 20 ms packets.
                 Assert.Equal(100, packets);
             }
@@ -128,7 +99,7 @@ namespace GalteRex.Tests.AudioStreamerLibrary
         [Fact]
         public void NonRtpOutput_SendsBarePayload()
         {
-            string path = writeWave(8000, 1, 0.1);
+            string path = TestAudio.WriteTone(0.1);
             AudioStreamProcess process = new AudioStreamProcess();
             long bytes = 0;
             process.SendAudioPacket += (data, length) => bytes += length;
@@ -136,7 +107,7 @@ namespace GalteRex.Tests.AudioStreamerLibrary
             {
                 process.OutputStreamNetworkProtocol = NetworkProtocolType.UDP;
                 process.Play(path);
-                Assert.True(waitFor(() => process.AudioStreamState == AudioStateType.Stopped));
+                Assert.True(TestWait.Until(() => process.AudioStreamState == AudioStateType.Stopped));
                 Assert.Equal(1600, bytes);
             }
             finally
@@ -149,17 +120,17 @@ namespace GalteRex.Tests.AudioStreamerLibrary
         [Fact]
         public void Stop_EndsRepeatingPlayback()
         {
-            string path = writeWave(8000, 1, 0.1);
+            string path = TestAudio.WriteTone(0.1);
             AudioStreamProcess process = new AudioStreamProcess();
             int packets = 0;
             process.SendAudioPacket += (data, length) => Interlocked.Increment(ref packets);
             try
             {
                 process.Play(path, 50, true);
-                Assert.True(waitFor(() => packets > 12));
+                Assert.True(TestWait.Until(() => packets > 12));
                 Assert.Equal(AudioStateType.Playing_File, process.AudioStreamState);
                 process.Stop();
-                Assert.True(waitFor(() => process.AudioStreamState == AudioStateType.Stopped));
+                Assert.True(TestWait.Until(() => process.AudioStreamState == AudioStateType.Stopped));
                 int stopped = packets;
                 Thread.Sleep(100);
                 Assert.Equal(stopped, packets);

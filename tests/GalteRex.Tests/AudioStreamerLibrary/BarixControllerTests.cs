@@ -1,11 +1,10 @@
 using System;
-using System.Diagnostics;
 using System.Linq;
 using System.Reflection;
-using System.Threading;
 using AudioStreamerLibrary.Devices;
 using AudioStreamerLibrary.Protocol.Barix.Custom;
 using AudioStreamerLibrary.Protocol.Barix.SipClient.Responses;
+using GalteRex.Tests.IoDeviceLibrary;
 using Stubs.AudioStreamerLibrary;
 using Xunit;
 
@@ -19,16 +18,6 @@ namespace GalteRex.Tests.AudioStreamerLibrary
         {
             Type type = typeof(IAudioControllerDevice).Assembly.GetType("AudioStreamerLibrary.Devices." + name, true);
             return (T)Activator.CreateInstance(type, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, arguments, null);
-        }
-
-        private static bool waitFor(Func<bool> condition, int milliseconds = 5000)
-        {
-            Stopwatch clock = Stopwatch.StartNew();
-            while (!condition() && clock.ElapsedMilliseconds < milliseconds)
-            {
-                Thread.Sleep(10);
-            }
-            return condition();
         }
 
         /// <summary>
@@ -47,7 +36,7 @@ namespace GalteRex.Tests.AudioStreamerLibrary
                 try
                 {
                     controller.Connect("127.0.0.1", streamer.ControlPort);
-                    Assert.True(waitFor(() => controller.StartupComplete));
+                    Assert.True(TestWait.Until(() => controller.StartupComplete));
                     Assert.Equal("c=65535", streamer.Commands[0]);
                     Assert.Equal(expected, controller.ExstreamerFirmware);
                     Assert.Equal("speaker7", controller.DeviceName);
@@ -76,18 +65,18 @@ namespace GalteRex.Tests.AudioStreamerLibrary
                 try
                 {
                     controller.Connect("127.0.0.1", streamer.ControlPort);
-                    Assert.True(waitFor(() => controller.StartupComplete && controller.PIO11));
+                    Assert.True(TestWait.Until(() => controller.StartupComplete && controller.PIO11));
                     Assert.Equal("config", streamer.Commands[0]);
                     Assert.Equal("barix", controller.ConfigureData.DhcpHostName);
                     Assert.False(controller.PIO17);
 
                     controller.SetDigitalOutput(BarixCustomFirmwareDigitalOutput.PIO30, true);
-                    Assert.True(waitFor(() => controller.PIO30));
+                    Assert.True(TestWait.Until(() => controller.PIO30));
                     Assert.Equal(0x02, streamer.Outputs);
 
                     controller.StartPlayback("alert.mp3");
                     controller.ShowStatus();
-                    Assert.True(waitFor(() => controller.Status == BarixCustomFirmwareStatus.playing_local_file));
+                    Assert.True(TestWait.Until(() => controller.Status == BarixCustomFirmwareStatus.playing_local_file));
                     Assert.Equal("alert.mp3", streamer.PlayingFile);
                 }
                 finally
@@ -114,10 +103,10 @@ namespace GalteRex.Tests.AudioStreamerLibrary
                 try
                 {
                     controller.Connect("127.0.0.1", streamer.ControlPort);
-                    Assert.True(waitFor(() => controller.StartupComplete && controller.VolumePercentage == 60));
+                    Assert.True(TestWait.Until(() => controller.StartupComplete && controller.VolumePercentage == 60));
 
                     controller.VolumePercentage = 40;
-                    Assert.True(waitFor(() => streamer.Volume == 8));
+                    Assert.True(TestWait.Until(() => streamer.Volume == 8));
                     Assert.Contains("v=8&L=volume.ack", streamer.Commands);
                 }
                 finally
@@ -146,7 +135,7 @@ namespace GalteRex.Tests.AudioStreamerLibrary
                 try
                 {
                     controller.Connect("127.0.0.1", streamer.ControlPort);
-                    Assert.True(waitFor(() => controller.StartupComplete));
+                    Assert.True(TestWait.Until(() => controller.StartupComplete));
                     Assert.Equal(new[] { "c=65535", "L=volume.ack", "L=lradextensions.ack", "L=buffer.ack", "L=deviceinfo.ack", "L=config.ack" }, streamer.Commands.Take(6));
                     Assert.Equal("hall", controller.DeviceName);
                     Assert.Equal("127.0.0.254", controller.ConfigureData.IpGatewayAddress);
@@ -176,7 +165,7 @@ namespace GalteRex.Tests.AudioStreamerLibrary
                 try
                 {
                     controller.Connect("127.0.0.1", streamer.ControlPort);
-                    Assert.True(waitFor(() => controller.StartupComplete));
+                    Assert.True(TestWait.Until(() => controller.StartupComplete));
                     Assert.Equal("getstatus", streamer.Commands[0]);
                     Assert.Equal("1001", controller.UserId);
                     Assert.Equal(BarixSipClientResponse.ConnectionStateType.registered, controller.SipConnectionState);

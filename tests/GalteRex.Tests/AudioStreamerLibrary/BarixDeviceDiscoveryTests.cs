@@ -4,6 +4,7 @@ using System.Net.Sockets;
 using System.Threading;
 using AudioStreamerLibrary.Devices;
 using AudioStreamerLibrary.Protocol.Barix;
+using GalteRex.Tests.IoDeviceLibrary;
 using Stubs.AudioStreamerLibrary;
 using Xunit;
 
@@ -26,14 +27,6 @@ namespace GalteRex.Tests.AudioStreamerLibrary
             }
         }
 
-        private static int freeUdpPort()
-        {
-            using (UdpClient client = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0)))
-            {
-                return ((IPEndPoint)client.Client.LocalEndPoint).Port;
-            }
-        }
-
         /// <summary>
         /// Job: find streamers on the network: the reply of a streamer becomes a discovery response
         /// with its address, MAC address, name and device type.
@@ -42,7 +35,7 @@ namespace GalteRex.Tests.AudioStreamerLibrary
         public void Discovery_FindsStreamer()
         {
             using (BarixStreamerSimulator streamer = new BarixStreamerSimulator { DhcpHostName = "lobby", DeviceType = BarixDeviceType.Exstreamer_120 })
-            using (LoopbackDiscovery discovery = new LoopbackDiscovery { StreamerPort = streamer.DiscoveryPort, BarixDiscoveryEnabled = true, BarixDiscoveryPort = freeUdpPort() })
+            using (LoopbackDiscovery discovery = new LoopbackDiscovery { StreamerPort = streamer.DiscoveryPort, BarixDiscoveryEnabled = true, BarixDiscoveryPort = TestWait.FreeUdpPort() })
             {
                 ManualResetEventSlim done = new ManualResetEventSlim();
                 discovery.DiscoveryCompleted += (sender, e) => done.Set();

@@ -1,9 +1,9 @@
 using System;
 using System.ComponentModel;
-using System.Diagnostics;
 using System.Threading;
 using AudioStreamerLibrary.Devices;
 using CommonLibrary.Devices;
+using GalteRex.Tests.IoDeviceLibrary;
 using Stubs.AudioStreamerLibrary;
 using Xunit;
 
@@ -21,16 +21,6 @@ namespace GalteRex.Tests.AudioStreamerLibrary
             return client;
         }
 
-        private static bool waitFor(Func<bool> condition, int milliseconds = 5000)
-        {
-            Stopwatch clock = Stopwatch.StartNew();
-            while (!condition() && clock.ElapsedMilliseconds < milliseconds)
-            {
-                Thread.Sleep(10);
-            }
-            return condition();
-        }
-
         /// <summary>
         /// Job: control a streamer with the streaming client firmware: read its status page, then
         /// change one stream source; only the changed URL is written.
@@ -44,7 +34,7 @@ namespace GalteRex.Tests.AudioStreamerLibrary
                 int changes = 0;
                 client.PropertyChanged += (sender, e) => Interlocked.Increment(ref changes);
                 client.GetStatusPage();
-                Assert.True(waitFor(() => changes > 0));
+                Assert.True(TestWait.Until(() => changes > 0));
                 Assert.Equal("127.0.0.1", client.OwnIpAddress);
                 Assert.Equal("255.255.255.0", client.Netmask);
                 Assert.Equal("127.0.0.254", client.IpGatewayAddress);
@@ -52,7 +42,7 @@ namespace GalteRex.Tests.AudioStreamerLibrary
                 Assert.Equal("rtp://127.0.0.1:4040", client.Url1);
 
                 Assert.True(client.UpdateConfiguration(client.Url1, "rtp://127.0.0.1:4042", client.Url3));
-                Assert.True(waitFor(() => streamer.Settings.ContainsKey("S800")));
+                Assert.True(TestWait.Until(() => streamer.Settings.ContainsKey("S800")));
                 Assert.Equal("rtp://127.0.0.1:4042", streamer.Settings["S800"]);
                 Assert.False(streamer.Settings.ContainsKey("S700"));
 
@@ -72,7 +62,7 @@ namespace GalteRex.Tests.AudioStreamerLibrary
             using (IBarixHttpClientDevice client = create("BarixHttpClientStandardFirmware", streamer))
             {
                 Assert.True(client.UpdateConfiguration("127.0.0.9", "255.255.0.0", "speaker1", "127.0.0.1", AddressConfigurationType.Static));
-                Assert.True(waitFor(() => streamer.Settings.ContainsKey("I0")));
+                Assert.True(TestWait.Until(() => streamer.Settings.ContainsKey("I0")));
                 Assert.Equal("speaker1", streamer.Settings["S98"]);
                 Assert.Equal("255", streamer.Settings["N8B1"]);
                 Assert.Equal("0", streamer.Settings["N8B2"]);

@@ -25,25 +25,15 @@ namespace GalteRex.Tests.CameraControllerLibrary
         /// and writes back the reply the test gives for it; a packet the test gives none for gets
         /// ACK and completion (a command) or "not executable" (an inquiry).
         /// </summary>
-        internal sealed class ScriptedCamera : IDisposable
+        internal sealed class ScriptedCamera : ScriptedPeer
         {
-            private readonly TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
             private readonly Func<byte[], byte[]> reply;
             private readonly List<byte[]> packets = new List<byte[]>();
-            private readonly Thread thread;
-            private TcpClient client;
 
             public ScriptedCamera(Func<byte[], byte[]> reply)
             {
                 this.reply = reply;
-                listener.Start();
-                thread = new Thread(serve) { IsBackground = true };
-                thread.Start();
-            }
-
-            public int Port
-            {
-                get { return ((IPEndPoint)listener.LocalEndpoint).Port; }
+                Start();
             }
 
             public bool WaitFor(Func<byte[], bool> match)
@@ -60,35 +50,20 @@ namespace GalteRex.Tests.CameraControllerLibrary
                 return false;
             }
 
-            private void serve()
+            protected override void Serve(NetworkStream stream)
             {
-                try
+                List<byte> packet = new List<byte>();
+                int value;
+                while ((value = stream.ReadByte()) >= 0)
                 {
-                    client = listener.AcceptTcpClient();
-                    NetworkStream stream = client.GetStream();
-                    List<byte> packet = new List<byte>();
-                    int value;
-                    while ((value = stream.ReadByte()) >= 0)
-                    {
-                        packet.Add((byte)value);
-                        if (value != 0xFF) continue;
-                        byte[] received = packet.ToArray();
-                        packet.Clear();
-                        byte[] answer = reply(received) ?? (received[1] == 0x09 ? NotExecutable : Ok);
-                        stream.Write(answer, 0, answer.Length);
-                        lock (packets) packets.Add(received);
-                    }
+                    packet.Add((byte)value);
+                    if (value != 0xFF) continue;
+                    byte[] received = packet.ToArray();
+                    packet.Clear();
+                    byte[] answer = reply(received) ?? (received[1] == 0x09 ? NotExecutable : Ok);
+                    stream.Write(answer, 0, answer.Length);
+                    lock (packets) packets.Add(received);
                 }
-                catch (Exception)
-                {
-                }
-            }
-
-            public void Dispose()
-            {
-                listener.Stop();
-                if (client != null) client.Close();
-                thread.Join(2000);
             }
         }
 
@@ -98,18 +73,24 @@ namespace GalteRex.Tests.CameraControllerLibrary
         private static readonly byte[] NotExecutable = { 0x90, 0x61, 0x41, 0xFF };
 
         /// <summary>An inquiry reply: 90 50 data FF.</summary>
-        private static byte[] inquiryReply(params byte[] data)
+        internal static byte[] inquiryReply(params byte[] data)
         {
             return new byte[] { 0x90, 0x50 }.Concat(data).Concat(new byte[] { 0xFF }).ToArray();
         }
 
         /// <summary>A 16-bit position as the four nibble bytes VISCA carries it in.</summary>
-        private static byte[] nibbles(ushort value)
+        internal static byte[] nibbles(ushort value)
         {
             return new[] { (byte)(value >> 12), (byte)((value >> 8) & 0xF), (byte)((value >> 4) & 0xF), (byte)(value & 0xF) };
         }
 
-        private static bool isInquiry(byte[] packet, byte category, byte code)
+        /// <summary>The zoom direct command to a raw zoom position: 81 01 04 47 p p p p FF.</summary>
+        internal static byte[] zoomDirect(ushort raw)
+        {
+            return new byte[] { 0x81, 0x01, 0x04, 0x47 }.Concat(nibbles(raw)).Concat(new byte[] { 0xFF }).ToArray();
+        }
+
+        internal static bool isInquiry(byte[] packet, byte category, byte code)
         {
             return packet.Length == 5 && packet[1] == 0x09 && packet[2] == category && packet[3] == code;
         }
@@ -134,7 +115,7 @@ namespace GalteRex.Tests.CameraControllerLibrary
             {
                 device.OpticalZoomFactor = 10;
 
-                byte[] zoom = new byte[] { 0x81, 0x01, 0x04, 0x47 }.Concat(nibbles(ZoomConstants.RAW_ZOOM_OPTICAL[9])).Concat(new byte[] { 0xFF }).ToArray();
+                byte[] zoom = zoomDirect(ZoomConstants.RAW_ZOOM_OPTICAL[9]);
                 Assert.True(camera.WaitFor(packet => packet.SequenceEqual(zoom)), "no zoom direct packet");
                 Assert.True(TestWait.Until(() => device.OpticalZoomFactor == 10), "zoom not taken");
                 Assert.Equal(10, device.CombinedZoomFactor);
@@ -192,7 +173,7 @@ namespace GalteRex.Tests.CameraControllerLibrary
 
                 device.CombinedZoomStep = 30;
 
-                byte[] zoom = new byte[] { 0x81, 0x01, 0x04, 0x47 }.Concat(nibbles(ZoomConstants.RAW_ZOOM_DIGITAL_COMBINE_MODE_EX980S_SP_NTSC[4])).Concat(new byte[] { 0xFF }).ToArray();
+                byte[] zoom = zoomDirect(ZoomConstants.RAW_ZOOM_DIGITAL_COMBINE_MODE_EX980S_SP_NTSC[4]);
                 Assert.True(camera.WaitFor(packet => packet.SequenceEqual(zoom)), "no 5x digital zoom packet");
                 Assert.True(TestWait.Until(() => device.CombinedZoomFactor == 130), "combine zoom not taken");
                 Assert.Equal(5, device.DigitalZoomFactor);

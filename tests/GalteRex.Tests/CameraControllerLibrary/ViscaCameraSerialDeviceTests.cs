@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using CameraControllerLibrary.Devices;
 using CameraControllerLibrary.Protocol.Visca;
-using CommonLibrary.IO;
 using GalteRex.Tests.IoDeviceLibrary;
 using Xunit;
 
@@ -15,19 +14,13 @@ namespace GalteRex.Tests.CameraControllerLibrary
     /// </summary>
     public class ViscaCameraSerialDeviceTests
     {
-        /// <summary>A 16-bit position as the four nibble bytes VISCA carries it in.</summary>
-        private static byte[] nibbles(ushort value)
-        {
-            return new[] { (byte)(value >> 12), (byte)((value >> 8) & 0xF), (byte)((value >> 4) & 0xF), (byte)(value & 0xF) };
-        }
-
         [Fact]
         public void SerialCameraAnswersZoomInquiryAndTakesZoomAndFocus()
         {
             // Zoom position inquiry 81 09 04 47 FF is answered with 90 50 p p p p FF (5x optical).
             Func<byte[], byte[]> reply = packet =>
-                packet.Length == 5 && packet[1] == 0x09 && packet[2] == 0x04 && packet[3] == ViscaZoomPositionInquiry.CAM_ZoomPosInq
-                    ? new byte[] { 0x90, 0x50 }.Concat(nibbles(ZoomConstants.RAW_ZOOM_OPTICAL[4])).Concat(new byte[] { 0xFF }).ToArray()
+                ViscaCameraDeviceTests.isInquiry(packet, 0x04, ViscaZoomPositionInquiry.CAM_ZoomPosInq)
+                    ? ViscaCameraDeviceTests.inquiryReply(ViscaCameraDeviceTests.nibbles(ZoomConstants.RAW_ZOOM_OPTICAL[4]))
                     : null;
             using (ViscaCameraDeviceTests.ScriptedCamera camera = new ViscaCameraDeviceTests.ScriptedCamera(reply))
             using (ViscaCameraSerialDevice device = new ViscaCameraSerialDevice())
@@ -35,14 +28,14 @@ namespace GalteRex.Tests.CameraControllerLibrary
                 device.StatusTimerInterval = 0;
                 device.ResponseTimeoutTimerInterval = 200;
                 device.ResponseTimeoutRetries = 0;
-                device.InterfacePort = new InterfaceSocketControl { NetworkProtocol = NetworkProtocolType.TCP, RemoteIpAddress = "127.0.0.1", RemotePort = camera.Port };
+                device.InterfacePort = TestWait.TcpPortTo(camera.Port);
                 device.Connect();
 
                 device.QueryZoom();
                 Assert.True(TestWait.Until(() => device.OpticalZoomFactor == 5), "zoom position not taken");
 
                 device.OpticalZoomFactor = 10;
-                byte[] zoom = new byte[] { 0x81, 0x01, 0x04, 0x47 }.Concat(nibbles(ZoomConstants.RAW_ZOOM_OPTICAL[9])).Concat(new byte[] { 0xFF }).ToArray();
+                byte[] zoom = ViscaCameraDeviceTests.zoomDirect(ZoomConstants.RAW_ZOOM_OPTICAL[9]);
                 Assert.True(camera.WaitFor(packet => packet.SequenceEqual(zoom)), "no zoom direct packet");
                 Assert.True(TestWait.Until(() => device.OpticalZoomFactor == 10), "zoom not taken");
 

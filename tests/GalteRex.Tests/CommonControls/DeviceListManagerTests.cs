@@ -69,8 +69,7 @@ namespace GalteRex.Tests.CommonControls
             public LoopbackDiscovery(IPEndPoint device)
             {
                 this.device = device;
-                using (UdpClient probe = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0)))
-                    port = ((IPEndPoint)probe.Client.LocalEndPoint).Port;
+                port = global::GalteRex.Tests.IoDeviceLibrary.TestWait.FreeUdpPort();
             }
 
             protected override void InitializeDiscoveryPortList()

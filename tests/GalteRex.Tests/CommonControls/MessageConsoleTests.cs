@@ -5,6 +5,7 @@ using System.Net.Sockets;
 using System.Threading;
 using System.Windows.Forms;
 using CameraControllerLibrary.Devices;
+using GalteRex.Tests.IoDeviceLibrary;
 using global::CommonControls.UserControls;
 using Xunit;
 
@@ -20,48 +21,22 @@ namespace GalteRex.Tests.CommonControls
         /// <summary>
         /// A VISCA camera on 127.0.0.1 that answers every packet with ACK and completion.
         /// </summary>
-        private sealed class Camera : IDisposable
+        private sealed class Camera : ScriptedPeer
         {
-            private readonly TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
-            private readonly Thread thread;
-            private TcpClient client;
-
             public Camera()
             {
-                listener.Start();
-                thread = new Thread(serve) { IsBackground = true };
-                thread.Start();
+                Start();
             }
 
-            public int Port
+            protected override void Serve(NetworkStream stream)
             {
-                get { return ((IPEndPoint)listener.LocalEndpoint).Port; }
-            }
-
-            private void serve()
-            {
-                try
+                int value;
+                while ((value = stream.ReadByte()) >= 0)
                 {
-                    client = listener.AcceptTcpClient();
-                    NetworkStream stream = client.GetStream();
-                    int value;
-                    while ((value = stream.ReadByte()) >= 0)
-                    {
-                        if (value != 0xFF) continue;
-                        byte[] answer = { 0x90, 0x41, 0xFF, 0x90, 0x51, 0xFF };
-                        stream.Write(answer, 0, answer.Length);
-                    }
+                    if (value != 0xFF) continue;
+                    byte[] answer = { 0x90, 0x41, 0xFF, 0x90, 0x51, 0xFF };
+                    stream.Write(answer, 0, answer.Length);
                 }
-                catch (Exception)
-                {
-                }
-            }
-
-            public void Dispose()
-            {
-                listener.Stop();
-                if (client != null) client.Close();
-                thread.Join(2000);
             }
         }
 

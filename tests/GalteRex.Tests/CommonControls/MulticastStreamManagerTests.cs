@@ -1,9 +1,7 @@
 using System.Collections.Generic;
 using System.Windows.Forms;
-using AudioStreamerLibrary.Devices;
 using global::CommonControls.UserControls.DeviceManagers;
 using global::CommonLibrary.BaseTypes;
-using global::CommonLibrary.Devices;
 using Xunit;
 
 namespace GalteRex.Tests.CommonControls
@@ -15,24 +13,6 @@ namespace GalteRex.Tests.CommonControls
     [Collection("CommonControls UI")]
     public class MulticastStreamManagerTests
     {
-        /// <summary>
-        /// A multicaster that keeps its endpoint list in memory only.
-        /// </summary>
-        private sealed class Multicaster : MulticastStreamDevice
-        {
-            public override IMulticastStreamDevice Clone() { return new Multicaster(); }
-            public override void LoadMulticastList() { }
-            public override void SaveMulticastList() { }
-        }
-
-        private sealed class Routing : RoutingSchemeManager
-        {
-            public Routing()
-            {
-                Multicaster = new Multicaster();
-            }
-        }
-
         private sealed class Manager : MulticastStreamManagerUserControl
         {
             public readonly List<string> Errors = new List<string>();
@@ -54,7 +34,7 @@ namespace GalteRex.Tests.CommonControls
         {
             UiThread.Run(() =>
             {
-                using (Routing routing = new Routing())
+                using (MemoryRouting routing = new MemoryRouting())
                 using (Manager manager = new Manager())
                 {
                     manager.DeviceManager = routing;

@@ -32,11 +32,12 @@ namespace GalteRex.Tests.CommonControls
         }
 
         /// <summary>
-        /// Pumps messages (on the UI thread) until condition holds or five seconds pass.
+        /// Pumps messages (on the UI thread) until condition holds or the seconds (five unless
+        /// given) pass.
         /// </summary>
-        public static bool Poll(Func<bool> condition)
+        public static bool Poll(Func<bool> condition, int seconds = 5)
         {
-            DateTime end = DateTime.UtcNow.AddSeconds(5);
+            DateTime end = DateTime.UtcNow.AddSeconds(seconds);
             while (!condition() && DateTime.UtcNow < end)
             {
                 Application.DoEvents();

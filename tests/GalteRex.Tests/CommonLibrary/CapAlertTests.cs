@@ -1,11 +1,15 @@
+using System.Collections;
 using System.Linq;
+using CommonLibrary.BaseTypes;
+using CommonLibrary.Protocol.JSON;
 using CommonLibrary.Protocol.XML.CAP;
 using Xunit;
 
 namespace GalteRex.Tests.CommonLibrary
 {
     /// <summary>
-    /// CAP 1.1 alerts (the namespace the alert is written in) with an enveloped XML signature: read an alert, write it and read it back.
+    /// CAP 1.1 alerts (the namespace the alert is written in) with an enveloped XML signature: read an alert, write it and read it back;
+    /// an alert's circle in its JSON form.
     /// </summary>
     public class CapAlertTests
     {
@@ -73,6 +77,20 @@ namespace GalteRex.Tests.CommonLibrary
             Assert.Equal("xawTFEMnZGUK6sPMTWA1uWcXSeI=", reference.DigestValue);
             Assert.Equal("ul8c5qEo1aXDMrg9LZId", alert.Signature.SignatureValue);
             Assert.Equal("AQAB", alert.Signature.KeyInfo.KeyValue.RSAKeyValue.Exponent);
+        }
+
+        [Fact]
+        public void CircleIsWrittenAndReadAsJson()
+        {
+            Circle circle = new Circle();
+            circle.ParseJson("{\"Circle\":{\"circle\":\"38.5,-120.25 3500\"}}");
+            Assert.Equal(new PointD(38.5, -120.25), circle.Center);
+            Assert.Equal(3500, circle.Radius);
+
+            Hashtable stringified = (Hashtable)Json.JsonDecode(circle.Stringify());
+            Circle copy = new Circle();
+            copy.FromHashtable((Hashtable)stringified["Circle"]);
+            Assert.True(copy.Equals(circle));
         }
 
         [Fact]

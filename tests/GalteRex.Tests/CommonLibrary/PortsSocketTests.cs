@@ -7,6 +7,7 @@ using System.Text;
 using System.Threading;
 using CommonLibrary.IO;
 using CommonLibrary.Protocol;
+using GalteRex.Tests.IoDeviceLibrary;
 using Xunit;
 
 namespace GalteRex.Tests.CommonLibrary
@@ -206,10 +207,7 @@ namespace GalteRex.Tests.CommonLibrary
         [Fact]
         public void SocketOpenFailsOnRefusedPortAndOnBadSettings()
         {
-            TcpListener closed = new TcpListener(IPAddress.Loopback, 0);
-            closed.Start();
-            int freePort = Port(closed);
-            closed.Stop();
+            int freePort = TestWait.FreePort();
 
             InterfaceSocket port = new InterfaceSocket();
             cleanup.Add(port);
@@ -256,7 +254,7 @@ namespace GalteRex.Tests.CommonLibrary
         {
             InterfaceSocketListener listener = new InterfaceSocketListener();
             cleanup.Add(listener);
-            int freePort = FreeTcpPort();
+            int freePort = TestWait.FreePort();
             listener.NetworkProtocol = NetworkProtocolType.TCP;
             listener.Loopback = true;
             listener.Connect("127.0.0.1", freePort);
@@ -294,7 +292,7 @@ namespace GalteRex.Tests.CommonLibrary
         {
             InterfaceSocketListener listener = new InterfaceSocketListener();
             cleanup.Add(listener);
-            int freePort = FreeUdpPort();
+            int freePort = TestWait.FreeUdpPort();
             listener.NetworkProtocol = NetworkProtocolType.UDP;
             listener.Loopback = true;
             listener.Connect("127.0.0.1", freePort);
@@ -324,23 +322,6 @@ namespace GalteRex.Tests.CommonLibrary
                 read += n;
             }
             return Encoding.ASCII.GetString(buffer, 0, read);
-        }
-
-        private static int FreeTcpPort()
-        {
-            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            return port;
-        }
-
-        private static int FreeUdpPort()
-        {
-            using (UdpClient probe = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0)))
-            {
-                return ((IPEndPoint)probe.Client.LocalEndPoint).Port;
-            }
         }
 
         private sealed class ActionDisposable : IDisposable

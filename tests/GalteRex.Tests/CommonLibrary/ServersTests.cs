@@ -6,6 +6,7 @@ using System.Text;
 using System.Threading;
 using CommonLibrary.IO;
 using CommonLibrary.Servers;
+using GalteRex.Tests.IoDeviceLibrary;
 using Xunit;
 
 namespace GalteRex.Tests.CommonLibrary
@@ -16,29 +17,6 @@ namespace GalteRex.Tests.CommonLibrary
     /// </summary>
     public class ServersTests
     {
-        private static int freeTcpPort()
-        {
-            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            return port;
-        }
-
-        private static bool waitFor(Func<bool> condition, int milliseconds = 5000)
-        {
-            DateTime end = DateTime.Now.AddMilliseconds(milliseconds);
-            while (!condition())
-            {
-                if (DateTime.Now > end)
-                {
-                    return false;
-                }
-                Thread.Sleep(20);
-            }
-            return true;
-        }
-
         private static byte[] readExactly(NetworkStream stream, int count)
         {
             byte[] buffer = new byte[count];
@@ -58,7 +36,7 @@ namespace GalteRex.Tests.CommonLibrary
         [Fact]
         public void NetworkDeviceServerServesTcpClients()
         {
-            int port = freeTcpPort();
+            int port = TestWait.FreePort();
             NetworkDeviceServer server = new NetworkDeviceServer();
             try
             {
@@ -75,14 +53,14 @@ namespace GalteRex.Tests.CommonLibrary
                         gotData.Set();
                     };
                     server.Start();
-                    Assert.True(waitFor(() => server.IsListening), "server did not listen");
+                    Assert.True(TestWait.Until(() => server.IsListening), "server did not listen");
 
                     using (TcpClient client = new TcpClient())
                     {
                         client.Connect(IPAddress.Loopback, port);
                         client.ReceiveTimeout = 3000;
                         NetworkStream stream = client.GetStream();
-                        Assert.True(waitFor(() => server.TcpListenerClients.Count == 1), "client not registered");
+                        Assert.True(TestWait.Until(() => server.TcpListenerClients.Count == 1), "client not registered");
 
                         byte[] request = Encoding.ASCII.GetBytes("STATUS?");
                         stream.Write(request, 0, request.Length);
@@ -108,11 +86,7 @@ namespace GalteRex.Tests.CommonLibrary
             NetworkDeviceServer server = new NetworkDeviceServer();
             using (UdpClient client = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0)))
             {
-                int port;
-                using (UdpClient probe = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0)))
-                {
-                    port = ((IPEndPoint)probe.Client.LocalEndPoint).Port;
-                }
+                int port = TestWait.FreeUdpPort();
                 try
                 {
                     server.IpAddress = "127.0.0.1";
@@ -129,7 +103,7 @@ namespace GalteRex.Tests.CommonLibrary
                             gotData.Set();
                         };
                         server.Start();
-                        Assert.True(waitFor(() => server.IsListening), "server did not listen");
+                        Assert.True(TestWait.Until(() => server.IsListening), "server did not listen");
 
                         byte[] datagram = { 0x01, 0x02, 0xFE };
                         client.Send(datagram, datagram.Length, new IPEndPoint(IPAddress.Loopback, port));
@@ -149,7 +123,7 @@ namespace GalteRex.Tests.CommonLibrary
         public void ServerWithoutProtocolDoesNotStart()
         {
             NetworkDeviceServer server = new NetworkDeviceServer();
-            server.Port = freeTcpPort();
+            server.Port = TestWait.FreePort();
             Assert.Throws<NotSupportedException>(() => server.Start());
             Assert.False(server.IsRunning);
             server.Dispose();
@@ -158,19 +132,19 @@ namespace GalteRex.Tests.CommonLibrary
         [Fact]
         public void WebSocketListenerUpgradesAndSendsFrames()
         {
-            int port = freeTcpPort();
+            int port = TestWait.FreePort();
             WebSocketListener listener = new WebSocketListener();
             try
             {
                 listener.Port = port;
                 listener.Encoding = Encoding.UTF8;
                 listener.Start();
-                Assert.True(waitFor(() => listener.IsListening), "listener did not start");
+                Assert.True(TestWait.Until(() => listener.IsListening), "listener did not start");
 
                 using (TcpClient client = new TcpClient())
                 {
                     // IsListening is set when the start task runs; the socket binds a moment later.
-                    Assert.True(waitFor(() =>
+                    Assert.True(TestWait.Until(() =>
                     {
                         try { client.Connect(IPAddress.Loopback, port); return true; }
                         catch (SocketException) { return false; }
@@ -189,7 +163,7 @@ namespace GalteRex.Tests.CommonLibrary
                     }
                     Assert.StartsWith("HTTP/1.1 101 Switching Protocols", head.ToString());
                     Assert.Contains("Sec-WebSocket-Accept: s3pPLMBiTxaQ9kYGzzhZRbK+xOo=", head.ToString());
-                    Assert.True(waitFor(() => listener.TcpListenerClients.Count == 1), "client not registered");
+                    Assert.True(TestWait.Until(() => listener.TcpListenerClients.Count == 1), "client not registered");
 
                     listener.SendStreamData("alarm on");
                     byte[] frame = readExactly(stream, 2);
@@ -208,7 +182,7 @@ namespace GalteRex.Tests.CommonLibrary
         [Fact]
         public void WebRequestClientPostsAndReadsTheAnswer()
         {
-            int port = freeTcpPort();
+            int port = TestWait.FreePort();
             using (HttpListener http = new HttpListener())
             {
                 http.Prefixes.Add("http://127.0.0.1:" + port + "/api/");

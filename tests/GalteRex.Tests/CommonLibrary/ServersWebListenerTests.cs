@@ -1,7 +1,6 @@
-using System;
 using System.Net;
-using System.Net.Sockets;
 using global::CommonLibrary.Servers;
+using GalteRex.Tests.IoDeviceLibrary;
 using Xunit;
 
 namespace GalteRex.Tests.CommonLibrary
@@ -11,11 +10,7 @@ namespace GalteRex.Tests.CommonLibrary
         [Fact]
         public void WebListenerServerAnswersARequestOnThisMachine()
         {
-            int port;
-            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
+            int port = TestWait.FreePort();
 
             WebListenerServer server = new WebListenerServer();
             string received = null;

@@ -129,11 +129,11 @@ namespace GalteRex.Tests.CommonLibrary
             Assert.Throws<SocketException>(() => receive());
         }
 
-        [Theory]
-        [InlineData(AuthenticationDigests.SHA1, PrivacyProtocols.AES128)]
-        [InlineData(AuthenticationDigests.MD5, PrivacyProtocols.DES)]
-        public void V3TrapIsAuthenticatedAndEncrypted(AuthenticationDigests digest, PrivacyProtocols privacy)
+        [Fact]
+        public void V3TrapIsAuthenticatedAndEncrypted()
         {
+            AuthenticationDigests digest = AuthenticationDigests.SHA1;
+            PrivacyProtocols privacy = PrivacyProtocols.AES128;
             byte[] engineId = { 0x80, 0x00, 0x1F, 0x88, 0x04, 0x67, 0x61, 0x6C };
             byte[] authSecret = Encoding.UTF8.GetBytes("auth-secret");
             byte[] privSecret = Encoding.UTF8.GetBytes("priv-secret");

@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Threading;
-using global::CommonLibrary.IO;
 using global::IoDeviceLibrary.Devices.Teensy.Apb;
 using global::IoDeviceLibrary.Devices.Teensy.Mpb;
 using global::IoDeviceLibrary.Devices.Teensy.Utils.Watchdogs;
@@ -24,7 +23,7 @@ namespace GalteRex.Tests.IoDeviceLibrary
             using (var apb = new ApbSerialDevice(1) { PortName = Path.Combine(Path.GetTempPath(), "no-such-apb-port-" + Guid.NewGuid().ToString("N")) })
             using (var watchdog = new ApbWatchdog { Enabled = true })
             {
-                mpb.InterfacePort = new InterfaceSocketControl { NetworkProtocol = NetworkProtocolType.TCP, RemoteIpAddress = "127.0.0.1", RemotePort = standIn.Port };
+                mpb.InterfacePort = TestWait.TcpPortTo(standIn.Port);
                 mpb.Connect();
                 Assert.True(TestWait.Until(() => mpb.StartupComplete && mpb.ValidVin));
                 watchdog.AttachMpb(mpb);

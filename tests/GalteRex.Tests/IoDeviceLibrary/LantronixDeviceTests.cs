@@ -71,19 +71,11 @@ namespace GalteRex.Tests.IoDeviceLibrary
             }
         }
 
-        private static int freeUdpPort()
-        {
-            using (var client = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0)))
-            {
-                return ((IPEndPoint)client.Client.LocalEndPoint).Port;
-            }
-        }
-
         [Fact]
         public void LantronixDiscoveryFindsTheServerByItsReply()
         {
             using (var standIn = new LantronixStandIn())
-            using (var discovery = new LoopbackDiscovery { DevicePort = standIn.DiscoveryPort, LantronixDiscoveryEnabled = true, LantronixDiscoveryPort = freeUdpPort() })
+            using (var discovery = new LoopbackDiscovery { DevicePort = standIn.DiscoveryPort, LantronixDiscoveryEnabled = true, LantronixDiscoveryPort = TestWait.FreeUdpPort() })
             {
                 var done = new ManualResetEventSlim();
                 discovery.DiscoveryCompleted += (sender, e) => done.Set();

@@ -1,4 +1,3 @@
-using global::CommonLibrary.IO;
 using global::IoDeviceLibrary.Devices;
 using global::IoDeviceLibrary.Protocol.Meanwell;
 using Stubs.IoDeviceLibrary;
@@ -16,7 +15,7 @@ namespace GalteRex.Tests.IoDeviceLibrary
         private static MeanwellInverterSerialDevice connect(MeanwellInverterStandIn standIn)
         {
             var device = new MeanwellInverterSerialDevice();
-            device.InterfacePort = new InterfaceSocketControl { NetworkProtocol = NetworkProtocolType.TCP, RemoteIpAddress = "127.0.0.1", RemotePort = standIn.Port };
+            device.InterfacePort = TestWait.TcpPortTo(standIn.Port);
             device.Connect();
             return device;
         }

@@ -18,6 +18,12 @@ namespace GalteRex.Tests.IoDeviceLibrary
             return true;
         }
 
+        /// <summary>Fails the test unless condition holds within timeoutMs.</summary>
+        public static void For(Func<bool> condition, int timeoutMs = 5000)
+        {
+            Xunit.Assert.True(Until(condition, timeoutMs), "timed out");
+        }
+
         /// <summary>A port that is free on 127.0.0.1 when asked.</summary>
         public static int FreePort()
         {
@@ -26,6 +32,24 @@ namespace GalteRex.Tests.IoDeviceLibrary
             int port = ((System.Net.IPEndPoint)probe.LocalEndpoint).Port;
             probe.Stop();
             return port;
+        }
+
+        /// <summary>A UDP port that is free on 127.0.0.1 when asked.</summary>
+        public static int FreeUdpPort()
+        {
+            using (System.Net.Sockets.UdpClient probe = new System.Net.Sockets.UdpClient(new System.Net.IPEndPoint(System.Net.IPAddress.Loopback, 0)))
+            {
+                return ((System.Net.IPEndPoint)probe.Client.LocalEndPoint).Port;
+            }
+        }
+
+        /// <summary>
+        /// A TCP control port to 127.0.0.1:port, given to a serial device in place of the serial
+        /// port mono cannot open, so that the device's own protocol code runs over it.
+        /// </summary>
+        public static global::CommonLibrary.IO.InterfaceSocketControl TcpPortTo(int port)
+        {
+            return new global::CommonLibrary.IO.InterfaceSocketControl { NetworkProtocol = global::CommonLibrary.IO.NetworkProtocolType.TCP, RemoteIpAddress = "127.0.0.1", RemotePort = port };
         }
 
         /// <summary>The list the device adds each received message to as hex ("02-FE-FE-03"), under the list's lock.</summary>

@@ -1,13 +1,11 @@
 using System;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
-using System.Threading;
 using System.Windows.Forms;
 using global::MassNotificationControls.Forms;
 using global::MassNotificationControls.UserControls;
 using global::MassNotificationLibrary.Devices;
 using global::MassNotificationLibrary.Simulators;
+using GalteRex.Tests.IoDeviceLibrary;
 using Xunit;
 
 namespace GalteRex.Tests.MassNotificationControls
@@ -24,21 +22,13 @@ namespace GalteRex.Tests.MassNotificationControls
 
         public MassNotificationNetworkStatisticsDialogTests()
         {
-            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
+            int port = TestWait.FreePort();
 
             simulator = new TelvotecMassNotificationSimulatorNetwork();
             simulator.Connect("127.0.0.1", port);
             device = new TelvotecMassNotificationNetworkDevice();
             device.Connect("127.0.0.1", port);
-            DateTime end = DateTime.Now.AddSeconds(5);
-            while (!device.StartupComplete && DateTime.Now < end)
-            {
-                Thread.Sleep(20);
-            }
-            Assert.True(device.StartupComplete);
+            Assert.True(TestWait.Until(() => device.StartupComplete));
         }
 
         public void Dispose()

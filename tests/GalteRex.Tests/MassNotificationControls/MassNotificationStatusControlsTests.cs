@@ -1,8 +1,5 @@
 using System;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
-using System.Threading;
 using System.Windows.Forms;
 using CommonLibrary.Protocol;
 using global::MassNotificationControls.UserControls;
@@ -10,6 +7,7 @@ using global::MassNotificationLibrary.Devices;
 using global::MassNotificationLibrary.Protocol.Teensy.Apb.BaseClasses;
 using global::MassNotificationLibrary.Protocol.Telvotec;
 using global::MassNotificationLibrary.Simulators;
+using GalteRex.Tests.IoDeviceLibrary;
 using Xunit;
 using UiThread = global::GalteRex.Tests.CommonControls.UiThread;
 
@@ -28,10 +26,7 @@ namespace GalteRex.Tests.MassNotificationControls
 
         public MassNotificationStatusControlsTests()
         {
-            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
+            port = TestWait.FreePort();
 
             simulator = new TelvotecMassNotificationSimulatorNetwork();
             simulator.Connect("127.0.0.1", port);
@@ -48,20 +43,10 @@ namespace GalteRex.Tests.MassNotificationControls
             simulator.Dispose();
         }
 
-        private static void waitFor(Func<bool> condition)
-        {
-            DateTime end = DateTime.Now.AddSeconds(5);
-            while (!condition() && DateTime.Now < end)
-            {
-                Thread.Sleep(20);
-            }
-            Assert.True(condition(), "timed out");
-        }
-
         private T connect<T>(T unit) where T : TelvotecMassNotificationDevice, ITelvotecMassNotificationNetworkDevice
         {
             unit.Connect("127.0.0.1", port);
-            waitFor(() => unit.StartupComplete && unit.AmplifierDetailsList.Count == TelvotecMassNotificationSimulator.DEFAULT_AMPLIFIER_COUNT);
+            TestWait.For(() => unit.StartupComplete && unit.AmplifierDetailsList.Count == TelvotecMassNotificationSimulator.DEFAULT_AMPLIFIER_COUNT);
             return unit;
         }
 
@@ -111,7 +96,7 @@ namespace GalteRex.Tests.MassNotificationControls
                 AmplifierNumber = 1, Status = OperationalStatusType.FAULTED, FwVerMajor = 2, FwVerMinor = 1, Attenuation = -12, AmpTemperature = 25,
             });
             device = connect(new TelvotecMassNotificationNetworkDevice());
-            waitFor(() => device.AmplifierDetailsList[1].Status == OperationalStatusType.FAULTED);
+            TestWait.For(() => device.AmplifierDetailsList[1].Status == OperationalStatusType.FAULTED);
             UiThread.Run(() =>
             {
                 using (Form form = new Form())
@@ -146,7 +131,7 @@ namespace GalteRex.Tests.MassNotificationControls
                     new ApbMixerGainsType(), 42, (byte)(amplifier == 0 ? 0 : 1)));
                 device.QueryAmplifierDetails(amplifier);
             }
-            waitFor(() => device.AmplifierDetailsList.All(details => details is ApbDetailsType));
+            TestWait.For(() => device.AmplifierDetailsList.ToArray().All(details => details is ApbDetailsType));
             UiThread.Run(() =>
             {
                 using (Form form = new Form())
@@ -180,7 +165,7 @@ namespace GalteRex.Tests.MassNotificationControls
             ioDevice.Connect("127.0.0.1", port);
             try
             {
-                waitFor(() => !ioDevice.NotConnected && ioDevice.Status != null);
+                TestWait.For(() => !ioDevice.NotConnected && ioDevice.Status != null);
                 UiThread.Run(() =>
                 {
                     using (Form form = new Form())

@@ -1,14 +1,13 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Windows.Forms;
 using global::CommonLibrary.Devices;
 using global::MassNotificationLibrary.Simulators;
 using global::MeldeVo.Forms;
 using global::NAudio.Telvotec.AudioIo;
 using global::ObneVex.Devices;
+using global::GalteRex.Tests.IoDeviceLibrary;
 using Xunit;
 using UiThread = global::GalteRex.Tests.CommonControls.UiThread;
 
@@ -22,15 +21,6 @@ namespace GalteRex.Tests.MeldeVo
     [Collection("CommonControls UI")]
     public class ConfigureDialogTests
     {
-        private static int freePort()
-        {
-            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
-        }
-
         private static T Find<T>(Control root, string name) where T : Control
         {
             return root.Controls.Find(name, true).OfType<T>().First();
@@ -39,7 +29,7 @@ namespace GalteRex.Tests.MeldeVo
         [Fact]
         public void ConfigureSendsTheEntriesAndAsksToDropTheUnitOnlyWhenItsAddressChanged()
         {
-            int port = freePort();
+            int port = TestWait.FreePort();
             using (TelvotecMassNotificationSimulatorNetwork simulator = new TelvotecMassNotificationSimulatorNetwork())
             using (TelvotecMnsDeviceGen2 unit = new TelvotecMnsDeviceGen2())
             {

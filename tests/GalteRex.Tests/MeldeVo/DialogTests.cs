@@ -1,11 +1,9 @@
 using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
-using AudioStreamerLibrary.Devices;
-using global::CommonLibrary.Devices;
+using global::GalteRex.Tests.CommonControls;
 using global::MeldeVo.Forms;
 using Xunit;
-using UiThread = global::GalteRex.Tests.CommonControls.UiThread;
 
 namespace GalteRex.Tests.MeldeVo
 {
@@ -15,22 +13,6 @@ namespace GalteRex.Tests.MeldeVo
     [Collection("CommonControls UI")]
     public class DialogTests
     {
-        private sealed class Multicaster : MulticastStreamDevice
-        {
-            public int Saved;
-            public override IMulticastStreamDevice Clone() { return new Multicaster(); }
-            public override void LoadMulticastList() { }
-            public override void SaveMulticastList() { Saved++; }
-        }
-
-        private sealed class Routing : RoutingSchemeManager
-        {
-            public Routing(Multicaster multicaster)
-            {
-                Multicaster = multicaster;
-            }
-        }
-
         [Fact]
         public void TourDialogKeepsItsPlaceAcrossSessions()
         {
@@ -73,8 +55,8 @@ namespace GalteRex.Tests.MeldeVo
         {
             UiThread.Run(() =>
             {
-                Multicaster multicaster = new Multicaster();
-                using (Routing routing = new Routing(multicaster))
+                MemoryMulticaster multicaster = new MemoryMulticaster();
+                using (MemoryRouting routing = new MemoryRouting(multicaster))
                 {
                     using (FormMulticastGroupEditor editor = new FormMulticastGroupEditor())
                     {

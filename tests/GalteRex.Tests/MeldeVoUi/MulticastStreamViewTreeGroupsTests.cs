@@ -1,7 +1,5 @@
 using System.Windows.Forms;
-using AudioStreamerLibrary.Devices;
 using CommonLibrary.BaseTypes;
-using CommonLibrary.Devices;
 using GalteRex.Tests.CommonControls;
 using MeldeVo.UserControls;
 using Xunit;
@@ -12,24 +10,6 @@ namespace GalteRex.Tests.MeldeVoUi
     public class MulticastStreamViewTreeGroupsTests
     {
         /// <summary>
-        /// A multicaster that keeps its endpoint list in memory only.
-        /// </summary>
-        private sealed class Multicaster : MulticastStreamDevice
-        {
-            public override IMulticastStreamDevice Clone() { return new Multicaster(); }
-            public override void LoadMulticastList() { }
-            public override void SaveMulticastList() { }
-        }
-
-        private sealed class Routing : RoutingSchemeManager
-        {
-            public Routing()
-            {
-                Multicaster = new Multicaster();
-            }
-        }
-
-        /// <summary>
         /// Job J17: the Groups tab shows the multicaster's groups, one check box a group (the
         /// group name, or address:port without one), checked while streaming to it is on;
         /// unchecking a group turns streaming to it off.
@@ -39,7 +19,7 @@ namespace GalteRex.Tests.MeldeVoUi
         {
             UiThread.Run(() =>
             {
-                using (Routing routing = new Routing())
+                using (MemoryRouting routing = new MemoryRouting())
                 using (Form form = new Form())
                 {
                     routing.Multicaster.AddEndPoint(new MulticastEndPoint(true, "Harbour", "239.1.1.1", 5004));

@@ -81,42 +81,47 @@ namespace GalteRex.Tests.MeldeVoUi
         [Fact]
         public void SplashScreen_ShowsStatusAndClosesOnRequest()
         {
-            FormSplashScreen.UdpateStatusText("Loading settings");
-            Thread splash = new Thread(new ThreadStart(FormSplashScreen.ShowSplashScreen));
-            splash.IsBackground = true;
-            splash.Start();
-            Form shown = null;
-            DateTime end = DateTime.UtcNow.AddSeconds(5);
-            while (shown == null && DateTime.UtcNow < end)
+            // On the UI thread, which pumps nothing meanwhile: as in the program, only the splash
+            // screen's own thread runs a message loop while the main window starts.
+            UiThread.Run(() =>
             {
-                foreach (Form open in Application.OpenForms)
+                FormSplashScreen.UdpateStatusText("Loading settings");
+                Thread splash = new Thread(new ThreadStart(FormSplashScreen.ShowSplashScreen));
+                splash.IsBackground = true;
+                splash.Start();
+                Form shown = null;
+                DateTime end = DateTime.UtcNow.AddSeconds(5);
+                while (shown == null && DateTime.UtcNow < end)
                 {
-                    if (open is FormSplashScreen)
+                    foreach (Form open in Application.OpenForms)
                     {
-                        shown = open;
+                        if (open is FormSplashScreen)
+                        {
+                            shown = open;
+                        }
                     }
+                    Thread.Sleep(20);
                 }
-                Thread.Sleep(20);
-            }
-            Assert.NotNull(shown);
-            Func<string> statusLabel = () => (string)shown.Invoke(new Func<string>(() => shown.Controls.Find("labelStatus", false)[0].Text));
-            end = DateTime.UtcNow.AddSeconds(5);
-            while (statusLabel() != "Loading settings" && DateTime.UtcNow < end)
-            {
-                Thread.Sleep(20);
-            }
-            Assert.Equal("Loading settings", statusLabel());
+                Assert.NotNull(shown);
+                Func<string> statusLabel = () => (string)shown.Invoke(new Func<string>(() => shown.Controls.Find("labelStatus", false)[0].Text));
+                end = DateTime.UtcNow.AddSeconds(5);
+                while (statusLabel() != "Loading settings" && DateTime.UtcNow < end)
+                {
+                    Thread.Sleep(20);
+                }
+                Assert.Equal("Loading settings", statusLabel());
 
-            FormSplashScreen.UdpateStatusTextWithStatus("Creating connections north", TypeOfMessage.Information);
-            end = DateTime.UtcNow.AddSeconds(5);
-            while (statusLabel() != "Creating connections north" && DateTime.UtcNow < end)
-            {
-                Thread.Sleep(20);
-            }
-            Assert.Equal("Creating connections north", statusLabel());
+                FormSplashScreen.UdpateStatusTextWithStatus("Creating connections north", TypeOfMessage.Information);
+                end = DateTime.UtcNow.AddSeconds(5);
+                while (statusLabel() != "Creating connections north" && DateTime.UtcNow < end)
+                {
+                    Thread.Sleep(20);
+                }
+                Assert.Equal("Creating connections north", statusLabel());
 
-            FormSplashScreen.CloseSplashScreen();
-            Assert.True(splash.Join(5000));
+                FormSplashScreen.CloseSplashScreen();
+                Assert.True(splash.Join(5000));
+            });
         }
     }
 }

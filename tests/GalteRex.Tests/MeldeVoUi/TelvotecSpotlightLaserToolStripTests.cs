@@ -1,10 +1,8 @@
-using System;
-using System.Net;
-using System.Net.Sockets;
-using System.Threading;
 using System.Windows.Forms;
 using CommonControls.Components.ToolStripControlHosts;
 using GalteRex.Tests.CommonControls;
+using GalteRex.Tests.IoDeviceLibrary;
+using GalteRex.Tests.SpotlightLibrary;
 using MeldeVo.ToolStrips;
 using SpotlightLibrary.Devices;
 using SpotlightLibrary.Protocol.MaxaBeam;
@@ -17,16 +15,6 @@ namespace GalteRex.Tests.MeldeVoUi
     [Collection("CommonControls UI")]
     public class TelvotecSpotlightLaserToolStripTests
     {
-        private static bool waitFor(Func<bool> condition)
-        {
-            DateTime end = DateTime.UtcNow.AddSeconds(5);
-            while (!condition() && DateTime.UtcNow < end)
-            {
-                Thread.Sleep(10);
-            }
-            return condition();
-        }
-
         /// <summary>
         /// Job J24: the MaxaBeam toolbar with a spotlight on the MaxaBeam stand-in (bound as the
         /// main window binds it, IMaxaBeamUserControl.MaxaBeam): the power toggle switches the
@@ -36,14 +24,9 @@ namespace GalteRex.Tests.MeldeVoUi
         public void SpotlightToolStrip_SwitchesPowerAndRaisesTheBeam()
         {
             using (MaxaBeamStandIn spotlight = new MaxaBeamStandIn(0, false, 3.5f))
-            using (MaxaBeamNetworkDevice device = new MaxaBeamNetworkDevice())
+            using (MaxaBeamNetworkDevice device = SpotlightTestDevices.Connect(new MaxaBeamNetworkDevice(), spotlight.Port))
             {
-                device.StatusTimerInterval = 0;
-                device.ResponseTimeoutTimerInterval = 500;
-                device.RemoteIpAddress = "127.0.0.1";
-                device.RemotePort = spotlight.Port;
-                device.Connect();
-                Assert.True(waitFor(() => device.StartupComplete), "startup not complete");
+                Assert.True(TestWait.Until(() => device.StartupComplete), "startup not complete");
 
                 UiThread.Run(() =>
                 {
@@ -79,22 +62,12 @@ namespace GalteRex.Tests.MeldeVoUi
         [Fact]
         public void LaserToolStrip_SwitchesTheLaserOnAndOff()
         {
-            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            using (PriletraSystemsSimulatorNetwork simulator = new PriletraSystemsSimulatorNetwork())
+            int port = TestWait.FreePort();
+            using (PriletraSystemsSimulatorNetwork simulator = SpotlightTestDevices.PriletraSimulator(port))
             {
-                simulator.StatusTimerInterval = 0;
-                simulator.Connect("127.0.0.1", port);
-                using (PriletraSystemsNetworkDevice laser = new PriletraSystemsNetworkDevice())
+                using (PriletraSystemsNetworkDevice laser = SpotlightTestDevices.ConnectLaser(new PriletraSystemsNetworkDevice(), port))
                 {
-                    laser.StatusTimerInterval = 0;
-                    laser.ResponseTimeoutTimerInterval = 500;
-                    laser.RemoteIpAddress = "127.0.0.1";
-                    laser.RemotePort = port;
-                    laser.Connect();
-                    Assert.True(waitFor(() => laser.StartupComplete), "startup not complete");
+                    Assert.True(TestWait.Until(() => laser.StartupComplete), "startup not complete");
 
                     UiThread.Run(() =>
                     {

@@ -1,17 +1,16 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
-using System.Threading;
 using System.Windows.Forms;
 using AudioStreamerLibrary.AudioIo;
 using AudioStreamerLibrary.Devices;
 using CommonControls.Components.ToolStripControlHosts;
 using CommonLibrary.Devices;
 using CommonLibrary.IO;
+using GalteRex.Tests.AudioStreamerLibrary;
 using GalteRex.Tests.CommonControls;
+using GalteRex.Tests.IoDeviceLibrary;
 using MeldeVo.ToolStrips;
-using NAudio.Wave;
 using Stubs.AudioStreamerLibrary;
 using Xunit;
 
@@ -20,16 +19,6 @@ namespace GalteRex.Tests.MeldeVoUi
     [Collection("CommonControls UI")]
     public class TelvotecToolStripTests
     {
-        private static bool waitFor(Func<bool> condition)
-        {
-            Stopwatch clock = Stopwatch.StartNew();
-            while (!condition() && clock.ElapsedMilliseconds < 8000)
-            {
-                Thread.Sleep(10);
-            }
-            return condition();
-        }
-
         /// <summary>
         /// Job J14: the audio toolbar, created as the main window creates it, with a streamer
         /// connected to the Barix stand-in: Play raises PlayAudio (no arguments: no preset volume)
@@ -39,24 +28,16 @@ namespace GalteRex.Tests.MeldeVoUi
         [Fact]
         public void Play_RaisesPlayAudioThenPlaysTheSelectedFile()
         {
-            string path = Path.Combine(Path.GetTempPath(), "galterex_" + Guid.NewGuid().ToString("N") + ".wav");
+            string path = TestAudio.WriteTone(0.2);
             string other = Path.Combine(Path.GetTempPath(), "galterex_" + Guid.NewGuid().ToString("N") + ".wav");
-            using (WaveFileWriter writer = new WaveFileWriter(path, new WaveFormat(8000, 16, 1)))
-            {
-                for (int index = 0; index < 1600; index++)
-                {
-                    writer.WriteSample(0.2f * (float)Math.Sin(2 * Math.PI * 440 * index / 8000));
-                }
-            }
             using (BarixStreamerSimulator speaker = new BarixStreamerSimulator())
             {
                 BarixStreamingDevice streamer = new BarixStreamingDevice();
                 Form form = null;
                 try
                 {
-                    streamer.SocketTimeOut = 300;
-                    streamer.Connect("127.0.0.1", speaker.RtpPort, NetworkProtocolType.RTP, speaker.ControlPort, NetworkProtocolType.TCP);
-                    Assert.True(waitFor(() => streamer.StartupComplete));
+                    TestAudio.Connect(streamer, speaker);
+                    Assert.True(streamer.StartupComplete);
 
                     List<string> events = new List<string>();
                     TelvotecAudioToolStrip strip = null;
@@ -84,7 +65,7 @@ namespace GalteRex.Tests.MeldeVoUi
                         files.SelectedItem = other;
                         Assert.Equal("SelectedAudioFileChanged", events[events.Count - 1]);
                     });
-                    Assert.True(waitFor(() => speaker.RtpPacketCount == 10 && streamer.AudioStreamState == AudioStateType.Stopped));
+                    Assert.True(TestWait.Until(() => speaker.RtpPacketCount == 10 && streamer.AudioStreamState == AudioStateType.Stopped, 8000));
                 }
                 finally
                 {

@@ -53,10 +53,7 @@ namespace GalteRex.Tests.NAudio
         [Fact]
         public void DtmfDeviceThatCannotConnectSaysSo()
         {
-            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
+            int port = global::GalteRex.Tests.IoDeviceLibrary.TestWait.FreePort();
             DtmfControlInterfaceDevice device = new DtmfControlInterfaceDevice();
             try
             {
@@ -68,7 +65,8 @@ namespace GalteRex.Tests.NAudio
                 device.Dispose();
             }
         }
-            [Fact]
+
+        [Fact]
         public void MassNotificationDtmfDeviceConnectsItsDtmfChannelOn127001()
         {
             TcpListener listener = new TcpListener(IPAddress.Loopback, 0);

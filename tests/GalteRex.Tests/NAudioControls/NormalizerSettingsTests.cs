@@ -6,6 +6,7 @@ using Xunit;
 
 namespace GalteRex.Tests.NAudioControls
 {
+    [Collection("CommonControls UI")]
     public class NormalizerSettingsTests
     {
         /// <summary>

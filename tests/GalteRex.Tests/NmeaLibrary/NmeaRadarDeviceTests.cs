@@ -15,9 +15,7 @@ namespace GalteRex.Tests.NmeaLibrary
     {
         private static byte[] sentence(string body)
         {
-            int sum = 0;
-            foreach (char c in body) { sum ^= (byte)c; }
-            return Encoding.ASCII.GetBytes("$" + body + "*" + sum.ToString("X2") + "\r\n");
+            return Encoding.ASCII.GetBytes(NmeaSentenceTests.Framed(body) + "\r\n");
         }
 
         [Fact]
@@ -25,11 +23,7 @@ namespace GalteRex.Tests.NmeaLibrary
         {
             // The radar sends its sentences to this machine: for a loopback address the device
             // binds the radar's port and listens there.
-            int port;
-            using (UdpClient probe = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0)))
-            {
-                port = ((IPEndPoint)probe.Client.LocalEndPoint).Port;
-            }
+            int port = global::GalteRex.Tests.IoDeviceLibrary.TestWait.FreeUdpPort();
             using (UdpClient radar = new UdpClient())
             using (NmeaRadarNetworkDevice device = new NmeaRadarNetworkDevice())
             {

@@ -13,10 +13,16 @@ namespace GalteRex.Tests.NmeaLibrary
         // then the sentence identifier picks the class that reads its fields.
         internal static Nmea0183Protocol Receive(string body, string checksum = null)
         {
+            byte[] data = Encoding.ASCII.GetBytes(Framed(body, checksum));
+            return new Nmea0183Protocol(data, 0, data.Length);
+        }
+
+        /// <summary>The sentence as sent: "$", the body, "*" and its XOR checksum (or the one given).</summary>
+        internal static string Framed(string body, string checksum = null)
+        {
             int sum = 0;
             foreach (char c in body) { sum ^= (byte)c; }
-            byte[] data = Encoding.ASCII.GetBytes("$" + body + "*" + (checksum ?? sum.ToString("X2")));
-            return new Nmea0183Protocol(data, 0, data.Length);
+            return "$" + body + "*" + (checksum ?? sum.ToString("X2"));
         }
 
         [Fact]

@@ -1,10 +1,9 @@
 using System;
-using System.Net;
 using System.Net.Sockets;
 using System.Text;
-using System.Threading;
 using PanTiltLibrary.Devices.ServoDrives;
 using PanTiltLibrary.Protocol.AMC.Responses;
+using GalteRex.Tests.IoDeviceLibrary;
 using Xunit;
 
 namespace GalteRex.Tests.PanTiltLibrary
@@ -16,14 +15,8 @@ namespace GalteRex.Tests.PanTiltLibrary
     /// </summary>
     public class AmcNetworkDeviceTests
     {
-        private const int TIMEOUT = 5000;
         private const byte INDEX_FIRMWARE = 0x8D;
         private const byte INDEX_POSITION_VALUES = 0x12;
-
-        private static void waitFor(Func<bool> condition)
-        {
-            Assert.True(global::GalteRex.Tests.IoDeviceLibrary.TestWait.Until(condition, TIMEOUT), "timed out");
-        }
 
         private static void read(NetworkStream stream, byte[] buffer, int count)
         {
@@ -37,71 +30,55 @@ namespace GalteRex.Tests.PanTiltLibrary
         }
 
         /// <summary>Answers frames until the device closes the connection.</summary>
-        private static void drive(TcpListener listener)
+        private sealed class ScriptedDrive : ScriptedPeer
         {
-            try
+            public ScriptedDrive()
             {
-                using (TcpClient client = listener.AcceptTcpClient())
-                {
-                    NetworkStream stream = client.GetStream();
-                    byte[] header = new byte[4];
-                    byte[] data = new byte[512];
-                    while (true)
-                    {
-                        read(stream, header, 4);
-                        bool write = (header[0] & 0x03) == 0x02;
-                        int words = write ? 0 : header[3];
-                        if (write) read(stream, data, header[3] * 2);
-                        byte[] reply = new byte[4 + words * 2];
-                        reply[0] = header[0];
-                        reply[1] = AmcResponse.STS_COMMAND_COMPLETE;
-                        reply[3] = (byte)words;
-                        if (header[1] == INDEX_FIRMWARE)
-                        {
-                            Encoding.ASCII.GetBytes("AMC 2.1").CopyTo(reply, 4);
-                            Encoding.ASCII.GetBytes("BL 1.0").CopyTo(reply, 4 + 32);
-                        }
-                        else if (header[1] == INDEX_POSITION_VALUES)
-                        {
-                            BitConverter.GetBytes(123456).CopyTo(reply, 4);
-                        }
-                        stream.Write(reply, 0, reply.Length);
-                    }
-                }
+                Start();
             }
-            catch (Exception)
+
+            protected override void Serve(NetworkStream stream)
             {
-                // the device closed the connection, or the listener stopped
+                byte[] header = new byte[4];
+                byte[] data = new byte[512];
+                while (true)
+                {
+                    read(stream, header, 4);
+                    bool write = (header[0] & 0x03) == 0x02;
+                    int words = write ? 0 : header[3];
+                    if (write) read(stream, data, header[3] * 2);
+                    byte[] reply = new byte[4 + words * 2];
+                    reply[0] = header[0];
+                    reply[1] = AmcResponse.STS_COMMAND_COMPLETE;
+                    reply[3] = (byte)words;
+                    if (header[1] == INDEX_FIRMWARE)
+                    {
+                        Encoding.ASCII.GetBytes("AMC 2.1").CopyTo(reply, 4);
+                        Encoding.ASCII.GetBytes("BL 1.0").CopyTo(reply, 4 + 32);
+                    }
+                    else if (header[1] == INDEX_POSITION_VALUES)
+                    {
+                        BitConverter.GetBytes(123456).CopyTo(reply, 4);
+                    }
+                    stream.Write(reply, 0, reply.Length);
+                }
             }
         }
 
-        // Waits on CommonLibrary's PortMessageQueue: it asks every command IsEndOfResponseIndex, which the
-        // length-framed AMC commands answer with NotImplementedException, and drops the reply (lanes/REQUESTS.txt).
         [Fact]
         public void ConnectReadsFirmwareAndPositionFromTheDrive()
         {
-            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            Thread peer = new Thread(() => drive(listener)) { IsBackground = true };
-            peer.Start();
-            try
+            using (ScriptedDrive drive = new ScriptedDrive())
+            using (AmcNetworkDevice device = new AmcNetworkDevice())
             {
-                using (AmcNetworkDevice device = new AmcNetworkDevice())
-                {
-                    device.RemoteIpAddress = "127.0.0.1";
-                    device.RemotePort = ((IPEndPoint)listener.LocalEndpoint).Port;
-                    device.Connect();
-                    waitFor(() => device.StartupComplete);
-                    waitFor(() => device.PositionMeasured == 123456);
-                    Assert.Equal("AMC 2.1", device.FirmwareVersion);
-                    Assert.Equal("BL 1.0", device.BootloaderVersion);
-                    device.Close("test done");
-                }
-            }
-            finally
-            {
-                listener.Stop();
-                peer.Join(1000);
+                device.RemoteIpAddress = "127.0.0.1";
+                device.RemotePort = drive.Port;
+                device.Connect();
+                TestWait.For(() => device.StartupComplete);
+                TestWait.For(() => device.PositionMeasured == 123456);
+                Assert.Equal("AMC 2.1", device.FirmwareVersion);
+                Assert.Equal("BL 1.0", device.BootloaderVersion);
+                device.Close("test done");
             }
         }
     }

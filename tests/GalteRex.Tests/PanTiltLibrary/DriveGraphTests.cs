@@ -9,6 +9,7 @@ namespace GalteRex.Tests.PanTiltLibrary
     /// <summary>
     /// The drive current and health graphs sum up the samples the debug control feeds them.
     /// </summary>
+    [Collection("CommonControls UI")]
     public class DriveGraphTests
     {
         private static string figures(Control graph, string name)

@@ -5,7 +5,6 @@ using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading;
-using CommonLibrary.IO;
 using PanTiltLibrary.Devices.MotorEncoders;
 using GalteRex.Tests.IoDeviceLibrary;
 using Xunit;
@@ -24,25 +23,15 @@ namespace GalteRex.Tests.PanTiltLibrary
         /// address, with the reply of that command; a frame with a wrong checksum is ignored, as the
         /// encoder ignores it.
         /// </summary>
-        private sealed class ScriptedEncoder : IDisposable
+        private sealed class ScriptedEncoder : ScriptedPeer
         {
-            private readonly TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
             private readonly List<byte[]> frames = new List<byte[]>();
-            private readonly Thread thread;
             private readonly byte address;
-            private TcpClient client;
 
             public ScriptedEncoder(byte address)
             {
                 this.address = address;
-                listener.Start();
-                thread = new Thread(serve) { IsBackground = true };
-                thread.Start();
-            }
-
-            public int Port
-            {
-                get { return ((IPEndPoint)listener.LocalEndpoint).Port; }
+                Start();
             }
 
             public List<byte[]> Frames
@@ -77,37 +66,22 @@ namespace GalteRex.Tests.PanTiltLibrary
                 return null;
             }
 
-            private void serve()
+            protected override void Serve(NetworkStream stream)
             {
-                try
+                byte[] received = new byte[3];
+                while (true)
                 {
-                    client = listener.AcceptTcpClient();
-                    NetworkStream stream = client.GetStream();
-                    byte[] received = new byte[3];
-                    while (true)
+                    for (int done = 0; done < 3; )
                     {
-                        for (int done = 0; done < 3; )
-                        {
-                            int count = stream.Read(received, done, 3 - done);
-                            if (count <= 0) return;
-                            done += count;
-                        }
-                        lock (frames) frames.Add((byte[])received.Clone());
-                        if ((received[0] ^ received[1]) != received[2]) continue;
-                        byte[] answer = reply(received[1]);
-                        if (answer != null) stream.Write(answer, 0, answer.Length);
+                        int count = stream.Read(received, done, 3 - done);
+                        if (count <= 0) return;
+                        done += count;
                     }
+                    lock (frames) frames.Add((byte[])received.Clone());
+                    if ((received[0] ^ received[1]) != received[2]) continue;
+                    byte[] answer = reply(received[1]);
+                    if (answer != null) stream.Write(answer, 0, answer.Length);
                 }
-                catch (Exception)
-                {
-                }
-            }
-
-            public void Dispose()
-            {
-                listener.Stop();
-                if (client != null) client.Close();
-                thread.Join(2000);
             }
         }
 
@@ -117,7 +91,7 @@ namespace GalteRex.Tests.PanTiltLibrary
             device.StatusTimerInterval = 0;
             device.ResponseTimeoutTimerInterval = 300;
             device.ResponseTimeoutRetries = 0;
-            device.InterfacePort = new InterfaceSocketControl { NetworkProtocol = NetworkProtocolType.TCP, RemoteIpAddress = "127.0.0.1", RemotePort = port };
+            device.InterfacePort = TestWait.TcpPortTo(port);
             device.Connect();
             return device;
         }

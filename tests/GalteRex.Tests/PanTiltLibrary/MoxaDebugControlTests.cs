@@ -10,6 +10,7 @@ namespace GalteRex.Tests.PanTiltLibrary
     /// The debug, debug-misc and advanced-flow controls bound to the MOXA device talking to the
     /// pan-tilt stand-in.
     /// </summary>
+    [Collection("CommonControls UI")]
     public class MoxaDebugControlTests
     {
         private static T find<T>(Control control, string name) where T : Control

@@ -3,6 +3,7 @@ using System.Threading;
 using PanTiltLibrary.Devices;
 using PanTiltLibrary.Protocol.Telvotec;
 using Stubs.PanTiltLibrary;
+using GalteRex.Tests.IoDeviceLibrary;
 using Xunit;
 
 namespace GalteRex.Tests.PanTiltLibrary
@@ -24,7 +25,7 @@ namespace GalteRex.Tests.PanTiltLibrary
 
             device = new MoxaDevice();
             device.Connect("127.0.0.1", standIn.Port);
-            waitFor(() => device.StartupComplete);
+            TestWait.For(() => device.StartupComplete);
         }
 
         public void Dispose()
@@ -32,11 +33,6 @@ namespace GalteRex.Tests.PanTiltLibrary
             device.Close("test done");
             device.Dispose();
             standIn.Dispose();
-        }
-
-        private static void waitFor(Func<bool> condition, int timeout = TIMEOUT)
-        {
-            Assert.True(global::GalteRex.Tests.IoDeviceLibrary.TestWait.Until(condition, timeout), "timed out");
         }
 
         [Fact]
@@ -56,50 +52,50 @@ namespace GalteRex.Tests.PanTiltLibrary
         public void MoveToCoordinatesHomeAndStow()
         {
             device.MoveToCoordinates(10.0f, -5.0f);
-            waitFor(() => standIn.RawPan == 1000 && standIn.RawTilt == -500);
-            waitFor(() => !device.MoveStatus && device.OffsetCoordinates.Pan.Value == 10.0f && device.OffsetCoordinates.Tilt.Value == -5.0f);
+            TestWait.For(() => standIn.RawPan == 1000 && standIn.RawTilt == -500);
+            TestWait.For(() => !device.MoveStatus && device.OffsetCoordinates.Pan.Value == 10.0f && device.OffsetCoordinates.Tilt.Value == -5.0f);
 
             device.SetHomeCoordinates(2.0f, 3.0f);
             device.MoveToHome();
-            waitFor(() => standIn.RawPan == 200 && standIn.RawTilt == 300);
+            TestWait.For(() => standIn.RawPan == 200 && standIn.RawTilt == 300);
             Assert.Equal(new[] { 200, 300 }, standIn.GetSetpoint(31));
 
             device.MoveToStow();
-            waitFor(() => standIn.RawPan == 0 && standIn.RawTilt == -9000);
+            TestWait.For(() => standIn.RawPan == 0 && standIn.RawTilt == -9000);
         }
 
         [Fact]
         public void JogMovesUntilImmediateStop()
         {
             device.SetJogPercent(50.0f, 0.0f);
-            waitFor(() => standIn.JogPan == 63 && standIn.RawPan > 100);
-            waitFor(() => device.MoveStatus);
+            TestWait.For(() => standIn.JogPan == 63 && standIn.RawPan > 100);
+            TestWait.For(() => device.MoveStatus);
 
             device.ImmediateStop();
-            waitFor(() => standIn.ImmediateStops == 1 && !standIn.Moving);
+            TestWait.For(() => standIn.ImmediateStops == 1 && !standIn.Moving);
             int stoppedAt = standIn.RawPan;
             Thread.Sleep(100);
             Assert.Equal(stoppedAt, standIn.RawPan);
-            waitFor(() => !device.MoveStatus);
+            TestWait.For(() => !device.MoveStatus);
         }
 
         [Fact]
         public void SpeedAccelerationDecelerationLimitsAndOffsets()
         {
             device.SetSpeedLimits(30.0f, 15.0f);
-            waitFor(() => standIn.SpeedLimitPan == 125 && standIn.SpeedLimitTilt == 62);
-            waitFor(() => device.SpeedLimits.PanSpeed.Value == 30.0f);
+            TestWait.For(() => standIn.SpeedLimitPan == 125 && standIn.SpeedLimitTilt == 62);
+            TestWait.For(() => device.SpeedLimits.PanSpeed.Value == 30.0f);
 
             device.SetAccelerationLimitPercentages(50, 100);
-            waitFor(() => standIn.AccelerationLimitPan == 125 && standIn.AccelerationLimitTilt == 250);
+            TestWait.For(() => standIn.AccelerationLimitPan == 125 && standIn.AccelerationLimitTilt == 250);
             device.SetDecelerationLimitPercentages(20, 40);
-            waitFor(() => standIn.DecelerationLimitPan == 50 && standIn.DecelerationLimitTilt == 100);
+            TestWait.For(() => standIn.DecelerationLimitPan == 50 && standIn.DecelerationLimitTilt == 100);
 
             device.OffsetUserCoordinatesOriginByAngles(1.5f, -2.0f);
-            waitFor(() => standIn.OffsetPan == 150 && standIn.OffsetTilt == -200);
-            waitFor(() => device.OffsetAngle.Pan.Value == 1.5f && device.OffsetAngle.Tilt.Value == -2.0f);
+            TestWait.For(() => standIn.OffsetPan == 150 && standIn.OffsetTilt == -200);
+            TestWait.For(() => device.OffsetAngle.Pan.Value == 1.5f && device.OffsetAngle.Tilt.Value == -2.0f);
             device.ClearOffsetCenter();
-            waitFor(() => standIn.OffsetPan == 0 && device.OffsetAngle.Pan.Value == 0.0f);
+            TestWait.For(() => standIn.OffsetPan == 0 && device.OffsetAngle.Pan.Value == 0.0f);
         }
 
         [Fact]
@@ -110,19 +106,19 @@ namespace GalteRex.Tests.PanTiltLibrary
             device.MonitorPanDriveCurrent = true;
             device.MonitorTiltDriveCurrent = true;
             device.MoveToCoordinates(20.0f, 0.0f);
-            waitFor(() => device.PanDriveCurrent == 1.25 && device.TiltDriveCurrent == 0.5);
+            TestWait.For(() => device.PanDriveCurrent == 1.25 && device.TiltDriveCurrent == 0.5);
         }
 
         [Fact]
         public void ResetIsSentAndStatusPollingGoesOn()
         {
             device.Reset();
-            waitFor(() => standIn.Resets == 1);
+            TestWait.For(() => standIn.Resets == 1);
             int polls = standIn.ReceivedCommands.Count;
             device.MoveToCoordinates(-3.0f, 1.0f);
             // The device holds its commands for the 5 s the head takes to reset.
-            waitFor(() => standIn.RawPan == -300 && standIn.RawTilt == 100, 3 * TIMEOUT);
-            waitFor(() => device.OffsetCoordinates.Pan.Value == -3.0f);
+            TestWait.For(() => standIn.RawPan == -300 && standIn.RawTilt == 100, 3 * TIMEOUT);
+            TestWait.For(() => device.OffsetCoordinates.Pan.Value == -3.0f);
             Assert.True(standIn.ReceivedCommands.Count > polls);
         }
     }

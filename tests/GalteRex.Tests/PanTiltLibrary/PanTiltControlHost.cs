@@ -27,19 +27,33 @@ namespace GalteRex.Tests.PanTiltLibrary
             }
         }
 
-        /// <summary>Runs body with a connected device and control shown on a form, on the UI thread.</summary>
-        public static void WithControl<T>(Action<TelvotecPanTiltStandIn, MoxaDevice, T> body) where T : Control, IPanTiltUserControl, new()
+        /// <summary>
+        /// Runs body on the UI thread with a MOXA device connected to a started stand-in; body
+        /// closes the device when done (Dispose ends the rest).
+        /// </summary>
+        public static void WithDevice(Action<TelvotecPanTiltStandIn, MoxaDevice> body)
         {
             global::GalteRex.Tests.CommonControls.UiThread.Run(() =>
             {
                 using (TelvotecPanTiltStandIn standIn = new TelvotecPanTiltStandIn())
                 using (MoxaDevice device = new MoxaDevice())
-                using (Form form = new Form())
-                using (T control = new T())
                 {
                     standIn.Start();
                     device.Connect("127.0.0.1", standIn.Port);
                     WaitFor(() => device.StartupComplete);
+                    body(standIn, device);
+                }
+            });
+        }
+
+        /// <summary>Runs body with a connected device and control shown on a form, on the UI thread.</summary>
+        public static void WithControl<T>(Action<TelvotecPanTiltStandIn, MoxaDevice, T> body) where T : Control, IPanTiltUserControl, new()
+        {
+            WithDevice((standIn, device) =>
+            {
+                using (Form form = new Form())
+                using (T control = new T())
+                {
                     control.Dock = DockStyle.Fill;
                     form.Controls.Add(control);
                     form.Show();

@@ -9,6 +9,7 @@ namespace GalteRex.Tests.PanTiltLibrary
     /// <summary>
     /// The jog control bound to the MOXA device jogs the stand-in head from its buttons and keys.
     /// </summary>
+    [Collection("CommonControls UI")]
     public class PanTiltJogControlTests
     {
         /// <summary>Hands a key message to the control the way its form passes key previews on.</summary>

@@ -6,6 +6,7 @@ namespace GalteRex.Tests.PanTiltLibrary
     /// <summary>
     /// The status control bound to the MOXA device shows what the stand-in head reports.
     /// </summary>
+    [Collection("CommonControls UI")]
     public class PanTiltStatusControlTests
     {
         [Fact]

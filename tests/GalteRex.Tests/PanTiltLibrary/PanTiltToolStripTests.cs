@@ -3,9 +3,7 @@ using System.Linq;
 using System.Windows.Forms;
 using PanTiltControls.Components;
 using PanTiltControls.ToolStrips;
-using PanTiltLibrary.Devices;
 using PanTiltLibrary.Protocol.Telvotec;
-using Stubs.PanTiltLibrary;
 using Xunit;
 
 namespace GalteRex.Tests.PanTiltLibrary
@@ -14,23 +12,18 @@ namespace GalteRex.Tests.PanTiltLibrary
     /// The pan-tilt tool strip bound to the MOXA device drives the stand-in head: coordinates
     /// entered in its move-to host, home, stow, stop and the soft limit buttons.
     /// </summary>
+    [Collection("CommonControls UI")]
     public class PanTiltToolStripTests
     {
         [Fact]
         public void StripMovesStopsAndSetsSoftLimits()
         {
             // WinForms work runs on the tests' one UI thread.
-            global::GalteRex.Tests.CommonControls.UiThread.Run(() =>
+            PanTiltControlHost.WithDevice((standIn, device) =>
             {
-                using (TelvotecPanTiltStandIn standIn = new TelvotecPanTiltStandIn())
-                using (MoxaDevice device = new MoxaDevice())
                 using (Form form = new Form())
                 using (PanTiltToolStrip strip = new PanTiltToolStrip())
                 {
-                    standIn.Start();
-                    device.Connect("127.0.0.1", standIn.Port);
-                    PanTiltControlHost.WaitFor(() => device.StartupComplete);
-
                     // Wide enough that no item goes to the overflow menu.
                     form.Width = 1600;
                     form.Controls.Add(strip);

@@ -2,9 +2,8 @@ using System;
 using System.IO;
 using System.Xml;
 using PanTiltControls.Forms;
-using PanTiltLibrary.Devices;
 using PanTiltLibrary.Tour;
-using Stubs.PanTiltLibrary;
+using GalteRex.Tests.IoDeviceLibrary;
 using Xunit;
 
 namespace GalteRex.Tests.PanTiltLibrary
@@ -12,14 +11,9 @@ namespace GalteRex.Tests.PanTiltLibrary
     /// <summary>
     /// A position tour runs on the MOXA device against the pan-tilt stand-in.
     /// </summary>
+    [Collection("CommonControls UI")]
     public class PositionTourTests
     {
-        private const int TIMEOUT = 5000;
-
-        private static void waitFor(Func<bool> condition)
-        {
-            Assert.True(global::GalteRex.Tests.IoDeviceLibrary.TestWait.Until(condition, TIMEOUT), "timed out");
-        }
 
         private static void addPoint(PositionTourTable table, float pan, float tilt, bool enabled)
         {
@@ -34,16 +28,10 @@ namespace GalteRex.Tests.PanTiltLibrary
         public void TourVisitsEnabledPointsUntilStopped()
         {
             // The tour form is made on the tests' one UI thread.
-            global::GalteRex.Tests.CommonControls.UiThread.Run(() =>
+            PanTiltControlHost.WithDevice((standIn, device) =>
             {
-                using (TelvotecPanTiltStandIn standIn = new TelvotecPanTiltStandIn())
-                using (MoxaDevice device = new MoxaDevice())
                 using (PanTiltFormTour tour = new PanTiltFormTour())
                 {
-                    standIn.Start();
-                    device.Connect("127.0.0.1", standIn.Port);
-                    waitFor(() => device.StartupComplete);
-
                     addPoint(tour.TourTable, 5.0f, 2.0f, true);
                     addPoint(tour.TourTable, 40.0f, 40.0f, false);
                     addPoint(tour.TourTable, -5.0f, -2.0f, true);
@@ -51,14 +39,14 @@ namespace GalteRex.Tests.PanTiltLibrary
                     tour.StartTour();
                     Assert.True(device.TourIsRunning);
 
-                    waitFor(() => standIn.RawPan == 500 && standIn.RawTilt == 200);
-                    waitFor(() => standIn.RawPan == -500 && standIn.RawTilt == -200);
-                    waitFor(() => standIn.RawPan == 500);
+                    TestWait.For(() => standIn.RawPan == 500 && standIn.RawTilt == 200);
+                    TestWait.For(() => standIn.RawPan == -500 && standIn.RawTilt == -200);
+                    TestWait.For(() => standIn.RawPan == 500);
                     Assert.NotEqual(4000, standIn.GetSetpoint(0)[0]);
 
                     tour.StopTour();
                     Assert.False(device.TourIsRunning);
-                    waitFor(() => standIn.ImmediateStops == 1 && !standIn.Moving);
+                    TestWait.For(() => standIn.ImmediateStops == 1 && !standIn.Moving);
                     device.Close("test done");
                 }
             });

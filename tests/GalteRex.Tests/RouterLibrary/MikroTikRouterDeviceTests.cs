@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Specialized;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -46,13 +45,7 @@ namespace GalteRex.Tests.RouterLibrary
 
         private static bool until(Func<bool> condition, int timeoutMs = 8000)
         {
-            Stopwatch watch = Stopwatch.StartNew();
-            while (!condition())
-            {
-                if (watch.ElapsedMilliseconds > timeoutMs) return condition();
-                Thread.Sleep(20);
-            }
-            return true;
+            return IoDeviceLibrary.TestWait.Until(condition, timeoutMs);
         }
 
         private static MikroTikRouterDevice connect(MikroTikRouterSimulator router, string password)

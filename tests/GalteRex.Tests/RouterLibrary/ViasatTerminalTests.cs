@@ -1,7 +1,5 @@
 using System;
-using System.Diagnostics;
 using System.Net;
-using System.Threading;
 using global::RouterLibrary.Devices;
 using global::RouterLibrary.Protocol.Viasat;
 using Stubs.RouterLibrary;
@@ -13,13 +11,7 @@ namespace GalteRex.Tests.RouterLibrary
     {
         private static bool until(Func<bool> condition, int timeoutMs = 8000)
         {
-            Stopwatch watch = Stopwatch.StartNew();
-            while (!condition())
-            {
-                if (watch.ElapsedMilliseconds > timeoutMs) return condition();
-                Thread.Sleep(20);
-            }
-            return true;
+            return IoDeviceLibrary.TestWait.Until(condition, timeoutMs);
         }
 
         private static ViasatTerminalNetworkDevice connect(ViasatTerminalSimulator terminal)

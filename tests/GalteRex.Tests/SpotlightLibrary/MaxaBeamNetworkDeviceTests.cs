@@ -1,5 +1,5 @@
 using System;
-using System.Threading;
+using GalteRex.Tests.IoDeviceLibrary;
 using SpotlightLibrary.Devices;
 using SpotlightLibrary.Protocol.MaxaBeam;
 using Stubs.SpotlightLibrary;
@@ -13,39 +13,18 @@ namespace GalteRex.Tests.SpotlightLibrary
     /// </summary>
     public class MaxaBeamNetworkDeviceTests
     {
-        internal static bool WaitUntil(Func<bool> condition)
-        {
-            DateTime end = DateTime.UtcNow.AddSeconds(5);
-            while (!condition() && DateTime.UtcNow < end)
-            {
-                Thread.Sleep(10);
-            }
-            return condition();
-        }
-
-        internal static MaxaBeamNetworkDevice Connect(int port)
-        {
-            MaxaBeamNetworkDevice device = new MaxaBeamNetworkDevice();
-            device.StatusTimerInterval = 0;
-            device.ResponseTimeoutTimerInterval = 500;
-            device.RemoteIpAddress = "127.0.0.1";
-            device.RemotePort = port;
-            device.Connect();
-            return device;
-        }
-
         [Fact]
         public void StartupReadsVersionBeamTemperatureAndZoom()
         {
             using (MaxaBeamStandIn spotlight = new MaxaBeamStandIn(0, false, 3.5f))
-            using (MaxaBeamNetworkDevice device = Connect(spotlight.Port))
+            using (MaxaBeamNetworkDevice device = SpotlightTestDevices.Connect(new MaxaBeamNetworkDevice(), spotlight.Port))
             {
-                Assert.True(WaitUntil(() => device.StartupComplete), "startup not complete");
+                Assert.True(TestWait.Until(() => device.StartupComplete), "startup not complete");
                 Assert.Equal("3.5", device.DeviceVersion);
                 Assert.False(device.IsLaser);
                 Assert.False(device.PowerState);
                 Assert.Equal(SpotlightStateType.Off, device.SpotlightState);
-                Assert.True(WaitUntil(() => device.Temperature == "25˚ C"), "temperature not taken: " + device.Temperature);
+                Assert.True(TestWait.Until(() => device.Temperature == "25˚ C"), "temperature not taken: " + device.Temperature);
             }
         }
 
@@ -53,31 +32,31 @@ namespace GalteRex.Tests.SpotlightLibrary
         public void PowerBeamZoomAndStrobeFollowTheSpotlight()
         {
             using (MaxaBeamStandIn spotlight = new MaxaBeamStandIn(0, false, 3.5f))
-            using (MaxaBeamNetworkDevice device = Connect(spotlight.Port))
+            using (MaxaBeamNetworkDevice device = SpotlightTestDevices.Connect(new MaxaBeamNetworkDevice(), spotlight.Port))
             {
-                Assert.True(WaitUntil(() => device.StartupComplete), "startup not complete");
+                Assert.True(TestWait.Until(() => device.StartupComplete), "startup not complete");
 
                 device.PowerState = true;
-                Assert.True(WaitUntil(() => device.PowerState), "power not on");
+                Assert.True(TestWait.Until(() => device.PowerState), "power not on");
                 Assert.Equal("Low", spotlight.BeamLevel);
 
                 device.BeamLevel = BeamLevelType.High;
-                Assert.True(WaitUntil(() => device.BeamLevel == BeamLevelType.High), "beam level not taken");
+                Assert.True(TestWait.Until(() => device.BeamLevel == BeamLevelType.High), "beam level not taken");
                 Assert.Equal("High", spotlight.BeamLevel);
 
                 device.ZoomPosition = 40;
-                Assert.True(WaitUntil(() => device.ZoomPosition == 40), "zoom position not taken");
+                Assert.True(TestWait.Until(() => device.ZoomPosition == 40), "zoom position not taken");
                 device.GoToFullProgrammedFloodPosition();
                 Assert.Equal(0, device.ZoomPosition);
-                Assert.True(WaitUntil(() => spotlight.ZoomPosition == 0), "flood position not sent");
+                Assert.True(TestWait.Until(() => spotlight.ZoomPosition == 0), "flood position not sent");
 
                 device.StrobeState = StrobeStateType.OnAt10Hz;
-                Assert.True(WaitUntil(() => device.StrobeRate == 10), "strobe rate not taken");
+                Assert.True(TestWait.Until(() => device.StrobeRate == 10), "strobe rate not taken");
                 Assert.Equal(StrobeStateType.OnAt10Hz, device.StrobeState);
                 Assert.Equal("Strobe", spotlight.BeamLevel);
 
                 device.PowerState = false;
-                Assert.True(WaitUntil(() => !device.PowerState), "power not off");
+                Assert.True(TestWait.Until(() => !device.PowerState), "power not off");
                 Assert.Equal("Off", spotlight.BeamLevel);
             }
         }
@@ -86,15 +65,15 @@ namespace GalteRex.Tests.SpotlightLibrary
         public void ALaserAnsweringTheVersionEndsStartupAtOnce()
         {
             using (MaxaBeamStandIn laser = new MaxaBeamStandIn(0, true, 1.2f))
-            using (MaxaBeamNetworkDevice device = Connect(laser.Port))
+            using (MaxaBeamNetworkDevice device = SpotlightTestDevices.Connect(new MaxaBeamNetworkDevice(), laser.Port))
             {
-                Assert.True(WaitUntil(() => device.StartupComplete), "startup not complete");
+                Assert.True(TestWait.Until(() => device.StartupComplete), "startup not complete");
                 Assert.True(device.IsLaser);
                 Assert.Equal(MaxaBeamDevice.DEVICE_DESCRIPTION_LASER, device.DeviceDescription);
 
                 // A laser is switched on at Normal, whatever beam level is stored.
                 device.PowerState = true;
-                Assert.True(WaitUntil(() => device.PowerState), "power not on");
+                Assert.True(TestWait.Until(() => device.PowerState), "power not on");
                 Assert.Equal("Normal", laser.BeamLevel);
             }
         }
@@ -105,16 +84,16 @@ namespace GalteRex.Tests.SpotlightLibrary
         public void AStrobeRateOf23HzIsTheFixed49HzRateOnVersion35Only(float version, StrobeStateType expected)
         {
             using (MaxaBeamStandIn spotlight = new MaxaBeamStandIn(0, false, version))
-            using (MaxaBeamNetworkDevice device = Connect(spotlight.Port))
+            using (MaxaBeamNetworkDevice device = SpotlightTestDevices.Connect(new MaxaBeamNetworkDevice(), spotlight.Port))
             {
-                Assert.True(WaitUntil(() => device.StartupComplete), "startup not complete");
+                Assert.True(TestWait.Until(() => device.StartupComplete), "startup not complete");
                 device.PowerState = true;
-                Assert.True(WaitUntil(() => device.PowerState), "power not on");
+                Assert.True(TestWait.Until(() => device.PowerState), "power not on");
 
                 device.StrobeRate = 23;
-                Assert.True(WaitUntil(() => device.SpotlightState == SpotlightStateType.Strobe), "strobe not reported");
+                Assert.True(TestWait.Until(() => device.SpotlightState == SpotlightStateType.Strobe), "strobe not reported");
                 Assert.Equal(23, device.StrobeRate);
-                Assert.True(WaitUntil(() => device.StrobeState == expected), "strobe state: " + device.StrobeState);
+                Assert.True(TestWait.Until(() => device.StrobeState == expected), "strobe state: " + device.StrobeState);
                 Assert.Equal(BeamLevelType.Normal, device.BeamLevel);
             }
         }

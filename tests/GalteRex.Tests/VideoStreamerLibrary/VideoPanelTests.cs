@@ -1,9 +1,8 @@
 using System;
-using System.Collections.Concurrent;
 using System.Drawing;
 using System.Linq;
-using System.Threading;
 using System.Windows.Forms;
+using GalteRex.Tests.CommonControls;
 using Stubs.VideoStreamer;
 using VideoStreamerControls.Onvif.Components;
 using VideoStreamerControls.Onvif.Forms;
@@ -17,105 +16,28 @@ namespace GalteRex.Tests.VideoStreamerLibrary
     /// Live video: the streamer device's play and stop requests drive the ONVIF video panel, which
     /// draws the frames of a stand-in camera source on 127.0.0.1.
     /// </summary>
+    [Collection("CommonControls UI")]
     public class VideoPanelTests
     {
         /// <summary>
         /// Runs body on the tests' UI thread, in a shown form holding panel; body gets a poll
-        /// function that pumps messages and posted work until its condition holds or time runs
-        /// out. The thread's SynchronizationContext posts to its own work queue (Mono's WinForms
-        /// context posts to whichever thread used WinForms first).
+        /// function that pumps messages and posted work until its condition holds or ten seconds
+        /// pass.
         /// </summary>
         private static void runInForm(Action<Form, VideoPanelControl, Func<Func<bool>, bool>> body)
         {
-            Exception failure = null;
-            ManualResetEventSlim done = new ManualResetEventSlim();
-            uiWork.Add(() =>
+            UiThread.Run(() =>
             {
-                try
+                using (Form form = new Form())
+                using (VideoPanelControl panel = new VideoPanelControl())
                 {
-                    using (Form form = new Form())
-                    using (VideoPanelControl panel = new VideoPanelControl())
-                    {
-                        panel.Dock = DockStyle.Fill;
-                        form.Controls.Add(panel);
-                        form.Show();
-                        Func<Func<bool>, bool> poll = condition =>
-                        {
-                            DateTime end = DateTime.UtcNow.AddSeconds(10);
-                            while (!condition() && DateTime.UtcNow < end)
-                            {
-                                Application.DoEvents();
-                                Action posted;
-                                while (uiWork.TryTake(out posted))
-                                {
-                                    posted();
-                                }
-                                Thread.Sleep(10);
-                            }
-                            return condition();
-                        };
-                        body(form, panel, poll);
-                        form.Close();
-                    }
-                }
-                catch (Exception e)
-                {
-                    failure = e;
-                }
-                finally
-                {
-                    done.Set();
+                    panel.Dock = DockStyle.Fill;
+                    form.Controls.Add(panel);
+                    form.Show();
+                    body(form, panel, condition => UiThread.Poll(condition, 10));
+                    form.Close();
                 }
             });
-            Assert.True(done.Wait(30000), "the UI thread did not finish");
-            if (failure != null)
-            {
-                throw new Exception("UI thread failed", failure);
-            }
-        }
-
-        private static readonly BlockingCollection<Action> uiWork = startUiThread();
-
-        private static BlockingCollection<Action> startUiThread()
-        {
-            BlockingCollection<Action> work = new BlockingCollection<Action>();
-            Thread thread = new Thread(() =>
-            {
-                SynchronizationContext.SetSynchronizationContext(new QueueContext(work));
-                while (true)
-                {
-                    Action action;
-                    if (work.TryTake(out action, 50))
-                    {
-                        action();
-                    }
-                    Application.DoEvents();
-                }
-            });
-            thread.IsBackground = true;
-            thread.SetApartmentState(ApartmentState.STA);
-            thread.Start();
-            return work;
-        }
-
-        private sealed class QueueContext : SynchronizationContext
-        {
-            private readonly BlockingCollection<Action> work;
-
-            public QueueContext(BlockingCollection<Action> work)
-            {
-                this.work = work;
-            }
-
-            public override void Post(SendOrPostCallback d, object state)
-            {
-                work.Add(() => d(state));
-            }
-
-            public override SynchronizationContext CreateCopy()
-            {
-                return this;
-            }
         }
 
         [Fact]

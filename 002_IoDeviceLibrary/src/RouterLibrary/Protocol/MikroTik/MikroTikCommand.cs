@@ -195,6 +195,37 @@ namespace RouterLibrary.Protocol.MikroTik
 			}
 			return "no";
 		}
+
+		/// <summary>
+		/// Takes a reply parsed by the caller's response class as Response. A reply with no length yet,
+		/// or with neither success nor error yet, is partial: the command keeps waiting and 0 is returned.
+		/// Otherwise the command stops waiting and the reply's length is returned.
+		/// </summary>
+		/// <param name="response">(MikroTikResponse) the parsed reply</param>
+		/// <param name="traceName">(string) class and method name of the caller, for the trace</param>
+		/// <returns>(int) the length of the reply, 0 while it is partial</returns>
+		protected int TakeResponse(MikroTikResponse response, string traceName)
+		{
+			Response = response;
+
+			if (Response.DataLength <= 0)
+			{
+				Debugging.TRACE_EVENT(TraceEventType.Information, (int)TracingEvents.PROTOCOL_EVENT, traceName + ": Partial response received");
+				WaitingForResponse = true;
+				return 0;
+			}
+
+			if ((Response.Success == false) && (Response.Error == false))
+			{
+				WaitingForResponse = true;
+				Debugging.TRACE_EVENT(TraceEventType.Information, (int)TracingEvents.PROTOCOL_EVENT, traceName + ": Partial response received");
+				return 0;
+			}
+
+			WaitingForResponse = false;
+			Debugging.TRACE_EVENT(TraceEventType.Information, (int)TracingEvents.PROTOCOL_EVENT, traceName + ": WaitingForResponse: " + WaitingForResponse.ToString());
+			return (Response.DataLength);
+		}
 		#endregion Public Methods
 
 		#region Private Methods

@@ -35,25 +35,7 @@ namespace RouterLibrary.Protocol.MikroTik
 			const String methodName = "::CreateResponse";
 			Debugging.TRACE_EVENT(TraceEventType.Verbose, (Int32)TracingEvents.FUNCTION_ENTRY_EXIT, className + methodName);
 
-			Response = new SystemIdentityPrintResponse(dataBuffer, startIndex, dataLength);
-
-			if (Response.DataLength <= 0)
-				{
-				Debugging.TRACE_EVENT(TraceEventType.Information, (Int32)TracingEvents.PROTOCOL_EVENT, className + methodName + ": Partial response received");
-				WaitingForResponse = true;
-				return 0;
-				}
-
-			if ((Response.Success == false) && (Response.Error == false))
-				{
-				WaitingForResponse = true;
-				Debugging.TRACE_EVENT(TraceEventType.Information, (Int32)TracingEvents.PROTOCOL_EVENT, className + methodName + ": Partial response received");
-				return 0;
-				}
-
-			WaitingForResponse = false;
-			Debugging.TRACE_EVENT(TraceEventType.Information, (Int32)TracingEvents.PROTOCOL_EVENT, className + methodName + ": WaitingForResponse: " + WaitingForResponse.ToString());
-			return (Response.DataLength);
+			return TakeResponse(new SystemIdentityPrintResponse(dataBuffer, startIndex, dataLength), className + methodName);
 			}
 
 		#endregion

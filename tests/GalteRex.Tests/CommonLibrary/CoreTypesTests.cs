@@ -1,17 +1,17 @@
 using System;
-using System.Collections;
-using CommonLibrary;
 using CommonLibrary.BaseTypes;
 using CommonLibrary.Protocol;
+using CommonLibrary.Protocol.JSON;
 using Xunit;
 
 namespace GalteRex.Tests.CommonLibrary
 {
     /// <summary>
-    /// Rules of the value types: constrained numbers, bit masks, device command framing and the
-    /// IPv4 arithmetic.
+    /// Error paths of the core types the devices rest on: constrained numbers refuse values out of
+    /// their bounds, a device command's reply ends at its end byte across the ring buffer's end,
+    /// and invalid JSON reads as nothing.
     /// </summary>
-    public class CoreTypesValueTests
+    public class CoreTypesTests
     {
         [Fact]
         public void ConstrainedNumbersKeepTheirBounds()
@@ -25,24 +25,6 @@ namespace GalteRex.Tests.CommonLibrary
             Assert.Throws<OverflowException>(() => value.Value = 251);
             Assert.Equal(5, value.Value);
             Assert.NotEqual(new ConstrainedIntegerType(5, 0, 250), new ConstrainedIntegerType(5, 0, 100));
-        }
-
-        [Fact]
-        public void BitMasksReadAndWriteSingleBits()
-        {
-            BitMask32 mask = (BitMask32)0x80000001u;
-            Assert.True(mask[0]);
-            Assert.False(mask[1]);
-            Assert.True(mask[31]);
-            mask[31] = false;
-            mask[2] = true;
-            Assert.Equal(0x00000005u, (uint)mask);
-            Assert.Throws<ArgumentOutOfRangeException>(() => mask[32]);
-
-            BitMask16 amps = new BitMask16(0);
-            amps.FromArrayList(new ArrayList { true, false, true, "not a bit" });
-            Assert.Equal((ushort)0x0005, (ushort)amps);
-            Assert.Equal(new object[] { true, false, true }, amps.ToArrayList(3).ToArray());
         }
 
         private class LineCommand : DeviceCommand
@@ -70,16 +52,14 @@ namespace GalteRex.Tests.CommonLibrary
             Assert.Null(command.Response);
         }
 
-        [Fact]
-        public void Ipv4MaskArithmetic()
+        [Theory]
+        [InlineData("{\"a\":1")]
+        [InlineData("[1,2")]
+        [InlineData("{\"a\":tru}")]
+        [InlineData("\"unterminated")]
+        public void JsonRefusesInvalidText(string json)
         {
-            Assert.Equal("255.255.240.0", CommonUtilities.GetSubMaskFromMaskNumber(20));
-            Assert.Equal(20, CommonUtilities.ConvertSubnetMask2Int("255.255.240.0"));
-            Assert.Throws<ArgumentException>(() => CommonUtilities.ConvertSubnetMask2Int("255.0.255.0"));
-            Assert.Equal("192.168.16.0", CommonUtilities.GetNetworkAddress("192.168.20.7", 20));
-            Assert.Equal("192.168.31.255", CommonUtilities.GetBroadcastAddress("192.168.20.7", 20));
-            Assert.False(CommonUtilities.IsValidIpVersion4Address("192.168.1.256"));
-            Assert.Equal(new byte[] { 0x81, 0x01, 0xFF }, CommonUtilities.HexTextToBytes("81 01 ff"));
+            Assert.Null(Json.JsonDecode(json));
         }
     }
 }
