@@ -103,6 +103,41 @@ namespace GalteRex.Tests.ObneVexRouting
         }
 
         /// <summary>
+        /// A unit closed by the user in the main window's device list stays closed: its parts
+        /// going down on the close are not taken for a lost link that starts a reconnect.
+        /// </summary>
+        [Fact]
+        public void UnitClosedInTheGroupDoesNotReconnect()
+        {
+            int port;
+            using (TelvotecMassNotificationSimulatorNetwork simulator = startSimulator(out port))
+            {
+                TelvotecGroupManager group = new TelvotecGroupManager();
+                TelvotecMnsDeviceGen2 unit = edgeUnit(port, "mast");
+                group.AddDevice(unit);
+                try
+                {
+                    unit.Connect();
+                    Assert.True(waitFor(() => unit.ConnectionState == ConnectionStateType.Connected));
+                    bool reopened = false;
+                    unit.PropertyChanged += (s, e) =>
+                    {
+                        if (e.PropertyName == "ConnectionState" && unit.ConnectionState == ConnectionStateType.Connecting) reopened = true;
+                    };
+
+                    unit.Close("closed by user");
+                    Assert.False(waitFor(() => reopened, 1000), "the closed unit reconnects");
+                    Assert.Equal(ConnectionStateType.Not_Connected, unit.ConnectionState);
+                }
+                finally
+                {
+                    group.Dispose();
+                    simulator.Close("test done");
+                }
+            }
+        }
+
+        /// <summary>
         /// Job: play a stored message to the group (main window, group playback): the group
         /// manager, connected, starts the file on its units and stops them again.
         /// </summary>

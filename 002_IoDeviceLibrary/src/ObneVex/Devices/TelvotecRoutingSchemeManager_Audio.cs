@@ -19,7 +19,7 @@ namespace ObneVex.Devices
     public partial class TelvotecRoutingSchemeManager
     {
         /// <summary>
-        /// This sums Pan and Tilt over the first 32 setpoints of every RX device that has a
+        /// This averages Pan and Tilt over the first 32 setpoints of every RX device that has a
         /// pan-tilt controller connected. Property change is raised only when some entry differs
         /// from the stored setpoints.
         /// </summary>
@@ -50,13 +50,14 @@ namespace ObneVex.Devices
                     continue;
                 }
 
-                // Each contributing RX device must expose at least 32 setpoints.
+                // Each contributing RX device must expose at least 32 setpoints. A running mean:
+                // each value moves 1/n of the way to this device's, so it stays in the angle range.
+                numPointsAveraged++;
                 for (int i = 0; i < 32; i++)
                 {
-                    newPoints[i].Pan.Value += rx.Setpoints[i].Pan.Value;
-                    newPoints[i].Tilt.Value += rx.Setpoints[i].Tilt.Value;
+                    newPoints[i].Pan.Value += (rx.Setpoints[i].Pan.Value - newPoints[i].Pan.Value) / numPointsAveraged;
+                    newPoints[i].Tilt.Value += (rx.Setpoints[i].Tilt.Value - newPoints[i].Tilt.Value) / numPointsAveraged;
                 }
-                numPointsAveraged++;
             }
 
             // Both branches compare the lists and replace setpoints with the new list. With no
