@@ -7,6 +7,7 @@ using PresetDataManager = AudioStreamerControls.ApplicationDataManager;
 
 namespace GalteRex.Tests.AudioStreamerControls
 {
+    [Collection("CommonControls UI")]
     public class AudioPresetsTests
     {
         /// <summary>

@@ -5,6 +5,7 @@ using Xunit;
 
 namespace GalteRex.Tests.AudioStreamerLibrary
 {
+    [Collection("CommonControls UI")]
     public class AudioPresetTests
     {
         /// <summary>

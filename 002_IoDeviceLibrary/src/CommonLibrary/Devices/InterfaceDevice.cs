@@ -425,9 +425,17 @@ namespace CommonLibrary.Devices
         {
         }
 
-        /// <summary>Reconnects on a pool thread after delayBetweenAttempts milliseconds.</summary>
+        /// <summary>
+        /// Reconnects on a pool thread after delayBetweenAttempts milliseconds; not while the
+        /// device is being closed (Close sets ExternalClose): a part that goes down then is no
+        /// lost link.
+        /// </summary>
         protected void ReconnectInBackground(int delayBetweenAttempts)
         {
+            if (ExternalClose)
+            {
+                return;
+            }
             Debugging.TRACE_EVENT(TraceEventType.Information, Debugging.DefaultCategory, className + "::ReconnectInBackground: " + EndpointDescription);
             ThreadPool.QueueUserWorkItem(state =>
             {

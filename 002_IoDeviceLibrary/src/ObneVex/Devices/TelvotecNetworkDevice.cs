@@ -818,18 +818,6 @@ namespace ObneVex.Devices
             ConnectionState = ConnectionStateType.Not_Connected;
         }
 
-        /// <summary>
-        /// What the units' part handlers call on a lost part: a part that goes down while the
-        /// unit is being closed (Close sets ExternalClose) is no lost link, so no reconnect starts.
-        /// </summary>
-        protected new void ReconnectInBackground()
-        {
-            if (!ExternalClose)
-            {
-                base.ReconnectInBackground();
-            }
-        }
-
         /// <summary>The part power goes to: the lead part when the unit has power control.</summary>
         protected virtual INetworkControlDevice GetPowerControllerDevice()
         {
