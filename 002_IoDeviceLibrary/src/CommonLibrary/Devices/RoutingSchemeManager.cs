@@ -297,6 +297,8 @@ namespace CommonLibrary.Devices
 			Debugging.TRACE_EVENT(TraceEventType.Verbose, (int)DeviceManagerLogMessage.Params, className + "::CloseConnection");
 
 			WatchdogTimer.Stop();
+			// A close ends the startup, so the devices going down do not reopen the multicaster.
+			StartupComplete = false;
 			string reason = ExternalClose ? "closed externally" : "closed by device manager";
 			foreach (ICommunicationsDevice device in DeviceList)
 			{

@@ -556,8 +556,6 @@ namespace ObneVex.Devices
         {
             const string funcName = "::CloseConnection";
             Debugging.TRACE_EVENT(TraceEventType.Verbose, 16, className + funcName);
-            // A close ends the startup, so the units going down do not reopen the multicaster.
-            StartupComplete = false;
             base.CloseConnection();
             try
             {
