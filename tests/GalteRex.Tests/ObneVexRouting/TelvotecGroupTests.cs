@@ -217,7 +217,10 @@ namespace GalteRex.Tests.ObneVexRouting
                     group.AutomationManager.ImportEvent("amplifier", "Audio playback initiated", "Activate relay 2 on io", " enabled");
                     group.AutomationManager.ArmEvents();
                     group.Connect();
-                    Assert.True(waitFor(() => group.Connected && io.ConnectionState == ConnectionStateType.Connected));
+                    // Playback events are armed only while the streamer is connected; the startup's
+                    // preferred-NIC update reopens its socket, and the streamer follows it back up.
+                    Assert.True(waitFor(() => group.Connected && io.ConnectionState == ConnectionStateType.Connected
+                        && group.Multicaster.ConnectionState == ConnectionStateType.Connected));
 
                     group.Play(path);
                     Assert.True(waitFor(() => standIn[2] == 1), "relay 2 not switched on");

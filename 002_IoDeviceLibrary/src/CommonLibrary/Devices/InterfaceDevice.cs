@@ -412,6 +412,12 @@ namespace CommonLibrary.Devices
                         HandleLostConnection();
                     }
                 }
+                else if (InterfacePortConnected && (ConnectionState == ConnectionStateType.Not_Connected) && !ExternalClose)
+                {
+                    // The port opened again on its own (e.g. a streamer's socket reopened on a new
+                    // adapter): the device follows it back up.
+                    ConnectionState = ConnectionStateType.Connected;
+                }
                 return;
             }
             OnPropertyChanged(e.PropertyName);
