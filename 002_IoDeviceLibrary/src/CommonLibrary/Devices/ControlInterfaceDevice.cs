@@ -29,6 +29,7 @@ namespace CommonLibrary.Devices
 
         private readonly System.Timers.Timer statusTimer = new System.Timers.Timer { AutoReset = true };
         private readonly System.Timers.Timer resetTimer = new System.Timers.Timer { AutoReset = false };
+        private readonly System.Threading.ManualResetEventSlim startupQueried = new System.Threading.ManualResetEventSlim(true);
         private double responseTimeoutTimerInterval = DEFAULT_RESPONSE_TIMEOUT_TIMER_INTERVAL;
         private bool statusTimerDisabled;
         private double statusTimerInterval;
@@ -342,7 +343,17 @@ namespace CommonLibrary.Devices
             {
                 ConnectionState = ConnectionStateType.Connected;
             }
-            StartupQuery();
+            // Replies wait (for up to a response timeout) until the startup query has queued all
+            // its commands: the devices take them in that order.
+            startupQueried.Reset();
+            try
+            {
+                StartupQuery();
+            }
+            finally
+            {
+                startupQueried.Set();
+            }
             if ((StatusTimerInterval > 0) && !statusTimerDisabled && InterfacePortConnected)
             {
                 statusTimer.Enabled = true;
@@ -503,6 +514,7 @@ namespace CommonLibrary.Devices
 
         private void controlPort_DeviceMessageReceived(object sender, DeviceMessageEventArgs e)
         {
+            startupQueried.Wait((int)responseTimeoutTimerInterval);
             IDeviceCommand command = e.Message as IDeviceCommand;
             if (command == null)
             {
@@ -532,6 +544,7 @@ namespace CommonLibrary.Devices
 
         private void controlPort_UnsolicitedDataReceived(object sender, UnsolicitedDataReceivedEventArgs e)
         {
+            startupQueried.Wait((int)responseTimeoutTimerInterval);
             int index = e.StartIndex;
             while (index < e.StopIndex)
             {
