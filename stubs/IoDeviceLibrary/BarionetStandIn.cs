@@ -41,6 +41,13 @@ namespace Stubs.IoDeviceLibrary
             set { lock (values) { values[address] = value; } }
         }
 
+        /// <summary>An input changes at the device, which reports it to its clients on its own.</summary>
+        public void ChangeInput(int address, int value)
+        {
+            this[address] = value;
+            SendToClients(Encoding.ASCII.GetBytes("statechange," + address + "," + value + "\r"));
+        }
+
         protected override byte[] Handle(List<byte> pending)
         {
             StringBuilder reply = new StringBuilder();

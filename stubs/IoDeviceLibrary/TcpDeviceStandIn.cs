@@ -97,6 +97,25 @@ namespace Stubs.IoDeviceLibrary
         {
         }
 
+        /// <summary>Sends bytes the device raises on its own to every connected client.</summary>
+        protected void SendToClients(byte[] data)
+        {
+            lock (clients)
+            {
+                foreach (TcpClient client in clients)
+                {
+                    try
+                    {
+                        client.GetStream().Write(data, 0, data.Length);
+                    }
+                    catch (Exception)
+                    {
+                        // the client went away
+                    }
+                }
+            }
+        }
+
         public virtual void Dispose()
         {
             running = false;

@@ -237,6 +237,37 @@ namespace GalteRex.Tests.ObneVexRouting
         }
 
         /// <summary>
+        /// An input event of one unit: when digital input 1 of the IO unit turns on, relay 2 of
+        /// the unit is switched on (the automation takes the unit that changed from the group's
+        /// device change).
+        /// </summary>
+        [Fact]
+        public void InputEventSwitchesTheRelayOfItsUnit()
+        {
+            using (BarionetStandIn standIn = new BarionetStandIn(relays: 2, digitalOutputs: 0, digitalInputs: 2, analogInputs: 0))
+            {
+                TelvotecIoDevice io;
+                TelvotecGroupManager group = ioGroup(standIn, out io);
+                try
+                {
+                    group.AutomationManager.ImportEvent("door", "Digital input 1 activated on io", "Activate relay 2 on io", " enabled");
+                    group.Connect();
+                    Assert.True(waitFor(() => io.StartupComplete), "unit startup");
+                    group.AutomationManager.ArmEvents();
+
+                    standIn.ChangeInput(201, 1);
+                    Assert.True(waitFor(() => standIn[2] == 1), "relay 2 not switched on");
+                }
+                finally
+                {
+                    group.AutomationManager.DisarmEvents();
+                    group.Close();
+                    group.Dispose();
+                }
+            }
+        }
+
+        /// <summary>
         /// Closing the group ends its startup, so the units going down on the close do not open
         /// the group's streamer again.
         /// </summary>

@@ -734,10 +734,11 @@ namespace CommonLibrary.Devices
 			if (handler != null) handler(this, e);
 		}
 
-		protected virtual void OnDevicePropertyChanged(DevicePropertyChangedEventArgs e)
+		/// <summary>Raised with the device whose property changed as the sender.</summary>
+		protected virtual void OnDevicePropertyChanged(object sender, DevicePropertyChangedEventArgs e)
 		{
 			EventHandler<DevicePropertyChangedEventArgs> handler = DevicePropertyChanged;
-			if (handler != null) handler(this, e);
+			if (handler != null) handler(sender, e);
 		}
 
 		protected virtual void OnDeviceListChanged(EventArgs e)
@@ -771,12 +772,19 @@ namespace CommonLibrary.Devices
 
 		private void handleDevicePropertyChanged(object sender, PropertyChangedEventArgs e)
 		{
-			int index = deviceList.IndexOf(sender as ICommunicationsDevice);
+			// A unit passes on the changes of its parts with the part as sender.
+			ICommunicationsDevice device = sender as ICommunicationsDevice;
+			int index = deviceList.IndexOf(device);
+			while ((index < 0) && (device != null) && (device.Parent != null) && !ReferenceEquals(device.Parent, device))
+			{
+				device = device.Parent;
+				index = deviceList.IndexOf(device);
+			}
 			if (index < 0)
 			{
 				return;
 			}
-			OnDevicePropertyChanged(new DevicePropertyChangedEventArgs(index, e.PropertyName));
+			OnDevicePropertyChanged(sender, new DevicePropertyChangedEventArgs(index, e.PropertyName));
 			if (index == selectedDeviceIndex && e.PropertyName == "ConnectionState")
 			{
 				State = Connected ? DeviceManagerStateType.Connected : DeviceManagerStateType.Not_Connected;

@@ -465,10 +465,16 @@ namespace CommonLibrary.Devices
 
         protected virtual void OnPropertyChanged([CallerMemberName] string propertyName = null)
         {
+            OnPropertyChanged(this, propertyName);
+        }
+
+        /// <summary>Raises a change with its sender: a unit passes on a change of a part as the part's.</summary>
+        protected void OnPropertyChanged(object sender, string propertyName)
+        {
             PropertyChangedEventHandler handler = PropertyChanged;
             if (handler != null)
             {
-                handler(this, new PropertyChangedEventArgs(propertyName));
+                handler(sender, new PropertyChangedEventArgs(propertyName));
             }
         }
 

@@ -2180,6 +2180,11 @@ namespace ObneVex.Devices
             else if( e.PropertyName == "StartupComplete")
             {
                 OnPropertyChanged(sender, e);
+                // The unit's startup is complete once each connected part's is.
+                if (!StartupComplete)
+                {
+                    StartupComplete = IsStartupComplete();
+                }
 
                 // Property changes that arrived before startup finished are queued per device in
                 // StartupPropertyChanges. They are replayed here through this same handler,
@@ -2325,6 +2330,10 @@ namespace ObneVex.Devices
             else if (e.PropertyName == "StartupComplete")
             {
                 OnPropertyChanged(sender, e);
+                if (!StartupComplete)
+                {
+                    StartupComplete = IsStartupComplete();
+                }
 
                 // Same replay as for the router: queued changes for the I/O device's list position
                 // are re-sent through this handler, except StartupComplete, and then cleared.
@@ -2459,6 +2468,10 @@ namespace ObneVex.Devices
             else if (e.PropertyName == "StartupComplete")
             {
                 OnPropertyChanged(sender, e);
+                if (!StartupComplete)
+                {
+                    StartupComplete = IsStartupComplete();
+                }
 
                 // Same replay for the serial port server: queued changes at its list position are
                 // re-sent, except StartupComplete, and then cleared.

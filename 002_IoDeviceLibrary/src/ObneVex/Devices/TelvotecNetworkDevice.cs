@@ -884,8 +884,9 @@ namespace ObneVex.Devices
         }
 
         /// <summary>
-        /// Raises a property change for the unit. A change of a part still in its startup is kept
-        /// in StartupPropertyChanges instead, for the unit type to replay at StartupComplete.
+        /// Raises a property change for the unit, a part's change with the part as sender. A change
+        /// of a part still in its startup is kept in StartupPropertyChanges instead, for the unit
+        /// type to replay at StartupComplete.
         /// </summary>
         protected virtual void HandlePropertyChanged(object sender, PropertyChangedEventArgs e)
         {
@@ -908,6 +909,11 @@ namespace ObneVex.Devices
                     }
                     return;
                 }
+            }
+            if (sender is ICommunicationsDevice && !ReferenceEquals(sender, this))
+            {
+                OnPropertyChanged(sender, e.PropertyName);
+                return;
             }
             base.OnPropertyChanged(e.PropertyName);
         }
