@@ -257,6 +257,8 @@ namespace GalteRex.Tests.ObneVexRouting
 
                     standIn.ChangeInput(201, 1);
                     Assert.True(waitFor(() => standIn[2] == 1), "relay 2 not switched on");
+                    // The group combines the inputs of its units.
+                    Assert.True(waitFor(() => group.DigitalInputs.Count > 0 && group.DigitalInputs[0]), "group input");
                 }
                 finally
                 {

@@ -100,6 +100,52 @@ namespace ObneVex.Devices
 
         #endregion
 
+        #region Device changes
+
+        /// <summary>
+        /// A device's change is queued for handleDevicePropertyChanged, which one pool thread runs
+        /// in the order the changes came, and is raised to the listeners.
+        /// </summary>
+        protected override void OnDevicePropertyChanged(object sender, DevicePropertyChangedEventArgs e)
+        {
+            lock (devicePropertiesChangedArgs)
+            {
+                devicePropertiesChangedSenders.Add(sender);
+                devicePropertiesChangedArgs.Add(e.PropertyName);
+                maxCount = Math.Max(maxCount, devicePropertiesChangedArgs.Count);
+                if (!devicePropertyChanged)
+                {
+                    devicePropertyChanged = true;
+                    System.Threading.ThreadPool.QueueUserWorkItem(state => handleQueuedDevicePropertyChanges());
+                }
+            }
+            base.OnDevicePropertyChanged(sender, e);
+        }
+
+        private void handleQueuedDevicePropertyChanges()
+        {
+            while (true)
+            {
+                object sender;
+                string propertyName;
+                lock (devicePropertiesChangedArgs)
+                {
+                    if (devicePropertiesChangedArgs.Count == 0)
+                    {
+                        devicePropertyChanged = false;
+                        return;
+                    }
+                    sender = devicePropertiesChangedSenders[0];
+                    propertyName = devicePropertiesChangedArgs[0];
+                    devicePropertiesChangedSenders.RemoveAt(0);
+                    devicePropertiesChangedArgs.RemoveAt(0);
+                }
+                handleDevicePropertyChanged(sender, propertyName);
+            }
+        }
+
+        #endregion
+
         #region Properties
 
         public IpawsAudioConverter IpawsAudioConverter { get; private set; }
