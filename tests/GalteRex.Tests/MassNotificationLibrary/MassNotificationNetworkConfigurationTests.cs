@@ -25,6 +25,10 @@ namespace GalteRex.Tests.MassNotificationLibrary
 
         private sealed class ConfiguredUnit : TelvotecMassNotificationSimulator
         {
+            public volatile string IpAddress = "10.1.2.3";
+            /// <summary>Milliseconds the unit takes to answer the query.</summary>
+            public volatile int ReplyDelay;
+
             protected override void InitializeProperties()
             {
                 base.InitializeProperties();
@@ -42,7 +46,8 @@ namespace GalteRex.Tests.MassNotificationLibrary
             {
                 if (command.CommandCode == MassNotificationCommandConstants.COMMAND_GET_NETWORK_CONFIGURATION)
                 {
-                    return new global::MassNotificationLibrary.Protocol.Telvotec.Responses.GetNetworkConfiguration("10.1.2.3", "255.255.255.0", "10.1.2.1", MAC_ADDRESS);
+                    Thread.Sleep(ReplyDelay);
+                    return new global::MassNotificationLibrary.Protocol.Telvotec.Responses.GetNetworkConfiguration(IpAddress, "255.255.255.0", "10.1.2.1", MAC_ADDRESS);
                 }
                 return base.ProcessReceivedCommand(command);
             }
@@ -90,6 +95,38 @@ namespace GalteRex.Tests.MassNotificationLibrary
                         Assert.Equal(MAC_ADDRESS + " 10.1.2.3", seen["IpGatewayAddress"]);
                     }
                     Assert.Equal("255.255.255.0", device.SubnetMask);
+                }
+                finally
+                {
+                    device.Close("test done");
+                    unit.Close("test done");
+                }
+            }
+        }
+
+        /// <summary>
+        /// A unit that answers after the device stopped waiting (it retries no command) sends the
+        /// reply unasked; the device still takes the new address from it.
+        /// </summary>
+        [Fact]
+        public void NetworkConfigurationAnsweredLateIsStillApplied()
+        {
+            int port = freePort();
+            using (ConfiguredUnit unit = new ConfiguredUnit())
+            using (TelvotecMassNotificationNetworkDevice device = new TelvotecMassNotificationNetworkDevice())
+            {
+                unit.Connect("127.0.0.1", port);
+                try
+                {
+                    device.Connect("127.0.0.1", port);
+                    Assert.True(IoDeviceLibrary.TestWait.Until(() => device.StartupComplete && device.InternalIpAddress == "10.1.2.3"));
+                    // No status query may follow the late reply onto the wire.
+                    device.StatusTimerDisabled = true;
+
+                    unit.IpAddress = "10.1.2.4";
+                    unit.ReplyDelay = (int)device.ResponseTimeoutTimerInterval * 2;
+                    device.QueryNetworkConfiguration(0);
+                    Assert.True(IoDeviceLibrary.TestWait.Until(() => device.InternalIpAddress == "10.1.2.4"), "late reply: " + device.InternalIpAddress);
                 }
                 finally
                 {

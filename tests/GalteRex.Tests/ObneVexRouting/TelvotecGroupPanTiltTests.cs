@@ -46,6 +46,47 @@ namespace GalteRex.Tests.ObneVexRouting
         }
 
         /// <summary>
+        /// Job: move the group's heads to coordinates: both heads get there, and the group's
+        /// position and move status follow them.
+        /// </summary>
+        [Fact]
+        public void GroupMovesItsHeadsToCoordinates()
+        {
+            using (TelvotecPanTiltStandIn first = new TelvotecPanTiltStandIn())
+            using (TelvotecPanTiltStandIn second = new TelvotecPanTiltStandIn())
+            {
+                first.Start();
+                second.Start();
+                TelvotecGroupManager group = new TelvotecGroupManager();
+                TelvotecDevice a = rxUnit(first, "a");
+                TelvotecDevice b = rxUnit(second, "b");
+                group.AddDevice(a);
+                group.AddDevice(b);
+                group.AudioUnicaster.RemoteIpAddress = "127.0.0.1";
+                group.AudioUnicaster.RemotePort = freePort();
+                group.AudioUnicaster.SocketTimeOut = 300;
+                bool moved = false;
+                group.PropertyChanged += (s, e) => { if (e.PropertyName == "MoveStatus" && group.MoveStatus) moved = true; };
+                try
+                {
+                    group.Connect();
+                    Assert.True(waitFor(() => a.PanTiltControllerConnected && b.PanTiltControllerConnected), "heads connected");
+
+                    group.MoveToCoordinates(90.0f, -30.0f);
+                    CoordinatesFloatType target = new CoordinatesFloatType(90.0f, -30.0f);
+                    Assert.True(waitFor(() => !first.Moving && !second.Moving && a.OffsetCoordinates == target && b.OffsetCoordinates == target), "heads moved");
+                    Assert.True(waitFor(() => group.OffsetCoordinates == target && !group.MoveStatus), "group position");
+                    Assert.True(moved, "group move status");
+                }
+                finally
+                {
+                    group.Close();
+                    group.Dispose();
+                }
+            }
+        }
+
+        /// <summary>
         /// A setpoint of the group is the mean of its heads' setpoints; two heads whose sum lies
         /// outside the pan and tilt ranges still give it.
         /// </summary>

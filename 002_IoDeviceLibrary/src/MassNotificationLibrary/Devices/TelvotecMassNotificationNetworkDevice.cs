@@ -266,13 +266,13 @@ namespace MassNotificationLibrary.Devices
             LoadOptionSettings();
         }
 
-        protected override void ProcessReceivedMessage(MassNotificationCommand command)
+        protected override void ProcessReceivedMessage(MassNotificationResponse response, MassNotificationCommand command = null)
         {
-            if (network.Process(command))
+            if (network.Process(response))
             {
                 return;
             }
-            base.ProcessReceivedMessage(command);
+            base.ProcessReceivedMessage(response, command);
         }
 
         internal override void ProcessGetConfigurationResponse(Protocol.Telvotec.Responses.GetConfiguration getConfiguration)

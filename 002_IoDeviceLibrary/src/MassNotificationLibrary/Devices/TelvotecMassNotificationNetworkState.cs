@@ -410,20 +410,13 @@ namespace MassNotificationLibrary.Devices
             }
         }
 
-        /// <summary>
-        /// Applies the reply of a command to one of the network queries. Returns false for a
-        /// command without a MassNotificationResponse and for any other reply, which the device
-        /// then handles itself.
-        /// </summary>
-        public bool Process(Protocol.Telvotec.Commands.MassNotificationCommand command)
-        {
-            MassNotificationResponse response = command.Response as MassNotificationResponse;
-            return (response != null) && Process(response);
-        }
-
         #endregion The device's overrides
 
-        private bool Process(MassNotificationResponse response)
+        /// <summary>
+        /// Applies a reply (asked for or sent unasked) to one of the network queries. Returns false
+        /// for a NAK and for any other reply, which the device then handles itself.
+        /// </summary>
+        public bool Process(MassNotificationResponse response)
         {
             string methodName = "::Process";
             Debugging.TRACE_EVENT(TraceEventType.Verbose, TraceEventId.Command, className + methodName);
