@@ -52,7 +52,7 @@ namespace GalteRex.Tests.ObneVexRouting
             return simulator;
         }
 
-        private static TelvotecMnsDeviceGen2 edgeUnit(int port, string name)
+        internal static TelvotecMnsDeviceGen2 edgeUnit(int port, string name)
         {
             TelvotecMnsDeviceGen2 unit = new TelvotecMnsDeviceGen2();
             unit.DeviceName = name;

@@ -770,13 +770,13 @@ namespace ObneVex.Devices
             // stored list and passed on as the new one.
             updatedAudioFiles.Sort((file1, file2) => file1.Name.CompareTo(file2.Name));
             List<AudioFileInfoType> firstStop = remoteAudioFiles.Except(updatedAudioFiles).ToList();
-            if (!firstStop.Any())
+            if (firstStop.Any())
             {
                 updateRemoteAudioFiles(updatedAudioFiles);
                 return;
             }
             List<AudioFileInfoType> secondStop = updatedAudioFiles.Except(remoteAudioFiles).ToList();
-            if (!secondStop.Any())
+            if (secondStop.Any())
             {
                 updateRemoteAudioFiles(updatedAudioFiles);
                 return;

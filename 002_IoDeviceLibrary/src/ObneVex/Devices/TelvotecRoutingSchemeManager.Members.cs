@@ -104,10 +104,17 @@ namespace ObneVex.Devices
 
         /// <summary>
         /// A device's change is queued for handleDevicePropertyChanged, which one pool thread runs
-        /// in the order the changes came, and is raised to the listeners.
+        /// in the order the changes came, and is raised to the listeners. An audio thread state is
+        /// handled at once: the handler reads the state, and a stop lasts only until the thread idles.
         /// </summary>
         protected override void OnDevicePropertyChanged(object sender, DevicePropertyChangedEventArgs e)
         {
+            if (e.PropertyName == "ThreadState")
+            {
+                handleDevicePropertyChanged(sender, e.PropertyName);
+                base.OnDevicePropertyChanged(sender, e);
+                return;
+            }
             lock (devicePropertiesChangedArgs)
             {
                 devicePropertiesChangedSenders.Add(sender);

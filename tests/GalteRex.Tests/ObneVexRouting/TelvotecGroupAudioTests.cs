@@ -1,0 +1,171 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using AudioStreamerLibrary.AudioIo;
+using AudioStreamerLibrary.Devices;
+using CommonLibrary.Devices;
+using CommonLibrary.IO;
+using MassNotificationLibrary.Simulators;
+using NAudio.Telvotec.AudioIo;
+using ObneVex.Devices;
+using Stubs.AudioStreamerLibrary;
+using Xunit;
+using static GalteRex.Tests.IoDeviceLibrary.TestWait;
+
+namespace GalteRex.Tests.ObneVexRouting
+{
+    /// <summary>
+    /// The group's audio state following its units, as the main window's group manager joins
+    /// them: Edge units (TelvotecMnsDeviceGen2) whose notifiers talk over 127.0.0.1 to the
+    /// library's mass-notification simulator.
+    /// </summary>
+    public class TelvotecGroupAudioTests
+    {
+        private static TelvotecMassNotificationSimulatorNetwork startSimulator(string fileName, out int port, string description = "")
+        {
+            port = FreePort();
+            TelvotecMassNotificationSimulatorNetwork simulator = new TelvotecMassNotificationSimulatorNetwork();
+            simulator.AddAudioFile(new AudioFileInfoType("1", fileName, description));
+            simulator.Connect("127.0.0.1", port);
+            return simulator;
+        }
+
+        /// <summary>
+        /// Job: the group's audio state follows its units. A unit that connects after the group
+        /// has started adds its stored files to the group's list; a unit playing one of them
+        /// makes the group's audio active, and the group goes quiet when the playback ends.
+        /// </summary>
+        [Fact]
+        public void GroupAudioStateFollowsItsUnits()
+        {
+            int firstPort, secondPort;
+            using (TelvotecMassNotificationSimulatorNetwork first = startSimulator("alert.wav", out firstPort))
+            using (TelvotecMassNotificationSimulatorNetwork second = startSimulator("siren.wav", out secondPort))
+            {
+                TelvotecGroupManager group = new TelvotecGroupManager();
+                TelvotecMnsDeviceGen2 mast = TelvotecGroupTests.edgeUnit(firstPort, "mast");
+                TelvotecMnsDeviceGen2 tower = TelvotecGroupTests.edgeUnit(secondPort, "tower");
+                group.AddDevice(mast);
+                group.RoutingScheme = RoutingSchemeType.Broadcast;
+                // The group's streamer, set up as in the multicast dialog: here to 127.0.0.1.
+                group.AudioUnicaster.RemoteIpAddress = "127.0.0.1";
+                group.AudioUnicaster.RemotePort = FreePort();
+                group.AudioUnicaster.SocketTimeOut = 500;
+                try
+                {
+                    group.Connect();
+                    Assert.True(Until(() => group.Connected && group.StartupComplete && group.RemoteAudioFiles.Count == 1));
+
+                    group.AddDevice(tower);
+                    tower.Connect();
+                    Assert.True(Until(() => group.RemoteAudioFiles.Count == 2), "the unit's files are not in the group's list");
+
+                    group.PlayRemoteFile(new List<int> { 1 }, "siren.wav", false, 0, false, false);
+                    Assert.True(Until(() => tower.AudioActive));
+                    Assert.True(Until(() => group.AudioActive), "the group's audio is not active");
+
+                    group.Stop(new List<int> { 1 });
+                    Assert.True(Until(() => !tower.AudioActive));
+                    Assert.True(Until(() => !group.AudioActive), "the group's audio stays active");
+                }
+                finally
+                {
+                    group.Close();
+                    group.Dispose();
+                    first.Close("test done");
+                    second.Close("test done");
+                }
+            }
+        }
+
+        /// <summary>
+        /// The group's file list is merged by name, the first unit's entry kept: when that unit
+        /// leaves the group, the entry of the unit that stays takes its place.
+        /// </summary>
+        [Fact]
+        public void GroupFileListFollowsAUnitLeavingTheGroup()
+        {
+            int firstPort, secondPort;
+            using (TelvotecMassNotificationSimulatorNetwork first = startSimulator("alert.wav", out firstPort, "Alert"))
+            using (TelvotecMassNotificationSimulatorNetwork second = startSimulator("alert.wav", out secondPort, "Evacuate"))
+            {
+                TelvotecGroupManager group = new TelvotecGroupManager();
+                TelvotecMnsDeviceGen2 mast = TelvotecGroupTests.edgeUnit(firstPort, "mast");
+                TelvotecMnsDeviceGen2 tower = TelvotecGroupTests.edgeUnit(secondPort, "tower");
+                group.AddDevice(mast);
+                group.AddDevice(tower);
+                group.AudioUnicaster.RemoteIpAddress = "127.0.0.1";
+                group.AudioUnicaster.RemotePort = FreePort();
+                group.AudioUnicaster.SocketTimeOut = 300;
+                try
+                {
+                    group.Connect();
+                    Assert.True(Until(() => group.StartupComplete && mast.RemoteAudioFiles.Count == 1 && tower.RemoteAudioFiles.Count == 1));
+                    Assert.True(Until(() => group.RemoteAudioFiles.Count == 1 && group.RemoteAudioFiles[0].Description == "Alert"));
+
+                    group.RemoveDevice(0);
+                    Assert.Equal("Evacuate", Assert.Single(group.RemoteAudioFiles).Description);
+                }
+                finally
+                {
+                    mast.Close("test done");
+                    group.Close();
+                    group.Dispose();
+                    first.Close("test done");
+                    second.Close("test done");
+                }
+            }
+        }
+
+        /// <summary>
+        /// The group ends a unit's playback when the unit's audio thread stops: an MNS unit with
+        /// a Barix streamer (the stand-in), powered up by the group for a stream, is powered down
+        /// again once the stream is stopped. The stop state lasts only until the thread idles.
+        /// </summary>
+        [Fact]
+        public void GroupPowersDownTheUnitWhenItsStreamStops()
+        {
+            string path = Path.Combine(Path.GetTempPath(), "obn-audio-" + Guid.NewGuid().ToString("N") + ".wav");
+            using (global::NAudio.Wave.WaveFileWriter writer = new global::NAudio.Wave.WaveFileWriter(path, new global::NAudio.Wave.WaveFormat(8000, 16, 1)))
+            {
+                writer.Write(new byte[80000], 0, 80000);
+            }
+            using (BarixStreamerSimulator speaker = new BarixStreamerSimulator())
+            {
+                TelvotecGroupManager group = new TelvotecGroupManager();
+                TelvotecMnsDevice mns = new TelvotecMnsDevice(TelvotecDeviceTypes.Custom) { DeviceName = "mns" };
+                mns.AddDevice(DeviceTypes.Barix_Exstreamer_Audio_Streamer);
+                BarixStreamingDevice streamer = (BarixStreamingDevice)mns.AudioStreamer;
+                streamer.SocketTimeOut = 300;
+                streamer.RemoteIpAddress = "127.0.0.1";
+                streamer.RemotePort = speaker.RtpPort;
+                streamer.NetworkProtocol = NetworkProtocolType.RTP;
+                streamer.ControlPort = speaker.ControlPort;
+                streamer.ControlNetworkProtocol = NetworkProtocolType.TCP;
+                group.AddDevice(mns);
+                group.SelectedDeviceIndex = 0;
+                group.RoutingScheme = RoutingSchemeType.Unicast;
+                group.AudioUnicaster.RemoteIpAddress = "127.0.0.1";
+                group.AudioUnicaster.RemotePort = FreePort();
+                group.AudioUnicaster.SocketTimeOut = 300;
+                try
+                {
+                    group.Connect();
+                    Assert.True(Until(() => group.Connected && mns.AudioStreamerConnected && streamer.StartupComplete, 8000));
+
+                    group.Play(path);
+                    Assert.True(Until(() => streamer.ThreadState == AudioStreamThreadStateType.S_STREAMING && mns.PowerState));
+
+                    group.Stop();
+                    Assert.True(Until(() => !mns.PowerState), "the unit stays powered");
+                }
+                finally
+                {
+                    group.Close();
+                    group.Dispose();
+                    File.Delete(path);
+                }
+            }
+        }
+    }
+}
