@@ -29,16 +29,6 @@ namespace ObneVex
             get { return GetSetting("SettingAthocIimDevice", string.Empty); }
             set { SetSetting("SettingAthocIimDevice", value); }
         }
-        public StringCollection SettingAudioFiles
-        {
-            get { return GetSetting("SettingAudioFiles", new StringCollection()); }
-            set { SetSetting("SettingAudioFiles", value); }
-        }
-        public StringCollection SettingAudioPresets
-        {
-            get { return GetSetting("SettingAudioPresets", new StringCollection()); }
-            set { SetSetting("SettingAudioPresets", value); }
-        }
         public int SettingAvailabilityPingRate
         {
             get { return GetSetting("SettingAvailabilityPingRate", 60); }

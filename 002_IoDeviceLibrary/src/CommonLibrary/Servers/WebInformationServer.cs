@@ -18,7 +18,7 @@ namespace CommonLibrary.Servers
     /// <summary>
     /// Information server of a device manager: an HTTP listener (WebListenerServer) whose
     /// requests a subclass answers in HandleWebListenerServerRequest through
-    /// PostWebListenerClientResponse, and a TCP data stream (NetworkDeviceServer) that
+    /// PostWebListenerClientResponse, and a WebSocket data stream (WebSocketListener) that
     /// SendStreamData writes to every connected client. The device manager's property, device,
     /// multicaster and progress events are handed to the Handle* methods.
     /// </summary>
@@ -43,7 +43,7 @@ namespace CommonLibrary.Servers
         public event ClientRequestReceivedEventHandler WebListenerClientRequestReceived;
 
         private WebListenerServer webListener;
-        private NetworkDeviceServer streamServer;
+        private WebSocketListener streamServer;
         private IDeviceManager deviceManager;
 
         #region Construction
@@ -135,14 +135,10 @@ namespace CommonLibrary.Servers
             }
             if (StreamEnabled)
             {
-                streamServer = new NetworkDeviceServer();
-                streamServer.IpAddress = string.IsNullOrEmpty(StreamHost) ? IPAddress.Any.ToString() : StreamHost;
+                streamServer = new WebSocketListener();
                 streamServer.Port = StreamPort;
-                streamServer.NetworkProtocol = NetworkProtocolType.TCP;
                 streamServer.Encoding = Encoding;
                 streamServer.AllowSameIpMultipleConnections = AllowSameIpMultipleConnections;
-                streamServer.Description = className;
-                streamServer.EventLogger = EventLogger;
                 streamServer.Start();
             }
             base.StartListening();

@@ -326,13 +326,13 @@ namespace ObneVex.Automation
                     // device".
                     if (action.Contains("preset"))
                     {
-                        // The preset number is the text from just after "preset " up to the next
-                        // space. For example, "play stream preset 3 in hall (x)" yields "3". If no
+                        // The preset number (from 1, as ToString writes it) is the text after "preset "
+                        // up to the next space: "play stream preset 3 in hall (x)" gives index 2. If no
                         // space follows the number, IndexOf returns -1, the length is negative and
                         // Substring throws.
                         startPos = action.IndexOf("preset ") + "preset ".Length;
                         string str = action.Substring(startPos, action.IndexOf(' ', startPos) - startPos);
-                        index = Int32.Parse(str);
+                        index = Int32.Parse(str) - 1;
                     }
                     // The endpoint text is taken between the first '(' and the next ')'. For "play
                     // stream preset 3 in hall (a:1)" it is "a:1". Any earlier '(' in the group
@@ -396,7 +396,7 @@ namespace ObneVex.Automation
                     // start position becomes 6, inside "remote".
                     int startPos = action.IndexOf("preset ") + "preset ".Length;
                     string str = action.Substring(startPos, action.IndexOf(' ', startPos) - startPos);
-                    int index = Int32.Parse(str);
+                    int index = Int32.Parse(str) - 1;
                     startPos = action.IndexOf('(') + 1;
                     string endPoint = action.Substring(startPos, action.IndexOf(')', startPos) - startPos);
 
@@ -453,7 +453,7 @@ namespace ObneVex.Automation
                     // earlier Repeat value.
                     int startPos = action.IndexOf("preset ") + "preset ".Length;
                     string str = action.Substring(startPos, action.IndexOf(' ', startPos) - startPos);
-                    int index = Int32.Parse(str);
+                    int index = Int32.Parse(str) - 1;
                     startPos = action.IndexOf('(') + 1;
                     string endPoint = action.Substring(startPos, action.IndexOf(')', startPos) - startPos);
 
@@ -693,7 +693,7 @@ namespace ObneVex.Automation
             // The preset number indexes SettingAudioFiles directly, starting at zero. With 3
             // files, numbers 0 to 2 are played and 3 or more fail here without reaching the
             // device.
-            StringCollection presets = DataManager.Instance.SettingAudioFiles;
+            StringCollection presets = AudioStreamerLibrary.DataManager.Instance.SettingAudioFiles;
 
             if (presets == null || presets.Count <= 0 || presets.Count <= this.AudioPresetNumber)
             {
@@ -917,7 +917,7 @@ namespace ObneVex.Automation
                 return null;
             }
 
-            StringCollection presets = DataManager.Instance.SettingAudioPresets;
+            StringCollection presets = AudioStreamerLibrary.DataManager.Instance.SettingAudioPresets;
 
             if (presets == null || presets.Count <= 0 || presets.Count <= index)
             {

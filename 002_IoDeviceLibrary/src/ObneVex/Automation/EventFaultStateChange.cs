@@ -149,11 +149,11 @@ namespace ObneVex.Automation
                     // Only these three property names lead to the action. Any other change is
                     // recorded in LastFailure and returns false.
                     case "FaultActive":
-                        return ExecuteAction(sender, (o as CommonLibrary.Devices.DevicePropertyChangedEventArgs));
+                        return ExecuteOutputAction(sender, (o as CommonLibrary.Devices.DevicePropertyChangedEventArgs));
                     case "ConnectionState":
-                        return ExecuteAction(sender, (o as CommonLibrary.Devices.DevicePropertyChangedEventArgs));
+                        return ExecuteOutputAction(sender, (o as CommonLibrary.Devices.DevicePropertyChangedEventArgs));
                     case "StartupComplete":
-                        return ExecuteAction(sender, (o as CommonLibrary.Devices.DevicePropertyChangedEventArgs));
+                        return ExecuteOutputAction(sender, (o as CommonLibrary.Devices.DevicePropertyChangedEventArgs));
                     default:
                         LastFailure = "PropertyName: " + (o as CommonLibrary.Devices.DevicePropertyChangedEventArgs).PropertyName;
                         break;

@@ -679,12 +679,12 @@ namespace ObneVex.Devices
 
         #endregion
 
-        public int AnalogInputCount { get; private set; }
-        public int DigitalInputCount { get; private set; }
-        public int AnalogOutputCount { get; private set; }
-        public int DigitalOutputCount { get; private set; }
-        public int IrOutputCount { get; private set; }
-        public int RelayCount { get; private set; }
+        public int AnalogInputCount { get { return analogInputs.Length; } private set { analogInputs = new int[value]; } }
+        public int DigitalInputCount { get { return digitalInputs.Length; } private set { digitalInputs = new bool[value]; } }
+        public int AnalogOutputCount { get { return analogOutputs.Length; } private set { analogOutputs = new int[value]; } }
+        public int DigitalOutputCount { get { return digitalOutputs.Length; } private set { digitalOutputs = new bool[value]; } }
+        public int IrOutputCount { get { return irOutputs.Length; } private set { irOutputs = new int[value]; } }
+        public int RelayCount { get { return relays.Length; } private set { relays = new bool[value]; } }
         public int TemperatureSensorCount { get; private set; }
 
         #endregion

@@ -1,0 +1,172 @@
+using System;
+using System.Collections.Specialized;
+using System.IO;
+using AudioStreamerLibrary.Devices;
+using CommonLibrary.Automation;
+using CommonLibrary.BaseTypes;
+using CommonLibrary.Devices;
+using GalteRex.Tests.IoDeviceLibrary;
+using IoDeviceLibrary.Devices;
+using MassNotificationLibrary.Simulators;
+using NAudio.Telvotec.AudioIo;
+using NAudio.Wave;
+using ObneVex.Devices;
+using Stubs.IoDeviceLibrary;
+using Xunit;
+
+namespace GalteRex.Tests.ObneVexAutomation
+{
+    /// <summary>
+    /// Automation events of the group manager fired by real device changes: units of the group
+    /// talk over 127.0.0.1 to the Barionet stand-in and the mass-notification simulator. In the
+    /// UI collection: the schedule test rewrites the shared audio file list.
+    /// </summary>
+    [Collection("CommonControls UI")]
+    public class AutomationDeviceEventTests
+    {
+        private static TelvotecIoDevice ioUnit(BarionetStandIn standIn, string name)
+        {
+            TelvotecIoDevice io = new TelvotecIoDevice(TelvotecDeviceTypes.Custom) { DeviceName = name };
+            io.AddDevice(DeviceTypes.Barix_Barionet);
+            BarionetIoNetworkDevice barionet = (BarionetIoNetworkDevice)io.IoDevice;
+            barionet.RemoteIpAddress = "127.0.0.1";
+            barionet.RemotePort = standIn.Port;
+            return io;
+        }
+
+        private static TelvotecGroupManager group(params ICommunicationsDevice[] units)
+        {
+            TelvotecGroupManager group = new TelvotecGroupManager();
+            foreach (ICommunicationsDevice unit in units)
+            {
+                group.AddDevice(unit);
+            }
+            group.AudioUnicaster.RemoteIpAddress = "127.0.0.1";
+            group.AudioUnicaster.RemotePort = TestWait.FreePort();
+            group.AudioUnicaster.SocketTimeOut = 300;
+            return group;
+        }
+
+        /// <summary>
+        /// "Fault activated": when an Edge unit of the group loses its notifier, relay 2 of the
+        /// group's IO unit is switched on.
+        /// </summary>
+        [Fact]
+        public void FaultEventSwitchesTheRelayOfAnotherUnit()
+        {
+            int port = TestWait.FreePort();
+            using (TelvotecMassNotificationSimulatorNetwork simulator = new TelvotecMassNotificationSimulatorNetwork())
+            using (BarionetStandIn standIn = new BarionetStandIn(relays: 2, digitalOutputs: 0, digitalInputs: 2, analogInputs: 0))
+            {
+                simulator.AddAudioFile(new AudioFileInfoType("1", "alert.wav", "Alert"));
+                simulator.Connect("127.0.0.1", port);
+                TelvotecMnsDeviceGen2 edge = new TelvotecMnsDeviceGen2 { DeviceName = "mast" };
+                edge.MassNotifier.RemoteIpAddress = "127.0.0.1";
+                edge.MassNotifier.RemotePort = port;
+                TelvotecIoDevice io = ioUnit(standIn, "io");
+                TelvotecGroupManager manager = group(io, edge);
+                try
+                {
+                    manager.AutomationManager.ImportEvent("fault", "Fault activated", "Activate relay 2 on io", " enabled");
+                    manager.Connect();
+                    Assert.True(TestWait.Until(() => io.StartupComplete && edge.ConnectionState == ConnectionStateType.Connected && !manager.FaultActive), "startup");
+                    manager.AutomationManager.ArmEvents();
+
+                    simulator.Close("test: notifier lost");
+                    Assert.True(TestWait.Until(() => manager.FaultActive), "no fault");
+                    Assert.True(TestWait.Until(() => standIn[2] == 1), "relay 2 not switched on");
+                }
+                finally
+                {
+                    manager.AutomationManager.DisarmEvents();
+                    manager.Close();
+                    manager.Dispose();
+                }
+            }
+        }
+
+        /// <summary>
+        /// An input event of the group ("Digital input 1 activated on" the group, as loaded from
+        /// the saved events): when input 1 of the group's IO unit turns on, the group's combined
+        /// input 1 does, and the event switches relay 2 of the unit.
+        /// </summary>
+        [Fact]
+        public void GroupInputEventSwitchesTheRelay()
+        {
+            using (BarionetStandIn standIn = new BarionetStandIn(relays: 2, digitalOutputs: 0, digitalInputs: 2, analogInputs: 0))
+            {
+                TelvotecIoDevice io = ioUnit(standIn, "io");
+                TelvotecGroupManager manager = group(io);
+                try
+                {
+                    manager.AutomationManager.ImportEvent("door", "Digital input 1 activated on io", "Activate relay 2 on io", " enabled");
+                    global::ObneVex.Automation.EventInputChange input = (global::ObneVex.Automation.EventInputChange)manager.AutomationManager.Events[0];
+                    input.InputTrigger.DeviceGuid = Guid.Empty;
+                    input.InputTrigger.Name = "group";
+                    manager.Connect();
+                    // The group counts the inputs and relays of its units.
+                    Assert.True(TestWait.Until(() => io.StartupComplete && manager.DigitalInputCount == 2 && manager.RelayCount == 2), "startup");
+                    manager.AutomationManager.ArmEvents();
+
+                    standIn.ChangeInput(201, 1);
+                    Assert.True(TestWait.Until(() => standIn[2] == 1), "relay 2 not switched on: " + input.LastFailure);
+                }
+                finally
+                {
+                    manager.AutomationManager.DisarmEvents();
+                    manager.Close();
+                    manager.Dispose();
+                }
+            }
+        }
+
+        /// <summary>
+        /// A scheduled "Play stream preset 1 in" a multicast group of the streamer plays the first
+        /// file of the audio file list; the event is active while the stream plays and no longer
+        /// once the streamer has stopped.
+        /// </summary>
+        [Fact]
+        public void ScheduledPlaybackIsActiveUntilTheStreamerStops()
+        {
+            string path = Path.Combine(Path.GetTempPath(), "obn-auto-" + Guid.NewGuid().ToString("N") + ".wav");
+            using (WaveFileWriter writer = new WaveFileWriter(path, new WaveFormat(8000, 16, 1)))
+            {
+                writer.Write(new byte[32000], 0, 32000);
+            }
+            global::AudioStreamerLibrary.DataManager data = global::AudioStreamerLibrary.DataManager.Instance;
+            StringCollection before = data.SettingAudioFiles;
+            using (BarionetStandIn standIn = new BarionetStandIn(relays: 2, digitalOutputs: 0, digitalInputs: 2, analogInputs: 0))
+            {
+                TelvotecIoDevice io = ioUnit(standIn, "io");
+                TelvotecGroupManager manager = group(io);
+                MulticastAudioStreamDevice multicaster = (MulticastAudioStreamDevice)manager.Multicaster;
+                MulticastEndPoint hall = new MulticastEndPoint(true, "hall", "127.0.0.1", TestWait.FreeUdpPort());
+                multicaster.AddEndPoint(hall);
+                try
+                {
+                    data.SettingAudioFiles = new StringCollection { path };
+                    manager.Connect();
+                    Assert.True(TestWait.Until(() => manager.Connected && multicaster.ConnectionState == ConnectionStateType.Connected), "startup");
+                    manager.AutomationManager.ArmEvents();
+
+                    string schedule = new ScheduleTrigger(DateTime.Now.AddSeconds(5), ScheduleType.one_time).ToString();
+                    manager.AutomationManager.ImportEvent("hall", schedule, "Play stream preset 1 in hall (" + hall + ")", " enabled");
+                    global::ObneVex.Automation.EventSchedule play = (global::ObneVex.Automation.EventSchedule)manager.AutomationManager.Events[0];
+                    bool wasActive = false;
+                    play.ActiveStateChanged += (s, e) => wasActive |= play.IsActive;
+
+                    Assert.True(TestWait.Until(() => wasActive, 12000), "not played: " + play.LastFailure);
+                    Assert.True(TestWait.Until(() => !play.IsActive, 10000), "still active");
+                }
+                finally
+                {
+                    manager.AutomationManager.DisarmEvents();
+                    manager.Close();
+                    manager.Dispose();
+                    data.SettingAudioFiles = before;
+                    File.Delete(path);
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,93 @@
+using System;
+using System.Collections;
+using System.Net;
+using System.Net.Sockets;
+using System.Net.WebSockets;
+using System.Text;
+using System.Threading;
+using CommonLibrary.Devices;
+using CommonLibrary.Protocol.JSON;
+using IoDeviceLibrary.Devices;
+using ObneVex.Devices;
+using Stubs.IoDeviceLibrary;
+using Xunit;
+
+namespace GalteRex.Tests.ObneVexRouting
+{
+    /// <summary>
+    /// The group's web information server as the program starts it, with a web client on its
+    /// change stream; the group's IO unit talks to the Barionet stand-in.
+    /// </summary>
+    public class TelvotecWebServerTests
+    {
+        private static int freePort()
+        {
+            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return port;
+        }
+
+        /// <summary>
+        /// Job: report the group's device changes to web clients: a browser-style WebSocket client
+        /// on the server's stream port gets {"DevicePropertyChanged": [{uid: {...}}]} when the
+        /// unit connects.
+        /// </summary>
+        [Fact]
+        public void WebInformationServer_StreamsAUnitsChangeToAWebClient()
+        {
+            using (BarionetStandIn standIn = new BarionetStandIn(relays: 2, digitalOutputs: 0, digitalInputs: 2, analogInputs: 0))
+            using (CancellationTokenSource timeout = new CancellationTokenSource(10000))
+            {
+                ClientWebSocket client = null;
+                TelvotecGroupManager group = new TelvotecGroupManager();
+                TelvotecIoDevice io = new TelvotecIoDevice(TelvotecDeviceTypes.Custom) { DeviceName = "io" };
+                io.AddDevice(DeviceTypes.Barix_Barionet);
+                ((BarionetIoNetworkDevice)io.IoDevice).RemoteIpAddress = "127.0.0.1";
+                ((BarionetIoNetworkDevice)io.IoDevice).RemotePort = standIn.Port;
+                group.AddDevice(io);
+                group.AudioUnicaster.RemoteIpAddress = "127.0.0.1";
+                group.AudioUnicaster.RemotePort = freePort();
+                group.AudioUnicaster.SocketTimeOut = 300;
+                WebInformationServer server = (WebInformationServer)group.WebInformationServer;
+                server.WebListenerHost = "127.0.0.1";
+                server.WebListenerPort = freePort().ToString();
+                server.StreamPort = freePort();
+                try
+                {
+                    group.StartWebInformationServer();
+                    Uri uri = new Uri("ws://127.0.0.1:" + server.StreamPort + "/");
+                    for (int attempt = 0; client == null; attempt++)
+                    {
+                        // The stream's listener starts on its own task, so the port opens a moment later.
+                        ClientWebSocket candidate = new ClientWebSocket();
+                        try { Assert.True(candidate.ConnectAsync(uri, timeout.Token).Wait(5000), "no WebSocket handshake"); client = candidate; }
+                        catch (AggregateException) { candidate.Dispose(); if (attempt > 40) throw; Thread.Sleep(50); }
+                    }
+                    group.Connect();
+
+                    string unitUid = io.Guid.ToString();
+                    byte[] buffer = new byte[8192];
+                    while (true)
+                    {
+                        var receive = client.ReceiveAsync(new ArraySegment<byte>(buffer), timeout.Token);
+                        Assert.True(receive.Wait(5000), "no change received");
+                        WebSocketReceiveResult result = receive.Result;
+                        Hashtable message = Assert.IsType<Hashtable>(Json.JsonDecode(Encoding.UTF8.GetString(buffer, 0, result.Count)));
+                        ArrayList changes = message["DevicePropertyChanged"] as ArrayList;
+                        Hashtable unit = changes == null ? null : ((Hashtable)changes[0])[unitUid] as Hashtable;
+                        if (unit != null && (string)unit["ConnectionState"] == "Connected") break;
+                    }
+                }
+                finally
+                {
+                    if (client != null) client.Dispose();
+                    group.StopWebInfomationServer();
+                    group.Close();
+                    group.Dispose();
+                }
+            }
+        }
+    }
+}
