@@ -180,7 +180,7 @@ namespace GalteRex.Tests.ObneVexRouting
         /// A group of one IO unit whose Barionet is the stand-in, with the group's streamer sending
         /// to 127.0.0.1.
         /// </summary>
-        private static TelvotecGroupManager ioGroup(BarionetStandIn standIn, out TelvotecIoDevice io)
+        internal static TelvotecGroupManager ioGroup(BarionetStandIn standIn, out TelvotecIoDevice io)
         {
             TelvotecGroupManager group = new TelvotecGroupManager();
             io = new TelvotecIoDevice(TelvotecDeviceTypes.Custom) { DeviceName = "io" };

@@ -1,16 +1,14 @@
 using System;
 using System.Collections;
-using System.Net;
-using System.Net.Sockets;
 using System.Net.WebSockets;
 using System.Text;
 using System.Threading;
 using CommonLibrary.Devices;
 using CommonLibrary.Protocol.JSON;
-using IoDeviceLibrary.Devices;
 using ObneVex.Devices;
 using Stubs.IoDeviceLibrary;
 using Xunit;
+using static GalteRex.Tests.IoDeviceLibrary.TestWait;
 
 namespace GalteRex.Tests.ObneVexRouting
 {
@@ -20,15 +18,6 @@ namespace GalteRex.Tests.ObneVexRouting
     /// </summary>
     public class TelvotecWebServerTests
     {
-        private static int freePort()
-        {
-            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
-        }
-
         /// <summary>
         /// Job: report the group's device changes to web clients: a browser-style WebSocket client
         /// on the server's stream port gets {"DevicePropertyChanged": [{uid: {...}}]} when the
@@ -41,19 +30,12 @@ namespace GalteRex.Tests.ObneVexRouting
             using (CancellationTokenSource timeout = new CancellationTokenSource(10000))
             {
                 ClientWebSocket client = null;
-                TelvotecGroupManager group = new TelvotecGroupManager();
-                TelvotecIoDevice io = new TelvotecIoDevice(TelvotecDeviceTypes.Custom) { DeviceName = "io" };
-                io.AddDevice(DeviceTypes.Barix_Barionet);
-                ((BarionetIoNetworkDevice)io.IoDevice).RemoteIpAddress = "127.0.0.1";
-                ((BarionetIoNetworkDevice)io.IoDevice).RemotePort = standIn.Port;
-                group.AddDevice(io);
-                group.AudioUnicaster.RemoteIpAddress = "127.0.0.1";
-                group.AudioUnicaster.RemotePort = freePort();
-                group.AudioUnicaster.SocketTimeOut = 300;
+                TelvotecIoDevice io;
+                TelvotecGroupManager group = TelvotecGroupTests.ioGroup(standIn, out io);
                 WebInformationServer server = (WebInformationServer)group.WebInformationServer;
                 server.WebListenerHost = "127.0.0.1";
-                server.WebListenerPort = freePort().ToString();
-                server.StreamPort = freePort();
+                server.WebListenerPort = FreePort().ToString();
+                server.StreamPort = FreePort();
                 try
                 {
                     group.StartWebInformationServer();
