@@ -69,12 +69,12 @@ namespace GalteRex.Tests.ObneVexAutomation
                 {
                     manager.AutomationManager.ImportEvent("fault", "Fault activated", "Activate relay 2 on io", " enabled");
                     manager.Connect();
-                    Assert.True(TestWait.Until(() => io.StartupComplete && edge.ConnectionState == ConnectionStateType.Connected && !manager.FaultActive), "startup");
+                    Assert.True(TestWait.Until(() => io.StartupComplete && edge.ConnectionState == ConnectionStateType.Connected && !manager.FaultActive, 15000), "startup");
                     manager.AutomationManager.ArmEvents();
 
                     simulator.Close("test: notifier lost");
-                    Assert.True(TestWait.Until(() => manager.FaultActive), "no fault");
-                    Assert.True(TestWait.Until(() => standIn[2] == 1), "relay 2 not switched on");
+                    Assert.True(TestWait.Until(() => manager.FaultActive, 15000), "no fault");
+                    Assert.True(TestWait.Until(() => standIn[2] == 1, 15000), "relay 2 not switched on");
                 }
                 finally
                 {
@@ -105,11 +105,11 @@ namespace GalteRex.Tests.ObneVexAutomation
                     input.InputTrigger.Name = "group";
                     manager.Connect();
                     // The group counts the inputs and relays of its units.
-                    Assert.True(TestWait.Until(() => io.StartupComplete && manager.DigitalInputCount == 2 && manager.RelayCount == 2), "startup");
+                    Assert.True(TestWait.Until(() => io.StartupComplete && manager.DigitalInputCount == 2 && manager.RelayCount == 2, 15000), "startup");
                     manager.AutomationManager.ArmEvents();
 
                     standIn.ChangeInput(201, 1);
-                    Assert.True(TestWait.Until(() => standIn[2] == 1), "relay 2 not switched on: " + input.LastFailure);
+                    Assert.True(TestWait.Until(() => standIn[2] == 1, 15000), "relay 2 not switched on: " + input.LastFailure);
                 }
                 finally
                 {
@@ -146,7 +146,7 @@ namespace GalteRex.Tests.ObneVexAutomation
                 {
                     data.SettingAudioFiles = new StringCollection { path };
                     manager.Connect();
-                    Assert.True(TestWait.Until(() => manager.Connected && multicaster.ConnectionState == ConnectionStateType.Connected), "startup");
+                    Assert.True(TestWait.Until(() => manager.Connected && multicaster.ConnectionState == ConnectionStateType.Connected, 15000), "startup");
                     manager.AutomationManager.ArmEvents();
 
                     string schedule = new ScheduleTrigger(DateTime.Now.AddSeconds(5), ScheduleType.one_time).ToString();

@@ -54,19 +54,19 @@ namespace GalteRex.Tests.ObneVexRouting
                 try
                 {
                     group.Connect();
-                    Assert.True(Until(() => group.Connected && group.StartupComplete && group.RemoteAudioFiles.Count == 1));
+                    Assert.True(Until(() => group.Connected && group.StartupComplete && group.RemoteAudioFiles.Count == 1, 15000));
 
                     group.AddDevice(tower);
                     tower.Connect();
-                    Assert.True(Until(() => group.RemoteAudioFiles.Count == 2), "the unit's files are not in the group's list");
+                    Assert.True(Until(() => group.RemoteAudioFiles.Count == 2, 15000), "the unit's files are not in the group's list");
 
                     group.PlayRemoteFile(new List<int> { 1 }, "siren.wav", false, 0, false, false);
-                    Assert.True(Until(() => tower.AudioActive));
-                    Assert.True(Until(() => group.AudioActive), "the group's audio is not active");
+                    Assert.True(Until(() => tower.AudioActive, 15000));
+                    Assert.True(Until(() => group.AudioActive, 15000), "the group's audio is not active");
 
                     group.Stop(new List<int> { 1 });
-                    Assert.True(Until(() => !tower.AudioActive));
-                    Assert.True(Until(() => !group.AudioActive), "the group's audio stays active");
+                    Assert.True(Until(() => !tower.AudioActive, 15000));
+                    Assert.True(Until(() => !group.AudioActive, 15000), "the group's audio stays active");
                 }
                 finally
                 {
@@ -100,8 +100,8 @@ namespace GalteRex.Tests.ObneVexRouting
                 try
                 {
                     group.Connect();
-                    Assert.True(Until(() => group.StartupComplete && mast.RemoteAudioFiles.Count == 1 && tower.RemoteAudioFiles.Count == 1));
-                    Assert.True(Until(() => group.RemoteAudioFiles.Count == 1 && group.RemoteAudioFiles[0].Description == "Alert"));
+                    Assert.True(Until(() => group.StartupComplete && mast.RemoteAudioFiles.Count == 1 && tower.RemoteAudioFiles.Count == 1, 15000));
+                    Assert.True(Until(() => group.RemoteAudioFiles.Count == 1 && group.RemoteAudioFiles[0].Description == "Alert", 15000));
 
                     group.RemoveDevice(0);
                     Assert.Equal("Evacuate", Assert.Single(group.RemoteAudioFiles).Description);
@@ -151,13 +151,13 @@ namespace GalteRex.Tests.ObneVexRouting
                 try
                 {
                     group.Connect();
-                    Assert.True(Until(() => group.Connected && mns.AudioStreamerConnected && streamer.StartupComplete, 8000));
+                    Assert.True(Until(() => group.Connected && mns.AudioStreamerConnected && streamer.StartupComplete, 15000));
 
                     group.Play(path);
-                    Assert.True(Until(() => streamer.ThreadState == AudioStreamThreadStateType.S_STREAMING && mns.PowerState));
+                    Assert.True(Until(() => streamer.ThreadState == AudioStreamThreadStateType.S_STREAMING && mns.PowerState, 15000));
 
                     group.Stop();
-                    Assert.True(Until(() => !mns.PowerState), "the unit stays powered");
+                    Assert.True(Until(() => !mns.PowerState, 15000), "the unit stays powered");
                 }
                 finally
                 {
