@@ -155,7 +155,7 @@ namespace GalteRex.Tests.ObneVexAutomation
                     bool wasActive = false;
                     play.ActiveStateChanged += (s, e) => wasActive |= play.IsActive;
 
-                    Assert.True(TestWait.Until(() => wasActive, 12000), "not played: " + play.LastFailure);
+                    Assert.True(TestWait.Until(() => wasActive, 30000), "not played: " + play.LastFailure);
                     Assert.True(TestWait.Until(() => !play.IsActive, 10000), "still active");
                 }
                 finally

@@ -103,9 +103,10 @@ namespace ObneVex.Devices
         #region Device changes
 
         /// <summary>
-        /// A device's change is queued for handleDevicePropertyChanged, which one pool thread runs
-        /// in the order the changes came, and is raised to the listeners. An audio thread state is
-        /// handled at once: the handler reads the state, and a stop lasts only until the thread idles.
+        /// A device's change is queued for handleDevicePropertyChanged, which one thread of its own
+        /// runs in the order the changes came (its network work holds no pool thread), and is
+        /// raised to the listeners. An audio thread state is handled at once: the handler reads
+        /// the state, and a stop lasts only until the thread idles.
         /// </summary>
         protected override void OnDevicePropertyChanged(object sender, DevicePropertyChangedEventArgs e)
         {
@@ -123,7 +124,7 @@ namespace ObneVex.Devices
                 if (!devicePropertyChanged)
                 {
                     devicePropertyChanged = true;
-                    System.Threading.ThreadPool.QueueUserWorkItem(state => handleQueuedDevicePropertyChanges());
+                    new System.Threading.Thread(handleQueuedDevicePropertyChanges) { IsBackground = true, Name = className + " device changes" }.Start();
                 }
             }
             base.OnDevicePropertyChanged(sender, e);
