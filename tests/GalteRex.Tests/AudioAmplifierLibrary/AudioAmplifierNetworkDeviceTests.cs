@@ -218,23 +218,27 @@ namespace GalteRex.Tests.AudioAmplifierLibrary
         }
 
         [Fact]
-        public void SimulatorReceivesTheDevicesRequestOverTcp()
+        public void SimulatorAnswersTheDeviceEndToEnd()
         {
             int port = TestWait.FreePort();
 
             using (AudioAmplifierSimulatorNetwork simulator = new AudioAmplifierSimulatorNetwork())
             {
-                List<string> received = TestWait.RecordReceived(simulator);
                 simulator.StatusTimerInterval = 0;
                 simulator.Connect("127.0.0.1", port);
 
-                // The simulator answers nothing (it holds the device's own logic), so the device's
-                // startup requests time out quickly.
-                using (AudioAmplifierNetworkDevice device = connect(port, 20))
+                using (AudioAmplifierNetworkDevice device = connect(port))
                 {
-                    // GET ID: STX, FE, LRC FE, ETX.
-                    Assert.True(TestWait.Until(() => TestWait.Copy(received).Contains("02-FE-FE-03")), "the simulator got no request");
-                    Assert.False(device.StartupComplete);
+                    Assert.True(TestWait.Until(() => device.StartupComplete), "no status reply taken");
+                    Assert.Equal("XYZVENDSAM,V1.3b", device.DeviceVersion);
+                    Assert.Equal(-119, device.Gain);
+
+                    device.Gain = -40;
+                    Assert.True(TestWait.Until(() => device.Gain == -40), "set attenuation not answered");
+                    Assert.Equal(-40, simulator.Gain);
+
+                    device.Mute = true;
+                    Assert.True(TestWait.Until(() => simulator.Mute && device.Mute), "mute not answered");
                 }
             }
         }

@@ -1088,6 +1088,65 @@ namespace AudioAmplifierLibrary.Devices
         }
 
         //-----------------------------------------------------
+        /// <summary>
+        /// Answers a request that a simulator received, as the board does: the set requests
+        /// change the simulated gain and mute, and the reply carries the board's state.
+        /// Requests that the board does not answer here get no reply.
+        /// </summary>
+        /// <param name="command">the request received</param>
+        protected void AnswerRequest(IDeviceCommand command)
+        {
+            string API_NAME = "::AnswerRequest";
+            Debugging.TRACE_EVENT(
+                TraceEventType.Verbose,
+                Debugging.MSG_ENTERING,
+                className + API_NAME);
+
+            SamResponse reply = null;
+            switch (((SamCommand)command).Command)
+            {
+                case (byte)SAM_COMMAND_IDS.GET_ID_REQUEST:
+                    reply = new GetIdRequestResponse();
+                    break;
+
+                case (byte)SAM_COMMAND_IDS.GET_STATUS_REQUEST:
+                    reply = new GetStatusRequestResponse(gain, Temperature, mute);
+                    break;
+
+                case (byte)SAM_COMMAND_IDS.SET_MUTE_STATE_REQUEST:
+                    bool muteRequested = new SetMuteStateRequest(command.Data, 0, command.DataLength).Mute;
+                    if (mute != muteRequested)
+                    {
+                        mute = muteRequested;
+                        OnPropertyChanged("Mute");
+                    }
+                    reply = new SetMuteStateRequestResponse(gain, Temperature, mute);
+                    break;
+
+                case (byte)SAM_COMMAND_IDS.SET_ATTENUATION_REQUEST:
+                    setGainAndVolumePercentage(new SetAttenuationRequest(command.Data, 0, command.DataLength).Attenuation);
+                    reply = new SetAttenuationRequestResponse(gain, Temperature, mute);
+                    break;
+
+                // The gain is a negative attenuation: one more dB of attenuation is one less of gain.
+                case (byte)SAM_COMMAND_IDS.INCREMENT_ATTENUATION_REQUEST:
+                    setGainAndVolumePercentage(gain - 1);
+                    reply = new IncrementAttenuationRequestResponse(gain, Temperature, mute);
+                    break;
+
+                case (byte)SAM_COMMAND_IDS.DECREMENT_ATTENUATION_REQUEST:
+                    setGainAndVolumePercentage(gain + 1);
+                    reply = new DecrementAttenuationRequestResponse(gain, Temperature, mute);
+                    break;
+            }
+
+            if (reply != null)
+            {
+                ListenerPort.AddMessageToTransmitQueue(reply);
+            }
+        }
+
+        //-----------------------------------------------------
         // Protected method to handle the status  timer call
         //-----------------------------------------------------
         /// <summary>

@@ -343,6 +343,12 @@ namespace AudioAmplifierLibrary.Simulators
             Loopback = true;
         }
 
+        /// <summary>A request received is answered as the board answers it.</summary>
+        protected override void ProcessReceivedMessage(IDeviceCommand command)
+        {
+            AnswerRequest(command);
+        }
+
         protected override void OnDeviceMessageReceived(IDeviceMessage message)
         {
             string mName = "::OnDeviceMessageReceived";
