@@ -11,7 +11,7 @@ namespace MassNotificationLibrary.Devices
 {
     [ComVisible(false)]
     public interface ITelvotecMassNotificationNetworkDevice : IMassNotificationDevice,
-        IConfigurableNetworkDevice, ILocationDevice
+        IConfigurableNetworkDevice, ILocationDevice, AudioAmplifierLibrary.Devices.IAudioAmplifierNetworkDevice
     {
         #region Observable Properties
 
