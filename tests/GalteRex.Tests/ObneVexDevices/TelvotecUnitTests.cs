@@ -72,10 +72,13 @@ namespace GalteRex.Tests.ObneVexDevices
                 Assert.True(waitFor(() => unit.ConnectionState == ConnectionStateType.Connected && unit.RemoteAudioFiles.Count == 1));
                 Assert.NotEqual("Disconnected", unit.Status);
                 Assert.NotEqual(TelvotecStatusType.Critical, unit.ErrorState);
+                // The notifier is also the unit's I/O device, and its link is the I/O link.
+                Assert.True(unit.IoDeviceConnected);
 
                 unit.Close("test done");
                 Assert.True(unit.NotConnected);
                 Assert.True(unit.MassNotifier.NotConnected);
+                Assert.False(unit.IoDeviceConnected);
                 Assert.Equal("Disconnected", unit.Status);
                 Assert.Equal(TelvotecStatusType.Critical, unit.ErrorState);
                 simulator.Close("test done");

@@ -7,7 +7,7 @@ namespace MassNotificationLibrary.Devices
     /// A mass notification unit that also carries a discrete I/O board.
     /// </summary>
     [ComVisible(false)]
-    public interface ITelvotecMassNotificationIoDevice : IMassNotificationDevice
+    public interface ITelvotecMassNotificationIoDevice : IMassNotificationDevice, IoDeviceLibrary.Devices.IBarionetIoDevice
     {
         ReadOnlyCollection<bool> DigitalOutputs { get; }
         int DigitalInputCount { get; }
