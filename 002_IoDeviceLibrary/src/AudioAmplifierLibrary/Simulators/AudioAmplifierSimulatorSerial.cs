@@ -392,7 +392,6 @@ namespace AudioAmplifierLibrary.Simulators
             }
         }
 
-
         /// <summary>A request received is answered as the board answers it.</summary>
         protected override void ProcessReceivedMessage(CommonLibrary.Protocol.IDeviceCommand command)
         {

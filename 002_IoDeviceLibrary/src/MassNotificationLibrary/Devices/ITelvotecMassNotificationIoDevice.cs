@@ -1,15 +1,13 @@
-using System.Collections.ObjectModel;
 using System.Runtime.InteropServices;
 
 namespace MassNotificationLibrary.Devices
 {
     /// <summary>
-    /// A mass notification unit that also carries a discrete I/O board.
+    /// A mass notification unit that also carries a discrete I/O board: the unit is its own I/O
+    /// device.
     /// </summary>
     [ComVisible(false)]
     public interface ITelvotecMassNotificationIoDevice : IMassNotificationDevice, IoDeviceLibrary.Devices.IBarionetIoDevice
     {
-        ReadOnlyCollection<bool> DigitalOutputs { get; }
-        int DigitalInputCount { get; }
     }
 }
