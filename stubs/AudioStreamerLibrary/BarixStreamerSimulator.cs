@@ -99,6 +99,8 @@ namespace Stubs.AudioStreamerLibrary
 
         public int RtpPacketCount { get; private set; }
         public long RtpPayloadBytes { get; private set; }
+        /// <summary>Packets whose payload is sound: not all its bytes alike, as silence is in each coding.</summary>
+        public int RtpSoundPacketCount { get; private set; }
         public List<int> RtpPayloadTypes { get { lock (sync) { return new List<int>(rtpPayloadTypes); } } }
         public List<int> RtpSequenceNumbers { get { lock (sync) { return new List<int>(rtpSequenceNumbers); } } }
 
@@ -442,6 +444,14 @@ namespace Stubs.AudioStreamerLibrary
                 {
                     RtpPacketCount++;
                     RtpPayloadBytes += packet.Length - 12;
+                    for (int index = 13; index < packet.Length; index++)
+                    {
+                        if (packet[index] != packet[12])
+                        {
+                            RtpSoundPacketCount++;
+                            break;
+                        }
+                    }
                     rtpPayloadTypes.Add(packet[1] & 0x7F);
                     rtpSequenceNumbers.Add((packet[2] << 8) | packet[3]);
                 }

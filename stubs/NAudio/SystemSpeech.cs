@@ -1,10 +1,17 @@
 // Stand-in for System.Speech (the Windows speech synthesizer), which Mono does not have and no
-// served package gives off Windows: only the members the text-to-speech stream calls. It speaks as
-// a machine with no voice installed: the prompt is built as given, and Speak renders no audio
-// into the output stream (the stream stays as it was). The enum values are those of System.Speech.
+// served package gives off Windows: only the members the text-to-speech stream calls. It is
+// compiled only off Windows. Speak hands the prompt's text to Debian's espeak-ng (on its standard
+// input, no shell) and writes the spoken WAV into the output stream in the format the output was
+// set to (PCM, a-law or μ-law, its rate and channels). The enum values are those of System.Speech.
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Speech.AudioFormat;
+using System.Text;
+using System.Threading.Tasks;
+using NAudio.Codecs;
+using NAudio.Wave;
+using NAudio.Wave.SampleProviders;
 
 namespace System.Speech.AudioFormat
 {
@@ -57,11 +64,13 @@ namespace System.Speech.Synthesis
     }
 
     /// <summary>
-    /// The prompt's style, paragraph, voice and sentence marks and text; with no voice to speak
-    /// them nothing of them is kept.
+    /// The prompt's style, paragraph, voice and sentence marks and text; the text alone is kept
+    /// and spoken.
     /// </summary>
     public class PromptBuilder
     {
+        internal readonly StringBuilder Text = new StringBuilder();
+
         public void StartStyle(PromptStyle style) { }
         public void EndStyle() { }
         public void StartParagraph() { }
@@ -71,29 +80,92 @@ namespace System.Speech.Synthesis
         public void StartSentence() { }
         public void EndSentence() { }
 
-        public void AppendText(string textToSpeak) { }
+        public void AppendText(string textToSpeak) { Text.Append(textToSpeak).Append(' '); }
     }
 
     public sealed class SpeechSynthesizer : IDisposable
     {
+        private Stream output;
+        private SpeechAudioFormatInfo format;
+
         public void SetOutputToAudioStream(Stream audioDestination, SpeechAudioFormatInfo formatInfo)
         {
             if (audioDestination == null)
             {
                 throw new ArgumentNullException("audioDestination");
             }
+            output = audioDestination;
+            format = formatInfo;
         }
 
-        public void SetOutputToNull() { }
+        public void SetOutputToNull() { output = null; }
 
         /// <summary>
-        /// No voice is installed: nothing is rendered into the output.
+        /// Speaks the prompt's text with espeak-ng (16 bit mono WAV) and writes it into the output,
+        /// resampled and coded as the output's format asks.
         /// </summary>
         public void Speak(PromptBuilder promptBuilder)
         {
             if (promptBuilder == null)
             {
                 throw new ArgumentNullException("promptBuilder");
+            }
+            if (output == null)
+            {
+                return;
+            }
+            ProcessStartInfo startInfo = new ProcessStartInfo("espeak-ng", "-b 1 --stdout")
+            {
+                UseShellExecute = false,
+                RedirectStandardInput = true,
+                RedirectStandardOutput = true
+            };
+            MemoryStream wav = new MemoryStream();
+            using (Process espeak = Process.Start(startInfo))
+            {
+                byte[] text = Encoding.UTF8.GetBytes(promptBuilder.Text.ToString());
+                Task writing = Task.Run(() =>
+                {
+                    espeak.StandardInput.BaseStream.Write(text, 0, text.Length);
+                    espeak.StandardInput.Close();
+                });
+                espeak.StandardOutput.BaseStream.CopyTo(wav);
+                writing.Wait();
+                espeak.WaitForExit();
+            }
+            wav.Position = 0;
+
+            // espeak-ng writes to a pipe with an open-ended data length: the samples are the rest.
+            WaveFormat spoken;
+            using (WaveFileReader reader = new WaveFileReader(wav))
+            {
+                spoken = reader.WaveFormat;
+                wav = new MemoryStream(wav.ToArray(), (int)wav.Position, (int)(wav.Length - wav.Position));
+            }
+            ISampleProvider samples = new RawSourceWaveStream(wav, spoken).ToSampleProvider();
+            if (samples.WaveFormat.SampleRate != format.SamplesPerSecond)
+            {
+                samples = new WdlResamplingSampleProvider(samples, format.SamplesPerSecond);
+            }
+            if (format.ChannelCount == 2)
+            {
+                samples = new MonoToStereoSampleProvider(samples);
+            }
+            IWaveProvider pcm = new SampleToWaveProvider16(samples);
+            byte[] buffer = new byte[4096];
+            int read;
+            while ((read = pcm.Read(buffer, 0, buffer.Length)) > 0)
+            {
+                if (format.EncodingFormat == EncodingFormat.Pcm)
+                {
+                    output.Write(buffer, 0, read);
+                    continue;
+                }
+                for (int index = 0; index + 1 < read; index += 2)
+                {
+                    short sample = BitConverter.ToInt16(buffer, index);
+                    output.WriteByte(format.EncodingFormat == EncodingFormat.ALaw ? ALawEncoder.LinearToALawSample(sample) : MuLawEncoder.LinearToMuLawSample(sample));
+                }
             }
         }
 

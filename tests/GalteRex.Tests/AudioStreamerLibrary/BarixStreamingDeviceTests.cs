@@ -38,5 +38,28 @@ namespace GalteRex.Tests.AudioStreamerLibrary
                 }
             }
         }
+
+        /// <summary>
+        /// Job: speak a text on one speaker: the text is spoken through the text-to-speech stream
+        /// and goes out over RTP as sound, not silence.
+        /// </summary>
+        [Fact]
+        public void PlayTextToSpeech_SendsTheSpokenTextAsSound()
+        {
+            using (BarixStreamerSimulator speaker = new BarixStreamerSimulator())
+            {
+                BarixStreamingDevice streamer = new BarixStreamingDevice();
+                try
+                {
+                    TestAudio.Connect(streamer, speaker);
+                    streamer.PlayTextToSpeech("Please leave the building.");
+                    Assert.True(TestWait.Until(() => speaker.RtpSoundPacketCount >= 20, 8000));
+                }
+                finally
+                {
+                    streamer.Dispose();
+                }
+            }
+        }
     }
 }

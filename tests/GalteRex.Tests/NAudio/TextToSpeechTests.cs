@@ -7,7 +7,7 @@ namespace GalteRex.Tests.NAudio
     {
         /// <summary>
         /// Job: text to speech. The stream takes its voice and encoding from the settings, opens
-        /// the spoken text ready to send (here, with no voice installed, it speaks no audio), and
+        /// the spoken text ready to send (about a second and a half of a-law audio), and
         /// stores its encoding so that a new stream reads the same one back.
         /// </summary>
         [Fact]
@@ -27,7 +27,7 @@ namespace GalteRex.Tests.NAudio
                 speech.Open();
                 Assert.True(speech.DataReady);
                 Assert.NotNull(speech.InputStream);
-                Assert.Equal(0.0, speech.TotalSeconds);
+                Assert.InRange(speech.TotalSeconds, 0.5, 5.0);
                 Assert.Equal(160, speech.FrameSize);
                 speech.Close();
                 Assert.Null(speech.InputStream);

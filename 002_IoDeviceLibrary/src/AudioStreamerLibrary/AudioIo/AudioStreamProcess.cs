@@ -555,7 +555,30 @@ namespace AudioStreamerLibrary.AudioIo
         public void PlayTextToSpeech(string textToSpeech)
         {
             TextToSpeech = textToSpeech;
-            AudioStreamProcessError?.Invoke(new NotSupportedException("Text to speech needs a speech engine: " + textToSpeech));
+            AudioInputTextToSpeechStream speech = new AudioInputTextToSpeechStream { TextToSpeech = textToSpeech };
+            speech.LoadOptionSettings();
+            speech.Open();
+            if (speech.InputStream == null)
+            {
+                AudioStreamProcessError?.Invoke(new InvalidOperationException("Text to speech was not spoken: " + textToSpeech));
+                return;
+            }
+            // The spoken text in the stream's encoding, as 16 bit samples.
+            byte[] audio = ((MemoryStream)speech.InputStream).ToArray();
+            speech.Close();
+            if (speech.EncodingFormat != System.Speech.AudioFormat.EncodingFormat.Pcm)
+            {
+                byte[] coded = audio;
+                audio = new byte[coded.Length * 2];
+                for (int index = 0; index < coded.Length; index++)
+                {
+                    short sample = speech.EncodingFormat == System.Speech.AudioFormat.EncodingFormat.ALaw ? ALawDecoder.ALawToLinearSample(coded[index]) : MuLawDecoder.MuLawToLinearSample(coded[index]);
+                    audio[2 * index] = (byte)sample;
+                    audio[2 * index + 1] = (byte)(sample >> 8);
+                }
+            }
+            WaveFormat format = new WaveFormat((int)speech.SampleRate, 16, speech.ChannelCount);
+            start("Text to speech", speech.TotalSeconds, AudioStateType.Playing_TextToSpeech, () => new RawSourceWaveStream(new MemoryStream(audio), format).ToSampleProvider());
         }
 
         public void Pause()
