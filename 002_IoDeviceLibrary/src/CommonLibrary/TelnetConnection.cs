@@ -200,9 +200,8 @@ namespace CommonLibrary
                     // find the non grep'ed string
                     if (!commands[i].Contains("grep") && commands[i] != "")
                     {
-                        // The matched line must contain "root"; without it IndexOf returns -1, the
-                        // length goes negative, and Substring throws.
-                        pid = commands[i].Substring(1, (int)(commands[i].IndexOf("root") - 2));
+                        // The PID is the line's first field.
+                        pid = commands[i].Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries)[0];
                         // Clearing the text ends the outer loop once the first process line is
                         // found.
                         command = "";

@@ -64,7 +64,7 @@ namespace GalteRex.Tests.CommonLibrary
                         if (command == null) return;
                         lock (commands) commands.Add(command);
                         if (command.StartsWith("ps | grep"))
-                            send(client, command + "\r\n 1234 root      2084 S    /usr/bin/app\r\n 1300 root      1500 S    grep app\r\n# ");
+                            send(client, command + "\r\n12345 root      2084 S    /usr/bin/app\r\n12399 root      1500 S    grep app\r\n# ");
                         else
                             send(client, "# ");
                     }
@@ -129,7 +129,7 @@ namespace GalteRex.Tests.CommonLibrary
                 telnet.KillProcess("app");
                 lock (commands)
                 {
-                    Assert.Equal(new[] { "ps | grep 'app'", "kill 1234" }, commands.ToArray());
+                    Assert.Equal(new[] { "ps | grep 'app'", "kill 12345" }, commands.ToArray());
                 }
             }
             finally
