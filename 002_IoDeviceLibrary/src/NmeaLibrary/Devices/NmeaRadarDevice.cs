@@ -404,8 +404,8 @@ namespace NmeaLibrary.Devices
 
         /// <summary>
         /// Returns the number of bytes consumed: 0 when the sentence cannot be parsed, otherwise
-        /// stopIndex - startIndex (start 10, stop 50 gives 40). That count is returned even for
-        /// unsupported talkers or sentence types.
+        /// the length of the one sentence parsed, so the caller hands on the bytes after it. That
+        /// count is returned even for unsupported talkers or sentence types.
         /// </summary>
         protected override int ProcessUnsolicitedResponse(Byte[] dataBuffer, int startIndex, int stopIndex)
         {
@@ -425,6 +425,7 @@ namespace NmeaLibrary.Devices
                 Debugging.TRACE_EVENT(TraceEventType.Verbose, 16, className + MethodBase + ": " + ex.Message);
                 return 0;
             }
+            dataLength = nmea0183Protocol.DataLength;
 
             // Set on any parseable sentence, before the talker check, so an unsupported talker
             // still marks startup as complete.
