@@ -191,5 +191,55 @@ namespace GalteRex.Tests.MassNotificationControls
                 ioDevice.Dispose();
             }
         }
+
+        /// <summary>
+        /// Job: the driver self test on a unit that never starts diagnostics ends, and tells the
+        /// operator so, once the progress dialog has gone.
+        /// </summary>
+        [Fact]
+        public void TestControl_SelfTestOnAUnitWithoutDiagnosticsReportsItUnsupported()
+        {
+            TelvotecMassNotificationIoNetworkDevice ioDevice = new TelvotecMassNotificationIoNetworkDevice();
+            ioDevice.Connect("127.0.0.1", port);
+            try
+            {
+                TestWait.For(() => !ioDevice.NotConnected && ioDevice.Status != null);
+                string shown = null;
+                bool returned = false;
+                UiThread.Run(() =>
+                {
+                    using (Form form = new Form())
+                    using (MassNotificationUserControlTest test = new MassNotificationUserControlTest { Dock = DockStyle.Fill })
+                    using (Timer timer = new Timer { Interval = 50 })
+                    {
+                        form.Controls.Add(test);
+                        form.Show();
+                        test.MassNotifier = ioDevice;
+                        Button selfTest = (Button)test.Controls.Find("buttonRunDriverSelfTest", true)[0];
+                        ioDevice.QueryStatus();
+                        Assert.True(UiThread.Poll(() => selfTest.Enabled));
+
+                        timer.Tick += (sender, e) =>
+                        {
+                            global::CommonControls.Forms.MessageDialog message = Application.OpenForms.OfType<global::CommonControls.Forms.MessageDialog>().FirstOrDefault();
+                            if (message == null) return;
+                            shown = message.Controls.Find("labelMessage", true)[0].Text;
+                            message.Close();
+                        };
+                        timer.Start();
+                        selfTest.PerformClick();
+                        returned = true;
+                        timer.Stop();
+                        form.Close();
+                    }
+                });
+                Assert.True(returned);
+                Assert.Equal("Diagnostics not supported.", shown);
+            }
+            finally
+            {
+                ioDevice.Dispose();
+            }
+        }
     }
 }

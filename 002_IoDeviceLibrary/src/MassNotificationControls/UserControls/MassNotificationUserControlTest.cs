@@ -201,8 +201,11 @@ namespace MassNotificationControls.UserControls
 			dialogProgress.FormClosing += new FormClosingEventHandler( dialogProgress_FormClosing );
 			dialogProgress.FormClosed += new FormClosedEventHandler( dialogProgress_FormClosed );
 			// ShowDialog blocks until the dialog closes, whether the operator cancelled or
-			// RunWorkerCompleted closed it. The clean-up below therefore runs afterwards.
+			// RunWorkerCompleted closed it. The clean-up below therefore runs afterwards; the
+			// dialog is disposed here, once its modal loop has ended.
 			dialogProgress.ShowDialog();
+			dialogProgress.Dispose();
+			dialogProgress = null;
 
             // begin clean-up as required
             if( backgroundWorkerDiagnostics != null )
@@ -350,8 +353,6 @@ namespace MassNotificationControls.UserControls
                 // this completion handler runs the worker is no longer busy, so those handlers
                 // dispose it and set the field to null.
                 dialogProgress.Close();
-                dialogProgress.Dispose();
-                dialogProgress = null;
             }
 
             // e.Error is also null when DoWork returned early because no device was connected. In
