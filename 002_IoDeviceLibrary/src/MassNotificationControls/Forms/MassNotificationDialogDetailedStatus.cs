@@ -14,6 +14,7 @@ namespace MassNotificationControls.Forms
         private const string className = "MassNotificationDialogDetailedStatus";
 
         private MassNotificationUserControlDetailedStatus massNotificationUserControlDetailedStatus;
+        private MassNotificationDialogDetailedStatusDio formDioFlags;
 
         public MassNotificationDialogDetailedStatus()
         {
@@ -29,6 +30,7 @@ namespace MassNotificationControls.Forms
             this.SuspendLayout();
             this.massNotificationUserControlDetailedStatus.Dock = DockStyle.Fill;
             this.massNotificationUserControlDetailedStatus.Name = "massNotificationUserControlDetailedStatus";
+            this.massNotificationUserControlDetailedStatus.ShowFormDioFlags += new System.EventHandler(massNotificationUserControlDetailedStatus_ShowFormDioFlags);
             this.PanelMain.Controls.Add(this.massNotificationUserControlDetailedStatus);
             this.ClientSize = new System.Drawing.Size(424, 275);
             this.FormBorderStyle = FormBorderStyle.Sizable;
@@ -36,6 +38,26 @@ namespace MassNotificationControls.Forms
             this.Text = CommonControls.StringResourceManager.Instance.DetailedStatus;
             this.PanelMain.ResumeLayout(false);
             this.ResumeLayout(false);
+        }
+
+        /// <summary>
+        /// The DIO row was clicked: shows the unit's DIO flags in their own non-modal dialog, one
+        /// at a time.
+        /// </summary>
+        private void massNotificationUserControlDetailedStatus_ShowFormDioFlags(object sender, System.EventArgs e)
+        {
+            CommonLibrary.Debugging.TRACE_EVENT(TraceEventType.Verbose, EventIDs.AdministrativeShell, className + "::massNotificationUserControlDetailedStatus_ShowFormDioFlags");
+
+            if (formDioFlags == null || formDioFlags.IsDisposed)
+            {
+                formDioFlags = new MassNotificationDialogDetailedStatusDio();
+                formDioFlags.MassNotifier = MassNotifier;
+                formDioFlags.Show(this);
+            }
+            else
+            {
+                formDioFlags.BringToFront();
+            }
         }
     }
 }

@@ -1,8 +1,17 @@
 using System;
 using System.Diagnostics;
 using System.Windows.Forms;
+using CommonControls.Forms;
+using CommonControls.UserControls;
 using CommonLibrary;
+using CommonLibrary.Devices;
+using IoDeviceControls.UserControls;
+using MassNotificationControls.Forms;
+using MassNotificationLibrary.Devices;
 using MeldeVo.UserControls;
+using ObneVex.Devices;
+using PanTiltControls.UserControls;
+using RouterControls.UserControls;
 
 namespace MeldeVo.Forms
 {
@@ -16,6 +25,7 @@ namespace MeldeVo.Forms
         private const string className = "TelvotecDeviceDialogStatus";
 
         private TelvotecUserControlStatus telvotecUserControlStatus;
+        private Form statusView;
 
         /// <summary>
         /// Raised when the user clicks the status control's connect button.
@@ -32,6 +42,7 @@ namespace MeldeVo.Forms
             this.SuspendLayout();
             this.telvotecUserControlStatus.Dock = DockStyle.Fill;
             this.telvotecUserControlStatus.Name = "telvotecUserControlStatus";
+            this.telvotecUserControlStatus.ViewStatus += new EventHandler<ViewStatusEventArgs>(telvotecUserControlStatus_ViewStatus);
             this.telvotecUserControlStatus.ButtonConnectClick += new EventHandler(telvotecUserControlStatus_ButtonConnectClick);
             this.PanelMain.Controls.Add(this.telvotecUserControlStatus);
             this.ClientSize = new System.Drawing.Size(420, 330);
@@ -40,6 +51,82 @@ namespace MeldeVo.Forms
             this.Text = CommonControls.StringResourceManager.GetString("StringStatus");
             this.PanelMain.ResumeLayout(false);
             this.ResumeLayout(false);
+        }
+
+        /// <summary>
+        /// A component's row was clicked: shows that part in its own non-modal window, one at a
+        /// time: the notifier's detailed status, the part's status control where the part has
+        /// one, its details otherwise.
+        /// </summary>
+        private void telvotecUserControlStatus_ViewStatus(object sender, ViewStatusEventArgs e)
+        {
+            string methodName = "::telvotecUserControlStatus_ViewStatus";
+            Debugging.TRACE_EVENT(TraceEventType.Verbose, 16, className + methodName);
+
+            ICommunicationsDevice device = null;
+            DeviceUserControl status = null;
+            switch (e.DeviceType)
+            {
+                case DeviceTypes.MikroTik_Router:
+                    // A unit that is not a full Telvotec device has its router as an I/O unit.
+                    device = TelvotecDevice != null ? TelvotecDevice.Router : ((TelvotecIoDevice)Telvotec).Router;
+                    status = new RouterUserControlStatus();
+                    break;
+                case DeviceTypes.Moxa_Pan_and_Tilt:
+                    device = TelvotecDevice.PanTiltController;
+                    status = new PanTiltUserControlStatus();
+                    break;
+                case DeviceTypes.Lantronix_Serial_Port_Server:
+                    device = TelvotecDevice.SerialPortServer;
+                    status = new SerialPortServerUserControlStatus();
+                    break;
+                case DeviceTypes.Barix_Exstreamer_Audio_Streamer:
+                    device = TelvotecDevice.AudioStreamer;
+                    break;
+                case DeviceTypes.SAM_Audio_Amplifier:
+                    device = TelvotecDevice.AudioAmplifier;
+                    break;
+                case DeviceTypes.Sony_Visca_Camera_Controller:
+                    device = TelvotecDevice.CameraController;
+                    break;
+                case DeviceTypes.Axis_Video_Streamer:
+                    device = TelvotecDevice.VideoStreamer;
+                    break;
+                case DeviceTypes.Maxa_Beam_Spotlight:
+                    device = TelvotecDevice.Spotlight;
+                    break;
+                case DeviceTypes.Priletra_Systems_Laser:
+                case DeviceTypes.TELVOTEC_Laser:
+                    device = TelvotecDevice.Laser;
+                    break;
+                case DeviceTypes.TELVOTEC_MNS:
+                    device = ((ITelvotecMnsDevice)TelvotecDevice).MassNotifier;
+                    break;
+            }
+
+            Form view;
+            if (e.DeviceType == DeviceTypes.TELVOTEC_MNS)
+            {
+                view = new MassNotificationDialogDetailedStatus { MassNotifier = (IMassNotificationDevice)device };
+            }
+            else if (status == null)
+            {
+                view = new DeviceDialogDetails { Device = device };
+            }
+            else
+            {
+                view = new Form { Text = e.DeviceType.ToString().Replace('_', ' '), ClientSize = this.ClientSize };
+                status.Dock = DockStyle.Fill;
+                view.Controls.Add(status);
+                status.Device = device;
+            }
+
+            if (statusView != null && !statusView.IsDisposed)
+            {
+                statusView.Close();
+            }
+            statusView = view;
+            view.Show(this);
         }
 
         private void telvotecUserControlStatus_ButtonConnectClick(object sender, EventArgs e)

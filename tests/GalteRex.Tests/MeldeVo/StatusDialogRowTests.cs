@@ -1,0 +1,80 @@
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using global::GalteRex.Tests.CommonControls;
+using global::GalteRex.Tests.IoDeviceLibrary;
+using global::MassNotificationControls.Forms;
+using global::MassNotificationLibrary.Simulators;
+using global::MeldeVo.Forms;
+using global::ObneVex.Devices;
+using Xunit;
+
+namespace GalteRex.Tests.MeldeVo
+{
+    /// <summary>
+    /// The unit's status dialog as the main window opens it, for an Edge unit whose notifier talks
+    /// to the mass-notification simulator on 127.0.0.1.
+    /// </summary>
+    [Collection("CommonControls UI")]
+    public class StatusDialogRowTests
+    {
+        /// <summary>
+        /// Job: clicking the notifier's row opens the notifier's detailed status, and clicking the
+        /// DIO row there opens the DIO flags dialog, both showing the unit's notifier.
+        /// </summary>
+        [Fact]
+        public void NotifierRowOpensTheDetailedStatusWhoseDioRowOpensTheDioFlags()
+        {
+            int port = TestWait.FreePort();
+            using (TelvotecMassNotificationSimulatorNetwork simulator = new TelvotecMassNotificationSimulatorNetwork())
+            using (TelvotecMnsDeviceGen2 unit = new TelvotecMnsDeviceGen2())
+            {
+                simulator.Connect("127.0.0.1", port);
+                unit.MassNotifier.RemoteIpAddress = "127.0.0.1";
+                unit.MassNotifier.RemotePort = port;
+                unit.Connect();
+                TestWait.For(() => !unit.NotConnected);
+                UiThread.Run(() =>
+                {
+                    using (TelvotecDeviceDialogStatus dialog = new TelvotecDeviceDialogStatus())
+                    {
+                        dialog.Telvotec = unit;
+                        dialog.Show();
+                        click(dialog, "Mass Notifier");
+                        MassNotificationDialogDetailedStatus details = Application.OpenForms.OfType<MassNotificationDialogDetailedStatus>().SingleOrDefault();
+                        Assert.NotNull(details);
+                        Assert.Same(unit.MassNotifier, details.MassNotifier);
+
+                        click(details, "DIO state");
+                        MassNotificationDialogDetailedStatusDio dio = Application.OpenForms.OfType<MassNotificationDialogDetailedStatusDio>().SingleOrDefault();
+                        Assert.NotNull(dio);
+                        Assert.Same(unit.MassNotifier, dio.MassNotifier);
+                        dialog.Close();
+                    }
+                });
+                unit.Close("test done");
+                simulator.Close("test done");
+            }
+        }
+
+        /// <summary>Clicks the first cell of the status grid's row whose name is the given one.</summary>
+        private static void click(Form form, string rowName)
+        {
+            DataGridView grid = descendants(form).OfType<DataGridView>().First();
+            DataGridViewRow row = grid.Rows.Cast<DataGridViewRow>().First(r => rowName.Equals(r.Cells[0].Value));
+            typeof(DataGridView).GetMethod("OnCellClick", BindingFlags.NonPublic | BindingFlags.Instance)
+                .Invoke(grid, new object[] { new DataGridViewCellEventArgs(0, row.Index) });
+            Application.DoEvents();
+        }
+
+        private static System.Collections.Generic.IEnumerable<Control> descendants(Control control)
+        {
+            foreach (Control child in control.Controls)
+            {
+                yield return child;
+                foreach (Control grandChild in descendants(child))
+                    yield return grandChild;
+            }
+        }
+    }
+}
