@@ -257,6 +257,8 @@ namespace MeldeVo.UserControls
                 Debugging.TRACE_EVENT(Error, 2, className + MethodBase);
                 return;
             }
+
+            TelvotecGroupManager.SaveAutomationEvents();
         }
 
         protected override void HandleDeviceManagerChanged()

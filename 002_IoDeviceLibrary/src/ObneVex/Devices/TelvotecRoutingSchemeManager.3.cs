@@ -159,6 +159,10 @@ namespace ObneVex.Devices
                         //
                         if (Repeat) OnPropertyChanged("Repeat");
                         if (Listen) OnPropertyChanged("Listen");
+                        //
+                        // The loaded automation events are armed once the devices are started.
+                        //
+                        if (AutomationManager != null) AutomationManager.ArmEvents();
                     }
                     break;
                 case "AnalogInputs":

@@ -310,6 +310,20 @@ namespace ObneVex.Devices
                 AutomationManager.ArmEvents();
         }
 
+        /// <summary>
+        /// Loads the saved device list and then the automation events kept with it.
+        /// </summary>
+        public override void LoadDeviceList()
+        {
+            const string methodName = className + "::LoadDeviceList";
+
+            Debugging.TRACE_EVENT(TraceEventType.Verbose, (int)DeviceManagerLogMessage.Params, methodName);
+
+            base.LoadDeviceList();
+
+            LoadAutomationEvents();
+        }
+
         public override void AddDevice(ICommunicationsDevice device)
         {
             const string methodName = className + "::AddDevice(CommonLibrary.Devices.ICommunicationsDevice)";
