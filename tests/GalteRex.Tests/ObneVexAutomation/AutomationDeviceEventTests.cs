@@ -121,6 +121,46 @@ namespace GalteRex.Tests.ObneVexAutomation
         }
 
         /// <summary>
+        /// Job: play a message when an input changes (editor, the target it offers: the group
+        /// streamer's own end point): input 1 of the IO unit starts the Edge unit's stored file.
+        /// </summary>
+        [Fact]
+        public void InputEventPlaysRemotePresetInTheStreamersEndPoint()
+        {
+            int port = TestWait.FreePort();
+            using (TelvotecMassNotificationSimulatorNetwork simulator = new TelvotecMassNotificationSimulatorNetwork())
+            using (BarionetStandIn standIn = new BarionetStandIn(relays: 2, digitalOutputs: 0, digitalInputs: 2, analogInputs: 0))
+            {
+                simulator.AddAudioFile(new AudioFileInfoType("1", "alert.wav", "Alert"));
+                simulator.Connect("127.0.0.1", port);
+                TelvotecMnsDeviceGen2 edge = new TelvotecMnsDeviceGen2 { DeviceName = "mast" };
+                edge.MassNotifier.RemoteIpAddress = "127.0.0.1";
+                edge.MassNotifier.RemotePort = port;
+                TelvotecIoDevice io = ioUnit(standIn, "io");
+                TelvotecGroupManager manager = group(io, edge);
+                try
+                {
+                    string target = manager.Multicaster.DeviceName + " (" + manager.Multicaster.RemoteEndPoint + ")";
+                    manager.AutomationManager.ImportEvent("door", "Digital input 1 activated on io", "Play remote preset 1 in " + target, " enabled");
+                    global::ObneVex.Automation.EventInputChange input = (global::ObneVex.Automation.EventInputChange)manager.AutomationManager.Events[0];
+                    manager.Connect();
+                    Assert.True(TestWait.Until(() => io.StartupComplete && edge.RemoteAudioFiles.Count == 1, 15000), "startup");
+                    manager.AutomationManager.ArmEvents();
+
+                    standIn.ChangeInput(201, 1);
+                    Assert.True(TestWait.Until(() => edge.AudioActive, 15000), "not played: " + input.Action.LastFailure);
+                }
+                finally
+                {
+                    manager.AutomationManager.DisarmEvents();
+                    manager.Close();
+                    manager.Dispose();
+                    simulator.Close("test done");
+                }
+            }
+        }
+
+        /// <summary>
         /// A scheduled "Play stream preset 1 in" a multicast group of the streamer plays the first
         /// file of the audio file list; the event is active while the stream plays and no longer
         /// once the streamer has stopped.

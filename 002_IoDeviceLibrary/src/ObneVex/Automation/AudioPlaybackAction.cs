@@ -344,10 +344,11 @@ namespace ObneVex.Automation
 
                     // The multicaster's own remote endpoint is matched first, and a fresh
                     // MulticastEndPoint is built from the multicaster's name, address and port.
-                    // AudioPlaybackType is left as it was on this branch.
+                    // Its own end point reaches every unit, so the playback is a broadcast.
                     if (endPoint == multicaster.RemoteEndPoint.ToString())
                     {
                         EndPoint = new MulticastEndPoint(true, multicaster.DeviceName, multicaster.RemoteIpAddress, multicaster.RemotePort);
+                        this.AudioPlaybackType = AudioPlaybackType.broadcast;
                     
                         AudioPresetNumber = index;
                         AudioPlaybackState = playstate;
@@ -407,6 +408,7 @@ namespace ObneVex.Automation
                     if (endPoint == multicaster.RemoteEndPoint.ToString())
                     {
                         EndPoint = new MulticastEndPoint(true, multicaster.DeviceName, multicaster.RemoteIpAddress, multicaster.RemotePort);
+                        this.AudioPlaybackType = AudioPlaybackType.broadcast;
 
                         AudioPresetNumber = index;
                         AudioPlaybackState = playstate;
@@ -460,6 +462,7 @@ namespace ObneVex.Automation
                     if (endPoint == multicaster.RemoteEndPoint.ToString())
                     {
                         EndPoint = new MulticastEndPoint(true, multicaster.DeviceName, multicaster.RemoteIpAddress, multicaster.RemotePort);
+                        this.AudioPlaybackType = AudioPlaybackType.broadcast;
 
                         AudioPresetNumber = index;
                         AudioPlaybackState = playstate;
