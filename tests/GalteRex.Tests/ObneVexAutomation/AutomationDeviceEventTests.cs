@@ -161,6 +161,62 @@ namespace GalteRex.Tests.ObneVexAutomation
         }
 
         /// <summary>
+        /// Job: run a CAP message event on a CAP alert posted to the web information server: the
+        /// alert from the filter's sender plays the Edge unit's stored file.
+        /// </summary>
+        [Fact]
+        public void PostedCapAlertRunsItsCapMessageEvent()
+        {
+            int port = TestWait.FreePort();
+            global::ObneVex.DataManager data = global::ObneVex.DataManager.Instance;
+            StringCollection before = data.SettingCapAutomationTriggers;
+            using (TelvotecMassNotificationSimulatorNetwork simulator = new TelvotecMassNotificationSimulatorNetwork())
+            {
+                simulator.AddAudioFile(new AudioFileInfoType("1", "alert.wav", "Alert"));
+                simulator.Connect("127.0.0.1", port);
+                TelvotecMnsDeviceGen2 edge = new TelvotecMnsDeviceGen2 { DeviceName = "mast" };
+                edge.MassNotifier.RemoteIpAddress = "127.0.0.1";
+                edge.MassNotifier.RemotePort = port;
+                TelvotecGroupManager manager = group(edge);
+                WebInformationServer server = (WebInformationServer)manager.WebInformationServer;
+                server.WebListenerHost = "127.0.0.1";
+                server.WebListenerPort = TestWait.FreePort().ToString();
+                server.StreamEnabled = false;
+                try
+                {
+                    // The CAP filter "fire", as the CAP alert settings keep it.
+                    global::CommonLibrary.Protocol.XML.CAP.Alert filter = new global::CommonLibrary.Protocol.XML.CAP.Alert { Sender = "ops@example.org" };
+                    data.SettingCapAutomationTriggers = new StringCollection { new global::ObneVex.Automation.CapMessageTrigger(filter) { Name = "fire" }.Stringify() };
+                    string target = manager.Multicaster.DeviceName + " (" + manager.Multicaster.RemoteEndPoint + ")";
+                    manager.AutomationManager.ImportEvent("fire", "CAP Alert: fire Expired Active", "Play remote preset 1 in " + target, " enabled");
+                    manager.Connect();
+                    Assert.True(TestWait.Until(() => manager.Connected && edge.RemoteAudioFiles.Count == 1, 15000), "startup");
+                    manager.AutomationManager.ArmEvents();
+                    manager.StartWebInformationServer();
+
+                    string alert = "<alert xmlns=\"urn:oasis:names:tc:emergency:cap:1.2\"><identifier>F-1</identifier><sender>ops@example.org</sender>" +
+                        "<sent>2026-12-13T07:27:44+00:00</sent><status>Actual</status><msgType>Alert</msgType><scope>Public</scope>" +
+                        "<info><event>Fire</event><urgency>Immediate</urgency><severity>Extreme</severity><certainty>Observed</certainty></info></alert>";
+                    using (System.Net.WebClient client = new System.Net.WebClient())
+                    {
+                        try { client.UploadString("http://127.0.0.1:" + server.WebListenerPort + "/telvotec/v1/cap", alert); }
+                        catch (System.Net.WebException) { }  // the server's own CAP playback answers for itself
+                    }
+                    Assert.True(TestWait.Until(() => edge.AudioActive, 15000), "not played: " + ((global::ObneVex.Automation.EventCapMessage)manager.AutomationManager.Events[0]).LastFailure);
+                }
+                finally
+                {
+                    manager.StopWebInfomationServer();
+                    manager.AutomationManager.DisarmEvents();
+                    manager.Close();
+                    manager.Dispose();
+                    simulator.Close("test done");
+                    data.SettingCapAutomationTriggers = before;
+                }
+            }
+        }
+
+        /// <summary>
         /// A scheduled "Play stream preset 1 in" a multicast group of the streamer plays the first
         /// file of the audio file list; the event is active while the stream plays and no longer
         /// once the streamer has stopped.

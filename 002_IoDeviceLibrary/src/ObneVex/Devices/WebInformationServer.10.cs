@@ -558,6 +558,10 @@ namespace ObneVex.Devices
                 throw new TelvotecException(TelvotecException.ERROR_CODE.NULL_ALERT_INFO, "Null Alert Info");
             }
 
+            // The group manager holds the received alerts; its automation runs the CAP message
+            // events on them.
+            TelvotecGroupManager.Alerts = new List<Alert>(TelvotecGroupManager.Alerts) { alert };
+
             // Step 1: Parse Alert for multicast groups or unicast devices
             // list will be null if it's a broadcast message
             List<NetworkDeviceEndPoint> targetEndpoints = parseCapAlertCode(alert);
