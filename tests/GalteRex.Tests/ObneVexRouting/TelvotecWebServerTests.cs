@@ -71,5 +71,54 @@ namespace GalteRex.Tests.ObneVexRouting
                 }
             }
         }
+
+        /// <summary>
+        /// Job: report the system and a unit over the REST API: GET /telvotec/v1/system answers
+        /// with the device manager's state and traffic, GET /telvotec/v1/devices/{uid} with the
+        /// Edge unit's files from the mass-notification simulator and its power module status.
+        /// </summary>
+        [Fact]
+        public void WebInformationServer_AnswersSystemAndUnitRequests()
+        {
+            int port = FreePort();
+            using (global::MassNotificationLibrary.Simulators.TelvotecMassNotificationSimulatorNetwork simulator = new global::MassNotificationLibrary.Simulators.TelvotecMassNotificationSimulatorNetwork())
+            {
+                simulator.AddAudioFile(new global::NAudio.Telvotec.AudioIo.AudioFileInfoType("1", "alert.wav", "Alert"));
+                simulator.Connect("127.0.0.1", port);
+                TelvotecMnsDeviceGen2 unit = TelvotecGroupTests.edgeUnit(port, "mast");
+                TelvotecGroupManager group = new TelvotecGroupManager();
+                group.AddDevice(unit);
+                unit.Connect();
+                WebInformationServer server = (WebInformationServer)group.WebInformationServer;
+                server.WebListenerHost = "127.0.0.1";
+                server.WebListenerPort = FreePort().ToString();
+                server.StreamEnabled = false;
+                string root = "http://127.0.0.1:" + server.WebListenerPort + "/telvotec/v1/";
+                try
+                {
+                    Assert.True(Until(() => unit.RemoteAudioFiles.Count == 1, 15000), "unit startup");
+                    group.StartWebInformationServer();
+                    using (System.Net.WebClient client = new System.Net.WebClient())
+                    {
+                        Hashtable system = Assert.IsType<Hashtable>(Json.JsonDecode(client.DownloadString(root + "system?fields=DeviceManager")));
+                        Hashtable manager = Assert.IsType<Hashtable>(system["DeviceManager"]);
+                        Assert.Equal("0", manager["DelayBetweenDeviceConnects"]);
+                        Assert.NotNull(manager["ReceiveCount"]);
+
+                        Hashtable device = Assert.IsType<Hashtable>(Json.JsonDecode(client.DownloadString(root + "devices/" + unit.Guid)));
+                        Hashtable mns = Assert.IsType<Hashtable>(device["MnsState"]);
+                        Assert.Contains("alert.wav", Json.JsonEncode(mns["AudioFiles"]));
+                        Assert.IsType<Hashtable>(mns["PowerModuleDetailedStatus"]);
+                    }
+                }
+                finally
+                {
+                    group.StopWebInfomationServer();
+                    unit.Close("test done");
+                    group.Dispose();
+                    simulator.Close("test done");
+                }
+            }
+        }
     }
 }

@@ -186,6 +186,9 @@ namespace CommonLibrary.Devices
 
 		public bool ExternalClose { get; set; }
 
+		/// <summary>Delay between the connects of the listed devices, in milliseconds (the web information server reports it).</summary>
+		public int DelayBetweenDeviceConnects { get; set; }
+
 		public IDeviceEventLogger DeviceEventLogger
 		{
 			get { return deviceEventLogger; }

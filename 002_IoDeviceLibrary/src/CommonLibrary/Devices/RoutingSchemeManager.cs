@@ -170,11 +170,11 @@ namespace CommonLibrary.Devices
 		/// <summary>Restarted after every watchdog check; HandleWatchdogTimerElapsed runs when it fires.</summary>
 		protected System.Timers.Timer WatchdogTimer { get; private set; }
 
-		protected long SendElapsedMilliseconds { get { return sendStopwatch.ElapsedMilliseconds; } }
-		protected long ReceiveElapsedMilliseconds { get { return receiveStopwatch.ElapsedMilliseconds; } }
+		public long SendElapsedMilliseconds { get { return sendStopwatch.ElapsedMilliseconds; } }
+		public long ReceiveElapsedMilliseconds { get { return receiveStopwatch.ElapsedMilliseconds; } }
 		protected long PropertyChangedElapsedMilliseconds { get { return propertyChangedStopwatch.ElapsedMilliseconds; } }
-		protected long SendCount { get { return sendCount; } }
-		protected long ReceiveCount { get { return receiveCount; } }
+		public long SendCount { get { return sendCount; } }
+		public long ReceiveCount { get { return receiveCount; } }
 		protected long PropertyChangedCount { get { return propertyChangedCount; } }
 
 		#endregion

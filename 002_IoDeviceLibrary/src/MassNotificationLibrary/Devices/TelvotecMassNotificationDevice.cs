@@ -866,7 +866,7 @@ namespace MassNotificationLibrary.Devices
             remoteAudioFiles = new List<AudioFileInfoType>();
             freeSpace = 0;
             cpuDetailedStatus = new CpuDetailedStatusType();
-            powerModuleDetailedStatus = null;
+            powerModuleDetailedStatus = new PowerModuleDetailedStatusType();
             satelliteTerminalDetailedStatus = new SatelliteTerminalDetailedStatusType();
             satelliteTerminalConfiguration = new SatelliteTerminalConfigurationType();
             fileTransferStatus = new FileTransferStatusType();
