@@ -40,7 +40,8 @@ namespace CommonLibrary.Devices
         Broadcast,
         Geocast,
         Anycast,
-        TelvotecIndividual,
-        TelvotecGroup
+        TelvotecGroup,
+        // The main window's individual routing is unicast.
+        TelvotecIndividual = Unicast
     }
 }

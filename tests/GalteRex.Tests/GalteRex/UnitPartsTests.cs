@@ -1,0 +1,149 @@
+using System;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using CommonControls.Components.ToolStripControlHosts;
+using CommonControls.Forms;
+using CommonLibrary.Devices;
+using GalteRex.Tests.CommonControls;
+using GalteRex.Tests.IoDeviceLibrary;
+using GalteRex.Tests.SpotlightLibrary;
+using MeldeVo.ToolStrips;
+using MeldeVo.UserControls;
+using ObneVex.Devices;
+using PanTiltControls.Components;
+using SpotlightLibrary.Simulators;
+using Stubs.PanTiltLibrary;
+using Stubs.SpotlightLibrary;
+using Stubs.VideoStreamer;
+using VideoStreamerControls.Onvif.Components;
+using Xunit;
+
+namespace GalteRex.Tests.GalteRex
+{
+    /// <summary>
+    /// A unit whose parts are the pan-tilt stand-in, the ONVIF camera stand-in, the MaxaBeam
+    /// stand-in and the Priletra laser simulator on 127.0.0.1, selected in the main window as
+    /// Program creates it; its toolbars and Video tab drive the parts.
+    /// </summary>
+    [Collection("CommonControls UI")]
+    public class UnitPartsTests
+    {
+        private sealed class Rig : IDisposable
+        {
+            public readonly TelvotecPanTiltStandIn Head = new TelvotecPanTiltStandIn();
+            public readonly OnvifCameraSource Camera = new OnvifCameraSource(0, 32, 24);
+            public readonly MaxaBeamStandIn Spotlight = new MaxaBeamStandIn(0, false, 3.5f);
+            public readonly PriletraSystemsSimulatorNetwork Laser;
+            public readonly TelvotecDevice Unit = new TelvotecDevice(TelvotecDeviceTypes.Custom) { DeviceName = "unit", RemoteIpAddress = "127.0.0.1" };
+
+            public Rig()
+            {
+                int laserPort = TestWait.FreePort();
+                Laser = SpotlightTestDevices.PriletraSimulator(laserPort);
+                Head.Start();
+                Unit.AddDevice(DeviceTypes.Moxa_Pan_and_Tilt);
+                Unit.PanTiltController.RemotePort = Head.Port;
+                Unit.AddDevice(DeviceTypes.Axis_Video_Streamer);
+                Unit.VideoStreamer.RemotePort = Camera.Port;
+                Unit.AddDevice(DeviceTypes.Maxa_Beam_Spotlight);
+                Unit.Spotlight.RemotePort = Spotlight.Port;
+                Unit.AddDevice(DeviceTypes.Priletra_Systems_Laser);
+                Unit.Laser.RemotePort = laserPort;
+                foreach (ControlInterfaceDevice part in new[] { (ControlInterfaceDevice)Unit.Spotlight, (ControlInterfaceDevice)Unit.Laser })
+                {
+                    part.StatusTimerInterval = 0;
+                    part.ResponseTimeoutTimerInterval = 500;
+                }
+                Unit.Connect();
+            }
+
+            public void Dispose()
+            {
+                Unit.Close("test done");
+                Unit.Dispose();
+                Laser.Close("test done");
+                Spotlight.Dispose();
+                Camera.Dispose();
+                Head.Dispose();
+            }
+        }
+
+        private static T field<T>(global::GalteRex.GalteRexFormMain form, string name)
+        {
+            return (T)typeof(global::GalteRex.GalteRexFormMain).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form);
+        }
+
+        /// <summary>Runs body on the UI thread with the main window shown and the rig's unit selected.</summary>
+        private static void withUnit(Action<Rig, global::GalteRex.GalteRexFormMain> body)
+        {
+            using (Rig rig = new Rig())
+            {
+                UiThread.Run(() =>
+                {
+                    using (global::GalteRex.GalteRexFormMain form = new global::GalteRex.GalteRexFormMain())
+                    {
+                        form.Show();
+                        Assert.True(UiThread.Poll(() => form.DeviceManager != null), "no device manager after load");
+                        Assert.True(UiThread.Poll(() => rig.Unit.PanTiltControllerConnected && rig.Unit.SpotlightConnected && rig.Unit.LaserConnected && rig.Unit.VideoStreamerConnected, 10), "parts not connected");
+                        form.SelectedDevice = rig.Unit;
+                        try
+                        {
+                            body(rig, form);
+                        }
+                        finally
+                        {
+                            form.SelectedDevice = null;
+                            form.WarningOnFormClosingEnabled = false;
+                            form.Close();
+                        }
+                    }
+                });
+            }
+        }
+
+        /// <summary>Runs click and returns the text of the message dialog it shows (closed at once), or null.</summary>
+        private static string messageOf(Action click)
+        {
+            string text = null;
+            using (Timer timer = new Timer { Interval = 50 })
+            {
+                timer.Tick += (sender, e) =>
+                {
+                    MessageDialog dialog = Application.OpenForms.OfType<MessageDialog>().FirstOrDefault();
+                    if (dialog != null)
+                    {
+                        text = dialog.Message;
+                        dialog.Close();
+                    }
+                };
+                timer.Start();
+                click();
+            }
+            return text;
+        }
+
+        /// <summary>A click on the button's picture, as a user's click raises it.</summary>
+        private static void clickPicture(ToolStripControlHostPictureBoxBinaryState button)
+        {
+            typeof(Control).GetMethod("OnClick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(button.Control, new object[] { EventArgs.Empty });
+        }
+
+        /// <summary>
+        /// Job: selecting a unit in the main window (individual routing) binds its parts to the
+        /// pan-tilt, spotlight and video toolbars and to the Video tab.
+        /// </summary>
+        [Fact]
+        public void SelectingAUnitBindsItsParts()
+        {
+            withUnit((rig, form) =>
+            {
+                Assert.Equal(RoutingSchemeType.Unicast, form.RoutingScheme);
+                Assert.Same(rig.Unit, field<TelvotecPanTiltToolStrip>(form, "telvotecPanTiltToolStrip").Device);
+                Assert.Same(rig.Unit.Spotlight, field<TelvotecSpotlightToolStrip>(form, "telvotecSpotlightToolStrip").MaxaBeam);
+                Assert.Same(rig.Unit.VideoStreamer, field<TelvotecVideoToolStrip>(form, "telvotecVideoToolStrip").VideoStreamer);
+                Assert.Same(rig.Unit.VideoStreamer, field<global::VideoStreamerControls.Onvif.UserControls.VideoStreamerUserControlPanelCameraPanTilt>(form, "videoPanelPanTiltCameraUserControl").VideoStreamer);
+            });
+        }
+    }
+}
