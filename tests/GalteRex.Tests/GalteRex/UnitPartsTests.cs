@@ -145,5 +145,45 @@ namespace GalteRex.Tests.GalteRex
                 Assert.Same(rig.Unit.VideoStreamer, field<global::VideoStreamerControls.Onvif.UserControls.VideoStreamerUserControlPanelCameraPanTilt>(form, "videoPanelPanTiltCameraUserControl").VideoStreamer);
             });
         }
+
+        /// <summary>
+        /// Job: the pan-tilt toolbar moves the unit's head to two coordinates, Home, Stow and Stop;
+        /// its coordinate entry shows Go, and a pan beyond the head's soft limit is shown as an
+        /// error while the program stays up.
+        /// </summary>
+        [Fact]
+        public void PanTiltToolbarMovesTheUnitsHead()
+        {
+            withUnit((rig, form) =>
+            {
+                TelvotecPanTiltToolStrip strip = field<TelvotecPanTiltToolStrip>(form, "telvotecPanTiltToolStrip");
+                PanTiltMoveToCoordinatesToolStripControlHost host = strip.Items.OfType<PanTiltMoveToCoordinatesToolStripControlHost>().Single();
+                Assert.True(UiThread.Poll(() => host.Enabled), "coordinate entry disabled");
+                Button go = (Button)host.Controls["buttonGo"];
+                Assert.True(go.Right <= host.Control.Width && go.Bottom <= host.Control.Height, "Go is out of view");
+
+                host.Pan = 12.5m;
+                host.Tilt = -4m;
+                go.PerformClick();
+                Assert.True(UiThread.Poll(() => rig.Head.RawPan == 1250 && rig.Head.RawTilt == -400 && !rig.Head.Moving), "first coordinates");
+                host.Pan = -20m;
+                host.Tilt = 6m;
+                go.PerformClick();
+                Assert.True(UiThread.Poll(() => rig.Head.RawPan == -2000 && rig.Head.RawTilt == 600 && !rig.Head.Moving), "second coordinates");
+
+                host.Pan = 300m;
+                string message = messageOf(go.PerformClick);
+                Assert.Contains("soft limit", message);
+                Assert.Equal(-2000, rig.Head.RawPan);
+
+                Assert.True(UiThread.Poll(() => strip.Items["toolStripButtonHome"].Enabled), "Home disabled");
+                strip.Items["toolStripButtonHome"].PerformClick();
+                Assert.True(UiThread.Poll(() => rig.Head.RawPan == 0 && rig.Head.RawTilt == 0 && !rig.Head.Moving), "home");
+                strip.Items["toolStripButtonStow"].PerformClick();
+                Assert.True(UiThread.Poll(() => strip.Items["toolStripButtonStop"].Enabled), "Stop not offered while moving");
+                strip.Items["toolStripButtonStop"].PerformClick();
+                Assert.True(UiThread.Poll(() => rig.Head.ImmediateStops == 1 && !rig.Head.Moving), "stop");
+            });
+        }
     }
 }

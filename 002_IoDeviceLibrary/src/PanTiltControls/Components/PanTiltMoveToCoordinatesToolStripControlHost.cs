@@ -27,7 +27,7 @@ namespace PanTiltControls.Components
 			numericUpDownPan = new NumericUpDown { Minimum = -327, Maximum = 327, DecimalPlaces = 1, Width = 60, Name = "numericUpDownPan" };
 			numericUpDownTilt = new NumericUpDown { Minimum = -190, Maximum = 190, DecimalPlaces = 1, Width = 60, Name = "numericUpDownTilt" };
 			buttonGo = new Button { Text = "Go", AutoSize = true, Name = "buttonGo" };
-			buttonGo.Click += ( sender, e ) => MoveToCoordinates();
+			buttonGo.Click += ( sender, e ) => goClick();
 			Add( new Label { Text = "Pan", AutoSize = true } );
 			Add( numericUpDownPan );
 			Add( new Label { Text = "Tilt", AutoSize = true } );
@@ -38,10 +38,10 @@ namespace PanTiltControls.Components
 		/// <summary>The device of the tool strip (DeviceToolStrip hands it on to its items).</summary>
 		public ICommunicationsDevice Device { get; set; }
 
-		/// <summary>The device moved.</summary>
+		/// <summary>The device moved: the strip's device, or the pan-tilt head of the unit the strip hands on.</summary>
 		public IPanTiltDevice PanTilt
 		{
-			get { return Device as IPanTiltDevice; }
+			get { return Device as IPanTiltDevice ?? ( Device as ObneVex.Devices.ITelvotecDevice )?.PanTiltController; }
 			set { Device = value; }
 		}
 
@@ -70,6 +70,29 @@ namespace PanTiltControls.Components
 			if ( PanTilt != null )
 			{
 				PanTilt.MoveToCoordinates( (float)numericUpDownPan.Value, (float)numericUpDownTilt.Value );
+			}
+		}
+
+		/// <summary>The panel takes the width of its boxes and Go, whatever size the strip gives it, so none wraps out of view.</summary>
+		protected override void OnBoundsChanged()
+		{
+			Control.Size = Control.PreferredSize;
+			base.OnBoundsChanged();
+		}
+
+		/// <summary>Go: a move the head refuses (e.g. beyond its soft limits) is shown as an error.</summary>
+		private void goClick()
+		{
+			try
+			{
+				MoveToCoordinates();
+			}
+			catch ( Exception exception )
+			{
+				using ( CommonControls.Forms.MessageDialog dialog = new CommonControls.Forms.MessageDialog( exception.Message, CommonControls.StringResourceManager.Instance.Error, MessageBoxButtons.OK, MessageBoxIcon.Error ) )
+				{
+					dialog.ShowDialog( Control.FindForm() );
+				}
 			}
 		}
 	}
