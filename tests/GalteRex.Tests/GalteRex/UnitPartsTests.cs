@@ -185,5 +185,34 @@ namespace GalteRex.Tests.GalteRex
                 Assert.True(UiThread.Poll(() => rig.Head.ImmediateStops == 1 && !rig.Head.Moving), "stop");
             });
         }
+
+        /// <summary>
+        /// Job: the Tour dialog of the pan-tilt toolbar: starting an empty tour shows its error and
+        /// the program stays up; a tour of two points takes the head to both.
+        /// </summary>
+        [Fact]
+        public void TourDialogRunsATourOfTwoPoints()
+        {
+            withUnit((rig, form) =>
+            {
+                TelvotecPanTiltToolStrip strip = field<TelvotecPanTiltToolStrip>(form, "telvotecPanTiltToolStrip");
+                Assert.True(UiThread.Poll(() => strip.Items["toolStripButtonTour"].Enabled), "Tour disabled");
+                strip.Items["toolStripButtonTour"].PerformClick();
+                Form dialog = Application.OpenForms.OfType<global::MeldeVo.Forms.TelvotecDeviceDialogTour>().Single();
+                TelvotecUserControlTour tour = (TelvotecUserControlTour)dialog.Controls.Find("TelvotecUserControlTour", true).Single();
+                ToolStripItem start = ((ToolStrip)tour.Controls.Find("toolStripTour", true).Single()).Items["toolStripButtonStart"];
+
+                Assert.Equal("Invalid tour row count", messageOf(start.PerformClick));
+                Assert.False(tour.TourIsRunning);
+
+                tour.TourController.AddTourTableRow(0, true, "Gate", 5f, 20, -2f, 1);
+                tour.TourController.AddTourTableRow(0, true, "Pier", -5f, 20, 3f, 1);
+                start.PerformClick();
+                Assert.True(UiThread.Poll(() => rig.Head.RawPan == 500 && rig.Head.RawTilt == -200, 10), "first point");
+                Assert.True(UiThread.Poll(() => rig.Head.RawPan == -500 && rig.Head.RawTilt == 300, 10), "second point");
+                tour.StopTour();
+                dialog.Close();
+            });
+        }
     }
 }

@@ -88,9 +88,16 @@ namespace MeldeVo.UserControls
             string methodName = "::StartTour";
             Debugging.TRACE_EVENT(TraceEventType.Verbose, 16, className + methodName);
 
-            if (TourController != null)
+            try
             {
-                TourController.StartTour();
+                if (TourController != null)
+                {
+                    TourController.StartTour();
+                }
+            }
+            catch (Exception exception)
+            {
+                ShowErrorDialog(exception.Message);
             }
             updateButtons();
         }
