@@ -214,5 +214,39 @@ namespace GalteRex.Tests.GalteRex
                 dialog.Close();
             });
         }
+
+        /// <summary>
+        /// Job: live video in the Video tab: the selected unit's camera plays in the tab's panel,
+        /// which is the visible control there, and its session ends when another unit is selected.
+        /// </summary>
+        [Fact]
+        public void VideoTabShowsTheUnitsLiveVideo()
+        {
+            using (OnvifCameraSource otherCamera = new OnvifCameraSource(0, 32, 24))
+            using (TelvotecDevice other = new TelvotecDevice(TelvotecDeviceTypes.Custom) { DeviceName = "other", RemoteIpAddress = "127.0.0.1" })
+            {
+                other.AddDevice(DeviceTypes.Axis_Video_Streamer);
+                other.VideoStreamer.RemotePort = otherCamera.Port;
+                other.Connect();
+                withUnit((rig, form) =>
+                {
+                    Control tab = field<Control>(form, "videoPanelPanTiltCameraUserControl");
+                    VideoPanelControl panel = tab.Controls.Cast<Control>().SelectMany(c => c.Controls.Cast<Control>().Concat(new[] { c })).OfType<VideoPanelControl>().Single();
+                    Control shown = tab;
+                    while (shown.GetChildAtPoint(new System.Drawing.Point(shown.Width / 2, shown.Height / 2)) != null)
+                        shown = shown.GetChildAtPoint(new System.Drawing.Point(shown.Width / 2, shown.Height / 2));
+                    Assert.Same(panel, shown);
+                    Assert.True(UiThread.Poll(() => panel.IsPlaying && panel.FramesDrawn > 2, 10), "no frames in the Video tab");
+
+                    TelvotecVideoToolStrip strip = field<TelvotecVideoToolStrip>(form, "telvotecVideoToolStrip");
+                    Assert.True(strip.Items["toolStripButtonPlay"].Visible, "no Play button");
+
+                    form.SelectedDevice = other;
+                    Assert.True(UiThread.Poll(() => !rig.Unit.VideoStreamer.VideoPanelIsPlaying, 10), "the previous unit's video still runs");
+                    Assert.Same(other.VideoStreamer, panel.VideoStreamer);
+                    other.Close("test done");
+                });
+            }
+        }
     }
 }

@@ -16,6 +16,16 @@ namespace MeldeVo.ToolStrips
             nameof(MeldeVo.Properties.Settings.SettingTelvotecVideoToolStripLocation));
 
         /// <summary>
+        /// The Video toolbar offers play, record and the video window.
+        /// </summary>
+        public TelvotecVideoToolStrip()
+        {
+            ShowPlay = true;
+            ShowRecord = true;
+            ShowVideo = true;
+        }
+
+        /// <summary>
         /// The video streamer tool strip's own LoadSettings is not run; the MeldeVo settings place
         /// the strip.
         /// </summary>

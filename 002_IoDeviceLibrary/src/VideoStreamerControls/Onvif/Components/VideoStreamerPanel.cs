@@ -44,6 +44,8 @@ namespace VideoStreamerControls.Onvif.Components
             set
             {
                 if (videoStreamer == value) return;
+                // The running session belongs to the previous streamer.
+                if (IsPlaying) Stop();
                 IVideoPanelDevice panelDevice = videoStreamer as IVideoPanelDevice;
                 if (panelDevice != null)
                 {

@@ -36,7 +36,7 @@ namespace VideoStreamerControls.Onvif.UserControls
 
         public VideoStreamerUserControlPanelCameraPanTilt()
         {
-            videoPanelControl = VideoPanelHosting.AddVideoPanel(this);
+            videoPanelControl = VideoPanelHosting.AddVideoPanel(PanelMain);
         }
 
         [Browsable(false)]
