@@ -248,5 +248,26 @@ namespace GalteRex.Tests.GalteRex
                 });
             }
         }
+
+        /// <summary>
+        /// Job: the spotlight toolbar: a click on the power button's picture switches the unit's
+        /// spotlight on and off, and beam level up raises the beam.
+        /// </summary>
+        [Fact]
+        public void SpotlightToolbarSwitchesPowerAndRaisesTheBeam()
+        {
+            withUnit((rig, form) =>
+            {
+                TelvotecSpotlightToolStrip strip = field<TelvotecSpotlightToolStrip>(form, "telvotecSpotlightToolStrip");
+                ToolStripControlHostPictureBoxBinaryState power = (ToolStripControlHostPictureBoxBinaryState)strip.Items["toolStripButtonPower"];
+                Assert.True(UiThread.Poll(() => power.Enabled), "power disabled");
+                clickPicture(power);
+                Assert.True(UiThread.Poll(() => rig.Unit.Spotlight.PowerState && power.State), "spotlight not on");
+                strip.Items["toolStripButtonBeamLevelUp"].PerformClick();
+                Assert.True(UiThread.Poll(() => rig.Spotlight.BeamLevel != "Low"), "beam level not raised");
+                clickPicture(power);
+                Assert.True(UiThread.Poll(() => !rig.Unit.Spotlight.PowerState && !power.State), "spotlight not off");
+            });
+        }
     }
 }

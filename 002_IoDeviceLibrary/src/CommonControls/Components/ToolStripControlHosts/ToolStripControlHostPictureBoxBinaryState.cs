@@ -12,6 +12,8 @@ namespace CommonControls.Components.ToolStripControlHosts
             : base(new PictureBoxBinaryState())
         {
             PictureBoxBinaryStateControl.Size = new Size(24, 24);
+            // Mono's host raises no Click for a click on the hosted control; it is forwarded.
+            PictureBoxBinaryStateControl.Click += (sender, e) => OnClick(e);
         }
 
         /// <summary>
