@@ -285,6 +285,12 @@ namespace GalteRex
                     {
                         telvotecLaserToolStrip.Visible = true;
                     }
+                    // The layout places the strip only when the setting is on; it is bound to the
+                    // unit's laser once it stands in a panel.
+                    if (telvotecLaserToolStrip.Parent == null)
+                    {
+                        toolStripContainerMain.TopToolStripPanel.Controls.Add(telvotecLaserToolStrip);
+                    }
                 }
                 else
                 {

@@ -269,5 +269,26 @@ namespace GalteRex.Tests.GalteRex
                 Assert.True(UiThread.Poll(() => !rig.Unit.Spotlight.PowerState && !power.State), "spotlight not off");
             });
         }
+
+        /// <summary>
+        /// Job: the laser toolbar comes up for a unit with a laser, bound to it, and its power
+        /// button switches the laser on and off.
+        /// </summary>
+        [Fact]
+        public void LaserToolbarShowsForAUnitWithALaserAndSwitchesIt()
+        {
+            withUnit((rig, form) =>
+            {
+                TelvotecLaserToolStrip strip = field<TelvotecLaserToolStrip>(form, "telvotecLaserToolStrip");
+                Assert.True(strip.Visible && strip.Parent != null, "laser toolbar not on screen");
+                Assert.Same(rig.Unit.Laser, strip.Laser);
+                ToolStripControlHostPictureBoxBinaryState power = (ToolStripControlHostPictureBoxBinaryState)strip.Items["toolStripButtonPower"];
+                Assert.True(UiThread.Poll(() => power.Enabled), "power disabled");
+                clickPicture(power);
+                Assert.True(UiThread.Poll(() => rig.Laser.PowerState && power.State), "laser not on");
+                clickPicture(power);
+                Assert.True(UiThread.Poll(() => !rig.Laser.PowerState && !power.State), "laser not off");
+            });
+        }
     }
 }
