@@ -69,6 +69,8 @@ namespace Stubs.PanTiltLibrary
         public bool Inverted { get; private set; }
         public int ImmediateStops { get; private set; }
         public int Resets { get; private set; }
+        /// <summary>The machine status word reported: all pings answered, no error bits unless set.</summary>
+        public uint MachineStatus { get; set; } = MACHINE_STATUS_ALL_PINGS_OK;
         /// <summary>Command codes received, in order.</summary>
         public List<byte> ReceivedCommands { get; } = new List<byte>();
 
@@ -276,7 +278,7 @@ namespace Stubs.PanTiltLibrary
                     // Move status, position, machine status, pan and tilt drive detail status.
                     return concat(new[] { (byte)(isMoving() ? MoxaConstants.BYTE.MOVE_STATUS_MOVE_ON : MoxaConstants.BYTE.MOVE_STATUS_MOVE_OFF),
                                           hi(RawPanInt()), lo(RawPanInt()), hi(RawTiltInt()), lo(RawTiltInt()) },
-                                  concat(pair((int)(MACHINE_STATUS_ALL_PINGS_OK >> 16), (int)(MACHINE_STATUS_ALL_PINGS_OK & 0xFFFF)), new byte[8]));
+                                  concat(pair((int)(MachineStatus >> 16), (int)(MachineStatus & 0xFFFF)), new byte[8]));
                 case GetAllSoftLimitsCommand.COMMAND:
                     // The four soft limits, then the bounds they may take.
                     return concat(concat(pair(softLimits[(int)AxisDirectionType.Counterclockwise], softLimits[(int)AxisDirectionType.Clockwise]),
@@ -284,7 +286,7 @@ namespace Stubs.PanTiltLibrary
                                   concat(pair(SoftLimitType.DEFAULT_RAW_PAN_MINIMUM, SoftLimitType.DEFAULT_RAW_PAN_MAXIMUM),
                                          pair(SoftLimitType.DEFAULT_RAW_TILT_MINIMUM, SoftLimitType.DEFAULT_RAW_TILT_MAXIMUM)));
                 case GetMachineStatusCommand.COMMAND:
-                    return pair((int)(MACHINE_STATUS_ALL_PINGS_OK >> 16), (int)(MACHINE_STATUS_ALL_PINGS_OK & 0xFFFF));
+                    return pair((int)(MachineStatus >> 16), (int)(MachineStatus & 0xFFFF));
                 case GetDriveDetailStatusCommand.COMMAND:
                     return new byte[8];
                 case GetMachineSerialNumberAndFirmwareRevisionCommand.COMMAND:

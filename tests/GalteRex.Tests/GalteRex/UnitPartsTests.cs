@@ -102,8 +102,11 @@ namespace GalteRex.Tests.GalteRex
             }
         }
 
-        /// <summary>Runs click and returns the text of the message dialog it shows (closed at once), or null.</summary>
-        private static string messageOf(Action click)
+        /// <summary>
+        /// Runs click and returns the text of the message dialog it shows, answered at once with
+        /// answer (OK unless given), or null; a progress dialog it shows is closed.
+        /// </summary>
+        private static string messageOf(Action click, DialogResult answer = DialogResult.OK)
         {
             string text = null;
             using (Timer timer = new Timer { Interval = 50 })
@@ -114,8 +117,9 @@ namespace GalteRex.Tests.GalteRex
                     if (dialog != null)
                     {
                         text = dialog.Message;
-                        dialog.Close();
+                        dialog.DialogResult = answer;
                     }
+                    Application.OpenForms.OfType<DialogProgress>().FirstOrDefault()?.Close();
                 };
                 timer.Start();
                 click();
@@ -149,7 +153,7 @@ namespace GalteRex.Tests.GalteRex
         /// <summary>
         /// Job: the pan-tilt toolbar moves the unit's head to two coordinates, Home, Stow and Stop;
         /// its coordinate entry shows Go, and a pan beyond the head's soft limit is shown as an
-        /// error while the program stays up.
+        /// error while the program stays up; Reset, offered for a head in error, resets it.
         /// </summary>
         [Fact]
         public void PanTiltToolbarMovesTheUnitsHead()
@@ -183,6 +187,11 @@ namespace GalteRex.Tests.GalteRex
                 Assert.True(UiThread.Poll(() => strip.Items["toolStripButtonStop"].Enabled), "Stop not offered while moving");
                 strip.Items["toolStripButtonStop"].PerformClick();
                 Assert.True(UiThread.Poll(() => rig.Head.ImmediateStops == 1 && !rig.Head.Moving), "stop");
+
+                rig.Head.MachineStatus |= 0x4;
+                Assert.True(UiThread.Poll(() => strip.Items["toolStripButtonReset"].Enabled, 10), "Reset not offered for a head in error");
+                Assert.Contains("reset", messageOf(strip.Items["toolStripButtonReset"].PerformClick, DialogResult.Yes));
+                Assert.True(UiThread.Poll(() => rig.Head.Resets == 1), "reset");
             });
         }
 
