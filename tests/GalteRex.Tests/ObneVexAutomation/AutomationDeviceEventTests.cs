@@ -1,16 +1,22 @@
 using System;
 using System.Collections.Specialized;
 using System.IO;
+using System.IO.Ports;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
 using AudioStreamerLibrary.Devices;
 using CommonLibrary.Automation;
 using CommonLibrary.BaseTypes;
 using CommonLibrary.Devices;
+using CommonLibrary.IO;
 using GalteRex.Tests.IoDeviceLibrary;
 using IoDeviceLibrary.Devices;
 using MassNotificationLibrary.Simulators;
 using NAudio.Telvotec.AudioIo;
 using NAudio.Wave;
 using ObneVex.Devices;
+using ObneVex.Protocol.Athoc;
 using Stubs.IoDeviceLibrary;
 using Xunit;
 
@@ -212,6 +218,82 @@ namespace GalteRex.Tests.ObneVexAutomation
                     manager.Dispose();
                     simulator.Close("test done");
                     data.SettingCapAutomationTriggers = before;
+                }
+            }
+        }
+
+        /// <summary>A TCP port to 127.0.0.1 in place of the AtHoc device's serial port, which mono cannot open.</summary>
+        private class TcpSerialListener : InterfaceSocketListener, IInterfaceSerialListener
+        {
+            public event SerialErrorReceivedEventHandler ErrorReceived { add { } remove { } }
+            public event SerialPinChangedEventHandler PinChanged { add { } remove { } }
+            public int BaudRate { get; set; }
+            public int ConnectTimeout { get; set; }
+            public int DataBits { get; set; }
+            public Handshake Handshake { get; set; }
+            public Parity Parity { get; set; }
+            public string PortName { get; set; }
+            public StopBits StopBits { get; set; }
+            public bool DtrEnable { get; set; }
+            public bool RtsEnable { get; set; }
+            public void Connect(string portName, int baudRate) { Connect(); }
+        }
+
+        /// <summary>
+        /// The group opens its AtHoc IIM device when the saved settings enable it; an alert frame
+        /// the device receives runs the CAP message event for the alert's sender, which plays the
+        /// Edge unit's stored file.
+        /// </summary>
+        [Fact]
+        public void AthocAlertRunsItsCapMessageEvent()
+        {
+            int port = TestWait.FreePort();
+            global::ObneVex.DataManager data = global::ObneVex.DataManager.Instance;
+            StringCollection before = data.SettingCapAutomationTriggers;
+            string athocBefore = data.SettingAthocIimDevice;
+            TcpListener iim = new TcpListener(IPAddress.Loopback, 0);
+            iim.Start();
+            using (TelvotecMassNotificationSimulatorNetwork simulator = new TelvotecMassNotificationSimulatorNetwork())
+            {
+                simulator.AddAudioFile(new AudioFileInfoType("1", "alert.wav", "Alert"));
+                simulator.Connect("127.0.0.1", port);
+                TelvotecMnsDeviceGen2 edge = new TelvotecMnsDeviceGen2 { DeviceName = "mast" };
+                edge.MassNotifier.RemoteIpAddress = "127.0.0.1";
+                edge.MassNotifier.RemotePort = port;
+                data.SettingAthocIimDevice = "{\"On\":true,\"Key\":\"athoc-key\"}";
+                TelvotecGroupManager manager = group(edge);
+                manager.AthocIimDevice.InterfacePort = new TcpSerialListener { NetworkProtocol = NetworkProtocolType.TCP, RemoteIpAddress = "127.0.0.1", RemotePort = ((IPEndPoint)iim.LocalEndpoint).Port };
+                try
+                {
+                    global::CommonLibrary.Protocol.XML.CAP.Alert filter = new global::CommonLibrary.Protocol.XML.CAP.Alert { Sender = "ATHOC" };
+                    data.SettingCapAutomationTriggers = new StringCollection { new global::ObneVex.Automation.CapMessageTrigger(filter) { Name = "iim" }.Stringify() };
+                    string target = manager.Multicaster.DeviceName + " (" + manager.Multicaster.RemoteEndPoint + ")";
+                    manager.AutomationManager.ImportEvent("iim", "CAP Alert: iim Expired Active", "Play remote preset 1 in " + target, " enabled");
+                    manager.Connect();
+                    Assert.True(TestWait.Until(() => manager.Connected && edge.RemoteAudioFiles.Count == 1, 15000), "startup");
+                    manager.AutomationManager.ArmEvents();
+                    Assert.True(TestWait.Until(() => iim.Pending(), 5000), "the AtHoc device was not opened");
+
+                    // Siren 1, message 1, as the IIM addresses them.
+                    SerialFrame frame = new SerialFrame(new global::CommonLibrary.Protocol.XML.CAP.Alert("<alert xmlns=\"urn:oasis:names:tc:emergency:cap:1.2\">" +
+                        "<identifier>I-1</identifier><sender>ATHOC</sender><sent>2026-12-13T07:27:44+00:00</sent><status>Actual</status>" +
+                        "<msgType>Alert</msgType><scope>Private</scope><addresses>TELVOTEC,1,1</addresses><code>1,0</code>" +
+                        "<info><event>Siren</event></info></alert>"), Encoding.ASCII.GetBytes("athoc-key"));
+                    using (TcpClient client = iim.AcceptTcpClient())
+                    {
+                        client.GetStream().Write(frame.Data, 0, frame.DataLength);
+                        Assert.True(TestWait.Until(() => edge.AudioActive, 15000), "not played: " + ((global::ObneVex.Automation.EventCapMessage)manager.AutomationManager.Events[0]).LastFailure);
+                    }
+                }
+                finally
+                {
+                    manager.AutomationManager.DisarmEvents();
+                    manager.Close();
+                    manager.Dispose();
+                    simulator.Close("test done");
+                    iim.Stop();
+                    data.SettingCapAutomationTriggers = before;
+                    data.SettingAthocIimDevice = athocBefore;
                 }
             }
         }

@@ -5,12 +5,15 @@ using System.Collections.ObjectModel;
 using System.Collections.Specialized;
 using System.IO;
 using System.Diagnostics;
+using System.Text;
 
 using AudioStreamerLibrary.AudioIo;
 using CommonLibrary;
 using CommonLibrary.BaseTypes;
 using CommonLibrary.Devices;
+using CommonLibrary.IO;
 using NAudio.Telvotec.AudioIo;
+using ObneVex.Protocol.Athoc;
 using PanTiltLibrary.Protocol.Telvotec;
 
 namespace ObneVex.Devices
@@ -31,6 +34,8 @@ namespace ObneVex.Devices
             Debugging.TRACE_EVENT(TraceEventType.Verbose, Debugging.METHOD_ENTRY, groupClassName + "::TelvotecGroupManager");
 
             AthocIimDevice = new AthocIimDevice();
+            AthocIimDevice.UnsolicitedDataReceived += handleAthocIimDataReceived;
+            AthocIimDevice.ActivateAlert += handleAthocIimActivateAlert;
         }
 
         /// <summary>The AtHoc IIM alert receiver whose state the web information server reports.</summary>
@@ -66,6 +71,60 @@ namespace ObneVex.Devices
                 return false;
             }
         }
+
+        #region AtHoc IIM alerts
+
+        /// <summary>Opens the AtHoc IIM device with the group's devices when its saved settings enable it.</summary>
+        protected override void OpenConnection()
+        {
+            Debugging.TRACE_EVENT(TraceEventType.Verbose, Debugging.METHOD_ENTRY, groupClassName + "::OpenConnection");
+            base.OpenConnection();
+            if (!AthocIimDevice.Enabled || (AthocIimDevice.ConnectionState == ConnectionStateType.Connected))
+                return;
+            try
+            {
+                AthocIimDevice.Connect();
+            }
+            catch (Exception ex)
+            {
+                WriteLine(TraceEventType.Warning, 4, groupClassName + "::OpenConnection: AthocIimDevice connection failed: " + ex.Message, "DeviceManager");
+            }
+        }
+
+        protected override void CloseConnection()
+        {
+            Debugging.TRACE_EVENT(TraceEventType.Verbose, Debugging.METHOD_ENTRY, groupClassName + "::CloseConnection");
+            base.CloseConnection();
+            AthocIimDevice.Close(groupClassName + "::CloseConnection");
+        }
+
+        /// <summary>The CAP alert of the last complete frame that the AtHoc device received.</summary>
+        private CommonLibrary.Protocol.XML.CAP.Alert athocIimAlert;
+
+        /// <summary>Reads the alert of a received frame, with the device's key, before the device checks it.</summary>
+        private void handleAthocIimDataReceived(object sender, UnsolicitedDataReceivedEventArgs e)
+        {
+            try
+            {
+                athocIimAlert = new SerialFrame(e.DataBuffer, e.StartIndex, e.StopIndex - e.StartIndex, Encoding.ASCII.GetBytes(AthocIimDevice.Key)).Alert;
+            }
+            catch (Exception)
+            {
+                // The frame is not complete yet, and the device waits for more data too.
+            }
+        }
+
+        /// <summary>
+        /// The AtHoc device activates the alert of the frame it received: the group holds it in
+        /// Alerts, on which the automation manager runs its CAP message events.
+        /// </summary>
+        private void handleAthocIimActivateAlert(object sender, ActivateAlertEventArgs e)
+        {
+            Debugging.TRACE_EVENT(TraceEventType.Verbose, Debugging.METHOD_ENTRY, groupClassName + "::handleAthocIimActivateAlert");
+            Alerts = new List<CommonLibrary.Protocol.XML.CAP.Alert>(Alerts) { athocIimAlert };
+        }
+
+        #endregion
 
         #region Group selection
 
