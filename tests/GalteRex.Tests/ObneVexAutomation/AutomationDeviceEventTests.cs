@@ -309,7 +309,7 @@ namespace GalteRex.Tests.ObneVexAutomation
             string path = Path.Combine(Path.GetTempPath(), "obn-auto-" + Guid.NewGuid().ToString("N") + ".wav");
             using (WaveFileWriter writer = new WaveFileWriter(path, new WaveFormat(8000, 16, 1)))
             {
-                writer.Write(new byte[32000], 0, 32000);
+                writer.Write(new byte[96000], 0, 96000);
             }
             global::AudioStreamerLibrary.DataManager data = global::AudioStreamerLibrary.DataManager.Instance;
             StringCollection before = data.SettingAudioFiles;
@@ -334,7 +334,7 @@ namespace GalteRex.Tests.ObneVexAutomation
                     play.ActiveStateChanged += (s, e) => wasActive |= play.IsActive;
 
                     Assert.True(TestWait.Until(() => wasActive, 30000), "not played: " + play.LastFailure);
-                    Assert.True(TestWait.Until(() => !play.IsActive, 10000), "still active");
+                    Assert.True(TestWait.Until(() => !play.IsActive, 20000), "still active");
                 }
                 finally
                 {
