@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Reflection;
 using global::GalteRex.Tests.CommonControls;
 using MeldeVo.Utilities;
@@ -32,6 +33,74 @@ namespace GalteRex.Tests.GalteRex
                     form.Close();
                 }
             });
+        }
+
+        /// <summary>
+        /// Job: the saved device list comes back at start: the main window's group manager holds
+        /// the unit the list was saved with (so connect-on-startup has units to connect).
+        /// </summary>
+        [Fact]
+        public void MainWindowLoadsTheSavedDeviceList()
+        {
+            string file;
+            using (TelvotecGroupManager saving = new TelvotecGroupManager())
+            {
+                file = saving.DeviceListFileName;
+                TelvotecRxDevice unit = new TelvotecRxDevice(TelvotecDeviceTypes.Custom);
+                unit.DeviceName = "mast";
+                unit.RemoteIpAddress = "127.0.0.1";
+                saving.AddDevice(unit);
+                saving.SaveDeviceList();
+            }
+            try
+            {
+                UiThread.Run(() =>
+                {
+                    using (global::GalteRex.GalteRexFormMain form = new global::GalteRex.GalteRexFormMain())
+                    {
+                        form.Show();
+                        Assert.True(UiThread.Poll(() => form.DeviceManager != null), "no device manager after load");
+                        Assert.Equal("mast", Assert.Single(form.DeviceManager.DeviceList).DeviceName);
+                        form.WarningOnFormClosingEnabled = false;
+                        form.Close();
+                    }
+                });
+            }
+            finally
+            {
+                File.Delete(file);
+            }
+        }
+
+        /// <summary>
+        /// The manager's option settings are read at start: the web information server takes the
+        /// port its settings file names.
+        /// </summary>
+        [Fact]
+        public void MainWindowReadsTheWebServersOptionSettings()
+        {
+            string port = global::GalteRex.Tests.IoDeviceLibrary.TestWait.FreePort().ToString();
+            global::CommonLibrary.Servers.WebInformationServer saved = new WebInformationServer(null);
+            saved.WebListenerPort = port;
+            saved.SaveOptionSettings();
+            try
+            {
+                UiThread.Run(() =>
+                {
+                    using (global::GalteRex.GalteRexFormMain form = new global::GalteRex.GalteRexFormMain())
+                    {
+                        form.Show();
+                        Assert.True(UiThread.Poll(() => form.DeviceManager != null), "no device manager after load");
+                        Assert.Equal(port, ((WebInformationServer)((TelvotecGroupManager)form.DeviceManager).WebInformationServer).WebListenerPort);
+                        form.WarningOnFormClosingEnabled = false;
+                        form.Close();
+                    }
+                });
+            }
+            finally
+            {
+                File.Delete(saved.OptionSettingsFileName);
+            }
         }
 
         /// <summary>

@@ -106,6 +106,7 @@ namespace CommonControls.Forms
                     deviceManager.DeviceEventLogger = deviceEventLogger;
                 SubscribeDeviceManagerEvents(deviceManager);
                 HandleDeviceManagerChanged();
+                LoadDeviceManager();
 
                 // Settings waiting for a device manager are loaded as soon as there is one.
                 if (settingsLoadPending && deviceManager != null)
@@ -356,6 +357,7 @@ namespace CommonControls.Forms
 
             SelectedDevice = null;
             deviceManager.LoadDeviceList();
+            deviceManager.LoadOptionSettings();
             HandleDeviceListChanged();
             SelectedDevice = deviceManager.SelectedDevice;
         }
