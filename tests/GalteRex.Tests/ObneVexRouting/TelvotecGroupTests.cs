@@ -103,6 +103,42 @@ namespace GalteRex.Tests.ObneVexRouting
         }
 
         /// <summary>
+        /// The saved list reads back each kind of unit with its parts: an MNS unit (its notifier
+        /// is also an amplifier), an NXT unit (its speaker type) and a Custom unit with a laser.
+        /// </summary>
+        [Fact]
+        public void DeviceManager_ReadsBackEachKindOfUnit()
+        {
+            string fileName = Path.Combine(Path.GetTempPath(), "obn-units-" + Guid.NewGuid().ToString("N") + ".json");
+            try
+            {
+                using (TelvotecDeviceManager saving = new TelvotecDeviceManager { DeviceListFileName = fileName })
+                {
+                    saving.AddDevice(new TelvotecMnsDevice(TelvotecDeviceTypes.TELVOTEC_MNS));
+                    saving.AddDevice(new TelvotecNxtDevice());
+                    TelvotecRxDevice custom = new TelvotecRxDevice(TelvotecDeviceTypes.Custom);
+                    custom.AddDevice(DeviceTypes.Priletra_Systems_Laser);
+                    saving.AddDevice(custom);
+                    saving.SaveDeviceList();
+                }
+                using (TelvotecGroupManager loading = new TelvotecGroupManager { DeviceListFileName = fileName })
+                {
+                    loading.LoadDeviceList();
+                    Assert.Equal(3, loading.DeviceCount);
+                    Assert.Equal(TelvotecDeviceTypes.TELVOTEC_MNS, Assert.IsType<TelvotecMnsDevice>(loading.DeviceList[0]).TelvotecType);
+                    Assert.IsType<TelvotecNxtDevice>(loading.DeviceList[1]);
+                    TelvotecRxDevice loaded = Assert.IsType<TelvotecRxDevice>(loading.DeviceList[2]);
+                    Assert.True(loaded.HasLaser);
+                    Assert.NotNull(loaded.Laser);
+                }
+            }
+            finally
+            {
+                File.Delete(fileName);
+            }
+        }
+
+        /// <summary>
         /// A unit closed by the user in the main window's device list stays closed: its parts
         /// going down on the close are not taken for a lost link that starts a reconnect.
         /// </summary>

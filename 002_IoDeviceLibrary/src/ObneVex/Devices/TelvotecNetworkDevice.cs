@@ -577,6 +577,8 @@ namespace ObneVex.Devices
         public static DeviceTypes DeviceToDeviceType(ICommunicationsDevice device)
         {
             if (device is MikroTikRouterDevice) return DeviceTypes.MikroTik_Router;
+            if (device is TelvotecMassNotificationStreamerIoDevice) return DeviceTypes.Ixvilix_EDGE;
+            if (device is ITelvotecMassNotificationNetworkDevice) return DeviceTypes.TELVOTEC_MNS;
             if (device is IAudioAmplifierNetworkDevice) return DeviceTypes.SAM_Audio_Amplifier;
             if (device is IMaxaBeamNetworkDevice) return DeviceTypes.Maxa_Beam_Spotlight;
             if (device is ViscaCameraNetworkDevice) return DeviceTypes.Sony_Visca_Camera_Controller;
@@ -588,8 +590,6 @@ namespace ObneVex.Devices
             if (device is PriletraSystemsNetworkDevice) return DeviceTypes.Priletra_Systems_Laser;
             if (device is WebRelayNetworkDevice) return DeviceTypes.WebRelay;
             if (device is BarionetIoNetworkDevice) return DeviceTypes.Barix_Barionet;
-            if (device is TelvotecMassNotificationStreamerIoDevice) return DeviceTypes.Ixvilix_EDGE;
-            if (device is ITelvotecMassNotificationNetworkDevice) return DeviceTypes.TELVOTEC_MNS;
             return DeviceTypes.unknown;
         }
 
@@ -1082,7 +1082,7 @@ namespace ObneVex.Devices
             base.ToHashtable(hashtable);
             hashtable.Add(XML_TelvotecType, TelvotecType.ToString());
             hashtable.Add(XML_Guid, Guid.ToString());
-            hashtable.Add(XML_SpeakerType, SpeakerType.ToString());
+            hashtable.Add(XML_SpeakerType, (int)SpeakerType);
             hashtable.Add(XML_SubnetMask, SubnetMask);
             hashtable.Add(XML_IpGatewayAddress, IpGatewayAddress);
             hashtable.Add(XML_DhcpConfiguration, DhcpConfiguration.ToString());
@@ -1106,7 +1106,9 @@ namespace ObneVex.Devices
             switch ((string)entry.Key)
             {
                 case XML_TelvotecType:
-                    TelvotecType = (TelvotecDeviceTypes)Enum.Parse(typeof(TelvotecDeviceTypes), entry.Value.ToString());
+                    // The type set anew builds its parts and flags again, dropping parts read before it.
+                    TelvotecDeviceTypes telvotecDeviceType = (TelvotecDeviceTypes)Enum.Parse(typeof(TelvotecDeviceTypes), entry.Value.ToString());
+                    if (TelvotecType != telvotecDeviceType) TelvotecType = telvotecDeviceType;
                     break;
                 case XML_Guid:
                     Guid = new Guid(entry.Value.ToString());
