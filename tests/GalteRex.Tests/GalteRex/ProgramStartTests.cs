@@ -73,6 +73,46 @@ namespace GalteRex.Tests.GalteRex
         }
 
         /// <summary>
+        /// Job: a unit's place set on the map is there after a restart (the list is saved on exit).
+        /// </summary>
+        [Fact]
+        public void MainWindowKeepsAPlacedLocationAfterARestart()
+        {
+            string file;
+            using (TelvotecGroupManager saving = new TelvotecGroupManager())
+            {
+                file = saving.DeviceListFileName;
+                saving.AddDevice(new TelvotecRxDevice(TelvotecDeviceTypes.Custom) { DeviceName = "mast", RemoteIpAddress = "127.0.0.1" });
+                saving.SaveDeviceList();
+            }
+            try
+            {
+                foreach (double latitude in new[] { 40.5, 0.0 })
+                {
+                    UiThread.Run(() =>
+                    {
+                        using (global::GalteRex.GalteRexFormMain form = new global::GalteRex.GalteRexFormMain())
+                        {
+                            form.Show();
+                            Assert.True(UiThread.Poll(() => form.DeviceManager != null), "no device manager after load");
+                            TelvotecRxDevice unit = Assert.IsType<TelvotecRxDevice>(Assert.Single(form.DeviceManager.DeviceList));
+                            if (latitude != 0.0)
+                                unit.Latitude = latitude;
+                            else
+                                Assert.Equal(40.5, unit.Latitude);
+                            form.WarningOnFormClosingEnabled = false;
+                            form.Close();
+                        }
+                    });
+                }
+            }
+            finally
+            {
+                File.Delete(file);
+            }
+        }
+
+        /// <summary>
         /// The manager's option settings are read at start: the web information server takes the
         /// port its settings file names.
         /// </summary>

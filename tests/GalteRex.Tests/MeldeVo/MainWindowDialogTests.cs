@@ -65,6 +65,8 @@ namespace GalteRex.Tests.MeldeVo
                             Assert.Equal(DialogResult.OK, dialog.ShowDialog());
                             Assert.True(dialog.DeviceListModified);
                         }
+                        // As the main window does after OK: it reloads the list (it saves it on closing).
+                        mainManager.LoadDeviceList();
                         main.Close();
                     }
 

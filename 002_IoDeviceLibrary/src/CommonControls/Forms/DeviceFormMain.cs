@@ -840,12 +840,15 @@ namespace CommonControls.Forms
         }
 
         /// <summary>
-        /// Saves the window's position, size (of the normal window) and maximized state.
+        /// Saves the window's position, size (of the normal window) and maximized state, and the
+        /// device list (the units' places set on the map).
         /// </summary>
         protected virtual void SaveSettings()
         {
             const string fcn = "::SaveSettings";
             Debugging.TRACE_EVENT(TraceEventType.Verbose, (int)CommonControlsEventId.ProgramTrace, className + fcn);
+
+            SaveDeviceManager();
 
             Rectangle bounds = WindowState == FormWindowState.Normal ? Bounds : RestoreBounds;
             Maximized = WindowState == FormWindowState.Maximized;
