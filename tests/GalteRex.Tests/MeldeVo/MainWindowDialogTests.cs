@@ -84,6 +84,64 @@ namespace GalteRex.Tests.MeldeVo
             }
         }
 
+        /// <summary>
+        /// Job: add a unit by hand (list manager, Add New): the unit entered in the dialog joins
+        /// the list and is saved with its name, address and port.
+        /// </summary>
+        [Fact]
+        public void ListManagerAddsAUnitEnteredByHand()
+        {
+            string file = Path.Combine(Path.GetTempPath(), "meldevo-new-" + Guid.NewGuid().ToString("N") + ".devices.json");
+            try
+            {
+                UiThread.Run(() =>
+                {
+                    using (TelvotecDeviceManager mainManager = new TelvotecDeviceManager { DeviceListFileName = file })
+                    using (DeviceFormMain main = new DeviceFormMain())
+                    {
+                        main.DeviceManager = mainManager;
+                        main.Show();
+                        using (TelvotecDeviceFormListManager dialog = (TelvotecDeviceFormListManager)Activator.CreateInstance(typeof(TelvotecDeviceFormListManager)))
+                        {
+                            dialog.Shown += (sender, e) =>
+                            {
+                                Timer timer = new Timer { Interval = 50 };
+                                timer.Tick += (s, a) =>
+                                {
+                                    DialogAddNewNetworkDevice entry = Application.OpenForms.OfType<DialogAddNewNetworkDevice>().FirstOrDefault();
+                                    if (entry == null) return;
+                                    timer.Dispose();
+                                    entry.DeviceName = "Beta";
+                                    entry.IpAddress = "127.0.0.1";
+                                    entry.ControlPort = 4002;
+                                    entry.AcceptButton.PerformClick();
+                                };
+                                timer.Start();
+                                Find<Button>(dialog, "buttonAddNewDevice").PerformClick();
+                                Find<Button>(dialog, "buttonOk").PerformClick();
+                            };
+                            Assert.Equal(DialogResult.OK, dialog.ShowDialog());
+                        }
+                        main.DeviceManager = null;
+                        main.Close();
+                    }
+
+                    using (TelvotecDeviceManager reloaded = new TelvotecDeviceManager { DeviceListFileName = file })
+                    {
+                        reloaded.LoadDeviceList();
+                        TelvotecRxDevice unit = Assert.IsType<TelvotecRxDevice>(Assert.Single(reloaded.DeviceList));
+                        Assert.Equal("Beta", unit.DeviceName);
+                        Assert.Equal("127.0.0.1", unit.RemoteIpAddress);
+                        Assert.Equal(4002, unit.RemotePort);
+                    }
+                });
+            }
+            finally
+            {
+                File.Delete(file);
+            }
+        }
+
         [Fact]
         public void ToolsDialogRemovesAFileFromTheSavedAudioListAndTellsTheMainWindow()
         {

@@ -1486,6 +1486,14 @@ namespace ObneVex.Devices
 
                 telvotecFromDiscovery(this, moxaDiscoveryResponse);
             }
+            else if (discoveryResponse is CommonLibrary.Protocol.DiscoveryResponse)
+            {
+                // A device entered by hand (the list manager's Add New): a unit of the type the
+                // response stands for, at its address.
+                CreateTelvotecDeviceType(TelvotecNetworkDevice.GetTelvotecDeviceType(discoveryResponse));
+
+                telvotecFromDiscovery(this, discoveryResponse as CommonLibrary.Protocol.DiscoveryResponse);
+            }
             else
             {
                 // Any other response type is rejected instead of producing a unit with no parts.
@@ -4104,6 +4112,23 @@ namespace ObneVex.Devices
             {
                 throw new NotSupportedException();
             }
+        }
+
+
+
+        /// <summary>
+        /// A device entered by hand: the unit takes its address, name and control port.
+        /// </summary>
+        private static void telvotecFromDiscovery(TelvotecRxDevice telvotec, CommonLibrary.Protocol.DiscoveryResponse discoveryResponse)
+        {
+            string ns = "::telvotecFromDiscovery";
+            Debugging.TRACE_EVENT(TraceEventType.Verbose, (int)TraceEventType.Verbose, className + ns);
+            telvotec.LoadOptionSettings();
+
+            telvotec.RemoteIpAddress = discoveryResponse.IpAddress;
+            telvotec.MacAddress = discoveryResponse.MacAddress;
+            telvotec.DeviceName = discoveryResponse.DeviceName;
+            telvotec.RemotePort = discoveryResponse.ControlPort;
         }
 
 
