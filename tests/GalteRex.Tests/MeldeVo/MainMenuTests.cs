@@ -35,7 +35,7 @@ namespace GalteRex.Tests.MeldeVo
             protected override void ShowSystemStatusDialog() { Calls.Add("SystemStatus"); }
             protected override void ShowToolsDialog() { Calls.Add("Tools"); }
             protected override void ShowAutomationDialog() { Calls.Add("Automation"); }
-            protected override void DeviceMenuStripMain_ToolStripItemVisibleChanged(object sender, EventArgs e) { Calls.Add("Visible " + ((ToolStrip)sender).Visible); }
+            protected override void DeviceMenuStripMain_ToolStripItemVisibleChanged(object sender, EventArgs e) { Calls.Add("Visible " + ((ToolStripMenuItem)sender).Checked); }
         }
 
         private static ToolStripMenuItem Item(MenuStrip menu, string text)

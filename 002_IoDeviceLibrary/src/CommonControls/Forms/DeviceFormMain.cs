@@ -728,7 +728,7 @@ namespace CommonControls.Forms
 
         private void deviceMenuStripMain_SystemConnectClick(object sender, EventArgs e)
         {
-            if (deviceManager == null)
+            if (deviceManager == null || deviceManager.DeviceCount == 0)
                 return;
 
             if (deviceManager.Connected)

@@ -185,7 +185,7 @@ namespace MeldeVo.MenuStrips
             ToolStrip toolStrip = (ToolStrip)item.Tag;
             toolStrip.Visible = !item.Checked;
             item.Checked = toolStrip.Visible;
-            raise(ToolStripItemVisibleChanged, toolStrip);
+            raise(ToolStripItemVisibleChanged, item);
         }
 
         // Keeps the check mark in step when the window shows or hides a toolbar itself. The
