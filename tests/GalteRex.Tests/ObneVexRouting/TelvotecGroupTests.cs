@@ -139,6 +139,42 @@ namespace GalteRex.Tests.ObneVexRouting
         }
 
         /// <summary>
+        /// Job: connect the system (File > System Connect) on a new profile: the group's streamer
+        /// has no address yet, yet the units connect and the radar is opened.
+        /// </summary>
+        [Fact]
+        public void GroupManager_ConnectsItsUnitsAndRadarOnANewProfile()
+        {
+            global::NmeaLibrary.DataManager radar = global::NmeaLibrary.DataManager.Instance;
+            bool enabled = radar.SettingRadarEnabled;
+            int radarPort = radar.SettingDefaultPort;
+            int port;
+            using (TelvotecMassNotificationSimulatorNetwork simulator = startSimulator(out port))
+            {
+                TelvotecGroupManager group = new TelvotecGroupManager();
+                TelvotecMnsDeviceGen2 unit = edgeUnit(port, "mast");
+                group.AddDevice(unit);
+                try
+                {
+                    radar.SettingRadarEnabled = true;
+                    radar.SettingDefaultPort = global::GalteRex.Tests.IoDeviceLibrary.TestWait.FreeUdpPort();
+                    Assert.True(string.IsNullOrEmpty(group.Multicaster.RemoteIpAddress));
+                    group.Connect();
+                    Assert.NotNull(group.RadarDevice);
+                    Assert.True(waitFor(() => unit.ConnectionState == ConnectionStateType.Connected, 15000));
+                }
+                finally
+                {
+                    radar.SettingRadarEnabled = enabled;
+                    radar.SettingDefaultPort = radarPort;
+                    group.Close();
+                    group.Dispose();
+                    simulator.Close("test done");
+                }
+            }
+        }
+
+        /// <summary>
         /// A unit closed by the user in the main window's device list stays closed: its parts
         /// going down on the close are not taken for a lost link that starts a reconnect.
         /// </summary>

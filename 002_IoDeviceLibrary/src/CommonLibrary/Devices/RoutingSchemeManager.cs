@@ -323,7 +323,16 @@ namespace CommonLibrary.Devices
 		protected void OpenMulticasterConnection(string reason)
 		{
 			WriteLine("Multicaster" + DeviceEventLoggerDelimiter + "open" + DeviceEventLoggerDelimiter + reason, className);
-			requireMulticaster().Connect();
+			try
+			{
+				requireMulticaster().Connect();
+			}
+			catch (Exception ex)
+			{
+				// A multicaster that cannot open (on a new profile no multicast list has given it
+				// an address) shows it in its own state; the devices' connection goes on.
+				WriteLine(TraceEventType.Warning, (int)DeviceManagerLogMessage.Exception, "Multicaster" + DeviceEventLoggerDelimiter + "open failed" + DeviceEventLoggerDelimiter + ex.Message, className);
+			}
 		}
 
 		protected void CloseMulticasterConnection(string reason)
