@@ -53,5 +53,13 @@ namespace MeldeVo.Forms
                 handler(this, e);
             }
         }
+
+        /// <summary>
+        /// A disconnected device leaves the dialog usable: the status control enables its own
+        /// connect toggle, which reconnects the device.
+        /// </summary>
+        public override void Disable()
+        {
+        }
     }
 }
