@@ -194,5 +194,38 @@ namespace GalteRex.Tests.CommonControls
                 });
             }
         }
+
+        /// <summary>
+        /// Up and Down follow the device the user selects in the list.
+        /// </summary>
+        [Fact]
+        public void UpAndDownFollowTheSelectedDevice()
+        {
+            using (Manager manager = new Manager(null))
+            {
+                foreach (string name in new[] { "Alpha", "Beta" })
+                    manager.AddDevice(new NetworkControlInterfaceDevice { DeviceName = name, RemoteIpAddress = "127.0.0.1" });
+                UiThread.Run(() =>
+                {
+                    using (Form form = new Form())
+                    using (DeviceListManagerUserControl control = new DeviceListManagerUserControl())
+                    {
+                        form.Controls.Add(control);
+                        form.Show();
+                        control.DeviceManager = manager;
+                        ListBox devices = find<ListBox>(control, "listBoxDeviceList");
+                        Assert.False(find<Button>(control, "buttonUp").Enabled);
+
+                        devices.SelectedIndex = 1;
+                        Assert.Equal(1, manager.SelectedDeviceIndex);
+                        Assert.True(find<Button>(control, "buttonUp").Enabled);
+                        Assert.False(find<Button>(control, "buttonDown").Enabled);
+                        find<Button>(control, "buttonUp").PerformClick();
+                        Assert.Equal(new[] { "Beta", "Alpha" }, items(devices));
+                        control.DeviceManager = null;
+                    }
+                });
+            }
+        }
     }
 }

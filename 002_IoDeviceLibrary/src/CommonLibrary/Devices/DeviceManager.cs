@@ -126,6 +126,7 @@ namespace CommonLibrary.Devices
 					selectedDeviceIndex = value;
 					OnSelectedDeviceChanged(EventArgs.Empty);
 					OnPropertyChanged(nameof(SelectedDeviceIndex));
+					OnPropertyChanged(nameof(SelectedDevice));
 				}
 			}
 		}
