@@ -213,6 +213,13 @@ namespace GalteRex.Tests.CommonControls
         /// </summary>
         private sealed class TimingOutManager : DeviceManager
         {
+            // A list file of its own (none saved), so the window, which loads the saved list of
+            // the manager it is given and saves it on closing, keeps the test's devices.
+            public TimingOutManager()
+            {
+                DeviceListFileName = System.IO.Path.Combine(System.IO.Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".devices.json");
+            }
+
             public void Timeout(ICommunicationsDevice device)
             {
                 OnDeviceCommunicationTimeout(new DeviceCommunicationTimeoutEventArgs(
@@ -251,6 +258,7 @@ namespace GalteRex.Tests.CommonControls
 
                     form.Answer = DialogResult.Yes;
                     form.Close();
+                    System.IO.File.Delete(manager.DeviceListFileName);
                 }
             });
         }
