@@ -106,6 +106,7 @@ namespace CommonControls.Forms
                     deviceManager.DeviceEventLogger = deviceEventLogger;
                 SubscribeDeviceManagerEvents(deviceManager);
                 HandleDeviceManagerChanged();
+                LoadDeviceManager();
 
                 // Settings waiting for a device manager are loaded as soon as there is one.
                 if (settingsLoadPending && deviceManager != null)
@@ -356,6 +357,7 @@ namespace CommonControls.Forms
 
             SelectedDevice = null;
             deviceManager.LoadDeviceList();
+            deviceManager.LoadOptionSettings();
             HandleDeviceListChanged();
             SelectedDevice = deviceManager.SelectedDevice;
         }
@@ -726,7 +728,7 @@ namespace CommonControls.Forms
 
         private void deviceMenuStripMain_SystemConnectClick(object sender, EventArgs e)
         {
-            if (deviceManager == null)
+            if (deviceManager == null || deviceManager.DeviceCount == 0)
                 return;
 
             if (deviceManager.Connected)
@@ -838,12 +840,15 @@ namespace CommonControls.Forms
         }
 
         /// <summary>
-        /// Saves the window's position, size (of the normal window) and maximized state.
+        /// Saves the window's position, size (of the normal window) and maximized state, and the
+        /// device list (the units' places set on the map).
         /// </summary>
         protected virtual void SaveSettings()
         {
             const string fcn = "::SaveSettings";
             Debugging.TRACE_EVENT(TraceEventType.Verbose, (int)CommonControlsEventId.ProgramTrace, className + fcn);
+
+            SaveDeviceManager();
 
             Rectangle bounds = WindowState == FormWindowState.Normal ? Bounds : RestoreBounds;
             Maximized = WindowState == FormWindowState.Maximized;
