@@ -26,6 +26,30 @@ namespace GalteRex.Tests.GalteRex
         }
 
         /// <summary>
+        /// The alarm dialog's one button, Abort, placed by the dialog below its message, shows
+        /// inside the dialog and is the button Return presses; it closes the dialog with Abort.
+        /// </summary>
+        [Fact]
+        public void AbortShowsInsideTheDialogAndIsReturnsButton()
+        {
+            UiThread.Run(() =>
+            {
+                using (AlarmDialog dialog = new AlarmDialog("Alarm 1 active", "Alarm"))
+                {
+                    dialog.Show();
+                    Button abort = (Button)dialog.Controls.Find("buttonOK", true)[0];
+                    System.Drawing.Rectangle shown = dialog.RectangleToClient(abort.RectangleToScreen(abort.ClientRectangle));
+                    Assert.True(dialog.ClientRectangle.Contains(shown), "Abort at " + shown + " outside " + dialog.ClientRectangle);
+                    Control message = dialog.Controls.Find("labelMessage", true)[0];
+                    Assert.True(shown.Top >= dialog.RectangleToClient(message.RectangleToScreen(message.ClientRectangle)).Bottom);
+                    Assert.Same(abort, dialog.AcceptButton);
+                    abort.PerformClick();
+                    Assert.Equal(DialogResult.Abort, dialog.DialogResult);
+                }
+            });
+        }
+
+        /// <summary>
         /// Job: the alarm dialog of the main window: a TELVOTEC MNS unit in the window's device
         /// list plays a stored file while its alarm switch 1 is closed, the window shows the alarm
         /// dialog, and closing the dialog stops the unit's playback. The unit's mass notifier

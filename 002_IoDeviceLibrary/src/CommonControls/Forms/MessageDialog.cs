@@ -73,13 +73,20 @@ namespace CommonControls.Forms
         }
 
         /// <summary>
-        /// Fits the dialog's height to the message and the buttons.
+        /// Fits the dialog's height to the message and the buttons. The buttons and the check box
+        /// sit in the dialog's client area over the bottom strip (panel2), where a derived dialog
+        /// places them; they move with the message's height.
         /// </summary>
         public void UpdateSize()
         {
             int messageHeight = Math.Max(this.labelMessage.PreferredSize.Height, this.pictureBoxImage.Height) + 24;
+            int change = messageHeight - this.panel1.Height;
             this.panel1.Height = messageHeight;
-            this.ClientSize = new Size(Math.Max(this.ClientSize.Width, this.labelMessage.Right + 12), messageHeight + this.panel2.Height);
+            foreach (Control control in new Control[] { this.checkBoxShowThisDialog, this.buttonExtra, this.buttonOK, this.buttonCancel })
+            {
+                control.Top += change;
+            }
+            this.ClientSize = new Size(Math.Max(this.ClientSize.Width, this.labelMessage.Right + 12), this.ClientSize.Height + change);
         }
 
         private void setButtons(MessageBoxButtons buttons)
@@ -165,30 +172,31 @@ namespace CommonControls.Forms
             this.labelMessage.Name = "labelMessage";
 
             this.panel1.Dock = DockStyle.Top;
+            this.panel1.Height = 60;
             this.panel1.Name = "panel1";
             this.panel1.Controls.Add(this.pictureBoxImage);
             this.panel1.Controls.Add(this.labelMessage);
 
             this.checkBoxShowThisDialog.AutoSize = true;
-            this.checkBoxShowThisDialog.Location = new Point(12, 12);
+            this.checkBoxShowThisDialog.Location = new Point(12, 72);
             this.checkBoxShowThisDialog.Name = "checkBoxShowThisDialog";
             this.checkBoxShowThisDialog.Text = "Show this dialog";
 
-            this.buttonExtra.Location = new Point(180, 8);
+            this.buttonExtra.Location = new Point(180, 68);
             this.buttonExtra.Name = "buttonExtra";
-            this.buttonOK.Location = new Point(260, 8);
+            this.buttonOK.Location = new Point(260, 68);
             this.buttonOK.Name = "buttonOK";
-            this.buttonCancel.Location = new Point(340, 8);
+            this.buttonCancel.Location = new Point(340, 68);
             this.buttonCancel.Name = "buttonCancel";
 
             this.panel2.Dock = DockStyle.Bottom;
             this.panel2.Height = 40;
             this.panel2.Name = "panel2";
-            this.panel2.Controls.Add(this.checkBoxShowThisDialog);
-            this.panel2.Controls.Add(this.buttonExtra);
-            this.panel2.Controls.Add(this.buttonOK);
-            this.panel2.Controls.Add(this.buttonCancel);
 
+            this.PanelMain.Controls.Add(this.checkBoxShowThisDialog);
+            this.PanelMain.Controls.Add(this.buttonExtra);
+            this.PanelMain.Controls.Add(this.buttonOK);
+            this.PanelMain.Controls.Add(this.buttonCancel);
             this.PanelMain.Controls.Add(this.panel1);
             this.PanelMain.Controls.Add(this.panel2);
             this.ClientSize = new Size(424, 100);
