@@ -423,6 +423,7 @@ namespace CommonLibrary.Devices
 			{
 				selectedDeviceIndex = 0;
 				OnSelectedDeviceChanged(EventArgs.Empty);
+				OnPropertyChanged(nameof(SelectedDeviceIndex));
 			}
 			OnDeviceListChanged(EventArgs.Empty);
 			OnPropertyChanged(nameof(DeviceList));
