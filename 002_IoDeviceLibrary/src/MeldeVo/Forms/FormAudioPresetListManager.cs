@@ -1,19 +1,18 @@
 using System;
-using System.Collections.Generic;
 using System.Diagnostics;
 using System.Drawing;
 using System.Windows.Forms;
 
 using AudioStreamerControls.UserControls.Presets;
-using AudioStreamerLibrary.AudioIo;
 using CommonControls.Forms;
 using CommonLibrary;
 
 namespace MeldeVo.Forms
 {
     /// <summary>
-    /// Edits the alert and microphone presets (name, file, volume, hotkey, button and image); the
-    /// audio presets are kept as they are. OK saves all three through AudioStreamerControls'
+    /// Edits the preset list: the alert and microphone presets (name, file, volume, hotkey,
+    /// button and image) and the audio presets, which Add and Remove put in and take out
+    /// (PresetListManagerUserControl). OK saves all three through AudioStreamerControls'
     /// ApplicationDataManager. AlertTonePathModified tells the main window that the alert tone
     /// file changed, so the streamers load their alert tone again.
     /// </summary>
@@ -22,10 +21,7 @@ namespace MeldeVo.Forms
     {
         private const string className = "FormAudioPresetListManager";
 
-        private PresetConfigureToolStripButtonAlert presetConfigureAlert;
-        private PresetConfigureToolStripButtonMicrophone presetConfigureMicrophone;
-        private Button buttonOk;
-        private Button buttonCancel;
+        private PresetListManagerUserControl presetListManagerUserControl;
 
         public FormAudioPresetListManager()
         {
@@ -50,11 +46,11 @@ namespace MeldeVo.Forms
             if (dataManager != null)
             {
                 // Read before saving: afterwards the saved alert preset holds the new path.
-                AlertTonePathModified = presetConfigureAlert.AlertTonePathModified;
+                AlertTonePathModified = presetListManagerUserControl.PresetConfigureAlert.AlertTonePathModified;
                 dataManager.SaveAudioPresets(
-                    new List<AudioPresetType>(dataManager.AudioPresets),
-                    presetConfigureAlert.ToPreset(),
-                    presetConfigureMicrophone.ToPreset());
+                    presetListManagerUserControl.AudioPresets,
+                    presetListManagerUserControl.PresetConfigureAlert.ToPreset(),
+                    presetListManagerUserControl.PresetConfigureMicrophone.ToPreset());
             }
 
             DialogResult = DialogResult.OK;
@@ -63,32 +59,15 @@ namespace MeldeVo.Forms
 
         private void InitializeComponent()
         {
-            this.presetConfigureAlert = new PresetConfigureToolStripButtonAlert();
-            this.presetConfigureMicrophone = new PresetConfigureToolStripButtonMicrophone();
-            this.buttonOk = new Button();
-            this.buttonCancel = new Button();
+            this.presetListManagerUserControl = new PresetListManagerUserControl();
             this.SuspendLayout();
-            this.presetConfigureAlert.Name = "presetConfigureAlert";
-            this.presetConfigureAlert.Dock = DockStyle.Top;
-            this.presetConfigureMicrophone.Name = "presetConfigureMicrophone";
-            this.presetConfigureMicrophone.Dock = DockStyle.Top;
-            this.buttonOk.Name = "buttonOk";
-            this.buttonOk.Text = CommonControls.StringResourceManager.Instance.OK;
-            this.buttonOk.Anchor = AnchorStyles.Bottom | AnchorStyles.Right;
-            this.buttonOk.Click += new EventHandler(buttonOk_Click);
-            this.buttonCancel.Name = "buttonCancel";
-            this.buttonCancel.Text = CommonControls.StringResourceManager.Instance.Cancel;
-            this.buttonCancel.Anchor = AnchorStyles.Bottom | AnchorStyles.Right;
-            this.buttonCancel.DialogResult = DialogResult.Cancel;
-            this.PanelMain.Controls.Add(this.presetConfigureMicrophone);
-            this.PanelMain.Controls.Add(this.presetConfigureAlert);
-            this.PanelMain.Controls.Add(this.buttonOk);
-            this.PanelMain.Controls.Add(this.buttonCancel);
-            this.AcceptButton = this.buttonOk;
-            this.CancelButton = this.buttonCancel;
-            this.ClientSize = new Size(560, this.presetConfigureAlert.Height + this.presetConfigureMicrophone.Height + 40);
-            this.buttonOk.Location = new Point(this.ClientSize.Width - 166, this.ClientSize.Height - 32);
-            this.buttonCancel.Location = new Point(this.ClientSize.Width - 85, this.ClientSize.Height - 32);
+            this.presetListManagerUserControl.Name = "presetListManagerUserControl";
+            this.presetListManagerUserControl.Dock = DockStyle.Fill;
+            this.presetListManagerUserControl.ButtonOK.Click += new EventHandler(buttonOk_Click);
+            this.ClientSize = this.presetListManagerUserControl.Size;
+            this.PanelMain.Controls.Add(this.presetListManagerUserControl);
+            this.AcceptButton = this.presetListManagerUserControl.ButtonOK;
+            this.CancelButton = this.presetListManagerUserControl.ButtonCancel;
             this.Name = className;
             this.Text = CommonControls.StringResourceManager.GetString("StringAudioPresets");
             this.ResumeLayout(false);

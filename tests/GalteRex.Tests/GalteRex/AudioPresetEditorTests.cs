@@ -1,0 +1,113 @@
+using System;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using AudioStreamerControls.UserControls.Presets;
+using global::GalteRex.Tests.AudioStreamerControls;
+using global::GalteRex.Tests.AudioStreamerLibrary;
+using global::GalteRex.Tests.CommonControls;
+using global::MeldeVo.Forms;
+using Xunit;
+
+namespace GalteRex.Tests.GalteRex
+{
+    [Collection("CommonControls UI")]
+    public class AudioPresetEditorTests
+    {
+        private static bool inside(Control outer, Control inner)
+        {
+            Rectangle shown = outer.RectangleToClient(inner.RectangleToScreen(inner.ClientRectangle));
+            return outer.ClientRectangle.Contains(shown);
+        }
+
+        /// <summary>
+        /// Job: edit the preset list from the audio toolbar of the main window: the editor opens
+        /// with OK and Cancel in sight, Add puts in two presets (an entry with no file keeps OK
+        /// off), Remove takes the first out, and after OK the toolbar shows the one left, saved
+        /// with its name, file and hotkey.
+        /// </summary>
+        [Fact]
+        public void ToolbarEditorAddsAndRemovesPresets()
+        {
+            string wave = TestAudio.WriteTone(0.2);
+            try
+            {
+                using (PresetSettings settings = new PresetSettings())
+                {
+                    settings.Manager.SaveAudioPresets(new System.Collections.Generic.List<global::AudioStreamerLibrary.AudioIo.AudioPresetType>(),
+                        settings.Manager.AlertPreset, settings.Manager.MicrophonePreset);
+                    UiThread.Run(() =>
+                    {
+                        using (global::GalteRex.GalteRexFormMain form = new global::GalteRex.GalteRexFormMain())
+                        using (Timer timer = new Timer())
+                        {
+                            form.Show();
+                            Assert.True(UiThread.Poll(() => form.DeviceManager != null), "no device manager after load");
+                            ToolStrip strip = (ToolStrip)form.Controls.Find("telvotecAudioToolStrip", true)[0];
+
+                            Exception failure = null;
+                            timer.Interval = 200;
+                            timer.Tick += (sender, e) =>
+                            {
+                                timer.Stop();
+                                FormAudioPresetListManager dialog = Application.OpenForms.OfType<FormAudioPresetListManager>().Single();
+                                try
+                                {
+                                    PresetListManagerUserControl list = (PresetListManagerUserControl)dialog.Controls.Find("presetListManagerUserControl", true)[0];
+                                    Assert.True(inside(dialog, list.ButtonOK) && inside(dialog, list.ButtonCancel), "OK/Cancel outside the dialog");
+
+                                    list.ButtonAddPreset.PerformClick();
+                                    list.ButtonAddPreset.PerformClick();
+                                    Assert.Equal(2, list.PresetEntries.Count);
+                                    Assert.False(list.ButtonOK.Enabled, "entries with no file taken");
+                                    string[] names = { "Evacuate", "Drill" };
+                                    for (int i = 0; i < 2; i++)
+                                    {
+                                        PresetConfigureToolStripButton preset = list.PresetEntries[i].PresetConfigure;
+                                        preset.PresetName = names[i];
+                                        preset.Hotkey = names[i].Substring(0, 1);
+                                        preset.FilePath = wave;
+                                        Assert.True(preset.ShowButton);
+                                        Assert.True(inside(dialog, list.PresetEntries[i]), "entry " + i + " not shown");
+                                    }
+                                    Assert.True(list.ButtonOK.Enabled);
+
+                                    list.PresetEntries[0].Selected = true;
+                                    list.ButtonRemovePreset.PerformClick();
+                                    Assert.Equal("Drill", list.PresetEntries.Single().PresetConfigure.PresetName);
+                                    list.ButtonOK.PerformClick();
+                                }
+                                catch (Exception exception)
+                                {
+                                    failure = exception;
+                                    dialog.Close();
+                                }
+                            };
+                            timer.Start();
+                            strip.Items["toolStripButtonModifyPresets"].PerformClick();
+                            if (failure != null)
+                            {
+                                throw new Exception("editor", failure);
+                            }
+
+                            global::AudioStreamerLibrary.AudioIo.AudioPresetType saved = settings.Manager.AudioPresets.Single();
+                            Assert.Equal("Drill", saved.Name);
+                            Assert.Equal(wave, saved.FilePath);
+                            Assert.Equal("D", saved.Hotkey);
+                            ToolStripItem button = strip.Items.Cast<ToolStripItem>().Single(item => item.Name.StartsWith("toolStripButtonPreset"));
+                            Assert.Equal("Drill", button.Text);
+
+                            form.WarningOnFormClosingEnabled = false;
+                            form.Close();
+                        }
+                    });
+                }
+            }
+            finally
+            {
+                File.Delete(wave);
+            }
+        }
+    }
+}
