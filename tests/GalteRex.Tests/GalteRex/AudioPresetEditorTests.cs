@@ -22,6 +22,48 @@ namespace GalteRex.Tests.GalteRex
         }
 
         /// <summary>
+        /// Job: the main window starts with two saved presets: the audio toolbar, which shows a
+        /// button for each, keeps its row below the first tool strip row.
+        /// </summary>
+        [Fact]
+        public void AudioToolbarKeepsItsRowWithSavedPresets()
+        {
+            string wave = TestAudio.WriteTone(0.2);
+            try
+            {
+                using (PresetSettings settings = new PresetSettings())
+                {
+                    settings.Manager.SaveAudioPresets(new System.Collections.Generic.List<global::AudioStreamerLibrary.AudioIo.AudioPresetType>
+                    {
+                        new global::AudioStreamerLibrary.AudioIo.AudioPresetType("Evacuate", wave, 70, false, true, 0, true, "E", true, string.Empty),
+                        new global::AudioStreamerLibrary.AudioIo.AudioPresetType("Drill", wave, 70, false, true, 1, true, "D", true, string.Empty),
+                    }, settings.Manager.AlertPreset, settings.Manager.MicrophonePreset);
+                    UiThread.Run(() =>
+                    {
+                        using (global::GalteRex.GalteRexFormMain form = new global::GalteRex.GalteRexFormMain())
+                        {
+                            form.Show();
+                            Assert.True(UiThread.Poll(() => form.DeviceManager != null), "no device manager after load");
+                            ToolStrip audio = (ToolStrip)form.Controls.Find("telvotecAudioToolStrip", true)[0];
+                            ToolStrip panTilt = (ToolStrip)form.Controls.Find("telvotecPanTiltToolStrip", true)[0];
+                            Assert.Equal(2, audio.Items.Cast<ToolStripItem>().Count(item => item.Name.StartsWith("toolStripButtonPreset")));
+                            // The window system reports the strip's place after it shows.
+                            UiThread.Poll(() => false, 2);
+                            Assert.True(audio.Top >= panTilt.Bottom, "audio toolbar at " + audio.Bounds + ", first row ends at " + panTilt.Bottom);
+
+                            form.WarningOnFormClosingEnabled = false;
+                            form.Close();
+                        }
+                    });
+                }
+            }
+            finally
+            {
+                File.Delete(wave);
+            }
+        }
+
+        /// <summary>
         /// Job: edit the preset list from the audio toolbar of the main window: the editor opens
         /// with OK and Cancel in sight, Add puts in two presets (an entry with no file keeps OK
         /// off), Remove takes the first out, and after OK the toolbar shows the one left, saved

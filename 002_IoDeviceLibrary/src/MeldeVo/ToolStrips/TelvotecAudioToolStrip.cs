@@ -176,7 +176,6 @@ namespace MeldeVo.ToolStrips
             const string methodName = "::LoadAudioPresets";
             Debugging.TRACE_EVENT(TraceEventType.Verbose, 16, className + methodName);
 
-            SuspendLayout();
             foreach (ToolStripButton button in presetButtons)
             {
                 Items.Remove(button);
@@ -212,7 +211,6 @@ namespace MeldeVo.ToolStrips
             {
                 Debugging.TRACE_EVENT(TraceEventType.Error, 2, className + methodName + ": Error loading presets: " + exception.ToString());
             }
-            ResumeLayout();
         }
 
         public override void LoadSettings()
