@@ -26,6 +26,75 @@ namespace GalteRex.Tests.GalteRex
         }
 
         /// <summary>
+        /// Job: play a file stored on a unit from the Tools dialog of the main window: with a
+        /// TELVOTEC MNS unit (its notifier alone, on the library's simulator) selected, the
+        /// dialog lists the unit's stored files; Play plays the file on the unit and Stop ends
+        /// it. The I/O device handed to the dialog shows in its I/O status control.
+        /// </summary>
+        [Fact]
+        public void ToolsDialogPlaysAndStopsAStoredFile()
+        {
+            UiThread.Run(() =>
+            {
+                int port = freePort();
+                using (TelvotecMassNotificationSimulatorNetwork simulator = new TelvotecMassNotificationSimulatorNetwork())
+                using (global::GalteRex.GalteRexFormMain form = new global::GalteRex.GalteRexFormMain())
+                {
+                    simulator.AddAudioFile(new AudioFileInfoType("1", "alert.wav", "Alert"));
+                    simulator.Connect("127.0.0.1", port);
+
+                    form.Show();
+                    Assert.True(UiThread.Poll(() => form.DeviceManager != null), "no device manager after load");
+                    TelvotecMnsDevice unit = new TelvotecMnsDevice(TelvotecDeviceTypes.Custom);
+                    unit.AddDevice(DeviceTypes.TELVOTEC_MNS);
+                    unit.MassNotifier.RemoteIpAddress = "127.0.0.1";
+                    unit.MassNotifier.RemotePort = port;
+                    form.DeviceManager.AddDevice(unit);
+                    try
+                    {
+                        unit.Connect();
+                        Assert.True(UiThread.Poll(() => unit.MassNotifier.StartupComplete && unit.RemoteAudioFiles.Count == 1), "unit not started");
+
+                        ToolStripItem tools = ((ToolStripMenuItem)form.MainMenuStrip.Items["toolStripMenuItemTools"]).DropDownItems["toolStripMenuItemDeviceTools"];
+                        tools.PerformClick();
+                        global::MeldeVo.Forms.TelvotecDeviceDialogTools dialog = Application.OpenForms.OfType<global::MeldeVo.Forms.TelvotecDeviceDialogTools>().Single();
+                        ListBox stored = (ListBox)dialog.Controls.Find("listBoxRemoteFiles", true)[0];
+                        Assert.True(UiThread.Poll(() => stored.Items.Count == 1), "stored files not listed");
+                        Assert.Equal("alert.wav", stored.Items[0]);
+
+                        // In the window's group routing the group plays; the unit's own file plays.
+                        stored.SelectedIndex = 0;
+                        ((Button)dialog.Controls.Find("buttonPlayRemote", true)[0]).PerformClick();
+                        Assert.True(UiThread.Poll(() => simulator.Status.StatusFlags.AudioActive && unit.RemotePlaybackActive), "no playback");
+                        ((Button)dialog.Controls.Find("buttonStop", true)[0]).PerformClick();
+                        Assert.True(UiThread.Poll(() => !simulator.Status.StatusFlags.AudioActive && !unit.RemotePlaybackActive), "playback not stopped");
+
+                        // The I/O device the window hands over (an I/O unit's Barionet) shows in
+                        // the I/O status control.
+                        using (TelvotecIoDevice ioUnit = new TelvotecIoDevice(TelvotecDeviceTypes.Custom))
+                        {
+                            ioUnit.AddDevice(DeviceTypes.Barix_Barionet);
+                            ((global::MeldeVo.Forms.ITelvotecDeviceDialogTools)dialog).Barionet = ioUnit.IoDevice;
+                            Control io = dialog.Controls.Find("ioDeviceUserControlStatus", true)[0];
+                            Assert.Same(ioUnit.IoDevice, ((global::IoDeviceControls.UserControls.IoDeviceUserControlStatus)io).IoDevice);
+                            Assert.True(io.Visible && dialog.ClientRectangle.Contains(dialog.RectangleToClient(io.RectangleToScreen(io.ClientRectangle))));
+                        }
+                        dialog.Close();
+                    }
+                    finally
+                    {
+                        form.DeviceManager.RemoveDevice(0);
+                        unit.Close("test done");
+                        unit.Dispose();
+                        form.WarningOnFormClosingEnabled = false;
+                        form.Close();
+                        simulator.Close("test done");
+                    }
+                }
+            });
+        }
+
+        /// <summary>
         /// The alarm dialog's one button, Abort, placed by the dialog below its message, shows
         /// inside the dialog and is the button Return presses; it closes the dialog with Abort.
         /// </summary>

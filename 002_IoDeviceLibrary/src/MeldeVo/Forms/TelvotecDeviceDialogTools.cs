@@ -10,6 +10,7 @@ using AudioStreamerLibrary.AudioIo;
 using AudioStreamerLibrary.Devices;
 using CommonLibrary;
 using IoDeviceLibrary.Devices;
+using NAudio.Telvotec.AudioIo;
 using NAudio.Telvotec.Devices;
 
 namespace MeldeVo.Forms
@@ -19,6 +20,8 @@ namespace MeldeVo.Forms
     /// file list (kept in AudioStreamerLibrary's SettingAudioFiles) and the audio presets, each of
     /// which can be played on AudioStreamer. PlayAudio is raised before playback starts, so the
     /// main window can prepare the units (power, mute); a preset passes its SetVolume with it.
+    /// Below them: the files stored on the unit (RemotePlayer, or the unit itself while none is
+    /// handed over), each of which the unit plays, and the status of its I/O device (Barionet).
     /// </summary>
     [System.Runtime.InteropServices.ComVisible(false)]
     public class TelvotecDeviceDialogTools : TelvotecDeviceDialog, ITelvotecDeviceDialogTools
@@ -33,7 +36,12 @@ namespace MeldeVo.Forms
         private Button buttonPlay;
         private Button buttonPlayPreset;
         private Button buttonStop;
+        private ListBox listBoxRemoteFiles;
+        private Button buttonPlayRemote;
+        private IoDeviceControls.UserControls.IoDeviceUserControlStatus ioDeviceUserControlStatus;
         private OpenFileDialog openFileDialog;
+        private IRemoteAudioPlayer remotePlayer;
+        private IDiscreteIoDevice barionet;
 
         public event EventHandler SelectedAudioFileChanged;
         public event EventHandler AudioFileListChanged;
@@ -64,9 +72,36 @@ namespace MeldeVo.Forms
             }
         }
 
-        public IRemoteAudioPlayer RemotePlayer { get; set; }
+        public IRemoteAudioPlayer RemotePlayer
+        {
+            get { return remotePlayer; }
+            set
+            {
+                remotePlayer = value;
+                loadRemoteFileList();
+            }
+        }
 
-        public IDiscreteIoDevice Barionet { get; set; }
+        /// <summary>
+        /// The unit's discrete I/O device, shown by the I/O status control.
+        /// </summary>
+        public IDiscreteIoDevice Barionet
+        {
+            get { return barionet; }
+            set
+            {
+                barionet = value;
+                ioDeviceUserControlStatus.IoDevice = value as IIoDevice;
+            }
+        }
+
+        /// <summary>
+        /// The player of the stored files: the one handed over, else the unit shown.
+        /// </summary>
+        private IRemoteAudioPlayer player
+        {
+            get { return remotePlayer ?? TelvotecDevice as IRemoteAudioPlayer; }
+        }
 
         /// <summary>
         /// The full path of the selected audio file; empty when none is selected.
@@ -130,6 +165,11 @@ namespace MeldeVo.Forms
             string methodName = "::HandleDevicePropertyChanged";
             Debugging.TRACE_EVENT(TraceEventType.Verbose, 16, className + methodName);
 
+            IRemoteAudioPlayer remote = player;
+            if (listBoxRemoteFiles.Items.Count != (remote == null ? 0 : remote.RemoteAudioFiles.Count))
+            {
+                loadRemoteFileList();
+            }
             setButtonState();
         }
         #endregion
@@ -141,7 +181,31 @@ namespace MeldeVo.Forms
             SetControlEnableState(buttonRemove, listBoxAudioFiles.SelectedIndex >= 0);
             SetControlEnableState(buttonPlay, streamer && listBoxAudioFiles.SelectedIndex >= 0);
             SetControlEnableState(buttonPlayPreset, streamer && listBoxAudioPresets.SelectedIndex >= 0);
-            SetControlEnableState(buttonStop, streamer);
+            SetControlEnableState(buttonStop, streamer || player != null);
+            SetControlEnableState(buttonPlayRemote, player != null && listBoxRemoteFiles.SelectedIndex >= 0);
+        }
+
+        /// <summary>
+        /// Lists the names of the files stored on the unit; the selection is kept when the file is
+        /// still there.
+        /// </summary>
+        private void loadRemoteFileList()
+        {
+            string selected = listBoxRemoteFiles.SelectedItem as string;
+            listBoxRemoteFiles.Items.Clear();
+            IRemoteAudioPlayer remote = player;
+            if (remote != null)
+            {
+                foreach (AudioFileInfoType file in remote.RemoteAudioFiles)
+                {
+                    listBoxRemoteFiles.Items.Add(file.Name);
+                }
+            }
+            if (selected != null && listBoxRemoteFiles.Items.Contains(selected))
+            {
+                listBoxRemoteFiles.SelectedItem = selected;
+            }
+            setButtonState();
         }
 
         private void saveAudioFileList()
@@ -242,6 +306,22 @@ namespace MeldeVo.Forms
             Debugging.TRACE_EVENT(TraceEventType.Verbose, 16, className + methodName);
 
             if (audioStreamer != null) audioStreamer.Stop();
+            // A unit playing one of its stored files stops as well.
+            IAudioPlayer remote = player as IAudioPlayer;
+            if (remote != null && remote != audioStreamer) remote.Stop();
+        }
+
+        private void buttonPlayRemote_Click(object sender, EventArgs e)
+        {
+            string methodName = "::buttonPlayRemote_Click";
+            Debugging.TRACE_EVENT(TraceEventType.Verbose, 16, className + methodName);
+
+            string file = listBoxRemoteFiles.SelectedItem as string;
+            IRemoteAudioPlayer remote = player;
+            if (remote == null || file == null) return;
+
+            onPlayAudio(EventArgs.Empty);
+            remote.PlayRemoteFile(file);
         }
         #endregion
 
@@ -280,10 +360,22 @@ namespace MeldeVo.Forms
             this.buttonPlay = addButton("buttonPlay", CommonControls.StringResourceManager.GetString("StringPlay"), 320, 70, new EventHandler(buttonPlay_Click));
             this.buttonPlayPreset = addButton("buttonPlayPreset", CommonControls.StringResourceManager.GetString("StringPlay"), 320, 145, new EventHandler(buttonPlayPreset_Click));
             this.buttonStop = addButton("buttonStop", CommonControls.StringResourceManager.GetString("StringStop"), 320, 217, new EventHandler(buttonStop_Click));
+            this.listBoxRemoteFiles = new ListBox();
+            this.listBoxRemoteFiles.Name = "listBoxRemoteFiles";
+            this.listBoxRemoteFiles.Location = new Point(12, 252);
+            this.listBoxRemoteFiles.Size = new Size(300, 95);
+            this.listBoxRemoteFiles.SelectedIndexChanged += new EventHandler(listBoxAudioPresets_SelectedIndexChanged);
+            this.PanelMain.Controls.Add(this.listBoxRemoteFiles);
+            this.buttonPlayRemote = addButton("buttonPlayRemote", CommonControls.StringResourceManager.GetString("StringPlay"), 320, 252, new EventHandler(buttonPlayRemote_Click));
+            this.ioDeviceUserControlStatus = new IoDeviceControls.UserControls.IoDeviceUserControlStatus();
+            this.ioDeviceUserControlStatus.Name = "ioDeviceUserControlStatus";
+            this.ioDeviceUserControlStatus.Location = new Point(12, 359);
+            this.ioDeviceUserControlStatus.Size = new Size(383, 160);
+            this.PanelMain.Controls.Add(this.ioDeviceUserControlStatus);
             this.openFileDialog = new OpenFileDialog();
             this.openFileDialog.Multiselect = true;
             this.openFileDialog.Filter = "Audio files (*.wav;*.mp3)|*.wav;*.mp3|All files (*.*)|*.*";
-            this.ClientSize = new Size(407, 252);
+            this.ClientSize = new Size(407, 531);
             this.Name = className;
             this.Text = CommonControls.StringResourceManager.GetString("StringTools");
             this.ResumeLayout(false);

@@ -522,10 +522,14 @@ namespace ObneVex.Devices
                     {
                         var telvotec = device as ITelvotecMnsDevice;
 
-                        delay = Math.Max(delay, telvotec.AudioStreamer.PlaybackDelay);
+                        // A unit built with its notifier alone has no streamer and no delay.
+                        if (telvotec.AudioStreamer != null)
+                        {
+                            delay = Math.Max(delay, telvotec.AudioStreamer.PlaybackDelay);
 
-                        Debugging.TRACE_EVENT(TraceEventType.Verbose, (int)DeviceManagerLogMessage.Params,
-                            methodName + ": " + telvotec.AudioStreamer.PlaybackDelay.ToString());
+                            Debugging.TRACE_EVENT(TraceEventType.Verbose, (int)DeviceManagerLogMessage.Params,
+                                methodName + ": " + telvotec.AudioStreamer.PlaybackDelay.ToString());
+                        }
                         
                         playbackInitiating(telvotec, unMute);
                     }
