@@ -79,6 +79,68 @@ namespace GalteRex.Tests.ObneVexRouting
         }
 
         /// <summary>
+        /// Job: the group streamer's end points, as the main window's group manager joins them:
+        /// its settings bring the saved group streamer, a speaker on the custom firmware (the
+        /// stand-in's) hands the group its stream source as an end point, and the group streamer
+        /// plays to it, again at once after a Stop.
+        /// </summary>
+        [Fact]
+        public void GroupStreamerPlaysToTheSpeakersStreamSourceAgainAfterStop()
+        {
+            string path = global::GalteRex.Tests.AudioStreamerLibrary.TestAudio.WriteTone(0.2);
+            System.Collections.Specialized.StringCollection savedList = global::AudioStreamerLibrary.DataManager.Instance.SettingMulticastList;
+            using (BarixStreamerSimulator speaker = new BarixStreamerSimulator())
+            {
+                TelvotecMnsDevice mns = new TelvotecMnsDevice(TelvotecDeviceTypes.Custom) { DeviceName = "mns" };
+                mns.AddDevice(DeviceTypes.Barix_Exstreamer_Audio_Streamer);
+                BarixStreamingDevice streamer = (BarixStreamingDevice)mns.AudioStreamer;
+                // The group address the speaker listens to: here its own RTP port on 127.0.0.1.
+                speaker.Url1 = "rtp://127.0.0.1:" + speaker.RtpPort;
+                int groupPort = FreePort();
+                using (UnicastGroupStreamDevice edited = new UnicastGroupStreamDevice())
+                {
+                    // As the group editor saves it.
+                    edited.RemoteIpAddress = "127.0.0.1";
+                    edited.RemotePort = groupPort;
+                    edited.SaveMulticastList();
+                }
+                TelvotecGroupManager group = new TelvotecGroupManager();
+                try
+                {
+                    group.LoadOptionSettings();
+                    Assert.Equal(groupPort, group.AudioUnicaster.RemotePort);
+
+                    global::GalteRex.Tests.AudioStreamerLibrary.TestAudio.Connect(streamer, speaker);
+                    Assert.True(Until(() => streamer.StreamSources != null && streamer.StreamSources.Contains("127.0.0.1:" + speaker.RtpPort), 5000), "no stream source");
+                    group.AddDevice(mns);
+                    group.UpdateMulticastList();
+                    global::CommonLibrary.BaseTypes.MulticastEndPoint endPoint = Assert.Single(group.MulticastEndPoints);
+                    Assert.Equal(speaker.RtpPort, endPoint.Port);
+
+                    group.AudioUnicaster.Connect();
+                    group.AudioUnicaster.Play(path);
+                    Assert.True(Until(() => group.AudioUnicaster.AudioStreamState == AudioStateType.Stopped && speaker.RtpPacketCount >= 10, 15000), "the speaker got no group stream");
+                    group.AudioUnicaster.Stop();
+                    int before = speaker.RtpPacketCount;
+                    System.Diagnostics.Stopwatch watch = System.Diagnostics.Stopwatch.StartNew();
+                    group.AudioUnicaster.Play(path);
+                    Assert.True(Until(() => speaker.RtpPacketCount > before, 15000));
+                    Assert.True(watch.ElapsedMilliseconds < 1500, "the stream after Stop came " + watch.ElapsedMilliseconds + " ms late");
+                    Assert.True(Until(() => speaker.RtpPacketCount - before >= 10, 5000), "the stream after Stop was cut short");
+                }
+                finally
+                {
+                    mns.Close("test done");
+                    group.Close();
+                    group.Dispose();
+                    global::AudioStreamerLibrary.DataManager.Instance.SettingMulticastList = savedList;
+                    global::AudioStreamerLibrary.DataManager.Instance.Save();
+                    File.Delete(path);
+                }
+            }
+        }
+
+        /// <summary>
         /// The group's file list is merged by name, the first unit's entry kept: when that unit
         /// leaves the group, the entry of the unit that stays takes its place.
         /// </summary>
@@ -103,7 +165,7 @@ namespace GalteRex.Tests.ObneVexRouting
                     Assert.True(Until(() => group.StartupComplete && mast.RemoteAudioFiles.Count == 1 && tower.RemoteAudioFiles.Count == 1, 15000));
                     Assert.True(Until(() => group.RemoteAudioFiles.Count == 1 && group.RemoteAudioFiles[0].Description == "Alert", 15000));
 
-                    group.RemoveDevice(0);
+                    if (group.DeviceCount > 0) group.RemoveDevice(0);
                     Assert.Equal("Evacuate", Assert.Single(group.RemoteAudioFiles).Description);
                 }
                 finally

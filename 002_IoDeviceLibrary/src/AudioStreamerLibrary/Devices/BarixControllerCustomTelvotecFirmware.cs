@@ -271,6 +271,16 @@ namespace AudioStreamerLibrary.Devices
                 GetConfig config = (GetConfig)barixCommand;
                 ConfigureData = new ConfigureDataType(config.DhcpHostName, config.IpAddress, config.DefaultGateway, config.Netmask,
                     config.WebServerPort, config.Url1, config.Url2, config.Url3);
+                // The stream sources are the set URLs, in order, as the streaming client keeps them.
+                StreamSourceList.Clear();
+                foreach (string url in new[] { config.Url1, config.Url2, config.Url3 })
+                {
+                    if (!string.IsNullOrEmpty(url))
+                    {
+                        StreamSourceList.Add(url);
+                    }
+                }
+                changed = new[] { "StreamSources" };
                 if (!StartupComplete)
                 {
                     StartupComplete = true;

@@ -229,6 +229,27 @@ namespace CommonLibrary.Devices
 		public void SaveMulticastList() { requireMulticaster().SaveMulticastList(); }
 
 		/// <summary>
+		/// The option settings, then the multicaster's saved list (its own end point and the
+		/// group end points), which the group editor otherwise reads only after a change.
+		/// </summary>
+		public override void LoadOptionSettings()
+		{
+			base.LoadOptionSettings();
+			if (multicaster == null)
+			{
+				return;
+			}
+			try
+			{
+				multicaster.LoadMulticastList();
+			}
+			catch (Exception ex)
+			{
+				Debugging.TRACE_EVENT(TraceEventType.Error, (int)DeviceManagerLogMessage.Exception, className + "::LoadOptionSettings: saved multicast list not read: " + ex.Message);
+			}
+		}
+
+		/// <summary>
 		/// Indices of the multicaster end points that reach the device at this index of the device
 		/// list (end points with the device's address).
 		/// </summary>
