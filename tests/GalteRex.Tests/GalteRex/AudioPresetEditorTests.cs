@@ -140,6 +140,21 @@ namespace GalteRex.Tests.GalteRex
                             ToolStripItem button = strip.Items.Cast<ToolStripItem>().Single(item => item.Name.StartsWith("toolStripButtonPreset"));
                             Assert.Equal("Drill", button.Text);
 
+                            // Its hotkey plays it on the group streamer (here to a speaker stand-in).
+                            using (global::Stubs.AudioStreamerLibrary.BarixStreamerSimulator speaker = new global::Stubs.AudioStreamerLibrary.BarixStreamerSimulator())
+                            {
+                                global::ObneVex.Devices.TelvotecGroupManager group = (global::ObneVex.Devices.TelvotecGroupManager)form.DeviceManager;
+                                group.AudioUnicaster.RemoteIpAddress = "127.0.0.1";
+                                group.AudioUnicaster.RemotePort = speaker.ControlPort;
+                                group.AudioUnicaster.AddEndPoint(new global::CommonLibrary.BaseTypes.NetworkDeviceEndPoint("127.0.0.1", speaker.RtpPort));
+                                group.AudioUnicaster.Connect();
+                                typeof(global::CommonControls.Forms.DeviceFormMain).GetMethod("HandleKeyUp", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+                                    .Invoke(form, new object[] { new KeyEventArgs(Keys.D) });
+                                Assert.True(UiThread.Poll(() => speaker.RtpPacketCount > 0, 10), "the hotkey played nothing");
+                                group.AudioUnicaster.Stop();
+                                group.AudioUnicaster.Close("test done");
+                            }
+
                             form.WarningOnFormClosingEnabled = false;
                             form.Close();
                         }
