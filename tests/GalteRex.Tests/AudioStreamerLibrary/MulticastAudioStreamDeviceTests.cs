@@ -26,7 +26,7 @@ namespace GalteRex.Tests.AudioStreamerLibrary
                 MulticastAudioStreamDevice multicaster = new MulticastAudioStreamDevice();
                 try
                 {
-                    // A connect that gets no answer waits out the socket time-out; keep it short.
+                    // Each UDP socket's connect waits out the socket time-out under mono; keep it short.
                     multicaster.SocketTimeOut = 300;
                     multicaster.RemoteIpAddress = "127.0.0.1";
                     multicaster.RemotePort = speaker1.RtpPort;

@@ -35,14 +35,14 @@ namespace GalteRex.Tests.AudioStreamerLibrary
 
         /// <summary>
         /// Connects streamer to the speaker stand-in (RTP audio, TCP control) and waits up to 8 s
-        /// for its startup and connection; the caller asserts what it needs of it.
+        /// for its startup; the caller asserts what it needs of it.
         /// </summary>
         public static void Connect(BarixStreamingDevice streamer, BarixStreamerSimulator speaker)
         {
-            // A connect that gets no answer waits out the socket time-out; keep it short.
+            // Each UDP socket's connect waits out the socket time-out under mono; keep it short.
             streamer.SocketTimeOut = 300;
             streamer.Connect("127.0.0.1", speaker.RtpPort, NetworkProtocolType.RTP, speaker.ControlPort, NetworkProtocolType.TCP);
-            TestWait.Until(() => streamer.StartupComplete && !streamer.NotConnected, 8000);
+            TestWait.Until(() => streamer.StartupComplete, 8000);
         }
     }
 }

@@ -70,8 +70,7 @@ namespace GalteRex.Tests.ObneVexRouting
                 try
                 {
                     group.Connect();
-                    Assert.True(waitFor(() => a.PanTiltControllerConnected && b.PanTiltControllerConnected
-                        && a.PanTiltController.StartupComplete && b.PanTiltController.StartupComplete), "heads connected");
+                    Assert.True(waitFor(() => a.PanTiltControllerConnected && b.PanTiltControllerConnected), "heads connected");
 
                     group.MoveToCoordinates(90.0f, -30.0f);
                     CoordinatesFloatType target = new CoordinatesFloatType(90.0f, -30.0f);

@@ -453,22 +453,14 @@ namespace AudioStreamerLibrary.Devices
         }
 
         /// <summary>
-        /// Closes the sockets to the end points; the device itself stays connected.
+        /// Ends the stream to the end points; the device itself stays connected. The end point
+        /// sockets are datagram sockets that keep no stream, so they stay open: reopening one
+        /// waits out its socket time-out under Mono, which held the next playback back that long
+        /// for each end point.
         /// </summary>
         public void CloseMulticastStream()
         {
             Debugging.TRACE_EVENT(TraceEventType.Verbose, className + "::CloseMulticastStream: " + EndpointDescription);
-
-            lock (endPointLock)
-            {
-                foreach (INetworkStreamInterfaceDevice socket in multicastSocketList)
-                {
-                    if (!socket.NotConnected)
-                    {
-                        socket.Close("multicast stream closed");
-                    }
-                }
-            }
         }
 
         public override void Dispose()

@@ -831,22 +831,13 @@ namespace CommonLibrary.IO
                     connectDone = new ManualResetEvent(false);
                 }
                 stopwatch.Restart();
-                if (Socket.ProtocolType == ProtocolType.Udp)
-                {
-                    // A datagram connect only sets the peer and ends at once. Mono never calls
-                    // back its asynchronous form, so each UDP open waited out the whole time-out.
-                    Socket.Connect(RemoteEndPoint);
-                }
-                else
-                {
-                    // The socket and the event are passed in the async state so the callback signals
-                    // the objects of this attempt, even if the fields have been replaced by then.
-                    Socket.BeginConnect(RemoteEndPoint, new AsyncCallback(connectCallback), new object[] { Socket, connectDone });
-                    // BeginConnect plus a bounded wait gives the connect a timeout that a plain
-                    // Connect call lacks. If the wait expires, Connected stays false and the check
-                    // below closes the socket and throws TimeoutException.
-                    waitForResetEventAsyncConnectDone(this.SocketTimeOut);
-                }
+                // The socket and the event are passed in the async state so the callback signals
+                // the objects of this attempt, even if the fields have been replaced by then.
+                Socket.BeginConnect(RemoteEndPoint, new AsyncCallback(connectCallback), new object[] { Socket, connectDone });
+                // BeginConnect plus a bounded wait gives the connect a timeout that a plain
+                // Connect call lacks. If the wait expires, Connected stays false and the check
+                // below closes the socket and throws TimeoutException.
+                waitForResetEventAsyncConnectDone(this.SocketTimeOut);
             }
 
             // Reached by both the bind path and the connect path. For loopback, Connected means
