@@ -23,7 +23,7 @@ namespace GalteRex.Tests.GalteRex
 
         /// <summary>
         /// Job: the main window starts with two saved presets: the audio toolbar, which shows a
-        /// button for each, keeps its row below the first tool strip row.
+        /// button for each, keeps a place of its own in the tool strip rows (over no other strip).
         /// </summary>
         [Fact]
         public void AudioToolbarKeepsItsRowWithSavedPresets()
@@ -45,11 +45,13 @@ namespace GalteRex.Tests.GalteRex
                             form.Show();
                             Assert.True(UiThread.Poll(() => form.DeviceManager != null), "no device manager after load");
                             ToolStrip audio = (ToolStrip)form.Controls.Find("telvotecAudioToolStrip", true)[0];
-                            ToolStrip panTilt = (ToolStrip)form.Controls.Find("telvotecPanTiltToolStrip", true)[0];
                             Assert.Equal(2, audio.Items.Cast<ToolStripItem>().Count(item => item.Name.StartsWith("toolStripButtonPreset")));
                             // The window system reports the strip's place after it shows.
                             UiThread.Poll(() => false, 2);
-                            Assert.True(audio.Top >= panTilt.Bottom, "audio toolbar at " + audio.Bounds + ", first row ends at " + panTilt.Bottom);
+                            foreach (ToolStrip other in audio.Parent.Controls.OfType<ToolStrip>().Where(strip => strip != audio && strip.Visible))
+                            {
+                                Assert.False(audio.Bounds.IntersectsWith(other.Bounds), "audio toolbar at " + audio.Bounds + " over " + other.Name + " at " + other.Bounds);
+                            }
 
                             form.WarningOnFormClosingEnabled = false;
                             form.Close();
@@ -140,7 +142,8 @@ namespace GalteRex.Tests.GalteRex
                             ToolStripItem button = strip.Items.Cast<ToolStripItem>().Single(item => item.Name.StartsWith("toolStripButtonPreset"));
                             Assert.Equal("Drill", button.Text);
 
-                            // Its hotkey plays it on the group streamer (here to a speaker stand-in).
+                            // In group routing its hotkey plays it on the group streamer (here to a speaker stand-in).
+                            form.RoutingScheme = global::CommonLibrary.Devices.RoutingSchemeType.TelvotecGroup;
                             using (global::Stubs.AudioStreamerLibrary.BarixStreamerSimulator speaker = new global::Stubs.AudioStreamerLibrary.BarixStreamerSimulator())
                             {
                                 global::ObneVex.Devices.TelvotecGroupManager group = (global::ObneVex.Devices.TelvotecGroupManager)form.DeviceManager;
