@@ -169,5 +169,93 @@ namespace GalteRex.Tests.GalteRex
                 File.Delete(wave);
             }
         }
+
+        /// <summary>
+        /// Job: in individual routing the audio toolbar plays on the selected unit's speaker
+        /// alone: with two Barix units in the list, a preset button and Play on a listed WAV file
+        /// each send RTP to the selected unit's speaker (none to the other), and Stop ends it.
+        /// </summary>
+        [Fact]
+        public void ToolbarPlaysOnTheSelectedSpeakerOnly()
+        {
+            string wave = TestAudio.WriteTone(10);
+            System.Collections.Specialized.StringCollection savedFiles = global::AudioStreamerLibrary.DataManager.Instance.SettingAudioFiles;
+            try
+            {
+                using (PresetSettings settings = new PresetSettings())
+                using (global::Stubs.AudioStreamerLibrary.BarixStreamerSimulator speakerA = new global::Stubs.AudioStreamerLibrary.BarixStreamerSimulator())
+                using (global::Stubs.AudioStreamerLibrary.BarixStreamerSimulator speakerB = new global::Stubs.AudioStreamerLibrary.BarixStreamerSimulator())
+                {
+                    settings.Manager.SaveAudioPresets(new System.Collections.Generic.List<global::AudioStreamerLibrary.AudioIo.AudioPresetType>
+                    {
+                        new global::AudioStreamerLibrary.AudioIo.AudioPresetType("Evacuate", wave, 70, false, true, 0, true, "E", true, string.Empty),
+                    }, settings.Manager.AlertPreset, settings.Manager.MicrophonePreset);
+                    // As the toolbar's browse entry saves a chosen file.
+                    global::AudioStreamerLibrary.DataManager.Instance.SettingAudioFiles = new System.Collections.Specialized.StringCollection { wave };
+                    UiThread.Run(() =>
+                    {
+                        using (global::GalteRex.GalteRexFormMain form = new global::GalteRex.GalteRexFormMain())
+                        {
+                            form.Show();
+                            Assert.True(UiThread.Poll(() => form.DeviceManager != null), "no device manager after load");
+                            global::ObneVex.Devices.TelvotecDevice[] units = new global::ObneVex.Devices.TelvotecDevice[2];
+                            global::Stubs.AudioStreamerLibrary.BarixStreamerSimulator[] speakers = { speakerA, speakerB };
+                            for (int i = 0; i < 2; i++)
+                            {
+                                units[i] = new global::ObneVex.Devices.TelvotecDevice(global::ObneVex.Devices.TelvotecDeviceTypes.Custom) { DeviceName = "unit" + i, RemoteIpAddress = "127.0.0.1" };
+                                units[i].AddDevice(global::ObneVex.Devices.DeviceTypes.Barix_Exstreamer_Audio_Streamer);
+                                global::AudioStreamerLibrary.Devices.BarixStreamingDevice streamer = (global::AudioStreamerLibrary.Devices.BarixStreamingDevice)units[i].AudioStreamer;
+                                streamer.RemotePort = speakers[i].RtpPort;
+                                streamer.ControlPort = speakers[i].ControlPort;
+                                form.DeviceManager.AddDevice(units[i]);
+                                units[i].Connect();
+                            }
+                            try
+                            {
+                                Assert.True(UiThread.Poll(() => units[0].AudioStreamerConnected && units[1].AudioStreamerConnected, 10), "streamers not connected");
+                                form.SelectedDevice = units[0];
+                                Assert.Equal(global::CommonLibrary.Devices.RoutingSchemeType.Unicast, form.RoutingScheme);
+                                ToolStrip strip = (ToolStrip)form.Controls.Find("telvotecAudioToolStrip", true)[0];
+                                ToolStripItem preset = strip.Items.Cast<ToolStripItem>().Single(item => item.Name.StartsWith("toolStripButtonPreset"));
+                                Assert.True(UiThread.Poll(() => preset.Enabled), "preset button disabled");
+                                preset.PerformClick();
+                                Assert.True(UiThread.Poll(() => speakerA.RtpPacketCount > 5, 10), "the preset played nothing");
+                                strip.Items["toolStripButtonStop"].PerformClick();
+                                Assert.True(UiThread.Poll(() => units[0].AudioStreamer.AudioStreamState == global::AudioStreamerLibrary.AudioIo.AudioStateType.Stopped, 2), "the preset did not stop");
+                                int stopped = speakerA.RtpPacketCount;
+
+                                Assert.Equal(wave, ((global::CommonControls.Components.ToolStripControlHosts.ToolStripControlHostComboBox)strip.Items["comboBoxAudioFile"]).SelectedItem);
+                                strip.Items["toolStripButtonPlay"].PerformClick();
+                                Assert.True(UiThread.Poll(() => speakerA.RtpPacketCount > stopped + 5, 10), "the file played nothing");
+                                strip.Items["toolStripButtonStop"].PerformClick();
+                                Assert.True(UiThread.Poll(() => units[0].AudioStreamer.AudioStreamState == global::AudioStreamerLibrary.AudioIo.AudioStateType.Stopped, 2), "the file did not stop");
+                                stopped = speakerA.RtpPacketCount;
+                                UiThread.Poll(() => false, 1);
+                                Assert.True(speakerA.RtpPacketCount < stopped + 3, "the stream went on after Stop");
+                                Assert.Equal(0, speakerB.RtpPacketCount);
+                            }
+                            finally
+                            {
+                                form.SelectedDevice = null;
+                                form.DeviceManager.RemoveDevice(new System.Collections.Generic.List<int> { 0, 1 });
+                                foreach (global::ObneVex.Devices.TelvotecDevice unit in units)
+                                {
+                                    unit.Close("test done");
+                                    unit.Dispose();
+                                }
+                                form.WarningOnFormClosingEnabled = false;
+                                form.Close();
+                            }
+                        }
+                    });
+                }
+            }
+            finally
+            {
+                global::AudioStreamerLibrary.DataManager.Instance.SettingAudioFiles = savedFiles;
+                global::AudioStreamerLibrary.DataManager.Instance.Save();
+                File.Delete(wave);
+            }
+        }
     }
 }
