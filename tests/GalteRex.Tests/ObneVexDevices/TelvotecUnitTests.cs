@@ -148,6 +148,29 @@ namespace GalteRex.Tests.ObneVexDevices
         }
 
         [Fact]
+        public void IoUnitFollowsItsBarionetWhenItsRouterDoesNotAnswer()
+        {
+            using (BarionetStandIn standIn = new BarionetStandIn(relays: 2, digitalOutputs: 0, digitalInputs: 2, analogInputs: 0))
+            using (TelvotecIoDevice unit = new TelvotecIoDevice())
+            {
+                unit.AddDevice(DeviceTypes.Barix_Barionet);
+                unit.AddDevice(DeviceTypes.MikroTik_Router);
+                BarionetIoNetworkDevice barionet = (BarionetIoNetworkDevice)unit.IoDevice;
+                barionet.RemoteIpAddress = "127.0.0.1";
+                barionet.RemotePort = standIn.Port;
+                unit.Router.RemoteIpAddress = "127.0.0.1";
+                unit.Router.RemotePort = freePort();
+
+                unit.Connect();
+                Assert.True(waitFor(() => barionet.StartupComplete && unit.StartupComplete));
+                Assert.Equal(ConnectionStateType.Connected, unit.ConnectionState);
+                Assert.True(unit.Router.NotConnected);
+
+                unit.Close("test done");
+            }
+        }
+
+        [Fact]
         public void UnitWithoutPartsCannotConnectAndUnitsSaveAndLoadTheirParts()
         {
             using (TelvotecIoDevice empty = new TelvotecIoDevice(TelvotecDeviceTypes.Custom))
