@@ -121,7 +121,16 @@ namespace ObneVex.Devices
         private void handleAthocIimActivateAlert(object sender, ActivateAlertEventArgs e)
         {
             Debugging.TRACE_EVENT(TraceEventType.Verbose, Debugging.METHOD_ENTRY, groupClassName + "::handleAthocIimActivateAlert");
-            Alerts = new List<CommonLibrary.Protocol.XML.CAP.Alert>(Alerts) { athocIimAlert };
+            AddAlert(athocIimAlert);
+        }
+
+        /// <summary>
+        /// Holds a received CAP alert (a CAP post to the web information server, an AtHoc IIM
+        /// alert) in Alerts, on which the automation manager runs its CAP message events.
+        /// </summary>
+        public void AddAlert(CommonLibrary.Protocol.XML.CAP.Alert alert)
+        {
+            Alerts = new List<CommonLibrary.Protocol.XML.CAP.Alert>(Alerts) { alert };
         }
 
         #endregion

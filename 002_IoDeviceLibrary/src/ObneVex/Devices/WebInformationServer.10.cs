@@ -560,7 +560,7 @@ namespace ObneVex.Devices
 
             // The group manager holds the received alerts; its automation runs the CAP message
             // events on them.
-            TelvotecGroupManager.Alerts = new List<Alert>(TelvotecGroupManager.Alerts) { alert };
+            TelvotecGroupManager.AddAlert(alert);
 
             // Step 1: Parse Alert for multicast groups or unicast devices
             // list will be null if it's a broadcast message
