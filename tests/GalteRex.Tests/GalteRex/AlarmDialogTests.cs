@@ -26,13 +26,11 @@ namespace GalteRex.Tests.GalteRex
         }
 
         /// <summary>
-        /// Job: play a file stored on a unit from the Tools dialog of the main window: with a
-        /// TELVOTEC MNS unit (its notifier alone, on the library's simulator) selected, the
-        /// dialog lists the unit's stored files; Play plays the file on the unit and Stop ends
-        /// it. The I/O device handed to the dialog shows in its I/O status control.
+        /// Runs body on the UI thread with the main window shown and a TELVOTEC MNS unit (its
+        /// notifier alone, on the library's simulator with one stored file) in its device list,
+        /// connected and started; then takes the unit out and closes the window.
         /// </summary>
-        [Fact]
-        public void ToolsDialogPlaysAndStopsAStoredFile()
+        private static void withStartedUnit(Action<global::GalteRex.GalteRexFormMain, TelvotecMassNotificationSimulatorNetwork, TelvotecMnsDevice> body)
         {
             UiThread.Run(() =>
             {
@@ -55,31 +53,7 @@ namespace GalteRex.Tests.GalteRex
                         unit.Connect();
                         Assert.True(UiThread.Poll(() => unit.MassNotifier.StartupComplete && unit.RemoteAudioFiles.Count == 1), "unit not started");
 
-                        ToolStripItem tools = ((ToolStripMenuItem)form.MainMenuStrip.Items["toolStripMenuItemTools"]).DropDownItems["toolStripMenuItemDeviceTools"];
-                        tools.PerformClick();
-                        global::MeldeVo.Forms.TelvotecDeviceDialogTools dialog = Application.OpenForms.OfType<global::MeldeVo.Forms.TelvotecDeviceDialogTools>().Single();
-                        ListBox stored = (ListBox)dialog.Controls.Find("listBoxRemoteFiles", true)[0];
-                        Assert.True(UiThread.Poll(() => stored.Items.Count == 1), "stored files not listed");
-                        Assert.Equal("alert.wav", stored.Items[0]);
-
-                        // In the window's group routing the group plays; the unit's own file plays.
-                        stored.SelectedIndex = 0;
-                        ((Button)dialog.Controls.Find("buttonPlayRemote", true)[0]).PerformClick();
-                        Assert.True(UiThread.Poll(() => simulator.Status.StatusFlags.AudioActive && unit.RemotePlaybackActive), "no playback");
-                        ((Button)dialog.Controls.Find("buttonStop", true)[0]).PerformClick();
-                        Assert.True(UiThread.Poll(() => !simulator.Status.StatusFlags.AudioActive && !unit.RemotePlaybackActive), "playback not stopped");
-
-                        // The I/O device the window hands over (an I/O unit's Barionet) shows in
-                        // the I/O status control.
-                        using (TelvotecIoDevice ioUnit = new TelvotecIoDevice(TelvotecDeviceTypes.Custom))
-                        {
-                            ioUnit.AddDevice(DeviceTypes.Barix_Barionet);
-                            ((global::MeldeVo.Forms.ITelvotecDeviceDialogTools)dialog).Barionet = ioUnit.IoDevice;
-                            Control io = dialog.Controls.Find("ioDeviceUserControlStatus", true)[0];
-                            Assert.Same(ioUnit.IoDevice, ((global::IoDeviceControls.UserControls.IoDeviceUserControlStatus)io).IoDevice);
-                            Assert.True(io.Visible && dialog.ClientRectangle.Contains(dialog.RectangleToClient(io.RectangleToScreen(io.ClientRectangle))));
-                        }
-                        dialog.Close();
+                        body(form, simulator, unit);
                     }
                     finally
                     {
@@ -91,6 +65,45 @@ namespace GalteRex.Tests.GalteRex
                         simulator.Close("test done");
                     }
                 }
+            });
+        }
+
+        /// <summary>
+        /// Job: play a file stored on a unit from the Tools dialog of the main window: with a
+        /// TELVOTEC MNS unit (its notifier alone, on the library's simulator) selected, the
+        /// dialog lists the unit's stored files; Play plays the file on the unit and Stop ends
+        /// it. The I/O device handed to the dialog shows in its I/O status control.
+        /// </summary>
+        [Fact]
+        public void ToolsDialogPlaysAndStopsAStoredFile()
+        {
+            withStartedUnit((form, simulator, unit) =>
+            {
+                ToolStripItem tools = ((ToolStripMenuItem)form.MainMenuStrip.Items["toolStripMenuItemTools"]).DropDownItems["toolStripMenuItemDeviceTools"];
+                tools.PerformClick();
+                global::MeldeVo.Forms.TelvotecDeviceDialogTools dialog = Application.OpenForms.OfType<global::MeldeVo.Forms.TelvotecDeviceDialogTools>().Single();
+                ListBox stored = (ListBox)dialog.Controls.Find("listBoxRemoteFiles", true)[0];
+                Assert.True(UiThread.Poll(() => stored.Items.Count == 1), "stored files not listed");
+                Assert.Equal("alert.wav", stored.Items[0]);
+
+                // In the window's group routing the group plays; the unit's own file plays.
+                stored.SelectedIndex = 0;
+                ((Button)dialog.Controls.Find("buttonPlayRemote", true)[0]).PerformClick();
+                Assert.True(UiThread.Poll(() => simulator.Status.StatusFlags.AudioActive && unit.RemotePlaybackActive), "no playback");
+                ((Button)dialog.Controls.Find("buttonStop", true)[0]).PerformClick();
+                Assert.True(UiThread.Poll(() => !simulator.Status.StatusFlags.AudioActive && !unit.RemotePlaybackActive), "playback not stopped");
+
+                // The I/O device the window hands over (an I/O unit's Barionet) shows in
+                // the I/O status control.
+                using (TelvotecIoDevice ioUnit = new TelvotecIoDevice(TelvotecDeviceTypes.Custom))
+                {
+                    ioUnit.AddDevice(DeviceTypes.Barix_Barionet);
+                    ((global::MeldeVo.Forms.ITelvotecDeviceDialogTools)dialog).Barionet = ioUnit.IoDevice;
+                    Control io = dialog.Controls.Find("ioDeviceUserControlStatus", true)[0];
+                    Assert.Same(ioUnit.IoDevice, ((global::IoDeviceControls.UserControls.IoDeviceUserControlStatus)io).IoDevice);
+                    Assert.True(io.Visible && dialog.ClientRectangle.Contains(dialog.RectangleToClient(io.RectangleToScreen(io.ClientRectangle))));
+                }
+                dialog.Close();
             });
         }
 
@@ -127,50 +140,20 @@ namespace GalteRex.Tests.GalteRex
         [Fact]
         public void ClosingTheAlarmDialogStopsThePlayback()
         {
-            UiThread.Run(() =>
+            withStartedUnit((form, simulator, unit) =>
             {
-                int port = freePort();
-                using (TelvotecMassNotificationSimulatorNetwork simulator = new TelvotecMassNotificationSimulatorNetwork())
-                using (global::GalteRex.GalteRexFormMain form = new global::GalteRex.GalteRexFormMain())
-                {
-                    simulator.AddAudioFile(new AudioFileInfoType("1", "alert.wav", "Alert"));
-                    simulator.Connect("127.0.0.1", port);
+                unit.PlayRemoteFile("alert.wav");
+                Assert.True(UiThread.Poll(() => unit.RemotePlaybackActive), "no playback");
+                // Alarm switch 1 closes while the file plays; the next status details tell it.
+                simulator.StatusDetails = new StatusDetailsType(DataAcquisitionModuleStatusType.Active, DioAlertsValueType.Alarm_Switch_1, 40, 192, 2,
+                    new BitMask16(0), 7, 0, 0.0, 0.0);
+                unit.MassNotifier.QueryStatusDetails();
+                AlarmDialog dialog = null;
+                Assert.True(UiThread.Poll(() => (dialog = Application.OpenForms.OfType<AlarmDialog>().FirstOrDefault()) != null), "no alarm dialog");
+                Assert.Contains("alarm 1 active", dialog.Message);
 
-                    form.Show();
-                    Assert.True(UiThread.Poll(() => form.DeviceManager != null), "no device manager after load");
-                    TelvotecMnsDevice unit = new TelvotecMnsDevice(TelvotecDeviceTypes.Custom);
-                    unit.AddDevice(DeviceTypes.TELVOTEC_MNS);
-                    unit.MassNotifier.RemoteIpAddress = "127.0.0.1";
-                    unit.MassNotifier.RemotePort = port;
-                    form.DeviceManager.AddDevice(unit);
-                    try
-                    {
-                        unit.Connect();
-                        Assert.True(UiThread.Poll(() => unit.MassNotifier.StartupComplete && unit.RemoteAudioFiles.Count == 1), "unit not started");
-
-                        unit.PlayRemoteFile("alert.wav");
-                        Assert.True(UiThread.Poll(() => unit.RemotePlaybackActive), "no playback");
-                        // Alarm switch 1 closes while the file plays; the next status details tell it.
-                        simulator.StatusDetails = new StatusDetailsType(DataAcquisitionModuleStatusType.Active, DioAlertsValueType.Alarm_Switch_1, 40, 192, 2,
-                            new BitMask16(0), 7, 0, 0.0, 0.0);
-                        unit.MassNotifier.QueryStatusDetails();
-                        AlarmDialog dialog = null;
-                        Assert.True(UiThread.Poll(() => (dialog = Application.OpenForms.OfType<AlarmDialog>().FirstOrDefault()) != null), "no alarm dialog");
-                        Assert.Contains("alarm 1 active", dialog.Message);
-
-                        dialog.Close();
-                        Assert.True(UiThread.Poll(() => !simulator.Status.StatusFlags.AudioActive && !unit.RemotePlaybackActive), "playback not stopped");
-                    }
-                    finally
-                    {
-                        form.DeviceManager.RemoveDevice(0);
-                        unit.Close("test done");
-                        unit.Dispose();
-                        form.WarningOnFormClosingEnabled = false;
-                        form.Close();
-                        simulator.Close("test done");
-                    }
-                }
+                dialog.Close();
+                Assert.True(UiThread.Poll(() => !simulator.Status.StatusFlags.AudioActive && !unit.RemotePlaybackActive), "playback not stopped");
             });
         }
     }

@@ -40,6 +40,15 @@ namespace GalteRex.Tests.ObneVexAutomation
             return io;
         }
 
+        /// <summary>An Edge unit "mast" whose notifier talks to the simulator, started on a free port with one stored file.</summary>
+        private static TelvotecMnsDeviceGen2 edgeUnit(TelvotecMassNotificationSimulatorNetwork simulator)
+        {
+            int port = TestWait.FreePort();
+            simulator.AddAudioFile(new AudioFileInfoType("1", "alert.wav", "Alert"));
+            simulator.Connect("127.0.0.1", port);
+            return global::GalteRex.Tests.ObneVexRouting.TelvotecGroupTests.edgeUnit(port, "mast");
+        }
+
         private static TelvotecGroupManager group(params ICommunicationsDevice[] units)
         {
             TelvotecGroupManager group = new TelvotecGroupManager();
@@ -60,15 +69,10 @@ namespace GalteRex.Tests.ObneVexAutomation
         [Fact]
         public void FaultEventSwitchesTheRelayOfAnotherUnit()
         {
-            int port = TestWait.FreePort();
             using (TelvotecMassNotificationSimulatorNetwork simulator = new TelvotecMassNotificationSimulatorNetwork())
             using (BarionetStandIn standIn = new BarionetStandIn(relays: 2, digitalOutputs: 0, digitalInputs: 2, analogInputs: 0))
             {
-                simulator.AddAudioFile(new AudioFileInfoType("1", "alert.wav", "Alert"));
-                simulator.Connect("127.0.0.1", port);
-                TelvotecMnsDeviceGen2 edge = new TelvotecMnsDeviceGen2 { DeviceName = "mast" };
-                edge.MassNotifier.RemoteIpAddress = "127.0.0.1";
-                edge.MassNotifier.RemotePort = port;
+                TelvotecMnsDeviceGen2 edge = edgeUnit(simulator);
                 TelvotecIoDevice io = ioUnit(standIn, "io");
                 TelvotecGroupManager manager = group(io, edge);
                 try
@@ -133,15 +137,10 @@ namespace GalteRex.Tests.ObneVexAutomation
         [Fact]
         public void InputEventPlaysRemotePresetInTheStreamersEndPoint()
         {
-            int port = TestWait.FreePort();
             using (TelvotecMassNotificationSimulatorNetwork simulator = new TelvotecMassNotificationSimulatorNetwork())
             using (BarionetStandIn standIn = new BarionetStandIn(relays: 2, digitalOutputs: 0, digitalInputs: 2, analogInputs: 0))
             {
-                simulator.AddAudioFile(new AudioFileInfoType("1", "alert.wav", "Alert"));
-                simulator.Connect("127.0.0.1", port);
-                TelvotecMnsDeviceGen2 edge = new TelvotecMnsDeviceGen2 { DeviceName = "mast" };
-                edge.MassNotifier.RemoteIpAddress = "127.0.0.1";
-                edge.MassNotifier.RemotePort = port;
+                TelvotecMnsDeviceGen2 edge = edgeUnit(simulator);
                 TelvotecIoDevice io = ioUnit(standIn, "io");
                 TelvotecGroupManager manager = group(io, edge);
                 try
@@ -173,16 +172,11 @@ namespace GalteRex.Tests.ObneVexAutomation
         [Fact]
         public void PostedCapAlertRunsItsCapMessageEvent()
         {
-            int port = TestWait.FreePort();
             global::ObneVex.DataManager data = global::ObneVex.DataManager.Instance;
             StringCollection before = data.SettingCapAutomationTriggers;
             using (TelvotecMassNotificationSimulatorNetwork simulator = new TelvotecMassNotificationSimulatorNetwork())
             {
-                simulator.AddAudioFile(new AudioFileInfoType("1", "alert.wav", "Alert"));
-                simulator.Connect("127.0.0.1", port);
-                TelvotecMnsDeviceGen2 edge = new TelvotecMnsDeviceGen2 { DeviceName = "mast" };
-                edge.MassNotifier.RemoteIpAddress = "127.0.0.1";
-                edge.MassNotifier.RemotePort = port;
+                TelvotecMnsDeviceGen2 edge = edgeUnit(simulator);
                 TelvotecGroupManager manager = group(edge);
                 WebInformationServer server = (WebInformationServer)manager.WebInformationServer;
                 server.WebListenerHost = "127.0.0.1";
@@ -247,7 +241,6 @@ namespace GalteRex.Tests.ObneVexAutomation
         [Fact]
         public void AthocAlertRunsItsCapMessageEvent()
         {
-            int port = TestWait.FreePort();
             global::ObneVex.DataManager data = global::ObneVex.DataManager.Instance;
             StringCollection before = data.SettingCapAutomationTriggers;
             string athocBefore = data.SettingAthocIimDevice;
@@ -255,11 +248,7 @@ namespace GalteRex.Tests.ObneVexAutomation
             iim.Start();
             using (TelvotecMassNotificationSimulatorNetwork simulator = new TelvotecMassNotificationSimulatorNetwork())
             {
-                simulator.AddAudioFile(new AudioFileInfoType("1", "alert.wav", "Alert"));
-                simulator.Connect("127.0.0.1", port);
-                TelvotecMnsDeviceGen2 edge = new TelvotecMnsDeviceGen2 { DeviceName = "mast" };
-                edge.MassNotifier.RemoteIpAddress = "127.0.0.1";
-                edge.MassNotifier.RemotePort = port;
+                TelvotecMnsDeviceGen2 edge = edgeUnit(simulator);
                 data.SettingAthocIimDevice = "{\"On\":true,\"Key\":\"athoc-key\"}";
                 TelvotecGroupManager manager = group(edge);
                 manager.AthocIimDevice.InterfacePort = new TcpSerialListener { NetworkProtocol = NetworkProtocolType.TCP, RemoteIpAddress = "127.0.0.1", RemotePort = ((IPEndPoint)iim.LocalEndpoint).Port };
