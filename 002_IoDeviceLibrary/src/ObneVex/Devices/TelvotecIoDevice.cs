@@ -2059,18 +2059,13 @@ namespace ObneVex.Devices
 
             bool isMikroTik = false;
             // The router drives the unit's own state only when it is the lead device: for
-            // TELVOTEC_360X, or for a TELVOTEC_IO or Custom unit whose first device is a router.
-            if (TelvotecType == TelvotecDeviceTypes.TELVOTEC_IO || 
-                TelvotecType == TelvotecDeviceTypes.TELVOTEC_360X ||
-                ( GetDevice(0) is MikroTikRouterDevice && TelvotecType == TelvotecDeviceTypes.Custom))
+            // TELVOTEC_360X, or for a TELVOTEC_IO or Custom unit whose first device is a router (a
+            // unit led by its I/O device or serial port server follows that device: a router that
+            // does not answer must not close the unit and its parts).
+            if (TelvotecType == TelvotecDeviceTypes.TELVOTEC_360X ||
+                ( GetDevice(0) is MikroTikRouterDevice && (TelvotecType == TelvotecDeviceTypes.Custom || TelvotecType == TelvotecDeviceTypes.TELVOTEC_IO)))
             {
                 isMikroTik = true;
-            }
-            // A TELVOTEC_IO unit whose first device is its I/O device or serial port server follows
-            // that device: a router that does not answer must not close the unit and its parts.
-            if (TelvotecType == TelvotecDeviceTypes.TELVOTEC_IO && !(GetDevice(0) is MikroTikRouterDevice))
-            {
-                isMikroTik = false;
             }
 
             if (isMikroTik)
