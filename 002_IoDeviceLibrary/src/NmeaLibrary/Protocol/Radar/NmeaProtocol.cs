@@ -166,18 +166,28 @@ namespace NmeaLibrary.Protocol.Radar
                 char temp = this.DataFields[8][0];
                 string tempString = temp.ToString();
 
-                // Speed comes from field 4 and drift from field 7. An empty value makes
-                // float.Parse throw, and the set on field 6 below is then never assigned.
-                this.VesselSpeed = new SpeedAndDistanceDataType(this.DataFields[4], tempString);
-                this.VesselDrift = new SpeedAndDistanceDataType(this.DataFields[7], tempString);
+                // Speed comes from field 4 and drift from field 7. An empty value keeps its
+                // default.
+                if (this.DataFields[4].Length > 0)
+                {
+                    this.VesselSpeed = new SpeedAndDistanceDataType(this.DataFields[4], tempString);
+                }
+                if (this.DataFields[7].Length > 0)
+                {
+                    this.VesselDrift = new SpeedAndDistanceDataType(this.DataFields[7], tempString);
+                }
             }
             else
             {
                 Debugging.TRACE_EVENT(TraceEventType.Warning, (int)TraceEvents.Internal, className + methodName + ": unknown speedUnits");
             }
 
-            // Parsed last, so any exception above leaves the set at its default.
-            this.VesselSet = new BearingAndCourseDataType(this.DataFields[6]);
+            // Parsed last, so any exception above leaves the set at its default, as does an empty
+            // set field.
+            if (this.DataFields[6].Length > 0)
+            {
+                this.VesselSet = new BearingAndCourseDataType(this.DataFields[6]);
+            }
         }
 
         //
