@@ -87,5 +87,61 @@ namespace GalteRex.Tests.NmeaLibrary
             }
             radar.Stop();
         }
+
+        /// <summary>A radar on TCP: the device connects to it; the test writes on the accepted link.</summary>
+        private static void withTcpRadar(Action<NmeaRadarNetworkDevice, Socket> send)
+        {
+            TcpListener radar = new TcpListener(IPAddress.Loopback, 0);
+            radar.Start();
+            using (NmeaRadarNetworkDevice device = new NmeaRadarNetworkDevice())
+            {
+                device.NetworkProtocol = NetworkProtocolType.TCP;
+                device.RemoteEndPoint = new NetworkDeviceEndPoint("127.0.0.1", ((IPEndPoint)radar.LocalEndpoint).Port);
+                device.Connect();
+                using (Socket link = radar.AcceptSocket())
+                {
+                    Thread.Sleep((int)device.ResponseTimeoutTimerInterval + 500);
+                    send(device, link);
+                }
+                device.Close("test done");
+            }
+            radar.Stop();
+        }
+
+        [Fact]
+        public void OwnShipDataWithEmptyFieldsGivesItsHeading()
+        {
+            withTcpRadar((device, link) =>
+            {
+                // The parser's own example: no set, drift or speed.
+                link.Send(sentence("RAOSD,000.0,A,180.0,T,B,,,,K"));
+                Assert.True(global::GalteRex.Tests.IoDeviceLibrary.TestWait.Until(() => device.Heading == 180.0), "the OSD sentence was dropped");
+
+                // With its units: the empty speed and drift keep their defaults.
+                link.Send(sentence("RAOSD,045.0,A,090.0,B,,B,,,N,"));
+                Assert.True(global::GalteRex.Tests.IoDeviceLibrary.TestWait.Until(() => device.Heading == 90.0), "the OSD sentence was dropped");
+                Assert.Equal(45.0f, device.OwnShipData.Heading.Value);
+                Assert.Equal(0.0f, device.OwnShipData.VesselSpeed.Value);
+                Assert.True(device.OwnShipData.IsDataValid);
+            });
+        }
+
+        [Fact]
+        public void SentenceSplitOverTwoTcpReadsCounts()
+        {
+            withTcpRadar((device, link) =>
+            {
+                byte[] ttm = sentence("RATTM,07,1.2,045.0,T,3.5,180.0,T,0.4,2.0,N,TANKER,T,,101500.00,A");
+                link.Send(ttm, 0, 20, SocketFlags.None);
+                Thread.Sleep(300);
+                link.Send(ttm, 20, ttm.Length - 20, SocketFlags.None);
+                link.Send(sentence("IIGGA,101500,5230.000,N,00410.000,E,1,07,1.0,3.0,M,47.0,M,,"));
+
+                global::GalteRex.Tests.IoDeviceLibrary.TestWait.Until(() => device.Latitude != 0.0);
+                Assert.Equal(5230.0, device.Latitude, 3);
+                Assert.Single(device.RadarTargets);
+                Assert.Equal("TANKER", device.RadarTargets[0].TargetName);
+            });
+        }
     }
 }

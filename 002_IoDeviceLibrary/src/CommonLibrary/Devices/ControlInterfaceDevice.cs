@@ -44,6 +44,8 @@ namespace CommonLibrary.Devices
         private int responseTimeoutRetries;
         private int responseTimeoutRetriesDuringStartup;
         private readonly Stopwatch startupQueryStopwatch = new Stopwatch();
+        /// <summary>Unsolicited bytes the handler did not use yet; they go in front of the next read.</summary>
+        private byte[] unsolicitedTail;
 
         public event EventHandler<DeviceMessageEventArgs> MessageSent;
         public event EventHandler<DeviceMessageEventArgs> MessageReceived;
@@ -545,13 +547,28 @@ namespace CommonLibrary.Devices
         private void controlPort_UnsolicitedDataReceived(object sender, UnsolicitedDataReceivedEventArgs e)
         {
             startupQueried.Wait((int)responseTimeoutTimerInterval);
+            byte[] data = e.DataBuffer;
             int index = e.StartIndex;
-            while (index < e.StopIndex)
+            int stop = e.StopIndex;
+            // The tail of the last read that the handler could not use yet (a message split over
+            // two reads) goes in front of this read.
+            int carried = 0;
+            if (unsolicitedTail != null)
+            {
+                carried = unsolicitedTail.Length;
+                data = new byte[carried + stop - index];
+                Buffer.BlockCopy(unsolicitedTail, 0, data, 0, carried);
+                Buffer.BlockCopy(e.DataBuffer, index, data, carried, stop - index);
+                index = 0;
+                stop = data.Length;
+                unsolicitedTail = null;
+            }
+            while (index < stop)
             {
                 int used;
                 try
                 {
-                    used = ProcessUnsolicitedResponse(e.DataBuffer, index, e.StopIndex);
+                    used = ProcessUnsolicitedResponse(data, index, stop);
                 }
                 catch (Exception ex)
                 {
@@ -560,6 +577,15 @@ namespace CommonLibrary.Devices
                 }
                 if (used <= 0)
                 {
+                    // A carried tail that this read did not complete is dropped; the read is
+                    // handled on its own. An unused tail of this read waits for the next one.
+                    if (index < carried)
+                    {
+                        index = carried;
+                        continue;
+                    }
+                    unsolicitedTail = new byte[stop - index];
+                    Buffer.BlockCopy(data, index, unsolicitedTail, 0, stop - index);
                     return;
                 }
                 index += used;
