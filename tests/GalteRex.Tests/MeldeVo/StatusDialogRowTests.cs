@@ -7,6 +7,12 @@ using global::MassNotificationControls.Forms;
 using global::MassNotificationLibrary.Simulators;
 using global::MeldeVo.Forms;
 using global::ObneVex.Devices;
+using global::CommonLibrary.Devices;
+using global::IoDeviceControls.UserControls;
+using global::IoDeviceLibrary.Devices;
+using global::RouterControls.UserControls;
+using Stubs.IoDeviceLibrary;
+using Stubs.RouterLibrary;
 using Xunit;
 
 namespace GalteRex.Tests.MeldeVo
@@ -55,6 +61,55 @@ namespace GalteRex.Tests.MeldeVo
                 unit.Close("test done");
                 simulator.Close("test done");
             }
+        }
+
+        /// <summary>
+        /// Job: on a TELVOTEC_IO unit (a router and a Barionet on their stand-ins), clicking the
+        /// router's row opens the router's status filled at once, and clicking the I/O device's
+        /// row opens the status of the unit's Barionet.
+        /// </summary>
+        [Fact]
+        public void IoUnitRowsOpenTheRoutersAndTheIoDevicesStatus()
+        {
+            using (MikroTikRouterSimulator router = new MikroTikRouterSimulator())
+            using (BarionetStandIn barionetStandIn = new BarionetStandIn(relays: 2, digitalOutputs: 0, digitalInputs: 2, analogInputs: 0))
+            using (TelvotecIoDevice unit = new TelvotecIoDevice())
+            {
+                unit.AddDevice(DeviceTypes.MikroTik_Router);
+                unit.AddDevice(DeviceTypes.Barix_Barionet);
+                unit.Router.RemoteIpAddress = "127.0.0.1";
+                unit.Router.RemotePort = router.ApiPort;
+                router.UserName = unit.Router.MikroTikLoginUsername;
+                router.Password = unit.Router.MikroTikLoginPassword;
+                BarionetIoNetworkDevice barionet = (BarionetIoNetworkDevice)unit.IoDevice;
+                barionet.RemoteIpAddress = "127.0.0.1";
+                barionet.RemotePort = barionetStandIn.Port;
+                unit.Connect();
+                TestWait.For(() => unit.Router.StartupComplete && barionet.StartupComplete, 15000);
+                UiThread.Run(() =>
+                {
+                    using (TelvotecDeviceDialogStatus dialog = new TelvotecDeviceDialogStatus())
+                    {
+                        dialog.Telvotec = unit;
+                        dialog.Show();
+                        click(dialog, "Router");
+                        RouterUserControlStatus routerStatus = Application.OpenForms.Cast<Form>().SelectMany(descendants).OfType<RouterUserControlStatus>().Single();
+                        Assert.Equal("RB750", routerStatus.BoardName);
+
+                        // The row reads "I/O Device" until the unit's next change relabels it.
+                        click(dialog, rowNames(dialog).Contains("I/O Device") ? "I/O Device" : global::CommonControls.StringResourceManager.Instance.IoDevice);
+                        IoDeviceUserControlStatus ioStatus = Application.OpenForms.Cast<Form>().SelectMany(descendants).OfType<IoDeviceUserControlStatus>().Single();
+                        Assert.Same(barionet, ioStatus.IoDevice);
+                        dialog.Close();
+                    }
+                });
+                unit.Close("test done");
+            }
+        }
+
+        private static System.Collections.Generic.IEnumerable<object> rowNames(Form form)
+        {
+            return descendants(form).OfType<DataGridView>().First().Rows.Cast<DataGridViewRow>().Select(r => r.Cells[0].Value);
         }
 
         /// <summary>Clicks the first cell of the status grid's row whose name is the given one.</summary>

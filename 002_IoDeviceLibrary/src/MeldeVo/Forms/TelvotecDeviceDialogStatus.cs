@@ -77,6 +77,15 @@ namespace MeldeVo.Forms
                     status = new PanTiltUserControlStatus();
                     break;
                 case DeviceTypes.Lantronix_Serial_Port_Server:
+                    if (TelvotecDevice == null)
+                    {
+                        // A TELVOTEC_IO unit's row is its I/O device, or its serial port server
+                        // where it has one, as the status control's row reads it.
+                        TelvotecIoDevice telvotecIoDevice = (TelvotecIoDevice)Telvotec;
+                        device = telvotecIoDevice.HasSerialPortServer ? (ICommunicationsDevice)telvotecIoDevice.SerialPortServer : telvotecIoDevice.IoDevice;
+                        status = new IoDeviceUserControlStatus();
+                        break;
+                    }
                     device = TelvotecDevice.SerialPortServer;
                     status = new SerialPortServerUserControlStatus();
                     break;
@@ -118,7 +127,6 @@ namespace MeldeVo.Forms
                 view = new Form { Text = e.DeviceType.ToString().Replace('_', ' '), ClientSize = this.ClientSize };
                 status.Dock = DockStyle.Fill;
                 view.Controls.Add(status);
-                status.Device = device;
             }
 
             if (statusView != null && !statusView.IsDisposed)
@@ -127,6 +135,11 @@ namespace MeldeVo.Forms
             }
             statusView = view;
             view.Show(this);
+            // A status control fills only while its window is shown, so it gets its device now.
+            if (status != null)
+            {
+                status.Device = device;
+            }
         }
 
         private void telvotecUserControlStatus_ButtonConnectClick(object sender, EventArgs e)
