@@ -77,6 +77,35 @@ namespace GalteRex.Tests.MassNotificationLibrary
             waitFor(() => device.AmplifierDetailsList.Count == TelvotecMassNotificationSimulator.DEFAULT_AMPLIFIER_COUNT);
         }
 
+        /// <summary>
+        /// The unit's amplifier and driver faults read alike everywhere: the parsed status details
+        /// (which the detailed status and the self test read), AmpsFaulted, DriversFaulted and
+        /// IsAmplifierOn; the unit sends its masks as working masks.
+        /// </summary>
+        [Fact]
+        public void AmplifierAndDriverFaultsReadAlikeEverywhere()
+        {
+            // The simulator's unit is healthy.
+            Assert.Equal(0, (ushort)device.StatusDetails.AmplifierStatus);
+            Assert.Equal(0u, (uint)device.StatusDetails.DriverStatus);
+            Assert.Equal(0, (ushort)device.AmpsFaulted);
+            Assert.Equal(0u, (uint)device.DriversFaulted);
+            Assert.True(device.IsAmplifierOn(0) && device.IsAmplifierOn(1));
+
+            // Amplifier 2 and driver 3 stop working.
+            simulator.StatusDetails = new StatusDetailsType(DataAcquisitionModuleStatusType.Active, (DioAlertsValueType)0, 20, 100,
+                TelvotecMassNotificationSimulator.DEFAULT_AMPLIFIER_COUNT, new BitMask16(0xFFFD),
+                TelvotecMassNotificationSimulator.DEFAULT_DRIVER_COUNT, 0xFFFFFFFBu, 0.0, 0.0);
+            device.QueryStatusDetails();
+            waitFor(() => (ushort)device.StatusDetails.AmplifierStatus != 0);
+            Assert.Equal(2, (ushort)device.StatusDetails.AmplifierStatus);
+            Assert.Equal(4u, (uint)device.StatusDetails.DriverStatus);
+            Assert.Equal(2, (ushort)device.AmpsFaulted);
+            Assert.Equal(4u, (uint)device.DriversFaulted);
+            Assert.True(device.IsAmplifierOn(0));
+            Assert.False(device.IsAmplifierOn(1));
+        }
+
         [Fact]
         public void PlayStopToneVolumeAndMute()
         {

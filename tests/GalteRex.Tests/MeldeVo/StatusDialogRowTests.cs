@@ -4,6 +4,7 @@ using System.Windows.Forms;
 using global::GalteRex.Tests.CommonControls;
 using global::GalteRex.Tests.IoDeviceLibrary;
 using global::MassNotificationControls.Forms;
+using global::MassNotificationControls.UserControls;
 using global::MassNotificationLibrary.Simulators;
 using global::MeldeVo.Forms;
 using global::ObneVex.Devices;
@@ -50,6 +51,10 @@ namespace GalteRex.Tests.MeldeVo
                         MassNotificationDialogDetailedStatus details = Application.OpenForms.OfType<MassNotificationDialogDetailedStatus>().SingleOrDefault();
                         Assert.NotNull(details);
                         Assert.Same(unit.MassNotifier, details.MassNotifier);
+                        // The simulator's unit is healthy: no amplifier or driver is faulted.
+                        MassNotificationUserControlDetailedStatus detailed = descendants(details).OfType<MassNotificationUserControlDetailedStatus>().Single();
+                        Assert.True(UiThread.Poll(() => detailed.AmplifierStatus == global::CommonControls.StringResourceManager.Instance.None && detailed.DriverStatus == global::CommonControls.StringResourceManager.Instance.None),
+                            "faults shown: " + detailed.AmplifierStatus + " / " + detailed.DriverStatus);
 
                         click(details, "DIO state");
                         MassNotificationDialogDetailedStatusDio dio = Application.OpenForms.OfType<MassNotificationDialogDetailedStatusDio>().SingleOrDefault();

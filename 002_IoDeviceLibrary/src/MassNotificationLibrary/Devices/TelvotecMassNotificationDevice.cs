@@ -331,7 +331,7 @@ namespace MassNotificationLibrary.Devices
             {
                 if (statusDetails == null) return (BitMask32)0u;
                 uint all = (DriverCount >= 32) ? uint.MaxValue : ((1u << DriverCount) - 1u);
-                return (BitMask32)(all & ~(uint)statusDetails.DriverStatus);
+                return (BitMask32)(all & (uint)statusDetails.DriverStatus);
             }
         }
 
@@ -345,7 +345,7 @@ namespace MassNotificationLibrary.Devices
             {
                 if (statusDetails == null) return (BitMask16)(ushort)0;
                 uint all = (AmplifierCount >= 16) ? 0xFFFFu : ((1u << AmplifierCount) - 1u);
-                return (BitMask16)(ushort)(all & ~(uint)(ushort)statusDetails.AmplifierStatus);
+                return (BitMask16)(ushort)(all & (uint)(ushort)statusDetails.AmplifierStatus);
             }
         }
 
@@ -546,7 +546,7 @@ namespace MassNotificationLibrary.Devices
         public virtual bool IsAmplifierOn(byte ampIndex)
         {
             if (statusDetails == null || ampIndex >= 16) return false;
-            return (((ushort)statusDetails.AmplifierStatus >> ampIndex) & 1) != 0;
+            return (((ushort)statusDetails.AmplifierStatus >> ampIndex) & 1) == 0;
         }
 
         #endregion IMassNotificationDevice

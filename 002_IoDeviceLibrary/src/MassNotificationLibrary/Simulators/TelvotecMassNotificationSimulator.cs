@@ -226,9 +226,10 @@ namespace MassNotificationLibrary.Simulators
             lock (stateLock)
             {
                 status = new StatusType(0, 0, GAIN_MINIMUM, 0, 0);
-                // The amplifier and driver masks go on the wire as fault masks: none is faulted.
+                // The amplifier and driver masks go on the wire as working masks (the unit's parser
+                // complements them into fault masks): all work.
                 statusDetails = new StatusDetailsType(DataAcquisitionModuleStatusType.Active, (DioAlertsValueType)0, DEFAULT_TEMPERATURE,
-                    DEFAULT_BATTERY_CHARGE, DEFAULT_AMPLIFIER_COUNT, new BitMask16(0), DEFAULT_DRIVER_COUNT, 0, 0.0, 0.0);
+                    DEFAULT_BATTERY_CHARGE, DEFAULT_AMPLIFIER_COUNT, new BitMask16(0xFFFF), DEFAULT_DRIVER_COUNT, uint.MaxValue, 0.0, 0.0);
                 configuration = new ConfigurationType();
                 configuration.FwVersion = DEFAULT_FIRMWARE_VERSION;
                 configuration.Name = DEFAULT_DEVICE_DESCRIPTION;
