@@ -251,7 +251,9 @@ namespace GalteRex.Tests.CommonControls
                     Assert.Same(first, notice.CommunicationsDevice);
                     Assert.True(notice.Visible);
 
-                    notice.Close();
+                    // The notice is shown modeless; its OK closes it.
+                    ((Button)notice.Controls.Find("buttonOK", true)[0]).PerformClick();
+                    Assert.False(notice.Visible);
                     Assert.Single(form.DeviceCommunicationTimeoutDialogList);
                     manager.Timeout(first);
                     Assert.Equal(2, form.DeviceCommunicationTimeoutDialogList.Count);

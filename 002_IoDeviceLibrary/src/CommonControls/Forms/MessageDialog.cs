@@ -127,10 +127,21 @@ namespace CommonControls.Forms
                 order[i].Visible = texts[i] != null;
                 order[i].Text = texts[i] ?? string.Empty;
                 order[i].DialogResult = results[i];
+                order[i].Click += new EventHandler(button_Click);
             }
 
             this.AcceptButton = this.buttonExtra.Visible ? this.buttonExtra : this.buttonOK;
             this.CancelButton = this.buttonCancel.Visible ? this.buttonCancel : this.buttonOK;
+        }
+
+        // A button's DialogResult closes a modal dialog alone; a dialog shown modeless (Show)
+        // is closed here.
+        private void button_Click(object sender, EventArgs e)
+        {
+            if (!this.Modal && ((Button)sender).DialogResult != DialogResult.None)
+            {
+                this.Close();
+            }
         }
 
         private static Image getIconImage(MessageBoxIcon icon)
@@ -182,6 +193,11 @@ namespace CommonControls.Forms
             this.checkBoxShowThisDialog.Name = "checkBoxShowThisDialog";
             this.checkBoxShowThisDialog.Text = "Show this dialog";
 
+            // The buttons grow to their text: a derived dialog's scaling may shrink them below
+            // the height at which the text is drawn.
+            this.buttonExtra.AutoSize = true;
+            this.buttonOK.AutoSize = true;
+            this.buttonCancel.AutoSize = true;
             this.buttonExtra.Location = new Point(180, 68);
             this.buttonExtra.Name = "buttonExtra";
             this.buttonOK.Location = new Point(260, 68);
