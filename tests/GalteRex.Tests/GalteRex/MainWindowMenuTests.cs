@@ -49,38 +49,53 @@ namespace GalteRex.Tests.GalteRex
         }
 
         /// <summary>
-        /// Job: show or hide a toolbar (View > Toolbars): the microphone toolbar's item hides it
-        /// and the choice is kept in its setting.
+        /// Job: show or hide a toolbar (View > Toolbars): the microphone and audio toolbars' items
+        /// hide them and the choice is kept in their settings, so the window starts without them.
         /// </summary>
         [Fact]
         public void ToolbarsItemHidesTheToolbarAndKeepsTheChoice()
         {
-            global::NAudioControls.Properties.Settings settings = global::NAudioControls.Properties.Settings.Default;
-            bool visible = settings.SettingMicrophoneToolStripVisible;
+            global::NAudioControls.Properties.Settings mic = global::NAudioControls.Properties.Settings.Default;
+            global::MeldeVo.Properties.Settings audio = global::MeldeVo.Properties.Settings.Default;
+            bool micVisible = mic.SettingMicrophoneToolStripVisible;
+            bool audioVisible = audio.SettingTelvotecAudioToolStripVisible;
             try
             {
-                settings.SettingMicrophoneToolStripVisible = true;
-                UiThread.Run(() =>
+                mic.SettingMicrophoneToolStripVisible = true;
+                audio.SettingTelvotecAudioToolStripVisible = true;
+                foreach (bool restarted in new[] { false, true })
                 {
-                    using (global::GalteRex.GalteRexFormMain form = new global::GalteRex.GalteRexFormMain())
+                    UiThread.Run(() =>
                     {
-                        form.Show();
-                        Assert.True(UiThread.Poll(() => form.DeviceManager != null), "no device manager after load");
-                        ToolStripMenuItem mic = item(form, "toolStripMenuItemToolbars").DropDownItems.OfType<ToolStripMenuItem>()
-                            .First(i => i.Text == global::CommonControls.StringResourceManager.Instance.Mic);
-                        Assert.True(mic.Checked);
-                        mic.PerformClick();
-                        Assert.False(mic.Checked);
-                        Assert.False(settings.SettingMicrophoneToolStripVisible);
-                        form.WarningOnFormClosingEnabled = false;
-                        form.Close();
-                    }
-                });
+                        using (global::GalteRex.GalteRexFormMain form = new global::GalteRex.GalteRexFormMain())
+                        {
+                            form.Show();
+                            Assert.True(UiThread.Poll(() => form.DeviceManager != null), "no device manager after load");
+                            ToolStripMenuItem[] items = item(form, "toolStripMenuItemToolbars").DropDownItems.OfType<ToolStripMenuItem>()
+                                .Where(i => i.Tag is global::NAudioControls.ToolStrips.MicrophoneToolStrip || i.Tag is global::MeldeVo.ToolStrips.TelvotecAudioToolStrip).ToArray();
+                            Assert.Equal(2, items.Length);
+                            foreach (ToolStripMenuItem toolbar in items)
+                            {
+                                Assert.Equal(!restarted, toolbar.Checked);
+                                Assert.Equal(!restarted, ((ToolStrip)toolbar.Tag).Visible);
+                                if (!restarted)
+                                    toolbar.PerformClick();
+                                Assert.False(toolbar.Checked);
+                            }
+                            Assert.False(mic.SettingMicrophoneToolStripVisible);
+                            Assert.False(audio.SettingTelvotecAudioToolStripVisible);
+                            form.WarningOnFormClosingEnabled = false;
+                            form.Close();
+                        }
+                    });
+                }
             }
             finally
             {
-                settings.SettingMicrophoneToolStripVisible = visible;
-                settings.Save();
+                mic.SettingMicrophoneToolStripVisible = micVisible;
+                mic.Save();
+                audio.SettingTelvotecAudioToolStripVisible = audioVisible;
+                audio.Save();
             }
         }
     }

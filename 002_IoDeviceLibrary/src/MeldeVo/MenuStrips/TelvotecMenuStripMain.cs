@@ -152,7 +152,10 @@ namespace MeldeVo.MenuStrips
                 return;
             }
 
-            ToolStripMenuItem item = new ToolStripMenuItem(toolStrip.Text);
+            // The item's text names the toolbar to the window's handler, which knows the audio
+            // toolbar (captioned Audio) as Stream.
+            ToolStripMenuItem item = new ToolStripMenuItem(toolStrip is MeldeVo.ToolStrips.TelvotecAudioToolStrip
+                ? CommonControls.StringResourceManager.Instance.Stream : toolStrip.Text);
             item.Tag = toolStrip;
             item.Checked = toolStrip.Visible;
             item.Click += new EventHandler(toolbarItem_Click);
