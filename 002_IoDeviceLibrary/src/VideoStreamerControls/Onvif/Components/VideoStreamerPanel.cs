@@ -104,6 +104,9 @@ namespace VideoStreamerControls.Onvif.Components
                 if (panelDevice != null)
                 {
                     panelDevice.VideoPanelIsPlaying = value;
+                    // The device's own state follows too, so its play and stop controls read
+                    // the panel's playback (the panel also plays unasked, e.g. for a selected unit).
+                    panelDevice.IsPlaying = value;
                 }
                 OnPropertyChanged("IsPlaying");
             }
