@@ -226,7 +226,8 @@ namespace GalteRex.Tests.GalteRex
 
         /// <summary>
         /// Job: live video in the Video tab: the selected unit's camera plays in the tab's panel,
-        /// which is the visible control there, and its session ends when another unit is selected.
+        /// which is the visible control there; the video toolbar's Play/Stop stops and plays it;
+        /// its session ends when another unit is selected.
         /// </summary>
         [Fact]
         public void VideoTabShowsTheUnitsLiveVideo()
@@ -247,8 +248,17 @@ namespace GalteRex.Tests.GalteRex
                     Assert.Same(panel, shown);
                     Assert.True(UiThread.Poll(() => panel.IsPlaying && panel.FramesDrawn > 2, 10), "no frames in the Video tab");
 
+                    // The toolbar's Play/Stop reads the tab's playback: its first click stops
+                    // the video, the next plays it again. It offers no Record.
                     TelvotecVideoToolStrip strip = field<TelvotecVideoToolStrip>(form, "telvotecVideoToolStrip");
-                    Assert.True(strip.Items["toolStripButtonPlay"].Visible, "no Play button");
+                    ToolStripControlHostPictureBoxBinaryState play = (ToolStripControlHostPictureBoxBinaryState)strip.Items["toolStripButtonPlay"];
+                    Assert.True(play.Visible, "no Play button");
+                    Assert.False(strip.Items["toolStripButtonRecord"].Visible, "Record offered");
+                    Assert.True(UiThread.Poll(() => play.State), "Play/Stop does not read Stop while the video plays");
+                    clickPicture(play);
+                    Assert.True(UiThread.Poll(() => !panel.IsPlaying && !play.State), "the first click did not stop the video");
+                    clickPicture(play);
+                    Assert.True(UiThread.Poll(() => panel.IsPlaying && play.State, 10), "the next click did not play the video");
 
                     form.SelectedDevice = other;
                     Assert.True(UiThread.Poll(() => !rig.Unit.VideoStreamer.VideoPanelIsPlaying, 10), "the previous unit's video still runs");

@@ -16,12 +16,12 @@ namespace MeldeVo.ToolStrips
             nameof(MeldeVo.Properties.Settings.SettingTelvotecVideoToolStripLocation));
 
         /// <summary>
-        /// The Video toolbar offers play, record and the video window.
+        /// The Video toolbar offers play and the video window; record stays hidden, as the
+        /// video streamer does not record.
         /// </summary>
         public TelvotecVideoToolStrip()
         {
             ShowPlay = true;
-            ShowRecord = true;
             ShowVideo = true;
         }
 
