@@ -1,7 +1,9 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using global::GalteRex.Tests.CommonControls;
+using CommonLibrary.Logging;
 using MeldeVo.Utilities;
 using ObneVex.Devices;
 using Xunit;
@@ -205,6 +207,43 @@ namespace GalteRex.Tests.GalteRex
                 }
                 Assert.DoesNotContain(joystickButtonHandlers(manager), handler => handler.Target == form);
             });
+        }
+
+        /// <summary>
+        /// Job: the event log: with the main window up, a change of a listed unit is written to
+        /// the log's table and to the day's file in the log's folder.
+        /// </summary>
+        [Fact]
+        public void MainWindowWritesTheEventLog()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+            TelvotecEventLogger.Instance.Path = folder;
+            try
+            {
+                UiThread.Run(() =>
+                {
+                    using (global::GalteRex.GalteRexFormMain form = new global::GalteRex.GalteRexFormMain())
+                    {
+                        form.Show();
+                        Assert.True(UiThread.Poll(() => form.DeviceManager != null), "no device manager after load");
+                        TelvotecEventLogger logger = Assert.IsType<TelvotecEventLogger>(form.DeviceEventLogger);
+                        TelvotecRxDevice unit = new TelvotecRxDevice(TelvotecDeviceTypes.Custom) { RemoteIpAddress = "127.0.0.1" };
+                        form.DeviceManager.AddDevice(unit);
+                        unit.DeviceName = "mast";
+                        Assert.Contains(logger.TableVerbose.Rows.Cast<System.Data.DataRow>(), row => "mast".Equals(row[EventField.VALUE.ToString()]));
+                        Assert.Contains("mast", File.ReadAllText(Assert.Single(Directory.GetFiles(folder))));
+                        form.DeviceManager.RemoveDevice(0);
+                        unit.Dispose();
+                        form.WarningOnFormClosingEnabled = false;
+                        form.Close();
+                    }
+                });
+            }
+            finally
+            {
+                if (Directory.Exists(folder))
+                    Directory.Delete(folder, true);
+            }
         }
 
         private static Delegate[] joystickButtonHandlers(TelvotecGlobalEventManager manager)

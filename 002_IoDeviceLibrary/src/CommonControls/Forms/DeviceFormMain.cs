@@ -189,6 +189,9 @@ namespace CommonControls.Forms
             set
             {
                 deviceEventLogger = value;
+                // The window's logger logs from the moment it is handed over.
+                if (deviceEventLogger != null)
+                    deviceEventLogger.Start();
                 if (deviceManager != null)
                     deviceManager.DeviceEventLogger = value;
             }
