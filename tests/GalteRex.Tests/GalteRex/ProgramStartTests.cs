@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Windows.Forms;
 using global::GalteRex.Tests.CommonControls;
 using CommonLibrary.Logging;
 using MeldeVo.Utilities;
@@ -110,6 +111,49 @@ namespace GalteRex.Tests.GalteRex
             }
             finally
             {
+                File.Delete(file);
+            }
+        }
+
+        /// <summary>
+        /// Job: the laser toolbar comes up at start when the unit selected from the saved list
+        /// has a laser, with the toolbar's own setting off.
+        /// </summary>
+        [Fact]
+        public void MainWindowShowsTheSelectedUnitsLaserToolbarAtStart()
+        {
+            global::MeldeVo.Properties.Settings settings = global::MeldeVo.Properties.Settings.Default;
+            bool laserVisible = settings.SettingTelvotecLaserToolStripVisible;
+            string file;
+            using (TelvotecGroupManager saving = new TelvotecGroupManager())
+            {
+                file = saving.DeviceListFileName;
+                TelvotecDevice unit = new TelvotecDevice(TelvotecDeviceTypes.Custom) { DeviceName = "mast", RemoteIpAddress = "127.0.0.1" };
+                unit.AddDevice(DeviceTypes.Priletra_Systems_Laser);
+                saving.AddDevice(unit);
+                saving.SaveDeviceList();
+            }
+            try
+            {
+                settings.SettingTelvotecLaserToolStripVisible = false;
+                UiThread.Run(() =>
+                {
+                    using (global::GalteRex.GalteRexFormMain form = new global::GalteRex.GalteRexFormMain())
+                    {
+                        form.Show();
+                        Assert.True(UiThread.Poll(() => form.DeviceManager != null), "no device manager after load");
+                        Assert.True(Assert.IsType<TelvotecDevice>(form.SelectedDevice).HasLaser);
+                        ToolStrip laser = (ToolStrip)typeof(global::GalteRex.GalteRexFormMain).GetField("telvotecLaserToolStrip", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form);
+                        Assert.True(laser.Visible && laser.Parent != null, "laser toolbar not on screen");
+                        form.WarningOnFormClosingEnabled = false;
+                        form.Close();
+                    }
+                });
+            }
+            finally
+            {
+                settings.SettingTelvotecLaserToolStripVisible = laserVisible;
+                settings.Save();
                 File.Delete(file);
             }
         }

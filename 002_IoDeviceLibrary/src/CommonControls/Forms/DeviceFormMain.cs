@@ -108,11 +108,14 @@ namespace CommonControls.Forms
                 HandleDeviceManagerChanged();
                 LoadDeviceManager();
 
-                // Settings waiting for a device manager are loaded as soon as there is one.
+                // Settings waiting for a device manager are loaded as soon as there is one. They
+                // lay out the toolbars after the list has selected its unit, so the selected
+                // unit's own toolbars are shown again over the saved choices.
                 if (settingsLoadPending && deviceManager != null)
                 {
                     settingsLoadPending = false;
                     LoadSettings();
+                    HandleSelectedDeviceChanged();
                 }
             }
         }
