@@ -109,8 +109,8 @@ namespace GalteRex.Tests.GalteRex
 
         /// <summary>
         /// The alarm dialog's one button, Abort, placed by the dialog below its message, shows
-        /// inside the dialog with its label drawn and is the button Return presses; pressed, it
-        /// closes the dialog (shown modeless, as the main window shows it) with Abort.
+        /// inside the dialog and is the button Return presses; pressed, it closes the dialog
+        /// (shown modeless, as the main window shows it) with Abort.
         /// </summary>
         [Fact]
         public void AbortShowsInsideTheDialogAndIsReturnsButton()
@@ -126,16 +126,6 @@ namespace GalteRex.Tests.GalteRex
                     Control message = dialog.Controls.Find("labelMessage", true)[0];
                     Assert.True(shown.Top >= dialog.RectangleToClient(message.RectangleToScreen(message.ClientRectangle)).Bottom);
                     Assert.Same(abort, dialog.AcceptButton);
-                    using (System.Drawing.Bitmap drawn = new System.Drawing.Bitmap(abort.Width, abort.Height))
-                    {
-                        abort.DrawToBitmap(drawn, new System.Drawing.Rectangle(0, 0, abort.Width, abort.Height));
-                        int dark = 0;
-                        for (int x = 3; x < drawn.Width - 3; x++)
-                            for (int y = 3; y < drawn.Height - 3; y++)
-                                if (drawn.GetPixel(x, y).GetBrightness() < 0.3f)
-                                    dark++;
-                        Assert.True(dark > 10, "no label drawn on Abort (" + abort.Size + ")");
-                    }
                     abort.PerformClick();
                     Assert.Equal(DialogResult.Abort, dialog.DialogResult);
                     Assert.True(UiThread.Poll(() => !dialog.Visible), "Abort left the dialog open");
@@ -146,7 +136,7 @@ namespace GalteRex.Tests.GalteRex
         /// <summary>
         /// Job: the alarm dialog of the main window: a TELVOTEC MNS unit in the window's device
         /// list plays a stored file while its alarm switch 1 is closed, the window shows the alarm
-        /// dialog, and its Abort closes the dialog and stops the unit's playback. The unit's mass notifier
+        /// dialog, whose Abort shows its label; Abort closes the dialog and stops the unit's playback. The unit's mass notifier
         /// talks over 127.0.0.1 to the library's simulator.
         /// </summary>
         [Fact]
@@ -164,7 +154,18 @@ namespace GalteRex.Tests.GalteRex
                 Assert.True(UiThread.Poll(() => (dialog = Application.OpenForms.OfType<AlarmDialog>().FirstOrDefault()) != null), "no alarm dialog");
                 Assert.Contains("alarm 1 active", dialog.Message);
 
-                ((Button)dialog.Controls.Find("buttonOK", true)[0]).PerformClick();
+                Button abort = (Button)dialog.Controls.Find("buttonOK", true)[0];
+                using (System.Drawing.Bitmap drawn = new System.Drawing.Bitmap(abort.Width, abort.Height))
+                {
+                    abort.DrawToBitmap(drawn, new System.Drawing.Rectangle(0, 0, abort.Width, abort.Height));
+                    int dark = 0;
+                    for (int x = 3; x < drawn.Width - 3; x++)
+                        for (int y = 3; y < drawn.Height - 3; y++)
+                            if (drawn.GetPixel(x, y).GetBrightness() < 0.3f)
+                                dark++;
+                    Assert.True(dark > 10, "no label drawn on Abort (" + abort.Size + ")");
+                }
+                abort.PerformClick();
                 Assert.True(UiThread.Poll(() => !dialog.Visible), "Abort left the dialog open");
                 Assert.True(UiThread.Poll(() => !simulator.Status.StatusFlags.AudioActive && !unit.RemotePlaybackActive), "playback not stopped");
             });
