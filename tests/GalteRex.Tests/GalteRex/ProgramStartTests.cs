@@ -1,7 +1,10 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Reflection;
+using System.Windows.Forms;
 using global::GalteRex.Tests.CommonControls;
+using CommonLibrary.Logging;
 using MeldeVo.Utilities;
 using ObneVex.Devices;
 using Xunit;
@@ -113,6 +116,49 @@ namespace GalteRex.Tests.GalteRex
         }
 
         /// <summary>
+        /// Job: the laser toolbar comes up at start when the unit selected from the saved list
+        /// has a laser, with the toolbar's own setting off.
+        /// </summary>
+        [Fact]
+        public void MainWindowShowsTheSelectedUnitsLaserToolbarAtStart()
+        {
+            global::MeldeVo.Properties.Settings settings = global::MeldeVo.Properties.Settings.Default;
+            bool laserVisible = settings.SettingTelvotecLaserToolStripVisible;
+            string file;
+            using (TelvotecGroupManager saving = new TelvotecGroupManager())
+            {
+                file = saving.DeviceListFileName;
+                TelvotecDevice unit = new TelvotecDevice(TelvotecDeviceTypes.Custom) { DeviceName = "mast", RemoteIpAddress = "127.0.0.1" };
+                unit.AddDevice(DeviceTypes.Priletra_Systems_Laser);
+                saving.AddDevice(unit);
+                saving.SaveDeviceList();
+            }
+            try
+            {
+                settings.SettingTelvotecLaserToolStripVisible = false;
+                UiThread.Run(() =>
+                {
+                    using (global::GalteRex.GalteRexFormMain form = new global::GalteRex.GalteRexFormMain())
+                    {
+                        form.Show();
+                        Assert.True(UiThread.Poll(() => form.DeviceManager != null), "no device manager after load");
+                        Assert.True(Assert.IsType<TelvotecDevice>(form.SelectedDevice).HasLaser);
+                        ToolStrip laser = (ToolStrip)typeof(global::GalteRex.GalteRexFormMain).GetField("telvotecLaserToolStrip", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form);
+                        Assert.True(laser.Visible && laser.Parent != null, "laser toolbar not on screen");
+                        form.WarningOnFormClosingEnabled = false;
+                        form.Close();
+                    }
+                });
+            }
+            finally
+            {
+                settings.SettingTelvotecLaserToolStripVisible = laserVisible;
+                settings.Save();
+                File.Delete(file);
+            }
+        }
+
+        /// <summary>
         /// The manager's option settings are read at start: the web information server takes the
         /// port its settings file names.
         /// </summary>
@@ -205,6 +251,43 @@ namespace GalteRex.Tests.GalteRex
                 }
                 Assert.DoesNotContain(joystickButtonHandlers(manager), handler => handler.Target == form);
             });
+        }
+
+        /// <summary>
+        /// Job: the event log: with the main window up, a change of a listed unit is written to
+        /// the log's table and to the day's file in the log's folder.
+        /// </summary>
+        [Fact]
+        public void MainWindowWritesTheEventLog()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+            TelvotecEventLogger.Instance.Path = folder;
+            try
+            {
+                UiThread.Run(() =>
+                {
+                    using (global::GalteRex.GalteRexFormMain form = new global::GalteRex.GalteRexFormMain())
+                    {
+                        form.Show();
+                        Assert.True(UiThread.Poll(() => form.DeviceManager != null), "no device manager after load");
+                        TelvotecEventLogger logger = Assert.IsType<TelvotecEventLogger>(form.DeviceEventLogger);
+                        TelvotecRxDevice unit = new TelvotecRxDevice(TelvotecDeviceTypes.Custom) { RemoteIpAddress = "127.0.0.1" };
+                        form.DeviceManager.AddDevice(unit);
+                        unit.DeviceName = "mast";
+                        Assert.Contains(logger.TableVerbose.Rows.Cast<System.Data.DataRow>(), row => "mast".Equals(row[EventField.VALUE.ToString()]));
+                        Assert.Contains("mast", File.ReadAllText(Assert.Single(Directory.GetFiles(folder))));
+                        form.DeviceManager.RemoveDevice(0);
+                        unit.Dispose();
+                        form.WarningOnFormClosingEnabled = false;
+                        form.Close();
+                    }
+                });
+            }
+            finally
+            {
+                if (Directory.Exists(folder))
+                    Directory.Delete(folder, true);
+            }
         }
 
         private static Delegate[] joystickButtonHandlers(TelvotecGlobalEventManager manager)
