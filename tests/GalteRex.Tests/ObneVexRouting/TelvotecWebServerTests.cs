@@ -120,5 +120,63 @@ namespace GalteRex.Tests.ObneVexRouting
                 }
             }
         }
+
+        /// <summary>
+        /// Job: play a CAP alert's stored file on every unit of the group and end it with a CAP
+        /// Cancel: with a pan-tilt-only unit (no streamer) in the group, the alert posted to the
+        /// web information server plays the Edge unit's file, and the Cancel stops the unit.
+        /// </summary>
+        [Fact]
+        public void WebInformationServer_PlaysACapAlertOnEveryUnitAndCancelStopsIt()
+        {
+            int port = FreePort();
+            using (global::MassNotificationLibrary.Simulators.TelvotecMassNotificationSimulatorNetwork simulator = new global::MassNotificationLibrary.Simulators.TelvotecMassNotificationSimulatorNetwork())
+            using (global::Stubs.PanTiltLibrary.TelvotecPanTiltStandIn head = new global::Stubs.PanTiltLibrary.TelvotecPanTiltStandIn())
+            {
+                simulator.AddAudioFile(new global::NAudio.Telvotec.AudioIo.AudioFileInfoType("1", "alert.wav", "Alert"));
+                simulator.Connect("127.0.0.1", port);
+                head.Start();
+                TelvotecMnsDeviceGen2 edge = TelvotecGroupTests.edgeUnit(port, "mast");
+                TelvotecDevice panTilt = new TelvotecDevice(TelvotecDeviceTypes.Custom) { DeviceName = "head" };
+                panTilt.AddDevice(DeviceTypes.Moxa_Pan_and_Tilt);
+                panTilt.PanTiltController.RemoteIpAddress = "127.0.0.1";
+                panTilt.PanTiltController.RemotePort = head.Port;
+                TelvotecGroupManager group = new TelvotecGroupManager();
+                group.AddDevice(edge);
+                group.AddDevice(panTilt);
+                group.AudioUnicaster.RemoteIpAddress = "127.0.0.1";
+                group.AudioUnicaster.RemotePort = FreePort();
+                group.AudioUnicaster.SocketTimeOut = 300;
+                WebInformationServer server = (WebInformationServer)group.WebInformationServer;
+                server.WebListenerHost = "127.0.0.1";
+                server.WebListenerPort = FreePort().ToString();
+                server.StreamEnabled = false;
+                string cap = "http://127.0.0.1:" + server.WebListenerPort + "/telvotec/v1/cap";
+                string alertHead = "<alert xmlns=\"urn:oasis:names:tc:emergency:cap:1.2\"><identifier>F-1</identifier><sender>ops@example.org</sender>" +
+                    "<sent>2026-12-13T07:27:44+00:00</sent><status>Actual</status>";
+                try
+                {
+                    group.Connect();
+                    Assert.True(Until(() => group.Connected && edge.RemoteAudioFiles.Count == 1 && panTilt.PanTiltControllerConnected, 15000), "startup");
+                    group.StartWebInformationServer();
+                    using (System.Net.WebClient client = new System.Net.WebClient())
+                    {
+                        client.UploadString(cap, alertHead + "<msgType>Alert</msgType><scope>Public</scope><info><event>Fire</event><urgency>Immediate</urgency>" +
+                            "<severity>Extreme</severity><certainty>Observed</certainty><parameter><valueName>PlayAudioRemote</valueName><value>alert.wav</value></parameter></info></alert>");
+                        Assert.True(Until(() => edge.AudioActive, 15000), "not played");
+
+                        client.UploadString(cap, alertHead + "<msgType>Cancel</msgType><scope>Public</scope></alert>");
+                        Assert.True(Until(() => !edge.AudioActive, 15000), "the Cancel leaves the unit playing");
+                    }
+                }
+                finally
+                {
+                    group.StopWebInfomationServer();
+                    group.Close();
+                    group.Dispose();
+                    simulator.Close("test done");
+                }
+            }
+        }
     }
 }

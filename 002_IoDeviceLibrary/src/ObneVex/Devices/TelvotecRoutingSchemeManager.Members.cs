@@ -245,15 +245,22 @@ namespace ObneVex.Devices
         }
 
         /// <summary>
-        /// Stops the playback of the whole group (null list) or of the listed devices. The UID
-        /// form is TelvotecGroupManager's, so a null argument there means every device.
+        /// Stops the playback of the whole group (null list: the selected device or the
+        /// multicaster, and every device that plays) or of the listed devices. The UID form is
+        /// TelvotecGroupManager's, so a null argument there means every device.
         /// </summary>
         public void Stop(List<int> deviceIndices)
         {
             if (deviceIndices == null)
             {
                 Stop();
-                return;
+                deviceIndices = new List<int>();
+                for (int index = 0; index < DeviceCount; index++)
+                {
+                    ITelvotecDevice device = DeviceList[index] as ITelvotecDevice;
+                    if ((device != null) && device.AudioActive)
+                        deviceIndices.Add(index);
+                }
             }
             foreach (int index in deviceIndices)
             {

@@ -551,10 +551,14 @@ namespace ObneVex.Devices
                     {
                         var telvotec = device as ITelvotecRxDevice;
 
-                        delay = Math.Max(delay, telvotec.AudioStreamer.PlaybackDelay);
+                        // A unit with no streamer (a pan-tilt-only unit) has no delay.
+                        if (telvotec.AudioStreamer != null)
+                        {
+                            delay = Math.Max(delay, telvotec.AudioStreamer.PlaybackDelay);
 
-                        Debugging.TRACE_EVENT(TraceEventType.Verbose, (int)DeviceManagerLogMessage.Params,
-                            methodName + ": " + telvotec.AudioStreamer.PlaybackDelay.ToString());
+                            Debugging.TRACE_EVENT(TraceEventType.Verbose, (int)DeviceManagerLogMessage.Params,
+                                methodName + ": " + telvotec.AudioStreamer.PlaybackDelay.ToString());
+                        }
                         
                         playbackInitiating(telvotec, unMute);
                     }
