@@ -141,6 +141,62 @@ namespace GalteRex.Tests.ObneVexRouting
         }
 
         /// <summary>
+        /// Job: play on the group streamer of a new profile, which has no address of its own: it
+        /// cannot open, so it sends the speaker nothing (no late burst), and Stop ends its stream
+        /// at once, as a second press of the preset's hotkey does.
+        /// </summary>
+        [Fact]
+        public void GroupStreamerThatCannotOpenSendsNothingAndStops()
+        {
+            string path = global::GalteRex.Tests.AudioStreamerLibrary.TestAudio.WriteTone(3.0);
+            System.Collections.Specialized.StringCollection savedList = global::AudioStreamerLibrary.DataManager.Instance.SettingMulticastList;
+            using (BarixStreamerSimulator speaker = new BarixStreamerSimulator())
+            {
+                TelvotecMnsDevice mns = new TelvotecMnsDevice(TelvotecDeviceTypes.Custom) { DeviceName = "mns" };
+                mns.AddDevice(DeviceTypes.Barix_Exstreamer_Audio_Streamer);
+                BarixStreamingDevice streamer = (BarixStreamingDevice)mns.AudioStreamer;
+                speaker.Url1 = "rtp://127.0.0.1:" + speaker.RtpPort;
+                using (UnicastGroupStreamDevice edited = new UnicastGroupStreamDevice())
+                {
+                    // A new profile: no group streamer address saved.
+                    edited.SaveMulticastList();
+                }
+                TelvotecGroupManager group = new TelvotecGroupManager();
+                try
+                {
+                    group.LoadOptionSettings();
+                    global::GalteRex.Tests.AudioStreamerLibrary.TestAudio.Connect(streamer, speaker);
+                    Assert.True(Until(() => streamer.StreamSources != null && streamer.StreamSources.Contains("127.0.0.1:" + speaker.RtpPort), 5000), "no stream source");
+                    group.AddDevice(mns);
+                    group.UpdateMulticastList();
+                    Assert.Single(group.MulticastEndPoints);
+                    group.Connect();
+                    Assert.True(Until(() => group.StartupComplete, 15000), "startup");
+                    Assert.NotEqual(ConnectionStateType.Connected, group.AudioUnicaster.ConnectionState);
+
+                    group.RoutingScheme = RoutingSchemeType.Multicast;
+                    group.Play(path);
+                    Assert.True(Until(() => group.AudioUnicaster.AudioStreamState != AudioStateType.Stopped, 5000));
+                    System.Threading.Thread.Sleep(2000);
+                    group.Stop();
+                    Assert.True(Until(() => group.AudioUnicaster.AudioStreamState == AudioStateType.Stopped, 1000), "Stop does not end the stream");
+                    // An end point socket opened on the packet path waits out the socket time-out.
+                    System.Threading.Thread.Sleep(group.AudioUnicaster.SocketTimeOut);
+                    Assert.Equal(0, speaker.RtpPacketCount);
+                }
+                finally
+                {
+                    mns.Close("test done");
+                    group.Close();
+                    group.Dispose();
+                    global::AudioStreamerLibrary.DataManager.Instance.SettingMulticastList = savedList;
+                    global::AudioStreamerLibrary.DataManager.Instance.Save();
+                    File.Delete(path);
+                }
+            }
+        }
+
+        /// <summary>
         /// The group's file list is merged by name, the first unit's entry kept: when that unit
         /// leaves the group, the entry of the unit that stays takes its place.
         /// </summary>

@@ -382,8 +382,9 @@ namespace AudioStreamerLibrary.Devices
         #region Streaming
 
         /// <summary>
-        /// Sends to the own remote end point when broadcasting, else to every enabled end point.
-        /// Returns the bytes written to the last socket.
+        /// Sends to the own remote end point when broadcasting, else to every enabled end point
+        /// that is open (the end points open with the device, never on the packet path, so a
+        /// device that could not open sends nothing). Returns the bytes written to the last socket.
         /// </summary>
         public override int Send(byte[] dataToSend, int dataLength)
         {
@@ -402,8 +403,6 @@ namespace AudioStreamerLibrary.Devices
                     {
                         continue;
                     }
-                    // A stream closed by CloseMulticastStream is opened again by the next packet.
-                    openSocket(socket);
                     if (!socket.NotConnected)
                     {
                         written = socket.Send(dataToSend, dataLength);
@@ -418,8 +417,18 @@ namespace AudioStreamerLibrary.Devices
             Debugging.TRACE_EVENT(TraceEventType.Verbose, className + "::OpenConnection: " + EndpointDescription);
 
             base.OpenConnection();
+        }
 
-            if (BroadcastEnabled)
+        /// <summary>
+        /// Opens the device, then its enabled end points: once the device is open, so that an end
+        /// point added while it opened is opened as well, and every end point is open before the
+        /// first packet. A device that cannot open opens none.
+        /// </summary>
+        public override void Connect()
+        {
+            base.Connect();
+
+            if (BroadcastEnabled || NotConnected)
             {
                 return;
             }
