@@ -72,7 +72,7 @@ namespace GalteRex.Tests.GalteRex
         /// Job: play a file stored on a unit from the Tools dialog of the main window: with a
         /// TELVOTEC MNS unit (its notifier alone, on the library's simulator) selected, the
         /// dialog lists the unit's stored files; Play plays the file on the unit and Stop ends
-        /// it. The I/O device handed to the dialog shows in its I/O status control.
+        /// it. With an I/O unit selected, its Barionet shows in the dialog's I/O status control.
         /// </summary>
         [Fact]
         public void ToolsDialogPlaysAndStopsAStoredFile()
@@ -93,15 +93,26 @@ namespace GalteRex.Tests.GalteRex
                 ((Button)dialog.Controls.Find("buttonStop", true)[0]).PerformClick();
                 Assert.True(UiThread.Poll(() => !simulator.Status.StatusFlags.AudioActive && !unit.RemotePlaybackActive), "playback not stopped");
 
-                // The I/O device the window hands over (an I/O unit's Barionet) shows in
-                // the I/O status control.
+                // With an I/O unit selected, its Barionet shows in the I/O status control, in the
+                // window's group routing and in individual routing.
                 using (TelvotecIoDevice ioUnit = new TelvotecIoDevice(TelvotecDeviceTypes.Custom))
                 {
                     ioUnit.AddDevice(DeviceTypes.Barix_Barionet);
-                    ((global::MeldeVo.Forms.ITelvotecDeviceDialogTools)dialog).Barionet = ioUnit.IoDevice;
-                    Control io = dialog.Controls.Find("ioDeviceUserControlStatus", true)[0];
-                    Assert.Same(ioUnit.IoDevice, ((global::IoDeviceControls.UserControls.IoDeviceUserControlStatus)io).IoDevice);
-                    Assert.True(io.Visible && dialog.ClientRectangle.Contains(dialog.RectangleToClient(io.RectangleToScreen(io.ClientRectangle))));
+                    form.DeviceManager.AddDevice(ioUnit);
+                    try
+                    {
+                        form.DeviceManager.SelectedDeviceIndex = 1;
+                        global::IoDeviceControls.UserControls.IoDeviceUserControlStatus io = (global::IoDeviceControls.UserControls.IoDeviceUserControlStatus)dialog.Controls.Find("ioDeviceUserControlStatus", true)[0];
+                        Assert.True(UiThread.Poll(() => io.IoDevice == ioUnit.IoDevice), "group routing: no I/O device shown");
+                        Assert.True(io.Visible && dialog.ClientRectangle.Contains(dialog.RectangleToClient(io.RectangleToScreen(io.ClientRectangle))));
+                        form.RoutingScheme = global::CommonLibrary.Devices.RoutingSchemeType.TelvotecIndividual;
+                        Assert.True(UiThread.Poll(() => io.IoDevice == ioUnit.IoDevice), "individual routing: no I/O device shown");
+                    }
+                    finally
+                    {
+                        form.RoutingScheme = global::CommonLibrary.Devices.RoutingSchemeType.TelvotecGroup;
+                        form.DeviceManager.RemoveDevice(1);
+                    }
                 }
                 dialog.Close();
             });

@@ -83,7 +83,9 @@ namespace MeldeVo.Forms
         }
 
         /// <summary>
-        /// The unit's discrete I/O device, shown by the I/O status control.
+        /// The unit's discrete I/O device, shown by the I/O status control; one the control cannot
+        /// show (none, or the group manager in the group schemes) gives way to the I/O device of
+        /// the unit shown, as the player falls back to the unit.
         /// </summary>
         public IDiscreteIoDevice Barionet
         {
@@ -91,7 +93,8 @@ namespace MeldeVo.Forms
             set
             {
                 barionet = value;
-                ioDeviceUserControlStatus.IoDevice = value as IIoDevice;
+                ObneVex.Devices.ITelvotecIoDevice shown = Telvotec as ObneVex.Devices.ITelvotecIoDevice;
+                ioDeviceUserControlStatus.IoDevice = (value as IIoDevice) ?? ((shown == null) ? null : shown.IoDevice);
             }
         }
 
