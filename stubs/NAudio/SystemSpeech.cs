@@ -1,8 +1,9 @@
 // Stand-in for System.Speech (the Windows speech synthesizer), which Mono does not have and no
 // served package gives off Windows: only the members the text-to-speech stream calls. It is
 // compiled only off Windows. Speak hands the prompt's text to Debian's espeak-ng (on its standard
-// input, no shell) and writes the spoken WAV into the output stream in the format the output was
-// set to (PCM, a-law or μ-law, its rate and channels). The enum values are those of System.Speech.
+// input, no shell), at the rate and volume of the prompt's style, and writes the spoken WAV into the
+// output stream in the format the output was set to (PCM, a-law or μ-law, its rate and channels).
+// The enum values are those of System.Speech.
 using System;
 using System.Diagnostics;
 using System.IO;
@@ -64,14 +65,15 @@ namespace System.Speech.Synthesis
     }
 
     /// <summary>
-    /// The prompt's style, paragraph, voice and sentence marks and text; the text alone is kept
-    /// and spoken.
+    /// The prompt's style, paragraph, voice and sentence marks and text; the text and the style
+    /// (its rate and volume) are kept and spoken.
     /// </summary>
     public class PromptBuilder
     {
         internal readonly StringBuilder Text = new StringBuilder();
+        internal PromptStyle Style = new PromptStyle();
 
-        public void StartStyle(PromptStyle style) { }
+        public void StartStyle(PromptStyle style) { Style = style; }
         public void EndStyle() { }
         public void StartParagraph() { }
         public void EndParagraph() { }
@@ -88,6 +90,11 @@ namespace System.Speech.Synthesis
         private Stream output;
         private SpeechAudioFormatInfo format;
 
+        // espeak-ng's words a minute (-s) for each PromptRate, and its amplitude (-a, 100 its own)
+        // for each PromptVolume; NotSet and Default (-1) leave espeak-ng's own.
+        private static readonly int[] wordsPerMinute = { -1, 320, 240, 175, 120, 80 };
+        private static readonly int[] amplitudes = { -1, 0, 20, 40, 60, 80, 100, -1 };
+
         public void SetOutputToAudioStream(Stream audioDestination, SpeechAudioFormatInfo formatInfo)
         {
             if (audioDestination == null)
@@ -101,8 +108,8 @@ namespace System.Speech.Synthesis
         public void SetOutputToNull() { output = null; }
 
         /// <summary>
-        /// Speaks the prompt's text with espeak-ng (16 bit mono WAV) and writes it into the output,
-        /// resampled and coded as the output's format asks.
+        /// Speaks the prompt's text with espeak-ng (16 bit mono WAV), at its style's rate and
+        /// volume, and writes it into the output, resampled and coded as the output's format asks.
         /// </summary>
         public void Speak(PromptBuilder promptBuilder)
         {
@@ -114,7 +121,16 @@ namespace System.Speech.Synthesis
             {
                 return;
             }
-            ProcessStartInfo startInfo = new ProcessStartInfo("espeak-ng", "-b 1 --stdout")
+            string arguments = "-b 1 --stdout";
+            if (wordsPerMinute[(int)promptBuilder.Style.Rate] >= 0)
+            {
+                arguments += " -s " + wordsPerMinute[(int)promptBuilder.Style.Rate];
+            }
+            if (amplitudes[(int)promptBuilder.Style.Volume] >= 0)
+            {
+                arguments += " -a " + amplitudes[(int)promptBuilder.Style.Volume];
+            }
+            ProcessStartInfo startInfo = new ProcessStartInfo("espeak-ng", arguments)
             {
                 UseShellExecute = false,
                 RedirectStandardInput = true,

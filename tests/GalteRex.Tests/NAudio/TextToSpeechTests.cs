@@ -47,6 +47,52 @@ namespace GalteRex.Tests.NAudio
         }
 
         /// <summary>
+        /// Job: speak at the voice's rate and volume from the settings: the Slow voice speaks the
+        /// text longer than the Fast one, and the ExtraSoft voice more quietly than the ExtraLoud.
+        /// </summary>
+        [Fact]
+        public void TextToSpeech_SpeaksAtTheVoicesRateAndVolume()
+        {
+            global::NAudio.DataManager.Instance.Reset();
+            try
+            {
+                System.Func<string, string, AudioInputTextToSpeechStream> speak = (rate, volume) =>
+                {
+                    global::NAudio.DataManager.Instance.SettingVoiceRate = rate;
+                    global::NAudio.DataManager.Instance.SettingVoiceVolume = volume;
+                    AudioInputTextToSpeechStream speech = new AudioInputTextToSpeechStream { TextToSpeech = "Please leave the building." };
+                    speech.LoadOptionSettings();
+                    speech.Open();
+                    return speech;
+                };
+                System.Func<AudioInputTextToSpeechStream, int> peak = speech =>
+                {
+                    byte[] pcm = ((System.IO.MemoryStream)speech.InputStream).ToArray();
+                    int largest = 0;
+                    for (int index = 0; index + 1 < pcm.Length; index += 2)
+                    {
+                        largest = System.Math.Max(largest, System.Math.Abs((int)System.BitConverter.ToInt16(pcm, index)));
+                    }
+                    speech.Close();
+                    return largest;
+                };
+
+                AudioInputTextToSpeechStream slow = speak("Slow", "ExtraLoud");
+                AudioInputTextToSpeechStream fast = speak("Fast", "ExtraLoud");
+                Assert.True(slow.TotalSeconds > 1.5 * fast.TotalSeconds, "Slow " + slow.TotalSeconds + " s, Fast " + fast.TotalSeconds + " s");
+                int loud = peak(fast);
+                int soft = peak(speak("Fast", "ExtraSoft"));
+                Assert.True(soft < loud / 2, "ExtraSoft peak " + soft + ", ExtraLoud peak " + loud);
+                slow.Close();
+            }
+            finally
+            {
+                global::NAudio.DataManager.Instance.Reset();
+                global::NAudio.DataManager.Instance.Save();
+            }
+        }
+
+        /// <summary>
         /// The stream's PCM defaults, 8 kHz 16-bit mono (its own, kept when no encoding is stored,
         /// and those a stored encoding it cannot speak falls back to), send 20 ms frames of that
         /// format, 320 bytes, as the same format chosen by its payload does.
