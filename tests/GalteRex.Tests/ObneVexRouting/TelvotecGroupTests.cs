@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
@@ -130,6 +131,64 @@ namespace GalteRex.Tests.ObneVexRouting
                     TelvotecRxDevice loaded = Assert.IsType<TelvotecRxDevice>(loading.DeviceList[2]);
                     Assert.True(loaded.HasLaser);
                     Assert.NotNull(loaded.Laser);
+                }
+            }
+            finally
+            {
+                File.Delete(fileName);
+            }
+        }
+
+        /// <summary>
+        /// Job: keep the device list over two restarts (device list dialog OK, then the main
+        /// window's start and close, twice): each unit reads back its parts in their order (the
+        /// first leads the unit), each of its class and at its address: an MNS unit, an Edge unit,
+        /// an NXT unit, an I/O unit with its Barionet first and a Custom unit with its pan-tilt
+        /// first and a laser.
+        /// </summary>
+        [Fact]
+        public void DeviceManager_KeepsEachUnitsPartsInOrderOverTwoRestarts()
+        {
+            string fileName = Path.Combine(Path.GetTempPath(), "obn-parts-" + Guid.NewGuid().ToString("N") + ".json");
+            Func<ICommunicationsDevice, string> partsOf = unit => unit.GetType().Name + ": " + string.Join(", ",
+                ((TelvotecNetworkDevice)unit).DeviceList.Select(part => part.GetType().Name + " " + ((InterfaceDevice)part).EndpointDescription));
+            try
+            {
+                string[] saved;
+                using (TelvotecDeviceManager saving = new TelvotecDeviceManager { DeviceListFileName = fileName })
+                {
+                    TelvotecMnsDevice mns = new TelvotecMnsDevice(TelvotecDeviceTypes.TELVOTEC_MNS);
+                    mns.Router.RemotePort = 10001;
+                    mns.MassNotifier.RemotePort = 10002;
+                    saving.AddDevice(mns);
+                    saving.AddDevice(edgeUnit(10003, "edge"));
+                    TelvotecNxtDevice nxt = new TelvotecNxtDevice();
+                    nxt.MassNotifier.RemoteIpAddress = "127.0.0.1";
+                    nxt.MassNotifier.RemotePort = 10004;
+                    saving.AddDevice(nxt);
+                    TelvotecIoDevice io = new TelvotecIoDevice { RemoteIpAddress = "127.0.0.1" };
+                    io.AddDevice(DeviceTypes.Barix_Barionet);
+                    io.AddDevice(DeviceTypes.MikroTik_Router);
+                    ((BarionetIoNetworkDevice)io.IoDevice).RemotePort = 10005;
+                    io.Router.RemotePort = 10006;
+                    saving.AddDevice(io);
+                    TelvotecRxDevice custom = new TelvotecRxDevice(TelvotecDeviceTypes.Custom) { RemoteIpAddress = "127.0.0.1" };
+                    custom.AddDevice(DeviceTypes.Moxa_Pan_and_Tilt);
+                    custom.AddDevice(DeviceTypes.TELVOTEC_Laser);
+                    custom.PanTiltController.RemotePort = 10007;
+                    custom.Laser.RemotePort = 10008;
+                    saving.AddDevice(custom);
+                    saved = saving.DeviceList.Select(partsOf).ToArray();
+                    saving.SaveDeviceList();
+                }
+                for (int start = 1; start <= 2; start++)
+                {
+                    using (TelvotecGroupManager loading = new TelvotecGroupManager { DeviceListFileName = fileName })
+                    {
+                        loading.LoadDeviceList();
+                        Assert.Equal(saved, loading.DeviceList.Select(partsOf).ToArray());
+                        loading.SaveDeviceList();
+                    }
                 }
             }
             finally

@@ -64,6 +64,7 @@ namespace ObneVex.Devices
         protected const string XML_Longitude = "Longitude";
         protected const string XML_Elevation = "Elevation";
         protected const string XML_Heading = "Heading";
+        protected const string XML_Devices = "Devices";
 
         #region Members
 
@@ -577,6 +578,7 @@ namespace ObneVex.Devices
         public static DeviceTypes DeviceToDeviceType(ICommunicationsDevice device)
         {
             if (device is MikroTikRouterDevice) return DeviceTypes.MikroTik_Router;
+            if (device is NxtDevice) return DeviceTypes.TELVOTEC_NXT;
             if (device is TelvotecMassNotificationStreamerIoDevice) return DeviceTypes.Ixvilix_EDGE;
             if (device is ITelvotecMassNotificationNetworkDevice) return DeviceTypes.TELVOTEC_MNS;
             if (device is IAudioAmplifierNetworkDevice) return DeviceTypes.SAM_Audio_Amplifier;
@@ -1013,14 +1015,24 @@ namespace ObneVex.Devices
             serializable.ReadXml(reader, deviceType.ToString());
         }
 
-        /// <summary>Reads a part written by ToHashtable (key: slot, value: the part's fields).</summary>
+        /// <summary>
+        /// Reads a part written by ToHashtable (key: slot, value: the part's fields) into the slot,
+        /// replacing what it held; the unit types append the new part, so parts read in saved
+        /// order stand in it.
+        /// </summary>
         protected virtual void AddDevice(DictionaryEntry deviceEntry)
         {
             Debugging.TRACE_EVENT(TraceEventType.Verbose, Debugging.DefaultCategory, className + "::AddDevice(DictionaryEntry)");
             DeviceTypes deviceType = (DeviceTypes)Enum.Parse(typeof(DeviceTypes), (string)deviceEntry.Key);
+            ICommunicationsDevice held = findDevice(deviceType);
             int count = deviceList.Count;
             AddDevice(deviceType);
             ICommunicationsDevice device = (deviceList.Count > count) ? deviceList[deviceList.Count - 1] : findDevice(deviceType);
+            if (held != device)
+            {
+                // The unit types dispose the part they replace but leave it in the list.
+                deviceList.Remove(held);
+            }
             Hashtable fields = deviceEntry.Value as Hashtable;
             if (device != null && fields != null)
             {
@@ -1090,14 +1102,19 @@ namespace ObneVex.Devices
             hashtable.Add(XML_Longitude, Longitude);
             hashtable.Add(XML_Elevation, Elevation);
             hashtable.Add(XML_Heading, Heading);
+            // The parts in list order, each as {slot: fields}: the first part leads the unit.
+            ArrayList devices = new ArrayList();
             foreach (ICommunicationsDevice device in deviceList)
             {
                 DeviceTypes deviceType = DeviceToDeviceType(device);
-                if (deviceType != DeviceTypes.unknown && !hashtable.ContainsKey(deviceType.ToString()))
+                if (deviceType != DeviceTypes.unknown)
                 {
-                    hashtable.Add(deviceType.ToString(), device.ToHashtable());
+                    Hashtable deviceEntry = new Hashtable();
+                    deviceEntry.Add(deviceType.ToString(), device.ToHashtable());
+                    devices.Add(deviceEntry);
                 }
             }
+            hashtable.Add(XML_Devices, devices);
         }
 
         protected override void FromHashtable(DictionaryEntry entry)
@@ -1136,6 +1153,15 @@ namespace ObneVex.Devices
                     break;
                 case XML_Heading:
                     Heading = Convert.ToDouble(entry.Value, CultureInfo.InvariantCulture);
+                    break;
+                case XML_Devices:
+                    foreach (Hashtable deviceEntry in (ArrayList)entry.Value)
+                    {
+                        foreach (DictionaryEntry part in deviceEntry)
+                        {
+                            AddDevice(part);
+                        }
+                    }
                     break;
                 default:
                     if (Enum.TryParse((string)entry.Key, out deviceType) && Enum.IsDefined(typeof(DeviceTypes), deviceType)
