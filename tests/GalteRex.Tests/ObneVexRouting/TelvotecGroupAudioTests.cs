@@ -197,6 +197,100 @@ namespace GalteRex.Tests.ObneVexRouting
         }
 
         /// <summary>
+        /// Job: a speaker's unit drops and comes back while the group streamer plays to the group
+        /// list (as the units do while they connect, when the first group play comes): the group
+        /// closes the speaker's end point and opens it again, which waits out the socket time-out
+        /// under Mono. The other speaker's stream goes on at the playback rate meanwhile (it
+        /// stalled that long and then came in a burst), and the speaker that came back gets the
+        /// stream again.
+        /// </summary>
+        [Fact]
+        public void GroupStreamerKeepsItsRateWhileASpeakersEndPointOpens()
+        {
+            string path = global::GalteRex.Tests.AudioStreamerLibrary.TestAudio.WriteTone(10.0);
+            System.Collections.Specialized.StringCollection savedList = global::AudioStreamerLibrary.DataManager.Instance.SettingMulticastList;
+            using (BarixStreamerSimulator first = new BarixStreamerSimulator())
+            using (BarixStreamerSimulator second = new BarixStreamerSimulator())
+            {
+                BarixStreamerSimulator[] speakers = { first, second };
+                TelvotecMnsDevice[] units = new TelvotecMnsDevice[2];
+                using (UnicastGroupStreamDevice edited = new UnicastGroupStreamDevice())
+                {
+                    edited.RemoteIpAddress = "127.0.0.1";
+                    edited.RemotePort = FreePort();
+                    edited.SaveMulticastList();
+                }
+                TelvotecGroupManager group = new TelvotecGroupManager();
+                List<int> counts = new List<int>();
+                bool sampling = true;
+                System.Threading.Thread sampler = new System.Threading.Thread(() =>
+                {
+                    while (sampling)
+                    {
+                        lock (counts)
+                        {
+                            counts.Add(first.RtpPacketCount);
+                        }
+                        System.Threading.Thread.Sleep(20);
+                    }
+                });
+                try
+                {
+                    group.LoadOptionSettings();
+                    // Each end point socket's open waits this long under Mono.
+                    group.AudioUnicaster.SocketTimeOut = 2000;
+                    for (int i = 0; i < 2; i++)
+                    {
+                        units[i] = new TelvotecMnsDevice(TelvotecDeviceTypes.Custom) { DeviceName = "mns" + i };
+                        units[i].AddDevice(DeviceTypes.Barix_Exstreamer_Audio_Streamer);
+                        speakers[i].Url1 = "rtp://127.0.0.1:" + speakers[i].RtpPort;
+                        global::GalteRex.Tests.AudioStreamerLibrary.TestAudio.Connect((BarixStreamingDevice)units[i].AudioStreamer, speakers[i]);
+                        group.AddDevice(units[i]);
+                    }
+                    Assert.True(Until(() => units[0].StreamSources != null && units[0].StreamSources.Count > 0 && units[1].StreamSources != null && units[1].StreamSources.Count > 0, 5000), "no stream sources");
+                    group.UpdateMulticastList();
+                    Assert.Equal(2, group.MulticastEndPoints.Count);
+                    group.AudioUnicaster.Connect();
+                    group.AudioUnicaster.Play(path);
+                    Assert.True(Until(() => first.RtpPacketCount >= 10 && second.RtpPacketCount >= 10, 5000), "the speakers got no group stream");
+
+                    sampler.Start();
+                    // As the group does when the unit drops and comes back.
+                    global::CommonLibrary.BaseTypes.NetworkDeviceEndPoint endPoint = new global::CommonLibrary.BaseTypes.NetworkDeviceEndPoint(units[1].AudioStreamer.RemoteIpAddress, units[1].AudioStreamer.StreamPort);
+                    group.AudioUnicaster.CloseEndPointConnection(endPoint, "unicast device disconnected");
+                    group.AudioUnicaster.OpenEndPointConnection(endPoint);
+                    int before = second.RtpPacketCount;
+                    Assert.True(Until(() => second.RtpPacketCount > before + 10, 8000), "the speaker that came back got no stream");
+                    sampling = false;
+                    sampler.Join();
+                    int most = 0;
+                    lock (counts)
+                    {
+                        // 200 ms of the stream are 10 packets.
+                        for (int i = 10; i < counts.Count; i++)
+                        {
+                            most = Math.Max(most, counts[i] - counts[i - 10]);
+                        }
+                    }
+                    Assert.True(most <= 20, most + " packets in 200 ms: the stream stalled and came in a burst");
+                }
+                finally
+                {
+                    sampling = false;
+                    foreach (TelvotecMnsDevice unit in units)
+                    {
+                        unit?.Close("test done");
+                    }
+                    group.Close();
+                    group.Dispose();
+                    global::AudioStreamerLibrary.DataManager.Instance.SettingMulticastList = savedList;
+                    global::AudioStreamerLibrary.DataManager.Instance.Save();
+                    File.Delete(path);
+                }
+            }
+        }
+
+        /// <summary>
         /// The group's file list is merged by name, the first unit's entry kept: when that unit
         /// leaves the group, the entry of the unit that stays takes its place.
         /// </summary>

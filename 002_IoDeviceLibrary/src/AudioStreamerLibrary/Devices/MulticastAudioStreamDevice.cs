@@ -1115,6 +1115,7 @@ namespace AudioStreamerLibrary.Devices
                 return;
             }
 
+            INetworkStreamInterfaceDevice found = null;
             lock (EndPointLock)
             {
                 foreach (INetworkStreamInterfaceDevice device in this.MulticastSocketList)
@@ -1126,13 +1127,8 @@ namespace AudioStreamerLibrary.Devices
                         // next one.
                         if (device.RemoteEndPoint.ToString() == endPoint.ToString())
                         {
-                            if (device.NotConnected)
-                            {
-                                Debugging.TRACE_EVENT(TraceEventType.Critical, 16, className + moduleName + ": " + endPoint.ToString());
-                                ((ICommunicationsDevice)device).Connect();
-                            }
-
-                            return;
+                            found = device;
+                            break;
                         }
                     }
                     catch (Exception ex)
@@ -1140,6 +1136,22 @@ namespace AudioStreamerLibrary.Devices
                         Debugging.TRACE_EVENT(TraceEventType.Warning, 4, className + moduleName + ": " + ex.Message);
                         device.Close(ex.Message);
                     }
+                }
+            }
+
+            // Opened outside EndPointLock, which Send takes for each packet: a datagram socket's
+            // open waits out its socket time-out under Mono, and the stream stalled meanwhile.
+            if (found != null && found.NotConnected)
+            {
+                try
+                {
+                    Debugging.TRACE_EVENT(TraceEventType.Critical, 16, className + moduleName + ": " + endPoint.ToString());
+                    ((ICommunicationsDevice)found).Connect();
+                }
+                catch (Exception ex)
+                {
+                    Debugging.TRACE_EVENT(TraceEventType.Warning, 4, className + moduleName + ": " + ex.Message);
+                    found.Close(ex.Message);
                 }
             }
         }
