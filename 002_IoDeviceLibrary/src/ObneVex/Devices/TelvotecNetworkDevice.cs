@@ -155,7 +155,7 @@ namespace ObneVex.Devices
 
         /// <summary>
         /// Power goes to the part that controls it (GetPowerControllerDevice); the unit keeps the
-        /// value the parts report.
+        /// value that part holds (a router's changes once the router reports it).
         /// </summary>
         [XmlIgnore]
         public override bool PowerState
@@ -167,6 +167,7 @@ namespace ObneVex.Devices
                 if (device != null && !ReferenceEquals(device, this))
                 {
                     device.PowerState = value;
+                    value = device.PowerState;
                 }
                 base.PowerState = value;
             }
