@@ -108,14 +108,11 @@ namespace CommonControls.Forms
                 HandleDeviceManagerChanged();
                 LoadDeviceManager();
 
-                // Settings waiting for a device manager are loaded as soon as there is one. They
-                // lay out the toolbars after the list has selected its unit, so the selected
-                // unit's own toolbars are shown again over the saved choices.
+                // Settings waiting for a device manager are loaded as soon as there is one.
                 if (settingsLoadPending && deviceManager != null)
                 {
                     settingsLoadPending = false;
                     LoadSettings();
-                    HandleSelectedDeviceChanged();
                 }
             }
         }
@@ -903,6 +900,10 @@ namespace CommonControls.Forms
                 settingsLoadPending = false;
                 LoadSettings();
             }
+            // The settings lay out the toolbars after the list has selected its unit, so the
+            // selected unit's own toolbars are shown again, once the window is laid out (the
+            // toolbar places saved then are the shown ones).
+            HandleSelectedDeviceChanged();
 
             base.OnShown(e);
         }
