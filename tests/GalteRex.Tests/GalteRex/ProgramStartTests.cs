@@ -39,6 +39,36 @@ namespace GalteRex.Tests.GalteRex
         }
 
         /// <summary>
+        /// Job: the toolbars keep their places over a restart: started with unplaced toolbars (as
+        /// the program resets them) and an empty list, the main window saves its Device toolbar in
+        /// the first row, where it showed it, not where the hidden window's unfinished layout had it.
+        /// </summary>
+        [Fact]
+        public void MainWindowSavesTheDeviceToolbarWhereItShowsIt()
+        {
+            System.Drawing.Point unplaced = global::CommonControls.Forms.FormBase.PointZero;
+            global::MeldeVo.Properties.Settings meldeVo = global::MeldeVo.Properties.Settings.Default;
+            meldeVo.SettingTelvotecPanTiltToolStripLocation = meldeVo.SettingTelvotecVideoToolStripLocation = meldeVo.SettingTelvotecSpotlightToolStripLocation = unplaced;
+            meldeVo.SettingTelvotecLaserToolStripLocation = meldeVo.SettingTelvotecAudioToolStripLocation = unplaced;
+            global::NAudioControls.Properties.Settings.Default.SettingMicrophoneToolStripLocation = unplaced;
+            global::CommonControls.Properties.Settings.Default.SettingToolStripDeviceLocation = unplaced;
+            UiThread.Run(() =>
+            {
+                using (global::GalteRex.GalteRexFormMain form = new global::GalteRex.GalteRexFormMain())
+                {
+                    form.Show();
+                    Assert.True(UiThread.Poll(() => form.DeviceManager != null), "no device manager after load");
+                    UiThread.Poll(() => false, 2);
+                    ToolStrip device = (ToolStrip)form.Controls.Find("telvotecToolStripDevice", true)[0];
+                    Assert.Equal(0, device.Top);
+                    form.WarningOnFormClosingEnabled = false;
+                    form.Close();
+                }
+            });
+            Assert.Equal(0, global::CommonControls.Properties.Settings.Default.SettingToolStripDeviceLocation.Y);
+        }
+
+        /// <summary>
         /// Job: the saved device list comes back at start: the main window's group manager holds
         /// the unit the list was saved with (so connect-on-startup has units to connect).
         /// </summary>
