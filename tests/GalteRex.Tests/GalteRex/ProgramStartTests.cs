@@ -39,12 +39,10 @@ namespace GalteRex.Tests.GalteRex
         }
 
         /// <summary>
-        /// Job: the toolbars keep their places over a restart: started with unplaced toolbars (as
-        /// the program resets them) and an empty list, the main window saves its Device toolbar in
-        /// the first row, where it showed it, not where the hidden window's unfinished layout had it.
+        /// The toolbars unplaced, as the program resets them, so the next main window lays them
+        /// out in their default rows.
         /// </summary>
-        [Fact]
-        public void MainWindowSavesTheDeviceToolbarWhereItShowsIt()
+        internal static void UnplaceToolbars()
         {
             System.Drawing.Point unplaced = global::CommonControls.Forms.FormBase.PointZero;
             global::MeldeVo.Properties.Settings meldeVo = global::MeldeVo.Properties.Settings.Default;
@@ -52,6 +50,17 @@ namespace GalteRex.Tests.GalteRex
             meldeVo.SettingTelvotecLaserToolStripLocation = meldeVo.SettingTelvotecAudioToolStripLocation = unplaced;
             global::NAudioControls.Properties.Settings.Default.SettingMicrophoneToolStripLocation = unplaced;
             global::CommonControls.Properties.Settings.Default.SettingToolStripDeviceLocation = unplaced;
+        }
+
+        /// <summary>
+        /// Job: the toolbars keep their places over a restart: started with unplaced toolbars (as
+        /// the program resets them) and an empty list, the main window saves its Device toolbar in
+        /// the first row, where it showed it, not where the hidden window's unfinished layout had it.
+        /// </summary>
+        [Fact]
+        public void MainWindowSavesTheDeviceToolbarWhereItShowsIt()
+        {
+            UnplaceToolbars();
             UiThread.Run(() =>
             {
                 using (global::GalteRex.GalteRexFormMain form = new global::GalteRex.GalteRexFormMain())
