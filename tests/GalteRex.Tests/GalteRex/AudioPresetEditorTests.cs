@@ -38,7 +38,13 @@ namespace GalteRex.Tests.GalteRex
                         new global::AudioStreamerLibrary.AudioIo.AudioPresetType("Evacuate", wave, 70, false, true, 0, true, "E", true, string.Empty),
                         new global::AudioStreamerLibrary.AudioIo.AudioPresetType("Drill", wave, 70, false, true, 1, true, "D", true, string.Empty),
                     }, settings.Manager.AlertPreset, settings.Manager.MicrophonePreset);
-                    ProgramStartTests.UnplaceToolbars();
+                    // The toolbars unplaced (as the program resets them), so they take their default rows.
+                    Point unplaced = global::CommonControls.Forms.FormBase.PointZero;
+                    global::MeldeVo.Properties.Settings meldeVo = global::MeldeVo.Properties.Settings.Default;
+                    meldeVo.SettingTelvotecPanTiltToolStripLocation = meldeVo.SettingTelvotecVideoToolStripLocation = meldeVo.SettingTelvotecSpotlightToolStripLocation = unplaced;
+                    meldeVo.SettingTelvotecLaserToolStripLocation = meldeVo.SettingTelvotecAudioToolStripLocation = unplaced;
+                    global::NAudioControls.Properties.Settings.Default.SettingMicrophoneToolStripLocation = unplaced;
+                    global::CommonControls.Properties.Settings.Default.SettingToolStripDeviceLocation = unplaced;
                     UiThread.Run(() =>
                     {
                         using (global::GalteRex.GalteRexFormMain form = new global::GalteRex.GalteRexFormMain())

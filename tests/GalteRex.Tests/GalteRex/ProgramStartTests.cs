@@ -39,20 +39,6 @@ namespace GalteRex.Tests.GalteRex
         }
 
         /// <summary>
-        /// The toolbars unplaced, as the program resets them, so the next main window lays them
-        /// out in their default rows.
-        /// </summary>
-        internal static void UnplaceToolbars()
-        {
-            System.Drawing.Point unplaced = global::CommonControls.Forms.FormBase.PointZero;
-            global::MeldeVo.Properties.Settings meldeVo = global::MeldeVo.Properties.Settings.Default;
-            meldeVo.SettingTelvotecPanTiltToolStripLocation = meldeVo.SettingTelvotecVideoToolStripLocation = meldeVo.SettingTelvotecSpotlightToolStripLocation = unplaced;
-            meldeVo.SettingTelvotecLaserToolStripLocation = meldeVo.SettingTelvotecAudioToolStripLocation = unplaced;
-            global::NAudioControls.Properties.Settings.Default.SettingMicrophoneToolStripLocation = unplaced;
-            global::CommonControls.Properties.Settings.Default.SettingToolStripDeviceLocation = unplaced;
-        }
-
-        /// <summary>
         /// Job: the toolbars keep their places over a restart: started with unplaced toolbars (as
         /// the program resets them) and an empty list, the main window saves its Device toolbar in
         /// the first row, where it showed it, not where the hidden window's unfinished layout had it.
@@ -60,7 +46,12 @@ namespace GalteRex.Tests.GalteRex
         [Fact]
         public void MainWindowSavesTheDeviceToolbarWhereItShowsIt()
         {
-            UnplaceToolbars();
+            System.Drawing.Point unplaced = global::CommonControls.Forms.FormBase.PointZero;
+            global::MeldeVo.Properties.Settings meldeVo = global::MeldeVo.Properties.Settings.Default;
+            meldeVo.SettingTelvotecPanTiltToolStripLocation = meldeVo.SettingTelvotecVideoToolStripLocation = meldeVo.SettingTelvotecSpotlightToolStripLocation = unplaced;
+            meldeVo.SettingTelvotecLaserToolStripLocation = meldeVo.SettingTelvotecAudioToolStripLocation = unplaced;
+            global::NAudioControls.Properties.Settings.Default.SettingMicrophoneToolStripLocation = unplaced;
+            global::CommonControls.Properties.Settings.Default.SettingToolStripDeviceLocation = unplaced;
             UiThread.Run(() =>
             {
                 using (global::GalteRex.GalteRexFormMain form = new global::GalteRex.GalteRexFormMain())

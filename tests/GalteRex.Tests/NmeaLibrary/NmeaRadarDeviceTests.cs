@@ -60,21 +60,32 @@ namespace GalteRex.Tests.NmeaLibrary
         [Fact]
         public void TwoSentencesInOneTcpReadBothCount()
         {
-            // Both sentences come in one write.
-            withTcpRadar((device, link) =>
+            // A radar on TCP: the device connects to it, and both sentences come in one write.
+            TcpListener radar = new TcpListener(IPAddress.Loopback, 0);
+            radar.Start();
+            using (NmeaRadarNetworkDevice device = new NmeaRadarNetworkDevice())
             {
-                byte[] ttm = sentence("RATTM,07,1.2,045.0,T,3.5,180.0,T,0.4,2.0,N,TANKER,T,,101500.00,A");
-                byte[] gga = sentence("IIGGA,101500,5230.000,N,00410.000,E,1,07,1.0,3.0,M,47.0,M,,");
-                byte[] both = new byte[ttm.Length + gga.Length];
-                ttm.CopyTo(both, 0);
-                gga.CopyTo(both, ttm.Length);
-                link.Send(both);
+                device.NetworkProtocol = NetworkProtocolType.TCP;
+                device.RemoteEndPoint = new NetworkDeviceEndPoint("127.0.0.1", ((IPEndPoint)radar.LocalEndpoint).Port);
+                device.Connect();
+                using (Socket link = radar.AcceptSocket())
+                {
+                    Thread.Sleep((int)device.ResponseTimeoutTimerInterval + 500);
+                    byte[] ttm = sentence("RATTM,07,1.2,045.0,T,3.5,180.0,T,0.4,2.0,N,TANKER,T,,101500.00,A");
+                    byte[] gga = sentence("IIGGA,101500,5230.000,N,00410.000,E,1,07,1.0,3.0,M,47.0,M,,");
+                    byte[] both = new byte[ttm.Length + gga.Length];
+                    ttm.CopyTo(both, 0);
+                    gga.CopyTo(both, ttm.Length);
+                    link.Send(both);
 
-                global::GalteRex.Tests.IoDeviceLibrary.TestWait.Until(() => device.RadarTargets.Count == 1 && device.Latitude != 0.0);
-                Assert.Single(device.RadarTargets);
-                Assert.Equal("TANKER", device.RadarTargets[0].TargetName);
-                Assert.Equal(5230.0, device.Latitude, 3);
-            });
+                    global::GalteRex.Tests.IoDeviceLibrary.TestWait.Until(() => device.RadarTargets.Count == 1 && device.Latitude != 0.0);
+                    Assert.Single(device.RadarTargets);
+                    Assert.Equal("TANKER", device.RadarTargets[0].TargetName);
+                    Assert.Equal(5230.0, device.Latitude, 3);
+                }
+                device.Close("test done");
+            }
+            radar.Stop();
         }
 
         /// <summary>A radar on TCP: the device connects to it; the test writes on the accepted link.</summary>

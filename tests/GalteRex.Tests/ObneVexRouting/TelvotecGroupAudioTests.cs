@@ -79,16 +79,15 @@ namespace GalteRex.Tests.ObneVexRouting
         }
 
         /// <summary>
-        /// The group of one MNS unit whose Barix streamer (the stand-in speaker, on the custom
-        /// firmware) hands the group its stream source, the speaker's own RTP port on 127.0.0.1,
-        /// as an end point: the group streamer's list saved as the group editor saves it (to
-        /// groupPort on 127.0.0.1, or with no address, as a new profile has, for 0) and read with
-        /// the group's settings. The body gets the group, the speaker and a tone of the given
-        /// length; the saved list is put back.
+        /// Job: the group streamer's end points, as the main window's group manager joins them:
+        /// its settings bring the saved group streamer, a speaker on the custom firmware (the
+        /// stand-in's) hands the group its stream source as an end point, and the group streamer
+        /// plays to it, again at once after a Stop.
         /// </summary>
-        private static void withSpeakerGroup(int groupPort, double seconds, Action<TelvotecGroupManager, BarixStreamerSimulator, string> body)
+        [Fact]
+        public void GroupStreamerPlaysToTheSpeakersStreamSourceAgainAfterStop()
         {
-            string path = global::GalteRex.Tests.AudioStreamerLibrary.TestAudio.WriteTone(seconds);
+            string path = global::GalteRex.Tests.AudioStreamerLibrary.TestAudio.WriteTone(0.2);
             System.Collections.Specialized.StringCollection savedList = global::AudioStreamerLibrary.DataManager.Instance.SettingMulticastList;
             using (BarixStreamerSimulator speaker = new BarixStreamerSimulator())
             {
@@ -97,24 +96,37 @@ namespace GalteRex.Tests.ObneVexRouting
                 BarixStreamingDevice streamer = (BarixStreamingDevice)mns.AudioStreamer;
                 // The group address the speaker listens to: here its own RTP port on 127.0.0.1.
                 speaker.Url1 = "rtp://127.0.0.1:" + speaker.RtpPort;
+                int groupPort = FreePort();
                 using (UnicastGroupStreamDevice edited = new UnicastGroupStreamDevice())
                 {
-                    if (groupPort != 0)
-                    {
-                        edited.RemoteIpAddress = "127.0.0.1";
-                        edited.RemotePort = groupPort;
-                    }
+                    // As the group editor saves it.
+                    edited.RemoteIpAddress = "127.0.0.1";
+                    edited.RemotePort = groupPort;
                     edited.SaveMulticastList();
                 }
                 TelvotecGroupManager group = new TelvotecGroupManager();
                 try
                 {
                     group.LoadOptionSettings();
+                    Assert.Equal(groupPort, group.AudioUnicaster.RemotePort);
+
                     global::GalteRex.Tests.AudioStreamerLibrary.TestAudio.Connect(streamer, speaker);
                     Assert.True(Until(() => streamer.StreamSources != null && streamer.StreamSources.Contains("127.0.0.1:" + speaker.RtpPort), 5000), "no stream source");
                     group.AddDevice(mns);
                     group.UpdateMulticastList();
-                    body(group, speaker, path);
+                    global::CommonLibrary.BaseTypes.MulticastEndPoint endPoint = Assert.Single(group.MulticastEndPoints);
+                    Assert.Equal(speaker.RtpPort, endPoint.Port);
+
+                    group.AudioUnicaster.Connect();
+                    group.AudioUnicaster.Play(path);
+                    Assert.True(Until(() => group.AudioUnicaster.AudioStreamState == AudioStateType.Stopped && speaker.RtpPacketCount >= 10, 15000), "the speaker got no group stream");
+                    group.AudioUnicaster.Stop();
+                    int before = speaker.RtpPacketCount;
+                    System.Diagnostics.Stopwatch watch = System.Diagnostics.Stopwatch.StartNew();
+                    group.AudioUnicaster.Play(path);
+                    Assert.True(Until(() => speaker.RtpPacketCount > before, 15000));
+                    Assert.True(watch.ElapsedMilliseconds < 1500, "the stream after Stop came " + watch.ElapsedMilliseconds + " ms late");
+                    Assert.True(Until(() => speaker.RtpPacketCount - before >= 10, 5000), "the stream after Stop was cut short");
                 }
                 finally
                 {
@@ -129,35 +141,6 @@ namespace GalteRex.Tests.ObneVexRouting
         }
 
         /// <summary>
-        /// Job: the group streamer's end points, as the main window's group manager joins them:
-        /// its settings bring the saved group streamer, a speaker on the custom firmware (the
-        /// stand-in's) hands the group its stream source as an end point, and the group streamer
-        /// plays to it, again at once after a Stop.
-        /// </summary>
-        [Fact]
-        public void GroupStreamerPlaysToTheSpeakersStreamSourceAgainAfterStop()
-        {
-            int groupPort = FreePort();
-            withSpeakerGroup(groupPort, 0.2, (group, speaker, path) =>
-            {
-                Assert.Equal(groupPort, group.AudioUnicaster.RemotePort);
-                global::CommonLibrary.BaseTypes.MulticastEndPoint endPoint = Assert.Single(group.MulticastEndPoints);
-                Assert.Equal(speaker.RtpPort, endPoint.Port);
-
-                group.AudioUnicaster.Connect();
-                group.AudioUnicaster.Play(path);
-                Assert.True(Until(() => group.AudioUnicaster.AudioStreamState == AudioStateType.Stopped && speaker.RtpPacketCount >= 10, 15000), "the speaker got no group stream");
-                group.AudioUnicaster.Stop();
-                int before = speaker.RtpPacketCount;
-                System.Diagnostics.Stopwatch watch = System.Diagnostics.Stopwatch.StartNew();
-                group.AudioUnicaster.Play(path);
-                Assert.True(Until(() => speaker.RtpPacketCount > before, 15000));
-                Assert.True(watch.ElapsedMilliseconds < 1500, "the stream after Stop came " + watch.ElapsedMilliseconds + " ms late");
-                Assert.True(Until(() => speaker.RtpPacketCount - before >= 10, 5000), "the stream after Stop was cut short");
-            });
-        }
-
-        /// <summary>
         /// Job: play on the group streamer of a new profile, which has no address of its own: it
         /// cannot open, so it sends the speaker nothing (no late burst), and Stop ends its stream
         /// at once, as a second press of the preset's hotkey does.
@@ -165,23 +148,52 @@ namespace GalteRex.Tests.ObneVexRouting
         [Fact]
         public void GroupStreamerThatCannotOpenSendsNothingAndStops()
         {
-            withSpeakerGroup(0, 3.0, (group, speaker, path) =>
+            string path = global::GalteRex.Tests.AudioStreamerLibrary.TestAudio.WriteTone(3.0);
+            System.Collections.Specialized.StringCollection savedList = global::AudioStreamerLibrary.DataManager.Instance.SettingMulticastList;
+            using (BarixStreamerSimulator speaker = new BarixStreamerSimulator())
             {
-                Assert.Single(group.MulticastEndPoints);
-                group.Connect();
-                Assert.True(Until(() => group.StartupComplete, 15000), "startup");
-                Assert.NotEqual(ConnectionStateType.Connected, group.AudioUnicaster.ConnectionState);
+                TelvotecMnsDevice mns = new TelvotecMnsDevice(TelvotecDeviceTypes.Custom) { DeviceName = "mns" };
+                mns.AddDevice(DeviceTypes.Barix_Exstreamer_Audio_Streamer);
+                BarixStreamingDevice streamer = (BarixStreamingDevice)mns.AudioStreamer;
+                speaker.Url1 = "rtp://127.0.0.1:" + speaker.RtpPort;
+                using (UnicastGroupStreamDevice edited = new UnicastGroupStreamDevice())
+                {
+                    // A new profile: no group streamer address saved.
+                    edited.SaveMulticastList();
+                }
+                TelvotecGroupManager group = new TelvotecGroupManager();
+                try
+                {
+                    group.LoadOptionSettings();
+                    global::GalteRex.Tests.AudioStreamerLibrary.TestAudio.Connect(streamer, speaker);
+                    Assert.True(Until(() => streamer.StreamSources != null && streamer.StreamSources.Contains("127.0.0.1:" + speaker.RtpPort), 5000), "no stream source");
+                    group.AddDevice(mns);
+                    group.UpdateMulticastList();
+                    Assert.Single(group.MulticastEndPoints);
+                    group.Connect();
+                    Assert.True(Until(() => group.StartupComplete, 15000), "startup");
+                    Assert.NotEqual(ConnectionStateType.Connected, group.AudioUnicaster.ConnectionState);
 
-                group.RoutingScheme = RoutingSchemeType.Multicast;
-                group.Play(path);
-                Assert.True(Until(() => group.AudioUnicaster.AudioStreamState != AudioStateType.Stopped, 5000));
-                System.Threading.Thread.Sleep(2000);
-                group.Stop();
-                Assert.True(Until(() => group.AudioUnicaster.AudioStreamState == AudioStateType.Stopped, 1000), "Stop does not end the stream");
-                // An end point socket opened on the packet path waits out the socket time-out.
-                System.Threading.Thread.Sleep(group.AudioUnicaster.SocketTimeOut);
-                Assert.Equal(0, speaker.RtpPacketCount);
-            });
+                    group.RoutingScheme = RoutingSchemeType.Multicast;
+                    group.Play(path);
+                    Assert.True(Until(() => group.AudioUnicaster.AudioStreamState != AudioStateType.Stopped, 5000));
+                    System.Threading.Thread.Sleep(2000);
+                    group.Stop();
+                    Assert.True(Until(() => group.AudioUnicaster.AudioStreamState == AudioStateType.Stopped, 1000), "Stop does not end the stream");
+                    // An end point socket opened on the packet path waits out the socket time-out.
+                    System.Threading.Thread.Sleep(group.AudioUnicaster.SocketTimeOut);
+                    Assert.Equal(0, speaker.RtpPacketCount);
+                }
+                finally
+                {
+                    mns.Close("test done");
+                    group.Close();
+                    group.Dispose();
+                    global::AudioStreamerLibrary.DataManager.Instance.SettingMulticastList = savedList;
+                    global::AudioStreamerLibrary.DataManager.Instance.Save();
+                    File.Delete(path);
+                }
+            }
         }
 
         /// <summary>
