@@ -23,7 +23,7 @@ namespace GalteRex.Tests.IoDeviceLibrary
 
                 // The status poll reads the holding registers; its first answer completes startup.
                 Assert.True(TestWait.Until(() => device.StartupComplete));
-                Assert.Contains((byte)3, standIn.Requests);
+                lock (standIn.Requests) Assert.Contains((byte)3, standIn.Requests);
             }
         }
 
