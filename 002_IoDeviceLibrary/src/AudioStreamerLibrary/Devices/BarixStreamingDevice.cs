@@ -3290,6 +3290,14 @@ namespace AudioStreamerLibrary.Devices
                     AudioController.ReconnectLostConnectionDelay = ReconnectLostConnectionDelay;
 
                     this.audioControllerStartupComplete = true;
+
+                    // The controller's connection changes are relayed only from here on: a
+                    // Connected that the setter held back while the controller was swapped is
+                    // taken now, while the stream port is open.
+                    if (this.InterfacePortConnected)
+                    {
+                        this.ConnectionState = this.AudioController.ConnectionState;
+                    }
                 }
                 else
                 {
