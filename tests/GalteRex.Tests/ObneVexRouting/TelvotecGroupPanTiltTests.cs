@@ -70,7 +70,8 @@ namespace GalteRex.Tests.ObneVexRouting
                 try
                 {
                     group.Connect();
-                    Assert.True(waitFor(() => a.PanTiltControllerConnected && b.PanTiltControllerConnected), "heads connected");
+                    // The heads take moves once started up: their soft limits are read by then.
+                    Assert.True(waitFor(() => a.PanTiltControllerConnected && b.PanTiltControllerConnected && a.PanTiltController.StartupComplete && b.PanTiltController.StartupComplete), "heads started up");
 
                     group.MoveToCoordinates(90.0f, -30.0f);
                     CoordinatesFloatType target = new CoordinatesFloatType(90.0f, -30.0f);
