@@ -1063,14 +1063,16 @@ namespace MassNotificationLibrary.Devices
                         return;
                     }
 
-                    // The endpoint list is replaced by a new instance and not cleared in place, so
-                    // a ReadOnlyCollection handed out earlier keeps the old contents.
-                    audioStreamEndpoints = new List<string>();
+                    // The endpoint list is replaced by a new instance, filled before it replaces
+                    // the old one: a ReadOnlyCollection handed out earlier keeps the old contents,
+                    // and one handed out meanwhile (the group enumerates it) is never filled under it.
+                    List<string> endpoints = new List<string>();
 
                     foreach (NetworkDeviceEndPoint endpoint in getAudioStreamsResponse.AudioStreamEndpoints)
                     {                        
-                        audioStreamEndpoints.Add(endpoint.ToString());
+                        endpoints.Add(endpoint.ToString());
                     }
+                    audioStreamEndpoints = endpoints;
 
                     OnPropertyChanged("StreamSources");
                     break;
@@ -1087,12 +1089,13 @@ namespace MassNotificationLibrary.Devices
                         return;
                     }
 
-                    audioStreamEndpoints = new List<string>();
+                    List<string> sentEndpoints = new List<string>();
 
                     foreach (NetworkDeviceEndPoint endpoint in setAudioStreamsResponse.AudioStreamEndpoints)
                     {
-                        audioStreamEndpoints.Add(endpoint.ToString());
+                        sentEndpoints.Add(endpoint.ToString());
                     }
+                    audioStreamEndpoints = sentEndpoints;
 
                     OnPropertyChanged("StreamSources");
                     break;
