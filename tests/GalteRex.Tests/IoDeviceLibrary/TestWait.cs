@@ -24,13 +24,20 @@ namespace GalteRex.Tests.IoDeviceLibrary
             Xunit.Assert.True(Until(condition, timeoutMs), "timed out");
         }
 
-        /// <summary>A port that is free on 127.0.0.1 when asked.</summary>
+        /// <summary>The ports FreePort has handed out in this test run.</summary>
+        private static readonly System.Collections.Generic.HashSet<int> givenPorts = new System.Collections.Generic.HashSet<int>();
+
+        /// <summary>
+        /// A port that is free on 127.0.0.1 when asked and that no earlier call handed out (the
+        /// system may give a closed probe's port again at once, so two servers got one port).
+        /// </summary>
         public static int FreePort()
         {
             System.Net.Sockets.TcpListener probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
             probe.Start();
             int port = ((System.Net.IPEndPoint)probe.LocalEndpoint).Port;
             probe.Stop();
+            lock (givenPorts) if (!givenPorts.Add(port)) return FreePort();
             return port;
         }
 
