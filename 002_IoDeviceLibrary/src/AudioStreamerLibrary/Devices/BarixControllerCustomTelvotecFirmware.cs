@@ -212,8 +212,8 @@ namespace AudioStreamerLibrary.Devices
         }
 
         /// <summary>
-        /// Reads the configuration, the state, the volume and the digital I/O; the configuration
-        /// reply completes the startup.
+        /// Reads the configuration, the state, the volume and the digital I/O; the volume reply,
+        /// which comes after the configuration and the state, completes the startup.
         /// </summary>
         protected override void StartupQuery()
         {
@@ -281,10 +281,6 @@ namespace AudioStreamerLibrary.Devices
                     }
                 }
                 changed = new[] { "StreamSources" };
-                if (!StartupComplete)
-                {
-                    StartupComplete = true;
-                }
             }
             else if (barixCommand is ShowStatus)
             {
@@ -299,6 +295,10 @@ namespace AudioStreamerLibrary.Devices
                 GetVolume volume = (GetVolume)barixCommand;
                 base.Volume = volume.Volume;
                 base.VolumePercentage = volume.VolumePercentage;
+                if (!StartupComplete)
+                {
+                    StartupComplete = true;
+                }
             }
             else if (barixCommand is GetDigitalInput)
             {
