@@ -3290,6 +3290,10 @@ namespace AudioStreamerLibrary.Devices
                     AudioController.ReconnectLostConnectionDelay = ReconnectLostConnectionDelay;
 
                     this.audioControllerStartupComplete = true;
+
+                    // The new controller connected while this handler still passed over its
+                    // changes, so a Connected refused meanwhile is taken from it now.
+                    this.ConnectionState = this.AudioController.ConnectionState;
                 }
                 else
                 {
