@@ -141,8 +141,8 @@ namespace AudioStreamerLibrary.Devices
                 if (base.ConnectionState != value)
                 {
                     // This device is not reported as Connected while the controller is not yet
-                    // Connected. The controller's own ConnectionState change later raises the
-                    // state through the property-changed handler.
+                    // Connected. The controller's own ConnectionState change, or the end of its
+                    // startup, later raises the state through the property-changed handler.
                     if (value == ConnectionStateType.Connected &&
                         this.AudioController != null &&
                         this.AudioController.ConnectionState != ConnectionStateType.Connected)
@@ -3290,6 +3290,9 @@ namespace AudioStreamerLibrary.Devices
                     AudioController.ReconnectLostConnectionDelay = ReconnectLostConnectionDelay;
 
                     this.audioControllerStartupComplete = true;
+                    // A Connected refused while the controller started up (the firmware's
+                    // controller reconnects) is taken from the controller now.
+                    this.ConnectionState = this.AudioController.ConnectionState;
                 }
                 else
                 {
