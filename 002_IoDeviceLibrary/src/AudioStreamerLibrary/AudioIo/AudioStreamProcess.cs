@@ -631,10 +631,15 @@ namespace AudioStreamerLibrary.AudioIo
                 stopRequested = false;
                 paused = false;
                 AudioStreamProperties = new AudioStreamPropertiesType(name, duration, state, 0);
-                pendingSource = source;
             }
             AudioStreamState = state;
             OnPropertyChanged("AudioStreamProperties");
+            // The stream thread gets the source only now: the Stopped it sets at the end of a
+            // short source must not come before this state.
+            lock (sync)
+            {
+                pendingSource = source;
+            }
             wakeUp.Set();
         }
 
