@@ -34,9 +34,9 @@ namespace GalteRex.Tests.AudioStreamerControls
         /// <summary>
         /// Job: the microphone tool strip. With a streamer connected to the Barix stand-in and a
         /// microphone acquired, its button asks for the microphone (PlayAudio, with the preset's
-        /// SetVolume), sets the preset's volume on the streamer and starts the microphone stream;
-        /// a second click sends the streamer's stop and the button shows off. With no sound card
-        /// the streamer then asks whether to go on, and Cancel stops the stream.
+        /// SetVolume), sets the preset's volume on the streamer and starts the microphone stream.
+        /// With no sound card the streamer asks whether to go on; a second click sends the
+        /// streamer's stop and the button shows off, and Cancel stops the stream.
         /// </summary>
         [Fact]
         public void MicrophoneButton_SetsPresetVolumeStartsAndStops()
@@ -81,14 +81,16 @@ namespace GalteRex.Tests.AudioStreamerControls
                         Assert.True(UiThread.Poll(() => streamer.VolumePercentage == 40));
                         Assert.True(UiThread.Poll(() => button.State && streamer.AudioStreamState == AudioStateType.Mic_On));
 
+                        // No sound card: the microphone does not open and the streamer asks the user
+                        // (from its stream thread), before a second click can stop the stream that
+                        // asks; Cancel then ends the stream.
+                        Form question = null;
+                        Assert.True(UiThread.Poll(() => (question = findForm("Compression type not supported")) != null));
+
                         button.PerformClick();
                         Assert.True(UiThread.Poll(() => !button.State && speaker.Commands.Contains("stop file=now")));
                         Assert.Single(plays);
 
-                        // No sound card: the microphone does not open and the streamer asks the user
-                        // (from its stream thread); Cancel ends the stream.
-                        Form question = null;
-                        Assert.True(UiThread.Poll(() => (question = findForm("Compression type not supported")) != null));
                         question.Invoke(new Action(() => question.Close()));
                         Assert.True(UiThread.Poll(() => streamer.AudioStreamState == AudioStateType.Stopped));
                     });
