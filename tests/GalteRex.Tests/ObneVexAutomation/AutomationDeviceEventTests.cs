@@ -303,11 +303,14 @@ namespace GalteRex.Tests.ObneVexAutomation
             global::AudioStreamerLibrary.DataManager data = global::AudioStreamerLibrary.DataManager.Instance;
             StringCollection before = data.SettingAudioFiles;
             using (BarionetStandIn standIn = new BarionetStandIn(relays: 2, digitalOutputs: 0, digitalInputs: 2, analogInputs: 0))
+            // The hall's speakers take the stream: sent to a port nobody holds, it stopped at its
+            // first packets (SocketException), not when the file ended.
+            using (UdpClient speakers = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0)))
             {
                 TelvotecIoDevice io = ioUnit(standIn, "io");
                 TelvotecGroupManager manager = group(io);
                 MulticastAudioStreamDevice multicaster = (MulticastAudioStreamDevice)manager.Multicaster;
-                MulticastEndPoint hall = new MulticastEndPoint(true, "hall", "127.0.0.1", TestWait.FreeUdpPort());
+                MulticastEndPoint hall = new MulticastEndPoint(true, "hall", "127.0.0.1", ((IPEndPoint)speakers.Client.LocalEndPoint).Port);
                 multicaster.AddEndPoint(hall);
                 try
                 {
