@@ -16,15 +16,6 @@ namespace GalteRex.Tests.GalteRex
     [Collection("CommonControls UI")]
     public class AlarmDialogTests
     {
-        private static int freePort()
-        {
-            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
-        }
-
         /// <summary>
         /// Runs body on the UI thread with the main window shown and a TELVOTEC MNS unit (its
         /// notifier alone, on the library's simulator with one stored file) in its device list,
@@ -34,7 +25,7 @@ namespace GalteRex.Tests.GalteRex
         {
             UiThread.Run(() =>
             {
-                int port = freePort();
+                int port = IoDeviceLibrary.TestWait.FreePort();
                 using (TelvotecMassNotificationSimulatorNetwork simulator = new TelvotecMassNotificationSimulatorNetwork())
                 using (global::GalteRex.GalteRexFormMain form = new global::GalteRex.GalteRexFormMain())
                 {

@@ -53,22 +53,13 @@ namespace GalteRex.Tests.MassNotificationLibrary
             }
         }
 
-        private static int freePort()
-        {
-            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
-        }
-
         /// <summary>
         /// Each change the reply raises already finds the new values, the MAC address included.
         /// </summary>
         [Fact]
         public void NetworkConfigurationReplyIsStoredBeforeItsChangesAreRaised()
         {
-            int port = freePort();
+            int port = IoDeviceLibrary.TestWait.FreePort();
             using (ConfiguredUnit unit = new ConfiguredUnit())
             using (TelvotecMassNotificationNetworkDevice device = new TelvotecMassNotificationNetworkDevice())
             {
@@ -111,7 +102,7 @@ namespace GalteRex.Tests.MassNotificationLibrary
         [Fact]
         public void NetworkConfigurationAnsweredLateIsStillApplied()
         {
-            int port = freePort();
+            int port = IoDeviceLibrary.TestWait.FreePort();
             using (ConfiguredUnit unit = new ConfiguredUnit())
             using (TelvotecMassNotificationNetworkDevice device = new TelvotecMassNotificationNetworkDevice())
             {

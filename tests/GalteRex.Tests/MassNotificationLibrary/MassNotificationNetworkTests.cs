@@ -27,7 +27,7 @@ namespace GalteRex.Tests.MassNotificationLibrary
 
         public MassNotificationNetworkTests()
         {
-            int port = freePort();
+            int port = IoDeviceLibrary.TestWait.FreePort();
             simulator = new TelvotecMassNotificationSimulatorNetwork();
             simulator.AddAudioFile(new AudioFileInfoType("1", "alert.wav", "Alert"));
             simulator.Connect("127.0.0.1", port);
@@ -43,15 +43,6 @@ namespace GalteRex.Tests.MassNotificationLibrary
             device.Dispose();
             simulator.Close("test done");
             simulator.Dispose();
-        }
-
-        private static int freePort()
-        {
-            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
         }
 
         private static void waitFor(Func<bool> condition)

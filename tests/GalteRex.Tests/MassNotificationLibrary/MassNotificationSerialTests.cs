@@ -19,15 +19,6 @@ namespace GalteRex.Tests.MassNotificationLibrary
     {
         private const int TIMEOUT = 5000;
 
-        private static int freePort()
-        {
-            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
-        }
-
         private static void waitFor(Func<bool> condition)
         {
             DateTime end = DateTime.Now.AddMilliseconds(TIMEOUT);
@@ -40,7 +31,7 @@ namespace GalteRex.Tests.MassNotificationLibrary
 
         private static TelvotecMassNotificationSimulatorNetwork startSimulator(out int port)
         {
-            port = freePort();
+            port = IoDeviceLibrary.TestWait.FreePort();
             TelvotecMassNotificationSimulatorNetwork simulator = new TelvotecMassNotificationSimulatorNetwork();
             simulator.AddAudioFile(new AudioFileInfoType("1", "alert.wav", "Alert"));
             simulator.Connect("127.0.0.1", port);

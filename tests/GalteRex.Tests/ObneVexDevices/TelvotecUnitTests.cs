@@ -19,15 +19,6 @@ namespace GalteRex.Tests.ObneVexDevices
     /// </summary>
     public class TelvotecUnitTests
     {
-        private static int freePort()
-        {
-            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
-        }
-
         private static bool waitFor(Func<bool> condition, int timeoutMs = 5000)
         {
             DateTime end = DateTime.Now.AddMilliseconds(timeoutMs);
@@ -41,7 +32,7 @@ namespace GalteRex.Tests.ObneVexDevices
 
         private static TelvotecMassNotificationSimulatorNetwork startSimulator(out int port)
         {
-            port = freePort();
+            port = IoDeviceLibrary.TestWait.FreePort();
             TelvotecMassNotificationSimulatorNetwork simulator = new TelvotecMassNotificationSimulatorNetwork();
             simulator.AddAudioFile(new AudioFileInfoType("1", "alert.wav", "Alert"));
             simulator.Connect("127.0.0.1", port);
@@ -159,7 +150,7 @@ namespace GalteRex.Tests.ObneVexDevices
                 barionet.RemoteIpAddress = "127.0.0.1";
                 barionet.RemotePort = standIn.Port;
                 unit.Router.RemoteIpAddress = "127.0.0.1";
-                unit.Router.RemotePort = freePort();
+                unit.Router.RemotePort = IoDeviceLibrary.TestWait.FreePort();
 
                 unit.Connect();
                 Assert.True(waitFor(() => barionet.StartupComplete && unit.StartupComplete));

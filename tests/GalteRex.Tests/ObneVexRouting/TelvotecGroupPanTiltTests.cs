@@ -16,15 +16,6 @@ namespace GalteRex.Tests.ObneVexRouting
     /// </summary>
     public class TelvotecGroupPanTiltTests
     {
-        private static int freePort()
-        {
-            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
-        }
-
         private static bool waitFor(Func<bool> condition, int timeoutMs = 10000)
         {
             DateTime end = DateTime.Now.AddMilliseconds(timeoutMs);
@@ -63,7 +54,7 @@ namespace GalteRex.Tests.ObneVexRouting
                 group.AddDevice(a);
                 group.AddDevice(b);
                 group.AudioUnicaster.RemoteIpAddress = "127.0.0.1";
-                group.AudioUnicaster.RemotePort = freePort();
+                group.AudioUnicaster.RemotePort = IoDeviceLibrary.TestWait.FreePort();
                 group.AudioUnicaster.SocketTimeOut = 300;
                 bool moved = false;
                 group.PropertyChanged += (s, e) => { if (e.PropertyName == "MoveStatus" && group.MoveStatus) moved = true; };
@@ -106,7 +97,7 @@ namespace GalteRex.Tests.ObneVexRouting
                 group.AddDevice(b);
                 // The group's streamer, set up as in the multicast dialog: here to 127.0.0.1.
                 group.AudioUnicaster.RemoteIpAddress = "127.0.0.1";
-                group.AudioUnicaster.RemotePort = freePort();
+                group.AudioUnicaster.RemotePort = IoDeviceLibrary.TestWait.FreePort();
                 group.AudioUnicaster.SocketTimeOut = 300;
                 try
                 {

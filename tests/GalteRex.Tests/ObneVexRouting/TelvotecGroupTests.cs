@@ -24,15 +24,6 @@ namespace GalteRex.Tests.ObneVexRouting
     /// </summary>
     public class TelvotecGroupTests
     {
-        private static int freePort()
-        {
-            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
-        }
-
         private static bool waitFor(Func<bool> condition, int timeoutMs = 5000)
         {
             DateTime end = DateTime.Now.AddMilliseconds(timeoutMs);
@@ -46,7 +37,7 @@ namespace GalteRex.Tests.ObneVexRouting
 
         private static TelvotecMassNotificationSimulatorNetwork startSimulator(out int port)
         {
-            port = freePort();
+            port = IoDeviceLibrary.TestWait.FreePort();
             TelvotecMassNotificationSimulatorNetwork simulator = new TelvotecMassNotificationSimulatorNetwork();
             simulator.AddAudioFile(new AudioFileInfoType("1", "alert.wav", "Alert"));
             simulator.Connect("127.0.0.1", port);
@@ -285,7 +276,7 @@ namespace GalteRex.Tests.ObneVexRouting
                 group.RoutingScheme = RoutingSchemeType.Broadcast;
                 // The group's streamer, set up as in the multicast dialog: here to 127.0.0.1.
                 group.AudioUnicaster.RemoteIpAddress = "127.0.0.1";
-                group.AudioUnicaster.RemotePort = freePort();
+                group.AudioUnicaster.RemotePort = IoDeviceLibrary.TestWait.FreePort();
                 group.AudioUnicaster.SocketTimeOut = 500;
                 try
                 {
@@ -321,7 +312,7 @@ namespace GalteRex.Tests.ObneVexRouting
             barionet.RemotePort = standIn.Port;
             group.AddDevice(io);
             group.AudioUnicaster.RemoteIpAddress = "127.0.0.1";
-            group.AudioUnicaster.RemotePort = freePort();
+            group.AudioUnicaster.RemotePort = IoDeviceLibrary.TestWait.FreePort();
             group.AudioUnicaster.SocketTimeOut = 300;
             return group;
         }
@@ -440,10 +431,10 @@ namespace GalteRex.Tests.ObneVexRouting
         public void WebInformationServer_AnswersDevicesRequest()
         {
             TelvotecGroupManager group = new TelvotecGroupManager();
-            TelvotecMnsDeviceGen2 unit = edgeUnit(freePort(), "mast");
+            TelvotecMnsDeviceGen2 unit = edgeUnit(IoDeviceLibrary.TestWait.FreePort(), "mast");
             group.AddDevice(unit);
             WebInformationServer server = Assert.IsType<WebInformationServer>(group.WebInformationServer);
-            int port = freePort();
+            int port = IoDeviceLibrary.TestWait.FreePort();
             server.WebListenerHost = "127.0.0.1";
             server.WebListenerPort = port.ToString();
             server.StreamEnabled = false;
@@ -499,9 +490,9 @@ namespace GalteRex.Tests.ObneVexRouting
         public void WebInformationServer_AnswersBadRequestsWithTheirErrorCodes()
         {
             TelvotecGroupManager group = new TelvotecGroupManager();
-            group.AddDevice(edgeUnit(freePort(), "mast"));
+            group.AddDevice(edgeUnit(IoDeviceLibrary.TestWait.FreePort(), "mast"));
             WebInformationServer server = (WebInformationServer)group.WebInformationServer;
-            int port = freePort();
+            int port = IoDeviceLibrary.TestWait.FreePort();
             server.WebListenerHost = "127.0.0.1";
             server.WebListenerPort = port.ToString();
             server.StreamEnabled = false;
@@ -535,8 +526,8 @@ namespace GalteRex.Tests.ObneVexRouting
         public void Managers_KeepUidsUniqueAndRefuseBadPlayback()
         {
             TelvotecDeviceManager manager = new TelvotecDeviceManager();
-            TelvotecMnsDeviceGen2 first = edgeUnit(freePort(), "first");
-            TelvotecMnsDeviceGen2 second = edgeUnit(freePort(), "second");
+            TelvotecMnsDeviceGen2 first = edgeUnit(IoDeviceLibrary.TestWait.FreePort(), "first");
+            TelvotecMnsDeviceGen2 second = edgeUnit(IoDeviceLibrary.TestWait.FreePort(), "second");
             second.Guid = first.Guid;
             manager.AddDevice(first);
             manager.AddDevice(second);
@@ -545,7 +536,7 @@ namespace GalteRex.Tests.ObneVexRouting
             Assert.Throws<NotSupportedException>(() => manager.AddDevice(new global::MassNotificationLibrary.Devices.TelvotecMassNotificationDevice()));
 
             TelvotecGroupManager group = new TelvotecGroupManager();
-            group.AddDevice(edgeUnit(freePort(), "mast"));
+            group.AddDevice(edgeUnit(IoDeviceLibrary.TestWait.FreePort(), "mast"));
             Assert.Throws<ArgumentNullException>(() => group.PlayRemoteFile(new List<int> { 0 }, "", false, 0, false, false));
             Assert.Throws<InvalidOperationException>(() => group.PlayRemoteFile(new List<int> { 0 }, "alert.wav", false, 0, false, false));
             group.Dispose();
