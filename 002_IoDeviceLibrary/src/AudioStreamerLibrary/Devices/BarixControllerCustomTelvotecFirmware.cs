@@ -271,15 +271,17 @@ namespace AudioStreamerLibrary.Devices
                 GetConfig config = (GetConfig)barixCommand;
                 ConfigureData = new ConfigureDataType(config.DhcpHostName, config.IpAddress, config.DefaultGateway, config.Netmask,
                     config.WebServerPort, config.Url1, config.Url2, config.Url3);
-                // The stream sources are the set URLs, in order, as the streaming client keeps them.
-                StreamSourceList.Clear();
+                // The stream sources are the set URLs, in order, as the streaming client keeps them;
+                // the list is filled before it replaces the old one, which a group may be reading.
+                System.Collections.Generic.List<string> sources = new System.Collections.Generic.List<string>();
                 foreach (string url in new[] { config.Url1, config.Url2, config.Url3 })
                 {
                     if (!string.IsNullOrEmpty(url))
                     {
-                        StreamSourceList.Add(url);
+                        sources.Add(url);
                     }
                 }
+                StreamSourceList = sources;
                 changed = new[] { "StreamSources" };
             }
             else if (barixCommand is ShowStatus)
