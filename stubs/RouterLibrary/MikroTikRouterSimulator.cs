@@ -187,7 +187,7 @@ namespace Stubs.RouterLibrary
                     List<List<string>> reply;
                     lock (sync)
                     {
-                        Sentences.Add(string.Join(" ", sentence));
+                        lock (Sentences) Sentences.Add(string.Join(" ", sentence));
                         reply = answer(sentence, ref challenge);
                     }
                     // a whole reply goes out in one write

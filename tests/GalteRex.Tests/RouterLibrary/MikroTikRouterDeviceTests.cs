@@ -122,7 +122,7 @@ namespace GalteRex.Tests.RouterLibrary
             using (MikroTikRouterSimulator router = new MikroTikRouterSimulator { Password = "secret" })
             using (MikroTikRouterDevice device = connect(router, "wrong"))
             {
-                Assert.True(until(() => router.Sentences.Count(s => s.StartsWith("/login =name=")) >= 4));
+                Assert.True(until(() => IoDeviceLibrary.TestWait.Copy(router.Sentences).Count(s => s.StartsWith("/login =name=")) >= 4));
                 Thread.Sleep(300);
                 Assert.False(router.LoggedIn);
                 Assert.False(device.LoggedIn);
@@ -203,7 +203,7 @@ namespace GalteRex.Tests.RouterLibrary
 
                 Assert.True(until(() => !device.PowerState));
                 Assert.Equal("is_off", router.Menu("/system/script/environment")[0]["value"]);
-                Assert.Contains(router.Sentences, s => s == "/system/script/run =number=power_off");
+                Assert.Contains(IoDeviceLibrary.TestWait.Copy(router.Sentences), s => s == "/system/script/run =number=power_off");
             }
         }
     }
