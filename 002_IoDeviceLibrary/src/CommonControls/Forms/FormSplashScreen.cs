@@ -22,8 +22,12 @@ namespace CommonControls.Forms
         private static FormSplashScreen splashScreen = null;
         private static string statusText = string.Empty;
         private static TypeOfMessage statusType = TypeOfMessage.Information;
-        private static bool closeRequested = false;
+        // shows begun and closes asked for: the n-th close is for the n-th show, so a close
+        // stays with its own screen when an earlier screen's thread has not ended yet
+        private static int showCount = 0;
+        private static int closeCount = 0;
 
+        private int showNumber;
         private readonly Label labelTitle;
         private readonly Label labelStatus;
 
@@ -63,17 +67,14 @@ namespace CommonControls.Forms
             FormSplashScreen form;
             lock (splashLock)
             {
-                if (splashScreen != null)
+                showCount++;
+                if (closeCount >= showCount)
                 {
-                    return;
-                }
-                if (closeRequested)
-                {
-                    // closed before it was up: the close is used up
-                    closeRequested = false;
+                    // closed before it was up
                     return;
                 }
                 splashScreen = new FormSplashScreen();
+                splashScreen.showNumber = showCount;
                 form = splashScreen;
             }
             try
@@ -88,8 +89,10 @@ namespace CommonControls.Forms
             {
                 lock (splashLock)
                 {
-                    splashScreen = null;
-                    closeRequested = false;
+                    if (splashScreen == form)
+                    {
+                        splashScreen = null;
+                    }
                 }
                 form.Dispose();
             }
@@ -120,7 +123,7 @@ namespace CommonControls.Forms
             FormSplashScreen form;
             lock (splashLock)
             {
-                closeRequested = true;
+                closeCount++;
                 form = splashScreen;
             }
             invoke(form, () => form.Close());
@@ -141,7 +144,7 @@ namespace CommonControls.Forms
             bool close;
             lock (splashLock)
             {
-                close = closeRequested;
+                close = closeCount >= showNumber;
             }
             if (close)
             {
