@@ -22,6 +22,19 @@ namespace GalteRex.Tests.GalteRex
         }
 
         /// <summary>
+        /// The toolbars unplaced (as the program resets them), so they take their default rows.
+        /// </summary>
+        internal static void UnplaceToolbars()
+        {
+            Point unplaced = global::CommonControls.Forms.FormBase.PointZero;
+            global::MeldeVo.Properties.Settings meldeVo = global::MeldeVo.Properties.Settings.Default;
+            meldeVo.SettingTelvotecPanTiltToolStripLocation = meldeVo.SettingTelvotecVideoToolStripLocation = meldeVo.SettingTelvotecSpotlightToolStripLocation = unplaced;
+            meldeVo.SettingTelvotecLaserToolStripLocation = meldeVo.SettingTelvotecAudioToolStripLocation = unplaced;
+            global::NAudioControls.Properties.Settings.Default.SettingMicrophoneToolStripLocation = unplaced;
+            global::CommonControls.Properties.Settings.Default.SettingToolStripDeviceLocation = unplaced;
+        }
+
+        /// <summary>
         /// Job: the main window starts with two saved presets: the audio toolbar, which shows a
         /// button for each, keeps a place of its own in the tool strip rows (over no other strip).
         /// </summary>
@@ -38,13 +51,7 @@ namespace GalteRex.Tests.GalteRex
                         new global::AudioStreamerLibrary.AudioIo.AudioPresetType("Evacuate", wave, 70, false, true, 0, true, "E", true, string.Empty),
                         new global::AudioStreamerLibrary.AudioIo.AudioPresetType("Drill", wave, 70, false, true, 1, true, "D", true, string.Empty),
                     }, settings.Manager.AlertPreset, settings.Manager.MicrophonePreset);
-                    // The toolbars unplaced (as the program resets them), so they take their default rows.
-                    Point unplaced = global::CommonControls.Forms.FormBase.PointZero;
-                    global::MeldeVo.Properties.Settings meldeVo = global::MeldeVo.Properties.Settings.Default;
-                    meldeVo.SettingTelvotecPanTiltToolStripLocation = meldeVo.SettingTelvotecVideoToolStripLocation = meldeVo.SettingTelvotecSpotlightToolStripLocation = unplaced;
-                    meldeVo.SettingTelvotecLaserToolStripLocation = meldeVo.SettingTelvotecAudioToolStripLocation = unplaced;
-                    global::NAudioControls.Properties.Settings.Default.SettingMicrophoneToolStripLocation = unplaced;
-                    global::CommonControls.Properties.Settings.Default.SettingToolStripDeviceLocation = unplaced;
+                    UnplaceToolbars();
                     UiThread.Run(() =>
                     {
                         using (global::GalteRex.GalteRexFormMain form = new global::GalteRex.GalteRexFormMain())

@@ -46,12 +46,7 @@ namespace GalteRex.Tests.GalteRex
         [Fact]
         public void MainWindowSavesTheDeviceToolbarWhereItShowsIt()
         {
-            System.Drawing.Point unplaced = global::CommonControls.Forms.FormBase.PointZero;
-            global::MeldeVo.Properties.Settings meldeVo = global::MeldeVo.Properties.Settings.Default;
-            meldeVo.SettingTelvotecPanTiltToolStripLocation = meldeVo.SettingTelvotecVideoToolStripLocation = meldeVo.SettingTelvotecSpotlightToolStripLocation = unplaced;
-            meldeVo.SettingTelvotecLaserToolStripLocation = meldeVo.SettingTelvotecAudioToolStripLocation = unplaced;
-            global::NAudioControls.Properties.Settings.Default.SettingMicrophoneToolStripLocation = unplaced;
-            global::CommonControls.Properties.Settings.Default.SettingToolStripDeviceLocation = unplaced;
+            AudioPresetEditorTests.UnplaceToolbars();
             UiThread.Run(() =>
             {
                 using (global::GalteRex.GalteRexFormMain form = new global::GalteRex.GalteRexFormMain())
