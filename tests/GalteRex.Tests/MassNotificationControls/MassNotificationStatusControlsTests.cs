@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Windows.Forms;
+using CommonLibrary.BaseTypes;
 using CommonLibrary.Protocol;
 using global::MassNotificationControls.UserControls;
 using global::MassNotificationLibrary.Devices;
@@ -57,7 +58,8 @@ namespace GalteRex.Tests.MassNotificationControls
 
         /// <summary>
         /// Job: the (detailed) status control shows the unit's status details once the unit has
-        /// reported them: module state, temperature, battery, amplifier and driver counts, free space.
+        /// reported them: module state, temperature, battery, amplifier and driver counts, free space,
+        /// and its working drivers as active (all of a healthy unit; the others once 2 and 5 fault).
         /// </summary>
         [Fact]
         public void DetailedStatusControl_ShowsTheUnitsStatusDetails()
@@ -79,6 +81,15 @@ namespace GalteRex.Tests.MassNotificationControls
                     Assert.Equal(TelvotecMassNotificationSimulator.DEFAULT_BATTERY_CHARGE + " %", status.BatteryCharge);
                     Assert.Equal(TelvotecMassNotificationSimulator.DEFAULT_AMPLIFIER_COUNT, status.AmplifierCount);
                     Assert.Equal(TelvotecMassNotificationSimulator.DEFAULT_DRIVER_COUNT, status.DriverCount);
+                    Assert.Equal("Driver 1, Driver 2, Driver 3, Driver 4, Driver 5, Driver 6, Driver 7", status.DriversActive);
+
+                    // Drivers 2 and 5 stop working (the unit sends its working mask).
+                    simulator.StatusDetails = new StatusDetailsType(DataAcquisitionModuleStatusType.Active, (DioAlertsValueType)0, 20, 100,
+                        TelvotecMassNotificationSimulator.DEFAULT_AMPLIFIER_COUNT, new BitMask16(0xFFFF),
+                        TelvotecMassNotificationSimulator.DEFAULT_DRIVER_COUNT, 0xFFFFFFEDu, 0.0, 0.0);
+                    device.QueryStatusDetails();
+                    Assert.True(UiThread.Poll(() => status.DriverStatus == "Driver 2, Driver 5"), "driver faults: " + status.DriverStatus);
+                    Assert.Equal("Driver 1, Driver 3, Driver 4, Driver 6, Driver 7", status.DriversActive);
                     form.Close();
                 }
             });

@@ -271,7 +271,7 @@ namespace MassNotificationLibrary.Devices
         [XmlIgnore]
         public BitMask32 DriversActive
         {
-            get { return (statusDetails == null) ? (BitMask32)0u : statusDetails.DriverStatus; }
+            get { return (statusDetails == null) ? (BitMask32)0u : (BitMask32)(((DriverCount >= 32) ? uint.MaxValue : ((1u << DriverCount) - 1u)) & ~(uint)statusDetails.DriverStatus); }
         }
 
         #endregion IMassNotifier
