@@ -71,7 +71,7 @@ namespace GalteRex.Tests.MeldeVo
         /// <summary>
         /// Job: on a TELVOTEC_IO unit (a router and a Barionet on their stand-ins), clicking the
         /// router's row opens the router's status filled at once, and clicking the I/O device's
-        /// row opens the status of the unit's Barionet.
+        /// row opens the status of the unit's Barionet, each view titled by the device it shows.
         /// </summary>
         [Fact]
         public void IoUnitRowsOpenTheRoutersAndTheIoDevicesStatus()
@@ -100,11 +100,13 @@ namespace GalteRex.Tests.MeldeVo
                         click(dialog, "Router");
                         RouterUserControlStatus routerStatus = Application.OpenForms.Cast<Form>().SelectMany(descendants).OfType<RouterUserControlStatus>().Single();
                         Assert.Equal("RB750", routerStatus.BoardName);
+                        Assert.Equal("MikroTik Router", routerStatus.FindForm().Text);
 
                         // The row reads "I/O Device" until the unit's next change relabels it.
                         click(dialog, rowNames(dialog).Contains("I/O Device") ? "I/O Device" : global::CommonControls.StringResourceManager.Instance.IoDevice);
                         IoDeviceUserControlStatus ioStatus = Application.OpenForms.Cast<Form>().SelectMany(descendants).OfType<IoDeviceUserControlStatus>().Single();
                         Assert.Same(barionet, ioStatus.IoDevice);
+                        Assert.Equal("Barix Barionet I/O Device", ioStatus.FindForm().Text);
                         dialog.Close();
                     }
                 });

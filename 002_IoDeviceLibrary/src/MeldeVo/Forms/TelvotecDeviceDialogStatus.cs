@@ -124,7 +124,8 @@ namespace MeldeVo.Forms
             }
             else
             {
-                view = new Form { Text = e.DeviceType.ToString().Replace('_', ' '), ClientSize = this.ClientSize };
+                // A TELVOTEC_IO unit's I/O row has the serial port server's type: its view is titled by the device it shows.
+                view = new Form { Text = status is IoDeviceUserControlStatus ? device.DeviceDescription : e.DeviceType.ToString().Replace('_', ' '), ClientSize = this.ClientSize };
                 status.Dock = DockStyle.Fill;
                 view.Controls.Add(status);
             }
