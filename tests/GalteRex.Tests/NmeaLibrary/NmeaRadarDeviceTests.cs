@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
@@ -141,6 +143,79 @@ namespace GalteRex.Tests.NmeaLibrary
                 Assert.Equal(5230.0, device.Latitude, 3);
                 Assert.Single(device.RadarTargets);
                 Assert.Equal("TANKER", device.RadarTargets[0].TargetName);
+            });
+        }
+
+        /// <summary>A radar on the protocol given (as the UDP and TCP tests above); test sends through the action it gets.</summary>
+        private static void withRadar(NetworkProtocolType protocol, Action<NmeaRadarNetworkDevice, Action<byte[]>> test)
+        {
+            if (protocol == NetworkProtocolType.TCP)
+            {
+                withTcpRadar((device, link) => test(device, data => link.Send(data)));
+                return;
+            }
+            int port = global::GalteRex.Tests.IoDeviceLibrary.TestWait.FreeUdpPort();
+            using (UdpClient radar = new UdpClient())
+            using (NmeaRadarNetworkDevice device = new NmeaRadarNetworkDevice())
+            {
+                device.NetworkProtocol = protocol;
+                device.RemoteEndPoint = new NetworkDeviceEndPoint("127.0.0.1", port);
+                device.Connect();
+                Thread.Sleep((int)device.ResponseTimeoutTimerInterval + 500);
+                test(device, data => radar.Send(data, data.Length, new IPEndPoint(IPAddress.Loopback, port)));
+                device.Close("test done");
+            }
+        }
+
+        [Theory]
+        [InlineData(NetworkProtocolType.UDP, "\r\n")]
+        [InlineData(NetworkProtocolType.UDP, "")]
+        [InlineData(NetworkProtocolType.TCP, "\r\n")]
+        public void SentenceWithoutChecksumIsDroppedAlone(NetworkProtocolType protocol, string lineEnd)
+        {
+            withRadar(protocol, (device, send) =>
+            {
+                List<string> received = global::GalteRex.Tests.IoDeviceLibrary.TestWait.RecordReceived(device);
+                // A datagram (or a whole line on TCP) the parser refuses: no "*hh".
+                send(Encoding.ASCII.GetBytes("$RATTM,05,0.8,090.0,T,1.0,270.0,T,0.2,1.0,N,FERRY,T,,101500.00,A" + lineEnd));
+                Thread.Sleep(300);
+                byte[] ttm = sentence("RATTM,07,1.2,045.0,T,3.5,180.0,T,0.4,2.0,N,TANKER,T,,101500.00,A");
+                send(ttm);
+
+                global::GalteRex.Tests.IoDeviceLibrary.TestWait.Until(() => global::GalteRex.Tests.IoDeviceLibrary.TestWait.Copy(received).Count > 0);
+                Thread.Sleep(300);
+                Assert.Equal(new[] { BitConverter.ToString(ttm) }, global::GalteRex.Tests.IoDeviceLibrary.TestWait.Copy(received));
+                Assert.Single(device.RadarTargets);
+                Assert.Equal("TANKER", device.RadarTargets[0].TargetName);
+            });
+        }
+
+        [Fact]
+        public void StreamCutInsideSentencesDeliversEverySentence()
+        {
+            withTcpRadar((device, link) =>
+            {
+                List<string> received = global::GalteRex.Tests.IoDeviceLibrary.TestWait.RecordReceived(device);
+                byte[] stream = new byte[0];
+                List<string> sent = new List<string>();
+                for (int target = 14; target <= 17; target++)
+                {
+                    byte[] ttm = sentence("RATTM," + target + ",1.2,045.0,T,3.5,180.0,T,0.4,2.0,N,T" + target + ",T,,101500.00,A");
+                    sent.Add(BitConverter.ToString(ttm));
+                    stream = stream.Concat(ttm).ToArray();
+                }
+                int length = stream.Length / 4;
+                // Three reads: #14 and the head of #15 | the rest of #15, #16 and the head of #17 | the rest of #17.
+                int[] cuts = { 0, length + 18, 3 * length + 30, stream.Length };
+                for (int i = 0; i < 3; i++)
+                {
+                    link.Send(stream, cuts[i], cuts[i + 1] - cuts[i], SocketFlags.None);
+                    Thread.Sleep(300);
+                }
+
+                global::GalteRex.Tests.IoDeviceLibrary.TestWait.Until(() => global::GalteRex.Tests.IoDeviceLibrary.TestWait.Copy(received).Count >= 4);
+                Assert.Equal(sent, global::GalteRex.Tests.IoDeviceLibrary.TestWait.Copy(received));
+                Assert.Equal(4, device.RadarTargets.Count);
             });
         }
     }

@@ -578,14 +578,19 @@ namespace CommonLibrary.Devices
                 if (used <= 0)
                 {
                     // A carried tail that this read did not complete is dropped; the read is
-                    // handled on its own. An unused tail of this read waits for the next one.
+                    // handled on its own. An unused tail of a stream read waits for the next one;
+                    // a datagram is whole, so nothing of it waits.
                     if (index < carried)
                     {
                         index = carried;
                         continue;
                     }
-                    unsolicitedTail = new byte[stop - index];
-                    Buffer.BlockCopy(data, index, unsolicitedTail, 0, stop - index);
+                    IInterfaceSocket socket = sender as IInterfaceSocket;
+                    if (socket == null || socket.NetworkProtocol == NetworkProtocolType.TCP)
+                    {
+                        unsolicitedTail = new byte[stop - index];
+                        Buffer.BlockCopy(data, index, unsolicitedTail, 0, stop - index);
+                    }
                     return;
                 }
                 index += used;

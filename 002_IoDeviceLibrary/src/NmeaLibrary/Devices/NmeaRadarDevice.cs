@@ -403,9 +403,10 @@ namespace NmeaLibrary.Devices
         }
 
         /// <summary>
-        /// Returns the number of bytes consumed: 0 when the sentence cannot be parsed, otherwise
-        /// the length of the one sentence parsed, so the caller hands on the bytes after it. That
-        /// count is returned even for unsupported talkers or sentence types.
+        /// Returns the number of bytes consumed: the length of the one sentence parsed, so the
+        /// caller hands on the bytes after it; a whole line (up to its line feed) that cannot be
+        /// parsed is consumed alone; 0 when bytes without a line end cannot be parsed (a sentence
+        /// not yet whole). The count is returned even for unsupported talkers or sentence types.
         /// </summary>
         protected override int ProcessUnsolicitedResponse(Byte[] dataBuffer, int startIndex, int stopIndex)
         {
@@ -415,6 +416,12 @@ namespace NmeaLibrary.Devices
             Nmea0183Protocol nmea0183Protocol = null;
 
             int dataLength = stopIndex - startIndex;
+            // The parser gets one line: it reads the checksum from the end of what it is given.
+            int lineEnd = Array.IndexOf(dataBuffer, (byte)'\n', startIndex, dataLength);
+            if (lineEnd >= 0)
+            {
+                dataLength = lineEnd + 1 - startIndex;
+            }
 
             try
             {
@@ -423,7 +430,7 @@ namespace NmeaLibrary.Devices
             catch (Exception ex)
             {
                 Debugging.TRACE_EVENT(TraceEventType.Verbose, 16, className + MethodBase + ": " + ex.Message);
-                return 0;
+                return (lineEnd >= 0) ? dataLength : 0;
             }
             dataLength = nmea0183Protocol.DataLength;
 
