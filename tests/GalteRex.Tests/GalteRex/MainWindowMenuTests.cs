@@ -22,7 +22,7 @@ namespace GalteRex.Tests.GalteRex
             }
         }
 
-        private static ToolStripMenuItem item(Form form, string name)
+        internal static ToolStripMenuItem item(Form form, string name)
         {
             return all(form.MainMenuStrip.Items).First(i => i.Name == name);
         }

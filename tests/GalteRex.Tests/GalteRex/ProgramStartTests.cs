@@ -149,15 +149,7 @@ namespace GalteRex.Tests.GalteRex
         {
             global::MeldeVo.Properties.Settings settings = global::MeldeVo.Properties.Settings.Default;
             bool laserVisible = settings.SettingTelvotecLaserToolStripVisible;
-            string file;
-            using (TelvotecGroupManager saving = new TelvotecGroupManager())
-            {
-                file = saving.DeviceListFileName;
-                TelvotecDevice unit = new TelvotecDevice(TelvotecDeviceTypes.Custom) { DeviceName = "mast", RemoteIpAddress = "127.0.0.1" };
-                unit.AddDevice(DeviceTypes.Priletra_Systems_Laser);
-                saving.AddDevice(unit);
-                saving.SaveDeviceList();
-            }
+            string file = saveUnitWithALaser();
             try
             {
                 settings.SettingTelvotecLaserToolStripVisible = false;
@@ -174,6 +166,76 @@ namespace GalteRex.Tests.GalteRex
                         form.Close();
                     }
                 });
+            }
+            finally
+            {
+                settings.SettingTelvotecLaserToolStripVisible = laserVisible;
+                settings.Save();
+                File.Delete(file);
+            }
+        }
+
+        /// <summary>
+        /// Saves a device list whose one unit has a laser; returns the list's file.
+        /// </summary>
+        private static string saveUnitWithALaser()
+        {
+            using (TelvotecGroupManager saving = new TelvotecGroupManager())
+            {
+                TelvotecDevice unit = new TelvotecDevice(TelvotecDeviceTypes.Custom) { DeviceName = "mast", RemoteIpAddress = "127.0.0.1" };
+                unit.AddDevice(DeviceTypes.Priletra_Systems_Laser);
+                saving.AddDevice(unit);
+                saving.SaveDeviceList();
+                return saving.DeviceListFileName;
+            }
+        }
+
+        /// <summary>
+        /// Job: hide a toolbar with View > Toolbars and start again: with the saved list's unit
+        /// selected (it has a laser), the Laser toolbar is hidden on the second start; on the
+        /// third every other toolbar stands where it was, and the unit's Laser toolbar stands
+        /// inside the toolbar area (the hidden toolbar's place is not saved over the Audio toolbar's).
+        /// </summary>
+        [Fact]
+        public void MainWindowKeepsTheOtherToolbarsWhereTheyWereAfterOneIsHidden()
+        {
+            global::MeldeVo.Properties.Settings settings = global::MeldeVo.Properties.Settings.Default;
+            bool laserVisible = settings.SettingTelvotecLaserToolStripVisible;
+            string file = saveUnitWithALaser();
+            string places = null;
+            try
+            {
+                settings.SettingTelvotecLaserToolStripVisible = false;
+                settings.Save();
+                AudioPresetEditorTests.UnplaceToolbars();
+                foreach (int start in new[] { 1, 2, 3 })
+                {
+                    UiThread.Run(() =>
+                    {
+                        using (global::GalteRex.GalteRexFormMain form = new global::GalteRex.GalteRexFormMain())
+                        {
+                            form.Show();
+                            Assert.True(UiThread.Poll(() => form.DeviceManager != null), "no device manager after load");
+                            ToolStripPanel top = UnitPartsTests.field<ToolStripContainer>(form, "toolStripContainerMain").TopToolStripPanel;
+                            ToolStrip laser = UnitPartsTests.field<ToolStrip>(form, "telvotecLaserToolStrip");
+                            Func<string> shown = () => string.Join(" ", top.Controls.OfType<ToolStrip>().Where(strip => strip.Visible && strip != laser).OrderBy(strip => strip.Name).Select(strip => strip.Name + strip.Location));
+                            if (start == 2)
+                            {
+                                MainWindowMenuTests.item(form, "toolStripMenuItemToolbars").DropDownItems.OfType<ToolStripMenuItem>().Single(item => item.Tag == laser).PerformClick();
+                                UiThread.Poll(() => false, 1);
+                                places = shown();
+                            }
+                            else if (start == 3)
+                            {
+                                UiThread.Poll(() => false, 1);
+                                Assert.Equal(places, shown());
+                                Assert.True(laser.Visible && laser.Parent == top && top.ClientRectangle.Contains(laser.Bounds), "laser toolbar at " + laser.Bounds + " outside " + top.ClientRectangle);
+                            }
+                            form.WarningOnFormClosingEnabled = false;
+                            MainWindowMenuTests.item(form, "toolStripMenuItemExit").PerformClick();
+                        }
+                    });
+                }
             }
             finally
             {

@@ -69,7 +69,7 @@ namespace GalteRex.Tests.GalteRex
             }
         }
 
-        private static T field<T>(global::GalteRex.GalteRexFormMain form, string name)
+        internal static T field<T>(global::GalteRex.GalteRexFormMain form, string name)
         {
             return (T)typeof(global::GalteRex.GalteRexFormMain).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form);
         }

@@ -77,11 +77,16 @@ namespace MeldeVo.ToolStrips
         }
 
         /// <summary>
-        /// A strip that was never moved (PointZero) keeps its place unsaved.
+        /// A strip that stands in no panel (a hidden one) keeps the place it had (SavedLocation);
+        /// one that was never moved (PointZero) keeps its place unsaved.
         /// </summary>
         public void SaveLocation(ToolStripBase toolStrip, Action baseSaveLocation)
         {
-            if (toolStrip.Location != ToolStripBase.PointZero)
+            if (toolStrip.Parent == null)
+            {
+                MeldeVo.Properties.Settings.Default[locationSettingName] = toolStrip.SavedLocation;
+            }
+            else if (toolStrip.Location != ToolStripBase.PointZero)
             {
                 MeldeVo.Properties.Settings.Default[locationSettingName] = toolStrip.Location;
                 baseSaveLocation();
