@@ -23,24 +23,11 @@ namespace GalteRex.Tests.NmeaLibrary
         [Fact]
         public void RadarSentencesSentOverUdpBecomeRadarTargets()
         {
-            // The radar sends its sentences to this machine: for a loopback address the device
-            // binds the radar's port and listens there.
-            int port = global::GalteRex.Tests.IoDeviceLibrary.TestWait.FreeUdpPort();
-            using (UdpClient radar = new UdpClient())
-            using (NmeaRadarNetworkDevice device = new NmeaRadarNetworkDevice())
+            withRadar(NetworkProtocolType.UDP, (device, send) =>
             {
-                device.NetworkProtocol = NetworkProtocolType.UDP;
-                device.RemoteEndPoint = new NetworkDeviceEndPoint("127.0.0.1", port);
-                device.Connect();
-                IPEndPoint deviceEndPoint = new IPEndPoint(IPAddress.Loopback, port);
-                // The start message gets no answer: its response time runs out first.
-                Thread.Sleep((int)device.ResponseTimeoutTimerInterval + 500);
-
-                byte[] ttm = sentence("RATTM,07,1.2,045.0,T,3.5,180.0,T,0.4,2.0,N,TANKER,T,,101500.00,A");
-                radar.Send(ttm, ttm.Length, deviceEndPoint);
+                send(sentence("RATTM,07,1.2,045.0,T,3.5,180.0,T,0.4,2.0,N,TANKER,T,,101500.00,A"));
                 Thread.Sleep(200);
-                byte[] gga = sentence("IIGGA,101500,5230.000,N,00410.000,E,1,07,1.0,3.0,M,47.0,M,,");
-                radar.Send(gga, gga.Length, deviceEndPoint);
+                send(sentence("IIGGA,101500,5230.000,N,00410.000,E,1,07,1.0,3.0,M,47.0,M,,"));
 
                 DateTime end = DateTime.Now.AddSeconds(5);
                 while ((device.RadarTargets == null || device.RadarTargets.Count == 0 || device.Latitude == 0.0) && DateTime.Now < end)
@@ -54,40 +41,27 @@ namespace GalteRex.Tests.NmeaLibrary
                 Assert.Equal(TargetStatusDataType.Tracking, device.RadarTargets[0].TargetStatus);
                 Assert.Equal(5230.0, device.Latitude, 3);
                 Assert.Equal(410.0, device.Longitude, 3);
-
-                device.Close("test done");
-            }
+            });
         }
 
         [Fact]
         public void TwoSentencesInOneTcpReadBothCount()
         {
-            // A radar on TCP: the device connects to it, and both sentences come in one write.
-            TcpListener radar = new TcpListener(IPAddress.Loopback, 0);
-            radar.Start();
-            using (NmeaRadarNetworkDevice device = new NmeaRadarNetworkDevice())
+            // A radar on TCP: both sentences come in one write.
+            withTcpRadar((device, link) =>
             {
-                device.NetworkProtocol = NetworkProtocolType.TCP;
-                device.RemoteEndPoint = new NetworkDeviceEndPoint("127.0.0.1", ((IPEndPoint)radar.LocalEndpoint).Port);
-                device.Connect();
-                using (Socket link = radar.AcceptSocket())
-                {
-                    Thread.Sleep((int)device.ResponseTimeoutTimerInterval + 500);
-                    byte[] ttm = sentence("RATTM,07,1.2,045.0,T,3.5,180.0,T,0.4,2.0,N,TANKER,T,,101500.00,A");
-                    byte[] gga = sentence("IIGGA,101500,5230.000,N,00410.000,E,1,07,1.0,3.0,M,47.0,M,,");
-                    byte[] both = new byte[ttm.Length + gga.Length];
-                    ttm.CopyTo(both, 0);
-                    gga.CopyTo(both, ttm.Length);
-                    link.Send(both);
+                byte[] ttm = sentence("RATTM,07,1.2,045.0,T,3.5,180.0,T,0.4,2.0,N,TANKER,T,,101500.00,A");
+                byte[] gga = sentence("IIGGA,101500,5230.000,N,00410.000,E,1,07,1.0,3.0,M,47.0,M,,");
+                byte[] both = new byte[ttm.Length + gga.Length];
+                ttm.CopyTo(both, 0);
+                gga.CopyTo(both, ttm.Length);
+                link.Send(both);
 
-                    global::GalteRex.Tests.IoDeviceLibrary.TestWait.Until(() => device.RadarTargets.Count == 1 && device.Latitude != 0.0);
-                    Assert.Single(device.RadarTargets);
-                    Assert.Equal("TANKER", device.RadarTargets[0].TargetName);
-                    Assert.Equal(5230.0, device.Latitude, 3);
-                }
-                device.Close("test done");
-            }
-            radar.Stop();
+                global::GalteRex.Tests.IoDeviceLibrary.TestWait.Until(() => device.RadarTargets.Count == 1 && device.Latitude != 0.0);
+                Assert.Single(device.RadarTargets);
+                Assert.Equal("TANKER", device.RadarTargets[0].TargetName);
+                Assert.Equal(5230.0, device.Latitude, 3);
+            });
         }
 
         /// <summary>A radar on TCP: the device connects to it; the test writes on the accepted link.</summary>
@@ -146,7 +120,7 @@ namespace GalteRex.Tests.NmeaLibrary
             });
         }
 
-        /// <summary>A radar on the protocol given (as the UDP and TCP tests above); test sends through the action it gets.</summary>
+        /// <summary>A radar on the protocol given; the test sends through the action it gets.</summary>
         private static void withRadar(NetworkProtocolType protocol, Action<NmeaRadarNetworkDevice, Action<byte[]>> test)
         {
             if (protocol == NetworkProtocolType.TCP)
@@ -154,6 +128,8 @@ namespace GalteRex.Tests.NmeaLibrary
                 withTcpRadar((device, link) => test(device, data => link.Send(data)));
                 return;
             }
+            // The radar sends its sentences to this machine: for a loopback address the device
+            // binds the radar's port and listens there.
             int port = global::GalteRex.Tests.IoDeviceLibrary.TestWait.FreeUdpPort();
             using (UdpClient radar = new UdpClient())
             using (NmeaRadarNetworkDevice device = new NmeaRadarNetworkDevice())
@@ -161,6 +137,7 @@ namespace GalteRex.Tests.NmeaLibrary
                 device.NetworkProtocol = protocol;
                 device.RemoteEndPoint = new NetworkDeviceEndPoint("127.0.0.1", port);
                 device.Connect();
+                // The start message gets no answer: its response time runs out first.
                 Thread.Sleep((int)device.ResponseTimeoutTimerInterval + 500);
                 test(device, data => radar.Send(data, data.Length, new IPEndPoint(IPAddress.Loopback, port)));
                 device.Close("test done");

@@ -271,7 +271,15 @@ namespace MassNotificationLibrary.Devices
         [XmlIgnore]
         public BitMask32 DriversActive
         {
-            get { return (statusDetails == null) ? (BitMask32)0u : (BitMask32)(((DriverCount >= 32) ? uint.MaxValue : ((1u << DriverCount) - 1u)) & ~(uint)statusDetails.DriverStatus); }
+            get { return (statusDetails == null) ? (BitMask32)0u : (BitMask32)(allDrivers & ~(uint)statusDetails.DriverStatus); }
+        }
+
+        /// <summary>
+        /// The mask of the unit's DriverCount drivers.
+        /// </summary>
+        private uint allDrivers
+        {
+            get { return (DriverCount >= 32) ? uint.MaxValue : ((1u << DriverCount) - 1u); }
         }
 
         #endregion IMassNotifier
@@ -330,8 +338,7 @@ namespace MassNotificationLibrary.Devices
             get
             {
                 if (statusDetails == null) return (BitMask32)0u;
-                uint all = (DriverCount >= 32) ? uint.MaxValue : ((1u << DriverCount) - 1u);
-                return (BitMask32)(all & (uint)statusDetails.DriverStatus);
+                return (BitMask32)(allDrivers & (uint)statusDetails.DriverStatus);
             }
         }
 
