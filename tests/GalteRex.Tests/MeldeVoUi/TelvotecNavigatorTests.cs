@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
 using CommonControls.Forms;
@@ -85,12 +86,21 @@ namespace GalteRex.Tests.MeldeVoUi
             // screen's own thread runs a message loop while the main window starts.
             UiThread.Run(() =>
             {
+                // The splash screen of a main window started just before may still be closing on
+                // its own thread: wait until it is gone, so that the screen found below is this one.
+                DateTime end = DateTime.UtcNow.AddSeconds(5);
+                while (Application.OpenForms.OfType<FormSplashScreen>().Any() && DateTime.UtcNow < end)
+                {
+                    Thread.Sleep(20);
+                }
+                Assert.Empty(Application.OpenForms.OfType<FormSplashScreen>());
+
                 FormSplashScreen.UdpateStatusText("Loading settings");
                 Thread splash = new Thread(new ThreadStart(FormSplashScreen.ShowSplashScreen));
                 splash.IsBackground = true;
                 splash.Start();
                 Form shown = null;
-                DateTime end = DateTime.UtcNow.AddSeconds(5);
+                end = DateTime.UtcNow.AddSeconds(5);
                 while (shown == null && DateTime.UtcNow < end)
                 {
                     foreach (Form open in Application.OpenForms)
