@@ -129,8 +129,10 @@ namespace GalteRex.Tests.MassNotificationLibrary
             List<string> refusals = new List<string>();
             device.MessageReceived += (sender, e) =>
             {
+                // The startup's network configuration query, which the simulator refuses, may be
+                // answered after this; only the refusals of the commands sent here count.
                 MassNotificationResponse response = e.Message as MassNotificationResponse;
-                if (response != null && response.IsNak)
+                if (response != null && response.IsNak && response.CommandCode != MassNotificationCommandConstants.COMMAND_GET_NETWORK_CONFIGURATION)
                 {
                     lock (refusals) refusals.Add(response.ErrorCode);
                 }
