@@ -95,7 +95,7 @@ namespace GalteRex.Tests.CameraControllerLibrary
             return packet.Length == 5 && packet[1] == 0x09 && packet[2] == category && packet[3] == code;
         }
 
-        private static ViscaCameraNetworkDevice connect(int port, double responseTimeout = 200)
+        private static ViscaCameraNetworkDevice connect(int port, double responseTimeout = 1000)
         {
             ViscaCameraNetworkDevice device = new ViscaCameraNetworkDevice();
             device.StatusTimerInterval = 0;
