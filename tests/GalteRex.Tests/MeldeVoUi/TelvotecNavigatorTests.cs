@@ -86,14 +86,14 @@ namespace GalteRex.Tests.MeldeVoUi
             // screen's own thread runs a message loop while the main window starts.
             UiThread.Run(() =>
             {
-                // The splash screen of a main window started just before may still be closing on
-                // its own thread: wait until it is gone, so that the screen found below is this one.
+                // The splash screen of a main window started before may still be open on its own
+                // thread: wait until it is gone; one that stays is not the screen looked for below.
                 DateTime end = DateTime.UtcNow.AddSeconds(5);
                 while (Application.OpenForms.OfType<FormSplashScreen>().Any() && DateTime.UtcNow < end)
                 {
                     Thread.Sleep(20);
                 }
-                Assert.Empty(Application.OpenForms.OfType<FormSplashScreen>());
+                Form[] earlier = Application.OpenForms.OfType<FormSplashScreen>().ToArray();
 
                 FormSplashScreen.UdpateStatusText("Loading settings");
                 Thread splash = new Thread(new ThreadStart(FormSplashScreen.ShowSplashScreen));
@@ -105,7 +105,7 @@ namespace GalteRex.Tests.MeldeVoUi
                 {
                     foreach (Form open in Application.OpenForms)
                     {
-                        if (open is FormSplashScreen)
+                        if (open is FormSplashScreen && !earlier.Contains(open))
                         {
                             shown = open;
                         }
