@@ -87,12 +87,7 @@ namespace GalteRex.Tests.MeldeVoUi
             UiThread.Run(() =>
             {
                 // The splash screen of a main window started before may still be open on its own
-                // thread: wait until it is gone; one that stays is not the screen looked for below.
-                DateTime end = DateTime.UtcNow.AddSeconds(5);
-                while (Application.OpenForms.OfType<FormSplashScreen>().Any() && DateTime.UtcNow < end)
-                {
-                    Thread.Sleep(20);
-                }
+                // thread: it is not the screen looked for below.
                 Form[] earlier = Application.OpenForms.OfType<FormSplashScreen>().ToArray();
 
                 FormSplashScreen.UdpateStatusText("Loading settings");
@@ -100,7 +95,7 @@ namespace GalteRex.Tests.MeldeVoUi
                 splash.IsBackground = true;
                 splash.Start();
                 Form shown = null;
-                end = DateTime.UtcNow.AddSeconds(5);
+                DateTime end = DateTime.UtcNow.AddSeconds(5);
                 while (shown == null && DateTime.UtcNow < end)
                 {
                     foreach (Form open in Application.OpenForms)
