@@ -598,6 +598,11 @@ namespace GalteRex
 
             if (RoutingScheme == RoutingSchemeType.TelvotecIndividual)
             {
+                if (SelectedTelvotecDevice is ObneVex.Devices.ITelvotecIoDevice)
+                {
+                    barionet = (SelectedTelvotecDevice as ObneVex.Devices.ITelvotecIoDevice).IoDevice;
+                }
+
                 //The selected device has changed.  Update the remote player
                 // and the Barionet devices on the ToolsDialog.
                 if (ToolsDialog != null)
