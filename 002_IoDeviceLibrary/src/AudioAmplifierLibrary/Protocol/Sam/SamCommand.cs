@@ -560,9 +560,8 @@ namespace AudioAmplifierLibrary.Protocol.Sam
 			Data       = new byte[DataLength];
 
 			Stx		= START_OF_MESSAGE;
-			// The rebuilt frame always stores ACKNOWLEDGE here, even when notAcknowledge was set,
-			// while the LRC computed above still used the NAK byte.
-			Ack		= ACKNOWLEDGE;
+			// The rebuilt frame stores the same ACK or NAK byte that the LRC above was computed over.
+			Ack		= notAcknowledge ? NOT_ACKNOWLEDGE : ACKNOWLEDGE;
 
 			for (int i = 0; i < escapedDataIndex; i++) {
 				Data[i+INDEX_OF_COMMAND] = escapedCommandData[i];
@@ -572,9 +571,11 @@ namespace AudioAmplifierLibrary.Protocol.Sam
 			Etx = END_OF_MESSAGE;
 
 			IndexOfLrc = IndexOfEtx-1;
-			// The saved unescaped LRC is written again here. It overwrites the final escaped byte,
-			// so an LRC that needed escaping ends up stored unescaped.
-			Lrc  = lrc;
+			// The saved unescaped LRC is written again here only when it needed no escaping, so an
+			// escaped LRC keeps its escaped form.
+			if (!SamConstants.IsControlCharacter(lrc)) {
+				Lrc  = lrc;
+			}
 
 			CreateMessageString();
 		}
