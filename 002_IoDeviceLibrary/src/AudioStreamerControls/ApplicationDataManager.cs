@@ -638,7 +638,7 @@ namespace AudioStreamerControls
             // empty, mic, empty, preset, empty, and a final empty entry after the last line break.
             string[] propertiesList = propertiesListString.Split(new char[] { '\r', '\n' });
             // check for valid length
-            const int length = 7;
+            const int length = 5;
             if (propertiesList.Length < length)
             {
                 Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Critical, 8, className + methodName + ": propertiesList.Length < length");
