@@ -265,6 +265,8 @@ namespace AudioStreamerControls.Forms
 
 			try
 			{
+				Directory.CreateDirectory(ftpSynchronizerDirectory);
+
 				foreach (string transferFile in transferFileList)
 				{
 					if (bgw.CancellationPending)
@@ -300,7 +302,8 @@ namespace AudioStreamerControls.Forms
 
 					// When the source already sits at the target path, nothing is copied, but the
 					// name is still listed so the device fetches it.
-					if (localFilePath == transferFile)
+					if (localFilePath == transferFile ||
+						String.Equals(Path.GetFullPath(localFilePath), Path.GetFullPath(Path.Combine(Path.GetDirectoryName(transferFile), sfn)), StringComparison.OrdinalIgnoreCase))
 					{
 						ftpServerFileNameList.Add(sfn);
 						displayFileNameList.Add(fn);
