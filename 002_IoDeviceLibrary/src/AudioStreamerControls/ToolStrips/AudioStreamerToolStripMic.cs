@@ -547,6 +547,8 @@ namespace AudioStreamerControls.ToolStrips
 			if ((microphoneManager == null) || (microphoneManager.MicrophoneAcquired == null))
 			{
 				currentMicrophoneProperties = null;
+				if (microphoneManager != null)
+					microphoneManager.MaximumCalculated -= eventHandlerMicrophoneManagerMaximumCalculated;
 				eventHandlerMicrophoneManagerMaximumCalculated = null;
 				volumeControl = null;
 				return;
@@ -562,6 +564,7 @@ namespace AudioStreamerControls.ToolStrips
 			// Clear the old binding first, so that if GetVolumeControl returns null the strip
 			// keeps no stale control or properties.
 			currentMicrophoneProperties = null;
+			microphoneManager.MaximumCalculated -= eventHandlerMicrophoneManagerMaximumCalculated;
 			eventHandlerMicrophoneManagerMaximumCalculated = null;
 			volumeControl = null;
 			// On Vista and later the volume control comes from the device itself. Earlier systems
@@ -597,6 +600,7 @@ namespace AudioStreamerControls.ToolStrips
 			if (microphoneManager != null)
 			{
 				microphoneManager.PropertyChanged -= eventHandlerMicrophoneManagerPropertyChanged;
+				microphoneManager.MaximumCalculated -= eventHandlerMicrophoneManagerMaximumCalculated;
 				microphoneManager = null;
 			}
 		}
