@@ -219,7 +219,7 @@ namespace AudioStreamerControls.UserControls.Presets
 
             if (audioFileBrowserUserControlAlertTone != null)
             {
-                audioFileBrowserUserControlAlertTone.SetNativeEnabled(false);
+                audioFileBrowserUserControlAlertTone.SetNativeEnabled(enabled && !checkBoxDefaultAlertTone.Checked);
             }
         }
 
