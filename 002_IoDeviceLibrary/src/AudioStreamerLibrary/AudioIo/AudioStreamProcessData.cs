@@ -68,9 +68,9 @@ namespace AudioStreamerLibrary.AudioIo {
             this.Repeat = audioStreamProcess.Repeat;
             this.AggregateMaxSample = audioStreamProcess.AggregateMaxSample;
 
-            // AudioStreamProperties and AudioStreamStatistics have private setters, so they are
-            // updated in place and not replaced. They must already exist, which the constructor
-            // ensures through initializeProperties.
+            // AudioStreamProperties and AudioStreamStatistics are updated in place and not
+            // replaced. They must already exist, which the constructor ensures through
+            // initializeProperties.
             AudioStreamProperties.UpdateProperties( audioStreamProcess.AudioStreamProperties );
             AudioStreamStatistics.UpdateProperties( audioStreamProcess.AudioStreamStatistics );
 
@@ -157,7 +157,7 @@ namespace AudioStreamerLibrary.AudioIo {
             AggregateMaxSample = 0f;
 
             // These instances are the ones later filled by UpdateProperties. Their setters are
-            // private, so this is the only place they are created.
+            // public so that XML serialization can write and restore them.
             AudioStreamProperties = new AudioStreamPropertiesType();
             AudioStreamStatistics = new AudioStreamStatisticsType();
 
@@ -256,9 +256,9 @@ namespace AudioStreamerLibrary.AudioIo {
  
         public float AggregateMaxSample { get; set; }
 
-        public AudioStreamPropertiesType AudioStreamProperties { get; private set; }
+        public AudioStreamPropertiesType AudioStreamProperties { get; set; }
 
-        public AudioStreamStatisticsType AudioStreamStatistics { get; private set; }
+        public AudioStreamStatisticsType AudioStreamStatistics { get; set; }
 
 
         public string TextToSpeech { get; set; }
