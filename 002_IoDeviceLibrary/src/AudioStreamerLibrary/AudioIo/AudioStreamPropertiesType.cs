@@ -120,7 +120,15 @@ namespace AudioStreamerLibrary.AudioIo
             const string method_tag = "::GetHashCode";
             Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Verbose, System.Diagnostics.TraceEventId.Tracing, className + method_tag);
 
-            return base.GetHashCode();
+            unchecked
+            {
+                int hash = 17;
+                hash = hash * 31 + (Name == null ? 0 : Name.GetHashCode());
+                hash = hash * 31 + State.GetHashCode();
+                hash = hash * 31 + Duration.GetHashCode();
+                hash = hash * 31 + Progress.GetHashCode();
+                return hash;
+            }
         }
 
         #endregion Equatable and GetHashCode<Object>
