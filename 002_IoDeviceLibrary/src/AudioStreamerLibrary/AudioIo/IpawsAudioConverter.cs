@@ -547,6 +547,11 @@ namespace AudioStreamerLibrary.AudioIo
                 case "PCMA":
                 case "PCMA-WB":
                 case "L16":
+                case "pcmu":
+                case "pcmu-wb":
+                case "pcma":
+                case "pcma-wb":
+                case "l16":
                     outExtension = ".wav";
                     break;
 
