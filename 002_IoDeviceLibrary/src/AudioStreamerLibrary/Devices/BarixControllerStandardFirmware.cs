@@ -529,9 +529,7 @@ namespace AudioStreamerLibrary.Devices
                 return;
             }
 
-            BarixCommand barixCommand = new LoudnessOff();
-            AddCommandToTransmitQueue(barixCommand);
-            barixCommand = new GetDynFile( GetDynFile.LOUDNESS_ACK );
+            BarixCommand barixCommand = new GetDynFile( GetDynFile.LOUDNESS_ACK );
             AddCommandToTransmitQueue(barixCommand);
         }
 
