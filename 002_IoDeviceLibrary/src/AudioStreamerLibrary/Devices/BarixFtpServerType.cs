@@ -114,7 +114,15 @@ namespace AudioStreamerLibrary.Devices
             const String methodName = "::GetHashCode";
             Debugging.TRACE_EVENT(TraceEventType.Verbose, (int)DebugTraceSourceID.AudioStreamerLibrary, className + methodName);
 
-            return base.GetHashCode();
+            unchecked
+            {
+                int hash = 17;
+                hash = hash * 31 + (Url == null ? 0 : Url.GetHashCode());
+                hash = hash * 31 + (UserName == null ? 0 : UserName.GetHashCode());
+                hash = hash * 31 + (Password == null ? 0 : Password.GetHashCode());
+                hash = hash * 31 + (Folder == null ? 0 : Folder.GetHashCode());
+                return hash;
+            }
         }
 
         #endregion
