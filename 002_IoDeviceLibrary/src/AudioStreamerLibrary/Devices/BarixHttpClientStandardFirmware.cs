@@ -222,21 +222,20 @@ namespace AudioStreamerLibrary.Devices
             // S700
             if (Url1 != url1)
             {
-                // The URL is joined in raw. A '&' or '=' inside it would split or reshape the
-                // pair, since nothing here encodes it.
-                result += "S700=" + url1 + "&";
+                // The URL is encoded, so a '&' or '=' inside it stays part of the value.
+                result += "S700=" + HttpUtility.UrlEncode(url1) + "&";
             }
 
             // S800
             if (Url2 != url2)
             {
-                result += "S800=" + url2 + "&";
+                result += "S800=" + HttpUtility.UrlEncode(url2) + "&";
             }
 
             // S900
             if (Url3 != url3)
             {
-                result += "S900=" + url3 + "&";
+                result += "S900=" + HttpUtility.UrlEncode(url3) + "&";
             }
 
             return result;
