@@ -239,10 +239,10 @@ namespace AudioStreamerLibrary.Devices
                 if (Netmask != netmask) { try { Netmask = netmask; changed = true; } catch (Exception ex) { Debugging.TRACE_EVENT(TraceEventType.Warning, TraceEventId.PROCESSING_WARNING, EndpointDescription + ": BarixHttpClientStreamingClient" + methodName + ": " + ex.Message); } }
                 if (IpGatewayAddress != ipGatewayAddress) { try { IpGatewayAddress = ipGatewayAddress; changed = true; } catch (Exception ex) { Debugging.TRACE_EVENT(TraceEventType.Warning, TraceEventId.PROCESSING_WARNING, EndpointDescription + ": BarixHttpClientStreamingClient" + methodName + ": " + ex.Message); } }
                 if (DhcpHostName != dhcpHostName) { try { DhcpHostName = dhcpHostName; changed = true; } catch (Exception ex) { Debugging.TRACE_EVENT(TraceEventType.Warning, TraceEventId.PROCESSING_WARNING, EndpointDescription + ": BarixHttpClientStreamingClient" + methodName + ": " + ex.Message); } }
-                // WebServerPort is replaced only when it differs, the current value is nonzero,
-                // and the parsed value is not 80. A parsed 0 from an unreadable port field still
-                // passes this test and is stored.
-                if ((WebServerPort != webServerPort) && (WebServerPort != 0) && (webServerPort != 80)) { try { WebServerPort = webServerPort; changed = true; } catch (Exception ex) { Debugging.TRACE_EVENT(TraceEventType.Warning, TraceEventId.PROCESSING_WARNING, EndpointDescription + ": BarixHttpClientStreamingClient" + methodName + ": " + ex.Message); } }
+                // WebServerPort is replaced only when it differs, the parsed value is nonzero,
+                // and the parsed value is not 80. A parsed 0 from an unreadable port field fails
+                // this test and is not stored.
+                if ((WebServerPort != webServerPort) && (webServerPort != 0) && (webServerPort != 80)) { try { WebServerPort = webServerPort; changed = true; } catch (Exception ex) { Debugging.TRACE_EVENT(TraceEventType.Warning, TraceEventId.PROCESSING_WARNING, EndpointDescription + ": BarixHttpClientStreamingClient" + methodName + ": " + ex.Message); } }
                 if (Url1 != url1) { try { Url1 = url1; changed = true; } catch (Exception ex) { Debugging.TRACE_EVENT(TraceEventType.Warning, TraceEventId.PROCESSING_WARNING, EndpointDescription + ": BarixHttpClientStreamingClient" + methodName + ": " + ex.Message); } }
                 if (Url2 != url2) { try { Url2 = url2; changed = true; } catch (Exception ex) { Debugging.TRACE_EVENT(TraceEventType.Warning, TraceEventId.PROCESSING_WARNING, EndpointDescription + ": BarixHttpClientStreamingClient" + methodName + ": " + ex.Message); } }
                 if (Url3 != url3) { try { Url3 = url3; changed = true; } catch (Exception ex) { Debugging.TRACE_EVENT(TraceEventType.Warning, TraceEventId.PROCESSING_WARNING, EndpointDescription + ": BarixHttpClientStreamingClient" + methodName + ": " + ex.Message); } }
@@ -319,8 +319,8 @@ namespace AudioStreamerLibrary.Devices
 
         /// <summary>
         /// Builds a fragment with an S700/S800/S900 pair for each URL that differs from the cached
-        /// one. An empty string means no change. Values are concatenated as given, without URL
-        /// encoding.
+        /// one. An empty string means no change. Values are URL-encoded before they are
+        /// concatenated.
         /// </summary>
         protected override string BuildCgiCommand(string url1, string url2, string url3)
         {
@@ -332,15 +332,15 @@ namespace AudioStreamerLibrary.Devices
             string cgiCommand = string.Empty;
             if (Url1 != url1)
             {
-                cgiCommand += DYNAMIC_NAME_URL1 + "=" + url1 + "&";
+                cgiCommand += DYNAMIC_NAME_URL1 + "=" + Uri.EscapeDataString(url1) + "&";
             }
             if (Url2 != url2)
             {
-                cgiCommand += DYNAMIC_NAME_URL2 + "=" + url2 + "&";
+                cgiCommand += DYNAMIC_NAME_URL2 + "=" + Uri.EscapeDataString(url2) + "&";
             }
             if (Url3 != url3)
             {
-                cgiCommand += DYNAMIC_NAME_URL3 + "=" + url3 + "&";
+                cgiCommand += DYNAMIC_NAME_URL3 + "=" + Uri.EscapeDataString(url3) + "&";
             }
             return cgiCommand;
         }
