@@ -52,6 +52,7 @@ namespace AudioStreamerLibrary.Devices
         private double _volumePercentage;
         private int volumePercentageLimit;
         private AudioStreamProcess audioStreamProcess;
+        private bool reopeningConnection;
         #endregion
 
         #region Public Properties
@@ -610,6 +611,11 @@ namespace AudioStreamerLibrary.Devices
                             // The removal can leave i past the new end of the list. The outer
                             // loop's next step brings it back into range.
                             EndPointList.RemoveAt(Math.Max(i, j));
+
+                            if (j < i)
+                            {
+                                break;
+                            }
                         }
                     }
                 }
@@ -1430,8 +1436,10 @@ namespace AudioStreamerLibrary.Devices
             {
                 // When the socket is still marked as connected, the device is closed once and the
                 // open is tried again. A second failure is rethrown.
-                if (ex.Message.Contains("InterfacePort.Connected == true"))
+                if (ex.Message.Contains("InterfacePort.Connected == true") && !reopeningConnection)
                 {
+                    reopeningConnection = true;
+
                     try
                     {
                         Close(ex.Message);
@@ -1441,6 +1449,10 @@ namespace AudioStreamerLibrary.Devices
                     {
                         Debugging.TRACE_EVENT(TraceEventType.Warning, 4, className + moduleName + ": " + ex2.Message);
                         throw ex2;
+                    }
+                    finally
+                    {
+                        reopeningConnection = false;
                     }
                 }
                 else
