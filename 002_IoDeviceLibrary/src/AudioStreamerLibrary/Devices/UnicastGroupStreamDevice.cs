@@ -272,7 +272,9 @@ namespace AudioStreamerLibrary.Devices {
 			if (add) {
 				// Stores a fresh endpoint built from Address and Port, so later changes to the
 				// caller's object do not reach the group.
-				this.unicastGroups[startIndex].Add(new NetworkDeviceEndPoint(deviceEndPoint.Address, deviceEndPoint.Port));
+				lock (EndPointLock) {
+					this.unicastGroups[startIndex].Add(new NetworkDeviceEndPoint(deviceEndPoint.Address, deviceEndPoint.Port));
+				}
 				updateUnicastSockets(startIndex);
 			}
 		}
@@ -289,15 +291,17 @@ namespace AudioStreamerLibrary.Devices {
 			// Moves past list 0, which is reserved for broadcast.
 			groupIndex++;
 			bool add = true;
-			foreach (NetworkDeviceEndPoint endPoint in unicastGroups[groupIndex]) {
-				if (deviceEndPoint.ToString() == endPoint.ToString()) {
-					add = false;
-					break;
+			lock (EndPointLock) {
+				foreach (NetworkDeviceEndPoint endPoint in unicastGroups[groupIndex]) {
+					if (deviceEndPoint.ToString() == endPoint.ToString()) {
+						add = false;
+						break;
+					}
 				}
-			}
-			if (add) {
-				this.unicastGroups[groupIndex].Add(new NetworkDeviceEndPoint(deviceEndPoint.Address, deviceEndPoint.Port));
-				updateUnicastSockets(groupIndex);
+				if (add) {
+					this.unicastGroups[groupIndex].Add(new NetworkDeviceEndPoint(deviceEndPoint.Address, deviceEndPoint.Port));
+					updateUnicastSockets(groupIndex);
+				}
 			}
 		}
 		public void AddDeviceToUnicastGroup(int groupIndex, List<NetworkDeviceEndPoint> deviceEndPoints) {
@@ -319,6 +323,14 @@ namespace AudioStreamerLibrary.Devices {
 			}
 
 			base.InsertEndPoint(index, endPoint);
+			lock (EndPointLock) {
+				if (index + 1 <= this.UnicastGroupCount) {
+					unicastGroups.Insert(index + 1, new List<NetworkDeviceEndPoint>());
+				}
+				while (unicastGroups.Count <= EndPointCount) {
+					unicastGroups.Add(new List<NetworkDeviceEndPoint>());
+				}
+			}
 			if (resume) { this.Resume(); }
 		}
 		public override void RemoveEndPoint(int index) {
@@ -343,11 +355,14 @@ namespace AudioStreamerLibrary.Devices {
 				Debugging.TRACE_EVENT(TraceEventType.Warning, Debugging.EXCEPTION_TRACE_FILTER, className + innerClassName + @": index (" + index.ToString() + ") >= this.UnicastGroupCount (" + this.UnicastGroupCount.ToString() + ")");
 			} else {
 				foreach (List<NetworkDeviceEndPoint> endpoints in this.unicastGroups) {
-					foreach (NetworkDeviceEndPoint endpoint in endpoints) {
+					foreach (NetworkDeviceEndPoint endpoint in endpoints.ToArray()) {
 						// Calls are made with the multicast index, not the list index, and the
 						// removal helper adds one itself.
 						this.RemoveDeviceFromUnicastGroup(index, endpoint);
 					}
+				}
+				lock (EndPointLock) {
+					this.unicastGroups.RemoveAt(index + 1);
 				}
 			}
 			base.RemoveEndPoint(index);
@@ -394,7 +409,9 @@ namespace AudioStreamerLibrary.Devices {
 				for (int iEndpoint = 0; iEndpoint < unicastGroups[startIndex].Count; iEndpoint++) {
 					if (unicastGroups[startIndex][iEndpoint].AddressString == deviceEndPoint.AddressString &&
 						unicastGroups[startIndex][iEndpoint].Port == deviceEndPoint.Port) {
-						unicastGroups[startIndex].RemoveAt(iEndpoint);
+						lock (EndPointLock) {
+							unicastGroups[startIndex].RemoveAt(iEndpoint);
+						}
 						break;
 					}
 				}
@@ -447,7 +464,9 @@ namespace AudioStreamerLibrary.Devices {
 				for (int iEndpoint = 0; iEndpoint < unicastGroups[groupIndex].Count; iEndpoint++) {
 					if (unicastGroups[groupIndex][iEndpoint].AddressString == deviceEndPoint.AddressString &&
 						unicastGroups[groupIndex][iEndpoint].Port == deviceEndPoint.Port) {
-						unicastGroups[groupIndex].RemoveAt(iEndpoint);
+						lock (EndPointLock) {
+							unicastGroups[groupIndex].RemoveAt(iEndpoint);
+						}
 						break;
 					}
 				}
@@ -912,8 +931,12 @@ namespace AudioStreamerLibrary.Devices {
 								foreach (NetworkDeviceEndPoint unicastEp in unicastGroups[iEpList + 1]) {
 									if (unicastEp.AddressString == socket.RemoteIpAddress &&
 										unicastEp.Port == socket.RemotePort) {
-										sent += socket.Send(dataToSend, dataLength);
-										socketCount++;
+										try {
+											sent += socket.Send(dataToSend, dataLength);
+											socketCount++;
+										} catch (Exception ex) {
+											socket.Close(@"send exception: " + ex.Message);
+										}
 										break;
 									}
 								}
