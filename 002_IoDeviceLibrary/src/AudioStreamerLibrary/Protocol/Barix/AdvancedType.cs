@@ -192,8 +192,15 @@ namespace AudioStreamerLibrary.Protocol.Barix
       const string method = "::GetHashCode";
       Debugging.TRACE_EVENT(TraceEventType.Verbose, (int)Debugging.TraceEvents.Detail, className + method);
 
-      // Returns the base reference hash, not one computed from the three settings.
-      return base.GetHashCode();
+      // Returns a hash computed from the three settings, so equal instances hash alike.
+      unchecked
+      {
+        int hash = 17;
+        hash = hash * 31 + (ResetButtonFunction == null ? 0 : ResetButtonFunction.GetHashCode());
+        hash = hash * 31 + (IrSource == null ? 0 : IrSource.GetHashCode());
+        hash = hash * 31 + (DecodingSpeedCorrection == null ? 0 : DecodingSpeedCorrection.GetHashCode());
+        return hash;
+      }
     }
     // for backup, return elements and/or properties and the values that are different THIS compared with the supplied value
     public Hashtable GetDifferences(AdvancedType data)
