@@ -248,7 +248,7 @@ namespace AudioStreamerLibrary.Protocol.Barix
             z = firmwareVersion.Length - 1;
             while (z >= 0)
             {
-                this.FirmwareVersion = firmwareVersion[z--].ToString("X02");
+                this.FirmwareVersion = this.FirmwareVersion + firmwareVersion[z--].ToString("X02");
             }
 
             // get device name
@@ -1021,14 +1021,14 @@ namespace AudioStreamerLibrary.Protocol.Barix
             string methodName = @"::initializeProperties";
             CommonLibrary.Debugging.TRACE_EVENT(TraceEventType.Verbose, 16, className + methodName);
 
-            // Control is not created here, so it stays null unless the document has a CONTROL
-            // element.
+            // Control is created here as well, so it is never null.
             this.Network = new NetworkType();
             this.Streaming = new StreamingType();
             this.Priority = new PriorityType();
             this.Audio = new AudioType();
             this.Management = new ManagementType();
             this.Serial = new SerialType();
+            this.Control = new ControlType();
             this.Io = new IoType();
             this.Advanced = new AdvancedType();
             this.Security = new SecurityType();
