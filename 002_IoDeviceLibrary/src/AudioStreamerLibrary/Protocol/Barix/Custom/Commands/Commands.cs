@@ -505,7 +505,7 @@ namespace AudioStreamerLibrary.Protocol.Barix.Custom.Commands
     {
         private const string className = "InactivityTimeout";
 
-        private const string COMMAND = "{timeout}";
+        private const string COMMAND = "timeout";
         private const string PARAM = "to=";
 
         public int Timeout { get; private set; }
@@ -1430,9 +1430,9 @@ namespace AudioStreamerLibrary.Protocol.Barix.Custom.Commands
                         // The character at position 2 is turned into a number by subtracting '0',
                         // so "DO0=1" gives 0. Only one digit is read.
                         int outputIndex = dataItem[2] - '0';    // Ascii to Int conversion
-                        // The level is the first character of the item after the DO item, also
+                        // The level is the first character after '=' in the DO item, also
                         // turned into a number by subtracting '0'.
-                        int outputLevel = data[index][0] - '0'; // Ascii to Int conversion
+                        int outputLevel = dataItem[dataItem.IndexOf('=') + 1] - '0'; // Ascii to Int conversion
 
                         // The numbers are cast straight to the enums without a range check, and
                         // OutputNumber is replaced with the number the device reports.
