@@ -178,11 +178,13 @@ namespace Stubs.AudioStreamerLibrary
                 case "reset":
                     return new[] { "OK reset" };
                 case "getio":
-                    // "getio DI=n" or "getio DO=n": the level follows the input/output name.
+                    // "getio DI=n" or "getio DO=n": the level follows '=' in the input/output item,
+                    // e.g. "ACK getio,DI1=1,SHOW getio,DI1=1,OK getio".
                     int number = parameter.Length > 3 ? parameter[3] - '0' : 0;
                     byte levels = parameter.StartsWith("DI=") ? Inputs : Outputs;
                     string name = parameter.StartsWith("DI=") ? "DI" : "DO";
-                    return new[] { "ACK getio", name + number.ToString(), ((levels >> (number - 1)) & 1).ToString(), "OK getio" };
+                    string item = name + number.ToString() + "=" + ((levels >> (number - 1)) & 1).ToString();
+                    return new[] { "ACK getio", item, "SHOW getio", item, "OK getio" };
                 case "setio":
                     // "setio DOn=v"
                     if (parameter.Length >= 5)

@@ -91,7 +91,7 @@ namespace AudioStreamerLibrary.Protocol.Barix.Custom.Commands
 
           // DI1=0
           int inputNum = id[2] - '0';
-          int inputLevel = data[idx][0] - '0';
+          int inputLevel = id[id.IndexOf('=') + 1] - '0';
 
           this.InputNumber = (BarixCustomFirmwareDigitalInput)inputNum;
           this.InputLevel = (BarixCustomFirmwareDigitalOutputState)inputLevel;
