@@ -301,8 +301,8 @@ namespace AudioStreamerLibrary.Protocol.Barix
       const string method = "::GetHashCode";
       Debugging.TRACE_EVENT(TraceEventType.Verbose, (int)Debugging.TraceEvents.Detail, className + method);
 
-      // Returns the base reference hash, not a hash of the field values.
-      return base.GetHashCode();
+      // Hashes the field values through the ToString text, so equal instances give equal hashes.
+      return ToString().GetHashCode();
     }
     // for backup, return elements and/or properties and the values that are different THIS compared with the supplied value
     public Hashtable GetDifferences(DeviceInfoType data)
