@@ -217,15 +217,24 @@ namespace AudioStreamerLibrary.Protocol.Barix
         }
 
         /// <summary>
-        /// This returns the reference-based hash, so two objects that Equals calls equal can still
-        /// hash differently. Keep that in mind before using these objects as dictionary keys.
+        /// This hashes the same fields that Equals compares, so two objects that Equals calls equal
+        /// hash alike. Keep that in mind before changing fields of objects used as dictionary keys.
         /// </summary>
         public override int GetHashCode()
         {
             string methodId = "::GetHashCode";
             Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Verbose, 0x0010, className + methodId);
 
-            return base.GetHashCode();
+            unchecked
+            {
+                int hash = 17;
+                foreach (string field in new string[] { ProductId, Software, HardwareType, CodecType,
+                    FirmwareVersion, IpAddress, MacAddress, DeviceName, SyncIp, SyncPort, Time })
+                {
+                    hash = hash * 31 + (field == null ? 0 : field.GetHashCode());
+                }
+                return hash;
+            }
         }
 
         /// <summary>
