@@ -243,8 +243,8 @@ namespace AudioStreamerLibrary.Protocol.Barix
       const string method = "::GetHashCode";
       Debugging.TRACE_EVENT(TraceEventType.Verbose, (int)Debugging.TraceEvents.Detail, className + method);
 
-      // Returns the base reference hash, not a hash of the relay values.
-      return base.GetHashCode();
+      // Returns a hash of the relay values, so instances that compare equal give the same hash.
+      return ToString().GetHashCode();
     }
     // for backup, return elements and/or properties and the values that are different THIS compared with the supplied value
     public Hashtable GetDifferences(IoType data)
