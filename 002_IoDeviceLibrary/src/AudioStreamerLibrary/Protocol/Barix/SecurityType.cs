@@ -190,8 +190,12 @@ namespace AudioStreamerLibrary.Protocol.Barix
       const string method = "::GetHashCode";
       Debugging.TRACE_EVENT(TraceEventType.Verbose, (int)Debugging.TraceEvents.Detail, className + method);
 
-      // Returns the base reference hash, not a hash of the field values.
-      return base.GetHashCode();
+      // Returns a hash of the field values, consistent with Equals.
+      int hash = 17;
+      hash = hash * 31 + (Settings == null ? 0 : Settings.GetHashCode());
+      hash = hash * 31 + (UserAgent == null ? 0 : UserAgent.GetHashCode());
+      hash = hash * 31 + (Password == null ? 0 : Password.GetHashCode());
+      return hash;
     }
     // for backup, return elements and/or properties and the values that are different THIS compared with the supplied value
     public Hashtable GetDifferences(SecurityType data)
