@@ -312,10 +312,9 @@ namespace CommonControls
                         {
                             Debugging.TRACE_EVENT(TraceEventType.Error, 2,
                                 exception.ToString());
-                            // Rethrowing ends the loop at the first bad JSON entry. The outer
-                            // catch logs it, and _maps keeps only the maps parsed before the
-                            // failure.
-                            throw exception;
+                            // A bad JSON entry is skipped, so the load goes on with the next
+                            // entry.
+                            continue;
                         }
                     }
                 }
