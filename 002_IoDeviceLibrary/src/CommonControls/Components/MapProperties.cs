@@ -205,8 +205,8 @@ namespace CommonControls.Components
             string functionName = "::" + className + "(MapProperties)";
             Debugging.TRACE_EVENT(TraceEventType.Verbose, Debugging.EVENT_ENTERING, className + functionName);
 
-            // This resets everything, including Location, to defaults. Location is not copied
-            // afterwards, so the copy always has an empty Point.
+            // This resets everything, including Location, to defaults. Location is copied
+            // afterwards.
             initializeProperties();
 
             ImagePath            = map.ImagePath;
@@ -217,10 +217,11 @@ namespace CommonControls.Components
             ShowGrid             = map.ShowGrid;
             ShowMapImage         = map.ShowMapImage;
             ZoomLevel            = map.ZoomLevel;
+            Location             = map.Location;
             LatitudeDegreesPerPixel  = map.LatitudeDegreesPerPixel;
-            // The maps are left empty while AnchorPoints is filled below. The per-pixel rates are
-            // copied from the source, but TopLeftCornerLocation stays at its default because
-            // updateProperties is not called.
+            // The maps are filled along with AnchorPoints below. The per-pixel rates are
+            // copied from the source, and TopLeftCornerLocation is recomputed as each anchor
+            // is added.
             latitudes            = new Dictionary<int, double>();
             LongitudeDegreesPerPixel = map.LongitudeDegreesPerPixel;
             longitudes           = new Dictionary<int, double>();
@@ -231,7 +232,7 @@ namespace CommonControls.Components
             {
                 // Each anchor is rebuilt, so the copy does not share MapAnchorType instances with
                 // the source.
-                AnchorPoints.Add(new MapAnchorType(anchorPoint.ImagePoint, anchorPoint.Coordinate));
+                AddMapAnchorPoint(new MapAnchorType(anchorPoint.ImagePoint, anchorPoint.Coordinate));
             }
         }
 
@@ -385,10 +386,10 @@ namespace CommonControls.Components
                 // The source's anchor instances are shared, not copied.
                 AnchorPoints.Add(anchorPoint);
 
-                // Unlike AddMapAnchorPoint, this uses plain Add, so two anchors on the same row or
-                // column throw ArgumentException out of this method.
-                latitudes.Add(anchorPoint.ImagePoint.Y, anchorPoint.Coordinate.X);
-                longitudes.Add(anchorPoint.ImagePoint.X, anchorPoint.Coordinate.Y);
+                // As in AddMapAnchorPoint, a later anchor on the same row or column replaces the
+                // earlier value in the maps.
+                latitudes[anchorPoint.ImagePoint.Y] = anchorPoint.Coordinate.X;
+                longitudes[anchorPoint.ImagePoint.X] = anchorPoint.Coordinate.Y;
             }
 
             updateProperties();
@@ -514,8 +515,8 @@ namespace CommonControls.Components
                 if (mapAnchorPoint != null)
                 {
                     AnchorPoints.Add(mapAnchorPoint);
-                    latitudes.Add(mapAnchorPoint.ImagePoint.Y, mapAnchorPoint.Coordinate.X);
-                    longitudes.Add(mapAnchorPoint.ImagePoint.X, mapAnchorPoint.Coordinate.Y);
+                    latitudes[mapAnchorPoint.ImagePoint.Y] = mapAnchorPoint.Coordinate.X;
+                    longitudes[mapAnchorPoint.ImagePoint.X] = mapAnchorPoint.Coordinate.Y;
                 }
             }
 
@@ -623,12 +624,13 @@ namespace CommonControls.Components
                 case XML_AnchorPoints:
                     MapAnchorType mapAnchorPoint = new MapAnchorType();
                     mapAnchorPoint.ReadXml(reader);
-                    // Anchors are appended without clearing the existing ones, and plain Add
-                    // throws on a repeated pixel row or column. updateProperties is not called
-                    // here, so the corner and rates are not recomputed by this method.
+                    // Anchors are appended without clearing the existing ones, and a repeated
+                    // pixel row or column replaces the earlier map value. The corner and rates
+                    // are recomputed after each anchor.
                     AnchorPoints.Add(mapAnchorPoint);
-                    latitudes.Add(mapAnchorPoint.ImagePoint.Y, mapAnchorPoint.Coordinate.X);
-                    longitudes.Add(mapAnchorPoint.ImagePoint.X, mapAnchorPoint.Coordinate.Y);
+                    latitudes[mapAnchorPoint.ImagePoint.Y] = mapAnchorPoint.Coordinate.X;
+                    longitudes[mapAnchorPoint.ImagePoint.X] = mapAnchorPoint.Coordinate.Y;
+                    updateProperties();
                     break;
                 default:
                     Debugging.TRACE_EVENT(TraceEventType.Error, Debugging.EVENT_FORMAT_ERROR, className + functionName + ": " + reader.Value + ": " + GetXmlText(reader));
@@ -721,11 +723,12 @@ namespace CommonControls.Components
                         MapAnchorType mapAnchorPoint = new MapAnchorType();
                         mapAnchorPoint.FromHashtable((Hashtable)item);
                         AnchorPoints.Add(mapAnchorPoint);
-                        // As in ParseXml, a duplicate row or column throws, and no recomputation
-                        // follows.
-                        latitudes.Add(mapAnchorPoint.ImagePoint.Y, mapAnchorPoint.Coordinate.X);
-                        longitudes.Add(mapAnchorPoint.ImagePoint.X, mapAnchorPoint.Coordinate.Y);
+                        // As in ParseXml, a duplicate row or column replaces the earlier value,
+                        // and recomputation follows the loop.
+                        latitudes[mapAnchorPoint.ImagePoint.Y] = mapAnchorPoint.Coordinate.X;
+                        longitudes[mapAnchorPoint.ImagePoint.X] = mapAnchorPoint.Coordinate.Y;
                     }
+                    updateProperties();
                     break;
                 default:
                     Debugging.TRACE_EVENT(TraceEventType.Error, Debugging.EVENT_FORMAT_ERROR, className + functionName);
@@ -822,12 +825,11 @@ namespace CommonControls.Components
 
                             // the lowest point on the image is the smallest latitude value
 
-                            if (latitudes[minY] > 0)
+                            if (latitudes[maxY] < latitudes[minY])
                             {
-                                // The sign is flipped only when the latitude at the smallest y is
-                                // positive, so latitude falls as y grows in the northern
-                                // hemisphere. The sign therefore comes from the hemisphere, not
-                                // from the anchor data's slope.
+                                // The sign is flipped when the latitude at the largest y is
+                                // smaller, so latitude falls as y grows. The sign therefore
+                                // comes from the anchor data's slope.
                                 LatitudeDegreesPerPixel = -1 * LatitudeDegreesPerPixel;
                             }
                     
@@ -884,9 +886,9 @@ namespace CommonControls.Components
 
                             // the lowest point on the image is the smallest longitude value
 
-                            if (longitudes[minX] > 0)
+                            if (longitudes[maxX] < longitudes[minX])
                             {
-                                // A positive longitude at the smallest x makes the rate negative.
+                                // A smaller longitude at the largest x makes the rate negative.
                                 // Longitude then decreases as x grows.
                                 LongitudeDegreesPerPixel = -1 * LongitudeDegreesPerPixel;
                             }
