@@ -151,11 +151,11 @@ namespace CommonControls.Forms
 
             if (listBoxDeviceList.Items.Count > 0)
             {
-                // When the manager reports devices, its SelectedDeviceIndex is applied to the list
-                // box. Otherwise the first entry is selected. Either way the OK button is enabled
+                // When the manager reports devices, the list entry for its SelectedDeviceIndex is
+                // selected. Otherwise the first entry is selected. Either way the OK button is enabled
                 // as long as at least one entry exists.
                 if ((DeviceManager != null) && (DeviceManager.DeviceCount > 0))
-                { listBoxDeviceList.SelectedIndex = DeviceManager.SelectedDeviceIndex; }
+                { listBoxDeviceList.SelectedIndex = getListIndexOfSelectedDevice(); }
                 else
                 { listBoxDeviceList.SelectedIndex = 0; }
                 SetControlEnableState(buttonOk, true);
@@ -288,6 +288,21 @@ namespace CommonControls.Forms
             deviceManager = value;
             SubscribeDeviceManagerEvents(deviceManager);
             updateDeviceList();
+        }
+        private int getListIndexOfSelectedDevice()
+        {
+            int managerIndex = 0;
+            int listIndex = 0;
+            foreach (ICommunicationsDevice d in DeviceManager.DeviceList)
+            {
+                bool isLocation = d is ILocationDevice;
+                if (managerIndex == DeviceManager.SelectedDeviceIndex)
+                { return (isLocation && (listIndex < listBoxDeviceList.Items.Count)) ? listIndex : 0; }
+                if (isLocation)
+                { listIndex++; }
+                managerIndex++;
+            }
+            return 0;
         }
         private void updateDeviceList()
         {
