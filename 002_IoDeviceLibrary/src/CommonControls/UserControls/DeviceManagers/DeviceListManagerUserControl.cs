@@ -478,8 +478,8 @@ namespace CommonControls.UserControls.DeviceManagers
         }
 
         /// <summary>
-        /// Disposes the archived devices and empties the archive. It is a no-op if the archive was
-        /// never created.
+        /// Disposes the archived devices that the manager no longer holds and empties the archive.
+        /// It is a no-op if the archive was never created.
         /// </summary>
         private void Dispose()
         {
@@ -488,8 +488,16 @@ namespace CommonControls.UserControls.DeviceManagers
             if (InitialDeviceList == null) return;
 
             foreach (ICommunicationsDevice device in InitialDeviceList)
-                device.Dispose();
+                if (!IsManagedDevice(device)) device.Dispose();
             InitialDeviceList.Clear();
+        }
+
+        private bool IsManagedDevice(ICommunicationsDevice device)
+        {
+            if ((DeviceManager == null) || (DeviceManager.DeviceList == null)) return false;
+            foreach (ICommunicationsDevice managed in DeviceManager.DeviceList)
+                if (ReferenceEquals(managed, device)) return true;
+            return false;
         }
 
         /// <summary>
