@@ -227,10 +227,18 @@ namespace CommonControls.UserControls.DeviceManagers
 				return;
 			}
 
+			if (this.deviceList != null)
+			{
+				foreach (ICommunicationsDevice oldDevice in this.deviceList)
+				{
+					UnsubscribeDeviceEvents(oldDevice);
+				}
+			}
+
 			this.deviceList = this.DeviceManager.DeviceList;
 
-			// Each listed device is subscribed again here. Any earlier subscriptions on these
-			// devices are only removed when the manager is unsubscribed.
+			// Each listed device is subscribed again here. Devices from the previous snapshot
+			// are unsubscribed above before the snapshot is replaced.
 			foreach (ICommunicationsDevice device in this.deviceList)
 			{
 				AddDeviceToControl(device);
