@@ -326,7 +326,7 @@ namespace CommonControls.UserControls.Map
         }
 
         [Description("show or hide control items that allow the user to edit the map list")]
-        [Category("Values"), DefaultValue(true)]
+        [Category("Values"), DefaultValue(false)]
         public Boolean ReadOnly 
         {
             get { return readOnly; }
@@ -693,10 +693,8 @@ namespace CommonControls.UserControls.Map
                         index++;
                     }
                 }
-                // This only catches the case where the last entry examined was not an
-                // ILocationDevice. A location device left over from a scan that found no match is
-                // not rejected here.
-                if (selectedLocationDevice == null)
+                // Rejects the case where neither scan found a matching location device.
+                if (selectedLocationDevice == null || (selectedLocationDevice.DeviceName != dialogLocationDevicePicker.SelectedDevice && selectedLocationDevice.RemoteIpAddress != dialogLocationDevicePicker.SelectedDevice))
                 {
                     Debugging.TRACE_EVENT(TraceEventType.Warning, 4, className + "::ChangeDeviceLocation" + ": can't find device");
                     dialogLocationDevicePicker.Dispose();
@@ -752,14 +750,18 @@ namespace CommonControls.UserControls.Map
         {
             Debugging.TRACE_EVENT(TraceEventType.Verbose, 16, className + "::DrawDevice");
 
-            // The cached properties list can be shorter than the device list, because only
-            // ILocationDevice entries are added. Indexes beyond it are skipped.
+            // The cached properties list holds one entry per device, null for devices that are
+            // not ILocationDevice. Indexes beyond it are skipped.
             if (index >= this.LocationDeviceMapPropertiesList.Count)
             {
                 return;
             }
 
             LocationDeviceMapProperties locationDeviceMapProperties = this.LocationDeviceMapPropertiesList[index];
+            if (locationDeviceMapProperties == null)
+            {
+                return;
+            }
 
             Point point = this.pictureBoxMapImage.CoordinateToPoint(locationDeviceMapProperties.Location.Latitude, locationDeviceMapProperties.Location.Longitude);
             Int32 locationX = (point.X + this.pictureBoxMapImage.Location.X);
@@ -907,6 +909,10 @@ namespace CommonControls.UserControls.Map
                     if (device is ILocationDevice)
                     {
                         AddLocationDeviceMapProperty(device as ILocationDevice);
+                    }
+                    else
+                    {
+                        this.LocationDeviceMapPropertiesList.Add(null);
                     }
                 }
             }
@@ -1247,6 +1253,10 @@ namespace CommonControls.UserControls.Map
             for (Int32 index = 0; index < this.LocationDeviceMapPropertiesList.Count; index++)
             {
                 LocationDeviceMapProperties locationDeviceMapProperties = this.LocationDeviceMapPropertiesList[index];
+                if (locationDeviceMapProperties == null)
+                {
+                    continue;
+                }
 
                 Point point = this.pictureBoxMapImage.CoordinateToPoint(locationDeviceMapProperties.Location.Latitude, locationDeviceMapProperties.Location.Longitude);
                 Int32 selectionRadius   = (Int32)(locationDeviceMapProperties.SelectionRadius   * this.pictureBoxMapImage.ZoomFactor);
