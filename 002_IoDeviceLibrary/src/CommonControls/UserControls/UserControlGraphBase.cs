@@ -455,10 +455,8 @@ namespace CommonControls.UserControls
                 Name = "Legend"
             });
             chart.Legends[0].Docking = Docking.Bottom;
-            // The view width is the horizontal value of the last row. This needs at least one row,
-            // which GetChart checks before calling here. It reads the DataTable property, not the
-            // dtChartDataSource argument.
-            chart.ChartAreas.Add(GetChartArea(bgColor, (double)DataTable.Rows[DataTable.Rows.Count - 1][HorizontalAxis]));
+            // The view width is the current zoom size, which ZoomIn and ZoomOut adjust.
+            chart.ChartAreas.Add(GetChartArea(bgColor, size));
 
             if (dtChartDataSource != null)
             {
