@@ -328,8 +328,8 @@ namespace CommonLibrary.Automation
 			}
 
 			// Checks run in this order, so any text containing "day" is read as a daily schedule
-			// before the month, week, minute and second checks. Text matching none of them becomes
-			// one_time.
+			// before the month, week, hour, minute and second checks. Text matching none of them
+			// becomes one_time.
 			if(s.Contains("daily") || s.Contains("day"))
 			{
 				this.ScheduleType = ScheduleType.day;
@@ -341,6 +341,10 @@ namespace CommonLibrary.Automation
 			else if(s.Contains("week"))
 			{
 				this.ScheduleType = ScheduleType.week;
+			}
+			else if(s.Contains("hour"))
+			{
+				this.ScheduleType = ScheduleType.hour;
 			}
 			else if(s.Contains("minute"))
 			{
@@ -355,12 +359,16 @@ namespace CommonLibrary.Automation
 				this.ScheduleType = ScheduleType.one_time;
 			}
 
-			// The time is taken from just after the first "at " up to the end, dropping the final
-			// character. ToString writes a space and then Name after the time, so that space is
-			// dropped when Name is empty.
+			// The time is taken from just after the first "at " up to the end. ToString writes a
+			// space and then Name after the time, so trailing words are dropped until the rest
+			// parses as a date.
 			int i = s.IndexOf("at ") + 3;
-			int l = s.Length - (i + 1);
-			string time = s.Substring(i, l);
+			string time = s.Substring(i).Trim();
+			DateTime parsedTime;
+			while( !DateTime.TryParse(time, out parsedTime) && time.LastIndexOf(' ') > 0 )
+			{
+				time = time.Substring(0, time.LastIndexOf(' '));
+			}
 			this.ScheduleDateTime = System.DateTime.Parse(time);
 			// Resets the interval to 1 before the optional "every N" part. "every minute"
 			// therefore keeps interval 1.
@@ -612,7 +620,7 @@ namespace CommonLibrary.Automation
 					{
 						sValue = GetXmlText(reader);
 						DateTime dateTime = DateTime.Parse(sValue, new CultureInfo("en-US"));
-						ScheduleDateTime = DateTime.Parse(sValue);
+						ScheduleDateTime = dateTime;
 
 						Debugging.TRACE_EVENT(TraceEventType.Information,
 							(uint)TraceVerbosity.Automation_Method,
@@ -830,6 +838,11 @@ namespace CommonLibrary.Automation
 			if( ticks >= TimeSpan.TicksPerSecond )
 			{
 				return ticks;
+			}
+			// A zero interval has no next occurrence to step to.
+			if( this.ScheduleInterval == 0 )
+			{
+				return -1;
 			}
 
 			scheduleDateTime = this.ScheduleDateTime;
