@@ -342,7 +342,7 @@ namespace CommonLibrary
             }
             return
                 "UserName: " + UserName + ", " + 
-                "Password: " + Password + ", " +
+                "Password: ********, " +
                 "Passive: " + UsePassive.ToString() + ", " +
                 "Binary: " + UseBinary.ToString() + ", " +
                 "KeepAlive: " + KeepAlive.ToString() + ", " +
