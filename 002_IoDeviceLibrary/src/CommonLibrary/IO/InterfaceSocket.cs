@@ -1721,11 +1721,20 @@ namespace CommonLibrary.IO
                 Debugging.TRACE_EVENT(TraceEventType.Warning, Debugging.LogMessageIds.WARNING_LogWarning, className + methodName + ": " + "socket == null");
                 throw new ArgumentNullException(className + methodName + ": " + "socket == null");
             }
-            // EndSend's result is stored only in the state array. TxBytes is not updated here, so
-            // the loss is computed against the value asyncBeginSend set.
-            asyncState[2] = socket.EndSend(ar);
+            // EndSend's result is stored only in the state array. TxBytes is not updated here; the
+            // loss is computed against the bytes EndSend reports, and a failed send counts as 0.
+            int sent = 0;
+            try
+            {
+                sent = socket.EndSend(ar);
+            }
+            catch (Exception ex)
+            {
+                Debugging.TRACE_EVENT(TraceEventType.Warning, Debugging.LogMessageIds.WARNING_LogWarning, className + methodName + ": Exception caught - " + ex.Message);
+            }
+            asyncState[2] = sent;
             int count = (int)asyncState[3];
-            TxLostBytes += count - TxBytes;
+            TxLostBytes += count - sent;
             // Signal the main thread to continue.
             ManualResetEvent sendDone = asyncState[1] as ManualResetEvent;
             if (sendDone != null)
