@@ -318,11 +318,11 @@ namespace CommonLibrary.Protocol.XML.CAP
             var logMsg = "::GetHashCode";
             Debugging.TRACE_EVENT( System.Diagnostics.TraceEventType.Verbose, Debugging.Categories.XML, className + logMsg );
 
-            // Adding the current time makes the hash differ from call to call, so two alerts that
-            // Equals reports equal do not get the same hash code, and an alert stored in a
-            // hash-based collection will normally not be found again.
-            return base.GetHashCode()
-                + (int)DateTime.Now.ToBinary();
+            // The hash is built only from fields that equals compares exactly, so two alerts that
+            // Equals reports equal get the same hash code.
+            return unchecked( ( ( Identifier ?? string.Empty ).GetHashCode() * 31
+                + ( Sender ?? string.Empty ).GetHashCode() ) * 31
+                + ( Sent ?? string.Empty ).GetHashCode() );
         }
 
         /// <summary>
