@@ -154,9 +154,11 @@ namespace CommonLibrary.Protocol.XML.CAP
             const string TAG = "::GetHashCode";
             Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Verbose, Debugging.VERBOSE_ALL, className + TAG);
 
-            // The hash adds the current clock time, so the same instance can give a different
-            // value on each call; it does not follow Equals.
-            return base.GetHashCode() + (int)DateTime.Now.ToBinary();
+            // The hash uses only the string parts that Equals compares, so equal areas give the
+            // same value.
+            int hash = AreaDesc == null ? 0 : AreaDesc.GetHashCode();
+            hash = hash * 31 + (Altitude == null ? 0 : Altitude.GetHashCode());
+            return hash * 31 + (Ceiling == null ? 0 : Ceiling.GetHashCode());
         }
 
         #endregion
@@ -496,6 +498,7 @@ namespace CommonLibrary.Protocol.XML.CAP
                         Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Error, Debugging.ERROR_ALL, className + TAG);
                         break;
                     }
+                    this.geocodeList.Clear();
                     foreach (var o in geocodeList)
                     {
                         var h = o as Hashtable;
@@ -507,10 +510,10 @@ namespace CommonLibrary.Protocol.XML.CAP
 
                         var geocode = new Geocode();
                         geocode.FromHashtable(h);
-                        // Nothing here copies the buffered list into Geocode; that copy is done
-                        // only at the end of ReadXml.
+                        // The buffered list is copied into Geocode once the loop is done.
                         this.geocodeList.Add(geocode);
                     }
+                    Geocode = this.geocodeList.ToArray();
                     break;
                 case XML_altitude:
                     Altitude = (string)entry.Value;
