@@ -2,6 +2,7 @@ using CommonLibrary.BaseTypes;
 using CommonLibrary.Protocol.JSON;
 using System;
 using System.Collections;
+using System.Globalization;
 using System.Runtime.InteropServices;
 using System.Threading;
 using System.Xml;
@@ -96,10 +97,9 @@ namespace CommonLibrary.Protocol.XML.CAP
             // circle centered there cannot be written out.
             if ((Center.X == 0.0f) && (Center.Y == 0.0f))
                 return string.Empty;
-            // The numbers use the current culture, so on a culture with a comma decimal separator
-            // 38.47 comes out as "38,47". TryParse handles this by splitting the comma form into
-            // four parts.
-            return Center.X.ToString() + ',' + Center.Y.ToString() + ' ' + Radius.ToString();
+            // The numbers use the invariant culture, so 38.47 always comes out as "38.47" and the
+            // comma only separates the two coordinates.
+            return Center.X.ToString(CultureInfo.InvariantCulture) + ',' + Center.Y.ToString(CultureInfo.InvariantCulture) + ' ' + Radius.ToString(CultureInfo.InvariantCulture);
         }
 
         /// <summary>
@@ -144,7 +144,12 @@ namespace CommonLibrary.Protocol.XML.CAP
                 else if (values.Length > 2)
                 {
                     // all right - use next decimal separator
-                    if (values.Length == 4)
+                    var rawValues = value.Split(' ')[0].Split(',');
+                    if (rawValues.Length == 2)
+                    {
+                        values = new string[] { rawValues[0].Replace(".", decimalSeparator), rawValues[1].Replace(".", decimalSeparator) };
+                    }
+                    else if (values.Length == 4)
                     {
                         values[0] = values[0] + decimalSeparator + values[1];
                         values[1] = values[2] + decimalSeparator + values[3];
@@ -203,7 +208,7 @@ namespace CommonLibrary.Protocol.XML.CAP
             const string TAG = "::GetHashCode";
             Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Verbose, Debugging.VERBOSE_ALL, className + TAG);
 
-            return base.GetHashCode() + (int)DateTime.Now.ToBinary();
+            return Radius.GetHashCode();
         }
 
         #endregion
