@@ -397,7 +397,17 @@ namespace CommonLibrary.Protocol.XML.CAP {
         public override int GetHashCode() {
             string tag = "::GetHashCode";
             Debugging.TRACE_EVENT(TraceEventType.Verbose, 16, className + tag);
-            return (base.GetHashCode() + ((int)(System.DateTime.Now.ToBinary())));
+            unchecked {
+                int hash = 17;
+                hash = (hash * 31) + ((Language == null) ? 0 : Language.GetHashCode());
+                hash = (hash * 31) + ((Category == null) ? 0 : Category.GetHashCode());
+                hash = (hash * 31) + ((Event == null) ? 0 : Event.GetHashCode());
+                hash = (hash * 31) + ((Urgency == null) ? 0 : Urgency.GetHashCode());
+                hash = (hash * 31) + ((Severity == null) ? 0 : Severity.GetHashCode());
+                hash = (hash * 31) + ((Certainty == null) ? 0 : Certainty.GetHashCode());
+                hash = (hash * 31) + ((Headline == null) ? 0 : Headline.GetHashCode());
+                return hash;
+            }
         }
 
         /// <summary>
