@@ -159,7 +159,17 @@ namespace CommonLibrary.Protocol.XML.CAP
 
             Debugging.TRACE_EVENT(TraceEventType.Verbose, 16, className + methodName);
 
-            return base.GetHashCode() + (int)DateTime.Now.ToBinary();
+            unchecked
+            {
+                int hash = 17;
+                hash = hash * 31 + (ResourceDesc == null ? 0 : ResourceDesc.GetHashCode());
+                hash = hash * 31 + (MimeType == null ? 0 : MimeType.GetHashCode());
+                hash = hash * 31 + (Size == null ? 0 : Size.GetHashCode());
+                hash = hash * 31 + (Uri == null ? 0 : Uri.GetHashCode());
+                hash = hash * 31 + (DerefUri == null ? 0 : DerefUri.GetHashCode());
+                hash = hash * 31 + (Digest == null ? 0 : Digest.GetHashCode());
+                return hash;
+            }
         }
 
         /// <summary>
