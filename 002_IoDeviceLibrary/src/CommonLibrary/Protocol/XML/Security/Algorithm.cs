@@ -105,7 +105,7 @@ namespace CommonLibrary.Protocol.XML.Security
             string methodName = "::GetHashCode";
             Debugging.TRACE_EVENT(TraceEventType.Verbose, Debugging.TraceEvents.General, className + methodName);
 
-            return base.GetHashCode() + (int)DateTime.Now.ToBinary();
+            return (Attribute == null) ? 0 : Attribute.GetHashCode();
         }
 
         public bool IsSimilar(Algorithm algorithm)
