@@ -125,7 +125,18 @@ namespace CommonLibrary.Protocol.XML.Security
             var methodName = "::GetHashCode";
             Debugging.TRACE_EVENT(TraceEventType.Verbose, Debugging.TraceEvents.General, className + methodName);
 
-            return base.GetHashCode() + (int)DateTime.Now.ToBinary();
+            unchecked
+            {
+                int hash = 17;
+                hash = (hash * 31) + (P == null ? 0 : P.GetHashCode());
+                hash = (hash * 31) + (Q == null ? 0 : Q.GetHashCode());
+                hash = (hash * 31) + (G == null ? 0 : G.GetHashCode());
+                hash = (hash * 31) + (Y == null ? 0 : Y.GetHashCode());
+                hash = (hash * 31) + (J == null ? 0 : J.GetHashCode());
+                hash = (hash * 31) + (Seed == null ? 0 : Seed.GetHashCode());
+                hash = (hash * 31) + (PgenCounter == null ? 0 : PgenCounter.GetHashCode());
+                return hash;
+            }
         }
 
         public bool IsSimilar(DSAKeyValue dSAKeyValue)
