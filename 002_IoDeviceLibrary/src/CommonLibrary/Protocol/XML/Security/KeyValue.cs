@@ -93,7 +93,7 @@ namespace CommonLibrary.Protocol.XML.Security {
 			const string _mn = className + "::GetHashCode";
 			Debugging.TRACE_EVENT(TraceEventType.Verbose, EMTraceSource.Soap, _mn );
 
-			return base.GetHashCode() + (Int32)DateTime.Now.ToBinary();
+			return (RSAKeyValue != null ? 1 : 0) + (DSAKeyValue != null ? 2 : 0);
 		}
 
         /// <summary>
