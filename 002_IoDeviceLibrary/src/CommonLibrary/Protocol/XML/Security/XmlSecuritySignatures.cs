@@ -186,7 +186,7 @@ namespace CommonLibrary.Protocol.XML.Security
 
 			Debugging.TRACE_EVENT( TraceEventType.Verbose, 16, className + method );
 
-			return base.GetHashCode() + (int) DateTime.Now.ToBinary();
+			return SignatureValue == null ? 0 : SignatureValue.GetHashCode();
 		}
 
 		/// <summary>
