@@ -153,7 +153,7 @@ namespace CommonLibrary.Protocol.XML.Security
 
 			Debugging.TRACE_EVENT( TraceEventType.Verbose, 16, className + method );
 
-			return base.GetHashCode() + (int) DateTime.Now.ToBinary();
+			return ( Reference == null ) ? 0 : Reference.Length;
 		}
 
 		/// <summary>
