@@ -67,7 +67,7 @@ namespace CommonLibrary.Protocol.XML
             XmlAttributeOverrides xmlOverrides = new XmlAttributeOverrides();
             xmlOverrides.Add(type, xmlAttrs);
 
-            XmlSerializer serializer = new XmlSerializer(type, xmlOverrides);
+            XmlSerializer serializer = GetSerializer(type, xmlOverrides, xmlRoot.ElementName, xmlRoot.Namespace);
 
             return serializer.Deserialize(reader);
         }
@@ -92,8 +92,27 @@ namespace CommonLibrary.Protocol.XML
             xmlOverrides.Add(type, xmlAttrs);
 
             XmlSerializer serializer =
-                new XmlSerializer(type, xmlOverrides);
+                GetSerializer(type, xmlOverrides, xmlRoot.ElementName, xmlRoot.Namespace);
             serializer.Serialize(xmlWriter, obj, ns);
+        }
+
+        private static readonly Dictionary<Tuple<Type, string, string>, XmlSerializer> serializerCache =
+            new Dictionary<Tuple<Type, string, string>, XmlSerializer>();
+
+        private static XmlSerializer GetSerializer(Type type, XmlAttributeOverrides xmlOverrides,
+            string rootName, string rootNamespace)
+        {
+            var key = Tuple.Create(type, rootName, rootNamespace);
+            lock (serializerCache)
+            {
+                XmlSerializer serializer;
+                if (!serializerCache.TryGetValue(key, out serializer))
+                {
+                    serializer = new XmlSerializer(type, xmlOverrides);
+                    serializerCache.Add(key, serializer);
+                }
+                return serializer;
+            }
         }
         #endregion
 
