@@ -57,8 +57,8 @@ namespace CommonLibrary.Servers {
                 data = new byte[length];
                 Buffer.BlockCopy(Data, 0, data, 0, length);
             }
-            // The copy carries this instance's Length, whatever number of bytes was copied.
-            ClientDataReceivedEventArgs obj = new ClientDataReceivedEventArgs(Sender, data, Length);
+            // The copy carries this instance's Length, or the number of bytes copied if that is fewer.
+            ClientDataReceivedEventArgs obj = new ClientDataReceivedEventArgs(Sender, data, Math.Min(Length, data.Length));
             return obj;
         }
 
@@ -113,7 +113,7 @@ namespace CommonLibrary.Servers {
             }
             // Compares the whole arrays, not just the first Length bytes, so two buffers that
             // agree only up to Length are unequal.
-            var lRet = a.Data.SequenceEqual<byte>(b.Data);
+            var lRet = (a.Data == null || b.Data == null) ? a.Data == b.Data : a.Data.SequenceEqual<byte>(b.Data);
             return lRet;
         }
     }
