@@ -40,6 +40,7 @@ namespace CommonLibrary.Servers
         public event EventHandler<IPEndPointEventArgs> ClientRemoved;
 
         private System.Timers.Timer timer;
+        private readonly object timerLock = new object();
         private IPAddress primaryNicIpAddress;
         private bool isListening;
         private List<IDataTranscieverStatistics> dataStats;
@@ -324,9 +325,9 @@ namespace CommonLibrary.Servers
                             try
                             {
                                 IPEndPoint ipEndPoint = tcpListenerClientList[i].Client.RemoteEndPoint as IPEndPoint;
-                                // This compares IPEndPoint references, not address and port. A
-                                // caller's endpoint only matches if it is the same object.
-                                if (ipEndPoint == endPoint)
+                                // This compares address and port, so a caller's endpoint matches
+                                // any endpoint object with the same values.
+                                if (ipEndPoint != null && ipEndPoint.Equals(endPoint))
                                 {
                                     contained = true;
                                     sendStreamData(data, tcpListenerClientList[i]);
@@ -338,10 +339,11 @@ namespace CommonLibrary.Servers
                                 try
                                 {
                                     Debugging.TRACE_EVENT(TraceEventType.Critical, 8, className + callSign + ": " + Description + " " + ex.Message);
-                                    // A failed send removes the client from both lists by index,
-                                    // but its dataStats entry is kept.
+                                    // A failed send removes the client from both lists and its
+                                    // dataStats entry by index.
                                     tcpListenerClientList.RemoveAt(i);
                                     tcpListenerClients.RemoveAt(i);
+                                    if (i < dataStats.Count) dataStats.RemoveAt(i);
                                     found = true;
                                 }
                                 catch(Exception ex2)
@@ -426,7 +428,7 @@ namespace CommonLibrary.Servers
             WriteString(writer, XML_Port, Port.ToString());
             WriteString(writer, XML_NetworkProtocol, NetworkProtocol.ToString());
             WriteString(writer, XML_AllowSameIpMultipleConnections, AllowSameIpMultipleConnections.ToString());
-            WriteString(writer, XML_Encoding, Encoding.ToString());
+            WriteString(writer, XML_Encoding, Encoding.WebName);
             WriteString(writer, XML_Description, Description.ToString());
         }
 
@@ -788,7 +790,7 @@ namespace CommonLibrary.Servers
 
                         if (ipAddress.ToString() == remoteAddress.ToString())
                         {
-                            if (ipAddress.ToString() == "127.0.0.1")
+                            if (AllowSameIpMultipleConnections || ipAddress.ToString() == "127.0.0.1")
                             {
                                 var myPort = ((IPEndPoint)tcpListenerClientList[i].Client.RemoteEndPoint).Port;
                                 if (myPort != remoteIpEndPoint.Port)
@@ -1095,7 +1097,7 @@ namespace CommonLibrary.Servers
             hashtable.Add(XML_Port, Port);
             hashtable.Add(XML_NetworkProtocol, NetworkProtocol);
             hashtable.Add(XML_AllowSameIpMultipleConnections, AllowSameIpMultipleConnections);
-            hashtable.Add(XML_Encoding, Encoding.ToString());
+            hashtable.Add(XML_Encoding, Encoding.WebName);
             hashtable.Add(XML_Description, Description.ToString());
         }
 
@@ -1269,6 +1271,14 @@ namespace CommonLibrary.Servers
                             {
                                 return;
                             }
+                            if (client.Client.Poll(0, SelectMode.SelectRead) && client.Available == 0)
+                            {
+                                if (removeClient(client))
+                                {
+                                    OnPropertyChanged(nameof(TcpListenerClients));
+                                }
+                                return;
+                            }
                             // Sleep() seems to be okay shutting down the app 3 jun 2014
                             Thread.Sleep(10);
                         }
@@ -1388,14 +1398,17 @@ namespace CommonLibrary.Servers
                         // 10 s timer. Each further datagram restarts the timer. Once 10 s pass
                         // with no data, timer_Elapsed disposes the timer, so the next datagram
                         // logs the start trace again.
-                        if (timer == null)
+                        lock (timerLock)
                         {
-                            WriteLine(TraceEventType.Start, 256, "New UDP data received on " + EndPoint.ToString() + " from " + endpoint.ToString(), className + callSign);
-                            this.timer = new System.Timers.Timer(10000);
-                            this.timer.Elapsed += timer_Elapsed;
+                            if (timer == null)
+                            {
+                                WriteLine(TraceEventType.Start, 256, "New UDP data received on " + EndPoint.ToString() + " from " + endpoint.ToString(), className + callSign);
+                                this.timer = new System.Timers.Timer(10000);
+                                this.timer.Elapsed += timer_Elapsed;
+                            }
+                            this.timer.Stop();
+                            this.timer.Start();
                         }
-                        this.timer.Stop();
-                        this.timer.Start();
 
                         OnClientDataReceived(new ClientDataReceivedEventArgs(endpoint, bytes));
                     }
@@ -1525,11 +1538,11 @@ namespace CommonLibrary.Servers
                             try
                             {
                                 Debugging.TRACE_EVENT(TraceEventType.Critical, 8, className + callSign + ": " + Description + " " + ex.Message);
-                                // A failed send drops the client from both client lists but not
-                                // from dataStats. After that, index lookups into dataStats can
-                                // point at a different client.
+                                // A failed send drops the client from both client lists and from
+                                // dataStats, so index lookups into dataStats stay aligned.
                                 tcpListenerClientList.RemoveAt(i);
                                 tcpListenerClients.RemoveAt(i);
+                                if (i < dataStats.Count) dataStats.RemoveAt(i);
                                 needClientListNotifcation = true;
                             }
                             catch(Exception ex2)
@@ -1589,10 +1602,9 @@ namespace CommonLibrary.Servers
                         {
                             try
                             {
-                                // This comparison uses == on EndPoint, which checks reference
-                                // identity and not address equality. Only the same endpoint object
-                                // matches.
-                                if (tcpListenerClientList[i].Client.RemoteEndPoint == endPoint)
+                                // This comparison uses Equals on EndPoint, which checks address
+                                // and port, so any endpoint object with the same values matches.
+                                if (object.Equals(tcpListenerClientList[i].Client.RemoteEndPoint, endPoint))
                                 {
                                     sendStreamData(data, tcpListenerClientList[i]);
                                     Thread.Sleep(1);
@@ -1606,6 +1618,7 @@ namespace CommonLibrary.Servers
                                 Debugging.TRACE_EVENT(TraceEventType.Critical, 8, className + callSign + ": " + Description + " " + ex.Message);
                                 tcpListenerClientList.RemoveAt(i);
                                 tcpListenerClients.RemoveAt(i);
+                                if (i < dataStats.Count) dataStats.RemoveAt(i);
                                 OnPropertyChanged(nameof(TcpListenerClients));
                                 return;
                             }
@@ -1654,7 +1667,7 @@ namespace CommonLibrary.Servers
                         {
                             try
                             {
-                                if (tcpListenerClientList[i].Client.RemoteEndPoint == endPoint)
+                                if (object.Equals(tcpListenerClientList[i].Client.RemoteEndPoint, endPoint))
                                 {
                                     sendStreamData(data, tcpListenerClientList[i]);
                                     Thread.Sleep(1);
@@ -1666,6 +1679,7 @@ namespace CommonLibrary.Servers
                                 Debugging.TRACE_EVENT(TraceEventType.Critical, 8, className + callSign + ": " + Description + " " + ex.Message);
                                 tcpListenerClientList.RemoveAt(i);
                                 tcpListenerClients.RemoveAt(i);
+                                if (i < dataStats.Count) dataStats.RemoveAt(i);
                                 needClientListNotifcation = true;
                                 break;
                             }
@@ -1780,6 +1794,7 @@ namespace CommonLibrary.Servers
                 }
             }
             tcpListenerClients.RemoveAt(index);
+            if (index < dataStats.Count) dataStats.RemoveAt(index);
         }
 
         /// <summary>
@@ -1838,6 +1853,7 @@ namespace CommonLibrary.Servers
             }
             tcpListenerClientList.Clear();
             tcpListenerClients.Clear();
+            dataStats.Clear();
 
             return true;
         }
@@ -2118,6 +2134,8 @@ namespace CommonLibrary.Servers
             Debugging.TRACE_EVENT(TraceEventType.Verbose, 16, className + callSign);
 
             string logMessage = Description + " TCP clients: ";
+            lock (tcpListenerClientListLock)
+            {
             if (tcpListenerClientList.Count > 0)
             {
                 foreach (var client in tcpListenerClientList)
@@ -2139,6 +2157,7 @@ namespace CommonLibrary.Servers
             {
                 logMessage += "none";
             }
+            }
 
             if(this.EventLogger != null)
             {
@@ -2157,14 +2176,17 @@ namespace CommonLibrary.Servers
             string callSign = "::" + nameof(timer_Elapsed) + "(" + nameof(Byte) + "[], " + nameof(TcpClient) + ")";
             Debugging.TRACE_EVENT(TraceEventType.Verbose, 16, className + callSign);
 
-            if (timer == null)
+            lock (timerLock)
             {
-                return;
-            }
+                if (timer == null)
+                {
+                    return;
+                }
 
-            timer.Stop();
-            timer.Dispose();
-            timer = null;
+                timer.Stop();
+                timer.Dispose();
+                timer = null;
+            }
         }
     }
 }
