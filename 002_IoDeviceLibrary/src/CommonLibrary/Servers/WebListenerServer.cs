@@ -722,6 +722,7 @@ namespace CommonLibrary.Servers
                         break;
                     default:
                         Debugging.TRACE_EVENT(TraceEventType.Warning, Event.Warning, className + methodName + ": HttpMethod not supported: " + state.HttpListenerContext.Request.HttpMethod);
+                        PostResponse(405, "Method Not Allowed", new byte[0]);
                         break;
                 }
 
