@@ -135,9 +135,8 @@ namespace IoDeviceLibrary.Devices
 
             Debugging.TRACE_EVENT(TraceEventType.Verbose, 16, className + methodName);
 
-            // Built only from the base hash, not from Number, Mode or Option, so two
-            // configurations that compare equal may still hash differently.
-            return (base.GetHashCode() + 1);
+            // Built from Number, Mode and Option, the same fields Equals compares.
+            return unchecked(((Number * 31) + (int)Mode) * 31 + (Option?.GetHashCode() ?? 0));
         }
         /*********************************************************************
          * ToString
