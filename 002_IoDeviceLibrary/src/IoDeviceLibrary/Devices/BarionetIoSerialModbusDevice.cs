@@ -296,7 +296,7 @@ namespace IoDeviceLibrary.Devices
 			this.AddCommandToTransmitQueue(readDiscreteInputs);
 
 			// 00101 - 00200: outputs
-			var readCoils2 = new ReadDiscreteInputs(100, (ushort)100, ModbusProtocolType.MODBUS_RTU, 1);
+			var readCoils2 = new ReadCoils(100, (ushort)100, ModbusProtocolType.MODBUS_RTU, 1);
 			this.AddCommandToTransmitQueue(readCoils2);
 
 			var readHoldingRegisters = new ReadMultipleHoldingRegisters(ANALOG_INPUT_ADDRESS_OFFSET, (ushort)100, ModbusProtocolType.MODBUS_RTU, 1);
