@@ -5,6 +5,7 @@ using CommonLibrary.Protocol;
 using IoDeviceLibrary.Protocol.Bogart;
 using System;
 using System.Diagnostics;
+using System.Globalization;
 using System.Runtime.InteropServices;
 using System.Xml.Serialization;
 
@@ -594,7 +595,7 @@ namespace IoDeviceLibrary.Devices
 			if (packetMessage != null && packetMessage.Length == 2)
 			{
 				double o = 0;
-				bool parseSuccess = double.TryParse(packetMessage[1], out o);
+				bool parseSuccess = double.TryParse(packetMessage[1], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out o);
 				if (!parseSuccess)
 				{ 
 					if (packetMessage[1].Length > 0)
@@ -614,7 +615,7 @@ namespace IoDeviceLibrary.Devices
 						//
 						//Note: 	Battery % uses % as the mode character: “%:
 						//Percent of full capacity remaining”
-						parseSuccess = double.TryParse(mode, out o);
+						parseSuccess = double.TryParse(mode, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out o);
 					}
 					else
 					{
