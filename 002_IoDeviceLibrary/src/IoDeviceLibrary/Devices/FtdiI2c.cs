@@ -643,7 +643,7 @@ namespace IoDeviceLibrary.Devices
                 //Required set-up times must be met.  In this case we are over sampling at a clock rate of~400khz
 
                 int index = 0;
-                byte[] command = new byte[75];
+                byte[] command = new byte[57];
 
                 // Both lines are released, so the pull-ups take them high. The value bits stay low
                 // throughout.
@@ -705,7 +705,7 @@ namespace IoDeviceLibrary.Devices
                 //A stop is defined as a low to high transition on the SDA data line while clock is high.
 
                 int index = 0;
-                byte[] command = new byte[72];
+                byte[] command = new byte[54];
 
                 byte _directionOfLines = (byte)((I2C_Dir_SDAout_SCLout) | (GPIO_Low_Dir & 0xF8));
                 byte _valueOfLines = (byte)((I2C_Data_SDAlo_SCLlo) | (GPIO_Low_Dat & 0xF8));
@@ -908,9 +908,9 @@ namespace IoDeviceLibrary.Devices
 
                     int selectedDeviceIndex = -1;
                     int tempIndex = 0;
-                    // When an open FT232H is still attached, its position in DeviceList is kept so
+                    // When an open matching chip is still attached, its position in DeviceList is kept so
                     // the same chip is reopened.
-                    if (IsOpen && SelectedDevice != null && SelectedDevice.Description == "FT232H")
+                    if (IsOpen && SelectedDevice != null && SelectedDevice.Description == FtdiDeviceDescription)
                     {
                         foreach (IFtdiDeviceInfoNode node in DeviceList)
                         {
@@ -1403,7 +1403,7 @@ namespace IoDeviceLibrary.Devices
         private void i2C_SetStart()
         {
             int index = 0;
-            byte[] command = new byte[75];
+            byte[] command = new byte[57];
 
             byte _directionOfLines = (byte)((I2C_Dir_SDAout_SCLout) | (GPIO_Low_Dir & 0xF8));
             byte _valueOfLines = (byte)((I2C_Data_SDAhi_SCLhi) | (GPIO_Low_Dat & 0xF8));
@@ -1450,7 +1450,7 @@ namespace IoDeviceLibrary.Devices
         /// </summary>
         private void i2C_SetStop()
         {
-            byte[] command = new byte[72];
+            byte[] command = new byte[54];
 
             int index = 0;
             byte _directionOfLines = (byte)((I2C_Dir_SDAout_SCLout) | (GPIO_Low_Dir & 0xF8));
