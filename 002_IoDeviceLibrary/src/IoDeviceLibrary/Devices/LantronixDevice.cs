@@ -320,8 +320,8 @@ namespace IoDeviceLibrary.Devices
             {
                 Debugging.TRACE_EVENT(TraceEventType.Warning, (int)IoTraceEvents.IO_DEVICE_LIBRARY_INVALID_PARAMETER_MSG,
                             className + modName + ": " + "null or empty IP address.");
-                // An empty or malformed address is replaced here, but no command is sent on this
-                // path. The pending configuration is then left as it already was.
+                // An empty or malformed address is replaced here, and the command is still sent
+                // with the rest of the configuration.
                 serverSetup.IpAddress = "0.0.0.0";
             }
             else
@@ -333,24 +333,22 @@ namespace IoDeviceLibrary.Devices
                             className + modName + ": " + "invalid IP address format: " + serverSetup.IpAddress);
                     serverSetup.IpAddress = "0.0.0.0";
                 }
-                else
-                {
-                    // A copy is kept so that changes the caller makes later do not affect the
-                    // values typed into the menu. The response parser reads only this pending
-                    // copy.
-                    pendingServerConfiguration = new Server(serverSetup);
-                    ChangeServerSetup();
-                    // ChangeServerSetup() sets server_setup only when it sends the menu choice.
-                    // Any other state means the command was not sent, so the pending copy is
-                    // dropped.
-                    if (LantronixState != LantronixStateType.server_setup)
-                    {
-                        Debugging.TRACE_EVENT(TraceEventType.Warning, (int)IoTraceEvents.IO_DEVICE_LIBRARY_INVALID_PARAMETER_MSG,
-                            className + modName + ": " + "LantronixState != LantronixStateType.server_setup");
-                        pendingServerConfiguration = null;
-                        return;
-                    }
-                }
+            }
+
+            // A copy is kept so that changes the caller makes later do not affect the
+            // values typed into the menu. The response parser reads only this pending
+            // copy.
+            pendingServerConfiguration = new Server(serverSetup);
+            ChangeServerSetup();
+            // ChangeServerSetup() sets server_setup only when it sends the menu choice.
+            // Any other state means the command was not sent, so the pending copy is
+            // dropped.
+            if (LantronixState != LantronixStateType.server_setup)
+            {
+                Debugging.TRACE_EVENT(TraceEventType.Warning, (int)IoTraceEvents.IO_DEVICE_LIBRARY_INVALID_PARAMETER_MSG,
+                    className + modName + ": " + "LantronixState != LantronixStateType.server_setup");
+                pendingServerConfiguration = null;
+                return;
             }
         }
 
@@ -425,7 +423,7 @@ namespace IoDeviceLibrary.Devices
             // keep their present values.
             Expert expert = new Expert(Expert);
             expert.HttpPortNumber = httpPortNumber;
-            expert.MonitorModeAtBootupEnabled = disableMonitorModeAtBootup;
+            expert.MonitorModeAtBootupEnabled = !disableMonitorModeAtBootup;
             expert.TcpKeepalive = tcpKeepAlive.ToString();
 
             ChangeExpertSetup(expert);
@@ -1545,9 +1543,9 @@ namespace IoDeviceLibrary.Devices
                         Thread.Sleep(DEFAULT_RESPONSE_DELAY);
 
                         // The prompt asks whether to disable monitor mode, so enabled answers "n".
-                        // ChangeExpertSetup(int, bool, int) passes its disableMonitorModeAtBootup
-                        // argument straight into MonitorModeAtBootupEnabled, so true there also
-                        // produces "n".
+                        // ChangeExpertSetup(int, bool, int) stores the inverse of its
+                        // disableMonitorModeAtBootup argument in MonitorModeAtBootupEnabled, so
+                        // true there produces "y".
                         if (pendingExpertConfiguration.MonitorModeAtBootupEnabled == true)
                         {
                             WriteTerminalData("n");
