@@ -880,6 +880,15 @@ namespace IoDeviceLibrary.Devices
                     // The caller's configuration object is changed in place. After a model change
                     // its ModelName keeps the new name even if a range check below throws.
                     config.ModelName = modelString;
+                    // The limits follow the battery voltage of the requested IoType.
+                    if ((config.IoType == MeanwellIoType.TN_xx00_124) || (config.IoType == MeanwellIoType.TN_xx00_224))
+                    {
+                        goto case MeanwellModelType.TN_1500_124;
+                    }
+                    if ((config.IoType == MeanwellIoType.TN_xx00_148) || (config.IoType == MeanwellIoType.TN_xx00_248))
+                    {
+                        goto case MeanwellModelType.TN_1500_148;
+                    }
                     break;
             }
 
