@@ -791,11 +791,11 @@ namespace IoDeviceLibrary.Devices.Teensy.Apb
 				ResponseTimeoutRetries = DataManager.Instance.SettingDefaultApbRetryAttempts;
 
 				// Zero or a negative interval falls back to
-				// DEFAULT_RESPONSE_TIMEOUT_TIMER_INTERVAL as the status poll period.
+				// DEFAULT_APB_STATUS_TIMER_INTERVAL as the status poll period.
 				if (DefaultStatusQueryInterval > 0)
 					StatusTimerInterval = DefaultStatusQueryInterval;
 				else
-					StatusTimerInterval = DEFAULT_RESPONSE_TIMEOUT_TIMER_INTERVAL;
+					StatusTimerInterval = DEFAULT_APB_STATUS_TIMER_INTERVAL;
 			}
 			catch (Exception ex)
 			{
