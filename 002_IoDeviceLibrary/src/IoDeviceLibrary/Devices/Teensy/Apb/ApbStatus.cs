@@ -125,6 +125,7 @@ namespace IoDeviceLibrary.Devices.Teensy.Apb
                 AmpFaultCounter == otherStatus.AmpFaultCounter &&
                 AmpClipCounter == otherStatus.AmpClipCounter &&
                 PowerStatus == otherStatus.PowerStatus &&
+                AmpPowerStatus == otherStatus.AmpPowerStatus &&
                 ThermalShutdownAlarm == otherStatus.ThermalShutdownAlarm && 
                 ThermalShutdownWarning == otherStatus.ThermalShutdownWarning &&
                 VoiceBoost == otherStatus.VoiceBoost && 
