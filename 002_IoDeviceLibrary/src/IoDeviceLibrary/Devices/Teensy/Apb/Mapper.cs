@@ -40,7 +40,7 @@ namespace IoDeviceLibrary.Devices.Teensy.Apb
             apbMonitor.InputVdc = response.InputVdc;
             apbMonitor.InputIdc = response.InputIdc;
             apbMonitor.Humidity = response.Humidity;
-            apbMonitor.TempC = response.InputIdc;
+            apbMonitor.TempC = response.TempC;
 
             return apbMonitor;
         }
