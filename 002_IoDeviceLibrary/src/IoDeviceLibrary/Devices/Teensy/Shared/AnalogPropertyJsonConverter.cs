@@ -20,6 +20,8 @@ namespace IoDeviceLibrary.Devices.Teensy.Shared
             JToken jt = JToken.Load(reader);
             // The token is cast straight to double, so a JSON number or numeric string is accepted
             // and anything else throws during deserialization.
+            if (objectType != typeof(AnalogProperty))
+                return Activator.CreateInstance(objectType, (double)jt);
             return new AnalogProperty((double)jt);
         }
 
