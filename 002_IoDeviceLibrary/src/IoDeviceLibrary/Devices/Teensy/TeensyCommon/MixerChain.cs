@@ -12,7 +12,7 @@ namespace IoDeviceLibrary.Devices.Teensy.TeensyCommon
         /// stage matches.
         /// </summary>
         public bool Equals(MixerChain otherGain) => 
-            (((((((this.MasterGain.Equals(otherGain.MasterGain) && this.Mixer1.Equals(otherGain.Mixer1)) && this.Mixer2.Equals(otherGain.Mixer2)) && (this.Mixer3.Equals(otherGain.Mixer3) && this.AnaIn.Equals(otherGain.AnaIn))) && (this.Usb.Equals(otherGain.Usb) && this.Mixer5.Equals(otherGain.Mixer5))) && this.Diag.Equals(otherGain.Diag))));
+            (((((((this.MasterGain.Equals(otherGain.MasterGain) && this.Mixer1.Equals(otherGain.Mixer1)) && this.Mixer2.Equals(otherGain.Mixer2)) && (this.Mixer3.Equals(otherGain.Mixer3) && this.AnaIn.Equals(otherGain.AnaIn))) && (this.Usb.Equals(otherGain.Usb) && this.Mixer4.Equals(otherGain.Mixer4) && this.Mixer5.Equals(otherGain.Mixer5))) && this.Diag.Equals(otherGain.Diag))));
 
         /// <summary>
         /// Every stage starts at 0.0 through the implicit conversion from double, so a new chain
