@@ -20,7 +20,7 @@ namespace IoDeviceLibrary.Devices.Teensy.TeensyCommon
         {
             Type type = base.GetType();
             PropertyInfo[] properties = type.GetProperties();
-            return ((target != null) ? properties.Where<PropertyInfo>(p => !type.GetProperty(p.Name).GetValue(this, null).Equals(type.GetProperty(p.Name).GetValue(target, null))).ToList<PropertyInfo>() : properties.ToList<PropertyInfo>());
+            return ((target != null) ? properties.Where<PropertyInfo>(p => !object.Equals(type.GetProperty(p.Name).GetValue(this, null), type.GetProperty(p.Name).GetValue(target, null))).ToList<PropertyInfo>() : properties.ToList<PropertyInfo>());
         }
 
         public List<string> GetDifferencesPropertyNames(TeensyCompositeProperty target)
