@@ -549,6 +549,8 @@ namespace IoDeviceLibrary.Devices.Teensy.TeensyCommon {
                         QueryStatus();
 
                     }
+                    if(syncCommandEvent != null && command is IsInitCommand)
+                        syncCommandEvent.Set();
                 } else if(command.Response is VersionResponse) {
                     TeensyVersionInfo versionInfo = parseVersionResponse(command.Response);
                     VersionInfo = versionInfo;
@@ -564,6 +566,8 @@ namespace IoDeviceLibrary.Devices.Teensy.TeensyCommon {
                     } else {
                         Close("Connected to the wrong Teensy (intended: " + DeviceType + ", actual: " + versionInfo.Board + ").");
                     } // if version is wrong
+                    if(syncCommandEvent != null && command is VersionCommand)
+                        syncCommandEvent.Set();
                 } else if(command.Response is LogGetResponse) {
                     Apb.Enums.TeensyLogLevelType logLevel = Mapper.FromCommandParameter(((LogGetResponse)command.Response).LogLevel);
                     UpdatePropertyValue("LogLevel", logLevel);
@@ -586,9 +590,8 @@ namespace IoDeviceLibrary.Devices.Teensy.TeensyCommon {
                     DiagnosticsActive = false;
                 } else {
                     // Sync waiters are released only for status, input-voltage and version
-                    // commands. They are released only when the response reaches this fall-through
-                    // branch. Responses handled by the typed branches above, such as
-                    // IsInitResponse or VersionResponse, return without signalling.
+                    // commands. Responses reaching this fall-through branch are signalled here;
+                    // IsInitResponse and VersionResponse are signalled in their typed branches above.
                     if(syncCommandEvent != null) {
                         if(command is StatusCommand || command is IsInitCommand || command is VersionCommand)
                             syncCommandEvent.Set();
