@@ -93,7 +93,7 @@ namespace IoDeviceLibrary.Devices.Teensy.Utils.TeensyDiscovery
                         cancellationSource.Cancel();
 
                         // Throws a ThreadAbortException in the internal thread executing taskScan_DoWork
-                        underlyingThread.Abort();
+                        if (!taskScan.IsCompleted) underlyingThread?.Abort();
                     }
                 }
                 }
@@ -175,8 +175,8 @@ namespace IoDeviceLibrary.Devices.Teensy.Utils.TeensyDiscovery
 
             // Get all the serial ports on the PC and attempt to find our devices on them.
             List<TeensySerialDevice> tempSerialDevices = new List<TeensySerialDevice>();
-            // With no serial ports, the lists stay empty and scanCompleted is never called from
-            // disposeDevice; only the timer then ends the scan, without a SCAN_FINISHED event.
+            // With no serial ports, the lists stay empty and scanCompleted is called after the
+            // connect loop instead of from disposeDevice.
             foreach (string portName in SerialPort.GetPortNames())
             {
                 TeensySerialDevice circuit = new TeensySerialDevice();
@@ -218,6 +218,8 @@ namespace IoDeviceLibrary.Devices.Teensy.Utils.TeensyDiscovery
                     }
                 }
             }
+
+            if (tempSerialDevices.Count == 0) scanCompleted();
 
             // Start a timer that will trigger and will let us know if the scan is taking too long?
             scanTimeoutTimer = new System.Timers.Timer();
