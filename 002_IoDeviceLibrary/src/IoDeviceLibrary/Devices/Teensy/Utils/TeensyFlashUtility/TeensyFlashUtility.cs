@@ -44,13 +44,17 @@ namespace IoDeviceLibrary.Devices.Teensy.Utils.TeensyFlashUtility
     private const FirmwareUpdatePolicyType DEFAULT_FIRMWARE_UPDATE_POLICY = FirmwareUpdatePolicyType.UpdateIfDifferent;
 
     /// <summary>
-    /// Plain flags, not locked; the check-then-set on them is not atomic between threads.
+    /// Flags whose check-then-set is done while holding a lock.
     /// </summary>
     private bool updateInProgress = false;
+    private readonly object updateLockObject = new object();
     private object updateQueueLockObject = new object();
     private ConcurrentQueue<TeensyDevice> boardUpdateQueue = new ConcurrentQueue<TeensyDevice>();
     private IFirmwareReader firmwareReader;
     private bool processingBoardUpdateLoop = false;
+
+    [ThreadStatic]
+    private static BackgroundWorker flashWorkerOnThread;
 
     #endregion Private Fields
 
@@ -109,25 +113,35 @@ namespace IoDeviceLibrary.Devices.Teensy.Utils.TeensyFlashUtility
 
       // Only one drain task runs at a time; boards queued while it runs are picked up by the same
       // loop.
-      if (!this.processingBoardUpdateLoop)
+      bool startLoop;
+      lock (this.updateQueueLockObject)
       {
+        startLoop = !this.processingBoardUpdateLoop;
         this.processingBoardUpdateLoop = true;
+      }
+
+      if (startLoop)
+      {
         Task.Run(new Action(() =>
         {
           try
           {
-            while (this.boardUpdateQueue.TryDequeue(out TeensyDevice result))
+            while (this.tryDequeueBoardUpdate(out TeensyDevice result))
             {
               // Queued boards are processed one per call, always with the default policy: no
               // forced update and no check-only mode.
               this.doUpdateBoards(new List<TeensyDevice>() { result }, false, false);
             }
           }
-          finally
+          catch
           {
-            // Cleared even if an update throws, so the next EnqueueBoardUpdate can start a new
-            // loop.
-            this.processingBoardUpdateLoop = false;
+            // Cleared if an update throws, so the next EnqueueBoardUpdate can start a new loop; a
+            // normal exit clears it when the queue is found empty.
+            lock (this.updateQueueLockObject)
+            {
+              this.processingBoardUpdateLoop = false;
+            }
+            throw;
           }
         }));
       }
@@ -145,9 +159,8 @@ namespace IoDeviceLibrary.Devices.Teensy.Utils.TeensyFlashUtility
       // recent call.
       this.backgroundWorkerFlash = new BackgroundWorker();
       this.backgroundWorkerFlash.WorkerReportsProgress = true;
-      // Cancellation is off, so calling CancelAsync on this worker throws
-      // InvalidOperationException.
-      this.backgroundWorkerFlash.WorkerSupportsCancellation = false;
+      // Cancellation is on; a pending cancel stops the update before the next board.
+      this.backgroundWorkerFlash.WorkerSupportsCancellation = true;
       this.backgroundWorkerFlash.DoWork += new System.ComponentModel.DoWorkEventHandler(this.teensyFlash_DoWork);
 
       teensyUpdateArgumentStruct args =
@@ -204,7 +217,7 @@ namespace IoDeviceLibrary.Devices.Teensy.Utils.TeensyFlashUtility
       string methodName = "::CancelFlash";
       Debugging.TRACE_EVENT(TraceEventType.Verbose, Debugging.EventLevel.Standard, this.className + methodName);
 
-      if (this.backgroundWorkerFlash.IsBusy)
+      if (this.backgroundWorkerFlash != null && this.backgroundWorkerFlash.IsBusy)
       {
         // Cancel the asynchronous operation.
         this.backgroundWorkerFlash.CancelAsync();
@@ -230,7 +243,15 @@ namespace IoDeviceLibrary.Devices.Teensy.Utils.TeensyFlashUtility
       Debugging.TRACE_EVENT(TraceEventType.Verbose, Debugging.EventLevel.Standard, this.className + methodName);
 
       teensyUpdateArgumentStruct args = (teensyUpdateArgumentStruct)e.Argument;
-      this.doUpdateBoards(args.Boards, args.ForceUpdate, args.OnlyCheckNoUpdate);
+      flashWorkerOnThread = (BackgroundWorker)sender;
+      try
+      {
+        this.doUpdateBoards(args.Boards, args.ForceUpdate, args.OnlyCheckNoUpdate);
+      }
+      finally
+      {
+        flashWorkerOnThread = null;
+      }
     }
 
     private void teensyFlash_ProgressChanged(object sender, ProgressChangedEventArgs e)
@@ -249,7 +270,12 @@ namespace IoDeviceLibrary.Devices.Teensy.Utils.TeensyFlashUtility
       Debugging.TRACE_EVENT(TraceEventType.Verbose, Debugging.EventLevel.Standard, this.className + methodName);
       // Guards against two update passes running at once, for example a queued update overlapping
       // BeginUpdateBoards.
-      if (this.updateInProgress) throw new InvalidOperationException("doUpdateBoards is not thread safe. An update must finish before the next one begins.");
+      System.Threading.Monitor.Enter(this.updateLockObject);
+      if (this.updateInProgress)
+      {
+        System.Threading.Monitor.Exit(this.updateLockObject);
+        throw new InvalidOperationException("doUpdateBoards is not thread safe. An update must finish before the next one begins.");
+      }
       this.updateInProgress = true;
 
       try
@@ -258,6 +284,7 @@ namespace IoDeviceLibrary.Devices.Teensy.Utils.TeensyFlashUtility
 
         foreach (var board in boards)
         {
+          if (flashWorkerOnThread != null && flashWorkerOnThread.CancellationPending) break;
           try
           {
             // Disconnected boards and boards without version info are skipped without any progress
@@ -417,6 +444,7 @@ namespace IoDeviceLibrary.Devices.Teensy.Utils.TeensyFlashUtility
       {
         // Always cleared, so an exception from one pass does not block later passes.
         this.updateInProgress = false;
+        System.Threading.Monitor.Exit(this.updateLockObject);
       }
     }
 
@@ -425,6 +453,16 @@ namespace IoDeviceLibrary.Devices.Teensy.Utils.TeensyFlashUtility
       // Runs on the calling thread, which is a worker or task thread for the asynchronous entry
       // points.
       this.FlashProgressChanged?.Invoke(this, args);
+    }
+
+    private bool tryDequeueBoardUpdate(out TeensyDevice board)
+    {
+      lock (this.updateQueueLockObject)
+      {
+        if (this.boardUpdateQueue.TryDequeue(out board)) return true;
+        this.processingBoardUpdateLoop = false;
+        return false;
+      }
     }
 
     #endregion Private Methods
