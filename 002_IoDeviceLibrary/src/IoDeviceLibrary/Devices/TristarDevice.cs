@@ -1939,7 +1939,7 @@ namespace IoDeviceLibrary.Devices
                break;
             case (Int32)TristarStatusRegistersType.PU_SOLAR_AH_LO:
                solarArrayTotalChargeLo = value;
-               this.SolarArrayTotalCharge = ((Double)solarArrayTotalChargeHi * 0.1) + (Double)solarArrayTotalChargeLo;
+               this.SolarArrayTotalCharge = (Double)(((UInt32)solarArrayTotalChargeHi << 16) + solarArrayTotalChargeLo) * 0.1;
                s = "TS_SOLAR_AH_LO"; 
                break;
             case (Int32)TristarStatusRegistersType.PU_SOLAR_AH_CUM_HI:
@@ -1948,7 +1948,7 @@ namespace IoDeviceLibrary.Devices
                break;
             case (Int32)TristarStatusRegistersType.PU_SOLAR_AH_CUM_LO:
                solarArrayCumulativeTotalChargeLo = value;
-               this.SolarArrayCumulativeTotalCharge = (Double)((Double)solarArrayCumulativeTotalChargeHi * 0.1) + (Double)solarArrayCumulativeTotalChargeLo;
+               this.SolarArrayCumulativeTotalCharge = (Double)(((UInt32)solarArrayCumulativeTotalChargeHi << 16) + solarArrayCumulativeTotalChargeLo) * 0.1;
                s = "TS_SOLAR_AH_CUM_LO"; 
                break;
             case (Int32)TristarStatusRegistersType.PU_SOLAR_KWH:
