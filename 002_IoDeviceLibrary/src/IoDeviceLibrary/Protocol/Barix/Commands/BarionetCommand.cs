@@ -138,9 +138,8 @@ namespace IoDeviceLibrary.Protocol.Barix.Commands
                 //IsEndOfResponseIndex(value) == true
                 if (string.IsNullOrEmpty(barionetResponse))
                 {
-                    // Resetting numBytes lets the scan run past dataLength and go on wrapping
-                    // through the buffer until a longer line turns up.
-                    numBytes = 0; //restart
+                    // An empty line is skipped; its bytes still count against dataLength.
+                    barionetResponse = string.Empty; //restart
                     continue;
                 }
 
@@ -148,8 +147,7 @@ namespace IoDeviceLibrary.Protocol.Barix.Commands
                 // message.
                 if (barionetResponse.Length <= 8)
                 {
-                    numBytes = 0; //restart
-                    barionetResponse = string.Empty;
+                    barionetResponse = string.Empty; //restart
                     continue;
                 }
 
