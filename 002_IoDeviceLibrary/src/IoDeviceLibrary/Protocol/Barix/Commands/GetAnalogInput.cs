@@ -9,10 +9,10 @@ namespace IoDeviceLibrary.Protocol.Barix.Commands
     {
         private const string className = "GetAnalogInput";
         /// <summary>
-        /// Input n maps to 500 + n, so 1..100 sends 501..600.
+        /// Input n maps to 500 + n, so 1..9 sends 501..509.
         /// </summary>
         public const int ADDRESS_OFFSET = 500;
-        public const int MAX_IO_COUNT = 100;
+        public const int MAX_IO_COUNT = 9;
 
         public GetAnalogInput(int analogInputNumber)
             : base(assert(analogInputNumber))
