@@ -9,10 +9,10 @@ namespace IoDeviceLibrary.Protocol.Barix.Commands
     {
         private const string className = "GetDigitalInputValue";
         /// <summary>
-        /// Input n maps to 200 + n; with a maximum of 300 the sendable range is 201..500.
+        /// Input n maps to 200 + n; with a maximum of 99 the sendable range is 201..299.
         /// </summary>
         public const int ADDRESS_OFFSET = 200;
-        public const int MAX_IO_COUNT = 300;
+        public const int MAX_IO_COUNT = 99;
 
         public bool Value { get; private set; }
 
@@ -54,10 +54,13 @@ namespace IoDeviceLibrary.Protocol.Barix.Commands
             }
 
             //remove address offset
-            this.IoNumber -= ADDRESS_OFFSET;
+            if (this.IoNumber != -1)
+            {
+                this.IoNumber -= ADDRESS_OFFSET;
+            }
 
-            // Nonzero counts as active, so an unparsed -1 also yields true.
-            if (this.IoState == 0)
+            // Nonzero counts as active; an unparsed -1 yields false.
+            if (this.IoState == 0 || this.IoState == -1)
             {
                 this.Value = false;
             }
