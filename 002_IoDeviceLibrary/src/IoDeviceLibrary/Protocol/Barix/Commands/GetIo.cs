@@ -106,7 +106,7 @@ namespace IoDeviceLibrary.Protocol.Barix.Commands
             //check if data buffer contains the whole message
             while (numBytes < dataLength)
             {
-                responseLength = base.CreateResponse(dataBuffer, startIndex, dataLength);
+                responseLength = base.CreateResponse(dataBuffer, startIndex + numBytes, dataLength - numBytes);
                 numBytes += responseLength;
                 if (responseLength > 0)
                 {
