@@ -87,10 +87,9 @@ namespace IoDeviceLibrary.Protocol.Barix.Commands
 			{
 				try
 				{
-					// The base parser receives the full dataLength, not the bytes left after
-					// buffPointer; it returns how many bytes one message took, and zero or less
-					// means nothing could be parsed here.
-					length = base.CreateResponse(dataBuffer, buffPointer, dataLength);
+					// The base parser receives the bytes left after buffPointer; it returns how
+					// many bytes one message took, and zero or less means nothing could be parsed here.
+					length = base.CreateResponse(dataBuffer, buffPointer, buffLength - buffPointer);
 
 					buffPointer += length;
 					
@@ -255,7 +254,7 @@ namespace IoDeviceLibrary.Protocol.Barix.Commands
 
 			int length = base.CreateResponse(dataBuffer, startIndex, dataLength);
 			
-			if(length <= 0)
+			if(length < 0 || (length == 0 && (Response == null || WaitingForResponse)))
 				return length;
 				
 			if(IoState == 0)
@@ -317,7 +316,7 @@ namespace IoDeviceLibrary.Protocol.Barix.Commands
 
 			int length = base.CreateResponse(dataBuffer, startIndex, dataLength);
 			
-			if(length <= 0)
+			if(length < 0 || (length == 0 && (Response == null || WaitingForResponse)))
 				return length;
 			
 			// Reverses the offset from assert so IoNumber reads back in output numbering: a reply
