@@ -36,8 +36,9 @@ namespace IoDeviceLibrary.Protocol.Barix.Commands
         }
 
         /// <summary>
-        /// Looks for a field of the form "type version", with one space between, and stores both
-        /// parts. Fields containing "version" are skipped.
+        /// Looks for a field of the form "type version", with one space between, or a field
+        /// followed by a separate version field, and stores both parts. Fields containing
+        /// "version" are skipped.
         /// </summary>
         public override int CreateResponse(byte[] dataBuffer, int startIndex, int dataLength)
         {
@@ -111,10 +112,13 @@ namespace IoDeviceLibrary.Protocol.Barix.Commands
                             continue;
                         }
 
-                        // With "version,BAIOIPG,1.0" no field contains a space, so nothing is
-                        // stored and Error stays true; the ignore flag then suppresses the error
-                        // trace.
+                        // With "version,BAIOIPG,1.0" no field contains a space, so the field and
+                        // the one after it are taken as hardware type and protocol version.
                         string[] data1 = value1.Split(' ');
+                        if ((data1 == null || data1.Length != 2) && index < data.Length)
+                        {
+                            data1 = new string[] { value1, data[index++] };
+                        }
                         if (data1 == null || data1.Length != 2)
                         {
                             ignoreResponse = true;
