@@ -261,8 +261,10 @@ namespace IoDeviceLibrary.Protocol
       Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Verbose,
         (int)TraceMessages.Entering, methodName);
 
-      // The hash is the base hash plus one and never reads the fields that equals compares.
-      return (base.GetHashCode() + 1);
+      // The hash is built from the same fields that equals compares.
+      return (Status.GetHashCode() ^ (Reserved.GetHashCode() << 8) ^ FaultDetail.GetHashCode() ^
+        Voltage.GetHashCode() ^ BatteryCurrent.GetHashCode() ^ (Power.GetHashCode() << 16) ^
+        LastCharge.GetHashCode() ^ (BatteryCharge.GetHashCode() << 24));
     }
 
     /// <summary>
