@@ -209,8 +209,19 @@ namespace IoDeviceLibrary.Protocol.Lantronix
 
             Debugging.TRACE_EVENT(TraceEventType.Verbose, 16, methodName);
 
-            // Equal instances usually hash differently because the base object hash is used.
-            return base.GetHashCode() + 1;
+            // Combines the same fields that equals compares.
+            unchecked
+            {
+                int hash = 17;
+                hash = hash * 31 + DhcpConfiguration.GetHashCode();
+                hash = hash * 31 + (DhcpDeviceName == null ? 0 : DhcpDeviceName.GetHashCode());
+                hash = hash * 31 + (Gateway == null ? 0 : Gateway.GetHashCode());
+                hash = hash * 31 + (Hardware == null ? 0 : Hardware.GetHashCode());
+                hash = hash * 31 + (IpAddress == null ? 0 : IpAddress.GetHashCode());
+                hash = hash * 31 + (Netmask == null ? 0 : Netmask.GetHashCode());
+                hash = hash * 31 + (TelnetConfigPassword == null ? 0 : TelnetConfigPassword.GetHashCode());
+                return hash;
+            }
         }
 
         #endregion
