@@ -231,7 +231,7 @@ namespace IoDeviceLibrary.Protocol.Meanwell {
                System.Diagnostics.TraceEventType.Verbose,
                16,
                methodName);
-            return base.GetHashCode() + 1;
+            return flagsRaw.GetHashCode();
         }
         #endregion
         #region CommonMethods
@@ -706,7 +706,7 @@ namespace IoDeviceLibrary.Protocol.Meanwell {
                System.Diagnostics.TraceEventType.Verbose,
                16,
                methodName);
-            return base.GetHashCode() + 1;
+            return flagsRaw.GetHashCode();
         }
         #endregion
         #region CommonMethods
