@@ -290,7 +290,8 @@ namespace IoDeviceLibrary.Protocol.Meanwell
 			BatteryUsedUp = qFlags.BatteryUsedUp;
 			FanLockProtection = qFlags.FanLockProtection;
 			InverterFault = qFlags.InverterFault;
-			InverterOverTemperatureProtection = qFlags.InverterOverVoltageProtection;
+			InverterOverTemperatureProtection = qFlags.OverTemperatureProtection;
+			InverterOverVoltageProtection = qFlags.InverterOverVoltageProtection;
 			InverterUnderVoltageProtection = qFlags.InverterUnderVoltageProtection;
 			OverloadProtection100 = qFlags.OverloadProtection100;
 			OverloadProtection115 = qFlags.OverloadProtection115;
