@@ -4,6 +4,7 @@ namespace IoDeviceLibrary.Protocol.Meanwell
     using System.Collections;
     using System.Collections.Generic;
     using System.Diagnostics;
+    using System.Globalization;
     using System.Runtime.InteropServices;
     using System.Xml;
     using System.Xml.Serialization;
@@ -173,6 +174,11 @@ namespace IoDeviceLibrary.Protocol.Meanwell
 
             i++;
 
+            if (i >= data.Length)
+            {
+                return;
+            }
+
             // Only 0 and 1 are accepted. Any other byte is traced and leaves StandBySavingMode at
             // its default of false.
             if (data[i] == 0)
@@ -195,6 +201,11 @@ namespace IoDeviceLibrary.Protocol.Meanwell
             }
 
             i++;
+
+            if (i >= data.Length)
+            {
+                return;
+            }
 
             try
             {
@@ -243,35 +254,40 @@ namespace IoDeviceLibrary.Protocol.Meanwell
                     getNextValue(
                         values,
                         i,
-                        out i));
+                        out i),
+                    CultureInfo.InvariantCulture);
 
                 // "13.00 "
                 FloatingVoltage = float.Parse(
                     getNextValue(
                         values,
                         ++i,
-                        out i));
+                        out i),
+                    CultureInfo.InvariantCulture);
 
                 // "10.70 "
                 AlarmVoltage = float.Parse(
                     getNextValue(
                         values,
                         ++i,
-                        out i));
+                        out i),
+                    CultureInfo.InvariantCulture);
 
                 // "10.00 "
                 ShutdownVoltage = float.Parse(
                     getNextValue(
                         values,
                         ++i,
-                        out i));
+                        out i),
+                    CultureInfo.InvariantCulture);
 
                 // "11.60 "
                 TransferVoltage = float.Parse(
                     getNextValue(
                         values,
                         ++i,
-                        out i));
+                        out i),
+                    CultureInfo.InvariantCulture);
 
                 // "MEANWELL__ "
                 Manufacturer = getNextValue(
@@ -343,35 +359,40 @@ namespace IoDeviceLibrary.Protocol.Meanwell
                         getNextValue(
                             values,
                             i,
-                            out i));
+                            out i),
+                        CultureInfo.InvariantCulture);
 
                     // "13.00"
                     FloatingVoltage = float.Parse(
                         getNextValue(
                             values,
                             ++i,
-                            out i));
+                            out i),
+                        CultureInfo.InvariantCulture);
 
                     // "10.70"
                     AlarmVoltage = float.Parse(
                         getNextValue(
                             values,
                             ++i,
-                            out i));
+                            out i),
+                        CultureInfo.InvariantCulture);
 
                     // "10.00"
                     ShutdownVoltage = float.Parse(
                         getNextValue(
                             values,
                             ++i,
-                            out i));
+                            out i),
+                        CultureInfo.InvariantCulture);
 
                     // "11.60"
                     TransferVoltage = float.Parse(
                         getNextValue(
                             values,
                             ++i,
-                            out i));
+                            out i),
+                        CultureInfo.InvariantCulture);
 
                     // "MEANWELL__"
                     Manufacturer = getNextValue(
@@ -682,10 +703,10 @@ namespace IoDeviceLibrary.Protocol.Meanwell
 
             // "00.0" gives at least two integer digits and one decimal, rounded: 14.3f gives
             // "14.3", 9.5f gives "09.5", and 13.35f may give "13.3" or "13.4" depending on float
-            // rounding. The decimal separator follows the current culture, as does float.Parse in
-            // the constructor, so both ends must run under the same culture.
+            // rounding. The decimal separator is always a dot, whatever the current culture, and
+            // float.Parse in the constructor reads it the same way.
             float f = this.EqualizationVoltage;
-            string s = f.ToString("00.0");
+            string s = f.ToString("00.0", CultureInfo.InvariantCulture);
             int i;
 
             // "13.50 "
@@ -698,7 +719,7 @@ namespace IoDeviceLibrary.Protocol.Meanwell
             data.Add((Byte)' ');
 
             f = this.FloatingVoltage;
-            s = f.ToString("00.0");
+            s = f.ToString("00.0", CultureInfo.InvariantCulture);
 
             // "13.00 "
             for (i = 0; i < s.Length; i++)
@@ -708,7 +729,7 @@ namespace IoDeviceLibrary.Protocol.Meanwell
             data.Add((Byte)' ');
 
             f = this.AlarmVoltage;
-            s = f.ToString("00.0");
+            s = f.ToString("00.0", CultureInfo.InvariantCulture);
 
             // "10.70 "
             for (i = 0; i < s.Length; i++)
@@ -718,7 +739,7 @@ namespace IoDeviceLibrary.Protocol.Meanwell
             data.Add((Byte)' ');
 
             f = this.ShutdownVoltage;
-            s = f.ToString("00.0");
+            s = f.ToString("00.0", CultureInfo.InvariantCulture);
         
             // "10.00 "
             for (i = 0; i < s.Length; i++)
@@ -728,7 +749,7 @@ namespace IoDeviceLibrary.Protocol.Meanwell
             data.Add((Byte)' ');
 
             f = this.TransferVoltage;
-            s = f.ToString("00.0");
+            s = f.ToString("00.0", CultureInfo.InvariantCulture);
 
             // "11.60 "
             for (i = 0; i < s.Length; i++)
