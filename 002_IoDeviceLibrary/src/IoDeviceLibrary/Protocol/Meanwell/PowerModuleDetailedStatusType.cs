@@ -474,14 +474,14 @@ namespace IoDeviceLibrary.Protocol.Meanwell
 			Debugging.TRACE_EVENT(TraceEventType.Verbose, (uint)MeanwellManager.Event.CTOR, className + method);
 
 			// Unboxing needs the exact boxed type. Every recognised entry must hold a double,
-			// including LoadPercent, which is then converted from double to uint.
+			// except LoadPercent, which may hold a uint or a double that is converted to uint.
 			switch ((string)entry.Key)
 			{
 				case XML_UtilityVoltage: UtilityVoltage = (double)entry.Value; break;
 				case XML_SolarVoltage: SolarVoltage = (double)entry.Value; break;
 				case XML_OutputVoltage: OutputVoltage = (double)entry.Value; break;
 				case XML_OutputFrequency: OutputFrequency = (double)entry.Value; break;
-				case XML_LoadPercent: LoadPercent = (uint)(double)entry.Value; break;
+				case XML_LoadPercent: LoadPercent = entry.Value is uint ? (uint)entry.Value : (uint)(double)entry.Value; break;
 				case XML_Temperature: Temperature = (double)entry.Value; break;
 				case XML_DcBusVoltage: DcBusVoltage = (double)entry.Value; break;
 				default: base.FromHashtable(entry); break;
