@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics;
+using System.Globalization;
 
 using CommonLibrary;
 using CommonLibrary.Protocol;
@@ -138,41 +139,41 @@ namespace IoDeviceLibrary.Protocol.Meanwell
                     if (!string.IsNullOrEmpty(responseFields[iField]))
                     {
                         // Drops the leading '(' before parsing.
-                        if (double.TryParse(responseFields[iField].Substring(1, responseFields[iField].Length - 1), out value))
+                        if (double.TryParse(responseFields[iField].Substring(1, responseFields[iField].Length - 1), NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out value))
                             OutputVoltage = value;
                     }
 
                     iField++;
-                    if (double.TryParse(responseFields[iField], out value))
+                    if (double.TryParse(responseFields[iField], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out value))
                         SolarVoltage = value;
 
                     iField++;
-                    if (double.TryParse(responseFields[iField], out value))
+                    if (double.TryParse(responseFields[iField], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out value))
                         BatteryVoltage = value;
 
                     iField++;
                     // The cast truncates, so 87.9 becomes 87.
-                    if (double.TryParse(responseFields[iField], out value))
+                    if (double.TryParse(responseFields[iField], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out value))
                         BatteryPercentFull = (uint)value;
 
                     iField++;
-                    if (double.TryParse(responseFields[iField], out value))
+                    if (double.TryParse(responseFields[iField], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out value))
                         InternalTemperature = value;
 
                     iField++;
-                    if (double.TryParse(responseFields[iField], out value))
+                    if (double.TryParse(responseFields[iField], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out value))
                         UtilityVoltage = value;
 
                     iField++;
-                    if (double.TryParse(responseFields[iField], out value))
+                    if (double.TryParse(responseFields[iField], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out value))
                         OutputFrequency = value;
 
                     iField++;
-                    if (double.TryParse(responseFields[iField], out value))
+                    if (double.TryParse(responseFields[iField], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out value))
                         DcBusVoltage = value;
 
                     iField++;
-                    if (double.TryParse(responseFields[iField], out value))
+                    if (double.TryParse(responseFields[iField], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out value))
                         LoadPercent = (uint)value;
 
                     iField++;
