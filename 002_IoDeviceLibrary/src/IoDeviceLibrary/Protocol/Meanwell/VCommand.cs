@@ -54,14 +54,14 @@ namespace IoDeviceLibrary.Protocol.Meanwell
 
             while (currentIndex < endIndex)
             {
-                // Bytes before the 'V' are skipped, but 1 is returned wherever the 'V' was found,
-                // so only one byte is reported as consumed.
+                // Bytes before the 'V' are skipped, and every byte through the 'V'
+                // is reported as consumed.
                 if (dataBuffer[currentIndex] == V_COMMAND)
                 {
                     Response = new DeviceMessage(dataBuffer, currentIndex, 1);
                     WaitingForResponse = false;
 
-                    return 1;
+                    return currentIndex - startIndex + 1;
                 }
 
                 currentIndex++;
