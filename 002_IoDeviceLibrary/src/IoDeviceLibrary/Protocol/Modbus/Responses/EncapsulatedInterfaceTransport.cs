@@ -26,7 +26,7 @@ namespace IoDeviceLibrary.Protocol.Modbus.Responses {
 		/// <param name="startIndex">starting location in dataBuffer.</param>
 		/// <param name="dataLength">length of the data to be parsed.</param>
 		/// <param name="modbusProtocol">Enum defining Modbus protocol type.</param>
-		public EncapsulatedInterfaceTransport(byte[] dataBuffer, int startIndex, int dataLength, ModbusProtocolType modbusProtocol = ModbusProtocolType.MODBUS_RTU) : base(dataBuffer, startIndex, dataLength, ModbusProtocolType.MODBUS_RTU) {
+		public EncapsulatedInterfaceTransport(byte[] dataBuffer, int startIndex, int dataLength, ModbusProtocolType modbusProtocol = ModbusProtocolType.MODBUS_RTU) : base(dataBuffer, startIndex, dataLength, modbusProtocol) {
 			string	spparam = "::EncapsulatedInterfaceTransport";
 
 			Debugging.TRACE_EVENT(TraceEventType.Verbose, (int)Debugging.TraceLevel.DEVICE, className + spparam);
@@ -36,7 +36,7 @@ namespace IoDeviceLibrary.Protocol.Modbus.Responses {
 			// go into the computed one.
 			ushort sp = ModbusRtuCrc(Data, 0, DataLength - 2);
 
-			if (Crc != sp) {
+			if (modbusProtocol == ModbusProtocolType.MODBUS_RTU && Crc != sp) {
 				Debugging.TRACE_EVENT(TraceEventType.Warning, (int)Debugging.TraceLevel.ERROR, className + spparam + ": Invalid CRC: " + Message);
 				// A reply whose CRC does not match is rejected by throwing, so the caller's
 				// CreateResponse returns 0 and waits for more data.
