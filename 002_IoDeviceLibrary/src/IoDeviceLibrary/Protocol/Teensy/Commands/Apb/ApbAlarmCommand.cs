@@ -32,7 +32,7 @@ namespace IoDeviceLibrary.Protocol.Teensy.Commands.Apb
 		{
 			get
 			{
-				// Stays empty for ALL, which has no case in the switch below.
+				// Set from the alarm type in the switch below.
 				string alarmArg = ""; // amp_fault, amp_clip, temp_warning, temp_alarm, temp_delta, vin10, vin20, vin60, vin_delta, all
                 string commandArg = ""; // clear, show
 
@@ -74,6 +74,9 @@ namespace IoDeviceLibrary.Protocol.Teensy.Commands.Apb
 						break;
 					case ApbAlarmParameterType.VIN_DELTA:
 						alarmArg = "vin_delta";
+						break;
+					case ApbAlarmParameterType.ALL:
+						alarmArg = "all";
 						break;
 				} 
 
