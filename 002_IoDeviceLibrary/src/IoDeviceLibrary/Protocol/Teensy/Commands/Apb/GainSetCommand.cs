@@ -55,8 +55,8 @@ namespace IoDeviceLibrary.Protocol.Teensy.Commands.Apb
             String traceHeading = "::GainSetCommand";
             Debugging.TRACE_EVENT(TraceEventType.Verbose, (int)TraceEventVerbosity.METHOD_ENTRY, className + traceHeading);
             #endregion
-            if (gainValue > 1.0 || gainValue < 0.0)
-                throw new ArgumentOutOfRangeException("GainSetCommand - invalid gain value: " + gainValue.ToString());
+            if (gainValueParam > 1.0 || gainValueParam < 0.0)
+                throw new ArgumentOutOfRangeException("GainSetCommand - invalid gain value: " + gainValueParam.ToString());
             this.channel = gainChannelParam;
             this.gainValue = gainValueParam;
         }
