@@ -85,9 +85,10 @@ namespace IoDeviceLibrary.Protocol.Teensy.Commands.Apb
             String traceHeading = "::ParseResponse";
             Debugging.TRACE_EVENT(TraceEventType.Verbose, (int)TraceEventVerbosity.METHOD_ENTRY, className + traceHeading);
             #endregion
-            // Picks the parser with the same NOT_SET test used in the constructor default. The
-            // single-channel parser is given the channel so it knows which value the reply holds.
-            if(Channel == GainChannelParameterType.NOT_SET)
+            // Picks the parser from the tokens sent, so any channel that falls back to "show all"
+            // gets the all-channel parser. The single-channel parser is given the channel so it
+            // knows which value the reply holds.
+            if(CommandParams[1] == "all")
                 return new ApbGainShowResponse(responseMessage);
             else
                 return new ApbGainSingleChannelShowResponse(responseMessage, Channel);
