@@ -40,8 +40,8 @@ namespace IoDeviceLibrary.Protocol.Teensy.Commands.Mpb
             string currentMethod = "::GainSetCommand";
             Debugging.TRACE_EVENT(TraceEventType.Verbose, (uint)Events.ID.TEENSY_PROTOCOL_COMMAND, className + currentMethod);
 
-            if (gainValue > MAX_GAIN_VALUE || gainValue < MIN_GAIN_VALUE)
-                throw new ArgumentOutOfRangeException("GainSetCommand - invalid gain value: " + gainValue.ToString());
+            if (gainValueParam > MAX_GAIN_VALUE || gainValueParam < MIN_GAIN_VALUE)
+                throw new ArgumentOutOfRangeException("GainSetCommand - invalid gain value: " + gainValueParam.ToString());
 
             channel = gainChannelParam;
             gainValue = gainValueParam;
