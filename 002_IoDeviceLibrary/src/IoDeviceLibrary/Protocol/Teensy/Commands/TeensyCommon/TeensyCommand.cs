@@ -281,12 +281,13 @@ namespace IoDeviceLibrary.Protocol.Teensy.Commands.TeensyCommon
                 // bytes depend on the machine's locale.
                 responseMessage = Encoding.Default.GetString(responseData);
 
-                // A banner containing "WELCOME" is consumed in full and ignored, and the command
-                // keeps waiting for its real reply.
+                // A banner containing "WELCOME" is consumed up to the start of any JSON reply that
+                // follows it in the same buffer, and the command keeps waiting for its real reply.
                 if (responseMessage.Contains("WELCOME"))
                 {
                     WaitingForResponse = true;
-                    return dataLength;
+                    int replyStart = responseMessage.IndexOf('{', responseMessage.IndexOf("WELCOME", StringComparison.Ordinal));
+                    return replyStart > 0 ? replyStart : dataLength;
                 }
 
                 if (!IsResponseComplete_Json(responseMessage))
