@@ -111,10 +111,10 @@ namespace IoDeviceLibrary.Protocol.Teensy.Responses.Apb
             // - Other Parameters
             string[] temp = payload.Split(new char[] { ',' })[4].Split(new char[] { '\n' })[1].Split(new char[] { ' ' });
             // The voltage is found by position: the fifth comma-separated segment, then its second
-            // line, split on spaces. "VDC_IN:" must be the first token and the second must be an
-            // integer, since int.Parse throws on a value such as "24.5".
+            // line, split on spaces. "VDC_IN:" must be the first token and the second must be a
+            // number, such as "24" or "24.5".
             if (temp[0] != "VDC_IN:") throw new ArgumentException("Missing 'VDC_IN' parameter.");
-            else VdcIn = int.Parse(temp[1]);
+            else VdcIn = double.Parse(temp[1], System.Globalization.CultureInfo.InvariantCulture);
         }
 
         /// <summary>
