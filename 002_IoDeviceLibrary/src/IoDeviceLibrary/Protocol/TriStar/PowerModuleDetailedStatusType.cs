@@ -250,9 +250,8 @@ namespace IoDeviceLibrary.Protocol.TriStar
       // A status of another type has none of these fields, so all of them are reported.
       if (detailedStatusData == null)
       {
-        // Boxed as ushort here, so only the low 16 bits of AlarmDetail appear in the differences.
         // Hashtable.Add throws if the base already added any of these keys.
-        hashtable.Add(XML_AlarmDetail, (ushort)AlarmDetail);
+        hashtable.Add(XML_AlarmDetail, AlarmDetail);
         hashtable.Add(XML_OutputVoltage, OutputVoltage);
         hashtable.Add(XML_OutputCurrent, OutputCurrent);
         hashtable.Add(XML_OutputPower, OutputPower);
@@ -264,7 +263,7 @@ namespace IoDeviceLibrary.Protocol.TriStar
         return hashtable;
       }
 
-      if (!(this.AlarmDetail == detailedStatusData.AlarmDetail)) hashtable.Add(XML_AlarmDetail, (ushort)AlarmDetail);
+      if (!(this.AlarmDetail == detailedStatusData.AlarmDetail)) hashtable.Add(XML_AlarmDetail, AlarmDetail);
       if (!(this.OutputVoltage == detailedStatusData.OutputVoltage)) hashtable.Add(XML_OutputVoltage, OutputVoltage);
       if (!(this.OutputCurrent == detailedStatusData.OutputCurrent)) hashtable.Add(XML_OutputCurrent, OutputCurrent);
       if (!(this.OutputPower == detailedStatusData.OutputPower)) hashtable.Add(XML_OutputPower, OutputPower);
