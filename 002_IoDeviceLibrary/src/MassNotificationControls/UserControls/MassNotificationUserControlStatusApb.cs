@@ -439,10 +439,10 @@ namespace MassNotificationControls.UserControls
             {
                 return;
             }
-            // The mask is 1 shifted left by the amplifier number and then right by one. For
-            // amplifier 3 this gives 0x0004.
+            // The mask is 1 shifted left by the amplifier number. For
+            // amplifier 3 this gives 0x0008.
             MassNotificationLibrary.Protocol.Telvotec.DeviceIndicatorType amp =
-                (MassNotificationLibrary.Protocol.Telvotec.DeviceIndicatorType)(UInt16)(0x0001 << this.AmplifierNumber >> 1);
+                (MassNotificationLibrary.Protocol.Telvotec.DeviceIndicatorType)(UInt16)(0x0001 << this.AmplifierNumber);
             this.MassNotifier.RunDeviceDiagnostic(amp);
 
         }
