@@ -339,10 +339,12 @@ namespace MassNotificationLibrary.Protocol.Teensy.Apb.BaseClasses {
             // way.
             WriteString( writer, XML_Hall1, Hall1.ToString());
             WriteString( writer, XML_Hall2, Hall2.ToString());
-            // The input mode is written by its enum name, but ParseXml reads this element with
-            // Byte.Parse.
+            // The input mode is written by its enum name, and ParseXml reads this element with
+            // Enum.Parse.
             WriteString( writer, XML_InputMode, InputMode.ToString());
             WriteString( writer, XML_SdCard, SdCard.ToString());
+            WriteString( writer, XML_ClipCounter, ClipCounter.ToString());
+            WriteString( writer, XML_AmpPowerOn, AmpPowerOn.ToString());
 
 			// Serialize the mixer gains object for this type of amp
             if (null != MixerGains) {
@@ -378,7 +380,7 @@ namespace MassNotificationLibrary.Protocol.Teensy.Apb.BaseClasses {
             if( null != MixerGains )             
                 hashtable.Add( XML_MixerGains,MixerGains.ToHashtable() );
 
-            // The clip counter and power flag appear here but are not written by WriteXml.
+            // The clip counter and power flag are also written by WriteXml.
             hashtable.Add( XML_ClipCounter, ClipCounter );
             hashtable.Add( XML_AmpPowerOn, AmpPowerOn ); 
 		}
@@ -429,9 +431,9 @@ namespace MassNotificationLibrary.Protocol.Teensy.Apb.BaseClasses {
                                 ": Cannot deserialize MixerGains because it's not a hashtable");
                     break;   
                 case XML_ClipCounter:
-                    // The unboxing cast needs a boxed uint exactly; a double from JSON would throw
-                    // here.
-                    ClipCounter =(uint) entry.Value;
+                    // Converted rather than unboxed, so a uint or a double from JSON are both
+                    // accepted.
+                    ClipCounter = Convert.ToUInt32(entry.Value);
                 break;
                 case XML_AmpPowerOn:
                     AmpPowerOn = (bool)entry.Value;
@@ -479,9 +481,8 @@ namespace MassNotificationLibrary.Protocol.Teensy.Apb.BaseClasses {
                     break ;
 				case XML_InputMode:
 					xmlText = GetXmlText(reader) ;
-					// Expects a numeric byte; the enum name produced by WriteXml would make this
-					// throw.
-					InputMode = (ApbInputModeType)Byte.Parse( xmlText);
+					// Accepts either the enum name produced by WriteXml or a numeric value.
+					InputMode = (ApbInputModeType)Enum.Parse( typeof(ApbInputModeType), xmlText);
 					Debugging.TRACE_EVENT(TraceEventType.Information, 0x10, 
 						className + routineName +  ": " + reader.Name + ": " + xmlText);
                     break ;
@@ -499,6 +500,18 @@ namespace MassNotificationLibrary.Protocol.Teensy.Apb.BaseClasses {
 					MixerGains = new ApbMixerGainsType() ;
 					MixerGains.ReadXml(reader);
 					break ;
+				case XML_ClipCounter:
+					xmlText = GetXmlText(reader) ;
+					ClipCounter = UInt32.Parse( xmlText );
+					Debugging.TRACE_EVENT(TraceEventType.Information, 0x10, 
+						className + routineName +  ": " + reader.Name + ": " + xmlText);
+                    break ;
+				case XML_AmpPowerOn:
+					xmlText = GetXmlText(reader) ;
+					AmpPowerOn = Boolean.Parse( xmlText );
+					Debugging.TRACE_EVENT(TraceEventType.Information, 0x10, 
+						className + routineName +  ": " + reader.Name + ": " + xmlText);
+                    break ;
 				default:
 					// Names that belong to the base class also fall through to this branch and are
 					// logged.
