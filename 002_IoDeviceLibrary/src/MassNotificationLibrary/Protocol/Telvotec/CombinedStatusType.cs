@@ -295,7 +295,7 @@ namespace MassNotificationLibrary.Protocol.Telvotec
 
             Debugging.TRACE_EVENT(TraceEventType.Verbose, 16, className + fn);
 
-            return base.GetHashCode() + new Random().Next();
+            return Temperature.GetHashCode() ^ (BatteryCharge.GetHashCode() << 8) ^ PowerModuleState.GetHashCode();
         }
 
         /// <summary>
@@ -410,8 +410,13 @@ namespace MassNotificationLibrary.Protocol.Telvotec
                 case XML_DriversFaulted:        value = GetXmlText(reader);  DriversFaulted = (BitMask32)UInt32.Parse(value);                                               Debugging.TRACE_EVENT(TraceEventType.Information, 16, className + fn + ": " + reader.Name + ": " + value); break;
                 case XML_PowerModuleFaultDetail: value = GetXmlText(reader);                                                                                                 Debugging.TRACE_EVENT(TraceEventType.Information, 16, className + fn + ": " + reader.Name + ": " + value); break;
 
-                case XML_PowerModuleStatus:     value = GetXmlText(reader);                                                                                                  Debugging.TRACE_EVENT(TraceEventType.Information, 16, className + fn + ": " + reader.Name + ": " + value); break;
-                case XML_PowerModuleState:      value = GetXmlText(reader);                                                                                                  Debugging.TRACE_EVENT(TraceEventType.Information, 16, className + fn + ": " + reader.Name + ": " + value); break;
+                case XML_PowerModuleStatus:     value = GetXmlText(reader);  PowerModuleStatus = (OperationalStatusType)Enum.Parse(typeof(OperationalStatusType), value);     Debugging.TRACE_EVENT(TraceEventType.Information, 16, className + fn + ": " + reader.Name + ": " + value); break;
+                case XML_PowerModuleState:      value = GetXmlText(reader);  PowerModuleState = uint.Parse(value);                                                            Debugging.TRACE_EVENT(TraceEventType.Information, 16, className + fn + ": " + reader.Name + ": " + value); break;
+                case XML_PowerModuleBatteryVoltage: value = GetXmlText(reader);  PowerModuleBatteryVoltage = double.Parse(value);                                             Debugging.TRACE_EVENT(TraceEventType.Information, 16, className + fn + ": " + reader.Name + ": " + value); break;
+                case XML_SatelliteStatus:       value = GetXmlText(reader);  SatelliteStatus = (OperationalStatusType)Enum.Parse(typeof(OperationalStatusType), value);       Debugging.TRACE_EVENT(TraceEventType.Information, 16, className + fn + ": " + reader.Name + ": " + value); break;
+                case XML_SatelliteState:        value = GetXmlText(reader);  SatelliteState = (LoginStateType)Enum.Parse(typeof(LoginStateType), value);                     Debugging.TRACE_EVENT(TraceEventType.Information, 16, className + fn + ": " + reader.Name + ": " + value); break;
+                case XML_SatelliteFaultDetail:  value = GetXmlText(reader);  SatelliteFaultDetail = (SatelliteTerminalFaultFlagsValueType)Enum.Parse(typeof(SatelliteTerminalFaultFlagsValueType), value); Debugging.TRACE_EVENT(TraceEventType.Information, 16, className + fn + ": " + reader.Name + ": " + value); break;
+                case XML_SatelliteRssi:         value = GetXmlText(reader);  SatelliteRssi = double.Parse(value);                                                             Debugging.TRACE_EVENT(TraceEventType.Information, 16, className + fn + ": " + reader.Name + ": " + value); break;
 
                 default: base.ParseXml(reader); break;
             }
