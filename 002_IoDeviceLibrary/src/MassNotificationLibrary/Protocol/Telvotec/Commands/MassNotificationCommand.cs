@@ -123,12 +123,11 @@ namespace MassNotificationLibrary.Protocol.Telvotec.Commands
             // position reaches it.
             Int32 tempDataLength = startIndex + dataLength;
 
-            while (tempStartIndex < tempDataLength)
+            while (tempDataLength - tempStartIndex >= 5)
             {
                 // GetMessage moves tempStartIndex forward through its out parameter, which is what
-                // advances this loop. It is passed the original dataLength, not the count still
-                // remaining.
-                byte[] messageBuffer = GetMessage(dataBuffer, tempStartIndex, dataLength, out tempStartIndex);
+                // advances this loop. It is passed the count still remaining.
+                byte[] messageBuffer = GetMessage(dataBuffer, tempStartIndex, tempDataLength - tempStartIndex, out tempStartIndex);
                
                 // Any unparseable chunk ends the search with an exception instead of skipping
                 // ahead to the next frame.
@@ -384,9 +383,8 @@ namespace MassNotificationLibrary.Protocol.Telvotec.Commands
             Data = new byte[DataLength];
 
             StartOfMessage = MassNotificationConstants.START_OF_MESSAGE;
-            // The same 8-bit truncation applies here: a payload of 251 or more bytes gives a frame
-            // over 255 bytes and a wrong length field.
-            MessageLength = (byte)(DataLength);
+            // The full 16-bit length is stored, so frames over 255 bytes keep a correct length field.
+            MessageLength = (UInt16)(DataLength);
             CommandCode = command;
         }
 
@@ -434,8 +432,7 @@ namespace MassNotificationLibrary.Protocol.Telvotec.Commands
 
         /// <summary>
         /// Skips ahead to the first start-of-message byte, then returns exactly the one frame its
-        /// length field declares. stopIndex comes back set to the end of the scanned range, not the
-        /// end of the frame.
+        /// length field declares. stopIndex comes back set to the end of the returned frame.
         /// </summary>
         protected byte[] GetMessage(byte[] dataBuffer, int startIndex, int dataLength, out int stopIndex)
         {
@@ -471,6 +468,7 @@ namespace MassNotificationLibrary.Protocol.Telvotec.Commands
                 throw new ArgumentOutOfRangeException(className + MethodName + ": SOM not found.");
             }
 
+            int frameStartIndex = stopIndex;
             int bufferIndex = 0;
             byte[] tmpBuven = new byte[dataLength];
 
@@ -505,6 +503,7 @@ namespace MassNotificationLibrary.Protocol.Telvotec.Commands
                 bufferIndex++;
             }
 
+            stopIndex = frameStartIndex + messageLength;
             return (messageBuffer);
         }
     }
