@@ -125,6 +125,7 @@ namespace MassNotificationLibrary.Protocol.Telvotec.Commands
             // is 13, and the loop reads bytes 5-10, then ends because 11 is not below 11.
             while (indexOfAudioStreamEndpoints + index < DataLength - 2)
             {
+                int start = index;
                 try
                 {
                     IPAddress ip = new IPAddress(new byte[] {
@@ -145,6 +146,7 @@ namespace MassNotificationLibrary.Protocol.Telvotec.Commands
                 catch (Exception e)
                 {
                     Debugging.TRACE_EVENT(TraceEventType.Error, (int)TraceEventId.Error, className + methodName + ": " + e.Message);
+                    index = start + 6;
                 }
             }
 
