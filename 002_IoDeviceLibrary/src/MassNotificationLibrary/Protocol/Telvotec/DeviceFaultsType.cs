@@ -835,8 +835,8 @@ namespace MassNotificationLibrary.Protocol.Telvotec
 			string method = "::GetHashCode";
 			Debugging.TRACE_EVENT (TraceEventType.Verbose, 16, className + method);
 
-			// The hash is taken from the base class, not from the raw flags.
-			return base.GetHashCode() + 1;
+			// The hash is taken from the raw flags, matching the equality test.
+			return this.deviceFaultsRaw.GetHashCode();
 		}
 
 		#region XML
@@ -870,8 +870,7 @@ namespace MassNotificationLibrary.Protocol.Telvotec
 			WriteString (writer, XML_Amp8,				this.Amplifier8.ToString());
 			WriteString (writer, XML_Amp9,				this.Amplifier9.ToString());
 			WriteString (writer, XML_Amp10,				this.Amplifier10.ToString());
-			// This element is written, but ParseXml has no case for it, so reading it back takes
-			// the default branch.
+			// This element is written here and read back by ParseXml.
 			WriteString (writer, XML_AudioOutputHardware, this.AudioOutputHardware.ToString());
 		}
 
@@ -1084,6 +1083,13 @@ namespace MassNotificationLibrary.Protocol.Telvotec
 				Debugging.TRACE_EVENT (TraceEventType.Information, 16, className + method + ": " + reader.Name + ": " + text);
 				break;
 			
+			case XML_AudioOutputHardware:
+				text = GetXmlText (reader); 
+				this.AudioOutputHardware = Boolean.Parse (text);
+
+				Debugging.TRACE_EVENT (TraceEventType.Information, 16, className + method + ": " + reader.Name + ": " + text);
+				break;
+
 			// An unknown element is logged as an error and skipped rather than failing the whole
 			// parse. Its text is still read so that the reader moves past it.
 			default:
