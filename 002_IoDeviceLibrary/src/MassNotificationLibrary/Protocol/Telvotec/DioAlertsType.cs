@@ -216,7 +216,7 @@ namespace MassNotificationLibrary.Protocol.Telvotec
         }
 
         /// <summary>
-        /// Offsets the base hash and does not follow DioFlagsRaw, which equals compares.
+        /// Follows DioFlagsRaw, which equals compares.
         /// </summary>
         public override int GetHashCode()
         {
@@ -224,7 +224,7 @@ namespace MassNotificationLibrary.Protocol.Telvotec
 
             Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Verbose, (int)Debugging.EventId.ClassInit, className + location);
 
-            return base.GetHashCode() + 1;
+            return dioFlagsRaw.GetHashCode();
         }
 
         #endregion
