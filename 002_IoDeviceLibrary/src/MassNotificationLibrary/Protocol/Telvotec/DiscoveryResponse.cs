@@ -445,9 +445,10 @@ namespace MassNotificationLibrary.Protocol.Telvotec
             }
             else
             {
-                // When the firmware string has no dot, no size byte is written here. The hardware
-                // profile bytes are then emitted in reverse order in place of the firmware.
-                idBytes = CommonLibrary.CommonUtilities.HexTextToBytes(HardwareProfile);
+                // When the firmware string has no dot, it is read as hex text and its bytes are
+                // written in reverse order after a size byte.
+                idBytes = CommonLibrary.CommonUtilities.HexTextToBytes(FirmwareVersion);
+                buffer[index++] = (Byte)idBytes.Length;
                 for (Int32 j = idBytes.Length - 1; j >= 0; j--)
                 {
                     buffer[index++] = idBytes[j];
