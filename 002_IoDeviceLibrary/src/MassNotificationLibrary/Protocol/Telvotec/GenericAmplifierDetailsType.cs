@@ -287,9 +287,8 @@ namespace MassNotificationLibrary.Protocol.Telvotec
 
             CommonLibrary.Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Verbose, CommonLibrary.Debugging.TraceEventType_Proliferation, className + methodName);
 
-            // The hash comes from the base, not from the fields compared in equals, so two equal
-            // instances may hash differently.
-            return base.GetHashCode() + 1;
+            // The hash comes from fields compared in equals, so two equal instances hash alike.
+            return AmplifierNumber.GetHashCode() ^ (((Byte)Status) << 8);
         }
 
         /// <summary>
@@ -412,8 +411,8 @@ namespace MassNotificationLibrary.Protocol.Telvotec
             // Add throws if the hashtable already holds one of these keys, so each instance may be
             // added to a given table only once.
             hashtable.Add(XML_AmpNumber, AmplifierNumber);
-            // Status is stored as a string here, while FromHashtable casts it from a Double, so
-            // the two forms differ.
+            // Status is stored as a string here, and FromHashtable accepts it as either a string
+            // or a Double.
             hashtable.Add(XML_Status, ((Byte)Status).ToString());
             hashtable.Add(XML_Signature, Signature);
             hashtable.Add(XML_FwVersion, FwVersion);
@@ -446,8 +445,8 @@ namespace MassNotificationLibrary.Protocol.Telvotec
                 }
                 case XML_Status:
                 {
-                    // The Double is first narrowed to Byte and then converted to the enum.
-                    Status = (OperationalStatusType)((Byte)((Double)entry.Value));                    
+                    // The string is parsed, or the Double narrowed, to Byte and then converted to the enum.
+                    Status = (OperationalStatusType)(entry.Value is String ? Byte.Parse((String)entry.Value) : (Byte)((Double)entry.Value));                    
                     break;
                 }
                 case XML_Signature:
