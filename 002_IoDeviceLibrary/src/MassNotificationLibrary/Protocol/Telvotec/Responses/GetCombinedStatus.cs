@@ -364,8 +364,8 @@ namespace MassNotificationLibrary.Protocol.Telvotec.Responses
       StatusDetails.DioAlerts = new DioAlertsType((byte)this.DioState);
       StatusDetails.Temperature = this.Temperature;
       StatusDetails.BatteryCharge = this.BatteryCharge;
-      // The byte cast keeps only the low 8 bits of the 16-bit amplifier fault field.
-      StatusDetails.AmplifierStatus = (BitMask16)(byte)this.AmpsFaulted;
+      // All 16 bits of the amplifier fault field are kept.
+      StatusDetails.AmplifierStatus = (BitMask16)this.AmpsFaulted;
       StatusDetails.DriverStatus = (BitMask32)this.DriversFaulted;
 
       IPowerModuleDetailedStatusType powerModuleDetailedStatus = new PowerModuleDetailedStatusType();
@@ -373,8 +373,6 @@ namespace MassNotificationLibrary.Protocol.Telvotec.Responses
       powerModuleDetailedStatus.State = this.PowerModuleState;
       powerModuleDetailedStatus.FaultDetail.FaultsRaw = this.PowerModuleFaultDetail;
       powerModuleDetailedStatus.BatteryVoltage = this.PowerModuleBatteryVoltage;
-      // This overwrites the voltage assigned on the line above with BatteryCharge.
-      powerModuleDetailedStatus.BatteryVoltage = this.BatteryCharge;
 
       var satelliteTerminalDetailedStatus = new SatelliteTerminalDetailedStatusType();
       satelliteTerminalDetailedStatus.Status = (OperationalStatusType)this.SatelliteStatus;
