@@ -233,10 +233,10 @@ namespace MassNotificationLibrary.Protocol.Telvotec.Responses
             string debugMessage = "::GetSatelliteTerminalDetailedStatus";
             Debugging.TRACE_EVENT(TraceEventType.Verbose, cLEVEL_FULL_DETAIL, className + debugMessage);
 
-            // TxAttenuation is passed as the raw short here, while the building constructor stores
-            // the value times 10, so a round trip returns ten times the original.
+            // TxAttenuation is divided by 10 here, since the building constructor stores
+            // the value times 10.
             SatelliteTerminalDetailedStatus = new SatelliteTerminalDetailedStatusType(Status, FaultDetail, Temperature, (double)Esn0, RxQuality,
-                                                                                      (double)Rssi, (uint)RxDropped, (double)TxAttenuation, Timestamp,
+                                                                                      (double)Rssi, (uint)RxDropped, TxAttenuation / 10.0, Timestamp,
                                                                                       GpsFix, RxBeamType, NetStatus);
         }
 
@@ -283,7 +283,7 @@ namespace MassNotificationLibrary.Protocol.Telvotec.Responses
             Debugging.TRACE_EVENT(TraceEventType.Verbose, cLEVEL_FULL_DETAIL, className + debugMessage);
 
             SatelliteTerminalDetailedStatus = new SatelliteTerminalDetailedStatusType(Status, FaultDetail, Temperature, (double)Esn0, RxQuality, 
-                                                                                      (double)Rssi, (uint)RxDropped, (double)TxAttenuation, Timestamp, 
+                                                                                      (double)Rssi, (uint)RxDropped, TxAttenuation / 10.0, Timestamp, 
                                                                                       GpsFix, RxBeamType, NetStatus);
         }
 
