@@ -136,14 +136,14 @@ namespace MassNotificationLibrary.Protocol.Telvotec.Responses
             get {
                 // Heading and elevation are absent in the shorter layouts; reads return 0 and
                 // writes are dropped.
-                if (DataLength <= indexOfElevation)
+                if (DataLength < TOTAL_LENGTH)
                 {
                     return 0;
                 }
                 return (Data[indexOfHeading] | (Data[indexOfHeading + 1] << 8) | (Data[indexOfHeading + 2] << indexOfLatitudeOld) | (Data[indexOfHeading + 3] << 24));
             }
             set {
-                if (DataLength <= indexOfElevation)
+                if (DataLength < TOTAL_LENGTH)
                 {
                     return;
                 }
