@@ -123,6 +123,7 @@ namespace MassNotificationLibrary.Protocol.Telvotec.Responses
             this.Data = response.Data;
 
             indexOfChecksum = response.DataLength - 1;
+            this.ErrorCode = response.ErrorCode;
 
             if (IsNak == false && CommandCode != command)
                 throw new ArgumentOutOfRangeException("Invalid response command field: 0x" + CommandCode.ToString("X02"));
