@@ -237,7 +237,7 @@ namespace MassNotificationLibrary.Protocol.Telvotec
             string _METHOD_NAME = "::GetHashCode";
             Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Verbose, (long)Debugging.EventId.PrivaRix, className + _METHOD_NAME);
 
-            return base.GetHashCode() + (new System.Random()).Next();
+            return ManufacturerId.GetHashCode() ^ ModelId.GetHashCode() ^ ControlPort.GetHashCode() ^ FtiNumber.GetHashCode();
         }
 
         /// <summary>
@@ -298,9 +298,8 @@ namespace MassNotificationLibrary.Protocol.Telvotec
             {
                 hashtable.Add(XML_ControlPort, ControlPort);
             }
-            // This comparison is by reference, so two equal addresses held in separate objects
-            // still count as a difference.
-            if (PdpAddress != data.PdpAddress)
+            // Value comparison, so equal addresses held in separate objects are no difference.
+            if (!object.Equals(PdpAddress, data.PdpAddress))
             {
                 hashtable.Add(XML_PdpAddress, PdpAddress);
             }
@@ -419,7 +418,7 @@ namespace MassNotificationLibrary.Protocol.Telvotec
                 case XML_WifiPassword:
                     xmlText = GetXmlText(reader);
                     WifiPassword = xmlText;
-                    Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Information, (long)Debugging.EventId.PrivaRix, className + _METHOD_NAME + ": " + reader.Name + ": " + xmlText);
+                    Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Information, (long)Debugging.EventId.PrivaRix, className + _METHOD_NAME + ": " + reader.Name);
                     break;
 
                 // Unknown elements are logged and their text is read so the reader moves past
@@ -585,8 +584,8 @@ namespace MassNotificationLibrary.Protocol.Telvotec
                 return false;
             }
 
-            // Reference comparison, the same as in GetDifferences.
-            if (a.PdpAddress != b.PdpAddress)
+            // Value comparison, so equal addresses held in separate objects match.
+            if (!object.Equals(a.PdpAddress, b.PdpAddress))
             {
                 return false;
             }
