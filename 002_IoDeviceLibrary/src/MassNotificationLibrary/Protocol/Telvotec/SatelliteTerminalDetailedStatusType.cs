@@ -363,9 +363,23 @@ namespace MassNotificationLibrary.Protocol.Telvotec {
         public override Int32 GetHashCode() {
             const String MethodName = "::GetHashCode";
             CommonLibrary.Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Verbose, (int)CommonLibrary.Debugging.EventId.Entering, className + MethodName);
-            // The hash does not come from the fields that Equals compares, so two equal instances
-            // can give different hash codes; hashed collections may not find them.
-            return base.GetHashCode() + 1;
+            // The hash comes from the same fields that Equals compares, so equal instances give
+            // equal hash codes.
+            unchecked {
+                Int32 hash = 17;
+                hash = hash * 31 + Status.GetHashCode();
+                hash = hash * 31 + FaultDetail.GetHashCode();
+                hash = hash * 31 + Temperature.GetHashCode();
+                hash = hash * 31 + Esn0.GetHashCode();
+                hash = hash * 31 + RxQuality.GetHashCode();
+                hash = hash * 31 + Rssi.GetHashCode();
+                hash = hash * 31 + RxDropped.GetHashCode();
+                hash = hash * 31 + TxAttenuation.GetHashCode();
+                hash = hash * 31 + Timestamp.GetHashCode();
+                hash = hash * 31 + GpsFix.GetHashCode();
+                hash = hash * 31 + (RxBeamType == null ? 0 : RxBeamType.GetHashCode());
+                return hash;
+            }
         }
 
         public override void WriteXml(XmlWriter writer) {
