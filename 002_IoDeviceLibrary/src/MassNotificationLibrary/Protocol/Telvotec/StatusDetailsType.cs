@@ -550,7 +550,7 @@ namespace MassNotificationLibrary.Protocol.Telvotec
             var method = "::initializeProperties";
             Debugging.TRACE_EVENT(TraceEventType.Verbose, 16, className + method);
 
-            ReadXmlEndElementName = className;
+            ReadXmlEndElementName = XML_StatusDetails;
 
             this.DataAcquisitionModuleStatus = DataAcquisitionModuleStatusType.Inactive;
             // Starts with an empty alert object rather than null, so code that reads its flags has
