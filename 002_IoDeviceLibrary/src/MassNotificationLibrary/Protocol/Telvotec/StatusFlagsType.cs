@@ -298,8 +298,8 @@ namespace MassNotificationLibrary.Protocol.Telvotec
 			String methodName = "::GetHashCode";
 			Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Verbose, 16, className + methodName);
 
-			// The hash comes from the base class and not from the flags value.
-			return base.GetHashCode() + 1;
+			// The hash comes from the flags value, matching what Equals compares.
+			return this.statusFlags.GetHashCode();
 		}
 		#endregion
 
