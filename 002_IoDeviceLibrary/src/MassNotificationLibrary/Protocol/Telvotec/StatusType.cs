@@ -224,8 +224,8 @@ namespace MassNotificationLibrary.Protocol.Telvotec
 
             Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Verbose, (int)Debugging.EventId.ClassInit, className + location);
 
-            // Offsets the base hash; it does not depend on the fields that equals compares.
-            return base.GetHashCode() + 1;
+            // Built from value fields that equals compares, so equal objects share a hash.
+            return Attenuation ^ (EndpointVolume << 8) ^ (Reserved << 16);
         }
 
         /// <summary>
