@@ -1183,9 +1183,10 @@ namespace MeldeVo.Forms
             string target = string.Empty;
             if (RoutingScheme == RoutingSchemeType.Unicast)
             {
-                // This assumes a selected device exists in unicast mode. For a group the scheme
-                // name is logged as the target.
-                target = SelectedTelvotec.RemoteIpAddress;
+                // In unicast mode the selected device's address is logged when one is selected.
+                // For a group the scheme name is logged as the target.
+                if (SelectedTelvotec != null)
+                    target = SelectedTelvotec.RemoteIpAddress;
             }
             else
             {
