@@ -823,6 +823,7 @@ namespace MeldeVo.ToolStrips
             this.toolStripSeparator1,
             this.panTiltMoveToCoordinatesToolStripControlHost,
             this.toolStripSeparator2,
+            this.toolStripButtonTools,
             this.toolStripButtonReset});
             this.ResumeLayout(false);
         }
