@@ -531,8 +531,14 @@ namespace MeldeVo.UserControls
 
 			TreeView treeView = TreeViewCheckBoxDeviceList;
 
-            if ( (treeView.Nodes[deviceIndex].Nodes.Count > (int)TreeNodeUnicastDeviceIndex.groupsIndex) &&
-                 (treeView.Nodes[deviceIndex].Nodes[(int)TreeNodeUnicastDeviceIndex.groupsIndex] != null) &&
+            int groupsNodeIndex = (int)TreeNodeUnicastDeviceIndex.groupsIndex;
+            if (! ShowDeviceList)
+            {
+                groupsNodeIndex--;
+            }
+
+            if ( (treeView.Nodes[deviceIndex].Nodes.Count > groupsNodeIndex) &&
+                 (treeView.Nodes[deviceIndex].Nodes[groupsNodeIndex] != null) &&
                  (telvotec.StreamSources != null) &&
                  (Multicaster != null) )
             {
@@ -552,7 +558,7 @@ namespace MeldeVo.UserControls
 
 					string	name = streamSource.ToLower();
 					bool found = false;
-					foreach (TreeNode node in treeView.Nodes[deviceIndex].Nodes[(int)TreeNodeUnicastDeviceIndex.groupsIndex].Nodes)
+					foreach (TreeNode node in treeView.Nodes[deviceIndex].Nodes[groupsNodeIndex].Nodes)
 					{
 						string	nodeName = node.Nodes[0].Text.ToLower();
 						if (nodeName == name)
@@ -564,18 +570,18 @@ namespace MeldeVo.UserControls
 					if (! found)
 					{
                         // The stale groups node is removed and a fresh list is added in its place.
-                        // Add appends at the end of the children.
-                        treeView.Nodes[deviceIndex].Nodes.RemoveAt((int)TreeNodeUnicastDeviceIndex.groupsIndex);
+                        // Insert puts it back at the same position among the children.
+                        treeView.Nodes[deviceIndex].Nodes.RemoveAt(groupsNodeIndex);
 						TreeNode multicastList = createDeviceGroupListTreeNode(telvotec);
 						if (multicastList != null)
 						{
-                            treeView.Nodes[deviceIndex].Nodes.Add(multicastList);
+                            treeView.Nodes[deviceIndex].Nodes.Insert(groupsNodeIndex, multicastList);
 						}
 						return;
 					}
 				}
 				// now see if there are extra nodes
-				foreach (TreeNode node in treeView.Nodes[deviceIndex].Nodes[(int)TreeNodeUnicastDeviceIndex.groupsIndex].Nodes)
+				foreach (TreeNode node in treeView.Nodes[deviceIndex].Nodes[groupsNodeIndex].Nodes)
 				{
 					string	nodeName = node.Nodes[0].Text.ToLower();
 
@@ -595,11 +601,11 @@ namespace MeldeVo.UserControls
 					}
 					if (! found)
 					{
-                        treeView.Nodes[deviceIndex].Nodes.RemoveAt((int)TreeNodeUnicastDeviceIndex.groupsIndex);
+                        treeView.Nodes[deviceIndex].Nodes.RemoveAt(groupsNodeIndex);
 						TreeNode multicastList = createDeviceGroupListTreeNode(telvotec);
 						if (multicastList != null)
 						{
-                            treeView.Nodes[deviceIndex].Nodes.Add(multicastList);
+                            treeView.Nodes[deviceIndex].Nodes.Insert(groupsNodeIndex, multicastList);
 						}
 						return;
 					}
@@ -646,7 +652,7 @@ namespace MeldeVo.UserControls
 			// node. With both groups and the device list hidden it is 3; with only the device list
 			// hidden it is 4. This must stay in step with the order used in CreateDeviceTreeNode.
 			int	nodeIndex = (int)TreeNodeUnicastDeviceIndex.connectionDetails;
-            if (! ShowDeviceGroups)
+            if ((! ShowDeviceGroups) || (Multicaster == null) || (! (telvotec is ITelvotecDevice)))
             {
                 nodeIndex--;
             }
