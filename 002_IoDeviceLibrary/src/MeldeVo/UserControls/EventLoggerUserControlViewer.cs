@@ -530,14 +530,14 @@ namespace MeldeVo.UserControls
                 }
             }
 
-            dataGridViewEvents.Rows[index - 1].Cells[0].Selected = true;
+            dataGridViewEvents.Rows[index].Cells[0].Selected = true;
 
-            while (dataGridViewEvents.Rows[index].Visible == false && index < dataGridViewEvents.Rows.Count)
+            while (index < dataGridViewEvents.Rows.Count && dataGridViewEvents.Rows[index].Visible == false)
             {
                 index++;
             }
 
-            if (dataGridViewEvents.Rows[index].Visible == true)
+            if (index < dataGridViewEvents.Rows.Count && dataGridViewEvents.Rows[index].Visible == true)
             {
                 dataGridViewEvents.FirstDisplayedScrollingRowIndex = index;
             }
