@@ -556,7 +556,7 @@ namespace MeldeVo.UserControls
             }
 
             //-- selecting one cell for row selection
-            dataGridViewEvents.Rows[index - 1].Cells[0].Selected = true;
+            dataGridViewEvents.Rows[index].Cells[0].Selected = true;
 
             //-- sync scroll bars
             dataGridViewEvents.FirstDisplayedScrollingRowIndex = index;
