@@ -1419,6 +1419,10 @@ namespace NAudio.Telvotec.Dsp
 
             // calculate the level adjustment factor for each channel based on the maximum sample value in
             // the input audio file and the normalizer correction factor
+            if (wfmt.Channels == 1 && maxChannel2 > maxChannel1)
+            {
+                maxChannel1 = maxChannel2;
+            }
             float amplification1 = 1.0F / maxChannel1;
             amplification1 *= this.NormalizerFactor;
 
@@ -1939,7 +1943,7 @@ namespace NAudio.Telvotec.Dsp
             }
 
             //fade in
-            int t2 = (n + numFadeInSamples);
+            int t2 = Math.Min(n + numFadeInSamples, samplesRead);
             float coeff = 0.0F;
             while (!worker.CancellationPending)
             {
@@ -2301,19 +2305,19 @@ namespace NAudio.Telvotec.Dsp
                 int formatIndex = -1;
                 for (int n = 0; n < mp3Types.Length; n++)
                 {
-                    if (mp3Types[n].ChannelCount != rdr.WaveFormat.Channels)
+                    if (mp3Types[n].ChannelCount != rdr.WaveFormat.Channels || mp3Types[n].SampleRate != rdr.WaveFormat.SampleRate)
                     {
                         continue;
                     }
 
-                    // The highest-bitrate type with the same channel count as the input is chosen.
+                    // The highest-bitrate type with the same channel count and sample rate as the input is chosen.
                     // On a tie, the later entry wins.
                     if (formatIndex < 0 || mp3Types[n].AverageBytesPerSecond >= mp3Types[formatIndex].AverageBytesPerSecond)
                     {
                         formatIndex = n;
                     }
                 }
-                // If no type matches the channel count, the highest bitrate of any type is chosen.
+                // If no type matches the channel count and sample rate, the highest bitrate of any type is chosen.
                 if (formatIndex < 0 || formatIndex > mp3Types.Length)
                 {
                     for (int n = 0; n < mp3Types.Length; n++)
