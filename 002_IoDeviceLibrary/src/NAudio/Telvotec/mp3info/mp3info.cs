@@ -222,14 +222,22 @@ namespace NAudio.Telvotec.mp3info
         }
 
         /// <summary>
-        /// The hash comes from the object reference, not from the compared fields.
+        /// The hash comes from the five fields compared between infos.
         /// </summary>
         public override int GetHashCode()
         {
             var functionName = "::GetHashCode";
             Debugging.TRACE_EVENT(TraceEventType.Verbose, 16, className + functionName);
 
-            var computedHashCode = base.GetHashCode();
+            var computedHashCode = 17;
+            unchecked
+            {
+                computedHashCode = computedHashCode * 31 + this.BitRate;
+                computedHashCode = computedHashCode * 31 + this.ChannelMode.GetHashCode();
+                computedHashCode = computedHashCode * 31 + this.MpegLayer.GetHashCode();
+                computedHashCode = computedHashCode * 31 + this.MpegVersion.GetHashCode();
+                computedHashCode = computedHashCode * 31 + this.SampleRate;
+            }
             return computedHashCode;
         }
 
