@@ -282,8 +282,9 @@ namespace NAudioControls.UserControls.AudioIo
 				recordingLevelMicrophoneProperties = new MicrophoneProperties( microphoneManager.MicrophoneAcquired.DeviceNumber, microphoneManager.MicrophoneAcquired.WaveInCapabilities );
 				recordingLevelMicrophoneProperties.UpdateProperties( microphoneManager.MicrophoneAcquired.CompressionType, microphoneManager.MicrophoneAcquired.SampleRate );
                 Debugging.TRACE_EVENT(TraceEventType.Critical, 8, className + "::" + methodName + ": Audio input level trackbar is controlling the " + recordingLevelMicrophoneProperties.ProductName + ", " + volumeControl.ToString());
-                // Each time a new microphone is bound, the handler is added once more and nothing
-                // here removes it, so a second binding leaves two subscriptions.
+                // The handler is removed before it is added, so a new binding leaves one
+                // subscription, which dispose removes.
+                microphoneManager.MaximumCalculated -= maximumCalculatedEventHandler;
                 microphoneManager.MaximumCalculated += maximumCalculatedEventHandler;
 
 				SetControlEnableState(trackBarMicrophoneLevel, true);
@@ -300,6 +301,7 @@ namespace NAudioControls.UserControls.AudioIo
             if ( microphoneManager != null )
 			{
 				microphoneManager.PropertyChanged -= microphoneManagerPropertyChangedEventHandler;
+				microphoneManager.MaximumCalculated -= maximumCalculatedEventHandler;
 				microphoneManager = null;
 			}
 		}
