@@ -728,7 +728,7 @@ namespace NAudioControls.UserControls.AudioIo
       string location = className + "::comboBoxAudioInput_SelectedIndexChanged";
       Debugging.TRACE_EVENT(TraceEventType.Verbose, 16, location);
 
-      if (this.userControlAudioDeviceLevel == null)
+      if (this.userControlAudioDeviceLevel == null || this.comboBoxAudioInput.SelectedIndex < 0)
       {
         Debugging.TRACE_EVENT(TraceEventType.Warning, 4, location);
         return;
