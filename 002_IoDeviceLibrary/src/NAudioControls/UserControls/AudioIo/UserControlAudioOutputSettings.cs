@@ -295,9 +295,9 @@ namespace NAudioControls.UserControls.AudioIo {
             }
 
 
-            // The device count is taken from WaveIn even though this control lists output devices.
+            // The device count is taken from WaveOut, matching the output devices this control lists.
             // With a count of zero the whole control is disabled and neither combo box is filled.
-            if (WaveIn.DeviceCount > 0)
+            if (WaveOut.DeviceCount > 0)
             {
                 this.comboBoxAudioOutputInitialize();
                 this.comboBoxXpAudioInputInitialize();
