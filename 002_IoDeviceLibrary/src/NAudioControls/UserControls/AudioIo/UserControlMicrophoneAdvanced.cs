@@ -198,6 +198,14 @@ namespace NAudioControls.UserControls.AudioIo
                 return;
             }
             int compressionIndex = getCompressionTypeIndex();
+            if (compressionIndex < 0)
+            {
+                // The lists still hold placeholders from when no microphone was acquired.
+                initializeCompressionTypeComboBox();
+                initializeMicrophoneSampleRateComboBox();
+                updateControlEnableStates();
+                return;
+            }
             // Only one of compression or rate is resynchronised per notification; a compression
             // change reselects the item, which fires comboBoxCompressionType_SelectedIndexChanged
             // and rebuilds the rate list from there.
@@ -305,9 +313,8 @@ namespace NAudioControls.UserControls.AudioIo
             {
                 state = false;
             }
-            // Only direct children are scanned, so combo boxes nested inside PanelMain are not
-            // reached by this loop.
-            foreach (Control control in this.Controls)
+            // The combo boxes live inside PanelMain, so its children are scanned.
+            foreach (Control control in this.PanelMain.Controls)
             {
                 if (control is ComboBox || control is NumericUpDown)
                 {
