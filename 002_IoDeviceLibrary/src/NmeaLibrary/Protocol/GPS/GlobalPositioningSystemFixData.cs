@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using CommonLibrary;
 using CommonLibrary.Protocol;
 
@@ -47,28 +48,28 @@ namespace NmeaLibrary.Protocol.GPS
 
             // Too few fields leaves every property at its initialized default rather than
             // throwing.
-            if ((DataFields == null) || (DataFields.Count < 7))
+            if ((DataFields == null) || (DataFields.Count < 12))
             {
                 Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Error,
                     2,
-                    $"{className}{strSource}: DataFields == null || DataFields.Count < 7");
+                    $"{className}{strSource}: DataFields == null || DataFields.Count < 12");
 
                 return;
             }
 
-            // fixed fields - DataFields[0] through DataFields[6] must be present 
+            // fixed fields - DataFields[0] through DataFields[11] must be present 
             UtcTime = Nmea0183Protocol.ConvertUtcStringToDateTime(DataFields[0]);
 
             // Latitude is the raw field value, not converted from degrees and minutes. For
             // example, "4807.038" with "S" stores -4807.038.
-            Latitude = Double.Parse(DataFields[1]);
+            Latitude = parseDouble(DataFields[1]);
             // Only an exact "S" negates the value; any other hemisphere text leaves it positive.
             if (DataFields[2] == "S")
             {
                 Latitude *= -1.0;
             }
 
-            Longitude = Double.Parse(DataFields[3]);
+            Longitude = parseDouble(DataFields[3]);
             if (DataFields[4] == "W")
             {
                 Longitude *= -1.0;
@@ -81,15 +82,15 @@ namespace NmeaLibrary.Protocol.GPS
 
             NumberOfSatellites = Int32.Parse(DataFields[6]);
 
-            HorizontalPrecisionDilution = Double.Parse(DataFields[7]);
-            Altitude = Double.Parse(DataFields[8]);
+            HorizontalPrecisionDilution = parseDouble(DataFields[7]);
+            Altitude = parseDouble(DataFields[8]);
             AltitudeUnits = DataFields[9];
-            GeoidalSeparation = Double.Parse(DataFields[10]);
+            GeoidalSeparation = parseDouble(DataFields[10]);
             GeoidalSeparationUnits = DataFields[11];
             double ageOfDifferentialGpsData;
             // Age of the differential data is optional. A missing or unparsable value keeps 0.0
             // rather than throwing.
-            if ((DataFields.Count > 12) && Double.TryParse(DataFields[12], out ageOfDifferentialGpsData))
+            if ((DataFields.Count > 12) && Double.TryParse(DataFields[12], NumberStyles.Float, CultureInfo.InvariantCulture, out ageOfDifferentialGpsData))
             {
                 AgeOfDifferentialGpsData = ageOfDifferentialGpsData;
             }
@@ -175,6 +176,12 @@ namespace NmeaLibrary.Protocol.GPS
         }
 
         // helpers
+        private static double parseDouble(string value)
+        {
+            double result;
+            return Double.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out result) ? result : 0.0;
+        }
+
         private bool equals(GlobalPositioningSystemFixData a, GlobalPositioningSystemFixData b)
         {
             String strSource = "::equals";
