@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics;
+using System.Globalization;
 
 using CommonLibrary;
 using CommonLibrary.Protocol;
@@ -402,7 +403,7 @@ namespace NmeaLibrary.Protocol.Radar
             const string methodName = "::BearingAndCourseDataType";
             Debugging.TRACE_EVENT(TraceEventType.Verbose, (int)TraceEvents.Enter, className + methodName);
 
-            this.Value = float.Parse(value);
+            this.Value = float.Parse(value, CultureInfo.InvariantCulture);
             this.Units = BearingAndCourseUnitsDataType.True;
         }
         /// <summary>
@@ -417,7 +418,7 @@ namespace NmeaLibrary.Protocol.Radar
             const string methodName = "::BearingAndCourseDataType";
             Debugging.TRACE_EVENT(TraceEventType.Verbose, (int)TraceEvents.Enter, className + methodName);
 
-            this.Value = float.Parse(value);
+            this.Value = float.Parse(value, CultureInfo.InvariantCulture);
 
             units = units.ToUpper();
             if (units == "T")
@@ -569,7 +570,7 @@ namespace NmeaLibrary.Protocol.Radar
 
             try 
             {
-                this.Value = float.Parse(value);
+                this.Value = float.Parse(value, CultureInfo.InvariantCulture);
             }
             catch (Exception)
             {
