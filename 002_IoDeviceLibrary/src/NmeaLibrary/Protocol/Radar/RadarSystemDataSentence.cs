@@ -44,12 +44,11 @@ namespace NmeaLibrary.Protocol.Radar
                    className + METHOD_NAME);
       initializeProperties();
 
-      // At least 14 fields are required, even though only indices 0 to 12 are read. A message with
-      // exactly 13 fields is rejected.
-      if (DataFields == null || DataFields.Count < 14)
+      // At least 13 fields are required, since indices 0 to 12 are read.
+      if (DataFields == null || DataFields.Count < 13)
       {
         Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Error, (int)Debugging.Enumerations.EventIds.EventIdError,
-             className + METHOD_NAME + ": " + "DataFields == null || DataFields.Count < 14");
+             className + METHOD_NAME + ": " + "DataFields == null || DataFields.Count < 13");
         return;
       }
 
@@ -96,7 +95,7 @@ namespace NmeaLibrary.Protocol.Radar
              className + METHOD_NAME + ": unknown RangeUnits");
       }
 
-      // Count is at least 14 at this point, so the count test is always true. Only the first
+      // Count is at least 13 at this point, so the count test is always true. Only the first
       // character of the field is examined.
       if (DataFields.Count >= 13 && DataFields[12].Length > 0)
       {
