@@ -117,7 +117,7 @@ namespace NmeaLibrary.Protocol.Radar
     }
 
     /// <summary>
-    /// The hash is based on identity, so equal instances do not share a hash.
+    /// The hash is based on the same properties that equals compares, so equal instances share a hash.
     /// </summary>
     public override int GetHashCode()
     {
@@ -125,7 +125,16 @@ namespace NmeaLibrary.Protocol.Radar
       Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Verbose, (int)Debugging.Enumerations.EventIds.EventIdMethodEntry,
                    className + METHOD_NAME);
 
-      return base.GetHashCode();
+      unchecked
+      {
+        int hash = 17;
+        hash = hash * 31 + TargetNumber;
+        hash = hash * 31 + (TargetName == null ? 0 : TargetName.GetHashCode());
+        hash = hash * 31 + TargetStatus.GetHashCode();
+        hash = hash * 31 + UtcTime.GetHashCode();
+        hash = hash * 31 + IsReferenceTarget.GetHashCode();
+        return hash;
+      }
     }
 
     /// <summary>
