@@ -117,11 +117,11 @@ namespace ObneVex.Automation
             this.ReadXmlEndElementName = className;
 
             this.Name = capAlertFilterName;
+            this.AllowExpiredAlerts = DEFAULT_ALLOW_EXPIRED_ALERTS;
+
             // Loads the filter by name from the stored CAP settings. If no setting with that name
             // exists, Name is cleared.
             UpdateAlert();
-
-            this.AllowExpiredAlerts = DEFAULT_ALLOW_EXPIRED_ALERTS;
         }
 
         #endregion Constructors
@@ -167,9 +167,11 @@ namespace ObneVex.Automation
                 throw new System.FormatException(className + funcName);
             }
 
-            // The name keeps any " expired active" suffix. That fails the lookup in UpdateAlert
-            // and clears Name.
-            Name = trigger.Substring(index);
+            // Any " expired active" suffix is removed from the name before the lookup in UpdateAlert.
+            string triggerName = trigger.Substring(index);
+            if (triggerName.EndsWith(" expired active"))
+                triggerName = triggerName.Substring(0, triggerName.Length - " expired active".Length);
+            Name = triggerName;
             UpdateAlert();
 
             if (trigger.Contains("expired active"))
@@ -186,10 +188,12 @@ namespace ObneVex.Automation
         {
             string funcName = "::Clone";
             Debugging.TRACE_EVENT(TraceEventType.Verbose, 16, className + funcName);
-            // This constructor reloads the alert from the settings by name, so the clone's filter
-            // comes from the stored settings rather than from this instance's Alert.
+            // This constructor reloads the alert from the settings by name; the clone's filter is
+            // then replaced with a copy of this instance's Alert.
             CapMessageTrigger capTrigger = new CapMessageTrigger(this.Name);
             capTrigger.Name = this.Name;
+            capTrigger.Alert = new Alert(this.Alert.ToString());
+            capTrigger.Alert.NameSpace = String.Empty;
             capTrigger.AllowExpiredAlerts = this.AllowExpiredAlerts;
             return capTrigger;
         }
