@@ -281,10 +281,10 @@ namespace ObneVex.Automation
                         LastFailure = "e.DeviceIndex >= lgm.DeviceCount";
                         return false;
                     }
-                    // If the entry is not an ITelvotecDevice, the cast gives null and the next
-                    // line throws.
+                    // If the entry is not an ITelvotecDevice, the cast gives null and no device
+                    // Guid is taken.
                     telvotecDevice = lgm.DeviceList[e.DeviceIndex] as ITelvotecDevice;
-                    deviceGuid = telvotecDevice.Guid;
+                    deviceGuid = telvotecDevice != null ? telvotecDevice.Guid : Guid.Empty;
                 }
                 else
                 {
@@ -322,14 +322,8 @@ namespace ObneVex.Automation
 
                         foundDevice = true;
 
-                        // faultActive is only overwritten when the device reports a fault. A
-                        // device with no active fault leaves it at FaultActiveState, so a trigger
-                        // waiting for clearance passes the final comparison whatever the device
-                        // state.
-                        if (telvotecDevice.FaultActive)
-                        {
-                            faultActive = telvotecDevice.FaultActive;
-                        }
+                        // faultActive takes the fault state the device reports.
+                        faultActive = telvotecDevice.FaultActive;
                         break;
                     }
                     if (!foundDevice)
@@ -347,10 +341,7 @@ namespace ObneVex.Automation
                         return false; // trigger not allowed to execute
                     }
 
-                    if (telvotecDevice.FaultActive)
-                    {
-                        faultActive = telvotecDevice.FaultActive;
-                    }
+                    faultActive = telvotecDevice.FaultActive;
                 }
                 else
                 {
