@@ -216,7 +216,7 @@ namespace ObneVex.Automation
                 for (int index = 0; index < dm.DeviceCount; ++index)
                 {
                     ITelvotecIoDevice telvotec = dm.DeviceList[index] as ITelvotecIoDevice;
-                    if (DeviceGuid == telvotec.Guid)
+                    if (telvotec != null && DeviceGuid == telvotec.Guid)
                     {
                         rsm.RoutingScheme = RoutingScheme;
                         dm.SelectedDeviceIndex = index;
