@@ -281,13 +281,13 @@ namespace ObneVex.Devices
                 throw new ArgumentOutOfRangeException(className + METHOD + ": gain < " + (-100).ToString() + " || gain > " + 0.ToString());
             }
             // Distance must be strictly positive; zero is rejected here instead of being passed to
-            // the division.
+            // the logarithm.
             if (distance <= 0)
             {
                 throw new ArgumentOutOfRangeException(className + METHOD + ": distance out of range: " + distance.ToString());
             }
 
-            var spl = (maximumSplAtOneMeter + gain) / distance;
+            var spl = maximumSplAtOneMeter + gain - 20d * Math.Log10(distance);
             return spl;
         }
 
@@ -420,6 +420,11 @@ namespace ObneVex.Devices
             // as an unknown error.
             firmwareUpdateResult = MoxaFirmwareUpdateResultType.Unknown_failure;
             backgroundWorkerFirmwareUpdate.RunWorkerAsync(openFileDialog.FileName);
+            while (backgroundWorkerFirmwareUpdate.IsBusy)
+            {
+                Application.DoEvents();
+                System.Threading.Thread.Sleep(100);
+            }
             if (backgroundWorkerFirmwareUpdate.IsBusy)
             {
                 Debugging.TRACE_EVENT(TraceEventType.Warning, Converters.ToInt32(TraceEventIdForApp.OP_FAILURE_ANTICIPATED), className + METHOD + ": backgroundWorkerFirmwareUpdate is not finished... cancelling.");
@@ -517,7 +522,13 @@ namespace ObneVex.Devices
             DeviceResetTimerInterval = 29000;
             Debugging.TRACE_EVENT(TraceEventType.Start, Converters.ToInt32(TraceEventIdForApp.OP_PROGRESS), className + METHOD + ": Deleting pan-tilt Configuration File");
 
+            firmwareUpdateResult = MoxaFirmwareUpdateResultType.Unknown_failure;
             backgroundWorkerFileDelete.RunWorkerAsync();
+            while (backgroundWorkerFileDelete.IsBusy)
+            {
+                Application.DoEvents();
+                System.Threading.Thread.Sleep(100);
+            }
             if (backgroundWorkerFileDelete.IsBusy)
             {
                 Debugging.TRACE_EVENT(TraceEventType.Warning, Converters.ToInt32(TraceEventIdForApp.OP_FAILURE_ANTICIPATED), className + METHOD + ": backgroundWorkerFileDelete is not finished... cancelling.");
