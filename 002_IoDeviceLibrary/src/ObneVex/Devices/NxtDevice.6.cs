@@ -367,7 +367,7 @@ namespace ObneVex.Devices
                                                                  MachineStatus.InternalIpPort3PingResponseOk;
                 if (PanTiltServoDrive == PanTiltServoDriveType.Amc)
                 {
-                    machineStatusInternalIpPortPingResponseOk |= MachineStatus.InternalIpPort4PingResponseOk &
+                    machineStatusInternalIpPortPingResponseOk &= MachineStatus.InternalIpPort4PingResponseOk &
                                                                  MachineStatus.InternalIpPort5PingResponseOk;
                 }
                 // The ping error is only raised once the ping results are valid, so a device that
