@@ -345,7 +345,7 @@ namespace ObneVex.Devices
                     e.Result    = NxtDevice.MoxaFirmwareUpdateResultType.Telnet_failure;
                     e.Cancel    = true;
                     this.backgroundWorkerFileDelete_RunWorkerCompleted( this, 
-                        new System.ComponentModel.RunWorkerCompletedEventArgs( e.Result, null, e.Cancel ) );
+                        new System.ComponentModel.RunWorkerCompletedEventArgs( e.Result, null, false ) );
                     return;
                     }
 
@@ -381,14 +381,14 @@ namespace ObneVex.Devices
                     e.Result    = NxtDevice.MoxaFirmwareUpdateResultType.Reconnect_failure;
                     e.Cancel    = true;
                     this.backgroundWorkerFileDelete_RunWorkerCompleted( this, 
-                        new System.ComponentModel.RunWorkerCompletedEventArgs( e.Result, null, e.Cancel ) );
+                        new System.ComponentModel.RunWorkerCompletedEventArgs( e.Result, null, false ) );
                     return;
                     }
                 else if( e.Cancel )
                     {
                     e.Result    = NxtDevice.MoxaFirmwareUpdateResultType.Unknown_failure;
                     this.backgroundWorkerFileDelete_RunWorkerCompleted( this, 
-                        new System.ComponentModel.RunWorkerCompletedEventArgs( e.Result, null, e.Cancel ) );
+                        new System.ComponentModel.RunWorkerCompletedEventArgs( e.Result, null, false ) );
                     return;
                     }
                 else
@@ -416,6 +416,10 @@ namespace ObneVex.Devices
                 Debugging.TRACE_EVENT( TraceEventType.Stop, Debugging.TxStop,
                     className + methodName + ": " + System.DateTime.Now.TimeOfDay.ToString() );
 
+                if( e.Cancelled )
+                    {
+                    return;
+                    }
                 firmwareUpdateResult = (MoxaFirmwareUpdateResultType)e.Result;
                 }
 
@@ -515,8 +519,8 @@ namespace ObneVex.Devices
                     }
 
                 float absTilt   = Math.Abs( tilt );
-                // Tilt is compared as given.
-                if( tilt > this.SpeedMaximum.Tilt )
+                // Tilt is compared by magnitude.
+                if( absTilt > this.SpeedMaximum.Tilt )
                     {
                     throw new ArgumentOutOfRangeException( "tilt speed (" + tilt.ToString()
                         + ") exceeds absolute maximum: " + this.SpeedMaximum.Tilt.ToString() );
