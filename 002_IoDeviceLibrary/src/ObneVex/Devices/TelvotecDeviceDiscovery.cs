@@ -165,16 +165,16 @@ namespace ObneVex.Devices
             // stand, later ones are skipped, and nothing is rethrown.
             try
             {
-                this.AxisDiscoveryEnabled = VideoStreamerLibrary.DataManager.Instance.SettingDefaultAxisDiscoveryEnabled;
-                this.AxisDiscoveryPort = VideoStreamerLibrary.DataManager.Instance.SettingDefaultAxisDiscoveryPort;
-                this.BarixDiscoveryEnabled = AudioStreamerLibrary.DataManager.Instance.SettingDefaultBarixDiscoveryEnabled;
-                this.BarixDiscoveryPort = AudioStreamerLibrary.DataManager.Instance.SettingDefaultBarixDiscoveryPort;
-                this.MikroTikDiscoveryEnabled = RouterLibrary.DataManager.Instance.SettingDefaultMikroTikDiscoveryEnabled;
-                this.MikroTikDiscoveryPort = RouterLibrary.DataManager.Instance.SettingDefaultMikroTikDiscoveryPort;
-                this.LantronixDiscoveryEnabled = IoDeviceLibrary.DataManager.Instance.SettingDefaultLantronixDiscoveryEnabled;
-                this.LantronixDiscoveryPort = IoDeviceLibrary.DataManager.Instance.SettingDefaultLantronixDiscoveryPort;
-                this.MoxaDiscoveryEnabled = PanTiltLibrary.DataManager.Instance.SettingDefaultMoxaDiscoveryEnabled;
-                this.MoxaDiscoveryPort = PanTiltLibrary.DataManager.Instance.SettingDefaultMoxaDiscoveryPort;
+                VideoStreamerLibrary.DataManager.Instance.SettingDefaultAxisDiscoveryEnabled = this.AxisDiscoveryEnabled;
+                VideoStreamerLibrary.DataManager.Instance.SettingDefaultAxisDiscoveryPort = this.AxisDiscoveryPort;
+                AudioStreamerLibrary.DataManager.Instance.SettingDefaultBarixDiscoveryEnabled = this.BarixDiscoveryEnabled;
+                AudioStreamerLibrary.DataManager.Instance.SettingDefaultBarixDiscoveryPort = this.BarixDiscoveryPort;
+                RouterLibrary.DataManager.Instance.SettingDefaultMikroTikDiscoveryEnabled = this.MikroTikDiscoveryEnabled;
+                RouterLibrary.DataManager.Instance.SettingDefaultMikroTikDiscoveryPort = this.MikroTikDiscoveryPort;
+                IoDeviceLibrary.DataManager.Instance.SettingDefaultLantronixDiscoveryEnabled = this.LantronixDiscoveryEnabled;
+                IoDeviceLibrary.DataManager.Instance.SettingDefaultLantronixDiscoveryPort = this.LantronixDiscoveryPort;
+                PanTiltLibrary.DataManager.Instance.SettingDefaultMoxaDiscoveryEnabled = this.MoxaDiscoveryEnabled;
+                PanTiltLibrary.DataManager.Instance.SettingDefaultMoxaDiscoveryPort = this.MoxaDiscoveryPort;
             }
             catch (Exception ex)
             {
