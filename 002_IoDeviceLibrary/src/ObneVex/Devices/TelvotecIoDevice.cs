@@ -749,6 +749,7 @@ namespace ObneVex.Devices
                     // disposes the current I/O device first.
                     if (IoDevice != null)
                     {
+                        deviceList.Remove(IoDevice);
                         IoDevice.Dispose();
                         IoDevice = null;
                     }
@@ -776,6 +777,7 @@ namespace ObneVex.Devices
                 case DeviceTypes.WebRelay:
                     if (IoDevice != null)
                     {
+                        deviceList.Remove(IoDevice);
                         IoDevice.Dispose();
                         IoDevice = null;
                     }
@@ -799,6 +801,7 @@ namespace ObneVex.Devices
                 case DeviceTypes.MikroTik_Router:
                     if (Router != null)
                     {
+                        deviceList.Remove(Router);
                         Router.Dispose();
                         Router = null;
                     }
@@ -821,6 +824,7 @@ namespace ObneVex.Devices
                 case DeviceTypes.Lantronix_Serial_Port_Server:
                     if (SerialPortServer != null)
                     {
+                        deviceList.Remove(SerialPortServer);
                         SerialPortServer.Dispose();
                         SerialPortServer = null;
                     }
