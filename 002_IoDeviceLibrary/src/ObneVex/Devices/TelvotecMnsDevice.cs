@@ -1377,6 +1377,7 @@ namespace ObneVex.Devices
 					// ever in the list.
 					if (Router != null)
 					{
+						deviceList.Remove(Router);
 						Router.Dispose();
 						Router = null;
 					}
@@ -1420,6 +1421,7 @@ namespace ObneVex.Devices
 					// Like the router, a repeated add replaces and disposes of the old notifier.
 					if (MassNotifier != null)
 					{
+						deviceList.Remove(MassNotifier);
 						MassNotifier.Dispose();
 						MassNotifier = null;
 					}
