@@ -1390,6 +1390,11 @@ namespace ObneVex.Devices
                 case DeviceTypes.Ixvilix_EDGE:
                     if (MassNotifier != null)
                     {
+                        MassNotifier.PropertyChanged -= EventHandlerMassNotifierPropertyChanged;
+                        MassNotifier.DeviceCommunicationTimeout -= EventHandlerDeviceCommunicationTimeout;
+                        MassNotifier.MessageReceived -= EventHandlerMessageReceived;
+                        MassNotifier.MessageSent -= EventHandlerMessageSent;
+                        deviceList.Remove(MassNotifier);
                         MassNotifier.Dispose();
                         MassNotifier = null;
                     }
