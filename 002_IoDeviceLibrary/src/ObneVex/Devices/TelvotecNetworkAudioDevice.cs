@@ -790,7 +790,11 @@ namespace ObneVex.Devices
                 foreach (INetworkDevice device in deviceList)
                 {
                     var webPort = device.WebPagePort;
+                    var ipAddress = device.RemoteIpAddress;
+                    var port = device.RemotePort;
                     device.LoadOptionSettings();
+                    device.RemoteIpAddress = ipAddress;
+                    device.RemotePort = port;
                     if (webPort == 0)
                         device.WebPagePort = webPort;
                 }
