@@ -28,7 +28,7 @@ namespace IoDeviceLibrary.Protocol.Meanwell
 			Debugging.TRACE_EVENT(TraceEventType.Verbose, (uint)MeanwellManager.Event.CTOR, className + method); 
 
 			// Scans for the first byte equal to 'C' and answers with that one byte. Earlier bytes
-			// are skipped but not counted, since 1 is returned. No match or empty input returns 0
+			// are skipped and counted as consumed. No match or empty input returns 0
 			// and leaves the command waiting.
 			if (dataLength < 1) return 0;
 
@@ -40,7 +40,7 @@ namespace IoDeviceLibrary.Protocol.Meanwell
 				{
 					Response = new DeviceMessage((byte[])dataBuffer, index, 1);
 					WaitingForResponse = false; 
-					return 1;
+					return index - startIndex + 1;
 				}
 				index++;
 			}
