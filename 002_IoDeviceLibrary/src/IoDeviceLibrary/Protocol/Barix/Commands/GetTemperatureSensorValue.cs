@@ -40,7 +40,10 @@ namespace IoDeviceLibrary.Protocol.Barix.Commands
             }
 
             //remove address offset
-            this.IoNumber -= ADDRESS_OFFSET;
+            if (this.IoNumber != -1)
+            {
+                this.IoNumber -= ADDRESS_OFFSET;
+            }
 
             return responseLength;
         }
