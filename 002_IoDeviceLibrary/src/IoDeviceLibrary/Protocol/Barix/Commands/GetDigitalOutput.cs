@@ -54,9 +54,12 @@ namespace IoDeviceLibrary.Protocol.Barix.Commands
             }
 
             //remove address offset
-            this.IoNumber -= ADDRESS_OFFSET;
+            if (this.IoNumber != -1)
+            {
+                this.IoNumber -= ADDRESS_OFFSET;
+            }
 
-            if (this.IoState == 0)
+            if (this.IoState == 0 || this.IoState == -1)
             {
                 this.Value = false;
             }
