@@ -65,8 +65,8 @@ namespace IoDeviceLibrary.Protocol.Barix.Commands
                 return responseLength;
             }
 
-            // Any state other than 0, including -1 left after a failed parse, reads as true.
-            if (this.IoState == 0)
+            // Any state other than 0 reads as true; -1 left after a failed parse reads as false.
+            if (this.IoState == 0 || this.IoState == -1)
             {
                 this.Value = false;
             }
