@@ -257,7 +257,7 @@ namespace IoDeviceLibrary.Protocol.Barix.Commands
 			if(length < 0 || (length == 0 && (Response == null || WaitingForResponse)))
 				return length;
 				
-			if(IoState == 0)
+			if(IoState == 0 || IoState == -1)
 				Value = false;
 			else
 				Value = true;
@@ -321,10 +321,11 @@ namespace IoDeviceLibrary.Protocol.Barix.Commands
 			
 			// Reverses the offset from assert so IoNumber reads back in output numbering: a reply
 			// for 101 gives 1.
-			IoNumber -= ADDRESS_OFFSET;
+			if(IoNumber != -1)
+				IoNumber -= ADDRESS_OFFSET;
 				
-			// Any nonzero state counts as on.
-			if(IoState == 0)
+			// Any nonzero state counts as on; an unparsed -1 counts as off.
+			if(IoState == 0 || IoState == -1)
 				Value = false;
 			else
 				Value = true;
