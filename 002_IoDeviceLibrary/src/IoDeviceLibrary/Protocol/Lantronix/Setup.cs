@@ -147,8 +147,8 @@ namespace IoDeviceLibrary.Protocol.Lantronix
 
             Debugging.TRACE_EVENT(TraceEventType.Verbose, 16, methodName);
 
-            // Equal instances usually hash differently because the base object hash is used.
-            return base.GetHashCode() + 1;
+            // MacAddress is one of the fields that equals compares, so equal instances hash alike.
+            return MacAddress == null ? 0 : MacAddress.GetHashCode();
         }
 
         #endregion
