@@ -245,9 +245,8 @@ namespace IoDeviceLibrary.Protocol.Lantronix
 
             Debugging.TRACE_EVENT(TraceEventType.Verbose, 16, methodName);
 
-            // The hash is the base object hash plus one, so two equal instances usually get
-            // different hashes; avoid using these types as dictionary keys.
-            return base.GetHashCode() + 1;
+            // HttpPortNumber is one of the fields that equals compares, so equal instances hash alike.
+            return HttpPortNumber.GetHashCode();
         }
 
         #endregion
