@@ -211,8 +211,8 @@ namespace IoDeviceLibrary.Protocol.Lantronix
 
             Debugging.TRACE_EVENT(TraceEventType.Verbose, 16, methodName);
 
-            // Equal instances usually hash differently because the base object hash is used.
-            return base.GetHashCode() + 1;
+            // Built from fields that equals compares, so equal instances hash alike.
+            return (SnmpEnabled ? 1 : 0) | (TelnetSetupEnabled ? 2 : 0) | (WebServerEnabled ? 4 : 0);
         }
 
         #endregion
