@@ -133,7 +133,7 @@ namespace IoDeviceLibrary.Protocol
 			
 			Debugging.TRACE_EVENT (TraceEventType.Verbose, 16, className + THIS_METHOD);
 			
-			return (base.GetHashCode() + 1);
+			return FaultsRaw.GetHashCode();
 		}
 		#endregion
 
