@@ -1243,7 +1243,7 @@ namespace IoDeviceLibrary.Protocol.Meanwell
         }
 
         /// <summary>
-        /// Uses the base hash, which is not derived from the fields that equals compares.
+        /// Uses IoType, one of the fields that equals compares, so equal instances hash alike.
         /// </summary>
         public override int GetHashCode()
         {
@@ -1255,7 +1255,7 @@ namespace IoDeviceLibrary.Protocol.Meanwell
                 className +
                 currentMethodName);
 
-            return base.GetHashCode();
+            return IoType.GetHashCode();
         }
 
         protected override void ParseXml(XmlReader reader)
