@@ -1,4 +1,7 @@
+using System.Text;
+using System.Threading.Tasks;
 using global::IoDeviceLibrary.Devices;
+using global::IoDeviceLibrary.Protocol.Barix.Commands;
 using Stubs.IoDeviceLibrary;
 using Xunit;
 
@@ -49,6 +52,22 @@ namespace GalteRex.Tests.IoDeviceLibrary
                 device.SetRelay(1, true);
                 Assert.True(TestWait.Until(() => standIn.Coils[0]));
             }
+        }
+
+        [Fact]
+        public void BlankLineBeforeTheReplyIsConsumedWithIt()
+        {
+            var command = new GetRelay(1);
+            byte[] blank = Encoding.ASCII.GetBytes("\r\n");
+            byte[] reply = Encoding.ASCII.GetBytes("\r\nstate,1,1\r");
+
+            // A blank line alone is no reply; the scan ends at the bytes given.
+            var scan = Task.Run(() => command.CreateResponse(blank, 0, blank.Length));
+            Assert.True(scan.Wait(5000));
+            Assert.Equal(0, scan.Result);
+
+            Assert.Equal(reply.Length, command.CreateResponse(reply, 0, reply.Length));
+            Assert.True(command.Value);
         }
     }
 }
