@@ -1,3 +1,5 @@
+using System.Globalization;
+using System.Threading;
 using global::IoDeviceLibrary.Devices;
 using global::IoDeviceLibrary.Protocol.Meanwell;
 using Stubs.IoDeviceLibrary;
@@ -57,6 +59,22 @@ namespace GalteRex.Tests.IoDeviceLibrary
                 Assert.True(device.Flags.UtilityPowerPresent);
                 Assert.False(device.Flags.UtilityChargingEnabled);
                 Assert.Equal(faulted, device.IsFaulted);
+            }
+        }
+
+        [Fact]
+        public void ConfigurationReplyIsReadWithADotWhateverTheCulture()
+        {
+            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+            try
+            {
+                Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+                var configuration = new MeanwellInverterConfigurationType(MeanwellInverterConfigurationType.DEFAULT_TN_3000_112);
+                Assert.Equal(14.3, configuration.EqualizationVoltage, 2);
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
             }
         }
     }
