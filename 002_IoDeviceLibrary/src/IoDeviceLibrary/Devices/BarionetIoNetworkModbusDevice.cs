@@ -591,7 +591,7 @@ namespace IoDeviceLibrary.Devices
             int relayCount = 100;
 
             // Coils from 0 cover relays 1 to 100, and inputs from 200 cover I/O indices 201
-            // onward. Discrete inputs from 100 cover the digital-output states at indices 101 to
+            // onward. Coils from 100 cover the digital-output states at indices 101 to
             // 200. Every poll queues all four reads again.
             ReadCoils readPackage = new ReadCoils(0, relayCount, ModbusProtocolType.MODBUS_RTU, 1);
             AddCommandToTransmitQueue(readPackage);
@@ -605,7 +605,7 @@ namespace IoDeviceLibrary.Devices
             //read digital outputs
             int digitalOutputCount = 100; 
 
-            ReadDiscreteInputs outputPackage = new ReadDiscreteInputs(100, digitalOutputCount, ModbusProtocolType.MODBUS_RTU, 1);
+            ReadCoils outputPackage = new ReadCoils(100, digitalOutputCount, ModbusProtocolType.MODBUS_RTU, 1);
             AddCommandToTransmitQueue(outputPackage);
 
             // Read analog inputs
