@@ -28,6 +28,24 @@ namespace GalteRex.Tests.IoDeviceLibrary
         }
 
         [Fact]
+        public void TristarNetworkDeviceJoinsTheSolarChargeCounterWords()
+        {
+            using (var standIn = new ModbusTcpStandIn())
+            using (var device = new TristarNetworkDevice())
+            {
+                // Resettable solar charge 0x0034 (high word) 1, 0x0035 (low word) 2, in 0.1 Ah.
+                standIn.HoldingRegisters[0x0034] = 1;
+                standIn.HoldingRegisters[0x0035] = 2;
+                device.RemoteIpAddress = "127.0.0.1";
+                device.RemotePort = standIn.Port;
+                device.Connect();
+
+                Assert.True(TestWait.Until(() => device.SolarArrayTotalCharge > 0));
+                Assert.Equal(65538 * 0.1, device.SolarArrayTotalCharge, 3);
+            }
+        }
+
+        [Fact]
         public void BatteryMonitorNetworkDeviceReadsTheMonitorsDataStream()
         {
             using (var standIn = new BatteryMonitorStandIn())
