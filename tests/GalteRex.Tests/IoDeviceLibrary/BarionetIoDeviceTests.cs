@@ -69,5 +69,21 @@ namespace GalteRex.Tests.IoDeviceLibrary
             Assert.Equal(reply.Length, command.CreateResponse(reply, 0, reply.Length));
             Assert.True(command.Value);
         }
+
+        [Fact]
+        public void BarionetOverModbusReadsItsDigitalOutputsFromCoils()
+        {
+            using (var standIn = new ModbusTcpStandIn())
+            using (var device = new BarionetIoNetworkModbusDevice())
+            {
+                // Digital output 1 is coil 100 (register 00101), the coil SetDigitalOutput writes.
+                standIn.Coils[100] = true;
+                device.RemoteIpAddress = "127.0.0.1";
+                device.RemotePort = standIn.Port;
+                device.Connect();
+
+                Assert.True(TestWait.Until(() => device.StartupComplete && device.DigitalOutputs[0]));
+            }
+        }
     }
 }
