@@ -47,5 +47,23 @@ namespace GalteRex.Tests.IoDeviceLibrary
                 Assert.False(device.StartupComplete);
             }
         }
+
+        [Fact]
+        public void ApbNetworkDeviceAnswersASynchronousVersionQuery()
+        {
+            using (var standIn = new TeensyBoardStandIn("apb"))
+            using (var device = new ApbNetworkDevice(1))
+            {
+                device.RemoteIpAddress = "127.0.0.1";
+                device.RemotePort = standIn.Port;
+                device.Connect();
+                Assert.True(TestWait.Until(() => device.StartupComplete && device.Status != null));
+
+                // No status poll runs meanwhile, so only the version reply can release the wait.
+                device.StatusTimerInterval = 600000;
+                Assert.True(device.QueryVersion(5000));
+            }
+        }
+
     }
 }
