@@ -1,4 +1,5 @@
 using global::IoDeviceLibrary.Devices.Teensy.Apb;
+using Newtonsoft.Json;
 using Stubs.IoDeviceLibrary;
 using Xunit;
 
@@ -65,5 +66,13 @@ namespace GalteRex.Tests.IoDeviceLibrary
             }
         }
 
+        [Fact]
+        public void ApbStatusReadsItsVoltageAndTemperatureBackFromJson()
+        {
+            var status = JsonConvert.DeserializeObject<ApbStatus>("{\"VdcIn\":24.1,\"Temp\":31}");
+
+            Assert.Equal(24.1, (double)status.VdcIn, 1);
+            Assert.Equal(31.0, (double)status.Temp, 1);
+        }
     }
 }
