@@ -130,14 +130,14 @@ namespace CommonLibrary.Protocol.XML.Security {
 		}
 		
 		/// <summary>
-		/// The result adds the base hash to the current time truncated to 32 bits, so two calls on
-		/// the same instance can give different values.
+		/// The result uses only KeyName, which Equals compares by value, so equal instances give
+		/// the same value.
 		/// </summary>
 		public override Int32 GetHashCode() {
 			const string _mn = className + "::GetHashCode";
 			Debugging.TRACE_EVENT(TraceEventType.Verbose, EMTraceSource.Soap, _mn );
 
-			return base.GetHashCode() + (Int32)DateTime.Now.ToBinary();
+			return (KeyName ?? string.Empty).GetHashCode();
 		}
 
         /// <summary>
@@ -454,7 +454,7 @@ namespace CommonLibrary.Protocol.XML.Security {
             const string _mn = className + "::GetHashCode";
             Debugging.TRACE_EVENT(TraceEventType.Verbose, EMTraceSource.Soap, _mn );
 
-            return base.GetHashCode() + (Int32)DateTime.Now.ToBinary();
+            return (X509SubjectName ?? string.Empty).GetHashCode() ^ (X509Certificate ?? string.Empty).GetHashCode();
         }
 
         /// <summary>
