@@ -1345,9 +1345,16 @@ namespace CommonLibrary.Servers
             string callSign = "::" + nameof(udpClientDataSend);
             Debugging.TRACE_EVENT(TraceEventType.Verbose, 16, className + callSign);
 
-            UdpClient u = (UdpClient)ar.AsyncState;
-            int count = u.EndSend(ar);
-            Debugging.TRACE_EVENT(TraceEventType.Verbose, 16, className + callSign + ": " + Description + " number of bytes sent: " + count.ToString());
+            try
+            {
+                UdpClient u = (UdpClient)ar.AsyncState;
+                int count = u.EndSend(ar);
+                Debugging.TRACE_EVENT(TraceEventType.Verbose, 16, className + callSign + ": " + Description + " number of bytes sent: " + count.ToString());
+            }
+            catch (Exception ex)
+            {
+                Debugging.TRACE_EVENT(TraceEventType.Warning, 4, className + callSign + ": " + Description + " " + ex.Message);
+            }
         }
 
         // receive started by startUdpListener
