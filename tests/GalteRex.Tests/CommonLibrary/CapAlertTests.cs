@@ -1,5 +1,7 @@
 using System.Collections;
+using System.Globalization;
 using System.Linq;
+using System.Threading;
 using CommonLibrary.BaseTypes;
 using CommonLibrary.Protocol.JSON;
 using CommonLibrary.Protocol.XML.CAP;
@@ -91,6 +93,27 @@ namespace GalteRex.Tests.CommonLibrary
             Circle copy = new Circle();
             copy.FromHashtable((Hashtable)stringified["Circle"]);
             Assert.True(copy.Equals(circle));
+        }
+
+        [Fact]
+        public void CircleWithAWholeNumberCoordinateIsReadAndWrittenUnderACommaCulture()
+        {
+            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+            try
+            {
+                Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+                Circle circle = new Circle();
+                circle.ParseJson("{\"Circle\":{\"circle\":\"38,-120.25 3500\"}}");
+                Assert.Equal(new PointD(38, -120.25), circle.Center);
+
+                Circle copy = new Circle();
+                copy.ParseJson(circle.Stringify());
+                Assert.True(copy.Equals(circle));
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
         }
 
         [Fact]
