@@ -117,6 +117,15 @@ namespace GalteRex.Tests.CommonLibrary
         }
 
         [Fact]
+        public void AreaGeocodesAreSavedAsJsonAndReadBack()
+        {
+            Area area = new Alert(SignedAlert).Info[0].Area[0];
+            Area copy = new Area();
+            copy.ParseJson(area.Stringify());
+            Assert.Equal(new[] { "006109", "006009" }, copy.Geocode.Select(g => g.Value));
+        }
+
+        [Fact]
         public void SimilarityTreatsUnsetFieldsAsWildcardsAndNamesTheDifferences()
         {
             Alert alert = new Alert(SignedAlert);
