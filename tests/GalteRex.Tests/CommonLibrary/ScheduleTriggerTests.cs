@@ -128,5 +128,16 @@ namespace GalteRex.Tests.CommonLibrary
 
             Assert.Throws<ArgumentNullException>(() => parsed.Parse("every day at noon"));
         }
+
+        [Fact]
+        public void NamedHourlyScheduleTextParsesBackAsHourly()
+        {
+            DateTime start = new DateTime(2026, 12, 13, 9, 0, 0);
+            ScheduleTrigger parsed = new ScheduleTrigger();
+            parsed.Parse(new ScheduleTrigger("Bell", start, ScheduleType.hour, 3).ToString());
+            Assert.Equal(ScheduleType.hour, parsed.ScheduleType);
+            Assert.Equal(3u, parsed.ScheduleInterval);
+            Assert.Equal(start, parsed.ScheduleDateTime);
+        }
     }
 }
