@@ -81,6 +81,38 @@ namespace GalteRex.Tests.CommonLibrary
         }
 
         [Fact]
+        public void NetworkDeviceServerSendsToTheTcpClientNamedByItsAddressAndPort()
+        {
+            int port = TestWait.FreePort();
+            NetworkDeviceServer server = new NetworkDeviceServer();
+            try
+            {
+                server.IpAddress = "127.0.0.1";
+                server.Port = port;
+                server.NetworkProtocol = NetworkProtocolType.TCP;
+                server.Encoding = Encoding.ASCII;
+                server.Start();
+                Assert.True(TestWait.Until(() => server.IsListening), "server did not listen");
+
+                using (TcpClient client = new TcpClient())
+                {
+                    client.Connect(IPAddress.Loopback, port);
+                    client.ReceiveTimeout = 3000;
+                    Assert.True(TestWait.Until(() => server.TcpListenerClients.Count == 1), "client not registered");
+
+                    IPEndPoint local = (IPEndPoint)client.Client.LocalEndPoint;
+                    server.SendStreamData("OK 7", new IPEndPoint(local.Address, local.Port));
+                    Assert.Equal("OK 7", Encoding.ASCII.GetString(readExactly(client.GetStream(), 4)));
+                }
+                server.Stop();
+            }
+            finally
+            {
+                server.Dispose();
+            }
+        }
+
+        [Fact]
         public void NetworkDeviceServerReceivesUdpDatagrams()
         {
             NetworkDeviceServer server = new NetworkDeviceServer();
