@@ -121,6 +121,19 @@ namespace GalteRex.Tests.AudioAmplifierLibrary
         }
 
         [Fact]
+        public void StartupTakesAStatusReplyWhoseChecksumIsEscaped()
+        {
+            // Muted at -24 dB the status reply's LRC is 0x15 (NAK), so the frame carries it escaped.
+            using (ScriptedAmplifier amplifier = new ScriptedAmplifier { Gain = -24, Mute = true })
+            using (AudioAmplifierNetworkDevice device = connect(amplifier.Port))
+            {
+                Assert.True(TestWait.Until(() => device.StartupComplete), "no status reply taken");
+                Assert.Equal(-24, device.Gain);
+                Assert.True(device.Mute);
+            }
+        }
+
+        [Fact]
         public void AttenuationIsSetRaisedAndLoweredAndTakenFromTheReply()
         {
             using (ScriptedAmplifier amplifier = new ScriptedAmplifier())
