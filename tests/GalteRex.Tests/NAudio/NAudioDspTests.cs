@@ -75,6 +75,71 @@ namespace GalteRex.Tests.NAudio
             }
         }
 
+        private static float[] samplesOf(string path)
+        {
+            using (AudioFileReader reader = new AudioFileReader(path))
+            {
+                float[] samples = new float[(int)(reader.Length / 4)];
+                reader.Read(samples, 0, samples.Length);
+                return samples;
+            }
+        }
+
+        /// <summary>Writes the samples as 24 kHz mono 16-bit and runs the normalizer on them.</summary>
+        private static RunWorkerCompletedEventArgs process(float[] samples, string input, string output, bool normalize, bool fade)
+        {
+            using (WaveFileWriter writer = new WaveFileWriter(input, new WaveFormat(24000, 16, 1)))
+            {
+                writer.WriteSamples(samples, 0, samples.Length);
+            }
+            Normalizer normalizer = new Normalizer
+            {
+                InputFilePath = input,
+                OutputFilePath = output,
+                OutputFormat = OutputFormatTypes.Pcm24000Hz16bitMono,
+                ResamplerEnabled = false,
+                LowPassFilterEnabled = false,
+                HighPassFilterEnabled = false,
+                TrimEnabled = false,
+                CompressorEnabled = false,
+                FadeInOutEnabled = fade,
+                FadeIn = 30,
+                FadeOut = 30,
+                NormalizerEnabled = normalize,
+                NormalizerFactor = 1.0f,
+            };
+            ManualResetEvent done = new ManualResetEvent(false);
+            RunWorkerCompletedEventArgs result = null;
+            normalizer.RunWorkerCompleted += (s, e) => { result = e; done.Set(); };
+            normalizer.Start();
+            Assert.True(done.WaitOne(30000), "the normalizer did not finish");
+            return result;
+        }
+
+        [Fact]
+        public void NormalizerScalesAMonoFileByItsPeakAtAnOddSample()
+        {
+            string input = Path.Combine(Path.GetTempPath(), "galterex-oddpeak-" + Guid.NewGuid() + ".wav");
+            string output = Path.Combine(Path.GetTempPath(), "galterex-normalized-" + Guid.NewGuid() + ".wav");
+            try
+            {
+                // A quarter of full scale on the even samples, the peak of one half at sample 1.
+                float[] samples = new float[2400];
+                for (int i = 0; i < samples.Length; i++) { samples[i] = (i % 2 == 0) ? 0.25f : -0.125f; }
+                samples[1] = 0.5f;
+
+                Assert.Null(process(samples, input, output, true, false).Error);
+                float[] normalized = samplesOf(output);
+                Assert.InRange(normalized[1], 0.95f, 1.0f);
+                Assert.InRange(normalized[0], 0.45f, 0.55f);
+            }
+            finally
+            {
+                File.Delete(input);
+                File.Delete(output);
+            }
+        }
+
         [Fact]
         public void SineTestToneHasItsAmplitudeAndFrequency()
         {
