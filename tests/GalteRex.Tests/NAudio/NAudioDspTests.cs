@@ -141,6 +141,24 @@ namespace GalteRex.Tests.NAudio
         }
 
         [Fact]
+        public void FadeInOutOfASilentFileWritesTheFile()
+        {
+            string input = Path.Combine(Path.GetTempPath(), "galterex-silent-" + Guid.NewGuid() + ".wav");
+            string output = Path.Combine(Path.GetTempPath(), "galterex-faded-" + Guid.NewGuid() + ".wav");
+            try
+            {
+                Assert.Null(process(new float[24000], input, output, false, true).Error);
+                Assert.True(File.Exists(output));
+                Assert.Equal(24000, samplesOf(output).Length);
+            }
+            finally
+            {
+                File.Delete(input);
+                File.Delete(output);
+            }
+        }
+
+        [Fact]
         public void SineTestToneHasItsAmplitudeAndFrequency()
         {
             SineWaveProvider32 tone = new SineWaveProvider32 { Frequency = 1000, Amplitude = 0.5f };
