@@ -403,7 +403,7 @@ namespace MassNotificationLibrary.Protocol.Telvotec {
             string methodName = "::GetHashCode";
             Debugging.TRACE_EVENT( System.Diagnostics.TraceEventType.Verbose, TraceEventID.VERBOSE, className + methodName );
 
-            return (base.GetHashCode() + new Random().Next());
+            return (AmplifierCount ^ (DriverCount << 8));
         }
         #endregion Overrides
 
