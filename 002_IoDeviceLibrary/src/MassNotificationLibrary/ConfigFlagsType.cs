@@ -332,7 +332,7 @@ namespace MassNotificationLibrary
                 const string methodName = "::GetHashCode";
                 Debugging.TRACE_EVENT(TraceEventType.Verbose, LibraryTraceId.PrivaRix, className + methodName);
 
-                return base.GetHashCode() + 1;
+                return ConfigFlagsRaw.GetHashCode();
             }
 
             public override void WriteXml(XmlWriter writer)
