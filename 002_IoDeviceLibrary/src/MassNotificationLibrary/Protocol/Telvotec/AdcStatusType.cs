@@ -348,7 +348,7 @@ namespace MassNotificationLibrary.Protocol.Telvotec
                 CommonLibrary.Debugging.LogMask.Verbose,
                 className + methodName);
 
-            return base.GetHashCode() + 1;
+            return (VIn == null) ? 0 : VIn.GetHashCode();
         }
 
         public override void WriteXml(XmlWriter writer)
