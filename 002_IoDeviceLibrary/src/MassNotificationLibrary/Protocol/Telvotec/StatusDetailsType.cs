@@ -242,7 +242,7 @@ namespace MassNotificationLibrary.Protocol.Telvotec
             var method = "::GetHashCode";
             Debugging.TRACE_EVENT(TraceEventType.Verbose, 16, className + method);
 
-            return base.GetHashCode() + 1;
+            return Temperature ^ (BatteryCharge << 8);
         }
 
         /// <summary>
