@@ -67,5 +67,19 @@ namespace GalteRex.Tests.MassNotificationLibrary
             Assert.Equal(50, parsed.Status.EndpointVolume);
             Assert.True(parsed.Status.DeviceFaults.DataAcquisitionModule);
         }
+
+        [Fact]
+        public void CommandFindsItsReplyBehindAnotherFrame()
+        {
+            byte[] other = new NotAcknowledgeResponse(SetVolume.COMMAND, ErrorCodeType.INV_VOLUME).Data;
+            byte[] reply = new GetStatusResponse(new StatusType(0x03, 0, -30, 50, 0)).Data;
+            byte[] buffer = new byte[other.Length + reply.Length];
+            other.CopyTo(buffer, 0);
+            reply.CopyTo(buffer, other.Length);
+
+            GetStatus command = new GetStatus();
+            Assert.Equal(reply.Length, command.CreateResponse(buffer, 0, buffer.Length));
+            Assert.Equal(GetStatus.COMMAND, ((MassNotificationResponse)command.Response).CommandCode);
+        }
     }
 }
