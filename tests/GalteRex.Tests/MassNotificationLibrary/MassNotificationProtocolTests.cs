@@ -3,6 +3,7 @@ using MassNotificationLibrary.Protocol.Telvotec;
 using MassNotificationLibrary.Protocol.Telvotec.Commands;
 using MassNotificationLibrary.Protocol.Telvotec.Responses;
 using Xunit;
+using GetCombinedStatusResponse = MassNotificationLibrary.Protocol.Telvotec.Responses.GetCombinedStatus;
 using GetStatus = MassNotificationLibrary.Protocol.Telvotec.Commands.GetStatus;
 using GetStatusDetailsResponse = MassNotificationLibrary.Protocol.Telvotec.Responses.GetStatusDetails;
 using GetStatusResponse = MassNotificationLibrary.Protocol.Telvotec.Responses.GetStatus;
@@ -80,6 +81,18 @@ namespace GalteRex.Tests.MassNotificationLibrary
             GetStatus command = new GetStatus();
             Assert.Equal(reply.Length, command.CreateResponse(buffer, 0, buffer.Length));
             Assert.Equal(GetStatus.COMMAND, ((MassNotificationResponse)command.Response).CommandCode);
+        }
+
+        [Fact]
+        public void CombinedStatusKeepsBatteryVoltageAndUpperAmplifierFaults()
+        {
+            StatusDetailsType details = new StatusDetailsType { BatteryCharge = 80, AmplifierStatus = (global::CommonLibrary.BaseTypes.BitMask16)(ushort)0x0200 };
+            global::IoDeviceLibrary.Protocol.PowerModuleDetailedStatusType power = new global::IoDeviceLibrary.Protocol.PowerModuleDetailedStatusType { BatteryVoltage = 24.5 };
+            GetCombinedStatusResponse reply = new GetCombinedStatusResponse(new StatusType(0x03, 0, -30, 50, 0), details, power, new SatelliteTerminalDetailedStatusType(), 0);
+
+            GetCombinedStatusResponse parsed = new GetCombinedStatusResponse(new MassNotificationResponse(reply.Data, 0, reply.DataLength), new StatusDetailsType());
+            Assert.Equal(24.5, parsed.CombinedStatus.PowerModuleBatteryVoltage);
+            Assert.Equal(0x0200, (ushort)parsed.CombinedStatus.AmpsFaulted);
         }
     }
 }
