@@ -94,5 +94,14 @@ namespace GalteRex.Tests.MassNotificationLibrary
             Assert.Equal(24.5, parsed.CombinedStatus.PowerModuleBatteryVoltage);
             Assert.Equal(0x0200, (ushort)parsed.CombinedStatus.AmpsFaulted);
         }
+
+        [Fact]
+        public void DiscoveryReplyWithUndottedFirmwareReadsBack()
+        {
+            DiscoveryResponse sent = new DiscoveryResponse("00:11:22:33:44:55", "127.0.0.1", "unit", "0102", DiscoveryDeviceType.Ixvilix_EDGE_600);
+            DiscoveryResponse parsed = new DiscoveryResponse(System.Net.IPAddress.Loopback, sent.Data, sent.Data.Length);
+            Assert.Equal("01.02", parsed.FirmwareVersion);
+            Assert.Equal("unit", parsed.DeviceName);
+        }
     }
 }
