@@ -103,5 +103,17 @@ namespace GalteRex.Tests.MassNotificationLibrary
             Assert.Equal("01.02", parsed.FirmwareVersion);
             Assert.Equal("unit", parsed.DeviceName);
         }
+
+        [Fact]
+        public void EndpointListWithAStrayByteIsReadToItsEnd()
+        {
+            byte[] frame = { MassNotificationConstants.START_OF_MESSAGE, SetAudioStreamEndpoints.COMMAND, 14, 0, 0, 127, 0, 0, 1, 0x90, 0x1F, 0, 0, 0 };
+            frame[13] = MassNotificationConstants.CalculateChecksum(frame, 0, 13);
+            MassNotificationCommand received = new MassNotificationCommand(frame, 0, frame.Length);
+
+            System.Threading.Tasks.Task<SetAudioStreamEndpoints> parse = System.Threading.Tasks.Task.Run(() => new SetAudioStreamEndpoints(received));
+            Assert.True(parse.Wait(5000));
+            Assert.Equal(8080, parse.Result.AudioStreamEndpoints[0].Port);
+        }
     }
 }
