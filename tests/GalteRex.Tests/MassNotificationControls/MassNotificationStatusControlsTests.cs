@@ -165,6 +165,34 @@ namespace GalteRex.Tests.MassNotificationControls
         }
 
         /// <summary>
+        /// Job: the APB-status control's diagnostics button asks the unit to test the control's
+        /// own amplifier: amplifier 0 is the mask's lowest bit.
+        /// </summary>
+        [Fact]
+        public void ApbStatusControl_RunsDiagnosticsOnItsOwnAmplifier()
+        {
+            System.Collections.Generic.List<string> received = TestWait.RecordReceived(simulator);
+            device = connect(new TelvotecMassNotificationNetworkDevice());
+            simulator.SetAmplifierDetails(new ApbDetailsType(0, OperationalStatusType.ACTIVE, 3, 2, 1, 0, 0, -6, 0, 0, 0, 1, 1, new ApbMixerGainsType(), 42, 1));
+            device.QueryAmplifierDetails(0);
+            TestWait.For(() => device.AmplifierDetailsList[0] is ApbDetailsType);
+            UiThread.Run(() =>
+            {
+                using (Form form = new Form())
+                using (MassNotificationUserControlStatusApb status = new MassNotificationUserControlStatusApb { Dock = DockStyle.Fill, AmplifierNumber = 0 })
+                {
+                    form.Controls.Add(status);
+                    form.Show();
+                    status.Device = device;
+                    ((Button)status.Controls.Find("buttonRunDiagnostics", true)[0]).PerformClick();
+                    form.Close();
+                }
+            });
+            TestWait.For(() => TestWait.Copy(received).Any(message => message.StartsWith("02-52-")));
+            Assert.StartsWith("02-52-07-00-01-00-", TestWait.Copy(received).First(message => message.StartsWith("02-52-")));
+        }
+
+        /// <summary>
         /// Job: the test control offers the driver self test and the sensor calibration while its
         /// I/O unit is connected and reports no module fault, and takes them away once the unit
         /// disconnects.
