@@ -517,9 +517,9 @@ namespace AudioStreamerControls
                         catch (Exception e)
                         {
                             Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Error, 2, e.ToString());
-                            // Rethrowing stops the loop at the first bad entry. The outer catch
-                            // logs the error, and the presets added before it are kept.
-                            throw e;
+                            // A bad JSON entry is skipped, so the load goes on with the next
+                            // entry.
+                            continue;
                         }
                     }// end foreach
                     // (NB: all done)
