@@ -84,5 +84,25 @@ namespace GalteRex.Tests.CommonControls
                 global::CommonLibrary.DataManager.Instance.SettingUpgrade = upgrade;
             }
         }
+
+        /// <summary>
+        /// South of the equator and east of Greenwich the map places coordinates through its
+        /// anchors too: latitude falls and longitude grows across the picture.
+        /// </summary>
+        [Fact]
+        public void PlacesCoordinatesSouthAndEastThroughItsAnchors()
+        {
+            UiThread.Run(() =>
+            {
+                using (PictureBoxMapImage picture = new PictureBoxMapImage())
+                {
+                    picture.InitializeProperties(map("harbour", new Point(0, 0), new PointD(-33.0, 151.0), new Point(200, 100), new PointD(-34.0, 152.0)));
+                    Assert.Equal(new Point(100, 50), picture.CoordinateToPoint(-33.5, 151.5));
+                    SpatialCoordinatesDataType place = picture.PointToCoordinate(new Point(200, 100));
+                    Assert.Equal(-34.0, place.Latitude, 6);
+                    Assert.Equal(152.0, place.Longitude, 6);
+                }
+            });
+        }
     }
 }
