@@ -86,6 +86,34 @@ namespace GalteRex.Tests.CommonControls
         }
 
         /// <summary>
+        /// A saved map entry that can't be read is passed over: the maps saved after it still load.
+        /// </summary>
+        [Fact]
+        public void LoadsTheMapsSavedAfterOneItCannotRead()
+        {
+            bool upgrade = global::CommonLibrary.DataManager.Instance.SettingUpgrade;
+            StringCollection savedMaps = Settings.Default.SettingMapProperties;
+            try
+            {
+                global::CommonLibrary.DataManager.Instance.SettingUpgrade = false;
+                Settings.Default.SettingMapProperties = new StringCollection
+                {
+                    "{\"MapProperties\":{\"Name\":\"old\",\"CircleCnt\":\"three\"}}",
+                    map("inland", new Point(0, 0), new PointD(40.0, -75.0), new Point(200, 100), new PointD(39.0, -74.0)).Stringify(),
+                };
+                ApplicationDataManager.Instance.LoadMaps();
+                Assert.Equal("inland", Assert.Single(ApplicationDataManager.Instance.Maps).Name);
+            }
+            finally
+            {
+                Settings.Default.SettingMapProperties = savedMaps;
+                Settings.Default.Save();
+                ApplicationDataManager.Instance.LoadMaps();
+                global::CommonLibrary.DataManager.Instance.SettingUpgrade = upgrade;
+            }
+        }
+
+        /// <summary>
         /// South of the equator and east of Greenwich the map places coordinates through its
         /// anchors too: latitude falls and longitude grows across the picture.
         /// </summary>
