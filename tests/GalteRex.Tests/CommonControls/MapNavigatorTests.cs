@@ -86,6 +86,31 @@ namespace GalteRex.Tests.CommonControls
         }
 
         /// <summary>
+        /// The device picker opens on the manager's selected device, which it lists among the
+        /// devices that have a place, also when devices without a place come before it.
+        /// </summary>
+        [Fact]
+        public void DevicePickerOpensOnTheSelectedDeviceBehindDevicesWithoutAPlace()
+        {
+            using (global::CommonLibrary.Devices.DeviceManager manager = new global::CommonLibrary.Devices.DeviceManager())
+            {
+                manager.AddDevice(new global::CommonLibrary.Devices.NetworkControlInterfaceDevice { DeviceName = "relay", RemoteIpAddress = "127.0.0.1" });
+                manager.AddDevice(new global::AudioStreamerLibrary.Devices.BarixStreamingDevice { DeviceName = "speaker", RemoteIpAddress = "127.0.0.1" });
+                manager.SelectedDeviceIndex = 1;
+                UiThread.Run(() =>
+                {
+                    using (global::CommonControls.Forms.DialogLocationDevicePicker picker = new global::CommonControls.Forms.DialogLocationDevicePicker())
+                    {
+                        picker.DeviceManager = manager;
+                        Assert.Equal(0, picker.SelectedIndex);
+                        Assert.Equal("speaker", picker.SelectedDevice);
+                        picker.DeviceManager = null;
+                    }
+                });
+            }
+        }
+
+        /// <summary>
         /// A saved map entry that can't be read is passed over: the maps saved after it still load.
         /// </summary>
         [Fact]
