@@ -50,5 +50,34 @@ namespace GalteRex.Tests.AudioStreamerLibrary
                 }
             }
         }
+
+        /// <summary>
+        /// Job: save the speaker list: an end point listed three times, the last copy at the end,
+        /// is saved once.
+        /// </summary>
+        [Fact]
+        public void SaveMulticastList_KeepsOneOfThreeCopies()
+        {
+            MulticastAudioStreamDevice multicaster = new MulticastAudioStreamDevice();
+            try
+            {
+                multicaster.RemoteIpAddress = "127.0.0.1";
+                multicaster.RemotePort = 41000;
+                multicaster.AddEndPoint(new NetworkDeviceEndPoint("127.0.0.1", 41001));
+                multicaster.AddEndPoint(new NetworkDeviceEndPoint("127.0.0.1", 41002));
+                multicaster.AddEndPoint(new NetworkDeviceEndPoint("127.0.0.1", 41001));
+                multicaster.AddEndPoint(new NetworkDeviceEndPoint("127.0.0.1", 41001));
+
+                multicaster.SaveMulticastList();
+
+                Assert.Equal(2, multicaster.EndPointCount);
+            }
+            finally
+            {
+                multicaster.ClearMulticastList();
+                multicaster.SaveMulticastList();
+                multicaster.Dispose();
+            }
+        }
     }
 }
