@@ -79,5 +79,31 @@ namespace GalteRex.Tests.AudioStreamerLibrary
                 multicaster.Dispose();
             }
         }
+
+        /// <summary>
+        /// Job: stream to groups of unicast speakers: removing a group end point takes its speaker
+        /// list along, and the next group keeps its own speakers.
+        /// </summary>
+        [Fact]
+        public void UnicastGroups_RemoveEndPointKeepsNextGroupsSpeakers()
+        {
+            UnicastGroupStreamDevice unicaster = new UnicastGroupStreamDevice();
+            try
+            {
+                unicaster.AddEndPoint(new NetworkDeviceEndPoint("127.0.0.1", 41001));
+                unicaster.AddEndPoint(new NetworkDeviceEndPoint("127.0.0.1", 41002));
+                unicaster.AddDeviceToUnicastGroup(0, new NetworkDeviceEndPoint("127.0.0.1", 41011));
+                unicaster.AddDeviceToUnicastGroup(1, new NetworkDeviceEndPoint("127.0.0.1", 41012));
+
+                unicaster.RemoveEndPoint(0);
+
+                Assert.Equal(1, unicaster.EndPointCount);
+                Assert.Equal(41012, Assert.Single(unicaster.UnicastGroups[1]).Port);
+            }
+            finally
+            {
+                unicaster.Dispose();
+            }
+        }
     }
 }
