@@ -71,6 +71,24 @@ namespace GalteRex.Tests.AudioStreamerLibrary
             }
         }
 
+        /// <summary>
+        /// Job: set a stream source whose URL has its own query: the device gets the whole URL.
+        /// </summary>
+        [Theory]
+        [InlineData("BarixHttpClientStreamingClient")]
+        [InlineData("BarixHttpClientStandardFirmware")]
+        public void UpdateConfiguration_UrlWithQuery_ArrivesWhole(string firmware)
+        {
+            using (BarixStreamerSimulator streamer = new BarixStreamerSimulator())
+            using (IBarixHttpClientDevice client = create(firmware, streamer))
+            {
+                string url = "http://127.0.0.1:8000/live?id=1&fmt=mp3";
+                Assert.True(client.UpdateConfiguration(string.Empty, url, string.Empty));
+                Assert.True(TestWait.Until(() => streamer.Settings.ContainsKey("S800")));
+                Assert.Equal(url, streamer.Settings["S800"]);
+            }
+        }
+
         [Fact]
         public void UpdateConfiguration_InvalidAddress_ThrowsBeforeSending()
         {
