@@ -219,7 +219,7 @@ namespace AudioStreamerLibrary.Devices
         }
 
         /// <summary>
-        /// Only changed URLs are included. Values are appended as given, with no URL encoding.
+        /// Only changed URLs are included. Values are URL-encoded before they are appended.
         /// </summary>
         protected override string BuildCgiCommand(string url1, string url2, string url3)
         {
@@ -233,13 +233,13 @@ namespace AudioStreamerLibrary.Devices
             string cgiCommand = String.Empty;
             
             if (Url1 != url1)
-                cgiCommand += DYNAMIC_NAME_URL1 + "=" + url1 + "&";
+                cgiCommand += DYNAMIC_NAME_URL1 + "=" + Uri.EscapeDataString(url1) + "&";
 
             if (Url2 != url2)
-                cgiCommand += DYNAMIC_NAME_URL2 + "=" + url2 + "&";
+                cgiCommand += DYNAMIC_NAME_URL2 + "=" + Uri.EscapeDataString(url2) + "&";
 
             if (Url3 != url3)
-                cgiCommand += DYNAMIC_NAME_URL3 + "=" + url3 + "&";
+                cgiCommand += DYNAMIC_NAME_URL3 + "=" + Uri.EscapeDataString(url3) + "&";
 
             return cgiCommand;
         }
