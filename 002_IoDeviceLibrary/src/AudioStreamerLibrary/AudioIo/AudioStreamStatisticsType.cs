@@ -145,7 +145,7 @@ namespace AudioStreamerLibrary.AudioIo
             const string method_tag = "::GetHashCode";
             Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Verbose, System.Diagnostics.TraceEventId.Tracing, className + method_tag);
 
-            return base.GetHashCode();
+            return ToString().GetHashCode();
         }
 
         #endregion Equatable and GetHashCode<Object>
