@@ -148,7 +148,7 @@ namespace AudioStreamerLibrary.Protocol.Barix
 			string method = "::GetHashCode";
 			Debugging.TRACE_EVENT(TraceEventType.Verbose, 16, className+method);
 
-			return base.GetHashCode(); 
+			return ToString().GetHashCode(); 
 		}
 
 		/// <summary>
