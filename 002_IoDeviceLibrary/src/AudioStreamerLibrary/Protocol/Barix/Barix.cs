@@ -233,7 +233,7 @@ namespace AudioStreamerLibrary.Protocol.Barix
 		}
 
 		/// <summary>
-		/// Provides a hascode unique to this data instance.
+		/// Provides a hash code of the field values, so equal instances hash alike.
 		/// </summary>
 		/// <returns>This data instance's hash code.</returns>
 		public override int GetHashCode()
@@ -243,7 +243,7 @@ namespace AudioStreamerLibrary.Protocol.Barix
 			Debugging.TRACE_EVENT(TraceEventType.Verbose, 16, className + methodName);
 			#endregion
 
-			return base.GetHashCode();
+			return ToString().GetHashCode();
 		}
 
 		/// <summary>
@@ -560,7 +560,7 @@ namespace AudioStreamerLibrary.Protocol.Barix
 		}
 
 		/// <summary>
-		/// Provides a hascode unique to this data instance.
+		/// Provides a hash code of the field values, so equal instances hash alike.
 		/// </summary>
 		/// <returns>This data instance's hash code.</returns>
 		public override int GetHashCode()
@@ -570,7 +570,7 @@ namespace AudioStreamerLibrary.Protocol.Barix
 			Debugging.TRACE_EVENT(TraceEventType.Verbose, 16, className + methodName);
 			#endregion
 
-			return base.GetHashCode();
+			return ToString().GetHashCode();
 		}
 
 		/// <summary>
@@ -859,7 +859,7 @@ namespace AudioStreamerLibrary.Protocol.Barix
 		}
 
 		/// <summary>
-		/// Provides a hascode unique to this data instance.
+		/// Provides a hash code of the field values, so equal instances hash alike.
 		/// </summary>
 		/// <returns>This data instance's hash code.</returns>
 		public override int GetHashCode()
@@ -869,7 +869,7 @@ namespace AudioStreamerLibrary.Protocol.Barix
 			Debugging.TRACE_EVENT(TraceEventType.Verbose, 16, className + methodName);
 			#endregion
 
-			return base.GetHashCode();
+			return ToString().GetHashCode();
 		}
 
 		/// <summary>
