@@ -118,6 +118,35 @@ namespace GalteRex.Tests.AudioStreamerLibrary
         }
 
         /// <summary>
+        /// Job: read the loudness setting of a streamer with the standard firmware: the query only
+        /// asks for the loudness file and changes nothing on the device.
+        /// </summary>
+        [Fact]
+        public void StandardFirmware_QueryLoudnessOnlyAsks()
+        {
+            using (BarixStreamerSimulator streamer = new BarixStreamerSimulator { FirmwareType = "Exstreamer" })
+            {
+                IAudioControllerDevice found = create<IAudioControllerDevice>("BarixControlDevice");
+                found.GetType().GetProperty("ExstreamerFirmware").SetValue(found, ExstreamerFirmwareType.Standard_Firmware);
+                IAudioControllerDevice controller = create<IAudioControllerDevice>("BarixControllerStandardFirmware", found);
+                try
+                {
+                    controller.Connect("127.0.0.1", streamer.ControlPort);
+                    Assert.True(TestWait.Until(() => controller.StartupComplete));
+
+                    controller.GetType().GetMethod("QueryLoudness").Invoke(controller, null);
+                    Assert.True(TestWait.Until(() => streamer.Commands.Any(command => command.Contains("L=loudness.ack"))));
+                    Assert.DoesNotContain(streamer.Commands, command => command.Contains("c=10"));
+                }
+                finally
+                {
+                    controller.Dispose();
+                    found.Dispose();
+                }
+            }
+        }
+
+        /// <summary>
         /// Job: control a streamer with the streaming client firmware: on startup the controller
         /// discovers the device and reads the volume, extension, buffer, device and configuration
         /// files; the configuration
