@@ -177,6 +177,9 @@ namespace Stubs.AudioStreamerLibrary
                     return new[] { "OK server" };
                 case "reset":
                     return new[] { "OK reset" };
+                case "timeout":
+                    // "timeout to=N" sets the inactivity timeout.
+                    return new[] { "OK timeout" };
                 case "getio":
                     // "getio DI=n" or "getio DO=n": the level follows '=' in the input/output item,
                     // e.g. "ACK getio,DI1=1,SHOW getio,DI1=1,OK getio".

@@ -65,6 +65,20 @@ namespace GalteRex.Tests.AudioStreamerLibrary
             }
         }
 
+        /// <summary>
+        /// Job: set the streamer's inactivity timeout: the firmware gets its "timeout" command.
+        /// </summary>
+        [Fact]
+        public void InactivityTimeout_SendsTimeoutCommand()
+        {
+            using (BarixStreamerSimulator streamer = new BarixStreamerSimulator())
+            {
+                BarixCommand_cmd command = create("InactivityTimeout", 30);
+                exchange(streamer, command);
+                Assert.Equal("timeout to=30", streamer.Commands[0]);
+            }
+        }
+
         [Fact]
         public void StartPlayback_EndsOnAckAndUnknownCommandEndsWithError()
         {
