@@ -1461,9 +1461,17 @@ namespace NAudio.Telvotec.IO
                 throw new ArgumentNullException(className + methodName + ": socket == null");
             }
 
-            // EndSend throws on a failed send. That exception is raised on the callback thread and
-            // is not caught in this method.
-            asyncState[2] = socket.EndSend(ar);
+            // A failed send is traced and counts as 0 bytes sent.
+            int sent = 0;
+            try
+            {
+                sent = socket.EndSend(ar);
+            }
+            catch (Exception ex)
+            {
+                Debugging.TRACE_EVENT(TraceEventType.Warning, (int)Debugging.LogErrorLevel.ERROR, className + methodName + @": Exception caught - " + ex.Message);
+            }
+            asyncState[2] = sent;
 
             //signal asynchronous lock
             //
