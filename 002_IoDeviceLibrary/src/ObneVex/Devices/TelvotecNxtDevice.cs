@@ -1576,6 +1576,7 @@ namespace ObneVex.Devices
                 case DeviceTypes.TELVOTEC_NXT:
                     if (MassNotifier != null)
                     {
+                        deviceList.Remove(MassNotifier);
                         MassNotifier.Dispose();
                         MassNotifier = null;
                     }
@@ -1607,6 +1608,7 @@ namespace ObneVex.Devices
                 case DeviceTypes.Axis_Video_Streamer:
                     if (VideoStreamer != null)
                     {
+                        deviceList.Remove(VideoStreamer);
                         VideoStreamer.Dispose();
                         VideoStreamer = null;
                     }
@@ -1633,6 +1635,7 @@ namespace ObneVex.Devices
                 case DeviceTypes.Maxa_Beam_Spotlight:
                     if (Spotlight != null)
                     {
+                        deviceList.Remove(Spotlight);
                         Spotlight.Dispose();
                         Spotlight = null;
                     }
@@ -1661,6 +1664,7 @@ namespace ObneVex.Devices
                 case DeviceTypes.Sony_Visca_Camera_Controller:
                     if (CameraController != null)
                     {
+                        deviceList.Remove(CameraController);
                         CameraController.Dispose();
                         CameraController = null;
                     }
@@ -1685,6 +1689,7 @@ namespace ObneVex.Devices
                 case DeviceTypes.Priletra_Systems_Laser:
                     if (Laser != null)
                     {
+                        deviceList.Remove(Laser);
                         Laser.Dispose();
                         Laser = null;
                     }
@@ -1712,6 +1717,7 @@ namespace ObneVex.Devices
                 case DeviceTypes.TELVOTEC_Laser:
                     if (Laser != null)
                     {
+                        deviceList.Remove(Laser);
                         Laser.Dispose();
                         Laser = null;
                     }
