@@ -832,6 +832,7 @@ namespace ObneVex.Devices
                     // so a repeat add never leaves two controllers running.
                     if (PanTiltController != null)
                     {
+                        deviceList.Remove(PanTiltController);
                         PanTiltController.Dispose();
                         PanTiltController = null;
                     }
