@@ -575,6 +575,7 @@ namespace ObneVex.Devices
                         // detached here.
                         if (AudioStreamer != null)
                         {
+                            deviceList.Remove(AudioStreamer);
                             AudioStreamer.Dispose();
                             AudioStreamer = null;
                         }
