@@ -1860,6 +1860,7 @@ namespace ObneVex.Devices
                 case DeviceTypes.Axis_Video_Streamer:
                     if (this.VideoStreamer != null)
                     {
+                        deviceList.Remove(this.VideoStreamer);
                         this.VideoStreamer.Dispose();
                         this.VideoStreamer = null;
                     }
@@ -1902,6 +1903,7 @@ namespace ObneVex.Devices
                 case DeviceTypes.Maxa_Beam_Spotlight:
                     if( this.Spotlight != null )
                     {
+                        deviceList.Remove(this.Spotlight);
                         this.Spotlight.Dispose();
                         this.Spotlight = null;
                     }
@@ -1933,6 +1935,7 @@ namespace ObneVex.Devices
                 case DeviceTypes.MikroTik_Router:
                     if (this.Router != null)
                     {
+                        deviceList.Remove(this.Router);
                         this.Router.Dispose();
                         this.Router = null;
                     }
@@ -1969,6 +1972,7 @@ namespace ObneVex.Devices
                 case DeviceTypes.SAM_Audio_Amplifier:
                     if (this.AudioAmplifier != null)
                     {
+                        deviceList.Remove(AudioAmplifier);
                         AudioAmplifier.Dispose();
                         AudioAmplifier = null;
                     }
@@ -2006,6 +2010,7 @@ namespace ObneVex.Devices
                 case DeviceTypes.Sony_Visca_Camera_Controller:
                     if (this.CameraController != null)
                     {
+                        deviceList.Remove(CameraController);
                         CameraController.Dispose();
                         CameraController = null;
                     }
@@ -2039,6 +2044,7 @@ namespace ObneVex.Devices
                 case DeviceTypes.Lantronix_Serial_Port_Server:
                     if (SerialPortServer != null)
                     {
+                        deviceList.Remove(SerialPortServer);
                         SerialPortServer.Dispose();
                         SerialPortServer = null;
                     }
@@ -2072,6 +2078,7 @@ namespace ObneVex.Devices
                 case DeviceTypes.Priletra_Systems_Laser:
                     if (Laser != null)
                     {
+                        deviceList.Remove(Laser);
                         Laser.Dispose();
                         Laser = null;
                     }
@@ -2106,6 +2113,7 @@ namespace ObneVex.Devices
                 case DeviceTypes.TELVOTEC_Laser:
                     if (Laser != null)
                     {
+                        deviceList.Remove(Laser);
                         Laser.Dispose();
                         Laser = null;
                     }
