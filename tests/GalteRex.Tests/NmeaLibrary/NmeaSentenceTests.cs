@@ -42,6 +42,15 @@ namespace GalteRex.Tests.NmeaLibrary
         }
 
         [Fact]
+        public void GpsFixDataWithoutAFixHasEmptyFields()
+        {
+            GlobalPositioningSystemFixData fix = new GlobalPositioningSystemFixData(Receive("IIGGA,101500.00,,,,,0,00,,,M,,M,,"));
+            Assert.Equal(GpsQualityIndicatorType.Invalid, fix.GpsQualityIndicator);
+            Assert.Equal(0.0, fix.Latitude);
+            Assert.Equal(new TimeSpan(10, 15, 0), fix.UtcTime.TimeOfDay);
+        }
+
+        [Fact]
         public void TrackedTargetIsReadFromTtmSentence()
         {
             TrackedTargetMessageSentence target = new TrackedTargetMessageSentence(
