@@ -66,6 +66,26 @@ namespace GalteRex.Tests.NmeaLibrary
         }
 
         [Fact]
+        public void DecimalPointIsReadTheSameUnderACommaCulture()
+        {
+            System.Globalization.CultureInfo culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            try
+            {
+                OwnShipDataSentence ownShip = new OwnShipDataSentence(Receive("RAOSD,045.5,A,090.5,B,12.5,B,,,N,"));
+                Assert.Equal(45.5f, ownShip.Heading.Value);
+                Assert.Equal(12.5f, ownShip.VesselSpeed.Value);
+                TrackedTargetMessageSentence target = new TrackedTargetMessageSentence(
+                    Receive("RATTM,11,0.5,273.5,T,5.2,90.0,T,0.3,1.5,N,BUOY,Q,R,123519.50,A"));
+                Assert.Equal(273.5f, target.BearingFromOwnShip.Value);
+            }
+            finally
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+            }
+        }
+
+        [Fact]
         public void MalformedSentencesAreHandledAsTheParserSays()
         {
             // No checksum at all: refused.
