@@ -131,5 +131,31 @@ namespace GalteRex.Tests.ObneVexRouting
                 Assert.Empty(run(((IPEndPoint)device.Client.LocalEndPoint).Port).OfType<DiscoveryResponse>());
             }
         }
+
+        /// <summary>
+        /// Job: change the discovery options and save them: the next load reads the saved value.
+        /// </summary>
+        [Fact]
+        public void Discovery_SavedOptionSettingsAreLoadedBack()
+        {
+            int stored = global::VideoStreamerLibrary.DataManager.Instance.SettingDefaultAxisDiscoveryPort;
+            try
+            {
+                using (TelvotecDeviceDiscovery discovery = new TelvotecDeviceDiscovery())
+                {
+                    discovery.AxisDiscoveryPort = stored + 1;
+                    discovery.SaveOptionSettings();
+                }
+                using (TelvotecDeviceDiscovery discovery = new TelvotecDeviceDiscovery())
+                {
+                    discovery.LoadOptionSettings();
+                    Assert.Equal(stored + 1, discovery.AxisDiscoveryPort);
+                }
+            }
+            finally
+            {
+                global::VideoStreamerLibrary.DataManager.Instance.SettingDefaultAxisDiscoveryPort = stored;
+            }
+        }
     }
 }
