@@ -213,6 +213,18 @@ namespace GalteRex.Tests.ObneVexDevices
             }
         }
 
+        [Fact]
+        public void PartAddedAgainReplacesTheOldOneInTheDeviceList()
+        {
+            using (TelvotecIoDevice unit = new TelvotecIoDevice(TelvotecDeviceTypes.Custom))
+            {
+                unit.AddDevice(DeviceTypes.Barix_Barionet);
+                unit.AddDevice(DeviceTypes.Barix_Barionet);
+                Assert.Single(unit.DeviceList);
+                Assert.Same(unit.IoDevice, unit.DeviceList[0]);
+            }
+        }
+
         private class RunWorkerCompletedEventArgsHolder
         {
             public System.ComponentModel.RunWorkerCompletedEventArgs Args;
