@@ -33,6 +33,26 @@ namespace GalteRex.Tests.ObneVexAutomation
         }
 
         /// <summary>
+        /// A "Fault activated" trigger of one unit: an event from the unit while it has no fault
+        /// does not fire it.
+        /// </summary>
+        [Fact]
+        public void FaultTriggerDoesNotFireForAUnitWithoutAFault()
+        {
+            using (TelvotecMnsDeviceGen2 unit = new TelvotecMnsDeviceGen2())
+            {
+                // Without its notifier the unit has no part to report a fault.
+                unit.RemoveDevice(DeviceTypes.TELVOTEC_MNS);
+                Assert.False(unit.FaultActive);
+                FaultStateChangeTrigger trigger = new FaultStateChangeTrigger("unit", unit.Guid, 0, true, AudioPlaybackType.all);
+                global::CommonLibrary.Devices.DevicePropertyChangedEventArgs e = new global::CommonLibrary.Devices.DevicePropertyChangedEventArgs(-1, "ConnectionState");
+                // The first matching event only arms the trigger.
+                trigger.Execute(unit, e);
+                Assert.False(trigger.Execute(unit, e));
+            }
+        }
+
+        /// <summary>
         /// A CAP resource action's text (as the event list shows it) reads back with its repeat
         /// count, precursor sound and precursor repeat.
         /// </summary>
