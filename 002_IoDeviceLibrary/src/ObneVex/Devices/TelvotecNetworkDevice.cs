@@ -1025,15 +1025,9 @@ namespace ObneVex.Devices
         {
             Debugging.TRACE_EVENT(TraceEventType.Verbose, Debugging.DefaultCategory, className + "::AddDevice(DictionaryEntry)");
             DeviceTypes deviceType = (DeviceTypes)Enum.Parse(typeof(DeviceTypes), (string)deviceEntry.Key);
-            ICommunicationsDevice held = findDevice(deviceType);
             int count = deviceList.Count;
             AddDevice(deviceType);
             ICommunicationsDevice device = (deviceList.Count > count) ? deviceList[deviceList.Count - 1] : findDevice(deviceType);
-            if (held != device)
-            {
-                // The unit types dispose the part they replace but leave it in the list.
-                deviceList.Remove(held);
-            }
             Hashtable fields = deviceEntry.Value as Hashtable;
             if (device != null && fields != null)
             {
