@@ -53,6 +53,19 @@ namespace GalteRex.Tests.ObneVexAutomation
         }
 
         /// <summary>
+        /// A CAP trigger copied for editing keeps its own filter, also where no CAP alert setting
+        /// of its name holds one.
+        /// </summary>
+        [Fact]
+        public void CapTriggerCopyKeepsItsFilter()
+        {
+            global::CommonLibrary.Protocol.XML.CAP.Alert filter = new global::CommonLibrary.Protocol.XML.CAP.Alert { Sender = "ops@example.org" };
+            CapMessageTrigger trigger = new CapMessageTrigger(filter) { Name = "saved " + Guid.NewGuid().ToString("N") };
+            CapMessageTrigger copy = (CapMessageTrigger)trigger.Clone();
+            Assert.Equal("ops@example.org", copy.Alert.Sender);
+        }
+
+        /// <summary>
         /// A CAP resource action's text (as the event list shows it) reads back with its repeat
         /// count, precursor sound and precursor repeat.
         /// </summary>
