@@ -522,7 +522,7 @@ namespace AudioAmplifierLibrary.Devices
                 throw new ArgumentOutOfRangeException(className + API_NAME + ": distance out of range: " + SplTargetDistance.ToString());
             }
 
-            // This divides the one-meter maximum plus Gain (a negative attenuation) by the
+            // The one-meter maximum plus Gain (a negative attenuation), less 20 log10 of the
             // distance. With the defaults (153, a gain of -119, a distance of 1 m) it gives 34.
             var maximumSpl = GetSpl(SplTargetDistance, Gain, MaximumSplAtOneMeter);
 
@@ -535,7 +535,7 @@ namespace AudioAmplifierLibrary.Devices
         /// </summary>
         public static double GetSpl(int distance, int gain, double maximumSplAtOneMeter)
         {
-            return (maximumSplAtOneMeter + gain) / distance;
+            return maximumSplAtOneMeter + gain - 20d * Math.Log10(distance);
         }
 
         //-----------------------------------------------------
