@@ -262,7 +262,7 @@ namespace PanTiltLibrary.Devices
 
                 if (PanTiltServoDrive == PanTiltServoDriveType.Amc)
                 {
-                    ipPortPingResponsesAllOk |= MachineStatus.InternalIpPort4PingResponseOk &&
+                    ipPortPingResponsesAllOk &= MachineStatus.InternalIpPort4PingResponseOk &&
                                                 MachineStatus.InternalIpPort5PingResponseOk;
                 }
 
