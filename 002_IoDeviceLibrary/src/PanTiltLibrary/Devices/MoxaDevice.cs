@@ -350,14 +350,15 @@ namespace PanTiltLibrary.Devices
             // Send the file to the moxa
             firmwareUpdateResult = MoxaDevice.MoxaFirmwareUpdateResultType.Unknown_failure;
 
-            // RunWorkerAsync returns at once and does not wait for the transfer. The result check
-            // below reads firmwareUpdateResult straight after, so it only sees the worker's
-            // outcome if the worker has already written it.
+            // RunWorkerAsync returns at once; the loop waits for the worker, letting its
+            // completion (which sets firmwareUpdateResult) run, before the result is read.
             backgroundWorkerFirmwareUpdate.RunWorkerAsync(fileDialog.FileName);
+            while (backgroundWorkerFirmwareUpdate.IsBusy)
+            {
+                Application.DoEvents();
+                System.Threading.Thread.Sleep(100);
+            }
 
-            // If the worker is still running, this asks it to cancel and waits half a second. The
-            // dialog that follows then reports whatever firmwareUpdateResult holds at that moment,
-            // which stays Unknown_failure unless the worker has set it.
             if (backgroundWorkerFirmwareUpdate.IsBusy)
             {
                 Debugging.TRACE_EVENT(TraceEventType.Warning, TraceEvents.Trap, className + module +
@@ -450,7 +451,13 @@ namespace PanTiltLibrary.Devices
             Debugging.TRACE_EVENT(TraceEventType.Start, TraceEvents.Start, className + module + ": Deleting Moxa Configuration File");
 
             // Delete the file on the moxa
+            firmwareUpdateResult = MoxaFirmwareUpdateResultType.Unknown_failure;
             backgroundWorkerFileDelete.RunWorkerAsync();
+            while (backgroundWorkerFileDelete.IsBusy)
+            {
+                Application.DoEvents();
+                System.Threading.Thread.Sleep(100);
+            }
 
             if (backgroundWorkerFileDelete.IsBusy)
             {
@@ -463,8 +470,7 @@ namespace PanTiltLibrary.Devices
             MessageBoxIcon resultIcon;
             MessageBoxButtons resultButtons;
 
-            // This reads firmwareUpdateResult, which this method never resets. It reflects
-            // whatever the delete worker or an earlier run left there.
+            // This reads firmwareUpdateResult, reset before the delete and set by its worker.
             if (firmwareUpdateResult == MoxaFirmwareUpdateResultType.Success)
             {
                 resultCaption = "Delete Complete";
