@@ -1081,6 +1081,7 @@ namespace PanTiltControls.ToolStrips
 				toolStripSeparator1,
 				panTiltMoveToCoordinatesToolStripControlHost,
 				toolStripSeparator2,
+				toolStripButtonTools,
 				toolStripButtonReset,
 				toolStripSeparator3,
 				toolStripButtonSetPositivePanSoftLimit,
