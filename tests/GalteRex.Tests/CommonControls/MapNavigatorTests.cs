@@ -84,5 +84,78 @@ namespace GalteRex.Tests.CommonControls
                 global::CommonLibrary.DataManager.Instance.SettingUpgrade = upgrade;
             }
         }
+
+        /// <summary>
+        /// The device picker opens on the manager's selected device, which it lists among the
+        /// devices that have a place, also when devices without a place come before it.
+        /// </summary>
+        [Fact]
+        public void DevicePickerOpensOnTheSelectedDeviceBehindDevicesWithoutAPlace()
+        {
+            using (global::CommonLibrary.Devices.DeviceManager manager = new global::CommonLibrary.Devices.DeviceManager())
+            {
+                manager.AddDevice(new global::CommonLibrary.Devices.NetworkControlInterfaceDevice { DeviceName = "relay", RemoteIpAddress = "127.0.0.1" });
+                manager.AddDevice(new global::AudioStreamerLibrary.Devices.BarixStreamingDevice { DeviceName = "speaker", RemoteIpAddress = "127.0.0.1" });
+                manager.SelectedDeviceIndex = 1;
+                UiThread.Run(() =>
+                {
+                    using (global::CommonControls.Forms.DialogLocationDevicePicker picker = new global::CommonControls.Forms.DialogLocationDevicePicker())
+                    {
+                        picker.DeviceManager = manager;
+                        Assert.Equal(0, picker.SelectedIndex);
+                        Assert.Equal("speaker", picker.SelectedDevice);
+                        picker.DeviceManager = null;
+                    }
+                });
+            }
+        }
+
+        /// <summary>
+        /// A saved map entry that can't be read is passed over: the maps saved after it still load.
+        /// </summary>
+        [Fact]
+        public void LoadsTheMapsSavedAfterOneItCannotRead()
+        {
+            bool upgrade = global::CommonLibrary.DataManager.Instance.SettingUpgrade;
+            StringCollection savedMaps = Settings.Default.SettingMapProperties;
+            try
+            {
+                global::CommonLibrary.DataManager.Instance.SettingUpgrade = false;
+                Settings.Default.SettingMapProperties = new StringCollection
+                {
+                    "{\"MapProperties\":{\"Name\":\"old\",\"CircleCnt\":\"three\"}}",
+                    map("inland", new Point(0, 0), new PointD(40.0, -75.0), new Point(200, 100), new PointD(39.0, -74.0)).Stringify(),
+                };
+                ApplicationDataManager.Instance.LoadMaps();
+                Assert.Equal("inland", Assert.Single(ApplicationDataManager.Instance.Maps).Name);
+            }
+            finally
+            {
+                Settings.Default.SettingMapProperties = savedMaps;
+                Settings.Default.Save();
+                ApplicationDataManager.Instance.LoadMaps();
+                global::CommonLibrary.DataManager.Instance.SettingUpgrade = upgrade;
+            }
+        }
+
+        /// <summary>
+        /// South of the equator and east of Greenwich the map places coordinates through its
+        /// anchors too: latitude falls and longitude grows across the picture.
+        /// </summary>
+        [Fact]
+        public void PlacesCoordinatesSouthAndEastThroughItsAnchors()
+        {
+            UiThread.Run(() =>
+            {
+                using (PictureBoxMapImage picture = new PictureBoxMapImage())
+                {
+                    picture.InitializeProperties(map("harbour", new Point(0, 0), new PointD(-33.0, 151.0), new Point(200, 100), new PointD(-34.0, 152.0)));
+                    Assert.Equal(new Point(100, 50), picture.CoordinateToPoint(-33.5, 151.5));
+                    SpatialCoordinatesDataType place = picture.PointToCoordinate(new Point(200, 100));
+                    Assert.Equal(-34.0, place.Latitude, 6);
+                    Assert.Equal(152.0, place.Longitude, 6);
+                }
+            });
+        }
     }
 }

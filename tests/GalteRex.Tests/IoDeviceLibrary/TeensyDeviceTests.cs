@@ -1,4 +1,5 @@
 using global::IoDeviceLibrary.Devices.Teensy.Apb;
+using Newtonsoft.Json;
 using Stubs.IoDeviceLibrary;
 using Xunit;
 
@@ -46,6 +47,32 @@ namespace GalteRex.Tests.IoDeviceLibrary
                 Assert.False(device.ValidVin);
                 Assert.False(device.StartupComplete);
             }
+        }
+
+        [Fact]
+        public void ApbNetworkDeviceAnswersASynchronousVersionQuery()
+        {
+            using (var standIn = new TeensyBoardStandIn("apb"))
+            using (var device = new ApbNetworkDevice(1))
+            {
+                device.RemoteIpAddress = "127.0.0.1";
+                device.RemotePort = standIn.Port;
+                device.Connect();
+                Assert.True(TestWait.Until(() => device.StartupComplete && device.Status != null));
+
+                // No status poll runs meanwhile, so only the version reply can release the wait.
+                device.StatusTimerInterval = 600000;
+                Assert.True(device.QueryVersion(5000));
+            }
+        }
+
+        [Fact]
+        public void ApbStatusReadsItsVoltageAndTemperatureBackFromJson()
+        {
+            var status = JsonConvert.DeserializeObject<ApbStatus>("{\"VdcIn\":24.1,\"Temp\":31}");
+
+            Assert.Equal(24.1, (double)status.VdcIn, 1);
+            Assert.Equal(31.0, (double)status.Temp, 1);
         }
     }
 }

@@ -3,6 +3,7 @@ using MassNotificationLibrary.Protocol.Telvotec;
 using MassNotificationLibrary.Protocol.Telvotec.Commands;
 using MassNotificationLibrary.Protocol.Telvotec.Responses;
 using Xunit;
+using GetCombinedStatusResponse = MassNotificationLibrary.Protocol.Telvotec.Responses.GetCombinedStatus;
 using GetStatus = MassNotificationLibrary.Protocol.Telvotec.Commands.GetStatus;
 using GetStatusDetailsResponse = MassNotificationLibrary.Protocol.Telvotec.Responses.GetStatusDetails;
 using GetStatusResponse = MassNotificationLibrary.Protocol.Telvotec.Responses.GetStatus;
@@ -66,6 +67,53 @@ namespace GalteRex.Tests.MassNotificationLibrary
             Assert.Equal(-30, parsed.Status.Attenuation);
             Assert.Equal(50, parsed.Status.EndpointVolume);
             Assert.True(parsed.Status.DeviceFaults.DataAcquisitionModule);
+        }
+
+        [Fact]
+        public void CommandFindsItsReplyBehindAnotherFrame()
+        {
+            byte[] other = new NotAcknowledgeResponse(SetVolume.COMMAND, ErrorCodeType.INV_VOLUME).Data;
+            byte[] reply = new GetStatusResponse(new StatusType(0x03, 0, -30, 50, 0)).Data;
+            byte[] buffer = new byte[other.Length + reply.Length];
+            other.CopyTo(buffer, 0);
+            reply.CopyTo(buffer, other.Length);
+
+            GetStatus command = new GetStatus();
+            Assert.Equal(reply.Length, command.CreateResponse(buffer, 0, buffer.Length));
+            Assert.Equal(GetStatus.COMMAND, ((MassNotificationResponse)command.Response).CommandCode);
+        }
+
+        [Fact]
+        public void CombinedStatusKeepsBatteryVoltageAndUpperAmplifierFaults()
+        {
+            StatusDetailsType details = new StatusDetailsType { BatteryCharge = 80, AmplifierStatus = (global::CommonLibrary.BaseTypes.BitMask16)(ushort)0x0200 };
+            global::IoDeviceLibrary.Protocol.PowerModuleDetailedStatusType power = new global::IoDeviceLibrary.Protocol.PowerModuleDetailedStatusType { BatteryVoltage = 24.5 };
+            GetCombinedStatusResponse reply = new GetCombinedStatusResponse(new StatusType(0x03, 0, -30, 50, 0), details, power, new SatelliteTerminalDetailedStatusType(), 0);
+
+            GetCombinedStatusResponse parsed = new GetCombinedStatusResponse(new MassNotificationResponse(reply.Data, 0, reply.DataLength), new StatusDetailsType());
+            Assert.Equal(24.5, parsed.CombinedStatus.PowerModuleBatteryVoltage);
+            Assert.Equal(0x0200, (ushort)parsed.CombinedStatus.AmpsFaulted);
+        }
+
+        [Fact]
+        public void DiscoveryReplyWithUndottedFirmwareReadsBack()
+        {
+            DiscoveryResponse sent = new DiscoveryResponse("00:11:22:33:44:55", "127.0.0.1", "unit", "0102", DiscoveryDeviceType.Ixvilix_EDGE_600);
+            DiscoveryResponse parsed = new DiscoveryResponse(System.Net.IPAddress.Loopback, sent.Data, sent.Data.Length);
+            Assert.Equal("01.02", parsed.FirmwareVersion);
+            Assert.Equal("unit", parsed.DeviceName);
+        }
+
+        [Fact]
+        public void EndpointListWithAStrayByteIsReadToItsEnd()
+        {
+            byte[] frame = { MassNotificationConstants.START_OF_MESSAGE, SetAudioStreamEndpoints.COMMAND, 14, 0, 0, 127, 0, 0, 1, 0x90, 0x1F, 0, 0, 0 };
+            frame[13] = MassNotificationConstants.CalculateChecksum(frame, 0, 13);
+            MassNotificationCommand received = new MassNotificationCommand(frame, 0, frame.Length);
+
+            System.Threading.Tasks.Task<SetAudioStreamEndpoints> parse = System.Threading.Tasks.Task.Run(() => new SetAudioStreamEndpoints(received));
+            Assert.True(parse.Wait(5000));
+            Assert.Equal(8080, parse.Result.AudioStreamEndpoints[0].Port);
         }
     }
 }

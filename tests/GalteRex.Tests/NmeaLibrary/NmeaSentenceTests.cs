@@ -42,6 +42,15 @@ namespace GalteRex.Tests.NmeaLibrary
         }
 
         [Fact]
+        public void GpsFixDataWithoutAFixHasEmptyFields()
+        {
+            GlobalPositioningSystemFixData fix = new GlobalPositioningSystemFixData(Receive("IIGGA,101500.00,,,,,0,00,,,M,,M,,"));
+            Assert.Equal(GpsQualityIndicatorType.Invalid, fix.GpsQualityIndicator);
+            Assert.Equal(0.0, fix.Latitude);
+            Assert.Equal(new TimeSpan(10, 15, 0), fix.UtcTime.TimeOfDay);
+        }
+
+        [Fact]
         public void TrackedTargetIsReadFromTtmSentence()
         {
             TrackedTargetMessageSentence target = new TrackedTargetMessageSentence(
@@ -54,6 +63,26 @@ namespace GalteRex.Tests.NmeaLibrary
             IRadarTargetData copy = target.Clone();
             Assert.Equal(11, copy.TargetNumber);
             Assert.Equal(TargetStatusDataType.Query, copy.TargetStatus);
+        }
+
+        [Fact]
+        public void DecimalPointIsReadTheSameUnderACommaCulture()
+        {
+            System.Globalization.CultureInfo culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            try
+            {
+                OwnShipDataSentence ownShip = new OwnShipDataSentence(Receive("RAOSD,045.5,A,090.5,B,12.5,B,,,N,"));
+                Assert.Equal(45.5f, ownShip.Heading.Value);
+                Assert.Equal(12.5f, ownShip.VesselSpeed.Value);
+                TrackedTargetMessageSentence target = new TrackedTargetMessageSentence(
+                    Receive("RATTM,11,0.5,273.5,T,5.2,90.0,T,0.3,1.5,N,BUOY,Q,R,123519.50,A"));
+                Assert.Equal(273.5f, target.BearingFromOwnShip.Value);
+            }
+            finally
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+            }
         }
 
         [Fact]

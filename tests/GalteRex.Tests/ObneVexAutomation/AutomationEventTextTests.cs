@@ -33,6 +33,39 @@ namespace GalteRex.Tests.ObneVexAutomation
         }
 
         /// <summary>
+        /// A "Fault activated" trigger of one unit: an event from the unit while it has no fault
+        /// does not fire it.
+        /// </summary>
+        [Fact]
+        public void FaultTriggerDoesNotFireForAUnitWithoutAFault()
+        {
+            using (TelvotecMnsDeviceGen2 unit = new TelvotecMnsDeviceGen2())
+            {
+                // Without its notifier the unit has no part to report a fault.
+                unit.RemoveDevice(DeviceTypes.TELVOTEC_MNS);
+                Assert.False(unit.FaultActive);
+                FaultStateChangeTrigger trigger = new FaultStateChangeTrigger("unit", unit.Guid, 0, true, AudioPlaybackType.all);
+                global::CommonLibrary.Devices.DevicePropertyChangedEventArgs e = new global::CommonLibrary.Devices.DevicePropertyChangedEventArgs(-1, "ConnectionState");
+                // The first matching event only arms the trigger.
+                trigger.Execute(unit, e);
+                Assert.False(trigger.Execute(unit, e));
+            }
+        }
+
+        /// <summary>
+        /// A CAP trigger copied for editing keeps its own filter, also where no CAP alert setting
+        /// of its name holds one.
+        /// </summary>
+        [Fact]
+        public void CapTriggerCopyKeepsItsFilter()
+        {
+            global::CommonLibrary.Protocol.XML.CAP.Alert filter = new global::CommonLibrary.Protocol.XML.CAP.Alert { Sender = "ops@example.org" };
+            CapMessageTrigger trigger = new CapMessageTrigger(filter) { Name = "saved " + Guid.NewGuid().ToString("N") };
+            CapMessageTrigger copy = (CapMessageTrigger)trigger.Clone();
+            Assert.Equal("ops@example.org", copy.Alert.Sender);
+        }
+
+        /// <summary>
         /// A CAP resource action's text (as the event list shows it) reads back with its repeat
         /// count, precursor sound and precursor repeat.
         /// </summary>

@@ -242,7 +242,7 @@ namespace MassNotificationLibrary.Protocol.Telvotec
             var method = "::GetHashCode";
             Debugging.TRACE_EVENT(TraceEventType.Verbose, 16, className + method);
 
-            return base.GetHashCode() + 1;
+            return Temperature ^ (BatteryCharge << 8);
         }
 
         /// <summary>
@@ -550,7 +550,7 @@ namespace MassNotificationLibrary.Protocol.Telvotec
             var method = "::initializeProperties";
             Debugging.TRACE_EVENT(TraceEventType.Verbose, 16, className + method);
 
-            ReadXmlEndElementName = className;
+            ReadXmlEndElementName = XML_StatusDetails;
 
             this.DataAcquisitionModuleStatus = DataAcquisitionModuleStatusType.Inactive;
             // Starts with an empty alert object rather than null, so code that reads its flags has

@@ -87,10 +87,9 @@ namespace IoDeviceLibrary.Protocol.Barix.Commands
 			{
 				try
 				{
-					// The base parser receives the full dataLength, not the bytes left after
-					// buffPointer; it returns how many bytes one message took, and zero or less
-					// means nothing could be parsed here.
-					length = base.CreateResponse(dataBuffer, buffPointer, dataLength);
+					// The base parser receives the bytes left after buffPointer; it returns how
+					// many bytes one message took, and zero or less means nothing could be parsed here.
+					length = base.CreateResponse(dataBuffer, buffPointer, buffLength - buffPointer);
 
 					buffPointer += length;
 					
@@ -255,10 +254,10 @@ namespace IoDeviceLibrary.Protocol.Barix.Commands
 
 			int length = base.CreateResponse(dataBuffer, startIndex, dataLength);
 			
-			if(length <= 0)
+			if(length < 0 || (length == 0 && (Response == null || WaitingForResponse)))
 				return length;
 				
-			if(IoState == 0)
+			if(IoState == 0 || IoState == -1)
 				Value = false;
 			else
 				Value = true;
@@ -317,15 +316,16 @@ namespace IoDeviceLibrary.Protocol.Barix.Commands
 
 			int length = base.CreateResponse(dataBuffer, startIndex, dataLength);
 			
-			if(length <= 0)
+			if(length < 0 || (length == 0 && (Response == null || WaitingForResponse)))
 				return length;
 			
 			// Reverses the offset from assert so IoNumber reads back in output numbering: a reply
 			// for 101 gives 1.
-			IoNumber -= ADDRESS_OFFSET;
+			if(IoNumber != -1)
+				IoNumber -= ADDRESS_OFFSET;
 				
-			// Any nonzero state counts as on.
-			if(IoState == 0)
+			// Any nonzero state counts as on; an unparsed -1 counts as off.
+			if(IoState == 0 || IoState == -1)
 				Value = false;
 			else
 				Value = true;
