@@ -225,6 +225,24 @@ namespace GalteRex.Tests.ObneVexDevices
             }
         }
 
+        [Fact]
+        public void Nxt360XUnitLoadedFromItsSettingsListsItsProperties()
+        {
+            using (TelvotecNxtDevice unit = new TelvotecNxtDevice())
+            using (TelvotecNxtDevice copy = new TelvotecNxtDevice())
+            {
+                unit.TelvotecType = TelvotecDeviceTypes.TELVOTEC_360X;
+                unit.DeviceName = "mast";
+                // A 360X has no pan-tilt, so loading it releases its tour controller.
+                copy.ParseJson(unit.Stringify());
+                Assert.Equal(TelvotecDeviceTypes.TELVOTEC_360X, copy.TelvotecType);
+#pragma warning disable 618
+                string[] properties = copy.ToStringArray();
+#pragma warning restore 618
+                Assert.Equal("mast", properties[1]);
+            }
+        }
+
         private class RunWorkerCompletedEventArgsHolder
         {
             public System.ComponentModel.RunWorkerCompletedEventArgs Args;

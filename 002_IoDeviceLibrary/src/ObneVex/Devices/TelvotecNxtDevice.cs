@@ -2494,7 +2494,7 @@ namespace ObneVex.Devices
                 throw new System.InvalidOperationException("PanTiltControllerConnected == false");
             }
 
-            this.PanTiltController.SetFactoryOrigin();
+            this.PanTiltController.SetFactoryOrigin(panAngle, tiltAngle);
         }
 
         /// <summary>
@@ -2510,7 +2510,7 @@ namespace ObneVex.Devices
                 throw new System.InvalidOperationException("PanTiltControllerConnected == false");
             }
 
-            this.PanTiltController.SetFactoryOrigin();
+            this.PanTiltController.ReadFactoryOrigin();
         }
 
         /// <summary>
@@ -2775,7 +2775,7 @@ namespace ObneVex.Devices
             }
 
             // Get the TelvotecTourController port data.
-            propertiesList.AddRange(TourController.ToStringArray());
+            if (TourController != null) propertiesList.AddRange(TourController.ToStringArray());
 
             if (TelvotecType == TelvotecDeviceTypes.Custom && PanTiltController != null)
             {
@@ -2864,9 +2864,9 @@ namespace ObneVex.Devices
             }
 
             // Get the tour device ports, values, and tour setting
-            offset += TourController.InitializeProperties(propertiesList, offset);
+            if (TourController != null) offset += TourController.InitializeProperties(propertiesList, offset);
 
-            if (TelvotecType == TelvotecDeviceTypes.TELVOTEC_RX)
+            if (TelvotecType == TelvotecDeviceTypes.TELVOTEC_RX || TelvotecType == TelvotecDeviceTypes.Custom)
             {
                 // Stow and home coordinates are optional trailing items. Each is read only if
                 // entries remain.
