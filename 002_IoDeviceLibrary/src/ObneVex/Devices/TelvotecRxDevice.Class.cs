@@ -2824,7 +2824,7 @@ namespace ObneVex.Devices
         {
             // Legacy flat format. The order is type, name, address, port, a fixed "0", MAC and
             // description. Custom units then add the part count, followed by each part's type name
-            // and its own fields. The tour comes next, then the RX coordinates.
+            // and its own fields. The tour, if any, comes next, then the RX coordinates.
             // InitializeProperties reads the same order, except that it does not read the leading
             // type.
             string ns = "::ToStringArray";
@@ -2861,7 +2861,10 @@ namespace ObneVex.Devices
                 }
             }
 
-            retVal.AddRange(this.TourController.ToStringArray());
+            if (this.TourController != null)
+            {
+                retVal.AddRange(this.TourController.ToStringArray());
+            }
 
             if (TelvotecType == TelvotecDeviceTypes.TELVOTEC_RX)
             {
