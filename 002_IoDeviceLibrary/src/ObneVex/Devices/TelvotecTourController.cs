@@ -360,9 +360,9 @@ namespace ObneVex.Devices
 						{
 								panAngle = PanTilt.OffsetCoordinates.Pan;
 								tiltAngle = PanTilt.OffsetCoordinates.Tilt;
-								// Takes the larger of the two axis limits. For example, pan 40 and
-								// tilt 30 give speed 40.
-								speed = System.Math.Max((int)PanTilt.SpeedLimits.PanSpeed, (int)PanTilt.SpeedLimits.TiltSpeed);
+								// Takes the smaller of the two axis limits. For example, pan 40 and
+								// tilt 30 give speed 30.
+								speed = System.Math.Min((int)PanTilt.SpeedLimits.PanSpeed, (int)PanTilt.SpeedLimits.TiltSpeed);
 						}
 						if (CameraControllerConnected)
 						{
@@ -414,8 +414,8 @@ namespace ObneVex.Devices
 				}
 
 				/// <summary>
-				/// Validates every row first. AssertTour throws on an empty or out-of-range table,
-				/// so the tour never starts with bad rows.
+				/// Validates every row before the tour runs. AssertTour throws on an empty or
+				/// out-of-range table, so the tour never starts with bad rows.
 				/// </summary>
 				public void StartTour()
 				{
@@ -423,8 +423,6 @@ namespace ObneVex.Devices
 						Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Verbose, Debugging.TraceLogClass.UNCATEGORIZED, className + METHOD_NAME);
 						if (TourIsRunning)
 								return;
-
-						AssertTour();
 
 						if (PanTilt == null)
 						{
@@ -453,6 +451,8 @@ namespace ObneVex.Devices
 								System.Threading.Thread.Sleep(50);
 								movingToTourPoint = false;
 						}
+
+						AssertTour();
 
 						tourStartDateTime = DateTime.Now;
 			Debugging.TRACE_EVENT(TraceEventType.Start, Debugging.TraceLogClass.TOUR_START, EndpointDescription + "serial number: " + TheTelvotec.PanTiltController.SerialNumber + ", tour start time: " + tourStartDateTime.ToLongDateString() + " " + tourStartDateTime.ToLongTimeString());
@@ -1087,16 +1087,22 @@ namespace ObneVex.Devices
 				/// <summary>
 				/// Advances to the next enabled row and wraps to row 0 at the end. Each wrap moves
 				/// the cycle counter up for endless tours and down for fixed ones. For example,
-				/// with a total of 2 the counter goes 2, 1, 0, and doTour then stops the tour. At
-				/// least one enabled row must exist, or this loop never ends.
+				/// with a total of 2 the counter goes 2, 1, 0, and doTour then stops the tour. If
+				/// no row is enabled, the index is set past the end so doTour stops the tour.
 				/// </summary>
 				private void goToNextTourRow()
 				{
 						const string METHOD_NAME = "::goToNextTourRow";
 						Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Verbose, Debugging.TraceLogClass.UNCATEGORIZED, className + METHOD_NAME);
 
+						int rowsChecked = 0;
 						do
 						{
+								if (++rowsChecked > TourTable.TourCount)
+								{
+										TourTableRowIndex = TourTable.TourCount + 1;
+										return;
+								}
 								++TourTableRowIndex;
 								if (TourTableRowIndex >= TourTable.TourCount)
 								{
