@@ -178,5 +178,53 @@ namespace GalteRex.Tests.ObneVexRouting
                 }
             }
         }
+
+        /// <summary>
+        /// Job: reject a CAP alert whose XML is cut short: the request gets an error reply and
+        /// the alert's file is not played.
+        /// </summary>
+        [Fact]
+        public void WebInformationServer_RejectsACutShortCapAlert()
+        {
+            int port = FreePort();
+            using (global::MassNotificationLibrary.Simulators.TelvotecMassNotificationSimulatorNetwork simulator = new global::MassNotificationLibrary.Simulators.TelvotecMassNotificationSimulatorNetwork())
+            {
+                simulator.AddAudioFile(new global::NAudio.Telvotec.AudioIo.AudioFileInfoType("1", "alert.wav", "Alert"));
+                simulator.Connect("127.0.0.1", port);
+                TelvotecMnsDeviceGen2 edge = TelvotecGroupTests.edgeUnit(port, "mast");
+                TelvotecGroupManager group = new TelvotecGroupManager();
+                group.AddDevice(edge);
+                group.AudioUnicaster.RemoteIpAddress = "127.0.0.1";
+                group.AudioUnicaster.RemotePort = FreePort();
+                group.AudioUnicaster.SocketTimeOut = 300;
+                WebInformationServer server = (WebInformationServer)group.WebInformationServer;
+                server.WebListenerHost = "127.0.0.1";
+                server.WebListenerPort = FreePort().ToString();
+                server.StreamEnabled = false;
+                string cap = "http://127.0.0.1:" + server.WebListenerPort + "/telvotec/v1/cap";
+                try
+                {
+                    group.Connect();
+                    Assert.True(Until(() => group.Connected && edge.RemoteAudioFiles.Count == 1, 15000), "startup");
+                    group.StartWebInformationServer();
+                    using (System.Net.WebClient client = new System.Net.WebClient())
+                    {
+                        // The alert ends inside its info block: no closing tags.
+                        Assert.Throws<System.Net.WebException>(() => client.UploadString(cap, "<alert xmlns=\"urn:oasis:names:tc:emergency:cap:1.2\"><identifier>F-2</identifier>" +
+                            "<sender>ops@example.org</sender><sent>2026-12-13T07:27:44+00:00</sent><status>Actual</status><msgType>Alert</msgType><scope>Public</scope>" +
+                            "<info><event>Fire</event><urgency>Immediate</urgency><severity>Extreme</severity><certainty>Observed</certainty>" +
+                            "<parameter><valueName>PlayAudioRemote</valueName><value>alert.wav</value></parameter>"));
+                        Assert.False(Until(() => edge.AudioActive, 2000), "the cut-short alert played");
+                    }
+                }
+                finally
+                {
+                    group.StopWebInfomationServer();
+                    group.Close();
+                    group.Dispose();
+                    simulator.Close("test done");
+                }
+            }
+        }
     }
 }

@@ -526,14 +526,20 @@ namespace ObneVex.Devices
                     alert = new CommonLibrary.Protocol.XML.CAP.Alert();
                     try
                     {
-                        // A parse failure is only logged, so a partly read alert still goes on to
-                        // the checks below. The null check that follows cannot fail once the Alert
-                        // has been constructed.
+                        // A parse failure is logged and the request is rejected, so a partly read
+                        // alert never reaches the checks below. ReadXml logs and swallows an XML
+                        // error it can read past, so the reader's state is checked too. The null
+                        // check that follows cannot fail once the Alert has been constructed.
                         alert.ReadXml(reader);
+                        if (reader.ReadState == ReadState.Error)
+                        {
+                            throw new XmlException("Invalid request format");
+                        }
                     }
                     catch (Exception ex)
                     {
                         Debugging.TRACE_EVENT(TraceEventType.Warning, Debugging.ERROR, ex.Message);
+                        throw new TelvotecException(TelvotecException.ERROR_CODE.INVALID_REQUEST_FORMAT, "Invalid request format");
                     }
                 }
             }
