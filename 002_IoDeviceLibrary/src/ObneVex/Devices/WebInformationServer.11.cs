@@ -57,7 +57,7 @@ namespace ObneVex.Devices
 
             #endregion
 
-            string paramName = parameter.ValueName.ToLower();
+            string paramName = ( parameter.ValueName ?? string.Empty ).ToLower();
 
             if ( paramName == CAP_PLAY_AUDIO_REMOTE.ToLower () )
             {
@@ -236,6 +236,15 @@ namespace ObneVex.Devices
                     }
 
                     IRemoteAudioPlayer remoteAudioPlayer = ( IRemoteAudioPlayer )telvotecDevice;
+
+                    if ( setVolume )
+                    {
+                        telvotecDevice.VolumePercentage = volume;
+                    }
+                    if ( setRepeat )
+                    {
+                        telvotecDevice.Repeat = repeat;
+                    }
 
                     WriteLine ( "CAP starting remote audio file playback: " + fileName , System.Diagnostics.TraceEventType.Critical , 8 );
 
@@ -450,7 +459,7 @@ namespace ObneVex.Devices
 
             Debugging.TRACE_EVENT ( System.Diagnostics.TraceEventType.Critical , 8 , className + subName +
                                     ": everbridge starting audio file stream" );
-            TelvotecGroupManager.Play ( notification.Body , setVolume , volume, false, false);
+            TelvotecGroupManager.Play ( filePath , setVolume , volume, false, false);
             return true;
         }
 
@@ -557,7 +566,7 @@ namespace ObneVex.Devices
             }
 
             // Multicaster
-            if ( shouldAddField ( fields , "Multicaster" ) )
+            if ( shouldAddField ( fields , "Multicaster" ) && AudioMulticaster != null )
             {
                 hashTable.Add ( "Multicaster" , AudioMulticaster.ToHashtable () );
             }
