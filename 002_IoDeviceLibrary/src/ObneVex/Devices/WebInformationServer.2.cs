@@ -89,8 +89,8 @@ namespace ObneVex.Devices
                     axisNetworkFields.Add(new NetworkFieldsType());
                     axisStatusFields.Add(new StatusFieldsType());
 
-                    // The same four-entry soft-limit list is added for every device index.
-                    panTiltSoftLimits.Add(newSoftLimits);
+                    // A separate four-entry soft-limit list is added for every device index.
+                    panTiltSoftLimits.Add(new List<SoftLimitType>(newSoftLimits));
                     telvotecConnectionState.Add(ConnectionStateType.Not_Connected);
                     telvotecStatus.Add(String.Empty);
                     mnsStatus.Add(new StatusType());
