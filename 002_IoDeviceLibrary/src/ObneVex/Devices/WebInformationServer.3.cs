@@ -69,13 +69,12 @@ namespace ObneVex.Devices
 
                     object obj = this.DeviceList[deviceIndex];
                     ITelvotecNetworkDevice telvotec = obj as ITelvotecNetworkDevice;
-                    // A device that is not a network device ends the loop for every device after
-                    // it, not just itself. Changes flagged for those later devices are discarded
-                    // by the clearing loop without being sent.
+                    // A device that is not a network device is skipped. Its flagged changes are
+                    // discarded by the clearing loop without being sent.
                     if (telvotec == null)
                     {
                         Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Warning, 4, this.className + nameofMethod + ": telvotec == null");
-                        break;
+                        continue;
                     }
 
                     TelvotecMnsDeviceGen2 telvotecMnsDeviceGen2 = null;
