@@ -444,6 +444,10 @@ namespace ObneVex.Devices
                                     // /devices/{uid}/audio/remote/play
                                     // Handles: Everbridge/Audio/Remote/Play
                                     var guid = new Guid(rawUri[1]);
+                                    if (string.IsNullOrEmpty(decodedBody))
+                                        decodedBody = "{\"Guid\":\"" + rawUri[1] + "\"}";
+                                    else
+                                        decodedBody = decodedBody.Insert(1, "\"Guid\":\"" + rawUri[1] + "\",");
                                     audioRemotePlayV1(decodedBody);
                                     return;
                                 }
@@ -452,6 +456,10 @@ namespace ObneVex.Devices
                                     // /devices/{uid}/audio/stream/play
                                     // Handles: Everbridge/Audio/Stream/Play
                                     var guid = new Guid(rawUri[1]);
+                                    if (string.IsNullOrEmpty(decodedBody))
+                                        decodedBody = "{\"Guid\":\"" + rawUri[1] + "\"}";
+                                    else
+                                        decodedBody = decodedBody.Insert(1, "\"Guid\":\"" + rawUri[1] + "\",");
                                     audioStreamPlayV1(decodedBody);
                                     return;
                                 }
