@@ -995,6 +995,7 @@ namespace ObneVex.Devices
                 jsonString = Json.JsonEncode(hashtable);
 
                 PostWebListenerClientResponse(200, "OK", jsonString);
+                return;
 
             }
             catch (Exception ex)
