@@ -150,7 +150,7 @@ namespace ObneVex.Devices
                     // Volumes differ between entries. Each device's volume is set directly as 100
                     // + attenuation. For example, -30 gives 70 percent and -100 gives 0.
                     // attenuationIsValid0 is cleared so the group play leaves volume alone.
-                    if (!attenuationIsValid && attenuationIsValid0)
+                    if (!attenuationIsValid)
                     {
                         attenuationIsValid0 = false;
                         foreach (AudioPlaybackInfoTypeV1 info in audioPlaybackInfoList)
