@@ -160,6 +160,15 @@ namespace ObneVex.Devices
                             fields.Add("DhcpConfiguration");
                         }
 
+                        if (hashtable["DhcpConfiguration"] is string)
+                        {
+                            addressConfiguration = (AddressConfigurationType)Enum.Parse(typeof(AddressConfigurationType), (string)hashtable["DhcpConfiguration"]);
+                        }
+                        else if (hashtable["DhcpConfiguration"] is double)
+                        {
+                            addressConfiguration = (AddressConfigurationType)(int)(double)hashtable["DhcpConfiguration"];
+                        }
+
                         addressChanged = true;
                     }
 
@@ -220,7 +229,7 @@ namespace ObneVex.Devices
                     }
 
                     Hashtable info = getDeviceHashtableV1(device, i, fields);
-                    s = Json.JsonEncode(hashtable);
+                    s = Json.JsonEncode(info);
 
                     // Guids are unique in the list, so the search stops at the first match.
                     break;
