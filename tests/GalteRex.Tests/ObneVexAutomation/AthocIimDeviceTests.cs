@@ -25,6 +25,11 @@ namespace GalteRex.Tests.ObneVexAutomation
             {
                 HandleInerfaceSerialUnsolicitedDataReceived(this, new UnsolicitedDataReceivedEventArgs(data, 0, data.Length));
             }
+
+            public void Receive(byte[] buffer, int startIndex, int stopIndex)
+            {
+                HandleInerfaceSerialUnsolicitedDataReceived(this, new UnsolicitedDataReceivedEventArgs(buffer, startIndex, stopIndex));
+            }
         }
 
         private static Alert alert(string msgType, string identifier, string addresses, params string[] codes)
@@ -154,6 +159,37 @@ namespace GalteRex.Tests.ObneVexAutomation
                 // The error replies still refer to the last message received.
                 Assert.Equal("ATHOC,B-10,2026-12-13T07:27:44+00:00", device.References);
             }
+        }
+
+        [Fact]
+        public void FrameFurtherIntoTheReceiveBufferActivatesItsSirens()
+        {
+            List<ActivateAlertEventArgs> activated = new List<ActivateAlertEventArgs>();
+            List<object> ended = new List<object>(), heartBeats = new List<object>();
+            using (ReceivingAthocIimDevice device = createDevice(activated, ended, heartBeats))
+            {
+                // The frame follows other received bytes in the buffer.
+                byte[] data = frame(alert("Alert", "A-5", "TELVOTEC,1,3", "2,0"));
+                byte[] buffer = new byte[7 + data.Length];
+                Array.Copy(data, 0, buffer, 7, data.Length);
+                device.Receive(buffer, 7, buffer.Length);
+
+                ActivateAlertEventArgs e = Assert.Single(activated);
+                Assert.Equal(new[] { 2 }, e.TargetIds);
+                Assert.Equal(1, e.MessageId);
+            }
+        }
+
+        [Fact]
+        public void ReceivedAlertTextKeepsItsAccentedLetters()
+        {
+            Alert accented = alert("Alert", "A-6", "TELVOTEC,1,1", "1,0");
+            accented.Info[0].Event = "Évacuation générale";
+            byte[] data = frame(accented);
+
+            SerialFrame received = new SerialFrame(data, 0, data.Length, Encoding.ASCII.GetBytes(Key));
+
+            Assert.Equal("Évacuation générale", received.Alert.Info[0].Event);
         }
     }
 }

@@ -382,9 +382,8 @@ namespace ObneVex.Protocol.Athoc
                 Checksum += ((char)Data[i]).ToString();
             }
 
-            // Hashes dataBuffer from index 1, not the copied Data. This matches only when
-            // startIndex is 0.
-            string checksum = Constants.CalculateChecksum(dataBuffer, 1, dataLength - (1 + 40 + 1), Key);
+            // Hashes the copied Data from index 1, so the span matches for any startIndex.
+            string checksum = Constants.CalculateChecksum(Data, 1, DataLength - (1 + 40 + 1), Key);
 
             // Comparing hex strings is case-sensitive. The sender must use uppercase, as
             // CalculateChecksum does.
@@ -397,10 +396,7 @@ namespace ObneVex.Protocol.Athoc
 
             // Everything between the begin marker and ETX is treated as XML, including the line
             // feed the sender puts before ETX.
-            for (int i = 1; i < indexOfEtx; i++)
-            {
-                CapData += ((char)Data[i]).ToString();
-            }
+            CapData = System.Text.Encoding.UTF8.GetString(Data, 1, indexOfEtx - 1);
 
             try
             {
