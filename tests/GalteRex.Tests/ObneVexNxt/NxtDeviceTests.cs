@@ -115,6 +115,17 @@ namespace GalteRex.Tests.ObneVexNxt
         }
 
         [Fact]
+        public void BoardStatusComesBackFromItsHashtable()
+        {
+            ApbBoardDetailsType details = new ApbBoardDetailsType(OperationalStatusType.LOWPOWER, 2, 0, 0, 1,
+                ConnectionStateType.Connected, 6, 11.0, false);
+            System.Collections.Hashtable written = details.ToHashtable();
+            ApbBoardDetailsType copy = new ApbBoardDetailsType();
+            copy.FromHashtable(new System.Collections.Hashtable { { "Status", written["Status"] } });
+            Assert.Equal(OperationalStatusType.LOWPOWER, copy.Status);
+        }
+
+        [Fact]
         public void AmplifiersReportInTheApbForm()
         {
             waitFor(() => device.AmplifierDetailsList.Count == TelvotecMassNotificationSimulator.DEFAULT_AMPLIFIER_COUNT

@@ -178,9 +178,9 @@ namespace ObneVex.Protocol.Teensy.BaseClasses
             switch (key)
             {
                 case XML_Status:
-                    // The double is truncated to byte and then cast to the enum. Numbers with no
+                    // A string is parsed and a double is truncated to byte, then cast to the enum. Numbers with no
                     // matching member still produce an enum value, just not a named one.
-                    this.Status = (OperationalStatusType)((byte)(double)entry.Value);
+                    this.Status = (OperationalStatusType)((entry.Value is String) ? Byte.Parse((String)entry.Value) : (byte)(double)entry.Value);
                     break;
                 case XML_FwVersion:
                     this.FwVersion = (String)entry.Value;
