@@ -243,6 +243,19 @@ namespace GalteRex.Tests.ObneVexDevices
             }
         }
 
+        [Fact]
+        public void StatusFlagsWithTheSameFlagsFindEachOtherInAHashSet()
+        {
+            global::ObneVex.Protocol.Telvotec.StatusFlags first = new global::ObneVex.Protocol.Telvotec.StatusFlags();
+            global::ObneVex.Protocol.Telvotec.StatusFlags second = new global::ObneVex.Protocol.Telvotec.StatusFlags();
+            first.FromHashtable(new System.Collections.Hashtable { { "AmpsOn", true } });
+            second.FromHashtable(new System.Collections.Hashtable { { "AmpsOn", true } });
+            System.Collections.Generic.HashSet<global::ObneVex.Protocol.Telvotec.StatusFlags> seen =
+                new System.Collections.Generic.HashSet<global::ObneVex.Protocol.Telvotec.StatusFlags>();
+            seen.Add(first);
+            Assert.Contains(second, seen);
+        }
+
         private class RunWorkerCompletedEventArgsHolder
         {
             public System.ComponentModel.RunWorkerCompletedEventArgs Args;

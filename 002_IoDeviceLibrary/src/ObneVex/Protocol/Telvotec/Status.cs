@@ -150,7 +150,8 @@ namespace ObneVex.Protocol.Telvotec
 
         public override Int32 GetHashCode()
         {
-            return base.GetHashCode() + (Int32)(new Random(DateTime.Now.Millisecond).NextDouble());
+            return (AmpsOn ? 1 : 0) | (DioOn ? 2 : 0) | (AudioOn ? 4 : 0) | (FansOn ? 8 : 0)
+                | (DiagOn ? 16 : 0) | (MuteOn ? 32 : 0) | (RepeatOn ? 64 : 0) | (BatCharging ? 128 : 0);
         }
 
         /// <summary>
@@ -553,7 +554,12 @@ namespace ObneVex.Protocol.Telvotec
 
         public override Int32 GetHashCode()
         {
-            return base.GetHashCode() + (Int32)(new Random(DateTime.Now.Millisecond).NextDouble());
+            return (Amp1 ? 1 : 0) | (Amp2 ? 1 << 1 : 0) | (Amp3 ? 1 << 2 : 0) | (Amp4 ? 1 << 3 : 0)
+                | (Amp5 ? 1 << 4 : 0) | (Amp6 ? 1 << 5 : 0) | (Amp7 ? 1 << 6 : 0) | (Amp8 ? 1 << 7 : 0)
+                | (Amp9 ? 1 << 8 : 0) | (Amp10 ? 1 << 9 : 0) | (BatChargeMonitor ? 1 << 10 : 0)
+                | (HostComm ? 1 << 11 : 0) | (WatchdogTimer ? 1 << 12 : 0) | (Dam ? 1 << 13 : 0)
+                | (TempSensor ? 1 << 14 : 0) | (Amplifier ? 1 << 15 : 0) | (SatTerm ? 1 << 16 : 0)
+                | (PwrModule ? 1 << 17 : 0);
         }
 
         /// <summary>
@@ -823,7 +829,8 @@ namespace ObneVex.Protocol.Telvotec
 
         public override Int32 GetHashCode()
         {
-            return base.GetHashCode() + (Int32)(new Random(DateTime.Now.Millisecond).NextDouble());
+            return (Fan1RotorLocked ? 1 : 0) | (Fan2RotorLocked ? 2 : 0) | (AlarmSwitch1Active ? 4 : 0)
+                | (AlarmSwitch2Active ? 8 : 0) | (Mp3PlayerOn ? 16 : 0) | (DoorOpen ? 32 : 0);
         }
 
         /// <summary>
