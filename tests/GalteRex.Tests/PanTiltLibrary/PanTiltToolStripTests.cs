@@ -16,6 +16,28 @@ namespace GalteRex.Tests.PanTiltLibrary
     public class PanTiltToolStripTests
     {
         [Fact]
+        public void StripShownWithDefaultsShowsItsItems()
+        {
+            global::GalteRex.Tests.CommonControls.UiThread.Run(() =>
+            {
+                using (Form form = new Form())
+                using (PanTiltToolStrip strip = new PanTiltToolStrip())
+                {
+                    form.Width = 1600;
+                    form.Controls.Add(strip);
+                    form.Show();
+                    // The Show properties default to true, so a strip left at its defaults shows
+                    // every item.
+                    foreach (string name in new[] { "toolStripButtonStatus", "toolStripButtonTools", "toolStripButtonTour",
+                                                    "toolStripButtonSetPositivePanSoftLimit", "toolStripButtonSetNegativeTiltSoftLimit" })
+                    {
+                        Assert.True(strip.Items[name].Visible, name + " is hidden");
+                    }
+                }
+            });
+        }
+
+        [Fact]
         public void StripMovesStopsAndSetsSoftLimits()
         {
             // WinForms work runs on the tests' one UI thread.

@@ -159,7 +159,7 @@ namespace PanTiltControls.ToolStrips
 		[Category( "Values" )]
 		[DefaultValue( true )]
 		[RefreshProperties( RefreshProperties.Repaint )]
-		public bool ShowToolStripItemStatus { get; set; }
+		public bool ShowToolStripItemStatus { get; set; } = DEFAULT_TOOL_STRIP_MENU_ITEM_VISIBLE_STATE;
 
 		/// <summary>
 		/// Indicates if the Tools tool strip item is visible.
@@ -168,7 +168,7 @@ namespace PanTiltControls.ToolStrips
 		[Category( "Values" )]
 		[DefaultValue( true )]
 		[RefreshProperties( RefreshProperties.Repaint )]
-		public bool ShowToolStripItemTools { get; set; }
+		public bool ShowToolStripItemTools { get; set; } = DEFAULT_TOOL_STRIP_MENU_ITEM_VISIBLE_STATE;
 
 		/// <summary>
 		/// Indicates if the Tour tool strip item is visible.
@@ -177,7 +177,7 @@ namespace PanTiltControls.ToolStrips
 		[Category( "Values" )]
 		[DefaultValue( true )]
 		[RefreshProperties( RefreshProperties.Repaint )]
-		public bool ShowToolStripItemTour { get; set; }
+		public bool ShowToolStripItemTour { get; set; } = DEFAULT_TOOL_STRIP_MENU_ITEM_VISIBLE_STATE;
 
 		/// <summary>
 		/// Indicates if the Negative Pan Soft Limit tool strip item is visible.
@@ -186,7 +186,7 @@ namespace PanTiltControls.ToolStrips
 		[Category( "Values" )]
 		[DefaultValue( true )]
 		[RefreshProperties( RefreshProperties.Repaint )]
-		public bool ShowToolStripItemSetNegativePanSoftLimit { get; set; }
+		public bool ShowToolStripItemSetNegativePanSoftLimit { get; set; } = DEFAULT_TOOL_STRIP_MENU_ITEM_VISIBLE_STATE;
 
 		/// <summary>
 		/// Indicates if the Positive Pan Soft Limit tool strip item is visible.
@@ -195,7 +195,7 @@ namespace PanTiltControls.ToolStrips
 		[Category( "Values" )]
 		[DefaultValue( true )]
 		[RefreshProperties( RefreshProperties.Repaint )]
-		public bool ShowToolStripItemSetPositivePanSoftLimit { get; set; }
+		public bool ShowToolStripItemSetPositivePanSoftLimit { get; set; } = DEFAULT_TOOL_STRIP_MENU_ITEM_VISIBLE_STATE;
 
 		/// <summary>
 		/// Indicates if the Negative Tilt Soft Limit tool strip item is visible.
@@ -204,7 +204,7 @@ namespace PanTiltControls.ToolStrips
 		[Category( "Values" )]
 		[DefaultValue( true )]
 		[RefreshProperties( RefreshProperties.Repaint )]
-		public bool ShowToolStripItemSetNegativeTiltSoftLimit { get; set; }
+		public bool ShowToolStripItemSetNegativeTiltSoftLimit { get; set; } = DEFAULT_TOOL_STRIP_MENU_ITEM_VISIBLE_STATE;
 
 		/// <summary>
 		/// Indicates if the Positive Tilt Soft Limit tool strip item is visible.
@@ -213,7 +213,7 @@ namespace PanTiltControls.ToolStrips
 		[Category( "Values" )]
 		[DefaultValue( true )]
 		[RefreshProperties( RefreshProperties.Repaint )]
-		public bool ShowToolStripItemSetPositiveTiltSoftLimit { get; set; }
+		public bool ShowToolStripItemSetPositiveTiltSoftLimit { get; set; } = DEFAULT_TOOL_STRIP_MENU_ITEM_VISIBLE_STATE;
 
 		#endregion
 
