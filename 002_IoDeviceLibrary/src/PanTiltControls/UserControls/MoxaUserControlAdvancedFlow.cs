@@ -208,6 +208,7 @@ namespace PanTiltControls.UserControls
 				} catch (Exception ex) {
 					Debugging.TRACE_EVENT(TraceEventType.Error, 
 						2, fun + ": " + ex.ToString());
+					disposeTelnetProcess();
 				}
 			} else {
 				// switch to telnet dialog
