@@ -99,6 +99,17 @@ namespace GalteRex.Tests.PanTiltLibrary
         }
 
         [Fact]
+        public void SetOffsetAngleSetsTheOffsetRatherThanAddingToIt()
+        {
+            device.SetOffsetAngle(1.5f, -2.0f);
+            TestWait.For(() => device.OffsetAngle.Pan.Value == 1.5f && device.OffsetAngle.Tilt.Value == -2.0f);
+
+            device.SetOffsetAngle(2.5f, -1.0f);
+            TestWait.For(() => standIn.OffsetPan == 250 && standIn.OffsetTilt == -100);
+            TestWait.For(() => device.OffsetAngle.Pan.Value == 2.5f && device.OffsetAngle.Tilt.Value == -1.0f);
+        }
+
+        [Fact]
         public void DriveCurrentIsPolledWhileMonitored()
         {
             standIn.PanDriveCurrent = 1.25;

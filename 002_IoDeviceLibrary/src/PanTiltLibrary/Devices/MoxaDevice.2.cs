@@ -798,9 +798,9 @@ namespace PanTiltLibrary.Devices
             }
             assertCoordinates(pan, tilt);
 
-            // The new angles are passed to the incremental offset command as they are. The device
+            // The change from the current offset is passed to the incremental offset command. The device
             // is told to shift the origin by these angles, not to set the origin to them.
-            OffsetUserCoordinatesOriginByAngles(newOffsetAngle);
+            OffsetUserCoordinatesOriginByAngles(new CoordinatesFloatType(pan - (float)((ConstrainedFloatType)OffsetAngle.Pan).Value, tilt - (float)((ConstrainedFloatType)OffsetAngle.Tilt).Value));
         }
 
         /// <summary>
