@@ -1,4 +1,6 @@
 using System;
+using System.ComponentModel;
+using System.Reflection;
 using System.Threading;
 using PanTiltLibrary.Devices;
 using PanTiltLibrary.Protocol.Telvotec;
@@ -107,6 +109,16 @@ namespace GalteRex.Tests.PanTiltLibrary
             device.SetOffsetAngle(2.5f, -1.0f);
             TestWait.For(() => standIn.OffsetPan == 250 && standIn.OffsetTilt == -100);
             TestWait.For(() => device.OffsetAngle.Pan.Value == 2.5f && device.OffsetAngle.Tilt.Value == -1.0f);
+        }
+
+        [Fact]
+        public void FailedConfigFileDeleteKeepsItsFailure()
+        {
+            // Nothing listens on this port, so the telnet session of the delete fails.
+            device.TelnetPort = TestWait.FreePort();
+            BindingFlags flags = BindingFlags.Instance | BindingFlags.NonPublic;
+            typeof(MoxaDevice).GetMethod("backgroundWorkerFileDelete_DoWork", flags).Invoke(device, new object[] { device, new DoWorkEventArgs(null) });
+            Assert.Equal("Telnet_failure", typeof(MoxaDevice).GetField("firmwareUpdateResult", flags).GetValue(device).ToString());
         }
 
         [Fact]

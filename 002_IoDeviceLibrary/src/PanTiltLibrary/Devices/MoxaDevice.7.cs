@@ -303,7 +303,7 @@ namespace PanTiltLibrary.Devices
                 // This method reports failure by calling its completed handler directly instead of
                 // throwing. That handler casts e.Result, so every path here must set e.Result
                 // before the call.
-                this.backgroundWorkerFileDelete_RunWorkerCompleted(this, new RunWorkerCompletedEventArgs(e.Result, null, e.Cancel));
+                this.backgroundWorkerFileDelete_RunWorkerCompleted(this, new RunWorkerCompletedEventArgs(e.Result, null, false));
 
                 return;
             }
@@ -340,12 +340,12 @@ namespace PanTiltLibrary.Devices
             {
                 e.Result = MoxaFirmwareUpdateResultType.Reconnect_failure;
                 e.Cancel = true;
-                this.backgroundWorkerFileDelete_RunWorkerCompleted(this, new RunWorkerCompletedEventArgs(e.Result, null, e.Cancel));
+                this.backgroundWorkerFileDelete_RunWorkerCompleted(this, new RunWorkerCompletedEventArgs(e.Result, null, false));
             }
             else if (e.Cancel)
             {
                 e.Result = MoxaFirmwareUpdateResultType.Unknown_failure;
-                this.backgroundWorkerFileDelete_RunWorkerCompleted(this, new RunWorkerCompletedEventArgs(e.Result, null, e.Cancel));
+                this.backgroundWorkerFileDelete_RunWorkerCompleted(this, new RunWorkerCompletedEventArgs(e.Result, null, false));
             }
             else
             {
@@ -368,7 +368,7 @@ namespace PanTiltLibrary.Devices
             string method = "::backgroundWorkerFileDelete_RunWorkerCompleted";
             Debugging.TRACE_EVENT(TraceEventType.Stop, (TraceEventId)(Debugging.TRACE_EVENT_NUMBER.PROCESS | Debugging.TRACE_EVENT_NUMBER.SPECIAL), className + method + ": " + DateTime.Now.TimeOfDay.ToString());
 
-            this.firmwareUpdateResult = (MoxaFirmwareUpdateResultType)e.Result;
+            if (!e.Cancelled) this.firmwareUpdateResult = (MoxaFirmwareUpdateResultType)e.Result;
         }
 
         private static byte[] atcdVersionStringStart = new byte[] { 0x52, 0x65, 0x76, 0x5F, }; // "Rev_"
