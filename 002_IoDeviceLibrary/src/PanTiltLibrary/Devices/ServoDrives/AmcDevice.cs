@@ -686,6 +686,15 @@ namespace PanTiltLibrary.Devices.ServoDrives
                             PositionSummationInput = positionValues.PositionSummationInput;
                             PositionSummationOffset = positionValues.PositionSummationOffset;
                             PositionIndexCaptureValue = positionValues.PositionIndexCaptureValue;
+                            if (holdPositionPending)
+                            {
+                                holdPositionPending = false;
+                                // The cast keeps only the low 16 bits of the 32-bit measured
+                                // position. For example, a measurement of 70000 (0x11170) becomes
+                                // 4464, and 40000 becomes -25536. Positions outside -32768..32767
+                                // therefore command a different target.
+                                SetPosition((short)PositionMeasured);
+                            }
                         }
                         break;
 
@@ -976,6 +985,11 @@ namespace PanTiltLibrary.Devices.ServoDrives
         private Stopwatch stopwatch = null;
 
         /// <summary>
+        /// Set when a hold position is to be commanded from the next position values reply.
+        /// </summary>
+        private volatile bool holdPositionPending = false;
+
+        /// <summary>
         /// Gets/sets the state of the AudioStreamThread.
         /// </summary>
         public AudioStreamThreadStateType ThreadState
@@ -1044,15 +1058,10 @@ namespace PanTiltLibrary.Devices.ServoDrives
                                 ((DriveStatus.DriveSystemStatus3.DriveStatus & DriveSystemStatus3.Commanded_Stop) == DriveSystemStatus3.Commanded_Stop))
                             {
                                 // This read is only queued here and its reply arrives
-                                // asynchronously, so the SetPosition below uses the
-                                // PositionMeasured value already cached, not the one this request
-                                // returns.
+                                // asynchronously, so the hold position is commanded when that
+                                // reply is processed, using the freshly measured position.
+                                holdPositionPending = true;
                                 GetPositionValues();
-                                // The cast keeps only the low 16 bits of the 32-bit measured
-                                // position. For example, a measurement of 70000 (0x11170) becomes
-                                // 4464, and 40000 becomes -25536. Positions outside -32768..32767
-                                // therefore command a different target.
-                                SetPosition((short)PositionMeasured);
                                 // Going back to STOPPED ends polling. A later Stop() call is
                                 // needed to issue another commanded stop.
                                 ThreadState = AudioStreamThreadStateType.STOPPED;
