@@ -47,9 +47,12 @@ namespace PanTiltLibrary.Protocol.AMC.Commands
 
             Debugging.TRACE_EVENT(TraceEventType.Verbose, Debugging.LOG_INSTRUMENTATION, className + methodName);
 
-            // For read commands the data array is only four bytes, so this write into the data
-            // field needs a frame built as a write.
-            Value = value;
+            // For read commands the data array is only four bytes, so the data field is
+            // written only for frames that are not built as a read.
+            if (cmd != CMD_READ)
+            {
+                Value = value;
+            }
         }
     } // end of class NetworkConfiguration
 
