@@ -99,5 +99,18 @@ namespace GalteRex.Tests.PanTiltLibrary
             Assert.Equal(6, jog.CreateResponse(jogReply, 0, 6));
             Assert.Equal(-5, new JogResponse((MoxaResponse)jog.Response, new PhysicsLimitType()).Jog.Pan.Value);
         }
+
+        [Fact]
+        public void AccelerationPercentagesScaleByTheHeadsOwnMaxima()
+        {
+            // A head whose maxima are 200 and 100 °/sec² rather than the class defaults: half of
+            // each is asked for.
+            AccelerationLimitsType limits = new AccelerationLimitsType(0f, 200f, 0f, 100f);
+            limits.SetPercentages(50, 50);
+            Assert.Equal(125, limits.Pan.Value);
+            Assert.Equal(100f, limits.PanAcceleration.Value);
+            Assert.Equal(200f, limits.PanAcceleration.Maximum);
+            Assert.Equal(50f, limits.TiltAcceleration.Value);
+        }
     }
 }

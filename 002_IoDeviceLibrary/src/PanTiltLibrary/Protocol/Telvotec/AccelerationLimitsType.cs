@@ -445,8 +445,8 @@ namespace PanTiltLibrary.Protocol.Telvotec
             }
 
             // The float is parsed with the current culture after the separator swap, and the
-            // maxima parameters are not passed on.
-            return new AccelerationLimitsType(float.Parse(values[0].Substring(1)), float.Parse(values[1].Substring(0, values[1].Length - 1)));
+            // maxima parameters are passed on.
+            return new AccelerationLimitsType(float.Parse(values[0].Substring(1)), panMaximum, float.Parse(values[1].Substring(0, values[1].Length - 1)), tiltMaximum);
         }
 
         /// <summary>
@@ -581,10 +581,10 @@ namespace PanTiltLibrary.Protocol.Telvotec
         {
             Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Verbose, Debugging.ENTERING_METHOD, className + "::" + nameof(updatePanAccelerationLimitFromPanProperty));
 
-            // Scales by the class maximum rather than the instance's panAccelerationMax; for
-            // example Pan 125 on a 0-250 span gives 60.
-            Single value = (((Int32)base.Pan * AccelerationLimitsType.MAXIMUM_PAN_ACCELERATION) / (base.Pan.Maximum - base.Pan.Minimum));
-            PanAcceleration = new ConstrainedFloatType(value, 0.0F, AccelerationLimitsType.MAXIMUM_PAN_ACCELERATION);
+            // Scales by the instance's panAccelerationMax; for example Pan 125 on a 0-250 span
+            // with a maximum of 120 gives 60.
+            Single value = (((Int32)base.Pan * this.panAccelerationMax) / (base.Pan.Maximum - base.Pan.Minimum));
+            PanAcceleration = new ConstrainedFloatType(value, this.panAccelerationMin, this.panAccelerationMax);
         }
 
         /// <summary>
@@ -594,10 +594,10 @@ namespace PanTiltLibrary.Protocol.Telvotec
         {
             Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Verbose, Debugging.ENTERING_METHOD, className + "::" + nameof(updateTiltAccelerationLimitFromTiltProperty));
 
-            // Scales by the class maximum rather than the instance's tiltAccelerationMax; for
-            // example Tilt 125 on a 0-250 span gives 30.
-            Single value = (((Int32)base.Tilt * AccelerationLimitsType.MAXIMUM_TILT_ACCELERATION) / (base.Tilt.Maximum - base.Tilt.Minimum));
-            TiltAcceleration = new ConstrainedFloatType(value, 0.0F, AccelerationLimitsType.MAXIMUM_TILT_ACCELERATION);
+            // Scales by the instance's tiltAccelerationMax; for example Tilt 125 on a 0-250 span
+            // with a maximum of 60 gives 30.
+            Single value = (((Int32)base.Tilt * this.tiltAccelerationMax) / (base.Tilt.Maximum - base.Tilt.Minimum));
+            TiltAcceleration = new ConstrainedFloatType(value, this.tiltAccelerationMin, this.tiltAccelerationMax);
         }
 
         /// <summary>
