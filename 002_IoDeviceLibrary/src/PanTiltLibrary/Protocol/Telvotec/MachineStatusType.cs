@@ -197,10 +197,9 @@ namespace PanTiltLibrary.Protocol.Telvotec
             set 
             {
                 uint sign = unchecked(  (uint) ((( value & 0x000F000) | ( value & 0x000F0000)) >> 12)   );
-                // Only ORs bits in and never clears the old field, so writing over an existing
-                // temperature can merge the two values. A negative value sets all eight bits of
-                // the field except those its low byte has clear.
-                RawMachineStatus |= (uint) ((0xFF << 12) & (value << 12));
+                // Clears the old field before writing, so only the new value remains. A negative
+                // value is stored as its low byte in two's complement.
+                RawMachineStatus = (RawMachineStatus & ~(0xFFu << 12)) | (uint) ((0xFF << 12) & (value << 12));
 
             }
         }
@@ -448,7 +447,7 @@ namespace PanTiltLibrary.Protocol.Telvotec
 
             // The hex prefix comes from this instance, not the clone. It therefore still includes
             // the ping bits when ignorePingResponses is true.
-            return ToString() + ": " + ((MachineStatusFlags)clone.RawMachineStatus).ToString();
+            return ToString() + ": " + ((MachineStatusFlags)(clone.RawMachineStatus & ~0x000FF000u)).ToString();
         }
 
         public override Boolean Equals(Object obj)
