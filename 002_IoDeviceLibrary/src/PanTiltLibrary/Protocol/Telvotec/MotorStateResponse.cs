@@ -36,8 +36,8 @@ namespace PanTiltLibrary.Protocol.Telvotec
         /// </summary>
         public bool State
         {
-            // State is set only by the bool constructor. When wrapping a received response it
-            // stays false, whatever the data byte holds.
+            // State is set by the bool constructor, or decoded from the data byte when wrapping a
+            // received response.
             get;
             private set;
         }
@@ -48,9 +48,11 @@ namespace PanTiltLibrary.Protocol.Telvotec
         public MotorStateResponse(MoxaResponse response)
             : base(response, MotorStateResponse.COMMAND)
         {
-            // The received data byte is not decoded into State here.
+            // The received data byte is decoded into State here.
             const string methodName = "::MotorStateResponse";
             Debugging.TRACE_EVENT(TraceEventType.Verbose, Debugging.LOCATION_INFO, className + methodName);
+
+            this.State = this.Data[COMMAND_DATA_INDEX] == 0x01;
         }
 
         /// <summary>
