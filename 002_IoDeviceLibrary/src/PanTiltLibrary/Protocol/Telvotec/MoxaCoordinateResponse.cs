@@ -93,10 +93,17 @@ namespace PanTiltLibrary.Protocol.Telvotec
             {
                 Debugging.TRACE_EVENT(TraceEventType.Error, Debugging.ERROR_TRACE, className + "::MoxaCoordinateResponse: Incorrect message length: " + this.DataLength.ToString()) ;
 
-                // Unknown coordinates
-                RawPan = -1;
-                // -1 is stored as 0xFF 0xFF and reads back as -1.
-                RawTilt = -1;
+                try
+                {
+                    // Unknown coordinates
+                    RawPan = -1;
+                    // -1 is stored as 0xFF 0xFF and reads back as -1.
+                    RawTilt = -1;
+                }
+                catch (IndexOutOfRangeException e)
+                {
+                    Debugging.TRACE_EVENT(TraceEventType.Error, Debugging.ERROR_TRACE, className + "::MoxaCoordinateResponse: " + e.ToString());
+                }
             }
         }
 
