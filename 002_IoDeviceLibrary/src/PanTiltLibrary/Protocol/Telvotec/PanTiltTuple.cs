@@ -134,7 +134,7 @@ namespace PanTiltLibrary.Protocol.Telvotec
         }
 
         /// <summary>
-        /// float.Parse uses the current culture. That is why parse first rewrites "." to the
+        /// float.Parse uses the current culture. That is why parse rewrites "." to the
         /// culture's decimal separator.
         /// </summary>
         public static PanTiltTuple<float, float> ParseFloat(String value)
@@ -175,10 +175,6 @@ namespace PanTiltLibrary.Protocol.Telvotec
 
             String validValue = value;
             String nds = Thread.CurrentThread.CurrentCulture.NumberFormat.NumberDecimalSeparator;
-            // Makes "1.5" parseable under a culture that uses "," for decimals. For example,
-            // "(1.5,2.5)" becomes "(1,5,2,5)".
-            if ("." != nds) { validValue = validValue.Replace(".", nds); }
-
             // A comma separator takes priority. Only when fewer than two pieces come out is a
             // space tried.
             var panTiltPair = validValue.Split(new Char[] { ',' });
@@ -190,12 +186,19 @@ namespace PanTiltLibrary.Protocol.Telvotec
             }
             else if (panTiltPair.Length > 2)  
             {
-                // Four pieces come from two decimals whose "." was turned into ",". Each number is
+                // Four pieces come from two decimals already written with ",". Each number is
                 // rejoined from its integer piece and its fraction piece: "(1", "5", "2", "5)"
                 // gives "(1,5" and "2,5)".
                 if (4 != panTiltPair.Length) { throw new FormatException(className + method + ": " + validValue); }  // culture hack throwing us off by a comma - not sure why it happens yet.
                 panTiltPair[0] = panTiltPair[0] + nds + panTiltPair[1];
                 panTiltPair[1] = panTiltPair[2] + nds + panTiltPair[3];
+            }
+            // Makes "1.5" parseable under a culture that uses "," for decimals. The rewrite is
+            // applied after splitting, so it cannot add separators. For example, "1.5" becomes "1,5".
+            if ("." != nds)
+            {
+                panTiltPair[0] = panTiltPair[0].Replace(".", nds);
+                panTiltPair[1] = panTiltPair[1].Replace(".", nds);
             }
             // Any pieces after the first two are ignored. Leading or trailing whitespace breaks
             // the bracket stripping.
