@@ -1,4 +1,6 @@
+using System.Linq;
 using System.Windows.Forms;
+using global::RouterControls.Forms;
 using global::RouterControls.UserControls;
 using global::RouterLibrary.Devices;
 using Stubs.RouterLibrary;
@@ -36,6 +38,52 @@ namespace GalteRex.Tests.RouterLibrary
                         Assert.Equal("4C:5E:0C:11:22:33", status.MacAddress);
                         Assert.Equal("5.9", status.Version);
                         Assert.Equal("MikroTik", status.Platform);
+                        form.Close();
+                    }
+                });
+            }
+        }
+
+        /// <summary>
+        /// Job: a satellite terminal's GPS and Wi-Fi windows: once the terminal is connected, each
+        /// button opens its window, and after the user closes it the button opens it again.
+        /// </summary>
+        [Fact]
+        public void SatelliteTerminalStatusControl_ReopensClosedGpsAndWifiWindows()
+        {
+            using (ViasatTerminalSimulator terminal = new ViasatTerminalSimulator())
+            using (ViasatTerminalNetworkDevice device = new ViasatTerminalNetworkDevice())
+            {
+                device.RemoteIpAddress = "127.0.0.1";
+                device.RemotePort = terminal.Port;
+
+                global::GalteRex.Tests.CommonControls.UiThread.Run(() =>
+                {
+                    using (Form form = new Form())
+                    using (SatelliteTerminalUserControlStatus status = new SatelliteTerminalUserControlStatus { Dock = DockStyle.Fill })
+                    {
+                        form.Controls.Add(status);
+                        form.Show();
+                        status.SatelliteTerminal = device;
+                        device.Connect();
+
+                        Button gps = (Button)status.Controls.Find("buttonGps", true).Single();
+                        Button wifi = (Button)status.Controls.Find("buttonWiFi", true).Single();
+                        Assert.True(global::GalteRex.Tests.CommonControls.UiThread.Poll(() => gps.Enabled && wifi.Enabled, 10));
+
+                        foreach (Button button in new[] { gps, wifi })
+                        {
+                            button.PerformClick();
+                            Form window = Application.OpenForms.Cast<Form>().Single(f => f is SatelliteTerminalDeviceDialogGpsLocationInformation || f is SatelliteTerminalDeviceDialogWifiConfiguration);
+                            window.Close();
+                            Assert.True(global::GalteRex.Tests.CommonControls.UiThread.Poll(() => window.IsDisposed));
+
+                            button.PerformClick();
+                            Form reopened = Application.OpenForms.Cast<Form>().SingleOrDefault(f => f.GetType() == window.GetType());
+                            Assert.NotNull(reopened);
+                            Assert.True(reopened.Visible);
+                            reopened.Close();
+                        }
                         form.Close();
                     }
                 });

@@ -712,7 +712,7 @@ namespace RouterControls.UserControls
 
             // Only one GPS window exists at a time. Later clicks bring that window to the front
             // instead of opening another.
-            if (satelliteTerminalDeviceDialogGpsLocationInformation == null)
+            if (satelliteTerminalDeviceDialogGpsLocationInformation == null || satelliteTerminalDeviceDialogGpsLocationInformation.IsDisposed)
             {
                 // The window gets the control's font, a start position, and the current terminal
                 // before it is shown modeless.
@@ -738,7 +738,7 @@ namespace RouterControls.UserControls
                 thisMethodName);
 
             // Only one Wi-Fi window exists at a time, in the same way as the GPS window above.
-            if (satelliteTerminalDeviceDialogWifiConfiguration == null)
+            if (satelliteTerminalDeviceDialogWifiConfiguration == null || satelliteTerminalDeviceDialogWifiConfiguration.IsDisposed)
             {
                 satelliteTerminalDeviceDialogWifiConfiguration = new Forms.SatelliteTerminalDeviceDialogWifiConfiguration();
                 satelliteTerminalDeviceDialogWifiConfiguration.Font = this.Font;
