@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.IO;
 using System.Linq;
@@ -28,10 +29,14 @@ namespace GalteRex.Tests.RouterLibrary
         private class LoopbackDiscovery : MikroTikDeviceDiscovery
         {
             public int RouterPort;
+            public bool EchoProbe;
 
             protected override void SendDiscoveryCommand(Socket discoverySocket)
             {
                 discoverySocket.SendTo(DISCOVERY_COMMAND_DATA, new IPEndPoint(IPAddress.Loopback, RouterPort));
+                // a broadcast probe also arrives back on the sending socket
+                if (EchoProbe)
+                    discoverySocket.SendTo(DISCOVERY_COMMAND_DATA, new IPEndPoint(IPAddress.Loopback, ((IPEndPoint)discoverySocket.LocalEndPoint).Port));
             }
         }
 
@@ -204,6 +209,25 @@ namespace GalteRex.Tests.RouterLibrary
                 Assert.True(until(() => !device.PowerState));
                 Assert.Equal("is_off", router.Menu("/system/script/environment")[0]["value"]);
                 Assert.Contains(IoDeviceLibrary.TestWait.Copy(router.Sentences), s => s == "/system/script/run =number=power_off");
+            }
+        }
+            /// <summary>
+        /// With a discovery port other than the default, the device's own probe that comes back on
+        /// its socket is an echo, not a router's reply.
+        /// </summary>
+        [Fact]
+        public void Discovery_ConfiguredPort_IgnoresOwnProbe()
+        {
+            using (MikroTikRouterSimulator router = new MikroTikRouterSimulator())
+            using (LoopbackDiscovery discovery = new LoopbackDiscovery { RouterPort = router.DiscoveryPort, EchoProbe = true, MikroTikDiscoveryEnabled = true, MikroTikDiscoveryPort = freeUdpPort() })
+            {
+                ManualResetEventSlim done = new ManualResetEventSlim();
+                discovery.DiscoveryCompleted += (sender, e) => done.Set();
+                discovery.StartDiscovery();
+                Assert.True(done.Wait(15000));
+
+                MikroTikDiscoveryResponse response = discovery.DiscoveryResponseList.OfType<MikroTikDiscoveryResponse>().Single();
+                Assert.Equal("4C:5E:0C:11:22:33", response.MacAddress);
             }
         }
     }

@@ -125,9 +125,8 @@ namespace RouterLibrary.Devices
             Debugging.TRACE_EVENT(TraceEventType.Verbose,
                 (int)Debugging.TEC.CONSTRUCTOR,
                 className + METHOD_NAME);
-            // Compares against the constant default port, not MikroTikDiscoveryPort, so with a
-            // configured port the echo check does not match.
-            if (port == MICROTIK_DISCOVERY_PORT)
+            // Compares against the configured MikroTikDiscoveryPort, the port the probe is sent on.
+            if (port == this.MikroTikDiscoveryPort)
             {
                 // A packet counts as an echo only when its length and every byte equal the probe;
                 // any other packet on this port is treated as a reply.
