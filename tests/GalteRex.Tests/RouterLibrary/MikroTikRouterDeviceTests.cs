@@ -230,5 +230,54 @@ namespace GalteRex.Tests.RouterLibrary
                 Assert.Equal("4C:5E:0C:11:22:33", response.MacAddress);
             }
         }
+
+        /// <summary>
+        /// Setting the gateway of a connected router in static mode changes the router's route.
+        /// </summary>
+        [Fact]
+        public void Router_SetsStaticGatewayOnRouter()
+        {
+            using (MikroTikRouterSimulator router = new MikroTikRouterSimulator())
+            using (MikroTikRouterDevice device = connect(router, string.Empty))
+            {
+                Assert.True(until(() => device.StartupComplete && device.StaticIpGatewayId != string.Empty));
+                Assert.Equal(global::CommonLibrary.Devices.AddressConfigurationType.Static, device.DhcpConfiguration);
+
+                device.IpGatewayAddress = "127.0.0.253";
+
+                Assert.True(until(() => router.Menu("/ip/route")[0]["gateway"] == "127.0.0.253"));
+            }
+        }
+
+        /// <summary>
+        /// The PC's clock is sent in the router's own date form whatever the PC's culture.
+        /// </summary>
+        [Fact]
+        public void Router_SetsClockInRouterDateFormOnAnyCulture()
+        {
+            System.Globalization.CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+            global::RouterLibrary.DataManager.Instance.SettingUsePcTime = true;
+            try
+            {
+                System.Globalization.CultureInfo.DefaultThreadCurrentCulture = new System.Globalization.CultureInfo("de-DE");
+                Thread.CurrentThread.CurrentCulture = System.Globalization.CultureInfo.DefaultThreadCurrentCulture;
+                using (MikroTikRouterSimulator router = new MikroTikRouterSimulator())
+                {
+                    router.Menu("/system/clock")[0]["date"] = "jan/01/2000";
+                    using (MikroTikRouterDevice device = connect(router, string.Empty))
+                    {
+                        Assert.True(until(() => IoDeviceLibrary.TestWait.Copy(router.Sentences).Any(s => s.Contains("=date="))));
+                        string date = DateTimeOffset.Now.ToString("MMM/dd/yyyy", System.Globalization.CultureInfo.InvariantCulture);
+                        Assert.Contains(IoDeviceLibrary.TestWait.Copy(router.Sentences), s => s.Contains("=date=" + date));
+                    }
+                }
+            }
+            finally
+            {
+                System.Globalization.CultureInfo.DefaultThreadCurrentCulture = null;
+                Thread.CurrentThread.CurrentCulture = culture;
+                global::RouterLibrary.DataManager.Instance.SettingUsePcTime = false;
+            }
+        }
     }
 }

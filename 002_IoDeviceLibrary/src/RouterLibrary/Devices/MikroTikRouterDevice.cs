@@ -11,6 +11,7 @@ using System.Collections.ObjectModel;
 using System.Collections.Specialized;
 using System.ComponentModel;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -225,8 +226,7 @@ namespace RouterLibrary.Devices
                 }
                 else if (staticIpGateway != value)
                 {
-                    staticIpGateway = value;
-                    OnPropertyChanged("IpGatewayAddress");
+                    setStaticIpGateway(value);
                 }
             }
         }
@@ -3435,12 +3435,12 @@ namespace RouterLibrary.Devices
               AddCommandToTransmitQueue(command);
 
               // Sends local time as hours, minutes and seconds, for example "14:03:09". The date
-              // uses the current culture's short month name.
-              command = new SystemClockSetTimeCommand(localDateTimeOffset.ToString("HH:mm:ss"), false);
+              // uses the invariant culture's short month name.
+              command = new SystemClockSetTimeCommand(localDateTimeOffset.ToString("HH:mm:ss", CultureInfo.InvariantCulture), false);
 
               AddCommandToTransmitQueue(command);
 
-              command = new SystemClockSetDateCommand(localDateTimeOffset.ToString("MMM/dd/yyyy"), true);
+              command = new SystemClockSetDateCommand(localDateTimeOffset.ToString("MMM/dd/yyyy", CultureInfo.InvariantCulture), true);
 
               AddCommandToTransmitQueue(command);
           }
