@@ -37,9 +37,9 @@ namespace RouterLibrary.Protocol.MikroTik
 					return 0;
 				}
 
-				// The reply parsed but carries no valid LTE field set yet, so it is treated as
+				// A non-error reply that carries no valid LTE field set yet is treated as
 				// incomplete rather than failed.
-				if (null == ((InterfaceLteInfoResponse)Response).LteInterfaceInfoFields || !((InterfaceLteInfoResponse)Response).LteInterfaceInfoFields.IsValidResponse)
+				if (!Response.Error && (null == ((InterfaceLteInfoResponse)Response).LteInterfaceInfoFields || !((InterfaceLteInfoResponse)Response).LteInterfaceInfoFields.IsValidResponse))
 				{
 					WaitingForResponse = true;
 					return 0;
