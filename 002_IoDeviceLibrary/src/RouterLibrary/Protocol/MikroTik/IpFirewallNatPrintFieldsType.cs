@@ -120,13 +120,13 @@ namespace RouterLibrary.Protocol.MikroTik
                     	break;
 
                     case BYTES_FIELD:
-                        // int.Parse throws on empty or non-numeric text and on counters above
-                        // Int32.MaxValue, and the exception leaves this constructor.
-                        Bytes = int.Parse(splitItem[2]);
+                        // long.Parse throws on empty or non-numeric text, and the exception leaves
+                        // this constructor; counters above Int32.MaxValue are held at Int32.MaxValue.
+                        Bytes = (int)Math.Min(long.Parse(splitItem[2]), int.MaxValue);
                     	break;
 
                     case PACKETS_FIELD:
-                        Packets = int.Parse(splitItem[2]);
+                        Packets = (int)Math.Min(long.Parse(splitItem[2]), int.MaxValue);
                     	break;
 
                     case DSTPORT_FIELD:
