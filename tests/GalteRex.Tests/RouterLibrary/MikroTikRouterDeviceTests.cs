@@ -279,5 +279,22 @@ namespace GalteRex.Tests.RouterLibrary
                 global::RouterLibrary.DataManager.Instance.SettingUsePcTime = false;
             }
         }
+
+            SystemClockPrintFieldsType hours = new SystemClockPrintFieldsType(new List<string> { "!re", "=time=17:09:11", "=date=feb/07/2013", "=gmt-offset=-03:30", "!done" }, 0, 5);
+            Assert.Equal(new TimeSpan(-3, -30, 0), hours.OffsetTimeSpan);
+        }
+
+        /// <summary>
+        /// An LTE session uptime under an hour, and one with days, as the router gives them.
+        /// </summary>
+        [Fact]
+        public void LteInfo_ReadsSessionUptime()
+        {
+            LteInterfaceInfoFieldsType minutes = new LteInterfaceInfoFieldsType(new List<string> { "!re", "=session-uptime=5m30s", "!done" }, 0, 3);
+            Assert.Equal(new TimeSpan(0, 5, 30), minutes.SessionUptime);
+
+            LteInterfaceInfoFieldsType days = new LteInterfaceInfoFieldsType(new List<string> { "!re", "=session-uptime=1d2h3m4s", "!done" }, 0, 3);
+            Assert.Equal(new TimeSpan(1, 2, 3, 4), days.SessionUptime);
+        }
     }
 }

@@ -146,8 +146,8 @@ namespace RouterLibrary.Protocol.MikroTik
           case ACCESS_TECHNOLOGY_FIELD:
             AccessTechnology = split[2];
             break;
-          // The uptime arrives as digits separated by unit letters. Every non-digit becomes ':' so
-          // TimeSpan can parse it.
+          // The uptime arrives as digits separated by unit letters (w, d, h, m, s), which are summed.
+          // Without unit letters every non-digit becomes ':' so TimeSpan can parse it.
           case SESSION_UPTIME_FIELD:
             TimeSpan uptime = new TimeSpan();
             // An empty value gives a zero uptime and skips the conversion, which indexes the last
@@ -158,24 +158,38 @@ namespace RouterLibrary.Protocol.MikroTik
             }
 
             string uptimeString = string.Empty;
+            long unitValue = 0;
+            bool hasUnits = false;
             for (int j = 0; j < split[2].Length; j++)
             {
               char ch = split[2][j];
-              if (ch < '0' || ch > '9')
+              if (ch >= '0' && ch <= '9')
               {
+                unitValue = unitValue * 10 + (ch - '0');
+              }
+              else
+              {
+                switch (char.ToLowerInvariant(ch))
+                {
+                  case 'w': uptime += TimeSpan.FromDays(7 * unitValue); hasUnits = true; break;
+                  case 'd': uptime += TimeSpan.FromDays(unitValue); hasUnits = true; break;
+                  case 'h': uptime += TimeSpan.FromHours(unitValue); hasUnits = true; break;
+                  case 'm': uptime += TimeSpan.FromMinutes(unitValue); hasUnits = true; break;
+                  case 's': uptime += TimeSpan.FromSeconds(unitValue); hasUnits = true; break;
+                }
+                unitValue = 0;
                 ch = ':';
               }
               uptimeString += ch.ToString();
 
             }
-            // A trailing unit letter leaves a trailing ':', which is dropped. Example: "1h2m3s"
-            // becomes "1:2:3:", then "1:2:3", which parses as 1 hour 2 minutes 3 seconds.
+            // A trailing separator leaves a trailing ':', which is dropped before the fallback parse.
             if (uptimeString[uptimeString.Length - 1] == ':')
             {//strip off last character
               uptimeString = uptimeString.Substring(0, uptimeString.Length - 1);
             }
             // When TryParse fails, uptime is reset to zero and only a warning is traced.
-            if (!TimeSpan.TryParse(uptimeString, out uptime))
+            if (!hasUnits && !TimeSpan.TryParse(uptimeString, out uptime))
             {
               Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Warning, (int)System.Diagnostics.TraceEventType.Warning, className + mName + ": can't parse timespan: " +  split[2]);
             }
