@@ -123,11 +123,10 @@ namespace RouterLibrary.Protocol.MikroTik {
             // No try/catch surrounds the loop, so a parse failure ends construction with an
             // exception.
             for (int i = startIndex; i < stopIndex; i++) {
-                string[] splitString = mikroTikResponseMessage[i].Split('=');
+                string[] splitString = mikroTikResponseMessage[i].Split(new[] { '=' }, 3);
                 // String.Split always returns at least one part, so in practice this catches every
                 // line that does not split into exactly three parts. "!done" and "!re" split into
-                // one part. A value that itself contains '=' splits into more than three parts and
-                // takes the error path.
+                // one part. A value that itself contains '=' stays whole in the third part.
                 if ((splitString.Length != 3) && (splitString.Length >= 1)) {
                     if (splitString[0] == RESPONSE_DONE) {
                         continue;
