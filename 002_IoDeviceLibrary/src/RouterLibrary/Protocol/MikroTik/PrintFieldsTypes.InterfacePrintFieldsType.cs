@@ -189,10 +189,9 @@ namespace RouterLibrary.Protocol.MikroTik {
                 // MikroTikResponseMessage, and its property keeps its earlier value.
                 try {
 
-                    string[] splitString = mikroTikResponseMessage[i].Split('=');
+                    string[] splitString = mikroTikResponseMessage[i].Split(new[] { '=' }, 3);
                     // Only lines that split into exactly three parts reach the switch. "!done" and
-                    // "!re" are skipped. Any other line, including a value that contains '=', ends
-                    // parsing.
+                    // "!re" are skipped. A value may contain '='. Any other line ends parsing.
                     if ((splitString.Length != 3) && (splitString.Length >= 1)) {
                         if (splitString[0] == RESPONSE_DONE) {
                             continue;
