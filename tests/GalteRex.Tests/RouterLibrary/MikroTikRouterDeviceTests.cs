@@ -280,6 +280,33 @@ namespace GalteRex.Tests.RouterLibrary
             }
         }
 
+        /// <summary>
+        /// A comment holding '=' does not stop the reading of the record's other fields.
+        /// </summary>
+        [Fact]
+        public void Router_ReadsRecordsWithEqualsInComment()
+        {
+            using (MikroTikRouterSimulator router = new MikroTikRouterSimulator())
+            {
+                foreach (string menu in new[] { "/ip/address", "/interface/ethernet", "/interface" })
+                {
+                    List<Dictionary<string, string>> records = router.Menu(menu);
+                    for (int i = 0; i < records.Count; i++)
+                    {
+                        Dictionary<string, string> record = new Dictionary<string, string> { { "comment", "uplink=wan" } };
+                        foreach (KeyValuePair<string, string> field in records[i])
+                            record[field.Key] = field.Value;
+                        records[i] = record;
+                    }
+                }
+                using (MikroTikRouterDevice device = connect(router, string.Empty))
+                {
+                    Assert.True(until(() => device.StartupComplete && device.SubnetMask == "255.0.0.0"));
+                    Assert.Equal("4C:5E:0C:11:22:33", device.MacAddress);
+                }
+            }
+        }
+
             SystemClockPrintFieldsType hours = new SystemClockPrintFieldsType(new List<string> { "!re", "=time=17:09:11", "=date=feb/07/2013", "=gmt-offset=-03:30", "!done" }, 0, 5);
             Assert.Equal(new TimeSpan(-3, -30, 0), hours.OffsetTimeSpan);
         }

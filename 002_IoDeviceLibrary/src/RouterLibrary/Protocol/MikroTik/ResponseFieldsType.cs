@@ -51,10 +51,10 @@ namespace RouterLibrary.Protocol.MikroTik
             // the later line wins.
             for (int index = startIndex; index < stopIndex; index++)
             {
-                string[] attributeParts = mikroTikResponseMessage[index].Split('=');
+                string[] attributeParts = mikroTikResponseMessage[index].Split(new char[] { '=' }, 3);
 
-                // A value that itself contains '=' gives more than three parts. It is then treated
-                // as an invalid split, not as a key with a longer value.
+                // A value that itself contains '=' stays whole in the third part, so it is treated
+                // as a key with a longer value, not as an invalid split.
                 if (attributeParts.Length != 3)
                 {
                     // Lines whose first part is RESPONSE_START or RESPONSE_DONE are framing, not
@@ -295,7 +295,7 @@ namespace RouterLibrary.Protocol.MikroTik
 
             for (int index = startIndex; index < stopIndex; index++)
             {
-                string[] attributeParts = mikroTikResponseMessage[index].Split('=');
+                string[] attributeParts = mikroTikResponseMessage[index].Split(new char[] { '=' }, 3);
 
                 if (attributeParts.Length != 3)
                 {
@@ -376,7 +376,7 @@ namespace RouterLibrary.Protocol.MikroTik
 
             for (int index = startIndex; index < stopIndex; index++)
             {
-                string[] attributeParts = mikroTikResponseMessage[index].Split('=');
+                string[] attributeParts = mikroTikResponseMessage[index].Split(new char[] { '=' }, 3);
 
                 if (attributeParts.Length != 3)
                 {
@@ -479,7 +479,7 @@ namespace RouterLibrary.Protocol.MikroTik
 
             for (int index = startIndex; index < stopIndex; index++)
             {
-                string[] attributeParts = mikroTikResponseMessage[index].Split('=');
+                string[] attributeParts = mikroTikResponseMessage[index].Split(new char[] { '=' }, 3);
 
                 if (attributeParts.Length != 3)
                 {
