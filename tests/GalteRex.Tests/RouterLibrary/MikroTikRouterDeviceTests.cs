@@ -307,6 +307,16 @@ namespace GalteRex.Tests.RouterLibrary
             }
         }
 
+        /// <summary>
+        /// A western zone's offset read as negative seconds or as a negative hh:mm with minutes.
+        /// </summary>
+        [Fact]
+        public void ClockPrint_ReadsNegativeOffsets()
+        {
+            SystemClockPrintFieldsType seconds = new SystemClockPrintFieldsType(new List<string> { "!re", "=time=17:09:11", "=date=feb/07/2013", "=gmt-offset=-18000", "!done" }, 0, 5);
+            Assert.Equal(TimeSpan.FromHours(-5), seconds.OffsetTimeSpan);
+            Assert.Equal(new DateTimeOffset(2013, 2, 7, 17, 9, 11, TimeSpan.FromHours(-5)), seconds.DateTimeOffset);
+
             SystemClockPrintFieldsType hours = new SystemClockPrintFieldsType(new List<string> { "!re", "=time=17:09:11", "=date=feb/07/2013", "=gmt-offset=-03:30", "!done" }, 0, 5);
             Assert.Equal(new TimeSpan(-3, -30, 0), hours.OffsetTimeSpan);
         }

@@ -121,7 +121,7 @@ namespace RouterLibrary.Protocol.MikroTik
                                 try
                                 {
                                     string[] offset = GmtOffset.Split(':');
-                                    OffsetTimeSpan = new TimeSpan(int.Parse(offset[0]), int.Parse(offset[1]), 0);
+                                    OffsetTimeSpan = new TimeSpan(int.Parse(offset[0]), (offset[0].Trim().StartsWith("-") ? -1 : 1) * int.Parse(offset[1]), 0);
                                 }
                                 catch (Exception ex)
                                 {
@@ -135,11 +135,11 @@ namespace RouterLibrary.Protocol.MikroTik
                                 {
                                     // The value is seconds. For example, 28800 gives 8 hours.
                                     // Taking the value through hex text and back returns the same
-                                    // number for any value up to int.MaxValue. Larger values, and
-                                    // negative ones whose hex is 16 digits, throw and reset the
-                                    // offset to zero.
+                                    // number for any value up to int.MaxValue. Negative values are
+                                    // cut to their low 32 bits first. Values too large for 32 bits
+                                    // throw and reset the offset to zero.
                                     long longValue = long.Parse(GmtOffset);
-                                    string hexValue = longValue.ToString("X");
+                                    string hexValue = (longValue < 0 ? longValue & 0xFFFFFFFF : longValue).ToString("X");
                                     int value = int.Parse(hexValue, System.Globalization.NumberStyles.HexNumber);
                                     OffsetTimeSpan = new TimeSpan(0, 0, value);
                                 }
