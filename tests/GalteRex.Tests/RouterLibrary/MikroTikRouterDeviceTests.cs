@@ -322,6 +322,18 @@ namespace GalteRex.Tests.RouterLibrary
         }
 
         /// <summary>
+        /// The GPS monitor's position and speed in the form the device reports them.
+        /// </summary>
+        [Fact]
+        public void GpsMonitor_ReadsPositionAndSpeed()
+        {
+            SystemGpsMonitorFieldsType fields = new SystemGpsMonitorFieldsType(new List<string> { "!re", "=latitude=N 47 42 41", "=longitude=W 122 20 0", "=speed=12.5kph", "!done" }, 0, 5);
+            Assert.Equal(47.7114, fields.Latitude, 4);
+            Assert.Equal(-122.3333, fields.Longitude, 4);
+            Assert.Equal(12.5, fields.Speed, 4);
+        }
+
+        /// <summary>
         /// An LTE session uptime under an hour, and one with days, as the router gives them.
         /// </summary>
         [Fact]

@@ -150,14 +150,12 @@ namespace RouterLibrary.Protocol.MikroTik
                                 double.TryParse(partition[1].Substring(0, partition[1].Length), out degreeValue);
 
                                 double minTime = 0;
-                                // One trailing character is cut from the minutes and two from the
-                                // seconds, so the unit marks must be present. If a part is shorter
-                                // than what is cut, Substring throws and the parse stops at the
-                                // outer catch.
-                                double.TryParse(partition[2].Substring(0, (partition[2].Length - 1)), out minTime);
+                                // Any trailing unit marks are removed from the minutes and seconds
+                                // before parsing, so values with or without them are read.
+                                double.TryParse(trimUnits(partition[2]), out minTime);
 
                                 double secTime = 0;
-                                double.TryParse(partition[3].Substring(0, (partition[3].Length - 2)), out secTime);
+                                double.TryParse(trimUnits(partition[3]), out secTime);
 
                                 //  Convert to decimal degrees
                                 latitude = degreeValue + (minTime / 60.0) + (secTime / 3600.0);
@@ -181,10 +179,10 @@ namespace RouterLibrary.Protocol.MikroTik
                                 double.TryParse(partition[1].Substring(0, partition[1].Length), out degreeValue);
 
                                 double minTime = 0;
-                                double.TryParse(partition[2].Substring(0, (partition[2].Length - 1)), out minTime);
+                                double.TryParse(trimUnits(partition[2]), out minTime);
 
                                 double secTime = 0;
-                                double.TryParse(partition[3].Substring(0, (partition[3].Length - 2)), out secTime);
+                                double.TryParse(trimUnits(partition[3]), out secTime);
 
                                 //  Convert to decimal degrees
                                 longitude = degreeValue + (minTime / 60.0) + (secTime / 3600.0);
@@ -207,19 +205,19 @@ namespace RouterLibrary.Protocol.MikroTik
                             }
                             Altitude = altitude;
                             break;
-                        // Only the text before the first space is parsed. A value with the unit
-                        // attached and no space, such as "0.0kph", fails TryParse and becomes 0.
+                        // Only the text before the first space is parsed, with any trailing unit
+                        // removed. For example, "0.0kph" becomes 0.0.
                         case SPEED_FIELD:
                             partition = responseParts[2].Split(' ');
                             double speed = 0;
                             if (partition.Length > 0)
                             {
-                                double.TryParse(partition[0], out speed);
+                                double.TryParse(trimUnits(partition[0]), out speed);
                             }
                             Speed = speed;
                             break;
-                        // The three bearings use the same rule as speed. A value with no space,
-                        // such as 0d0'0", does not parse and becomes 0.
+                        // The three bearings parse only the text before the first space. A value
+                        // with no space, such as 0d0'0", does not parse and becomes 0.
                         case DESTINATION_BEARING_FIELD:
                             partition = responseParts[2].Split(' ');
                             double destinationBearing = 0;
@@ -428,6 +426,15 @@ namespace RouterLibrary.Protocol.MikroTik
             Satellites = 0;
             FixQuality = 0;
             HorizontalDilution = 0;
+        }
+
+        //  Removes trailing non-digit characters such as unit marks
+        private static string trimUnits(string value)
+        {
+            int end = value.Length;
+            while ((end > 0) && !char.IsDigit(value[end - 1]))
+                end--;
+            return value.Substring(0, end);
         }
 
         /// <summary>
