@@ -334,6 +334,17 @@ namespace GalteRex.Tests.RouterLibrary
         }
 
         /// <summary>
+        /// GPS settings whose init string holds '=' are read to the end.
+        /// </summary>
+        [Fact]
+        public void GpsPrint_ReadsInitStringWithEquals()
+        {
+            SystemGpsPrintFieldsType fields = new SystemGpsPrintFieldsType(new List<string> { "!re", "=enabled=true", "=init-string=$PMOTG,RMC=1", "=set-system-time=true", "!done" }, 0, 5);
+            Assert.Equal("$PMOTG,RMC=1", fields.InitString);
+            Assert.True(fields.SetSystemTime);
+        }
+
+        /// <summary>
         /// An LTE session uptime under an hour, and one with days, as the router gives them.
         /// </summary>
         [Fact]

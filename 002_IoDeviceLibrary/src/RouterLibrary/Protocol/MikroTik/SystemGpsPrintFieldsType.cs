@@ -69,7 +69,7 @@ namespace RouterLibrary.Protocol.MikroTik
                 {
                     //  Some responses may come back with an '=' sign embedded within the data.
                     //  This is an artifact of the MikroTik router report formatting.
-                    string[] responseParts = mikroTikResponseMessage[i].Split(new char[] { '=' }, StringSplitOptions.None);
+                    string[] responseParts = mikroTikResponseMessage[i].Split(new char[] { '=' }, 3, StringSplitOptions.None);
 
                     // Only the done and start markers are skipped. Any other line that does not
                     // split into three parts ends the parse, and earlier fields are kept.
