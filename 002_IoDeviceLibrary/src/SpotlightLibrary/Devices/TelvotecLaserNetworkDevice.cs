@@ -601,9 +601,9 @@ namespace SpotlightLibrary.Devices
           this.MacAddress = (string)entry.Value;
           break;
         case XML_WebPagePort:
-          // Unboxes through double, so the stored value must be a boxed double. A boxed int, such
-          // as the one written by ToHashtable, throws InvalidCastException.
-          WebPagePort = (int)(double)entry.Value;
+          // Converts the stored value, so a boxed int, such as the one written by ToHashtable,
+          // or a boxed double is accepted.
+          WebPagePort = Convert.ToInt32(entry.Value);
           break;
         default:
           base.FromHashtable(entry);
