@@ -284,9 +284,8 @@ namespace SpotlightLibrary.Protocol.PriletraSystems
             String functionName = "::createCommand";
             Debugging.TRACE_EVENT(TraceEventType.Verbose, (int)(Debugging.Modules.TELVOTEC_PROTOCOL), className + functionName);
 
-            // The frame is still 5 bytes, but only 4 are written, so index 3 stays zero and CR
-            // sits at index 3, not at the end.
-            DataLength = MESSAGE_LENGTH;
+            // The frame has no data byte, so it is 4 bytes long and CR sits at index 3, the end.
+            DataLength = MESSAGE_LENGTH - 1;
             Data = new byte[DataLength];
             int i = 0;
             Data[i] = (byte)COMMAND_START;
