@@ -1,5 +1,7 @@
+using System.Text;
 using GalteRex.Tests.IoDeviceLibrary;
 using SpotlightLibrary.Devices;
+using SpotlightLibrary.Protocol.PriletraSystems;
 using SpotlightLibrary.Simulators;
 using Stubs.SpotlightLibrary;
 using Xunit;
@@ -72,6 +74,19 @@ namespace GalteRex.Tests.SpotlightLibrary
                 Assert.True(TestWait.Until(() => !laser.InterfacePortConnected), "port still open");
                 Assert.False(laser.StartupComplete);
             }
+        }
+
+        [Fact]
+        public void PriletraLaserTakesTheInvalidCommandReplyAsAnAnswer()
+        {
+            TemperatureCommand command = new TemperatureCommand();
+            byte[] reply = Encoding.ASCII.GetBytes("Invalid command\r");
+
+            command.CreateResponse(reply, 0, reply.Length);
+
+            // The reply answers the command, flagged as invalid, instead of leaving it waiting.
+            Assert.False(command.WaitingForResponse);
+            Assert.True(((PriletraSystemsResponse)command.Response).CommandWasInvalid);
         }
     }
 }

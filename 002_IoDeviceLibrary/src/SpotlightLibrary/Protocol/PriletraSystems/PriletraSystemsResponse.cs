@@ -94,9 +94,9 @@ namespace SpotlightLibrary.Protocol.PriletraSystems
 					}
 				}
 			}
-			// Only a reply starting with the error prefix is flagged; such a reply skips the
-			// framing checks that follow.
-			if ( response_string.StartsWith( ERROR_RESPONSE ) )
+			// Only a reply starting with the error prefix or the invalid command text is flagged;
+			// such a reply skips the framing checks that follow.
+			if ( response_string.StartsWith( ERROR_RESPONSE ) || response_string.StartsWith( INVALID_RESPONSE ) )
 			{
 				Debugging.TRACE_EVENT( TraceEventType.Warning, Debugging.TRACE_ERROR, className + methodName + ": Error response: " + Message );
 				CommandWasInvalid = true;
