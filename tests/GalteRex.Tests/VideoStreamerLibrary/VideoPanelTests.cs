@@ -1,6 +1,12 @@
 using System;
+using System.Collections.Generic;
 using System.Drawing;
+using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
 using System.Windows.Forms;
 using GalteRex.Tests.CommonControls;
 using Stubs.VideoStreamer;
@@ -130,6 +136,140 @@ namespace GalteRex.Tests.VideoStreamerLibrary
                     panel.VideoStreamer = null;
                     streamer.Dispose();
                 });
+            }
+        }
+
+        [Fact]
+        public void NextDeviceWithoutAccountGetsNoneOfThePreviousOne()
+        {
+            using (OnvifCameraSource first = new OnvifCameraSource(0, 16, 16, "operator", "secret"))
+            using (OnvifCameraSource secondSource = new OnvifCameraSource(0, 16, 16))
+            using (CameraLink second = new CameraLink(secondSource.Port))
+            {
+                runInForm((form, panel, poll) =>
+                {
+                    OnvifVideoStreamer streamer = new OnvifVideoStreamer();
+                    streamer.RemoteIpAddress = "127.0.0.1";
+                    streamer.RemotePort = first.Port;
+                    streamer.UserName = "operator";
+                    streamer.Password = "secret";
+                    panel.VideoStreamer = streamer;
+                    panel.Play();
+                    Assert.True(poll(() => panel.FramesDrawn > 0), "no frames from the first device");
+                    panel.Stop();
+
+                    OnvifVideoStreamer next = new OnvifVideoStreamer();
+                    next.RemoteIpAddress = "127.0.0.1";
+                    next.RemotePort = second.Port;
+                    panel.VideoStreamer = next;
+                    panel.Play();
+
+                    Assert.True(poll(() => second.Requests.Any(line => line.StartsWith("STREAMURI"))), "no stream address asked of the second device");
+                    Assert.DoesNotContain(second.Requests, line => line.StartsWith("USER"));
+                    panel.Stop();
+                    panel.VideoStreamer = null;
+                    streamer.Dispose();
+                    next.Dispose();
+                });
+            }
+        }
+
+        [Fact]
+        public void FailedStreamAddressRequestIsRetried()
+        {
+            using (OnvifCameraSource source = new OnvifCameraSource(0, 16, 16))
+            using (CameraLink link = new CameraLink(source.Port))
+            {
+                link.StreamUriFailures = 1;
+                runInForm((form, panel, poll) =>
+                {
+                    OnvifVideoStreamer streamer = new OnvifVideoStreamer();
+                    streamer.RemoteIpAddress = "127.0.0.1";
+                    streamer.RemotePort = link.Port;
+                    panel.VideoStreamer = streamer;
+
+                    panel.Play();
+
+                    Assert.True(UiThread.Poll(() => panel.FramesDrawn > 0, 20), "no video after the failed stream address request");
+                    panel.Stop();
+                    panel.VideoStreamer = null;
+                    streamer.Dispose();
+                });
+            }
+        }
+
+        /// <summary>
+        /// Network link on 127.0.0.1 to a camera source: records the request lines that pass and
+        /// drops the connection of the first StreamUriFailures stream address requests.
+        /// </summary>
+        private sealed class CameraLink : IDisposable
+        {
+            private readonly TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+            private readonly int sourcePort;
+            private readonly List<string> requests = new List<string>();
+
+            public CameraLink(int sourcePort)
+            {
+                this.sourcePort = sourcePort;
+                listener.Start();
+                new Thread(accept) { IsBackground = true }.Start();
+            }
+
+            public int Port { get { return ((IPEndPoint)listener.LocalEndpoint).Port; } }
+            public int StreamUriFailures { get; set; }
+            public string[] Requests { get { lock (requests) return requests.ToArray(); } }
+
+            public void Dispose()
+            {
+                listener.Stop();
+            }
+
+            private void accept()
+            {
+                try
+                {
+                    while (true)
+                    {
+                        TcpClient client = listener.AcceptTcpClient();
+                        new Thread(() => serve(client)) { IsBackground = true }.Start();
+                    }
+                }
+                catch (Exception)
+                {
+                }
+            }
+
+            private void serve(TcpClient client)
+            {
+                using (client)
+                using (TcpClient source = new TcpClient())
+                {
+                    try
+                    {
+                        source.Connect(IPAddress.Loopback, sourcePort);
+                        NetworkStream toSource = source.GetStream();
+                        new Thread(() => { try { toSource.CopyTo(client.GetStream()); } catch (Exception) { } client.Close(); }) { IsBackground = true }.Start();
+                        StreamReader reader = new StreamReader(client.GetStream(), Encoding.ASCII);
+                        string line;
+                        while ((line = reader.ReadLine()) != null)
+                        {
+                            lock (requests)
+                            {
+                                requests.Add(line);
+                                if (line.StartsWith("STREAMURI") && StreamUriFailures > 0)
+                                {
+                                    StreamUriFailures--;
+                                    return;
+                                }
+                            }
+                            byte[] bytes = Encoding.ASCII.GetBytes(line + "\n");
+                            toSource.Write(bytes, 0, bytes.Length);
+                        }
+                    }
+                    catch (Exception)
+                    {
+                    }
+                }
             }
         }
     }

@@ -531,6 +531,8 @@ namespace VideoStreamerControls.Onvif.Components
             // Initialize credentials if available.
             if (!string.IsNullOrEmpty(valuenameText))
                 account = new NetworkCredential(valuenameText, valuepassText);
+            else
+                account = null;
 
             // Create nvt session factory.
             NvtSessionFactory factory = new NvtSessionFactory(account);
@@ -691,6 +693,8 @@ namespace VideoStreamerControls.Onvif.Components
             }, err =>
             {
                 Debugging.TRACE_EVENT(TraceEventType.Error, TRACE_POINTS.EXCEPTION_ERROR, className + method + ": " + err.Message);
+                Image = null;
+                Restart();
             }));
             return;
         }
