@@ -74,10 +74,10 @@ namespace VideoStreamerControls.Onvif.Helpers
         {
             var zoomFactorHorizontal = (double)imageRes.Width / (double)videoSize.Width;
             var zoomFactorVertical = (double)imageRes.Height / (double)videoSize.Height;
-            var imagePosHorizontal = (hostControlSize.Width - videoSize.Width) / 4;
-            var imagePosVertical = (hostControlSize.Height - videoSize.Height) / 4;
+            var imagePosHorizontal = (hostControlSize.Width - videoSize.Width) / 2;
+            var imagePosVertical = (hostControlSize.Height - videoSize.Height) / 2;
             return new Point(Convert.ToInt32((imagePos.X / zoomFactorHorizontal + imagePosHorizontal)), 
-                             Convert.ToInt32((imagePos.Y / zoomFactorVertical)));        
+                             Convert.ToInt32((imagePos.Y / zoomFactorVertical + imagePosVertical)));        
         }
 
         public Point MouseToOffsetCoordinates(Point mousePos,                               // coordinates of mouseclick
@@ -88,15 +88,15 @@ namespace VideoStreamerControls.Onvif.Helpers
             var offsetHorizontal = 0;
             offsetHorizontal = (hostControlSize.Width - videoSize.Width) / 2;
             // Integer division happens before the subtraction. Example: video 640, host 800,
-            // offset 80; (640+80)/2 = 360, so mouse X 400 gives 40.
-            var coordinateHorizontal = (double)(mousePos.X - (videoSize.Width + offsetHorizontal) / 2);
+            // offset 80; 80+640/2 = 400, so mouse X 440 gives 40.
+            var coordinateHorizontal = (double)(mousePos.X - (offsetHorizontal + videoSize.Width / 2));
 
             var offsetVertical = 0;
-            var heightImage = videoSize.Height;
+            var heightImage = hostControlSize.Height;
             offsetVertical = (heightImage - videoSize.Height) / 2;
             // Screen Y grows downward, so Y is subtracted to make points above centre positive.
             // Example: height 480, mouse Y 200 gives 240-200 = 40.
-            var coordinateVertical = (double)((videoSize.Height + offsetVertical) / 2 - mousePos.Y);
+            var coordinateVertical = (double)((offsetVertical + videoSize.Height / 2) - mousePos.Y);
 
             return new Point((int) coordinateHorizontal, (int) coordinateVertical);
         }
