@@ -395,8 +395,8 @@ namespace VideoStreamerControls.Onvif.ToolStrips
                 uiModes[i] = uiModes[i].Replace('_', ' ');
             }
 
-            // The combo index is later cast straight back to MediaTypeStringType, so this list
-            // must keep the enum's declaration order.
+            // The selected item's text is later mapped back to MediaTypeStringType by name, with
+            // '_' restored.
             mediaTypes = Enum.GetNames(typeof(VideoStreamerLibrary.Protocol.Axis.MediaTypeStringType));
             for (var i = 0; i < mediaTypes.Length; i++)
             {
@@ -482,9 +482,13 @@ namespace VideoStreamerControls.Onvif.ToolStrips
                 return;
             }
 
-            // The selected position is cast to the enum, so the item order must match the enum
-            // values for the right type to be sent.
-            device.SetMediaType((VideoStreamerLibrary.Protocol.Axis.MediaTypeStringType)toolStripComboBoxMediaType.SelectedIndex);
+            // The selected text is mapped to the enum by name, so the item order need not match
+            // the enum values for the right type to be sent.
+            var name = toolStripComboBoxMediaType.SelectedItem.ToString().Replace('-', '_').Replace(' ', '_');
+            if (Enum.TryParse(name, true, out VideoStreamerLibrary.Protocol.Axis.MediaTypeStringType mediaType))
+            {
+                device.SetMediaType(mediaType);
+            }
         }
 
         private void toolStripButtonConfigure_Click(object sender, EventArgs e)
