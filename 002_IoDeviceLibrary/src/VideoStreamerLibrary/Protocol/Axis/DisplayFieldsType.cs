@@ -261,7 +261,23 @@ namespace VideoStreamerLibrary.Protocol.Axis
             string          func            = "::" + "GetHashCode";
             CommonLibrary.Debugging.TRACE_EVENT(TraceEventType.Verbose, 16, className + func);
             
-            return base.GetHashCode();
+            unchecked
+            {
+                int hash = 17;
+                hash = hash * 31 + this.ButtonColor.GetHashCode();
+                hash = hash * 31 + this.ClientOverlay.GetHashCode();
+                hash = hash * 31 + this.EnableContextMenu.GetHashCode();
+                hash = hash * 31 + this.EnableOverlays.GetHashCode();
+                hash = hash * 31 + this.FullScreen.GetHashCode();
+                hash = hash * 31 + this.MaintainAspectRatio.GetHashCode();
+                hash = hash * 31 + this.Popups.GetHashCode();
+                hash = hash * 31 + this.ShowStatusBar.GetHashCode();
+                hash = hash * 31 + this.ShowToolbar.GetHashCode();
+                hash = hash * 31 + this.StretchToFit.GetHashCode();
+                hash = hash * 31 + (this.ToolbarConfiguration == null ? 0 : this.ToolbarConfiguration.GetHashCode());
+                hash = hash * 31 + this.UIMode.GetHashCode();
+                return hash;
+            }
         }
 /*--------------------------------------------------------------------*/        
         public Hashtable GetDifferences(DisplayFieldsType data)
