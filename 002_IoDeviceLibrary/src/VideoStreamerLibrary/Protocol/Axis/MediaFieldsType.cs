@@ -373,9 +373,37 @@ namespace VideoStreamerLibrary.Protocol.Axis {
             
             CommonLibrary.Debugging.TRACE_EVENT( System.Diagnostics.TraceEventType.Verbose , CommonLibrary.Debugging.EventId.Values , className + _METHOD_ );
 
-            // The hash comes from the base object, so two instances that Equals reports as equal
-            // can still return different hash codes.
-            return base.GetHashCode();
+            // The hash is built from the same settings that equals compares, so two instances that
+            // Equals reports as equal return the same hash code.
+            unchecked {
+                int hash = 17;
+                hash = hash * 31 + this.AudioOnlyRTPDelay;
+                hash = hash * 31 + this.AutoStart.GetHashCode();
+                hash = hash * 31 + this.CurrentPosition64.GetHashCode();
+                hash = hash * 31 + this.FramesDrawn;
+                hash = hash * 31 + this.FramesPerSecond;
+                hash = hash * 31 + this.H264RTPDelay;
+                hash = hash * 31 + this.H264RTPDelayAudio;
+                hash = hash * 31 + this.H264VideoDecodingMode.GetHashCode();
+                hash = hash * 31 + ( this.MediaFile == null ? 0 : this.MediaFile.GetHashCode() );
+                hash = hash * 31 + ( this.MediaPassword == null ? 0 : this.MediaPassword.GetHashCode() );
+                hash = hash * 31 + this.MediaType.GetHashCode();
+                hash = hash * 31 + ( this.MediaURL == null ? 0 : this.MediaURL.GetHashCode() );
+                hash = hash * 31 + ( this.MediaUsername == null ? 0 : this.MediaUsername.GetHashCode() );
+                hash = hash * 31 + this.MPEG4RTPDelay;
+                hash = hash * 31 + this.MPEG4RTPDelayAudio;
+                hash = hash * 31 + this.MPEG2VideoDecodingMode.GetHashCode();
+                hash = hash * 31 + this.MPEG4VideoDecodingMode.GetHashCode();
+                hash = hash * 31 + ( this.PlaybackRate == 0 ? 0 : this.PlaybackRate.GetHashCode() );
+                hash = hash * 31 + this.StartPosition64.GetHashCode();
+                hash = hash * 31 + this.StopPosition64.GetHashCode();
+                hash = hash * 31 + this.SynchronizeUsingRTCP.GetHashCode();
+                hash = hash * 31 + this.Mute.GetHashCode();
+                hash = hash * 31 + this.Volume;
+                hash = hash * 31 + this.Duration64.GetHashCode();
+                hash = hash * 31 + this.VideoRenderer.GetHashCode();
+                return hash;
+            }
         }
 
         /// <summary>
