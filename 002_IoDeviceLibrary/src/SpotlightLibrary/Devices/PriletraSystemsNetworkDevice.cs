@@ -564,10 +564,9 @@ namespace SpotlightLibrary.Devices
                     break;
 
                 case PriletraSystemsNetworkDevice.XML_WebPagePort:
-                    // The table value is cast through Double first, so the entry must hold a boxed
-                    // Double; a boxed Int32 would throw InvalidCastException on this unboxing.
-                    // Fractions are truncated toward zero, e.g. 8062.9 becomes 8062.
-                    this.WebPagePort = (Int32)((Double)entry.Value);
+                    // Converts the stored value, so a boxed Int32, such as the one written by
+                    // ToHashtable, or a boxed Double is accepted.
+                    this.WebPagePort = Convert.ToInt32(entry.Value);
                     break;
                 
                 default:
