@@ -585,10 +585,9 @@ namespace SpotlightLibrary.Devices
                     MacAddress = (string)entry.Value;
                     break;
                 case XML_WebPagePort:
-                    // The value is unboxed as a double first, so an entry holding a boxed int
-                    // throws an invalid cast; fractional values are truncated, e.g. 8063.9 becomes
-                    // 8063.
-                    WebPagePort = (int)(double)entry.Value;
+                    // Converts the stored value, so a boxed int, such as the one written by
+                    // ToHashtable, or a boxed double is accepted.
+                    WebPagePort = Convert.ToInt32(entry.Value);
                     break;
                 default:
                     // handle case where property is not recognized
