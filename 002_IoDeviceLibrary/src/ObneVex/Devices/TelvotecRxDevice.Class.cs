@@ -2946,9 +2946,11 @@ namespace ObneVex.Devices
                 }
             }
 
-            // This dereferences TourController without a check, so the legacy load expects the
-            // controller to exist.
-            propertyIndex += this.TourController.InitializeProperties(propertiesList, propertyIndex);
+            // The tour, if any, comes next.
+            if (this.TourController != null)
+            {
+                propertyIndex += this.TourController.InitializeProperties(propertiesList, propertyIndex);
+            }
 
             
             if (TelvotecType == TelvotecDeviceTypes.TELVOTEC_RX)
