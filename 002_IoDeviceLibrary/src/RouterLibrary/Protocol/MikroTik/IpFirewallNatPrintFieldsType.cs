@@ -62,11 +62,11 @@ namespace RouterLibrary.Protocol.MikroTik
                 // one line from the response looks like this:
                 // chain=srcnat action=masquerade
 
-                string[] splitItem = mikroTikResponseMessage[index].Split('=');
+                string[] splitItem = mikroTikResponseMessage[index].Split(new char[] { '=' }, 3);
 
                 // A line such as "=chain=srcnat" splits into "", "chain" and "srcnat", which is
-                // why exactly three parts are required. A value that itself holds '=' gives more
-                // parts and ends parsing.
+                // why exactly three parts are required. A value that itself holds '=' stays whole in
+                // the third part.
                 if (splitItem.Length != 3)
                 {
                     // Reply markers like "!re" or "!done" split into a single part and are
