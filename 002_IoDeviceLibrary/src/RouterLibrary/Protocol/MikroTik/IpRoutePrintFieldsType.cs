@@ -97,10 +97,10 @@ namespace RouterLibrary.Protocol.MikroTik
                 // one line from the response looks like this:
                 // dst-address=0.0.0.0/0 gateway=192.168.88.1 gateway-status=192.168.88.1 reachable distance=1 scope=30 target-scope=10 vrf-interface=ether1
 
-                string[] splitItem = mikroTikResponseMessage[index].Split('=');
+                string[] splitItem = mikroTikResponseMessage[index].Split(new char[] { '=' }, 3);
 
                 // Each field line has to split into exactly three parts, an empty part, the name
-                // and the value. A value that contains '=' breaks this rule and ends parsing.
+                // and the value. A value that contains '=' stays whole in the third part.
                 if (splitItem.Length != 3)
                 {
                     // Lines holding only a reply marker are skipped, so the same range can cover
