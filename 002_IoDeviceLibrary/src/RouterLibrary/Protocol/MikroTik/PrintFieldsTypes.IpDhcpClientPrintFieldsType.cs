@@ -186,7 +186,7 @@ namespace RouterLibrary.Protocol.MikroTik {
             Debugging.TRACE_EVENT(TraceEventType.Verbose, TRACE_FUNCTION, className + methodName);
 
             for (int i = startIndex; i < stopIndex; i++) {
-                string[] splitString = mikroTikResponseMessage[i].Split('=');
+                string[] splitString = mikroTikResponseMessage[i].Split(new[] { '=' }, 3);
                 // Only lines that split into exactly three parts reach the switch. "!done" and
                 // "!re" are skipped. Any other line ends parsing and the lines after it are not
                 // read.
