@@ -69,7 +69,7 @@ namespace RouterLibrary.Protocol.MikroTik
       for (int i = startIndex; i < stopIndex; i++)
       {
         // A well-formed line splits into an empty first part, then the name and the value.
-        string[] split = mikroTikResponseMessage[i].Split(new char[] { '=' });
+        string[] split = mikroTikResponseMessage[i].Split(new char[] { '=' }, 3);
 
         if (split.Length != 3)
         {
