@@ -125,7 +125,15 @@ namespace VideoStreamerLibrary.Protocol.Axis
             string          func            = "::" + "GetHashCode";
             CommonLibrary.Debugging.TRACE_EVENT(TraceEventType.Verbose, 16, className + func);
             
-            return base.GetHashCode();
+            unchecked
+            {
+                int hash = 17;
+                hash = hash * 31 + (this.PTZControlURL == null ? 0 : this.PTZControlURL.GetHashCode());
+                hash = hash * 31 + this.EnableJoystick.GetHashCode();
+                hash = hash * 31 + this.EnableAreaZoom.GetHashCode();
+                hash = hash * 31 + this.OneClickZoom.GetHashCode();
+                return hash;
+            }
         }
 /*--------------------------------------------------------------------*/        
         public Hashtable GetDifferences(PtzFieldsType data)
