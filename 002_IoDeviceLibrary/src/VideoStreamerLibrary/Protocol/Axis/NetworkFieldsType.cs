@@ -95,7 +95,13 @@ namespace VideoStreamerLibrary.Protocol.Axis
             string          func            = "::" + "GetHashCode";
             CommonLibrary.Debugging.TRACE_EVENT(TraceEventType.Verbose, 16, className + func);
             
-            return base.GetHashCode();
+            unchecked
+            {
+                int hash = 17;
+                hash = hash * 31 + this.NetworkTimeout.GetHashCode();
+                hash = hash * 31 + this.EnableReconnect.GetHashCode();
+                return hash;
+            }
         }
 /*--------------------------------------------------------------------*/        
         public Hashtable GetDifferences(NetworkFieldsType data)
