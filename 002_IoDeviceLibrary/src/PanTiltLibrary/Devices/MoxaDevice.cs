@@ -359,14 +359,6 @@ namespace PanTiltLibrary.Devices
                 System.Threading.Thread.Sleep(100);
             }
 
-            if (backgroundWorkerFirmwareUpdate.IsBusy)
-            {
-                Debugging.TRACE_EVENT(TraceEventType.Warning, TraceEvents.Trap, className + module +
-                    ": backgroundWorkerFirmwareUpdate is not finished... cancelling.");
-                backgroundWorkerFirmwareUpdate.CancelAsync();
-                System.Threading.Thread.Sleep(TimeSpan.FromMilliseconds(500));
-            }
-
             string resultCaption, resultMessage;
             MessageBoxIcon resultIcon;
             MessageBoxButtons resultButtons;
@@ -457,13 +449,6 @@ namespace PanTiltLibrary.Devices
             {
                 Application.DoEvents();
                 System.Threading.Thread.Sleep(100);
-            }
-
-            if (backgroundWorkerFileDelete.IsBusy)
-            {
-                Debugging.TRACE_EVENT(TraceEventType.Warning, TraceEvents.Trap, className + module + ": backgroundWorkerFileDelete is not finished... cancelling.");
-                backgroundWorkerFileDelete.CancelAsync();
-                System.Threading.Thread.Sleep(TimeSpan.FromMilliseconds(500));
             }
 
             string resultCaption, resultMessage;
