@@ -383,9 +383,7 @@ namespace PanTiltLibrary.Protocol.Telvotec
             Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Verbose, Debugging.ENTERING_METHOD, className + "::" + nameof(TryParseFloat));
             try
             {
-                // Unlike TryParseInt, the class maxima are always passed here, whatever panMaximum
-                // and tiltMaximum were given.
-                return ParseFloat(value, AccelerationLimitsType.MAXIMUM_PAN_ACCELERATION, AccelerationLimitsType.MAXIMUM_TILT_ACCELERATION);
+                return ParseFloat(value, panMaximum, tiltMaximum);
             }
             catch (Exception exp)
             {
