@@ -408,13 +408,8 @@ namespace PanTiltLibrary.Protocol.Telvotec
         {
             Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Verbose, Debugging.ENTERING_METHOD, className + "::" + nameof(ParseFloat));
 
-            // automatically replace the decimal point from user input with local culture info
             string text = value;
             var decimalSeparator = System.Threading.Thread.CurrentThread.CurrentCulture.NumberFormat.NumberDecimalSeparator;
-            if (decimalSeparator != ".")
-            {
-                text = text.Replace(".", decimalSeparator);
-            }
 
             String[] values = text.Split(new char[] { ',' });
             if (null == values)
@@ -440,6 +435,14 @@ namespace PanTiltLibrary.Protocol.Telvotec
                 // combine the integer and decimal part
                 values[0] = values[0] + decimalSeparator + values[1];
                 values[1] = values[2] + decimalSeparator + values[3];
+            }
+
+            // automatically replace the decimal point from user input with local culture info,
+            // after the split so that it cannot add separators
+            if (decimalSeparator != ".")
+            {
+                values[0] = values[0].Replace(".", decimalSeparator);
+                values[1] = values[1].Replace(".", decimalSeparator);
             }
 
             // The float is parsed with the current culture after the separator swap, and the
