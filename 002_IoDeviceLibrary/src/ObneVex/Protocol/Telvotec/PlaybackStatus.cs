@@ -96,7 +96,7 @@ namespace ObneVex.Protocol.Telvotec
 
         public override Int32 GetHashCode()
         {
-            return base.GetHashCode() + (Int32)(new Random(DateTime.Now.Millisecond)).NextDouble();
+            return Progress.GetHashCode() ^ Duration.GetHashCode() ^ (AudioFile != null ? AudioFile.GetHashCode() : 0);
         }
         public override bool Equals(System.Object obj)
         {
