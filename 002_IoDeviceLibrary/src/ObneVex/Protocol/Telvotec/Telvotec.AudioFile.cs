@@ -92,9 +92,8 @@ namespace ObneVex.Protocol.Telvotec
         /// <returns>Hash code</returns>
         public override int GetHashCode()
         {
-            // NextDouble is always in [0, 1), so the cast always yields 0 and the result is simply
-            // the base hash code.
-            return base.GetHashCode() + (int)(new Random(DateTime.Now.Millisecond).NextDouble());
+            // Built from the fields that equals compares, so equal files hash alike.
+            return (Name ?? string.Empty).GetHashCode() ^ (Key ?? string.Empty).GetHashCode() ^ (Description ?? string.Empty).GetHashCode();
         }
 
         /// <summary>
