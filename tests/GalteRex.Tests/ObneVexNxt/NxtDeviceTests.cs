@@ -136,6 +136,17 @@ namespace GalteRex.Tests.ObneVexNxt
         }
 
         [Fact]
+        public void SetOffsetAngleSetsTheOffsetRatherThanAddingToIt()
+        {
+            device.SetOffsetAngle(1.5f, -2.0f);
+            waitFor(() => device.OffsetAngle.Pan.Value == 1.5f && device.OffsetAngle.Tilt.Value == -2.0f);
+            device.SetOffsetAngle(2.5f, -1.0f);
+            waitFor(() => panTilt.OffsetPan == 250 && panTilt.OffsetTilt == -100 && device.OffsetAngle.Pan.Value == 2.5f);
+            device.SetOffsetAngle(0.0f, 0.0f);
+            waitFor(() => panTilt.OffsetPan == 0 && panTilt.OffsetTilt == 0 && device.OffsetAngle.Pan.Value == 0.0f);
+        }
+
+        [Fact]
         public void PanTiltMovesThroughEncapsulatedCommands()
         {
             foreach (AxisDirectionType axis in Enum.GetValues(typeof(AxisDirectionType)))

@@ -113,8 +113,8 @@ namespace ObneVex.Devices
 
             assertCoordinates(pan, tilt);
             // The offset is applied through the user-coordinate origin rather than by queueing a
-            // command directly from here.
-            OffsetUserCoordinatesOriginByAngles(newOffsetAngle);
+            // command directly from here. That command shifts the origin, so it gets the change from the current offset.
+            OffsetUserCoordinatesOriginByAngles(new CoordinatesFloatType(pan - OffsetAngle.Pan.Value, tilt - OffsetAngle.Tilt.Value));
         }
         public void SetHomeCoordinates(Single pan, Single tilt)
         {
