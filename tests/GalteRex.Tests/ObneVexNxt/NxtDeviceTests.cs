@@ -115,6 +115,17 @@ namespace GalteRex.Tests.ObneVexNxt
         }
 
         [Fact]
+        public void BoardStatusComesBackFromItsHashtable()
+        {
+            ApbBoardDetailsType details = new ApbBoardDetailsType(OperationalStatusType.LOWPOWER, 2, 0, 0, 1,
+                ConnectionStateType.Connected, 6, 11.0, false);
+            System.Collections.Hashtable written = details.ToHashtable();
+            ApbBoardDetailsType copy = new ApbBoardDetailsType();
+            copy.FromHashtable(new System.Collections.Hashtable { { "Status", written["Status"] } });
+            Assert.Equal(OperationalStatusType.LOWPOWER, copy.Status);
+        }
+
+        [Fact]
         public void AmplifiersReportInTheApbForm()
         {
             waitFor(() => device.AmplifierDetailsList.Count == TelvotecMassNotificationSimulator.DEFAULT_AMPLIFIER_COUNT
@@ -122,6 +133,17 @@ namespace GalteRex.Tests.ObneVexNxt
             Assert.IsType<ApbDetailsType>(device.AmplifierDetailsList[0]);
             Assert.True(device.IsAmplifierOn(0));
             Assert.False(device.IsAmplifierOn(1));
+        }
+
+        [Fact]
+        public void SetOffsetAngleSetsTheOffsetRatherThanAddingToIt()
+        {
+            device.SetOffsetAngle(1.5f, -2.0f);
+            waitFor(() => device.OffsetAngle.Pan.Value == 1.5f && device.OffsetAngle.Tilt.Value == -2.0f);
+            device.SetOffsetAngle(2.5f, -1.0f);
+            waitFor(() => panTilt.OffsetPan == 250 && panTilt.OffsetTilt == -100 && device.OffsetAngle.Pan.Value == 2.5f);
+            device.SetOffsetAngle(0.0f, 0.0f);
+            waitFor(() => panTilt.OffsetPan == 0 && panTilt.OffsetTilt == 0 && device.OffsetAngle.Pan.Value == 0.0f);
         }
 
         [Fact]

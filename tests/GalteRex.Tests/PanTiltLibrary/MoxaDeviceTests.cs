@@ -1,4 +1,6 @@
 using System;
+using System.ComponentModel;
+using System.Reflection;
 using System.Threading;
 using PanTiltLibrary.Devices;
 using PanTiltLibrary.Protocol.Telvotec;
@@ -96,6 +98,27 @@ namespace GalteRex.Tests.PanTiltLibrary
             TestWait.For(() => device.OffsetAngle.Pan.Value == 1.5f && device.OffsetAngle.Tilt.Value == -2.0f);
             device.ClearOffsetCenter();
             TestWait.For(() => standIn.OffsetPan == 0 && device.OffsetAngle.Pan.Value == 0.0f);
+        }
+
+        [Fact]
+        public void SetOffsetAngleSetsTheOffsetRatherThanAddingToIt()
+        {
+            device.SetOffsetAngle(1.5f, -2.0f);
+            TestWait.For(() => device.OffsetAngle.Pan.Value == 1.5f && device.OffsetAngle.Tilt.Value == -2.0f);
+
+            device.SetOffsetAngle(2.5f, -1.0f);
+            TestWait.For(() => standIn.OffsetPan == 250 && standIn.OffsetTilt == -100);
+            TestWait.For(() => device.OffsetAngle.Pan.Value == 2.5f && device.OffsetAngle.Tilt.Value == -1.0f);
+        }
+
+        [Fact]
+        public void FailedConfigFileDeleteKeepsItsFailure()
+        {
+            // Nothing listens on this port, so the telnet session of the delete fails.
+            device.TelnetPort = TestWait.FreePort();
+            BindingFlags flags = BindingFlags.Instance | BindingFlags.NonPublic;
+            typeof(MoxaDevice).GetMethod("backgroundWorkerFileDelete_DoWork", flags).Invoke(device, new object[] { device, new DoWorkEventArgs(null) });
+            Assert.Equal("Telnet_failure", typeof(MoxaDevice).GetField("firmwareUpdateResult", flags).GetValue(device).ToString());
         }
 
         [Fact]

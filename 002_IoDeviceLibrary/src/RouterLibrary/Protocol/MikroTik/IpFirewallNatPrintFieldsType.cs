@@ -62,11 +62,11 @@ namespace RouterLibrary.Protocol.MikroTik
                 // one line from the response looks like this:
                 // chain=srcnat action=masquerade
 
-                string[] splitItem = mikroTikResponseMessage[index].Split('=');
+                string[] splitItem = mikroTikResponseMessage[index].Split(new char[] { '=' }, 3);
 
                 // A line such as "=chain=srcnat" splits into "", "chain" and "srcnat", which is
-                // why exactly three parts are required. A value that itself holds '=' gives more
-                // parts and ends parsing.
+                // why exactly three parts are required. A value that itself holds '=' stays whole in
+                // the third part.
                 if (splitItem.Length != 3)
                 {
                     // Reply markers like "!re" or "!done" split into a single part and are
@@ -120,13 +120,13 @@ namespace RouterLibrary.Protocol.MikroTik
                     	break;
 
                     case BYTES_FIELD:
-                        // int.Parse throws on empty or non-numeric text and on counters above
-                        // Int32.MaxValue, and the exception leaves this constructor.
-                        Bytes = int.Parse(splitItem[2]);
+                        // long.Parse throws on empty or non-numeric text, and the exception leaves
+                        // this constructor; counters above Int32.MaxValue are held at Int32.MaxValue.
+                        Bytes = (int)Math.Min(long.Parse(splitItem[2]), int.MaxValue);
                     	break;
 
                     case PACKETS_FIELD:
-                        Packets = int.Parse(splitItem[2]);
+                        Packets = (int)Math.Min(long.Parse(splitItem[2]), int.MaxValue);
                     	break;
 
                     case DSTPORT_FIELD:
