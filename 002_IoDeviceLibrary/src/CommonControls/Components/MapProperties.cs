@@ -627,10 +627,7 @@ namespace CommonControls.Components
                     // Anchors are appended without clearing the existing ones, and a repeated
                     // pixel row or column replaces the earlier map value. The corner and rates
                     // are recomputed after each anchor.
-                    AnchorPoints.Add(mapAnchorPoint);
-                    latitudes[mapAnchorPoint.ImagePoint.Y] = mapAnchorPoint.Coordinate.X;
-                    longitudes[mapAnchorPoint.ImagePoint.X] = mapAnchorPoint.Coordinate.Y;
-                    updateProperties();
+                    AddMapAnchorPoint(mapAnchorPoint);
                     break;
                 default:
                     Debugging.TRACE_EVENT(TraceEventType.Error, Debugging.EVENT_FORMAT_ERROR, className + functionName + ": " + reader.Value + ": " + GetXmlText(reader));
