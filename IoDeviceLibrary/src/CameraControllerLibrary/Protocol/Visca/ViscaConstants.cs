@@ -70,8 +70,8 @@ namespace CameraControllerLibrary.Protocol.Visca
         /// </summary>
         public enum ModeType
         {
-            On = (int)0x02,
-            Off = (int)0x03,
+            On = 0x02,
+            Off = 0x03,
         }
     }
 }
