@@ -35,8 +35,8 @@ namespace CameraControllerLibrary.Protocol.Visca
 
             var methodName = "::" + nameof(ViscaCommand);
             Debugging.TRACE_EVENT(TraceEventType.Verbose, (int)TraceLevelEvents.HIERARCHY_CONSTRUCTORS, className + methodName);
-            PacketType = 1;
-            CategoryCode = 4;
+            PacketType = ViscaConstants.PACKET_TYPE_COMMAND;
+            CategoryCode = ViscaConstants.CATEGORY_CAMERA_1;
         }
 
         public ViscaCommand(byte[] dataBuffer, int startIndex, int dataLength) : base(dataBuffer, startIndex, dataLength)

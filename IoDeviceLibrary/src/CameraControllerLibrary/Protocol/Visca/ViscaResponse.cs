@@ -201,7 +201,7 @@ namespace CameraControllerLibrary.Protocol.Visca
             // Checks run in a fixed order and only the first failure is traced. Example: header
             // 0x90 has the top bit set, sender (0x90 & 0x70) >> 4 = 1 and receiver 0x90 & 0x07 =
             // 0, so it passes.
-            if ((Header & 0x80) != 0x80)
+            if ((Header & ViscaConstants.THE_MASTER_ID) != ViscaConstants.THE_MASTER_ID)
             {
                 text += "Unknown VISCA header.";
                 Debugging.TRACE_EVENT(TraceEventType.Warning, Debugging.TRACE_WARNING, className + methodName + text);
@@ -245,27 +245,27 @@ namespace CameraControllerLibrary.Protocol.Visca
                         // that its getter returns 0.
                         switch (ErrorCode)
                         {
-                            case 0x01:
+                            case ViscaConstants.ERROR_MESSAGE_LENGTH:
                                 ErrorString = "Message length error (>14 bytes)";
                                 text += ErrorString + " - ";
                                 break;
-                            case 0x02:
+                            case ViscaConstants.ERROR_MESSAGE_SYNTAX:
                                 ErrorString = "Syntax Error";
                                 text += ErrorString + " - ";
                                 break;
-                            case 0x03:
+                            case ViscaConstants.ERROR_BUFFERS_FULL:
                                 ErrorString = "Command buffer full";
                                 text += ErrorString + " - ";
                                 break;
-                            case 0x04:
+                            case ViscaConstants.ERROR_MSG_CANCELED:
                                 ErrorString = "Command cancelled";
                                 text += ErrorString + " - ";
                                 break;
-                            case 0x05:
+                            case ViscaConstants.ERROR_SOCKETS_NONE:
                                 ErrorString = "No socket (to be cancelled)";
                                 text += ErrorString + " - ";
                                 break;
-                            case 0x41:
+                            case ViscaConstants.ERROR_EXECUTE_FAIL:
                                 ErrorString = "Command not executable";
                                 text += ErrorString + " - ";
                                 break;
@@ -370,19 +370,19 @@ namespace CameraControllerLibrary.Protocol.Visca
 
             // Three bytes is the smallest frame checked here, with the terminator read at
             // packetLength - 1.
-            if (packetLength < 3)
+            if (packetLength < ViscaConstants.PACKET_MIN_LENGTH)
             {
                 throw new ArgumentOutOfRangeException("Packet length is less than three: " + packetLength);
             }
 
             // The check uses the given length rather than the array length, so trailing bytes past
             // packetLength are ignored.
-            if (packetBuffer[packetLength - 1] != 0xFF)
+            if (packetBuffer[packetLength - 1] != ViscaConstants.PACKET_TERMINATOR)
             {
                 throw new FormatException("Packet with last byte is not terminator: 0x" + String.Format("{0:X}", packetBuffer[packetLength - 1]));
             }
 
-            if ((packetBuffer[0] & 0x80) != 0x80)
+            if ((packetBuffer[0] & ViscaConstants.THE_MASTER_ID) != ViscaConstants.THE_MASTER_ID)
             {
                 throw new FormatException("Packet header incorrect: 0x" + String.Format("{0:X}", packetBuffer[0] & 0x80));
             }

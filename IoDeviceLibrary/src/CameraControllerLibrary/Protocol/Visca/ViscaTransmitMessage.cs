@@ -67,8 +67,8 @@ namespace CameraControllerLibrary.Protocol.Visca
             Data = new Byte[DataLength];
             // 0x81 is written as the header and 0xFF as the terminator; the bytes in between stay
             // zero until a subclass fills them.
-            Header = 0x81;
-            Terminator = 0xFF;
+            Header = ViscaConstants.TX_PACKET_HEADER;
+            Terminator = ViscaConstants.PACKET_TERMINATOR;
 
             Message = string.Empty;
         }
@@ -142,17 +142,17 @@ namespace CameraControllerLibrary.Protocol.Visca
                 throw new ArgumentNullException("Null data buffer.");
             }
             // At least a header, one body byte and the terminator are required.
-            if (packetLength < 3)
+            if (packetLength < ViscaConstants.PACKET_MIN_LENGTH)
             {
                 throw new ArgumentOutOfRangeException("Packet length is less than three: " + packetLength.ToString());
             }
-            if (packetBuffer[packetLength - 1] != 0xFF)
+            if (packetBuffer[packetLength - 1] != ViscaConstants.PACKET_TERMINATOR)
             {
                 throw new FormatException("Packet with last byte is not terminator: 0x" + String.Format("{0:X}", packetBuffer[packetLength - 1]));
             }
             // Only the top bit of the header is checked; the message shows the masked value, so it
             // always reads 0x0.
-            if ((packetBuffer[0] & 0x80) != 0x80)
+            if ((packetBuffer[0] & ViscaConstants.THE_MASTER_ID) != ViscaConstants.THE_MASTER_ID)
             {
                 throw new FormatException("Packet header incorrect: 0x" + String.Format("{0:X}", packetBuffer[0] & 0x80));
             }
@@ -204,7 +204,7 @@ namespace CameraControllerLibrary.Protocol.Visca
             string methodName = "::IsEndOfPacket";
             TRACE_EVENT(TraceEventType.Verbose, 16, className + methodName);
             //Visca response terminator
-            if (responseByte == 0xFF)
+            if (responseByte == ViscaConstants.PACKET_TERMINATOR)
                 return true;
 
             return false;
