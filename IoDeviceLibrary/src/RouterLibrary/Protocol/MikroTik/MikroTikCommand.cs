@@ -296,8 +296,7 @@ namespace RouterLibrary.Protocol.MikroTik
 			{
 				byte[] pom = BitConverter.GetBytes(delka);
 
-				byte[] rv = new byte[] { pom[0] };
-				return rv;
+				return new byte[] { pom[0] };
 			}
 
 			if (delka < 0x4000)
@@ -309,8 +308,7 @@ namespace RouterLibrary.Protocol.MikroTik
 
 				byte[] pom = BitConverter.GetBytes(delka);
 
-				byte[] rv = new byte[] { pom[1], pom[0] };
-				return rv;
+				return new byte[] { pom[1], pom[0] };
 			}
 
 			if (delka < 0x200000)
@@ -320,8 +318,7 @@ namespace RouterLibrary.Protocol.MikroTik
 
 				byte[] pom = BitConverter.GetBytes(delka);
 
-				byte[] rv = new byte[] { pom[2], pom[1], pom[0] };
-				return rv;
+				return new byte[] { pom[2], pom[1], pom[0] };
 			}
 
 			if (delka < 0x10000000)
@@ -332,16 +329,14 @@ namespace RouterLibrary.Protocol.MikroTik
 
 				byte[] pom = BitConverter.GetBytes(delka);
 
-				byte[] rv = new byte[] { pom[3], pom[2], pom[1], pom[0] };
-				return rv;
+				return new byte[] { pom[3], pom[2], pom[1], pom[0] };
 			}
 
 			// Lengths from 0x10000000 up are sent as 0xF0 followed by the full four bytes, most
 			// significant first.
 			byte[] pom3 = BitConverter.GetBytes(delka);
 
-			byte[] rv2 = new byte[] { 0xF0, pom3[3], pom3[2], pom3[1], pom3[0] };
-			return rv2;
+			return new byte[] { 0xF0, pom3[3], pom3[2], pom3[1], pom3[0] };
 		}
 		#endregion Private Methods
 	}

@@ -155,8 +155,7 @@ namespace VideoStreamerControls.Onvif.Helpers
             var p1Converted = MouseToImageCoordinates(new Point(source.Left, source.Top), videoSize.Width, videoSize.Height, imageRes.Width, imageRes.Height, hostControlSize.Width, hostControlSize.Height);           
             var width = Convert.ToInt32(source.Width * zoomFactor);
             var height = Convert.ToInt32(source.Height * zoomFactorVertical);
-            var result = new Rectangle(p1Converted, new Size(width, height));
-            return result;
+            return new Rectangle(p1Converted, new Size(width, height));
         }
     }
 }
