@@ -224,9 +224,9 @@ namespace RouterLibrary.Protocol.MikroTik {
                         Status = splitString[2];
                         break;
                     case ADDRESS_FIELD:
-                        string[] array1 = splitString[2].Split('/');
-                        IpAddress = array1[0];
-                        int maskNumber = Convert.ToInt32(array1[1]);
+                        string[] ipAndSubMaskNumber = splitString[2].Split('/');
+                        IpAddress = ipAndSubMaskNumber[0];
+                        int maskNumber = Convert.ToInt32(ipAndSubMaskNumber[1]);
                         SubnetMask = CommonUtilities.GetSubMaskFromMaskNumber(maskNumber);
                         break;
                     case GATEWAY_FIELD:
