@@ -564,23 +564,23 @@ namespace CommonControls.UserControls.DeviceManagers
 				return false;
 			}
 
-			string[] computerndAddressValues = value.Split( '.' );
-			if( computerndAddressValues.Length != 4 )
+			string[] octets = value.Split( '.' );
+			if( octets.Length != 4 )
 			{
 				string message = "Invalid multicast IP address octet count: " + value;
 				ShowDataError( message );
 				return false;
 			}
 
-			foreach( string computerndAddress in computerndAddressValues )
+			foreach( string octet in octets )
 			{
-				int computerndAddressValue = 0;
+				int octetValue = 0;
 				// int.TryParse accepts a leading sign and surrounding whitespace. " 7" and "+7"
 				// therefore pass as octets, but "-0" also passes as 0.
-				bool success = int.TryParse( computerndAddress, out computerndAddressValue );
-				if( ( !success || computerndAddressValue < 0 ) || computerndAddressValue > 255 )
+				bool success = int.TryParse( octet, out octetValue );
+				if( ( !success || octetValue < 0 ) || octetValue > 255 )
 				{
-					string message = "Multicast IP address octet out of range: " + computerndAddress;
+					string message = "Multicast IP address octet out of range: " + octet;
 					ShowDataError( message );
 					return false;
 				}

@@ -1130,9 +1130,9 @@ namespace NAudio.Telvotec.Dsp
                 {
 
                     // filter first channel samples
-                    var sampleValathresholdueLow = buffer[n];
-                    sampleValathresholdueLow = filterValueLow.Transform(sampleValathresholdueLow);
-                    waveFileWriter.WriteSample(sampleValathresholdueLow);
+                    var sampleValueLow = buffer[n];
+                    sampleValueLow = filterValueLow.Transform(sampleValueLow);
+                    waveFileWriter.WriteSample(sampleValueLow);
 
                     // For stereo, n steps 2 then back 1, which reaches the right sample of the
                     // same frame. For mono, it simply steps 1.
@@ -1148,9 +1148,9 @@ namespace NAudio.Telvotec.Dsp
                         }
 
                         // filter second channel samples
-                        var sampleValathresholdueHigh = buffer[n];
-                        sampleValathresholdueHigh = filterValueHigh.Transform(sampleValathresholdueHigh);
-                        waveFileWriter.WriteSample(sampleValathresholdueHigh);
+                        var sampleValueHigh = buffer[n];
+                        sampleValueHigh = filterValueHigh.Transform(sampleValueHigh);
+                        waveFileWriter.WriteSample(sampleValueHigh);
                         n++;
                     }
                 }
@@ -1250,12 +1250,12 @@ namespace NAudio.Telvotec.Dsp
                 {
 
                     // filter first channel samples
-                    var sampleValathresholdueLow = buffer[n];
-                    sampleValathresholdueLow = filterValueLow.Transform(sampleValathresholdueLow);
+                    var sampleValueLow = buffer[n];
+                    sampleValueLow = filterValueLow.Transform(sampleValueLow);
 
                     try
                     {
-                        waveFileWriter.WriteSample(sampleValathresholdueLow);
+                        waveFileWriter.WriteSample(sampleValueLow);
                     }
                     catch (ApplicationException ex)
                     {
@@ -1290,9 +1290,9 @@ namespace NAudio.Telvotec.Dsp
                         }
 
                         // filter second channel samples
-                        var sampleValathresholdueHigh = buffer[n];
-                        sampleValathresholdueHigh = filterValueHigh.Transform(sampleValathresholdueHigh);
-                        waveFileWriter.WriteSample(sampleValathresholdueHigh);
+                        var sampleValueHigh = buffer[n];
+                        sampleValueHigh = filterValueHigh.Transform(sampleValueHigh);
+                        waveFileWriter.WriteSample(sampleValueHigh);
                         n++;
                     }
                 }
