@@ -98,8 +98,8 @@ namespace NAudio.Telvotec.Dsp {
     #region CONSTRUCTORS
 
     public DtmfDetector () {
-      string serr = "::DtmfDetector";
-      Debugging.TRACE_EVENT ( TraceEventType.Verbose, 16, className + serr );
+      string methodName = "::DtmfDetector";
+      Debugging.TRACE_EVENT ( TraceEventType.Verbose, 16, className + methodName );
       // Initialization.
       dtmfMagnitudes = new List<Point> ();
       string[] names = Enum.GetNames ( typeof ( DtmfKeys ) );
@@ -131,16 +131,16 @@ namespace NAudio.Telvotec.Dsp {
     // [ new StoppedEventArgs ( e.Exception ) ] to create a new instance of these event arg instances
     // for each of our delegates will guarantee thread safety here.
     private void               audioInputDeviceManager_DataAvailable ( object sender, WaveInEventArgs e ) {
-      string serr = "::audioInputDeviceManager_DataAvailable";
-      Debugging.TRACE_EVENT ( TraceEventType.Verbose, 16, className + serr );
+      string methodName = "::audioInputDeviceManager_DataAvailable";
+      Debugging.TRACE_EVENT ( TraceEventType.Verbose, 16, className + methodName );
       if ( WaveInDataAvailable != null ) {
         WaveInDataAvailable ( this, e );
       }
     }
 
     private void                audioInputDeviceManager_RecordingStopped ( object sender, StoppedEventArgs e ) {
-      string serr = "::audioInputDeviceManager_RecordingStopped";
-      Debugging.TRACE_EVENT ( TraceEventType.Verbose, 16, className + serr );
+      string methodName = "::audioInputDeviceManager_RecordingStopped";
+      Debugging.TRACE_EVENT ( TraceEventType.Verbose, 16, className + methodName );
       // When the device stops recording, this detector detaches its handlers too, so IsActive is
       // not left set.
       Stop ();
@@ -151,8 +151,8 @@ namespace NAudio.Telvotec.Dsp {
     #region PUBLIC METHODS
 
     public override void                             Dispose () {
-      string serr = "::Dispose";
-      Debugging.TRACE_EVENT ( TraceEventType.Verbose, 16, className + serr );
+      string methodName = "::Dispose";
+      Debugging.TRACE_EVENT ( TraceEventType.Verbose, 16, className + methodName );
       if ( audioInputDeviceManager != null ) {
         audioInputDeviceManager.Dispose ();
         audioInputDeviceManager = null;
@@ -163,8 +163,8 @@ namespace NAudio.Telvotec.Dsp {
     //      Channels = ( 1 || 2 )
     //      BitsPerSample = ( 8 || 16 || 24 )
     public void                                      StartRecording () {
-      string serr = "::StartRecording";
-      Debugging.TRACE_EVENT ( TraceEventType.Verbose, 16, className + serr );
+      string methodName = "::StartRecording";
+      Debugging.TRACE_EVENT ( TraceEventType.Verbose, 16, className + methodName );
       if ( AudioInputDeviceManager == null ) {
         return;     // No default device selected.
       }
@@ -172,8 +172,8 @@ namespace NAudio.Telvotec.Dsp {
     }
 
     public void                                      StopRecording () {
-      string serr = "::StopRecording";
-      Debugging.TRACE_EVENT ( TraceEventType.Verbose, 16, className + serr );
+      string methodName = "::StopRecording";
+      Debugging.TRACE_EVENT ( TraceEventType.Verbose, 16, className + methodName );
       Stop ();
     }
 
@@ -182,8 +182,8 @@ namespace NAudio.Telvotec.Dsp {
     #region IAUDIODEVICEMANAGED DELEGATES [ AudioFileTaskRunner | MinimalAudioRecorder ]
 
     protected override void                          Start () {
-      string serr = "::Start";
-      Debugging.TRACE_EVENT ( TraceEventType.Verbose, 16, className + serr );
+      string methodName = "::Start";
+      Debugging.TRACE_EVENT ( TraceEventType.Verbose, 16, className + methodName );
       // A second start while already active would subscribe the handlers twice.
       if ( IsActive ) {
         return;         // Softly cling to the previous actively recording audio stream.
@@ -199,8 +199,8 @@ namespace NAudio.Telvotec.Dsp {
     }
 
     protected override void                          Stop () {
-      string serr = "::Stop";
-      Debugging.TRACE_EVENT ( TraceEventType.Verbose, 16, className + serr );
+      string methodName = "::Stop";
+      Debugging.TRACE_EVENT ( TraceEventType.Verbose, 16, className + methodName );
       if ( !IsActive ) {
         return;         // Duplicate.
       }
@@ -219,8 +219,8 @@ namespace NAudio.Telvotec.Dsp {
     #region UPDATE WAVEFORMAT
 
     protected override void                          UpdateWaveFormat () {
-      string serr = "::UpdateWaveFormat";
-      Debugging.TRACE_EVENT ( TraceEventType.Verbose, 16, className + serr );
+      string methodName = "::UpdateWaveFormat";
+      Debugging.TRACE_EVENT ( TraceEventType.Verbose, 16, className + methodName );
       if ( AudioInputDeviceManager == null ) {
         return;         // No device was selected.
       }
@@ -231,8 +231,8 @@ namespace NAudio.Telvotec.Dsp {
     #region PROPERTY CHANGE SINKS
 
     protected override void                          AudioDeviceManager_PropertyChanged ( object sender, PropertyChangedEventArgs e ) {
-      string serr = "::AudioDeviceManager_PropertyChanged";
-      Debugging.TRACE_EVENT ( TraceEventType.Verbose, 16, className + serr );
+      string methodName = "::AudioDeviceManager_PropertyChanged";
+      Debugging.TRACE_EVENT ( TraceEventType.Verbose, 16, className + methodName );
       base.AudioDeviceManager_PropertyChanged ( sender, e );
       if ( e == null ) {
         return;
@@ -256,8 +256,8 @@ namespace NAudio.Telvotec.Dsp {
     #region CREATE SERVICE EVENTS dispatcher
 
     protected override void                          OnFftCalculated(FftEventArgs e) {
-      string serr = "::OnFftCalculated";
-      Debugging.TRACE_EVENT ( TraceEventType.Verbose, 16, className + serr );
+      string methodName = "::OnFftCalculated";
+      Debugging.TRACE_EVENT ( TraceEventType.Verbose, 16, className + methodName );
       int kWindowLength = 8; // Magic number per FftEventArgs description in FftCalculated.
 
       // Search normal DTMF frequency ranges.
@@ -369,8 +369,8 @@ namespace NAudio.Telvotec.Dsp {
     }
 
     protected override void                          OnMaximumCalculated ( MaxSampleEventArgs e) {
-      string serr = "::OnMaximumCalculated";
-      Debugging.TRACE_EVENT ( TraceEventType.Verbose, 16, className + serr );
+      string methodName = "::OnMaximumCalculated";
+      Debugging.TRACE_EVENT ( TraceEventType.Verbose, 16, className + methodName );
 
       base.OnMaximumCalculated ( e );
     }
@@ -380,8 +380,8 @@ namespace NAudio.Telvotec.Dsp {
     #region FACTORY DELEGATES
 
     private void                               initializeAudioInputDeviceManager () {
-      string serr = "::initializeAudioInputDeviceManager";
-      Debugging.TRACE_EVENT ( TraceEventType.Verbose, 16, className + serr );
+      string methodName = "::initializeAudioInputDeviceManager";
+      Debugging.TRACE_EVENT ( TraceEventType.Verbose, 16, className + methodName );
       // This guard keeps PropertyChanged from being subscribed more than once to the shared
       // instance.
       if ( audioInputDeviceManager != null ) {

@@ -42,16 +42,16 @@ namespace NAudioControls.UserControls.AudioIo
 
         public UserControlMicrophoneAdvanced()
         {
-            string newStr = "::UserControlMicrophoneAdvanced";
-            Debugging.TRACE_EVENT(TraceEventType.Verbose, 16, className + newStr);
+            string methodName = "::UserControlMicrophoneAdvanced";
+            Debugging.TRACE_EVENT(TraceEventType.Verbose, 16, className + methodName);
             InitializeComponent();
             initializePropterties();
         }
 
         public void LoadOptionSettings()
         {
-            string newStr = "::LoadOptionSettings";
-            Debugging.TRACE_EVENT(TraceEventType.Verbose, 16, className + newStr);
+            string methodName = "::LoadOptionSettings";
+            Debugging.TRACE_EVENT(TraceEventType.Verbose, 16, className + methodName);
             if (microphoneManager == null || microphoneManager.MicrophoneAcquired == null)
             {
                 return;
@@ -69,14 +69,14 @@ namespace NAudioControls.UserControls.AudioIo
             }
             catch (Exception Exc)
             {
-                Debugging.TRACE_EVENT(TraceEventType.Warning, 4, className + newStr + ": " + Exc.ToString());
+                Debugging.TRACE_EVENT(TraceEventType.Warning, 4, className + methodName + ": " + Exc.ToString());
             }
         }
 
         public void SaveOptionSettings()
         {
-            string newStr = "::SaveOptionSettings";
-            Debugging.TRACE_EVENT(TraceEventType.Verbose, 16, className + newStr);
+            string methodName = "::SaveOptionSettings";
+            Debugging.TRACE_EVENT(TraceEventType.Verbose, 16, className + methodName);
             if (microphoneManager == null || microphoneManager.MicrophoneAcquired == null)
             {
                 return;
@@ -91,14 +91,14 @@ namespace NAudioControls.UserControls.AudioIo
             }
             catch (Exception Exc)
             {
-                Debugging.TRACE_EVENT(TraceEventType.Warning, 4, className + newStr + ": " + Exc.ToString());
+                Debugging.TRACE_EVENT(TraceEventType.Warning, 4, className + methodName + ": " + Exc.ToString());
             }
         }
 
         public void RestoreDefaultOptionSettings()
         {
-            string newStr = "::RestoreDefaultOptionSettings";
-            Debugging.TRACE_EVENT(TraceEventType.Verbose, 16, className + newStr);
+            string methodName = "::RestoreDefaultOptionSettings";
+            Debugging.TRACE_EVENT(TraceEventType.Verbose, 16, className + methodName);
             try
             {
                 // Reset restores the stored defaults first so LoadOptionSettings applies them to
@@ -109,7 +109,7 @@ namespace NAudioControls.UserControls.AudioIo
             }
             catch (Exception Exc)
             {
-                Debugging.TRACE_EVENT(TraceEventType.Error, 2, className + newStr + ": Error restoring default option settings: " + Exc.ToString());
+                Debugging.TRACE_EVENT(TraceEventType.Error, 2, className + methodName + ": Error restoring default option settings: " + Exc.ToString());
             }
         }
 
@@ -118,8 +118,8 @@ namespace NAudioControls.UserControls.AudioIo
         /// </summary>
         private void initializePropterties()
         {
-            string newStr = "::initializePropterties";
-            Debugging.TRACE_EVENT(TraceEventType.Verbose, 16, className + newStr);
+            string methodName = "::initializePropterties";
+            Debugging.TRACE_EVENT(TraceEventType.Verbose, 16, className + methodName);
             //Initialize Delegates
             comboBoxMicrophoneSampleRateSelectedIndexChanged = new EventHandler(this.comboBoxMicrophoneSampleRate_SelectedIndexChanged);
             // The delegate is kept in a field so it can be removed and re-added around rebuilding
@@ -128,7 +128,7 @@ namespace NAudioControls.UserControls.AudioIo
             microphoneManager = MicrophoneDeviceManager.Instance;
             if (microphoneManager == null)
             {
-                Debugging.TRACE_EVENT(TraceEventType.Warning, 4, className + newStr + ": microphoneManager == null");
+                Debugging.TRACE_EVENT(TraceEventType.Warning, 4, className + methodName + ": microphoneManager == null");
                 return;
             }
             microphoneManagerPropertyChangedEventHandler = new EventHandler(this.microphoneManager_PropertyChanged);
@@ -153,8 +153,8 @@ namespace NAudioControls.UserControls.AudioIo
         /// </summary>
         private void dispose()
         {
-            string newStr = "::dispose";
-            Debugging.TRACE_EVENT(TraceEventType.Verbose, 16, className + newStr);
+            string methodName = "::dispose";
+            Debugging.TRACE_EVENT(TraceEventType.Verbose, 16, className + methodName);
             if (microphoneManager == null)
             {
                 return;
@@ -174,8 +174,8 @@ namespace NAudioControls.UserControls.AudioIo
         /// <param name="e"></param>
         private void microphoneManager_PropertyChanged(object sender, EventArgs e)
         {
-            string newStr = "::microphoneManager_PropertyChanged";
-            Debugging.TRACE_EVENT(TraceEventType.Verbose, 16, className + newStr);
+            string methodName = "::microphoneManager_PropertyChanged";
+            Debugging.TRACE_EVENT(TraceEventType.Verbose, 16, className + methodName);
             // Manager notifications can arrive on a non-UI thread; the same handler is re-posted
             // to the UI thread and the current call does nothing further.
             if (InvokeRequired)
@@ -189,7 +189,7 @@ namespace NAudioControls.UserControls.AudioIo
                 catch (Exception Exc)
                 {
                     string strExc = ": BeginInvoke Exception: " + Exc.ToString();
-                    Debugging.TRACE_EVENT(TraceEventType.Error, 2, className + newStr + strExc);
+                    Debugging.TRACE_EVENT(TraceEventType.Error, 2, className + methodName + strExc);
                 }
                 return;
             }
@@ -234,8 +234,8 @@ namespace NAudioControls.UserControls.AudioIo
         /// </summary>
         private void initializeCompressionTypeComboBox()
         {
-            string newStr = "::initializeCompressionTypeComboBox";
-            Debugging.TRACE_EVENT(TraceEventType.Verbose, 16, className + newStr);
+            string methodName = "::initializeCompressionTypeComboBox";
+            Debugging.TRACE_EVENT(TraceEventType.Verbose, 16, className + methodName);
             comboBoxCompressionType.Items.Clear();
             if (microphoneManager == null || microphoneManager.MicrophoneAcquired == null)
             {
@@ -266,20 +266,20 @@ namespace NAudioControls.UserControls.AudioIo
         /// </summary>
         private void initializeMicrophoneSampleRateComboBox()
         {
-            string newStr = "::initializeMicrophoneSampleRateComboBox";
-            Debugging.TRACE_EVENT(TraceEventType.Verbose, 16, className + newStr);
+            string methodName = "::initializeMicrophoneSampleRateComboBox";
+            Debugging.TRACE_EVENT(TraceEventType.Verbose, 16, className + methodName);
             comboBoxMicrophoneSampleRate.Items.Clear();
             if (microphoneManager == null || microphoneManager.MicrophoneAcquired == null)
             {
                 comboBoxMicrophoneSampleRate.Items.Add("Sample Rate");
-                Debugging.TRACE_EVENT(TraceEventType.Warning, 4, className + newStr + ": microphoneManager == null || microphoneManager.MicrophoneAcquired == null");
+                Debugging.TRACE_EVENT(TraceEventType.Warning, 4, className + methodName + ": microphoneManager == null || microphoneManager.MicrophoneAcquired == null");
                 return;
             }
             int compressionTypeIndex = getCompressionTypeIndex();
             if (compressionTypeIndex < 0)
             {
                 comboBoxMicrophoneSampleRate.Items.Add("Sample Rate");
-                Debugging.TRACE_EVENT(TraceEventType.Warning, 4, className + newStr + ": getCompressionTypeIndex < 0");
+                Debugging.TRACE_EVENT(TraceEventType.Warning, 4, className + methodName + ": getCompressionTypeIndex < 0");
                 return;
             }
             // The selected item's position in Enum.GetNames is used as the index into
@@ -306,8 +306,8 @@ namespace NAudioControls.UserControls.AudioIo
         /// </summary>
         private void updateControlEnableStates()
         {
-            string newStr = "::updateControlEnableStates";
-            Debugging.TRACE_EVENT(TraceEventType.Verbose, 16, className + newStr);
+            string methodName = "::updateControlEnableStates";
+            Debugging.TRACE_EVENT(TraceEventType.Verbose, 16, className + methodName);
             bool state = true;
             if (microphoneManager == null || microphoneManager.MicrophoneAcquired == null)
             {
@@ -329,8 +329,8 @@ namespace NAudioControls.UserControls.AudioIo
         /// <returns></returns>
         private int getCompressionTypeIndex()
         {
-            string newStr = "::getCompressionTypeIndex";
-            Debugging.TRACE_EVENT(TraceEventType.Verbose, 16, className + newStr);
+            string methodName = "::getCompressionTypeIndex";
+            Debugging.TRACE_EVENT(TraceEventType.Verbose, 16, className + methodName);
             // Compares against the full enum name list rather than the combo box items, so the
             // index stays the enum ordinal even when PcmCompressionOnly hides the other names.
             string[] compressionTypes = Enum.GetNames(typeof(CompressionTypesSupportedType));
@@ -341,7 +341,7 @@ namespace NAudioControls.UserControls.AudioIo
                     return i;
                 }
             }
-            Debugging.TRACE_EVENT(TraceEventType.Verbose, 16, className + newStr);
+            Debugging.TRACE_EVENT(TraceEventType.Verbose, 16, className + methodName);
             // Returns -1 when nothing is selected or the placeholder text is shown.
             return -1;
         }
@@ -353,11 +353,11 @@ namespace NAudioControls.UserControls.AudioIo
         /// <param name="e"></param>
         private void comboBoxCompressionType_SelectedIndexChanged(object sender, EventArgs e)
         {
-            string newStr = "::comboBoxCompressionType_SelectedIndexChanged";
-            Debugging.TRACE_EVENT(TraceEventType.Verbose, 16, className + newStr);
+            string methodName = "::comboBoxCompressionType_SelectedIndexChanged";
+            Debugging.TRACE_EVENT(TraceEventType.Verbose, 16, className + methodName);
             if (microphoneManager == null || microphoneManager.MicrophoneAcquired == null)
             {
-                Debugging.TRACE_EVENT(TraceEventType.Warning, 4, className + newStr + ": microphone not acquired.");
+                Debugging.TRACE_EVENT(TraceEventType.Warning, 4, className + methodName + ": microphone not acquired.");
                 return;
             }
             // Returning here ends the loop when the selection was set from the device's own state.
@@ -387,11 +387,11 @@ namespace NAudioControls.UserControls.AudioIo
         /// <param name="e"></param>
         private void comboBoxMicrophoneSampleRate_SelectedIndexChanged(object sender, EventArgs e)
         {
-            string newStr = "::comboBoxMicrophoneSampleRate_SelectedIndexChanged";
-            Debugging.TRACE_EVENT(TraceEventType.Verbose, 16, className + newStr);
+            string methodName = "::comboBoxMicrophoneSampleRate_SelectedIndexChanged";
+            Debugging.TRACE_EVENT(TraceEventType.Verbose, 16, className + methodName);
             if (microphoneManager == null || microphoneManager.MicrophoneAcquired == null)
             {
-                Debugging.TRACE_EVENT(TraceEventType.Warning, 4, className + newStr + ": microphone not acquired.");
+                Debugging.TRACE_EVENT(TraceEventType.Warning, 4, className + methodName + ": microphone not acquired.");
                 return;
             }
             string sampleRateName = Enum.GetName(typeof(SampleRatesSupportedType), (int)comboBoxMicrophoneSampleRate.SelectedItem);

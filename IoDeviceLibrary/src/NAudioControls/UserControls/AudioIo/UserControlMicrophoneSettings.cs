@@ -93,8 +93,8 @@ namespace NAudioControls.UserControls.AudioIo
 
         public UserControlMicrophoneSettings()
         {
-            string subClassName = "::UserControlMicrophoneSettings";
-            CommonLibrary.Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Verbose, (int)CommonLibrary.Debugging.EventID.BasicTrace, className + subClassName);
+            string methodName = "::UserControlMicrophoneSettings";
+            CommonLibrary.Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Verbose, (int)CommonLibrary.Debugging.EventID.BasicTrace, className + methodName);
 
             InitializeComponent();
 
@@ -109,8 +109,8 @@ namespace NAudioControls.UserControls.AudioIo
         /// </summary>
         public void LoadOptionSettings()
         {
-            string subClassName = "::LoadOptionSettings";
-            CommonLibrary.Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Verbose, (int)CommonLibrary.Debugging.EventID.BasicTrace, className + subClassName);
+            string methodName = "::LoadOptionSettings";
+            CommonLibrary.Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Verbose, (int)CommonLibrary.Debugging.EventID.BasicTrace, className + methodName);
 
             if (this.microphoneManager != null)
             {
@@ -133,8 +133,8 @@ namespace NAudioControls.UserControls.AudioIo
         /// </summary>
         public void SaveOptionSettings()
         {
-            string subClassName = "::SaveOptionSettings";
-            CommonLibrary.Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Verbose, (int)CommonLibrary.Debugging.EventID.BasicTrace, className + subClassName);
+            string methodName = "::SaveOptionSettings";
+            CommonLibrary.Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Verbose, (int)CommonLibrary.Debugging.EventID.BasicTrace, className + methodName);
 
             if (this.userControlMicrophoneAdvanced != null)
             {
@@ -153,8 +153,8 @@ namespace NAudioControls.UserControls.AudioIo
 
         public void RestoreDefaultOptionSettings()
         {
-            string subClassName = "::RestoreDefaultOptionSettings";
-            CommonLibrary.Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Verbose, (int)CommonLibrary.Debugging.EventID.BasicTrace, className + subClassName);
+            string methodName = "::RestoreDefaultOptionSettings";
+            CommonLibrary.Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Verbose, (int)CommonLibrary.Debugging.EventID.BasicTrace, className + methodName);
 
             try
             {
@@ -165,7 +165,7 @@ namespace NAudioControls.UserControls.AudioIo
             }
             catch (System.Exception Exception)
             {
-                CommonLibrary.Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Error, (int)CommonLibrary.Debugging.EventID.Error, className + subClassName + ": Error restoring default option settings: " + Exception.ToString());
+                CommonLibrary.Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Error, (int)CommonLibrary.Debugging.EventID.Error, className + methodName + ": Error restoring default option settings: " + Exception.ToString());
             }
         }
 
@@ -175,8 +175,8 @@ namespace NAudioControls.UserControls.AudioIo
 
         protected override void OnLoad(System.EventArgs e)
         {
-            string subClassName = "::OnLoad";
-            CommonLibrary.Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Verbose, (int)CommonLibrary.Debugging.EventID.BasicTrace, className + subClassName);
+            string methodName = "::OnLoad";
+            CommonLibrary.Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Verbose, (int)CommonLibrary.Debugging.EventID.BasicTrace, className + methodName);
 
             base.OnLoad(e);
             // Major version below 6 means the mixer-based input path. Extra directions about
@@ -245,8 +245,8 @@ namespace NAudioControls.UserControls.AudioIo
 
         private void initializePropterties()
         {
-            string subClassName = "::initializePropterties";
-            CommonLibrary.Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Verbose, (int)CommonLibrary.Debugging.EventID.BasicTrace, className + subClassName);
+            string methodName = "::initializePropterties";
+            CommonLibrary.Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Verbose, (int)CommonLibrary.Debugging.EventID.BasicTrace, className + methodName);
 
             DirectionsText = CommonControls.StringResourceManager.Instance.MicrophoneSettingsDirections;
             // The manager is a shared instance, so this control subscribes to it and must
@@ -278,8 +278,8 @@ namespace NAudioControls.UserControls.AudioIo
         /// </summary>
         private void dispose()
         {
-            string subClassName = "::dispose";
-            CommonLibrary.Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Verbose, (int)CommonLibrary.Debugging.EventID.BasicTrace, className + subClassName);
+            string methodName = "::dispose";
+            CommonLibrary.Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Verbose, (int)CommonLibrary.Debugging.EventID.BasicTrace, className + methodName);
 
             if (this.microphoneManager != null && this.eventHandlerMicrophoneManagerPropertyChanged != null)
             {
@@ -292,8 +292,8 @@ namespace NAudioControls.UserControls.AudioIo
 
         private void microphoneManager_PropertyChanged(object sender, System.EventArgs e)
         {
-            string subClassName = "::microphoneManager_PropertyChanged";
-            CommonLibrary.Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Verbose, (int)CommonLibrary.Debugging.EventID.BasicTrace, className + subClassName);
+            string methodName = "::microphoneManager_PropertyChanged";
+            CommonLibrary.Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Verbose, (int)CommonLibrary.Debugging.EventID.BasicTrace, className + methodName);
 
             // PropertyChanged can be raised on a non-UI thread. The same handler is marshalled
             // back through BeginInvoke so that combo boxes are only touched on the UI thread.
@@ -308,7 +308,7 @@ namespace NAudioControls.UserControls.AudioIo
                 catch (System.Exception Exception)
                 {
                     string infoMessage = ": " + "BeginInvoke Exception: " + Exception.ToString();
-                    CommonLibrary.Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Error, (int)CommonLibrary.Debugging.EventID.Error, className + subClassName + infoMessage);
+                    CommonLibrary.Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Error, (int)CommonLibrary.Debugging.EventID.Error, className + methodName + infoMessage);
                 }
             }
             else
@@ -323,8 +323,8 @@ namespace NAudioControls.UserControls.AudioIo
 
         private void comboBoxMicrophoneInitialize()
         {
-            string subClassName = "::comboBoxMicrophoneInitialize";
-            CommonLibrary.Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Verbose, (int)CommonLibrary.Debugging.EventID.BasicTrace, className + subClassName);
+            string methodName = "::comboBoxMicrophoneInitialize";
+            CommonLibrary.Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Verbose, (int)CommonLibrary.Debugging.EventID.BasicTrace, className + methodName);
 
             // Clearing first keeps the items in step with MicrophoneList positions. Repeated
             // refreshes from PropertyChanged would otherwise add duplicates.
@@ -334,7 +334,7 @@ namespace NAudioControls.UserControls.AudioIo
             {
                 if (this.Enabled)
                 {
-                    CommonLibrary.Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Warning, (int)CommonLibrary.Debugging.EventID.InformationalWarning, className + subClassName + ": No audio devices found.");
+                    CommonLibrary.Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Warning, (int)CommonLibrary.Debugging.EventID.InformationalWarning, className + methodName + ": No audio devices found.");
                 }
                 Disable();
                 // With no devices the index is -1, so the SelectedIndexChanged handler returns
@@ -347,7 +347,7 @@ namespace NAudioControls.UserControls.AudioIo
                 foreach (NAudio.Telvotec.AudioIo.MicrophoneProperties microphoneProperties in this.microphoneManager.MicrophoneList)
                 {
                     this.comboBoxMicrophone.Items.Add(microphoneProperties.ToString());
-                    CommonLibrary.Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Information, (int)CommonLibrary.Debugging.EventID.Information, className + subClassName + ": " + microphoneProperties.ToString());
+                    CommonLibrary.Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Information, (int)CommonLibrary.Debugging.EventID.Information, className + methodName + ": " + microphoneProperties.ToString());
                 }
                 // Setting SelectedIndex raises SelectedIndexChanged, which acquires that
                 // microphone again and refreshes the mixer lines.
@@ -359,17 +359,17 @@ namespace NAudioControls.UserControls.AudioIo
 
         private NAudio.Telvotec.AudioIo.MicrophoneProperties getSelectedMicrophoneProperties()
         {
-            string subClassName = "::getSelectedMicrophoneProperties";
-            CommonLibrary.Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Verbose, (int)CommonLibrary.Debugging.EventID.BasicTrace, className + subClassName);
+            string methodName = "::getSelectedMicrophoneProperties";
+            CommonLibrary.Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Verbose, (int)CommonLibrary.Debugging.EventID.BasicTrace, className + methodName);
 
             if (this.comboBoxMicrophone == null || this.comboBoxMicrophone.Items.Count < 0)
             {
-                CommonLibrary.Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Warning, (int)CommonLibrary.Debugging.EventID.InformationalWarning, className + subClassName + ": comboBoxMicrophone == null || comboBoxMicrophone.Items.Count < 0");
+                CommonLibrary.Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Warning, (int)CommonLibrary.Debugging.EventID.InformationalWarning, className + methodName + ": comboBoxMicrophone == null || comboBoxMicrophone.Items.Count < 0");
                 return null;
             }
             if (this.microphoneManager.MicrophoneList == null || this.microphoneManager.MicrophoneList.Count <= 0)
             {
-                CommonLibrary.Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Warning, (int)CommonLibrary.Debugging.EventID.InformationalWarning, className + subClassName + ": this.microphoneManager.MicrophoneList == null || this.microphoneManager.MicrophoneList.Count <= 0");
+                CommonLibrary.Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Warning, (int)CommonLibrary.Debugging.EventID.InformationalWarning, className + methodName + ": this.microphoneManager.MicrophoneList == null || this.microphoneManager.MicrophoneList.Count <= 0");
                     return null;
             }
             // Both the index and the product name come from the combo box text, so they reflect
@@ -393,20 +393,20 @@ namespace NAudioControls.UserControls.AudioIo
                     return mic;
                 }
             }
-            CommonLibrary.Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Warning, (int)CommonLibrary.Debugging.EventID.InformationalWarning, className + subClassName + ": " + productName + " not found.");
+            CommonLibrary.Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Warning, (int)CommonLibrary.Debugging.EventID.InformationalWarning, className + methodName + ": " + productName + " not found.");
             return null;
         }
 
 
         private int getAudioInputDeviceNumber(string microphoneDescription)
         {
-            string subClassName = "::getAudioInputDeviceNumber";
-            CommonLibrary.Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Verbose, (int)CommonLibrary.Debugging.EventID.BasicTrace, className + subClassName);
+            string methodName = "::getAudioInputDeviceNumber";
+            CommonLibrary.Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Verbose, (int)CommonLibrary.Debugging.EventID.BasicTrace, className + methodName);
 
             if (string.IsNullOrEmpty(microphoneDescription))
             {
-                CommonLibrary.Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Warning, (int)CommonLibrary.Debugging.EventID.InformationalWarning, className + subClassName + ": invalid argument.");
-                throw new System.ArgumentNullException(className + subClassName);
+                CommonLibrary.Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Warning, (int)CommonLibrary.Debugging.EventID.InformationalWarning, className + methodName + ": invalid argument.");
+                throw new System.ArgumentNullException(className + methodName);
             }
             string[] descriptionTokens = microphoneDescription.Split(':');
             int deviceNumber = -1;
@@ -423,7 +423,7 @@ namespace NAudioControls.UserControls.AudioIo
             // an index without checking it.
             if (success == false)
             {
-                CommonLibrary.Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Warning, (int)CommonLibrary.Debugging.EventID.InformationalWarning, className + subClassName + ": failed to parse device number integer: " + microphoneDescription);
+                CommonLibrary.Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Warning, (int)CommonLibrary.Debugging.EventID.InformationalWarning, className + methodName + ": failed to parse device number integer: " + microphoneDescription);
             }
             return deviceNumber;
         }
@@ -432,13 +432,13 @@ namespace NAudioControls.UserControls.AudioIo
 
         private string getAudioInputProductName(string microphoneDescription)
         {
-            string subClassName = "::getAudioInputProductName";
-            CommonLibrary.Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Verbose, (int)CommonLibrary.Debugging.EventID.BasicTrace, className + subClassName);
+            string methodName = "::getAudioInputProductName";
+            CommonLibrary.Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Verbose, (int)CommonLibrary.Debugging.EventID.BasicTrace, className + methodName);
 
             if (string.IsNullOrEmpty(microphoneDescription))
             {
-                CommonLibrary.Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Warning, (int)CommonLibrary.Debugging.EventID.InformationalWarning, className + subClassName + ": invalid argument.");
-                throw new System.ArgumentNullException(className + subClassName);
+                CommonLibrary.Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Warning, (int)CommonLibrary.Debugging.EventID.InformationalWarning, className + methodName + ": invalid argument.");
+                throw new System.ArgumentNullException(className + methodName);
             }
             string[] descriptionTokens = microphoneDescription.Split(':');
             string productName = string.Empty;
@@ -455,8 +455,8 @@ namespace NAudioControls.UserControls.AudioIo
 
         private void comboBoxXpAudioInputInitialize()
         {
-            string subClassName = "::comboBoxXpAudioInputInitialize";
-            CommonLibrary.Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Verbose, (int)CommonLibrary.Debugging.EventID.BasicTrace, className + subClassName);
+            string methodName = "::comboBoxXpAudioInputInitialize";
+            CommonLibrary.Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Verbose, (int)CommonLibrary.Debugging.EventID.BasicTrace, className + methodName);
 
             // Major version 6 and above is handled without the mixer, so this combo box stays
             // hidden and empty there.
@@ -474,10 +474,10 @@ namespace NAudioControls.UserControls.AudioIo
             // The mixer is opened on the acquired device's number so that only lines belonging to
             // that input are listed.
             NAudio.Mixer.Mixer mixer = new NAudio.Mixer.Mixer(this.microphoneManager.MicrophoneAcquired.DeviceNumber);
-            CommonLibrary.Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Information, (int)CommonLibrary.Debugging.EventID.Information, className + subClassName + ": " + mixer.ToString());
+            CommonLibrary.Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Information, (int)CommonLibrary.Debugging.EventID.Information, className + methodName + ": " + mixer.ToString());
             foreach (NAudio.Mixer.MixerLine destination in mixer.Destinations)
             {
-                CommonLibrary.Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Information, (int)CommonLibrary.Debugging.EventID.Information, className + subClassName + ": " + destination.ToString());
+                CommonLibrary.Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Information, (int)CommonLibrary.Debugging.EventID.Information, className + methodName + ": " + destination.ToString());
                 if (destination.ComponentType == NAudio.Mixer.MixerLineComponentType.DestinationWaveIn)
                 {
                     foreach (NAudio.Mixer.MixerLine source in destination.Sources)
@@ -489,7 +489,7 @@ namespace NAudioControls.UserControls.AudioIo
                         }
                         foreach (NAudio.Mixer.MixerControl control in source.Controls)
                         {
-                            CommonLibrary.Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Information, (int)CommonLibrary.Debugging.EventID.Information, className + subClassName + ": " + control.ToString());
+                            CommonLibrary.Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Information, (int)CommonLibrary.Debugging.EventID.Information, className + methodName + ": " + control.ToString());
                             // A source line is offered only for each volume control it has. A line
                             // with several volume controls is therefore added more than once.
                             if (control.ControlType != NAudio.Mixer.MixerControlType.Volume)
@@ -520,12 +520,12 @@ namespace NAudioControls.UserControls.AudioIo
 
         private void comboBoxMicrophone_SelectedIndexChanged(object sender, System.EventArgs e)
         {
-            string subClassName = "::comboBoxMicrophone_SelectedIndexChanged";
-            CommonLibrary.Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Verbose, (int)CommonLibrary.Debugging.EventID.BasicTrace, className + subClassName);
+            string methodName = "::comboBoxMicrophone_SelectedIndexChanged";
+            CommonLibrary.Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Verbose, (int)CommonLibrary.Debugging.EventID.BasicTrace, className + methodName);
 
             if (this.recordingLevelUserControl == null || this.comboBoxMicrophone.SelectedIndex < 0)
             {
-                CommonLibrary.Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Warning, (int)CommonLibrary.Debugging.EventID.InformationalWarning, className + subClassName);
+                CommonLibrary.Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Warning, (int)CommonLibrary.Debugging.EventID.InformationalWarning, className + methodName);
                 return;
             }
             // SelectedIndex is used directly as an index into MicrophoneList. This relies on
@@ -538,12 +538,12 @@ namespace NAudioControls.UserControls.AudioIo
 
         private void comboBoxXpAudioInput_SelectedIndexChanged(object sender, System.EventArgs e)
         {
-            string subClassName = "::comboBoxXpAudioInput_SelectedIndexChanged";
-            CommonLibrary.Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Verbose, (int)CommonLibrary.Debugging.EventID.BasicTrace, className + subClassName);
+            string methodName = "::comboBoxXpAudioInput_SelectedIndexChanged";
+            CommonLibrary.Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Verbose, (int)CommonLibrary.Debugging.EventID.BasicTrace, className + methodName);
 
             if (this.recordingLevelUserControl == null || this.comboBoxXpAudioInput.SelectedIndex < 0)
             {
-                CommonLibrary.Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Warning, (int)CommonLibrary.Debugging.EventID.InformationalWarning, className + subClassName);
+                CommonLibrary.Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Warning, (int)CommonLibrary.Debugging.EventID.InformationalWarning, className + methodName);
                 return;
             }
 
