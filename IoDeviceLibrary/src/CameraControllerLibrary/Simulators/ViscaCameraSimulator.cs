@@ -794,7 +794,7 @@ namespace CameraControllerLibrary.Simulators
             this.autoStable = false;
             this.infrared = false;
             this.autoInfrared = false;
-            this.shutterPosition = 5;
+            this.shutterPosition = ShutterPositionConstants.DEFAULT_SHUTTER_POSITION;
             this.autoSlowShutter = true;
             this.autoExposure = AutoExposureTypes.Full_Auto;
 
@@ -883,7 +883,7 @@ namespace CameraControllerLibrary.Simulators
             Debugging.TRACE_EVENT(TraceEventType.Verbose, (int)TraceEventType.Verbose, className + mn);
 
             // A message needs at least 3 bytes before it is parsed.
-            return 3; // command 
+            return ViscaConstants.PACKET_MIN_LENGTH; // command 
         }//=============================================================================
 
         public override Boolean IsStartOfMessage(Byte data)

@@ -114,7 +114,7 @@ namespace CameraControllerLibrary.Protocol.Visca
         /// <summary>
         /// combined maximum with EV7520
         /// </summary>
-        public const int ZOOM_FACTOR_COMBINE_MAXIMUM = ZOOM_FACTOR_OPTICAL_MAXIMUM * 12;
+        public const int ZOOM_FACTOR_COMBINE_MAXIMUM = ZOOM_FACTOR_OPTICAL_MAXIMUM * ZOOM_FACTOR_DIGITAL_MAXIMUM;
 
         /// <summary>
         /// digital zoom factor maximum
@@ -129,6 +129,6 @@ namespace CameraControllerLibrary.Protocol.Visca
         /// <summary>
         /// combined maximum with EV30HD
         /// </summary>
-        public const int ZOOM_FACTOR_COMBINE_MAXIMUM_HD = ZOOM_FACTOR_OPTICAL_MAXIMUM_HD * 12;
+        public const int ZOOM_FACTOR_COMBINE_MAXIMUM_HD = ZOOM_FACTOR_OPTICAL_MAXIMUM_HD * ZOOM_FACTOR_DIGITAL_MAXIMUM;
     }
 }
