@@ -485,7 +485,7 @@ namespace NmeaLibrary.Devices
                     // are made against that copy.
                     if (!this.radarTargets[i].Equals(this.LastTargetLatitudeAndLongitudeSentence))
                     {
-                        this.radarTargets[i] = (IRadarTargetData)this.LastTargetLatitudeAndLongitudeSentence.Clone();
+                        this.radarTargets[i] = this.LastTargetLatitudeAndLongitudeSentence.Clone();
                         OnPropertyChanged("RadarTargets");
                     }
                     break;

@@ -1197,7 +1197,7 @@ namespace CommonControls.UserControls.Map
             MapProperties mapProperties = null;
             if (this.mapIndex >= 0 && this.mapIndex < this.toolStripControlHostComboBoxFileListMap.MapList.Count)
             {
-                mapProperties = (MapProperties)this.toolStripControlHostComboBoxFileListMap.MapList[this.mapIndex];
+                mapProperties = this.toolStripControlHostComboBoxFileListMap.MapList[this.mapIndex];
             }
             // An out-of-range index passes null, which resets the base map. No saved location is
             // applied in that case.
