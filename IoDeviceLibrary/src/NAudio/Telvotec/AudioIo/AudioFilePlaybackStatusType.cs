@@ -90,8 +90,7 @@ namespace NAudio.Telvotec.AudioIo
 
             // Clone goes through the copy constructor, so it carries the same shared AudioFileInfo
             // reference.
-            AudioFilePlaybackStatusType newStatus = new AudioFilePlaybackStatusType(this);
-            return newStatus;
+            return new AudioFilePlaybackStatusType(this);
         }
 
         public override string ToString()
