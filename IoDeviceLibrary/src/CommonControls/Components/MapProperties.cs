@@ -869,10 +869,10 @@ namespace CommonControls.Components
                                     continue;
                                 }
 
-                                double deltaLat = p1.Value - p2.Value;
+                                double deltaLon = p1.Value - p2.Value;
                                 int    deltaPixels = p1.Key - p2.Key;
                                     
-                                sum += Math.Abs(deltaLat/deltaPixels);
+                                sum += Math.Abs(deltaLon/deltaPixels);
                                 count++;
                             }
                         }                            
