@@ -1494,11 +1494,11 @@ namespace CameraControllerLibrary.Simulators
 
                             OnPropertyChanged("DigitalZoomCsMode");
 
-                            string s2;
+                            string modeString;
                             if (digitalZoomCsMode == true)
-                                s2 = "Separate Mode";
-                            else s2 = "Combine Mode";
-                            Debugging.TRACE_EVENT(TraceEventType.Information, (int)TraceEventType.Information, className + mn + ": Mode: " + s2);
+                                modeString = "Separate Mode";
+                            else modeString = "Combine Mode";
+                            Debugging.TRACE_EVENT(TraceEventType.Information, (int)TraceEventType.Information, className + mn + ": Mode: " + modeString);
                         }
                     }
                     else if (viscaCommand is ViscaShutterPositionDirectCommand)
