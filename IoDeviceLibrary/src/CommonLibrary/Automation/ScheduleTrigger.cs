@@ -881,23 +881,23 @@ namespace CommonLibrary.Automation
 				case ScheduleType.second:
 					// The interval is a whole count of the unit, multiplied as a long, so the span
 					// is exact.
-					factor = new TimeSpan((uint)this.ScheduleInterval * TimeSpan.TicksPerSecond);
+					factor = new TimeSpan(this.ScheduleInterval * TimeSpan.TicksPerSecond);
 					break;
 
 				case ScheduleType.minute:
-					factor = new TimeSpan((uint)this.ScheduleInterval * TimeSpan.TicksPerMinute);
+					factor = new TimeSpan(this.ScheduleInterval * TimeSpan.TicksPerMinute);
 					break;
 
 				case ScheduleType.hour:
-					factor = new TimeSpan((uint)this.ScheduleInterval * TimeSpan.TicksPerHour);
+					factor = new TimeSpan(this.ScheduleInterval * TimeSpan.TicksPerHour);
 					break;
 
 				case ScheduleType.day:
-					factor = new TimeSpan((uint)this.ScheduleInterval * TimeSpan.TicksPerDay);
+					factor = new TimeSpan(this.ScheduleInterval * TimeSpan.TicksPerDay);
 					break;
 
 				case ScheduleType.week:
-					factor = new TimeSpan(7 * (uint)this.ScheduleInterval * TimeSpan.TicksPerDay);
+					factor = new TimeSpan(7 * this.ScheduleInterval * TimeSpan.TicksPerDay);
 					break;
 
 				case ScheduleType.month:
