@@ -1753,10 +1753,10 @@ namespace GalteRex
             // stops group playback.
             if (result != DialogResult.OK)
             {
-                if ((((CommonLibrary.Devices.DeviceManager)TelvotecGroupManager).AutomationManager != null) &&
-                    (((CommonLibrary.Devices.DeviceManager)TelvotecGroupManager).AutomationManager.EventCount > 0))
+                if ((TelvotecGroupManager.AutomationManager != null) &&
+                    (TelvotecGroupManager.AutomationManager.EventCount > 0))
                 {
-                    ((CommonLibrary.Devices.DeviceManager)TelvotecGroupManager).AutomationManager.Abort();
+                    TelvotecGroupManager.AutomationManager.Abort();
                 }
                 else
                 {

@@ -714,7 +714,7 @@ namespace CommonLibrary.Servers
           if(requestState.RunWorkerCompleted != null)
             requestState.RunWorkerCompleted(requestState, 
               new RunWorkerCompletedEventArgs(null, 
-              (Exception)null, false));
+              null, false));
         }
       }
       catch(System.Exception ex)
