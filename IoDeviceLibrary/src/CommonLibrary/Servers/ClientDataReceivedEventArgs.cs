@@ -58,8 +58,7 @@ namespace CommonLibrary.Servers {
                 Buffer.BlockCopy(Data, 0, data, 0, length);
             }
             // The copy carries this instance's Length, or the number of bytes copied if that is fewer.
-            ClientDataReceivedEventArgs obj = new ClientDataReceivedEventArgs(Sender, data, Math.Min(Length, data.Length));
-            return obj;
+            return new ClientDataReceivedEventArgs(Sender, data, Math.Min(Length, data.Length));
         }
 
         public override bool Equals(object obj) {
@@ -113,8 +112,7 @@ namespace CommonLibrary.Servers {
             }
             // Compares the whole arrays, not just the first Length bytes, so two buffers that
             // agree only up to Length are unequal.
-            var lRet = (a.Data == null || b.Data == null) ? a.Data == b.Data : a.Data.SequenceEqual<byte>(b.Data);
-            return lRet;
+            return (a.Data == null || b.Data == null) ? a.Data == b.Data : a.Data.SequenceEqual<byte>(b.Data);
         }
     }
 }

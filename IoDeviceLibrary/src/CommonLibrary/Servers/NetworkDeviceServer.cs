@@ -412,9 +412,7 @@ namespace CommonLibrary.Servers
                 clients += "," + client;
             }
 
-            string name = info + "," + temp + "," + mltpl + clients;
-
-            return name;
+            return info + "," + temp + "," + mltpl + clients;
         }
 
         public override void WriteXml(XmlWriter writer)

@@ -744,8 +744,7 @@ namespace CommonLibrary.Servers
             using (var inputStream = new StreamReader(request.InputStream, request.ContentEncoding))
             {
                 var requestString = inputStream.ReadToEnd();
-                string decodedRequestString = HttpUtility.UrlDecode(requestString);
-                return decodedRequestString;
+                return HttpUtility.UrlDecode(requestString);
             }
         }
         private void logDebugInfo(HttpListenerState requestState)
