@@ -394,12 +394,12 @@ namespace CommonLibrary.Servers
                 info += Port.ToString();
             }
 
-            string temp = Encoding.ToString();
+            string encodingName = Encoding.ToString();
             // This keeps only the text after the last '.', which shortens the encoding's type name
             // for display.
-            if(temp.Contains('.'))
+            if(encodingName.Contains('.'))
             {
-                temp = temp.Substring(temp.LastIndexOf('.') + 1);
+                encodingName = encodingName.Substring(encodingName.LastIndexOf('.') + 1);
             }
             string mltpl = "multi-connect";
             if (!AllowSameIpMultipleConnections)
@@ -412,7 +412,7 @@ namespace CommonLibrary.Servers
                 clients += "," + client;
             }
 
-            return info + "," + temp + "," + mltpl + clients;
+            return info + "," + encodingName + "," + mltpl + clients;
         }
 
         public override void WriteXml(XmlWriter writer)
@@ -1020,41 +1020,41 @@ namespace CommonLibrary.Servers
             string callSign = "::" + nameof(ParseXml);
             Debugging.TRACE_EVENT(TraceEventType.Verbose, 16, className + callSign);
 
-            string tmp2 = string.Empty;
+            string xmlText = string.Empty;
             switch (reader.Name)
             {
                 case XML_IpAddress:
                     {
                         IpAddress = GetXmlText(reader);
-                        tmp2 = IpAddress;
-                        Debugging.TRACE_EVENT(TraceEventType.Information, 16, className + callSign + ": " + reader.Name + ": " + tmp2);
+                        xmlText = IpAddress;
+                        Debugging.TRACE_EVENT(TraceEventType.Information, 16, className + callSign + ": " + reader.Name + ": " + xmlText);
                         break;
                     }
                 case XML_Port:
                     {
-                        tmp2 = GetXmlText(reader);
-                        Port = int.Parse(tmp2);
-                        Debugging.TRACE_EVENT(TraceEventType.Information, 16, className + callSign + ": " + reader.Name + ": " + tmp2);
+                        xmlText = GetXmlText(reader);
+                        Port = int.Parse(xmlText);
+                        Debugging.TRACE_EVENT(TraceEventType.Information, 16, className + callSign + ": " + reader.Name + ": " + xmlText);
                         break;
                     }
                 case XML_NetworkProtocol:
                     {
-                        tmp2 = GetXmlText(reader);
-                        NetworkProtocol = (NetworkProtocolType)Enum.Parse(typeof(NetworkProtocolType), tmp2);
-                        Debugging.TRACE_EVENT(TraceEventType.Information, 16, className + callSign + ": " + reader.Name + ": " + tmp2);
+                        xmlText = GetXmlText(reader);
+                        NetworkProtocol = (NetworkProtocolType)Enum.Parse(typeof(NetworkProtocolType), xmlText);
+                        Debugging.TRACE_EVENT(TraceEventType.Information, 16, className + callSign + ": " + reader.Name + ": " + xmlText);
                         break;
                     }
                 case XML_AllowSameIpMultipleConnections:
                     {
-                        tmp2 = GetXmlText(reader);
-                        AllowSameIpMultipleConnections = bool.Parse(tmp2);
-                        Debugging.TRACE_EVENT(TraceEventType.Information, 16, className + callSign + ": " + reader.Name + ": " + tmp2);
+                        xmlText = GetXmlText(reader);
+                        AllowSameIpMultipleConnections = bool.Parse(xmlText);
+                        Debugging.TRACE_EVENT(TraceEventType.Information, 16, className + callSign + ": " + reader.Name + ": " + xmlText);
                         break;
                     }
                 case XML_Encoding:
                     {
-                        tmp2 = GetXmlText(reader);
-                        if (string.IsNullOrEmpty(tmp2))
+                        xmlText = GetXmlText(reader);
+                        if (string.IsNullOrEmpty(xmlText))
                         {
                             // An empty Encoding element falls back to the system default, the same
                             // default used at initialisation.
@@ -1062,16 +1062,16 @@ namespace CommonLibrary.Servers
                         }
                         else
                         {
-                            Encoding = System.Text.Encoding.GetEncoding(tmp2);
-                            Debugging.TRACE_EVENT(TraceEventType.Information, 16, className + callSign + ": " + reader.Name + ": " + tmp2);
+                            Encoding = System.Text.Encoding.GetEncoding(xmlText);
+                            Debugging.TRACE_EVENT(TraceEventType.Information, 16, className + callSign + ": " + reader.Name + ": " + xmlText);
                         }
                         break;
                     }
                 case XML_Description:
                     {
-                        tmp2 = GetXmlText(reader);
-                        Description = tmp2;
-                        Debugging.TRACE_EVENT(TraceEventType.Information, 16, className + callSign + ": " + reader.Name + ": " + tmp2);
+                        xmlText = GetXmlText(reader);
+                        Description = xmlText;
+                        Debugging.TRACE_EVENT(TraceEventType.Information, 16, className + callSign + ": " + reader.Name + ": " + xmlText);
                         break;
                     }
                 default:
@@ -1133,14 +1133,14 @@ namespace CommonLibrary.Servers
                     }
                 case XML_Encoding:
                     {
-                        string tmp = (string)entry.Value;
-                        if (string.IsNullOrEmpty(tmp))
+                        string encodingName = (string)entry.Value;
+                        if (string.IsNullOrEmpty(encodingName))
                         {
                             Encoding = System.Text.Encoding.Default;
                         }
                         else
                         {
-                            Encoding = System.Text.Encoding.GetEncoding(tmp);
+                            Encoding = System.Text.Encoding.GetEncoding(encodingName);
                         }
                         break;
                     }
@@ -1742,15 +1742,15 @@ namespace CommonLibrary.Servers
                             // peer has closed the connection. Combined with zero available bytes,
                             // it means the connection was closed, so the client is removed. The
                             // timeout is 100 microseconds.
-                            bool part1 = s.Poll(100, SelectMode.SelectRead);
-                            Debugging.TRACE_EVENT(TraceEventType.Critical, 16, className + callSign + ": " + Description + " " + s.RemoteEndPoint.ToString() + ": poll: " + part1.ToString() + ", EndPoint: " + EndPoint.ToString());
+                            bool readable = s.Poll(100, SelectMode.SelectRead);
+                            Debugging.TRACE_EVENT(TraceEventType.Critical, 16, className + callSign + ": " + Description + " " + s.RemoteEndPoint.ToString() + ": poll: " + readable.ToString() + ", EndPoint: " + EndPoint.ToString());
 
-                            int part2 = s.Available;
-                            Debugging.TRACE_EVENT(TraceEventType.Critical, 16, className + callSign + ": " + Description + " " + s.RemoteEndPoint.ToString() + ": available: " + part2.ToString() + ", EndPoint: " + EndPoint.ToString());
+                            int available = s.Available;
+                            Debugging.TRACE_EVENT(TraceEventType.Critical, 16, className + callSign + ": " + Description + " " + s.RemoteEndPoint.ToString() + ": available: " + available.ToString() + ", EndPoint: " + EndPoint.ToString());
 
                             // if there is no available data to read on socket
                             // remove client from the list of managed clients
-                            if (part1 && (part2 == 0))
+                            if (readable && (available == 0))
                             {
                                 string info = ": " + Description + " removed client: " + s.RemoteEndPoint.ToString() + ", EndPoint: " + EndPoint.ToString();
                                 removeTcpListenerClient(i);
