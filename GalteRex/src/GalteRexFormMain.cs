@@ -1310,8 +1310,8 @@ namespace GalteRex
 
             if (TelvotecGroupManager == null)
             {
-                ITelvotecMnsDevice temp = this.SelectedTelvotecDevice as ObneVex.Devices.ITelvotecMnsDevice;
-                if ((temp == null) || (!temp.AudioStreamerConnected) || (temp.AudioStreamer == null))
+                ITelvotecMnsDevice telvotecMnsDevice = this.SelectedTelvotecDevice as ObneVex.Devices.ITelvotecMnsDevice;
+                if ((telvotecMnsDevice == null) || (!telvotecMnsDevice.AudioStreamerConnected) || (telvotecMnsDevice.AudioStreamer == null))
                 {
                     return;
                 }
@@ -1319,28 +1319,28 @@ namespace GalteRex
                 // When a mass notifier is connected and playback has a delay, the notifier's
                 // devices are powered on (all 16 flag bits set) and unmuted if requested. The
                 // streamer's own power is left alone.
-                if (temp.MassNotifierConnected &&
-                    (temp.AudioStreamer.PlaybackDelay > 0))
+                if (telvotecMnsDevice.MassNotifierConnected &&
+                    (telvotecMnsDevice.AudioStreamer.PlaybackDelay > 0))
                 {
                     if (SetVolume == true)
                     {
-                        temp.Mute = false;
+                        telvotecMnsDevice.Mute = false;
                     }
-                    temp.MassNotifier.SetDevicePower((CommonLibrary.BaseTypes.BitFlag16)0xffff);
+                    telvotecMnsDevice.MassNotifier.SetDevicePower((CommonLibrary.BaseTypes.BitFlag16)0xffff);
                     return;
                 }
                 
                 // A device with a mass notifier that is not ready for delayed playback gets no
                 // power change here.
-                if (temp.HasMassNotifier)
+                if (telvotecMnsDevice.HasMassNotifier)
                 {
                     return;
                 }
 
                 // Plain devices are powered on just before playback if they are off.
-                if (!temp.PowerState)
+                if (!telvotecMnsDevice.PowerState)
                 {
-                    temp.PowerState = true;
+                    telvotecMnsDevice.PowerState = true;
                 }
             }
             else
