@@ -43,21 +43,21 @@ namespace PanTiltLibrary.Devices
             clearSetpoints();
 
             // Create the CommonSoftLimit variables (for now).
-            softLimits = CreateSoftLimits((int)0, (int)0, (int)0, (int)0);
+            softLimits = CreateSoftLimits(0, 0, 0, 0);
 
-            limitSwitches = CreateSoftLimits((int)0, (int)0, (int)0, (int)0);
+            limitSwitches = CreateSoftLimits(0, 0, 0, 0);
 
             // The pan offset is held in raw units between -10700 and 10700. The tilt offset uses
             // the machine's default tilt soft limit range.
             offsetAngleRaw = new CoordinatesRawType(
-                new ConstrainedIntegerType((int)0, (int)-10700, (int)10700),
-                new ConstrainedIntegerType((int)0, (int)DEFAULT_MACHINE_SOFTLIMIT_TILT_MINIMUM, (int)DEFAULT_MACHINE_SOFTLIMIT_TILT_MAXIMUM));
+                new ConstrainedIntegerType(0, -10700, 10700),
+                new ConstrainedIntegerType(0, DEFAULT_MACHINE_SOFTLIMIT_TILT_MINIMUM, DEFAULT_MACHINE_SOFTLIMIT_TILT_MAXIMUM));
 
             // The float offset and its bounds come from the raw values through the same
             // conversion. Each float limit therefore always matches its raw limit.
             offsetAngle = new CoordinatesFloatType(
-                new ConstrainedFloatType((float)MoxaResponse.ConvertRawAngleToFloat((int)OffsetAngleRaw.Pan), (float)MoxaResponse.ConvertRawAngleToFloat((int)OffsetAngleRaw.Pan.Minimum), (float)MoxaResponse.ConvertRawAngleToFloat((int)OffsetAngleRaw.Pan.Maximum)),
-                new ConstrainedFloatType((float)MoxaResponse.ConvertRawAngleToFloat((int)OffsetAngleRaw.Tilt), (float)MoxaResponse.ConvertRawAngleToFloat((int)OffsetAngleRaw.Tilt.Minimum), (float)MoxaResponse.ConvertRawAngleToFloat((int)OffsetAngleRaw.Tilt.Maximum)));
+                new ConstrainedFloatType((float)MoxaResponse.ConvertRawAngleToFloat((int)OffsetAngleRaw.Pan), (float)MoxaResponse.ConvertRawAngleToFloat(OffsetAngleRaw.Pan.Minimum), (float)MoxaResponse.ConvertRawAngleToFloat(OffsetAngleRaw.Pan.Maximum)),
+                new ConstrainedFloatType((float)MoxaResponse.ConvertRawAngleToFloat((int)OffsetAngleRaw.Tilt), (float)MoxaResponse.ConvertRawAngleToFloat(OffsetAngleRaw.Tilt.Minimum), (float)MoxaResponse.ConvertRawAngleToFloat(OffsetAngleRaw.Tilt.Maximum)));
                 
             invertedStatus = false;
             moveStatus = false;
