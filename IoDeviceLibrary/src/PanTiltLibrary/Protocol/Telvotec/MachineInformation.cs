@@ -993,8 +993,8 @@ public class AngleCommand : MoxaCommand
         // Float angles are scaled by 100 before being sent as raw hundredths. For example, 12.345
         // becomes 1234.5, and the short cast truncates it toward zero to 1234. The scaled value
         // has to fit in a short, roughly -327.68 to 327.67 in float units.
-        double pan = ((double)angles.Pan * (double)100);
-        double tilt = ((double)angles.Tilt * (double)100);
+        double pan = ((double)angles.Pan * 100);
+        double tilt = ((double)angles.Tilt * 100);
         InitializeProperties((short)pan, (short)tilt);
     }
 
@@ -1008,8 +1008,8 @@ public class AngleCommand : MoxaCommand
         // This uses the same hundredths scaling and truncation as the two-argument float
         // constructor. Only the data length differs, so a derived command can reserve room for
         // more fields.
-        double pan = ((double)angles.Pan * (double)100);
-        double tilt = ((double)angles.Tilt * (double)100);
+        double pan = ((double)angles.Pan * 100);
+        double tilt = ((double)angles.Tilt * 100);
         InitializeProperties((short)pan, (short)tilt);
     }
 
