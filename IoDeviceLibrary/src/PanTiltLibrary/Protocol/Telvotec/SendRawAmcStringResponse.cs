@@ -126,7 +126,7 @@ namespace PanTiltLibrary.Protocol.Telvotec
                         // A character that is not a hex digit makes byte.Parse throw
                         // FormatException, leaving the bytes before it already written.
                         b = (byte)(0xF0 & (byte.Parse(hexStringByteNumber[j++].ToString(), System.Globalization.NumberStyles.HexNumber) << 4));
-                        b = (byte)(b | (0x0F & (byte)byte.Parse(hexStringByteNumber[j++].ToString(), System.Globalization.NumberStyles.HexNumber)));
+                        b = (byte)(b | (0x0F & byte.Parse(hexStringByteNumber[j++].ToString(), System.Globalization.NumberStyles.HexNumber)));
                     }
 
                     this.Data[i] = b;

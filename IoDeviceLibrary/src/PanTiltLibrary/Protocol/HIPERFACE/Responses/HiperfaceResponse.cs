@@ -23,7 +23,7 @@ namespace PanTiltLibrary.Protocol.HIPERFACE.Responses
             }
             protected set
             {
-                Data[0] = (byte)(value);
+                Data[0] = value;
             }
         }
         protected byte Command
@@ -34,7 +34,7 @@ namespace PanTiltLibrary.Protocol.HIPERFACE.Responses
             }
             set
             {
-                Data[1] = (byte)(value);
+                Data[1] = value;
             }
         }
         protected byte Checksum
@@ -45,7 +45,7 @@ namespace PanTiltLibrary.Protocol.HIPERFACE.Responses
             }
             set
             {
-                Data[this.DataLength - 1] = (byte)(value);
+                Data[this.DataLength - 1] = value;
             }
         }
 
