@@ -115,7 +115,7 @@ namespace SpotlightLibrary.Simulators
 			string methodName = "::SendCustomCommand";
 			Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Verbose, DebugCategories.Enter, className + methodName);
 			PriletraSystemsCommand command = new PriletraSystemsCommand(text, true);
-			AddCommandToTransmitQueue(command as IDeviceCommand);
+			AddCommandToTransmitQueue(command);
 			// Reports whether the queued custom command is waiting for a reply.
 			return command.WaitingForResponse;
 		}
@@ -191,7 +191,7 @@ namespace SpotlightLibrary.Simulators
 			if (PowerOffOnClose == true && InterfacePortConnected == true)
 			{
 				PowerStateCommand powerOff = new PowerStateCommand(PriletraSystemsStateType.Off);
-				AddCommandToTransmitQueue(powerOff as IDeviceCommand);
+				AddCommandToTransmitQueue(powerOff);
 				base.PowerState = false;
 			}
 			base.CloseConnection(reason);
@@ -344,7 +344,7 @@ namespace SpotlightLibrary.Simulators
 			Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Verbose, DebugCategories.Enter, className + methodName);
 			base.ToHashtable(hashtable);
 			// Hashtable.Add throws ArgumentException if the base call already added this key.
-			hashtable.Add(XML_PowerOffOnClose, (Object)PowerOffOnClose);
+			hashtable.Add(XML_PowerOffOnClose, PowerOffOnClose);
 		}
 
 		protected override void FromHashtable(DictionaryEntry entry)
@@ -411,7 +411,7 @@ namespace SpotlightLibrary.Simulators
 			string methodName = "::powerOff";
 			Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Verbose, DebugCategories.Enter, className + methodName);
 			PowerStateCommand command = new PowerStateCommand(PriletraSystemsStateType.Off);
-			AddCommandToTransmitQueue(command as IDeviceCommand);
+			AddCommandToTransmitQueue(command);
 		}
 
 		private void powerOn()
@@ -419,7 +419,7 @@ namespace SpotlightLibrary.Simulators
 			string methodName = "::powerOn";
 			Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Verbose, DebugCategories.Enter, className + methodName);
 			PowerStateCommand command = new PowerStateCommand(PriletraSystemsStateType.On);
-			AddCommandToTransmitQueue(command as IDeviceCommand);
+			AddCommandToTransmitQueue(command);
 		}
 
 		private void setModulationState(bool value)
@@ -430,12 +430,12 @@ namespace SpotlightLibrary.Simulators
 			if (modulationState)
 			{
 				ModulationStateCommand command = new ModulationStateCommand(PriletraSystemsStateType.On);
-				AddCommandToTransmitQueue(command as IDeviceCommand);
+				AddCommandToTransmitQueue(command);
 			}
 			else
 			{
 				ModulationStateCommand command = new ModulationStateCommand(PriletraSystemsStateType.Off);
-				AddCommandToTransmitQueue(command as IDeviceCommand);
+				AddCommandToTransmitQueue(command);
 			}
 		}
 
@@ -461,7 +461,7 @@ namespace SpotlightLibrary.Simulators
 			string methodName = "::queryPowerState";
 			Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Verbose, DebugCategories.Enter, className + methodName);
 			PowerStateCommand command = new PowerStateCommand(PriletraSystemsStateType.Query);
-			AddCommandToTransmitQueue(command as IDeviceCommand);
+			AddCommandToTransmitQueue(command);
 		}
 		
 		private void queryModulationState()
@@ -469,7 +469,7 @@ namespace SpotlightLibrary.Simulators
 			string methodName = "::queryModulationState";
 			Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Verbose, DebugCategories.Enter, className + methodName);
 			ModulationStateCommand command = new ModulationStateCommand(PriletraSystemsStateType.Query);
-			AddCommandToTransmitQueue(command as IDeviceCommand);
+			AddCommandToTransmitQueue(command);
 		}
 		#endregion
 	}

@@ -82,14 +82,14 @@ namespace SpotlightLibrary.Simulators
 			{
 				if ( SocketPort == null )
 					return null;
-				return ( SocketPort as IInterfaceSocketListener ).RemoteEndPoint;
+				return SocketPort.RemoteEndPoint;
 			}
 			set
 			{
 				// Values set before a socket listener exists are silently dropped.
 				if ( SocketPort == null || SocketPort == null )
 					return;
-				( SocketPort as IInterfaceSocketListener ).RemoteEndPoint = value;
+				SocketPort.RemoteEndPoint = value;
 			}
 		}
 
@@ -103,13 +103,13 @@ namespace SpotlightLibrary.Simulators
 			{
 				if ( SocketPort == null )
 					return string.Empty;
-				return ( SocketPort as IInterfaceSocketListener ).RemoteIpAddress;
+				return SocketPort.RemoteIpAddress;
 			}
 			set
 			{
 				if ( SocketPort == null || SocketPort == null )
 					return;
-				( SocketPort as IInterfaceSocketListener ).RemoteIpAddress = value;
+				SocketPort.RemoteIpAddress = value;
 			}
 		}
 
@@ -123,13 +123,13 @@ namespace SpotlightLibrary.Simulators
 			{
 				if ( SocketPort == null )
 					return 0;
-				return ( SocketPort as IInterfaceSocketListener ).RemotePort;
+				return SocketPort.RemotePort;
 			}
 			set
 			{
 				if ( SocketPort == null || SocketPort == null )
 					return;
-				( SocketPort as IInterfaceSocketListener ).RemotePort = value;
+				SocketPort.RemotePort = value;
 			}
 		}
 
@@ -143,13 +143,13 @@ namespace SpotlightLibrary.Simulators
 			{
 				if ( SocketPort == null )
 					return false;
-				return ( SocketPort as IInterfaceSocketListener ).Loopback;
+				return SocketPort.Loopback;
 			}
 			set
 			{
 				if ( SocketPort == null || SocketPort == null )
 					return;
-				( SocketPort as IInterfaceSocketListener ).Loopback = value;
+				SocketPort.Loopback = value;
 			}
 		}
 
@@ -163,13 +163,13 @@ namespace SpotlightLibrary.Simulators
 			{
 				if ( SocketPort == null )
 					return NetworkProtocolType.unknown;
-				return ( SocketPort as IInterfaceSocketListener ).NetworkProtocol;
+				return SocketPort.NetworkProtocol;
 			}
 			set
 			{
 				if ( SocketPort == null || SocketPort == null )
 					return;
-				( SocketPort as IInterfaceSocketListener ).NetworkProtocol = value;
+				SocketPort.NetworkProtocol = value;
 			}
 		}
 
@@ -183,13 +183,13 @@ namespace SpotlightLibrary.Simulators
 			{
 				if ( SocketPort == null )
 					return -1;
-				return ( SocketPort as IInterfaceSocketListener ).SocketTimeOut;
+				return SocketPort.SocketTimeOut;
 			}
 			set
 			{
 				if ( SocketPort == null || SocketPort == null )
 					return;
-				( SocketPort as IInterfaceSocketListener ).SocketTimeOut = value;
+				SocketPort.SocketTimeOut = value;
 			}
 		}
 
@@ -203,13 +203,13 @@ namespace SpotlightLibrary.Simulators
 			{
 				if ( SocketPort == null )
 					return -1;
-				return ( SocketPort as IInterfaceSocketListener ).SendBufferSize;
+				return SocketPort.SendBufferSize;
 			}
 			set
 			{
 				if ( SocketPort == null || SocketPort == null )
 					return;
-				( SocketPort as IInterfaceSocketListener ).SendBufferSize = value;
+				SocketPort.SendBufferSize = value;
 			}
 		}
 
@@ -223,7 +223,7 @@ namespace SpotlightLibrary.Simulators
 			{
 				if ( SocketPort == null )
 					return null;
-				return ( SocketPort as IInterfaceSocketListener ).LocalEndPoint;
+				return SocketPort.LocalEndPoint;
 			}
 		}
 
@@ -262,7 +262,7 @@ namespace SpotlightLibrary.Simulators
 
 			try
 			{
-				( SocketPort as IInterfaceSocket ).Connect( ipAddress, port );
+				SocketPort.Connect( ipAddress, port );
 				// A call that returns without connecting leaves the state at Connecting.
 				if ( SocketPort.Connected )
 					ConnectionState = ConnectionStateType.Connected;

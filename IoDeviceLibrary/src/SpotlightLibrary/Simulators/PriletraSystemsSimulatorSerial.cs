@@ -60,7 +60,7 @@ namespace SpotlightLibrary.Simulators
 				// Minus one signals that no serial listener is attached.
 				if ( SerialPort == null )
 					return -1;
-				return ( SerialPort as IInterfaceSerialListener ).BaudRate;
+				return SerialPort.BaudRate;
 			}
 			set
 			{
@@ -68,7 +68,7 @@ namespace SpotlightLibrary.Simulators
 				// ignored.
 				if ( SerialPort == null || SerialPort == null )
 					return;
-				( SerialPort as IInterfaceSerialListener ).BaudRate = value;
+				SerialPort.BaudRate = value;
 			}
 		}
 
@@ -82,13 +82,13 @@ namespace SpotlightLibrary.Simulators
 			{
 				if ( SerialPort == null )
 					return -1;
-				return ( SerialPort as IInterfaceSerialListener ).ConnectTimeout;
+				return SerialPort.ConnectTimeout;
 			}
 			set
 			{
 				if ( SerialPort == null || SerialPort == null )
 					return;
-				( SerialPort as IInterfaceSerialListener ).ConnectTimeout = value;
+				SerialPort.ConnectTimeout = value;
 			}
 		}
 
@@ -102,13 +102,13 @@ namespace SpotlightLibrary.Simulators
 			{
 				if ( SerialPort == null )
 					return -1;
-				return ( SerialPort as IInterfaceSerialListener ).DataBits;
+				return SerialPort.DataBits;
 			}
 			set
 			{
 				if ( SerialPort == null || SerialPort == null )
 					return;
-				( SerialPort as IInterfaceSerialListener ).DataBits = value;
+				SerialPort.DataBits = value;
 			}
 		}
 
@@ -122,13 +122,13 @@ namespace SpotlightLibrary.Simulators
 			{
 				if ( SerialPort == null )
 					return DEFAULT_HANDSHAKE;
-				return ( SerialPort as IInterfaceSerialListener ).Handshake;
+				return SerialPort.Handshake;
 			}
 			set
 			{
 				if ( SerialPort == null || SerialPort == null )
 					return;
-				( SerialPort as IInterfaceSerialListener ).Handshake = value;
+				SerialPort.Handshake = value;
 			}
 		}
 
@@ -142,13 +142,13 @@ namespace SpotlightLibrary.Simulators
 			{
 				if ( SerialPort == null )
 					return DEFAULT_PARITY;
-				return ( SerialPort as IInterfaceSerialListener ).Parity;
+				return SerialPort.Parity;
 			}
 			set
 			{
 				if ( SerialPort == null || SerialPort == null )
 					return;
-				( SerialPort as IInterfaceSerialListener ).Parity = value;
+				SerialPort.Parity = value;
 			}
 		}
 
@@ -162,13 +162,13 @@ namespace SpotlightLibrary.Simulators
 			{
 				if ( SerialPort == null )
 					return string.Empty;
-				return ( SerialPort as IInterfaceSerialListener ).PortName;
+				return SerialPort.PortName;
 			}
 			set
 			{
 				if ( SerialPort == null || SerialPort == null )
 					return;
-				( SerialPort as IInterfaceSerialListener ).PortName = value;
+				SerialPort.PortName = value;
 			}
 		}
 
@@ -184,13 +184,13 @@ namespace SpotlightLibrary.Simulators
 				// stop bit.
 				if ( SerialPort == null )
 					return System.IO.Ports.StopBits.None;
-				return ( SerialPort as IInterfaceSerialListener ).StopBits;
+				return SerialPort.StopBits;
 			}
 			set
 			{
 				if ( SerialPort == null || SerialPort == null )
 					return;
-				( SerialPort as IInterfaceSerialListener ).StopBits = value;
+				SerialPort.StopBits = value;
 			}
 		}
 
@@ -229,7 +229,7 @@ namespace SpotlightLibrary.Simulators
 
 			try
 			{
-				( SerialPort as IInterfaceSerial ).Connect( portName, baudRate );
+				SerialPort.Connect( portName, baudRate );
 				// If the port call returns without error but is still not connected, the state
 				// stays at Connecting.
 				if ( SerialPort.Connected )
