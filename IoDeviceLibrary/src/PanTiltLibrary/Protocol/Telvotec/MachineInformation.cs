@@ -872,8 +872,7 @@ public class MaximumPhysicsCommandType : MoxaCommand
         {
             // This reads big-endian 16-bit values. For example, 0xFE 0x0C gives -500 after the
             // short cast.
-            short pan = (short)((Data[indexOfPan] << 8) | (Data[indexOfPan + 1]));
-            return pan;
+            return (short)((Data[indexOfPan] << 8) | (Data[indexOfPan + 1]));
         }
         protected set
         {
@@ -888,8 +887,7 @@ public class MaximumPhysicsCommandType : MoxaCommand
     {
         get
         {
-            short tilt = (short)((Data[indexOfTilt] << 8) | (Data[indexOfTilt + 1]));
-            return tilt;
+            return (short)((Data[indexOfTilt] << 8) | (Data[indexOfTilt + 1]));
         }
         protected set
         {
@@ -945,8 +943,7 @@ public class AngleCommand : MoxaCommand
         {
             // Raw values are stored big-endian, high byte first. Casting the combined value to
             // short restores the sign, so 0xFF 0xFF reads back as -1.
-            short pan = (short)((Data[indexOfPan] << 8) | (Data[indexOfPan + 1]));
-            return pan;
+            return (short)((Data[indexOfPan] << 8) | (Data[indexOfPan + 1]));
         }
         protected set
         {
@@ -961,8 +958,7 @@ public class AngleCommand : MoxaCommand
     {
         get
         {
-            short tilt = (short)((Data[indexOfTilt] << 8) | (Data[indexOfTilt + 1]));
-            return tilt;
+            return (short)((Data[indexOfTilt] << 8) | (Data[indexOfTilt + 1]));
         }
         protected set
         {

@@ -190,8 +190,7 @@ namespace PanTiltLibrary.Protocol.Telvotec
             {
                 // The two masks together cover bits 12 to 19. The cast to sbyte keeps the low byte
                 // of the shifted value and makes values of 0x80 and above negative.
-                sbyte sign = unchecked( (sbyte) (((RawMachineStatus & 0x000F000) | (RawMachineStatus & 0x000F0000)) >> 12) );
-                return sign;
+                return unchecked( (sbyte) (((RawMachineStatus & 0x000F000) | (RawMachineStatus & 0x000F0000)) >> 12) );
             }
 
             set 

@@ -26,8 +26,7 @@ namespace PanTiltLibrary.Protocol.Telvotec
             {
                 // High byte first. For example, 0x12 then 0x34 gives 4660. The result is always
                 // between 0 and 65535.
-                uint pan = (UInt16)( ( (UInt16) Data[indexOfPan]) << 8 | Data[indexOfPan + 1]);
-                return pan;
+                return (UInt16)( ( (UInt16) Data[indexOfPan]) << 8 | Data[indexOfPan + 1]);
             }
             set
             {
@@ -44,8 +43,7 @@ namespace PanTiltLibrary.Protocol.Telvotec
         {
             get
             {
-                uint tilt = (UInt16)(((UInt16)Data[indexOfTilt]) << 8 | Data[indexOfTilt + 1]);
-                return tilt;
+                return (UInt16)(((UInt16)Data[indexOfTilt]) << 8 | Data[indexOfTilt + 1]);
             }
             set
             {

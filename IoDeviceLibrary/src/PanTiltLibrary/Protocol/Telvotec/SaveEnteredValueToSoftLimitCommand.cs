@@ -42,8 +42,7 @@ namespace PanTiltLibrary.Protocol.Telvotec
             get {                
                 // The bytes are big-endian. The cast to Int16 restores the sign; for example,
                 // bytes FF 9C give -100, which is -1.00 degrees.
-                Int16 angle = (Int16)((Data[indexOfAngle] << 8) | Data[indexOfAngle + 1]);
-                return(angle); }
+                return (Int16)((Data[indexOfAngle] << 8) | Data[indexOfAngle + 1]); }
             protected set 
             {
                 // The setter writes the matching big-endian bytes. For example, -100 is stored as

@@ -47,8 +47,7 @@ namespace SpotlightLibrary.Protocol.PriletraSystems
 
             // The call only passes through to StateCommand; the reply is parsed as a general
             // StateResponse, not as a ModulationStateResponse.
-            Int32 responseLength = base.CreateResponse(dataBuffer, startIndex, dataLength);
-            return responseLength;
+            return base.CreateResponse(dataBuffer, startIndex, dataLength);
         }
     } // end public class ModulationStateCommand : StateCommand //
 } // end namespace SpotlightLibrary.Protocol.PriletraSystems //

@@ -48,8 +48,7 @@ namespace SpotlightLibrary.Protocol.PriletraSystems
 
             // The call only passes through to StateCommand. No PowerStateResponse is created here,
             // so State comes from a general StateResponse.
-            Int32 responseLength = base.CreateResponse(dataBuffer, startIndex, dataLength);
-            return responseLength;
+            return base.CreateResponse(dataBuffer, startIndex, dataLength);
         }
     } // end public class PowerStateCommand : StateCommand //
 } // end namespace SpotlightLibrary.Protocol.PriletraSystems //
