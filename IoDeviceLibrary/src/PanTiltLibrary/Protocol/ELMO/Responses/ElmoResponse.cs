@@ -24,9 +24,9 @@ namespace PanTiltLibrary.Protocol.ELMO.Responses
         {
             // This trace reports the name MotorFailure even though it is the ElmoResponse
             // constructor.
-            string text = "::" + "MotorFailure";
+            string methodName = "::" + "MotorFailure";
 
-            CommonLibrary.Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Verbose, 16, className + text);
+            CommonLibrary.Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Verbose, 16, className + methodName);
 
             // This path skips CreateMessage and ProcessResponse, so Message is not filled from
             // data.
@@ -35,9 +35,9 @@ namespace PanTiltLibrary.Protocol.ELMO.Responses
 
         public ElmoResponse(IDeviceMessage message) : base(message)
         {
-            string text = "::ElmoResponse(CommonLibrary.Protocol.IDeviceMessage)";
+            string methodName = "::ElmoResponse(CommonLibrary.Protocol.IDeviceMessage)";
 
-            CommonLibrary.Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Verbose, 16, className + text);
+            CommonLibrary.Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Verbose, 16, className + methodName);
 
             if (Data == null)
             {
@@ -61,9 +61,9 @@ namespace PanTiltLibrary.Protocol.ELMO.Responses
         
         public ElmoResponse(byte[] data, int startIndex, int length) : base(data, startIndex, length)
         {
-            string text = "::ElmoResponse(byte[], int, int)";
+            string methodName = "::ElmoResponse(byte[], int, int)";
 
-            CommonLibrary.Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Verbose, 16, className + text);
+            CommonLibrary.Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Verbose, 16, className + methodName);
 
             if (Data == null)
             {
@@ -83,9 +83,9 @@ namespace PanTiltLibrary.Protocol.ELMO.Responses
 
         protected virtual void CreateMessage()
         {
-            string text = "::CreateMessage";
+            string methodName = "::CreateMessage";
 
-            CommonLibrary.Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Verbose, 16, className + text);
+            CommonLibrary.Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Verbose, 16, className + methodName);
 
             for (int i = 0; i < DataLength; i++)
             {
@@ -96,9 +96,9 @@ namespace PanTiltLibrary.Protocol.ELMO.Responses
 
         protected override void InitializeProperties()
         {
-            string text = "::InitializeProperties";
+            string methodName = "::InitializeProperties";
 
-            CommonLibrary.Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Verbose, 16, className + text);
+            CommonLibrary.Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Verbose, 16, className + methodName);
 
             base.InitializeProperties();
 
@@ -111,9 +111,9 @@ namespace PanTiltLibrary.Protocol.ELMO.Responses
 
         protected virtual void ProcessResponse()
         {
-            string text = "::ProcessResponse";
+            string methodName = "::ProcessResponse";
 
-            CommonLibrary.Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Verbose, 16, className + text);
+            CommonLibrary.Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Verbose, 16, className + methodName);
         }
     }
 }

@@ -18,9 +18,9 @@ namespace PanTiltLibrary.Protocol.ELMO.Responses
 
         public override string ToString()
         {
-            string text = "::ToString";
+            string methodName = "::ToString";
 
-            CommonLibrary.Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Verbose, 16, className + text);
+            CommonLibrary.Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Verbose, 16, className + methodName);
 
             string text2 = "Look it up yourself!";
             
@@ -29,9 +29,9 @@ namespace PanTiltLibrary.Protocol.ELMO.Responses
 
         protected override void InitializeProperties()
         {
-            string text = "::InitializeProperties";
+            string methodName = "::InitializeProperties";
 
-            CommonLibrary.Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Verbose, 16, className + text);
+            CommonLibrary.Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Verbose, 16, className + methodName);
 
             base.InitializeProperties();
         }
@@ -40,23 +40,23 @@ namespace PanTiltLibrary.Protocol.ELMO.Responses
         
         public ErrorCode(uint value) : base(value)
         {
-            string text = "::ErrorCode";
+            string methodName = "::ErrorCode";
 
-            CommonLibrary.Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Verbose, 16, className + text);
+            CommonLibrary.Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Verbose, 16, className + methodName);
         }
 
         public ErrorCode(byte[] data, int startIndex, int length) : base(data, startIndex, length)
         {
-            string text = "::ErrorCode";
+            string methodName = "::ErrorCode";
 
-            CommonLibrary.Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Verbose, 16, className + text);
+            CommonLibrary.Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Verbose, 16, className + methodName);
         }
 
         public ErrorCode(IDeviceMessage message) : base(message)
         {
-            string text = "::ErrorCode(CommonLibrary.Protocol.IDeviceMessage)";
+            string methodName = "::ErrorCode(CommonLibrary.Protocol.IDeviceMessage)";
 
-            CommonLibrary.Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Verbose, 16, className + text);
+            CommonLibrary.Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Verbose, 16, className + methodName);
         }
     }
 }

@@ -20,9 +20,9 @@ namespace PanTiltLibrary.Protocol.ELMO.Responses
 
         public override string ToString()
         {
-            string text = "::ToString";
+            string methodName = "::ToString";
 
-            CommonLibrary.Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Verbose, 16, className + text);
+            CommonLibrary.Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Verbose, 16, className + methodName);
 
             string text2 = "Reports the reason why the motor has been automatically shut down (set to MO=0). MF normally reports zero (as default). The fact that the motor has been automatically shut down is reflected as a bit in the status register (SR) report, and MF provides the detailed information. After a fault, the MF value remains fixed, even if the reason for the fault no longer exists. MF is automatically set to zero on the next motor enable MO=1. Fatal faults (CPU exceptions) are permanent and can be resent only be power reset. The following table lists the type of faults reported by the MF value." + Environment.NewLine;
 
@@ -195,9 +195,9 @@ namespace PanTiltLibrary.Protocol.ELMO.Responses
 
         protected override void InitializeProperties()
         {
-            string text = "::InitializeProperties";
+            string methodName = "::InitializeProperties";
 
-            CommonLibrary.Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Verbose, 16, className + text);
+            CommonLibrary.Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Verbose, 16, className + methodName);
 
             base.InitializeProperties();
         }
@@ -206,23 +206,23 @@ namespace PanTiltLibrary.Protocol.ELMO.Responses
 
         public MotorFailure(uint value) : base(value)
         {
-            string text = "::" + "MotorFailure";
+            string methodName = "::" + "MotorFailure";
 
-            CommonLibrary.Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Verbose, 16, className + text);
+            CommonLibrary.Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Verbose, 16, className + methodName);
         }
 
         public MotorFailure(byte[] data, int startIndex, int length) : base(data, startIndex, length)
         {
-            string text = "::" + "MotorFailure";
+            string methodName = "::" + "MotorFailure";
 
-            CommonLibrary.Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Verbose, 16, className + text);
+            CommonLibrary.Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Verbose, 16, className + methodName);
         }
 
         public MotorFailure(IDeviceMessage message) : base(message)
         {
-            string text = "::MotorFailure(CommonLibrary.Protocol.IDeviceMessage)";
+            string methodName = "::MotorFailure(CommonLibrary.Protocol.IDeviceMessage)";
 
-            CommonLibrary.Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Verbose, 16, className + text);
+            CommonLibrary.Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Verbose, 16, className + methodName);
         }
     }
 }

@@ -15,9 +15,9 @@ namespace PanTiltLibrary.Protocol.HIPERFACE.Commands
 
         public AllocateEncoderAddress() : base(COMMAND)
         {
-            string text = "::AllocateEncoderAddress";
+            string methodName = "::AllocateEncoderAddress";
 
-            CommonLibrary.Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Verbose, 16, className + text);
+            CommonLibrary.Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Verbose, 16, className + methodName);
         }
     }
 }

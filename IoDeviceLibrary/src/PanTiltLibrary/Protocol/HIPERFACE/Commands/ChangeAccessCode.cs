@@ -15,9 +15,9 @@ namespace PanTiltLibrary.Protocol.HIPERFACE.Commands
 
         public ChangeAccessCode() : base(COMMAND)
         {
-            string text = "::ChangeAccessCode";
+            string methodName = "::ChangeAccessCode";
 
-            CommonLibrary.Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Verbose, 16, className + text);
+            CommonLibrary.Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Verbose, 16, className + methodName);
         }
     }
 }

@@ -15,9 +15,9 @@ namespace PanTiltLibrary.Protocol.HIPERFACE.Commands
 
         public ConfigureSerialInterface() : base(COMMAND)
         {
-            string text = "::ConfigureSerialInterface";
+            string methodName = "::ConfigureSerialInterface";
 
-            CommonLibrary.Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Verbose, 16, className + text);
+            CommonLibrary.Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Verbose, 16, className + methodName);
         }
     }
 }

@@ -15,9 +15,9 @@ namespace PanTiltLibrary.Protocol.HIPERFACE.Commands
 
         public CreateDataField() : base(COMMAND)
         {
-            string text = "::CreateDataField";
+            string methodName = "::CreateDataField";
 
-            CommonLibrary.Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Verbose, 16, className + text);
+            CommonLibrary.Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Verbose, 16, className + methodName);
         }
     }
 }

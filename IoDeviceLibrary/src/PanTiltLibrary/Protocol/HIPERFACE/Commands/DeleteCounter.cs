@@ -15,9 +15,9 @@ namespace PanTiltLibrary.Protocol.HIPERFACE.Commands
 
         public DeleteCounter() : base(COMMAND)
         {
-            string text = "::DeleteCounter";
+            string methodName = "::DeleteCounter";
 
-            CommonLibrary.Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Verbose, 16, className + text);
+            CommonLibrary.Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Verbose, 16, className + methodName);
         }
     }
 }

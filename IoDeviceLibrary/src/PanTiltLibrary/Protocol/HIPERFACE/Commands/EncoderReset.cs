@@ -12,9 +12,9 @@ namespace PanTiltLibrary.Protocol.HIPERFACE.Commands
 
         public EncoderReset() : base(COMMAND)
         {
-            string text = "::EncoderReset";
+            string methodName = "::EncoderReset";
 
-            CommonLibrary.Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Verbose, 16, className + text);
+            CommonLibrary.Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Verbose, 16, className + methodName);
 
             // No reply is awaited after a reset, so the sender does not wait on this command.
             WaitingForResponse = false;

@@ -74,9 +74,9 @@ namespace PanTiltLibrary.Protocol.HIPERFACE.Commands
         public HiperfaceCommand(string text)
             : base(text, false) // Not a text command.
         {
-            string text2 = "::HiperfaceCommand";
+            string methodName = "::HiperfaceCommand";
 
-            CommonLibrary.Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Verbose, 16, className + text2);
+            CommonLibrary.Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Verbose, 16, className + methodName);
 
             // Any shorter text cannot hold both the address byte and the command byte.
             if (text.Length < 2)
@@ -87,9 +87,9 @@ namespace PanTiltLibrary.Protocol.HIPERFACE.Commands
 
         public override int CreateResponse(byte[] dataBuffer, int startIndex, int dataLength)
         {
-            string text = "::CreateResponse";
+            string methodName = "::CreateResponse";
 
-            CommonLibrary.Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Verbose, 16, className + text);
+            CommonLibrary.Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Verbose, 16, className + methodName);
 
             // On a shared line the sent frame can come straight back. A reply of the same length
             // with identical bytes is treated as that echo and consumed whole.
@@ -142,7 +142,7 @@ namespace PanTiltLibrary.Protocol.HIPERFACE.Commands
             }
             catch (Exception ex)
             {
-                CommonLibrary.Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Verbose, 16, className + text + ": Failed to find end of response byte. Failed to create response.");
+                CommonLibrary.Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Verbose, 16, className + methodName + ": Failed to find end of response byte. Failed to create response.");
 
                 throw ex;
             }
@@ -150,20 +150,20 @@ namespace PanTiltLibrary.Protocol.HIPERFACE.Commands
 
         public override bool IsEndOfResponseIndex(byte responseByte)
         {
-            string text = "::IsEndOfResponseIndex";
+            string methodName = "::IsEndOfResponseIndex";
 
-            CommonLibrary.Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Verbose, 16, className + text);
+            CommonLibrary.Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Verbose, 16, className + methodName);
 
-            throw new NotImplementedException(className + text);
+            throw new NotImplementedException(className + methodName);
         }
 
         #endregion
 
         protected HiperfaceCommand(byte command)
         {
-            string text = "::HiperfaceCommand";
+            string methodName = "::HiperfaceCommand";
 
-            CommonLibrary.Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Verbose, 16, className + text);
+            CommonLibrary.Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Verbose, 16, className + methodName);
 
             // Broadcast frame: address 0xFF, the command code and the checksum over the first two
             // bytes.
@@ -182,9 +182,9 @@ namespace PanTiltLibrary.Protocol.HIPERFACE.Commands
 
         protected void CreateMessageString()
         {
-            string text = "::CreateMessageString";
+            string methodName = "::CreateMessageString";
 
-            CommonLibrary.Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Verbose, 16, className + text);
+            CommonLibrary.Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Verbose, 16, className + methodName);
 
             Message = string.Empty;
 
@@ -198,9 +198,9 @@ namespace PanTiltLibrary.Protocol.HIPERFACE.Commands
 
         protected override void InitializeProperties()
         {
-            string text = "::InitializeProperties";
+            string methodName = "::InitializeProperties";
 
-            CommonLibrary.Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Verbose, 16, className + text);
+            CommonLibrary.Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Verbose, 16, className + methodName);
 
             base.InitializeProperties();
 
@@ -210,9 +210,9 @@ namespace PanTiltLibrary.Protocol.HIPERFACE.Commands
 
         protected byte CalculateChecksum(byte[] buffer, int offset, int length)
         {
-            string text = "::CalculateChecksum";
+            string methodName = "::CalculateChecksum";
 
-            CommonLibrary.Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Verbose, 16, className + text);
+            CommonLibrary.Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Verbose, 16, className + methodName);
 
             byte bcc = 0;
 

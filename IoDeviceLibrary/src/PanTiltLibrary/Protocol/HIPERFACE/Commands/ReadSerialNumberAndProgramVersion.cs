@@ -15,9 +15,9 @@ namespace PanTiltLibrary.Protocol.HIPERFACE.Commands
 
         public ReadSerialNumberAndProgramVersion() : base(COMMAND)
         {
-            string text = "::ReadSerialNumberAndProgramVersion";
+            string methodName = "::ReadSerialNumberAndProgramVersion";
 
-            CommonLibrary.Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Verbose, 16, className + text);
+            CommonLibrary.Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Verbose, 16, className + methodName);
         }
     }
 }

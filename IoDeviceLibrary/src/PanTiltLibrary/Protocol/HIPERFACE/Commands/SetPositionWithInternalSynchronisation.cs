@@ -24,9 +24,9 @@ namespace PanTiltLibrary.Protocol.HIPERFACE.Commands
         {
             // Sends no position value. The frame carries only the address, the code and the
             // checksum.
-            string text = "::SetPositionWithInternalSynchronisation";
+            string methodName = "::SetPositionWithInternalSynchronisation";
 
-            CommonLibrary.Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Verbose, 16, className + text);
+            CommonLibrary.Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Verbose, 16, className + methodName);
         }
     }
 }

@@ -17,23 +17,23 @@ namespace PanTiltLibrary.Protocol.HIPERFACE.Responses
         public ConfigureSerialInterface(byte[] data, int startIndex, int length)
             : base(data, startIndex, length)
         {
-            string text = "::ConfigureSerialInterface";
+            string methodName = "::ConfigureSerialInterface";
 
-            CommonLibrary.Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Verbose, 16, className + text);
+            CommonLibrary.Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Verbose, 16, className + methodName);
         }
 
         public ConfigureSerialInterface(IDeviceMessage message) : base(message)
         {
-            string text = "::ConfigureSerialInterface(CommonLibrary.Protocol.IDeviceMessage)";
+            string methodName = "::ConfigureSerialInterface(CommonLibrary.Protocol.IDeviceMessage)";
 
-            CommonLibrary.Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Verbose, 16, className + text);
+            CommonLibrary.Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Verbose, 16, className + methodName);
         }
 
         protected override void InitializeProperties()
         {
-            string text = "::InitializeProperties";
+            string methodName = "::InitializeProperties";
 
-            CommonLibrary.Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Verbose, 16, className + text);
+            CommonLibrary.Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Verbose, 16, className + methodName);
 
             base.InitializeProperties();
 
@@ -43,9 +43,9 @@ namespace PanTiltLibrary.Protocol.HIPERFACE.Responses
 
         protected override void ProcessResponse()
         {
-            string text = "::ProcessResponse";
+            string methodName = "::ProcessResponse";
 
-            CommonLibrary.Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Verbose, 16, className + text);
+            CommonLibrary.Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Verbose, 16, className + methodName);
 
             base.ProcessResponse();
 

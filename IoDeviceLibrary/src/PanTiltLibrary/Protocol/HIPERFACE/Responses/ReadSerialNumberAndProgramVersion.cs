@@ -21,23 +21,23 @@ namespace PanTiltLibrary.Protocol.HIPERFACE.Responses
         public ReadSerialNumberAndProgramVersion(byte[] data, int startIndex, int length)
             : base(data, startIndex, length)
         {
-            string text = "::ReadSerialNumberAndProgramVersion";
+            string methodName = "::ReadSerialNumberAndProgramVersion";
 
-            CommonLibrary.Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Verbose, 16, className + text);
+            CommonLibrary.Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Verbose, 16, className + methodName);
         }
 
         public ReadSerialNumberAndProgramVersion(IDeviceMessage message) : base(message)
         {
-            string text = "::ReadSerialNumberAndProgramVersion(CommonLibrary.Protocol.IDeviceMessage)";
+            string methodName = "::ReadSerialNumberAndProgramVersion(CommonLibrary.Protocol.IDeviceMessage)";
 
-            CommonLibrary.Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Verbose, 16, className + text);
+            CommonLibrary.Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Verbose, 16, className + methodName);
         }
 
         protected override void InitializeProperties()
         {
-            string text = "::InitializeProperties";
+            string methodName = "::InitializeProperties";
 
-            CommonLibrary.Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Verbose, 16, className + text);
+            CommonLibrary.Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Verbose, 16, className + methodName);
 
             base.InitializeProperties();
 
@@ -50,9 +50,9 @@ namespace PanTiltLibrary.Protocol.HIPERFACE.Responses
 
         protected override void ProcessResponse()
         {
-            string text = "::ProcessResponse";
+            string methodName = "::ProcessResponse";
 
-            CommonLibrary.Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Verbose, 16, className + text);
+            CommonLibrary.Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Verbose, 16, className + methodName);
 
             base.ProcessResponse();
 
