@@ -22,9 +22,7 @@ namespace PanTiltLibrary.Protocol.ELMO.Responses
 
             CommonLibrary.Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Verbose, 16, className + methodName);
 
-            string text2 = "Look it up yourself!";
-            
-            return text2;
+            return "Look it up yourself!";
         }
 
         protected override void InitializeProperties()
