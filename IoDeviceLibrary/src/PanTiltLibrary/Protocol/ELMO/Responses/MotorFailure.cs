@@ -24,71 +24,71 @@ namespace PanTiltLibrary.Protocol.ELMO.Responses
 
             CommonLibrary.Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Verbose, 16, className + methodName);
 
-            string text2 = "Reports the reason why the motor has been automatically shut down (set to MO=0). MF normally reports zero (as default). The fact that the motor has been automatically shut down is reflected as a bit in the status register (SR) report, and MF provides the detailed information. After a fault, the MF value remains fixed, even if the reason for the fault no longer exists. MF is automatically set to zero on the next motor enable MO=1. Fatal faults (CPU exceptions) are permanent and can be resent only be power reset. The following table lists the type of faults reported by the MF value." + Environment.NewLine;
+            string description = "Reports the reason why the motor has been automatically shut down (set to MO=0). MF normally reports zero (as default). The fact that the motor has been automatically shut down is reflected as a bit in the status register (SR) report, and MF provides the detailed information. After a fault, the MF value remains fixed, even if the reason for the fault no longer exists. MF is automatically set to zero on the next motor enable MO=1. Fatal faults (CPU exceptions) are permanent and can be resent only be power reset. The following table lists the type of faults reported by the MF value." + Environment.NewLine;
 
             // Zero means there is no fault, so none of the bit checks below are needed.
             if (Value == 0)// no faults to report
             {
-                text2 += "The motor is on, or the last motor shutdown was the normal result of a software command.";
+                description += "The motor is on, or the last motor shutdown was the normal result of a software command.";
             }
             else
             {
                 if ((Value & (uint)BIT.ZERO) == (uint)BIT.ZERO)
                 {
-                    text2 += "Bit 0: 1. Resolver or Analog Halls feedback is not ready – Resolver or Analog Halls angle was not found yet. 2. The amplitude of the analog sensor is lost or too low." + Environment.NewLine;
+                    description += "Bit 0: 1. Resolver or Analog Halls feedback is not ready – Resolver or Analog Halls angle was not found yet. 2. The amplitude of the analog sensor is lost or too low." + Environment.NewLine;
                 }
                 if ((Value & (uint)BIT.ONE) == (uint)BIT.ONE)
                 {
-                    text2 += "Bit 1: Reserved." + Environment.NewLine;
+                    description += "Bit 1: Reserved." + Environment.NewLine;
                 }
                 if ((Value & (uint)BIT.TWO) == (uint)BIT.TWO)
                 {
-                    text2 += "Bit 2: Feedback loss: no match between encoder and Hall location. Available in encoder + Hall feedback systems." + Environment.NewLine;
+                    description += "Bit 2: Feedback loss: no match between encoder and Hall location. Available in encoder + Hall feedback systems." + Environment.NewLine;
                 }
                 if ((Value & (uint)BIT.THREE) == (uint)BIT.THREE)
                 {
-                    text2 += "Bit 3: The peak current has been exceeded. Possible reasons are drive malfunction or bad tuning of the current controller." + Environment.NewLine;
+                    description += "Bit 3: The peak current has been exceeded. Possible reasons are drive malfunction or bad tuning of the current controller." + Environment.NewLine;
                 }
                 if ((Value & (uint)BIT.FOUR) == (uint)BIT.FOUR)
                 {
-                    text2 += "Bit 4: Inhibit." + Environment.NewLine;
+                    description += "Bit 4: Inhibit." + Environment.NewLine;
                 }
                 if ((Value & (uint)BIT.FIVE) == (uint)BIT.FIVE)
                 {
-                    text2 += "Bit 5: Reserved." + Environment.NewLine;
+                    description += "Bit 5: Reserved." + Environment.NewLine;
                 }
                 if ((Value & (uint)BIT.SIX) == (uint)BIT.SIX)
                 {
-                    text2 += "Bit 6: Two digital Hall sensors were changed at the same time. Error occurs because digital Hall sensors must be changed one at a time." + Environment.NewLine;
+                    description += "Bit 6: Two digital Hall sensors were changed at the same time. Error occurs because digital Hall sensors must be changed one at a time." + Environment.NewLine;
                 }
                 if ((Value & (uint)BIT.SEVEN) == (uint)BIT.SEVEN)
                 {
-                    text2 += "Bit 7: Speed tracking error DV[2] - VX (for UM=2 or UM=4, 5) exceeded speed error limit ER[2]. This may occur due to: \uDBC0\uDC92 Bad tuning of the speed controller \uDBC0\uDC92 Too tight a speed error tolerance \uDBC0\uDC92 Inability of motor to accelerate to the required speed due to too low a line voltage or not a powerful enough motor" + Environment.NewLine;
+                    description += "Bit 7: Speed tracking error DV[2] - VX (for UM=2 or UM=4, 5) exceeded speed error limit ER[2]. This may occur due to: \uDBC0\uDC92 Bad tuning of the speed controller \uDBC0\uDC92 Too tight a speed error tolerance \uDBC0\uDC92 Inability of motor to accelerate to the required speed due to too low a line voltage or not a powerful enough motor" + Environment.NewLine;
                 }
                 if ((Value & (uint)BIT.EIGHT) == (uint)BIT.EIGHT)
                 {
-                    text2 += "Bit 8: Position tracking error DV[3] - PX (UM=5) or DV[3] - PY (UM=4) exceeded position error limit ER[3]. This may occur due to: \uDBC0\uDC92 Bad tuning of the position or speed controller \uDBC0\uDC92 Too tight a position error tolerance \uDBC0\uDC92 Abnormal motor load, or reaching a mechanical limit" + Environment.NewLine;
+                    description += "Bit 8: Position tracking error DV[3] - PX (UM=5) or DV[3] - PY (UM=4) exceeded position error limit ER[3]. This may occur due to: \uDBC0\uDC92 Bad tuning of the position or speed controller \uDBC0\uDC92 Too tight a position error tolerance \uDBC0\uDC92 Abnormal motor load, or reaching a mechanical limit" + Environment.NewLine;
                 }
                 if ((Value & (uint)BIT.NINE) == (uint)BIT.NINE)
                 {
-                    text2 += "Bit 9: Cannot start because of inconsistent database. The type of database inconsistency is reflected in the status SR report, and in the CD CPU dump report." + Environment.NewLine;
+                    description += "Bit 9: Cannot start because of inconsistent database. The type of database inconsistency is reflected in the status SR report, and in the CD CPU dump report." + Environment.NewLine;
                 }
                 if ((Value & (uint)BIT.TEN) == (uint)BIT.TEN)
                 {
-                    text2 += "Bit 10: Too large a difference in ECAM table." + Environment.NewLine;
+                    description += "Bit 10: Too large a difference in ECAM table." + Environment.NewLine;
                 }
                 if ((Value & (uint)BIT.ELEVEN) == (uint)BIT.ELEVEN)
                 {
-                    text2 += "Bit 11: Heartbeat failure. Error occurs only if drive is set to abort under heartbeat failure in a CANopen network (object 0x6007 in CAN object dictionary is set to 2)." + Environment.NewLine;
+                    description += "Bit 11: Heartbeat failure. Error occurs only if drive is set to abort under heartbeat failure in a CANopen network (object 0x6007 in CAN object dictionary is set to 2)." + Environment.NewLine;
                 }
                 if ((Value & (uint)BIT.TWELVE) == (uint)BIT.TWELVE)
                 {
-                    text2 += "Bit 12: Servo drive fault. Error described according to the servo drive fault detail bits 13 - 15 in the MF report. Refer to following table." + Environment.NewLine;
+                    description += "Bit 12: Servo drive fault. Error described according to the servo drive fault detail bits 13 - 15 in the MF report. Refer to following table." + Environment.NewLine;
                 }
 
                 // This header and the detail line below are added for every nonzero value, even
                 // when bit 12 is clear.
-                text2 += "Servo drive fault detail bits:" + Environment.NewLine;
+                description += "Servo drive fault detail bits:" + Environment.NewLine;
 
                 // Bits 13 to 15 form a three-bit detail code from 0 to 7. For example, 0x0000A000
                 // gives 5, short circuit.
@@ -100,49 +100,49 @@ namespace PanTiltLibrary.Protocol.ELMO.Responses
                 {
                     case 0:
                         {
-                            text2 += "OK." + Environment.NewLine;
+                            description += "OK." + Environment.NewLine;
                         }
                         break;
 
                     case 1:
                         {
-                            text2 += "Under voltage. The power supply is shut down or it has too high an output impedance." + Environment.NewLine;
+                            description += "Under voltage. The power supply is shut down or it has too high an output impedance." + Environment.NewLine;
                         }
                         break;
 
                     case 2:
                         {
-                            text2 += "Over voltage. The voltage of the power supply is too high, or the servo drive did not succeed in absorbing the kinetic energy while braking a load. A shunt resistor may be required." + Environment.NewLine;
+                            description += "Over voltage. The voltage of the power supply is too high, or the servo drive did not succeed in absorbing the kinetic energy while braking a load. A shunt resistor may be required." + Environment.NewLine;
                         }
                         break;
 
                     case 3:
                         {
-                            text2 += "Reserved." + Environment.NewLine;
+                            description += "Reserved." + Environment.NewLine;
                         }
                         break;
 
                     case 4:
                         {
-                            text2 += "Reserved." + Environment.NewLine;
+                            description += "Reserved." + Environment.NewLine;
                         }
                         break;
 
                     case 5:
                         {
-                            text2 += "Short circuit. The motor or its wiring may be defective, or the drive is faulty." + Environment.NewLine;
+                            description += "Short circuit. The motor or its wiring may be defective, or the drive is faulty." + Environment.NewLine;
                         }
                         break;
 
                     case 6:
                         {
-                            text2 += "Temperature. Drive overheating. The environment is too hot, or lacks heat removal. There may be a large thermal resistance between the drive and its mounting." + Environment.NewLine;
+                            description += "Temperature. Drive overheating. The environment is too hot, or lacks heat removal. There may be a large thermal resistance between the drive and its mounting." + Environment.NewLine;
                         }
                         break;
 
                     case 7:
                         {
-                            text2 += "Reserved." + Environment.NewLine;
+                            description += "Reserved." + Environment.NewLine;
                         }
                         break;
                 }
@@ -150,47 +150,47 @@ namespace PanTiltLibrary.Protocol.ELMO.Responses
                 // Bits 23 to 27 and bit 30 are not decoded and add no text.
                 if ((Value & (uint)BIT.SIXTEEN) == (uint)BIT.SIXTEEN)
                 {
-                    text2 += "Bit 16: Failed to find the electrical zero of the motor in an attempt to start it with an incremental encoder and no digital Hall sensors. The reason may be that the applied motor current did not suffice for moving the motor from its position." + Environment.NewLine;
+                    description += "Bit 16: Failed to find the electrical zero of the motor in an attempt to start it with an incremental encoder and no digital Hall sensors. The reason may be that the applied motor current did not suffice for moving the motor from its position." + Environment.NewLine;
                 }
                 if ((Value & (uint)BIT.SEVENTEEN) == (uint)BIT.SEVENTEEN)
                 {
-                    text2 += "Bit 17: Speed limit exceeded: VX<LL[2] or VX>HL[2]." + Environment.NewLine;
+                    description += "Bit 17: Speed limit exceeded: VX<LL[2] or VX>HL[2]." + Environment.NewLine;
                 }
                 if ((Value & (uint)BIT.EIGHTEEN) == (uint)BIT.EIGHTEEN)
                 {
-                    text2 += "Bit 18: Stack overflow - fatal exception. This may occur if the CPU was subject to a load that it could not handle. Such a situation can arise only due to a software bug in the drive. Use the CD command to get the CPU dump and report to your service center." + Environment.NewLine;
+                    description += "Bit 18: Stack overflow - fatal exception. This may occur if the CPU was subject to a load that it could not handle. Such a situation can arise only due to a software bug in the drive. Use the CD command to get the CPU dump and report to your service center." + Environment.NewLine;
                 }
                 if ((Value & (uint)BIT.NINETEEN) == (uint)BIT.NINETEEN)
                 {
-                    text2 += "Bit 19: CPU exception - fatal exception. Something such as an attempt to divide in zero or another fatal firmware error has occurred. Use the CD command to get the CPU dump and report to your service center." + Environment.NewLine;
+                    description += "Bit 19: CPU exception - fatal exception. Something such as an attempt to divide in zero or another fatal firmware error has occurred. Use the CD command to get the CPU dump and report to your service center." + Environment.NewLine;
                 }
                 if ((Value & (uint)BIT.TWENTY) == (uint)BIT.TWENTY)
                 {
-                    text2 += "Bit 20: Reserved." + Environment.NewLine;
+                    description += "Bit 20: Reserved." + Environment.NewLine;
                 }
                 if ((Value & (uint)BIT.TWENTYONE) == (uint)BIT.TWENTYONE)
                 {
-                    text2 += "Bit 21: Motor stuck - the motor is powered but is not moving according to the definition of CL[2] and CL[3]." + Environment.NewLine;
+                    description += "Bit 21: Motor stuck - the motor is powered but is not moving according to the definition of CL[2] and CL[3]." + Environment.NewLine;
                 }
                 if ((Value & (uint)BIT.TWENTYTWO) == (uint)BIT.TWENTYTWO)
                 {
-                    text2 += "Bit 22: Position limit exceeded: PX<LL[3] or PX>HL[3] (UM=5), or PY<LL[3] or PY>HL[3] (UM=4)." + Environment.NewLine;
+                    description += "Bit 22: Position limit exceeded: PX<LL[3] or PX>HL[3] (UM=5), or PY<LL[3] or PY>HL[3] (UM=4)." + Environment.NewLine;
                 }
                 if ((Value & (uint)BIT.TWENTYEIGHT) == (uint)BIT.TWENTYEIGHT)
                 {
-                    text2 += "Bit 28: Reserved." + Environment.NewLine;
+                    description += "Bit 28: Reserved." + Environment.NewLine;
                 }
                 if ((Value & (uint)BIT.TWENTYNINE) == (uint)BIT.TWENTYNINE)
                 {
-                    text2 += "Bit 29: Cannot start motor." + Environment.NewLine;
+                    description += "Bit 29: Cannot start motor." + Environment.NewLine;
                 }
                 if ((Value & (uint)BIT.THIRTYONE) == (uint)BIT.THIRTYONE)
                 {
-                    text2 += "Bit 31: Reserved." + Environment.NewLine;
+                    description += "Bit 31: Reserved." + Environment.NewLine;
                 }
             }
 
-            return text2;
+            return description;
         }
 
         protected override void InitializeProperties()
