@@ -216,13 +216,13 @@ namespace PanTiltLibrary.Protocol.HIPERFACE.Commands
 
             byte bcc = 0;
 
-            int num = offset;
+            int index = offset;
 
             // XOR of every byte in the range. For 0xFF and 0x42 the result is 0xBD, and an empty
             // range gives 0.
-            while (num < offset + length)
+            while (index < offset + length)
             {
-                bcc ^= buffer[num++];
+                bcc ^= buffer[index++];
             }
             return bcc;
         }
