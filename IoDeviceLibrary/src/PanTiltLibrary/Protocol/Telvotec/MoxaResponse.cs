@@ -220,7 +220,7 @@ namespace PanTiltLibrary.Protocol.Telvotec
                 throw new ArgumentOutOfRangeException("Invalid response message length field: 0x" + this.MessageLength.ToString("X02"));
             }
 
-            if (this.EndOfMessage != 0x03)
+            if (this.EndOfMessage != MoxaConstants.END_OF_MESSAGE)
             {
                 throw new ArgumentOutOfRangeException("Invalid response message end of message field: 0x" + this.EndOfMessage.ToString("X02"));
             }
@@ -260,12 +260,12 @@ namespace PanTiltLibrary.Protocol.Telvotec
             this.indexOfEndOfMessage = this.DataLength - 1;
             this.Data = new byte[this.DataLength];
 
-            this.StartOfMessage = 0x02;
+            this.StartOfMessage = MoxaConstants.START_OF_MESSAGE;
             // The cast to byte wraps when the payload exceeds 253 bytes.
             byte dataLen = (byte)(this.DataLength - 2);
             this.MessageLength = dataLen;
             this.CommandCode = command;
-            this.EndOfMessage = 0x03;
+            this.EndOfMessage = MoxaConstants.END_OF_MESSAGE;
 
             // This must come after StartOfMessage because both use byte 0. The frame ends up
             // starting with 0x06.
@@ -292,14 +292,14 @@ namespace PanTiltLibrary.Protocol.Telvotec
             this.indexOfEndOfMessage = this.DataLength - 1;
             this.Data = new byte[this.DataLength];
 
-            this.StartOfMessage = 0x02;
+            this.StartOfMessage = MoxaConstants.START_OF_MESSAGE;
             this.MessageLength = (byte)(this.DataLength - 2);
             this.CommandCode = commandCode;
             for (int i = 0; i < dataLength; i++)
             {
                 Data[INDEX_OF_ERROR_CODE + i] = data[i];
             }
-            this.EndOfMessage = 0x03;
+            this.EndOfMessage = MoxaConstants.END_OF_MESSAGE;
 
             // Overwrites the 0x02 start byte with 0x06, because both share byte 0.
             IsAcknowledge = true;
