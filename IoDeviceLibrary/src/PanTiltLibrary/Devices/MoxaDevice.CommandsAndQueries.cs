@@ -54,7 +54,7 @@ namespace PanTiltLibrary.Devices
             // Percent maps linearly onto a jog scale of ±125: 100% gives 125, 50% gives 62.5,
             // which rounds to 63, and -40% gives -50. The bounds checks above keep the result
             // within ±125.
-            double panJogValue = pan *  125.0F / 100.0F;
+            double panJogValue = pan *  MAXIMUM_MACHINE_JOG / 100.0F;
             // The rounding is done on the magnitude with +0.5 and the sign is put back afterwards.
             // This makes rounding symmetric about zero, so -62.5 becomes -63 and not -62 as a
             // plain cast of (x + 0.5) would give.
@@ -66,7 +66,7 @@ namespace PanTiltLibrary.Devices
                 panJogValueInt *= -1;
             }
 
-            double tiltJogValue = tilt *  125.0F / 100.0F;
+            double tiltJogValue = tilt *  MAXIMUM_MACHINE_JOG / 100.0F;
             int tiltJogValueInt = (int)(Math.Abs(tiltJogValue) + 0.5);
             if (tilt < 0.0F)
             {
