@@ -321,14 +321,11 @@ namespace PanTiltLibrary.Devices
       string methodName = "::SetFactoryOrigin(float, float)";
       Debugging.TRACE_EVENT(TraceEventType.Verbose, 16, className + methodName);
 
-      // The lower bound here is a fixed -2000 and does not follow FACTORY_ORIGIN_BOUNDARY. The
-      // message text says the range is symmetric about that constant, so the check and the message
-      // only agree while that constant is 2000.
-      if (panAngleRaw < -2000 || panAngleRaw > FACTORY_ORIGIN_BOUNDARY)
+      if (panAngleRaw < -FACTORY_ORIGIN_BOUNDARY || panAngleRaw > FACTORY_ORIGIN_BOUNDARY)
       {
         throw new ArgumentOutOfRangeException("raw pan angle (" + panAngleRaw.ToString() + ") must be less than " + FACTORY_ORIGIN_BOUNDARY.ToString() + " and greater than -" + FACTORY_ORIGIN_BOUNDARY.ToString());
       }
-      if (tiltAngleRaw < -2000 || tiltAngleRaw > FACTORY_ORIGIN_BOUNDARY)
+      if (tiltAngleRaw < -FACTORY_ORIGIN_BOUNDARY || tiltAngleRaw > FACTORY_ORIGIN_BOUNDARY)
       {
         throw new ArgumentOutOfRangeException("raw tilt angle (" + tiltAngleRaw.ToString() + ") must be less than " + FACTORY_ORIGIN_BOUNDARY.ToString() + " and greater than -" + FACTORY_ORIGIN_BOUNDARY.ToString());
       }
