@@ -22,8 +22,8 @@ namespace PanTiltLibrary.Devices
     {
         protected override void HandleStatusTimerElapsed(ElapsedEventArgs e)
         {
-            string MethodBase_GetCurrentMethod_Name = "::HandleStatusTimerElapsed";
-            Debugging.TRACE_EVENT(TraceEventType.Verbose, 16, className + MethodBase_GetCurrentMethod_Name);
+            string methodName = "::HandleStatusTimerElapsed";
+            Debugging.TRACE_EVENT(TraceEventType.Verbose, 16, className + methodName);
 
             // Each status timer tick sends one status query.
             QueryStatus();
@@ -31,8 +31,8 @@ namespace PanTiltLibrary.Devices
 
         protected override void HandleControlPortResponseTimeout(InterfaceTimeoutEventArgs e)
         {
-            string MethodBase_GetCurrentMethod_Name = "::HandleControlPortResponseTimeout";
-            Debugging.TRACE_EVENT(TraceEventType.Verbose, 16, className + MethodBase_GetCurrentMethod_Name);
+            string methodName = "::HandleControlPortResponseTimeout";
+            Debugging.TRACE_EVENT(TraceEventType.Verbose, 16, className + methodName);
 
             //ignore timeouts wrt raw Elmo and Amc commands
             if ((ControlPort.Connected && LastMessageSent is SendRawElmoStringCommand) ||
@@ -41,7 +41,7 @@ namespace PanTiltLibrary.Devices
                 // Timeouts on raw Elmo or Amc pass-through commands do not go through base timeout
                 // handling; the queue is flushed and position and move status are re-queried so
                 // polling resumes.
-                Debugging.TRACE_EVENT(TraceEventType.Warning, 4, EndpointDescription + ": " + className + MethodBase_GetCurrentMethod_Name + ": " + LastMessageSent.ToString() + " timeout");
+                Debugging.TRACE_EVENT(TraceEventType.Warning, 4, EndpointDescription + ": " + className + methodName + ": " + LastMessageSent.ToString() + " timeout");
                 ClearTransmitQueue();
                 GetPositionAndMoveStatus();
             }
@@ -53,14 +53,14 @@ namespace PanTiltLibrary.Devices
 
         protected override void OnDeviceCommunicationTimeout(DeviceCommunicationTimeoutEventArgs e)
         {
-            string MethodBase_GetCurrentMethod_Name = "::OnDeviceCommunicationTimeout";
-            Debugging.TRACE_EVENT(TraceEventType.Verbose, 16, className + MethodBase_GetCurrentMethod_Name);
+            string methodName = "::OnDeviceCommunicationTimeout";
+            Debugging.TRACE_EVENT(TraceEventType.Verbose, 16, className + methodName);
 
             // While a firmware update or file delete worker runs, communication timeouts are
             // dropped so the device is not treated as lost during the long transfer.
             if ((backgroundWorkerFirmwareUpdate != null && backgroundWorkerFirmwareUpdate.IsBusy) || (backgroundWorkerFileDelete != null && backgroundWorkerFileDelete.IsBusy))
             {
-                Debugging.TRACE_EVENT(TraceEventType.Critical, 8, className + MethodBase_GetCurrentMethod_Name + ": ignore communication timeout.");
+                Debugging.TRACE_EVENT(TraceEventType.Critical, 8, className + methodName + ": ignore communication timeout.");
                 return;
             }
 
@@ -69,8 +69,8 @@ namespace PanTiltLibrary.Devices
 
         protected override void ParseXml(XmlReader reader)
         {
-            string MethodBase_GetCurrentMethod_Name = "::ParseXml";
-            Debugging.TRACE_EVENT(TraceEventType.Verbose, 16, className + MethodBase_GetCurrentMethod_Name);
+            string methodName = "::ParseXml";
+            Debugging.TRACE_EVENT(TraceEventType.Verbose, 16, className + methodName);
 
             String dataString = String.Empty;
 
@@ -81,36 +81,36 @@ namespace PanTiltLibrary.Devices
                     // int.Parse and bool.Parse throw on malformed or empty text, so a bad settings
                     // value aborts parsing.
                     FtpPort = int.Parse(dataString);
-                    Debugging.TRACE_EVENT(TraceEventType.Information, 16, className + MethodBase_GetCurrentMethod_Name + ": " + reader.Name + " " + dataString);
+                    Debugging.TRACE_EVENT(TraceEventType.Information, 16, className + methodName + ": " + reader.Name + " " + dataString);
                     break;
 
                 case XML_TelnetPort:
                     dataString = GetXmlText(reader);
                     TelnetPort = int.Parse(dataString);
-                    Debugging.TRACE_EVENT(TraceEventType.Information, 16, className + MethodBase_GetCurrentMethod_Name + ": " + reader.Name + " " + dataString);
+                    Debugging.TRACE_EVENT(TraceEventType.Information, 16, className + methodName + ": " + reader.Name + " " + dataString);
                     break;
 
                 case XML_LoginUsername:
                     MoxaLoginUsername = GetXmlText(reader);
-                    Debugging.TRACE_EVENT(TraceEventType.Information, 16, className + MethodBase_GetCurrentMethod_Name + ": " + reader.Name + " " + MoxaLoginUsername);
+                    Debugging.TRACE_EVENT(TraceEventType.Information, 16, className + methodName + ": " + reader.Name + " " + MoxaLoginUsername);
                     break;
 
                 case XML_LoginPassword:
                     MoxaLoginPassword = GetXmlText(reader);
                     // The password value is masked in the trace.
-                    Debugging.TRACE_EVENT(TraceEventType.Information, 16, className + MethodBase_GetCurrentMethod_Name + ": " + reader.Name + " ********");
+                    Debugging.TRACE_EVENT(TraceEventType.Information, 16, className + methodName + ": " + reader.Name + " ********");
                     break;
 
                 case XML_StowOnClose:
                     dataString = GetXmlText(reader);
                     StowOnClose = bool.Parse(dataString);
-                    Debugging.TRACE_EVENT(TraceEventType.Information, 16, className + MethodBase_GetCurrentMethod_Name + ": " + reader.Name + " " + dataString);
+                    Debugging.TRACE_EVENT(TraceEventType.Information, 16, className + methodName + ": " + reader.Name + " " + dataString);
                     break;
 
                 case XML_MovingStatusTimerInterval:
                     dataString = GetXmlText(reader);
                     moxaStatusTimerIntervalWhileMoving = Int32.Parse(dataString);
-                    Debugging.TRACE_EVENT(TraceEventType.Information, 16, className + MethodBase_GetCurrentMethod_Name + ": " + reader.Name + " " + dataString);
+                    Debugging.TRACE_EVENT(TraceEventType.Information, 16, className + methodName + ": " + reader.Name + " " + dataString);
                     break;
 
                 case XML_StowCoordinates:
@@ -121,7 +121,7 @@ namespace PanTiltLibrary.Devices
                 case XML_HomeCoordinates:
                     dataString = GetXmlText(reader);
                     HomeCoordinates = CoordinatesFloatType.TryParse(dataString);
-                    Debugging.TRACE_EVENT(TraceEventType.Information, 16, className + MethodBase_GetCurrentMethod_Name + ": " + reader.Name + " " + dataString);
+                    Debugging.TRACE_EVENT(TraceEventType.Information, 16, className + methodName + ": " + reader.Name + " " + dataString);
                     break;
 
                 default:
@@ -132,8 +132,8 @@ namespace PanTiltLibrary.Devices
 
         protected override void ToHashtable(Hashtable hashtable)
         {
-            String MethodBase_GetCurrentMethod_Name = "::ToHashtable";
-            Debugging.TRACE_EVENT(TraceEventType.Verbose, 16, className + MethodBase_GetCurrentMethod_Name);
+            String methodName = "::ToHashtable";
+            Debugging.TRACE_EVENT(TraceEventType.Verbose, 16, className + methodName);
 
             // Hashtable.Add throws on a duplicate key, so these keys must not also be added by the
             // base class.
@@ -150,8 +150,8 @@ namespace PanTiltLibrary.Devices
 
         protected override void FromHashtable(DictionaryEntry entry)
         {
-            String MethodBase_GetCurrentMethod_Name = "::FromHashtable";
-            Debugging.TRACE_EVENT(TraceEventType.Verbose, 16, className + MethodBase_GetCurrentMethod_Name);
+            String methodName = "::FromHashtable";
+            Debugging.TRACE_EVENT(TraceEventType.Verbose, 16, className + methodName);
 
             string key = (string)entry.Key;
             switch (key)
@@ -198,16 +198,16 @@ namespace PanTiltLibrary.Devices
 
         protected override void StatusTimerReset()
         {
-            String MethodBase_GetCurrentMethod_Name = "::StatusTimerReset";
-            Debugging.TRACE_EVENT(TraceEventType.Verbose, 16, className + MethodBase_GetCurrentMethod_Name);
+            String methodName = "::StatusTimerReset";
+            Debugging.TRACE_EVENT(TraceEventType.Verbose, 16, className + methodName);
 
             base.StatusTimerReset();
         }
 
         private void clearSetpoints()
         {
-            string MethodBase_GetCurrentMethod_Name = "::clearSetpoints";
-            Debugging.TRACE_EVENT(TraceEventType.Verbose, 16, className + MethodBase_GetCurrentMethod_Name);
+            string methodName = "::clearSetpoints";
+            Debugging.TRACE_EVENT(TraceEventType.Verbose, 16, className + methodName);
 
             setpoints.Clear();
             // Fills by Capacity, not Count, so the list holds one zero setpoint per reserved slot;
@@ -220,8 +220,8 @@ namespace PanTiltLibrary.Devices
 
         private void updateErrorStatus()
         {
-            string MethodBase_GetCurrentMethod_Name = "::updateErrorStatus";
-            Debugging.TRACE_EVENT(TraceEventType.Verbose, 16, className + MethodBase_GetCurrentMethod_Name);
+            string methodName = "::updateErrorStatus";
+            Debugging.TRACE_EVENT(TraceEventType.Verbose, 16, className + methodName);
 
             PanTiltErrorStatusType previousErrorStatus = ErrorStatus;
             // Works on a copy so flags this method does not manage keep their current value, and
@@ -366,8 +366,8 @@ namespace PanTiltLibrary.Devices
 
         private void readAllSetpointCoordinates()
         {
-            string MethodBase_GetCurrentMethod_Name = "::readAllSetpointCoordinates";
-            Debugging.TRACE_EVENT(TraceEventType.Verbose, 16, className + MethodBase_GetCurrentMethod_Name);
+            string methodName = "::readAllSetpointCoordinates";
+            Debugging.TRACE_EVENT(TraceEventType.Verbose, 16, className + methodName);
 
             // Elmo drives are read one setpoint per request; other drives use one bulk request.
             if (PanTiltServoDrive == PanTiltServoDriveType.Elmo)
@@ -385,14 +385,14 @@ namespace PanTiltLibrary.Devices
 
         private void updateCoordinates(CoordinatesFloatType offsetCoordinates, CoordinatesRawType offsetCoordinatesRaw)
         {
-            string MethodBase_GetCurrentMethod_Name = "::updateCoordinates";
-            Debugging.TRACE_EVENT(TraceEventType.Verbose, 16, className + MethodBase_GetCurrentMethod_Name);
+            string methodName = "::updateCoordinates";
+            Debugging.TRACE_EVENT(TraceEventType.Verbose, 16, className + methodName);
 
             // The limit indices below need exactly four entries; otherwise all four are reset to
             // zero so the indexing cannot go out of range.
             if (softLimits == null || softLimits.Count != 4)
             {
-                Debugging.TRACE_EVENT(TraceEventType.Warning, 4, className + MethodBase_GetCurrentMethod_Name + ": softLimits == null || softLimits.Count != 4");
+                Debugging.TRACE_EVENT(TraceEventType.Warning, 4, className + methodName + ": softLimits == null || softLimits.Count != 4");
                 softLimits = CreateSoftLimits(0, 0, 0, 0);
             }
 
@@ -449,8 +449,8 @@ namespace PanTiltLibrary.Devices
 
         void updateSpeedLimits(ISpeedLimitsResponse speedLimitResponse)
         {
-            string MethodBase_GetCurrentMethod_Name = "::updateSpeedLimits";
-            Debugging.TRACE_EVENT(TraceEventType.Verbose, 16, className + MethodBase_GetCurrentMethod_Name);
+            string methodName = "::updateSpeedLimits";
+            Debugging.TRACE_EVENT(TraceEventType.Verbose, 16, className + methodName);
 
             MachineSpeedLimits = speedLimitResponse.PhysicsLimitProperty;
 
@@ -460,7 +460,7 @@ namespace PanTiltLibrary.Devices
 
             if (SpeedLimits.Pan <= 0 || SpeedLimits.Tilt <= 0)
             {
-                Debugging.TRACE_EVENT(TraceEventType.Critical, 1, className + MethodBase_GetCurrentMethod_Name + ": SPEED <= 0!!!!!!!!!!!!!!");
+                Debugging.TRACE_EVENT(TraceEventType.Critical, 1, className + methodName + ": SPEED <= 0!!!!!!!!!!!!!!");
             }
 
             // Before startup completes, whatever the device reports becomes the desired limits;
@@ -512,8 +512,8 @@ namespace PanTiltLibrary.Devices
 
         void updateMoveStatus(bool moveStatus)
         {
-            string MethodBase_GetCurrentMethod_Name = "::updateMoveStatus";
-            Debugging.TRACE_EVENT(TraceEventType.Verbose, 16, className + MethodBase_GetCurrentMethod_Name);
+            string methodName = "::updateMoveStatus";
+            Debugging.TRACE_EVENT(TraceEventType.Verbose, 16, className + methodName);
 
             MoveStatus = moveStatus;
 
@@ -551,7 +551,7 @@ namespace PanTiltLibrary.Devices
                 // not carry over to the next.
                 if ((PhysicsLimitType)SpeedLimits != desiredSpeedLimits && StartupComplete)
                 {
-                    Debugging.TRACE_EVENT(TraceEventType.Critical, 8, EndpointDescription + ": " + className + MethodBase_GetCurrentMethod_Name + ": Setting speed limits to desired value. Current speed limits: " + SpeedLimits.ToString() + ", desired speed limits " + desiredSpeedLimits.ToString());
+                    Debugging.TRACE_EVENT(TraceEventType.Critical, 8, EndpointDescription + ": " + className + methodName + ": Setting speed limits to desired value. Current speed limits: " + SpeedLimits.ToString() + ", desired speed limits " + desiredSpeedLimits.ToString());
                     SetSpeedLimits(desiredSpeedLimits);
                 }
 
@@ -579,8 +579,8 @@ namespace PanTiltLibrary.Devices
 
         private string getVersionStringFromMoxaFirmwareFile(string filePath)
         {
-            string MethodBase_GetCurrentMethod_Name = "::getVersionStringFromMoxaFirmwareFile";
-            Debugging.TRACE_EVENT(TraceEventType.Verbose, 16, className + MethodBase_GetCurrentMethod_Name);
+            string methodName = "::getVersionStringFromMoxaFirmwareFile";
+            Debugging.TRACE_EVENT(TraceEventType.Verbose, 16, className + methodName);
 
             String result = String.Empty;
 
