@@ -470,17 +470,17 @@ namespace MassNotificationLibrary.Protocol.Telvotec.Commands
 
             int frameStartIndex = stopIndex;
             int bufferIndex = 0;
-            byte[] tmpBuven = new byte[dataLength];
+            byte[] tmpBuffer = new byte[dataLength];
 
             // Copies everything from the start byte to maxIndex, which may include several frames;
             // only the first one is returned below.
             while (stopIndex < maxIndex)
             {
-                tmpBuven[bufferIndex++] = dataBuffer[stopIndex++];
+                tmpBuffer[bufferIndex++] = dataBuffer[stopIndex++];
             }
 
             int messageIndex = 2;
-            int messageLength = (UInt16)((tmpBuven[messageIndex + 1] << 8) | tmpBuven[messageIndex]);
+            int messageLength = (UInt16)((tmpBuffer[messageIndex + 1] << 8) | tmpBuffer[messageIndex]);
 
             // Rejects an oversized length field before allocating a buffer of that size.
             if (messageLength > MaxMessageLength)
@@ -499,7 +499,7 @@ namespace MassNotificationLibrary.Protocol.Telvotec.Commands
             bufferIndex = 0;
             while (bufferIndex < messageLength)
             {
-                messageBuffer[bufferIndex] = tmpBuven[bufferIndex];
+                messageBuffer[bufferIndex] = tmpBuffer[bufferIndex];
                 bufferIndex++;
             }
 
