@@ -137,7 +137,7 @@ namespace MeldeVo.Forms
             get
             {
                 if (RoutingScheme != RoutingSchemeType.Unicast) return RoutingSchemeManager as IRemoteAudioPlayer;
-                else return (IRemoteAudioPlayer)SelectedTelvotecRemotePlayer;
+                else return SelectedTelvotecRemotePlayer;
             }
         }
 

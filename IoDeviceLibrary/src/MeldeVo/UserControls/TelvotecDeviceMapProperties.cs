@@ -160,7 +160,7 @@ namespace MeldeVo.UserControls
                 Double course = telvotecDevice.Heading;
                 if (telvotecDevice is TelvotecRxDevice)
                 {
-                    ITelvotecDevice device = telvotecDevice as ITelvotecDevice;
+                    ITelvotecDevice device = telvotecDevice;
                     MoxaDevice moxaDevice = device.PanTiltController as MoxaDevice;
                     if (moxaDevice != null)
                     {
@@ -363,7 +363,7 @@ namespace MeldeVo.UserControls
             Double bHeading = lb.Heading;
             if (lb is TelvotecRxDevice)
             {
-                ITelvotecDevice device = lb as ITelvotecDevice;
+                ITelvotecDevice device = lb;
                 MoxaDevice moxaDevice = device.PanTiltController as MoxaDevice;
                 if (moxaDevice != null)
                 {

@@ -703,7 +703,7 @@ namespace MassNotificationLibrary.Protocol.Telvotec
 
 			// The copy constructor copies the single raw uint, so the clone shares no state with
 			// this instance.
-			return (DeviceFaultsType) new DeviceFaultsType (this);
+			return new DeviceFaultsType (this);
 		}
 
 

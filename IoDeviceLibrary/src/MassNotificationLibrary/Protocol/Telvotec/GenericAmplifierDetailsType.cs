@@ -370,7 +370,7 @@ namespace MassNotificationLibrary.Protocol.Telvotec
                         // Parse throws on text that is not a number or falls outside the -128 to
                         // 127 range. Nothing here catches the exception, so a malformed element
                         // stops the parse.
-                        Attenuation = (SByte)SByte.Parse(xmlString);
+                        Attenuation = SByte.Parse(xmlString);
                         CommonLibrary.Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Information, CommonLibrary.Debugging.TraceEventType_Proliferation, className + methodName + ": " + reader.Name + ": " + xmlString);
                         break;
                 }
@@ -384,7 +384,7 @@ namespace MassNotificationLibrary.Protocol.Telvotec
                 case XML_AmpTemp:
                 {
                     xmlString = GetXmlText(reader);
-                    AmpTemperature = (SByte)SByte.Parse(xmlString);
+                    AmpTemperature = SByte.Parse(xmlString);
                     CommonLibrary.Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Information, CommonLibrary.Debugging.TraceEventType_Proliferation, className + methodName + ": " + reader.Name + ": " + xmlString);
                     break;
                 }

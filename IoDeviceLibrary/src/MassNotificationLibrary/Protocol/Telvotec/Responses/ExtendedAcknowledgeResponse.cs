@@ -32,8 +32,8 @@ namespace MassNotificationLibrary.Protocol.Telvotec.Responses
         /// reads as -10.
         /// </summary>
         protected sbyte  Volume                    { get { return (sbyte)Data[indexOfVolume];} set{ Data[indexOfVolume] = (byte)value; } }
-        protected byte   EndpointVolume            { get { return Data[indexOfEndpointVolume]; } set { Data[indexOfEndpointVolume] = (byte)value; } }
-        protected byte   Reserved                  { get { return Data[indexOfReserved]; } set { Data[indexOfReserved] = (byte)value; } }
+        protected byte   EndpointVolume            { get { return Data[indexOfEndpointVolume]; } set { Data[indexOfEndpointVolume] = value; } }
+        protected byte   Reserved                  { get { return Data[indexOfReserved]; } set { Data[indexOfReserved] = value; } }
         protected uint   FaultFlags                { get { return (uint)(Data[indexOfFaultFlags] | Data[indexOfFaultFlags + 1] << 8
                                                                 | Data[indexOfFaultFlags + 2] << 16
                                                                 | Data[indexOfFaultFlags + 3] << 24);

@@ -51,7 +51,7 @@ namespace MassNotificationLibrary.Protocol.Telvotec.Responses
 
         public byte NicIndex
         {
-            get { return (byte)(Data[indexOfNicIndex]); }
+            get { return Data[indexOfNicIndex]; }
             set { Data[indexOfNicIndex] = value; }
         }
 
@@ -232,7 +232,7 @@ namespace MassNotificationLibrary.Protocol.Telvotec.Responses
             NicIndex = (byte)nicIndex;
 
             // The checksum is computed last, after every field has been written.
-            Checksum = (byte)MassNotificationConstants.CalculateChecksum(Data, 0, DataLength);
+            Checksum = MassNotificationConstants.CalculateChecksum(Data, 0, DataLength);
 
             UpdateDebugMessage();
         }

@@ -30,7 +30,7 @@ namespace MassNotificationLibrary.Protocol.Telvotec.Responses
             string _METHOD_NAME = "::Reset";
             Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Verbose, (long)Debugging.EventId.PrivaRix, className + _METHOD_NAME);
 
-            Checksum = (byte)MassNotificationConstants.CalculateChecksum(Data, 0, DataLength);
+            Checksum = MassNotificationConstants.CalculateChecksum(Data, 0, DataLength);
 
             UpdateDebugMessage();
         }
