@@ -277,9 +277,7 @@ namespace MassNotificationLibrary
                 Debugging.TRACE_EVENT(TraceEventType.Verbose, LibraryTraceId.PrivaRix, className + methodName);
 
                 // The state is a single ushort, so the copy shares nothing with this instance.
-                ConfigFlagsType newConfigFlagsType = new ConfigFlagsType(this);
-
-                return newConfigFlagsType;
+                return new ConfigFlagsType(this);
             }
 
             public override string ToString()

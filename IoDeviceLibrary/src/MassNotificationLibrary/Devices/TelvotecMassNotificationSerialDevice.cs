@@ -36,8 +36,7 @@ namespace MassNotificationLibrary.Devices
         {
             get
             {
-                var serialPort = (InterfacePort as IInterfaceSerialControl);
-                return serialPort;
+                return InterfacePort as IInterfaceSerialControl;
             }
         }
 

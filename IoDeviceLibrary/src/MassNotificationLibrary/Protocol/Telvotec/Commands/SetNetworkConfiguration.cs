@@ -60,8 +60,7 @@ namespace MassNotificationLibrary.Protocol.Telvotec.Commands
         {
             get
             {
-                IPAddress ipc = new IPAddress(new Byte[] { Data[indexOfIpAddress + 0], Data[indexOfIpAddress + 1], Data[indexOfIpAddress + 2], Data[indexOfIpAddress + 3] });
-                return ipc;
+                return new IPAddress(new Byte[] { Data[indexOfIpAddress + 0], Data[indexOfIpAddress + 1], Data[indexOfIpAddress + 2], Data[indexOfIpAddress + 3] });
             }
             // Only the first four address bytes are copied, so an IPv6 address would be silently
             // truncated, while an array shorter than 4 throws.
@@ -83,8 +82,7 @@ namespace MassNotificationLibrary.Protocol.Telvotec.Commands
         {
             get
             {
-                IPAddress ipc = new IPAddress(new byte[] { Data[indexOfNetmask + 0], Data[indexOfNetmask + 1], Data[indexOfNetmask + 2], Data[indexOfNetmask + 3] });
-                return ipc;
+                return new IPAddress(new byte[] { Data[indexOfNetmask + 0], Data[indexOfNetmask + 1], Data[indexOfNetmask + 2], Data[indexOfNetmask + 3] });
             }
             set
             {
@@ -104,8 +102,7 @@ namespace MassNotificationLibrary.Protocol.Telvotec.Commands
         {
             get
             {
-                IPAddress ipc = new IPAddress(new byte[] { Data[indexOfDefaultGateway + 0], Data[indexOfDefaultGateway + 1], Data[indexOfDefaultGateway + 2], Data[indexOfDefaultGateway + 3] });
-                return ipc;
+                return new IPAddress(new byte[] { Data[indexOfDefaultGateway + 0], Data[indexOfDefaultGateway + 1], Data[indexOfDefaultGateway + 2], Data[indexOfDefaultGateway + 3] });
             }
             set
             {

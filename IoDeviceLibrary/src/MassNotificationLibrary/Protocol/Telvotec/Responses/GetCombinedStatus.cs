@@ -261,9 +261,7 @@ namespace MassNotificationLibrary.Protocol.Telvotec.Responses
         {
             // Tenths of a volt as signed 16-bit; a raw value of 245 gives 24.5 V.
             short unscaledValue = BitConverter.ToInt16(Data, indexOfPowerModuleBatteryVoltage);
-            double scaledValue = (double)unscaledValue / 10.0;
-
-            return scaledValue;
+            return (double)unscaledValue / 10.0;
         }
         private set
         {

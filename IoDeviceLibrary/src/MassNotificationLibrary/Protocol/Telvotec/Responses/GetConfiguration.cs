@@ -202,8 +202,7 @@ namespace MassNotificationLibrary.Protocol.Telvotec.Responses
     {
         get
         {
-            string version = Data[indexOfFwVersion].ToString() + "." + Data[indexOfFwVersion + 1].ToString() + "." + Data[indexOfFwVersion + 2].ToString() + "." + Data[indexOfFwVersion + 3].ToString();
-            return version;
+            return Data[indexOfFwVersion].ToString() + "." + Data[indexOfFwVersion + 1].ToString() + "." + Data[indexOfFwVersion + 2].ToString() + "." + Data[indexOfFwVersion + 3].ToString();
         }
         set
         {
