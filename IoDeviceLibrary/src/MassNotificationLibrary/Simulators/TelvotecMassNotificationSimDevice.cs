@@ -606,7 +606,7 @@ namespace MassNotificationLibrary.Simulators
                     batteryCharge: TelvotecMassNotificationSimDevice.DEFAULT_BATTERY_CHARGE,
                     amplifierCount: TelvotecMassNotificationSimDevice.DEFAULT_AMPLIFIER_COUNT,
                     amplifierStatus: new BitMask16(1),
-                    driverCount: 7,
+                    driverCount: TelvotecMassNotificationSimDevice.DEFAULT_DRIVER_COUNT,
                     driverStatus: 0,
                     latitude: DEFAULT_LATTITUDE, 
                     longitude: DEFAULT_LONGITUDE,
@@ -1110,7 +1110,7 @@ namespace MassNotificationLibrary.Simulators
             Debugging.TRACE_EVENT(TraceEventType.Verbose, DIAG_DETAILS, className + methodName);
 
             // Out-of-range percentages throw before GainMaximum is touched.
-            if (value > 100.0 || value < 0.0)
+            if (value > VOLUME_PERCENTAGE_MAXIMUM || value < VOLUME_PERCENTAGE_MINIMUM)
             {
                 throw new ArgumentException(className + methodName +
                     ": Desired volume percentage (" + value.ToString() + ") is out of range: [" + VOLUME_PERCENTAGE_MINIMUM.ToString() + ", " + VOLUME_PERCENTAGE_MAXIMUM.ToString() + "]");

@@ -31,14 +31,14 @@ namespace MassNotificationLibrary.Protocol.Telvotec.Responses
             get
             {
                 // Little-endian: for example, Data[4]=0x10 and Data[5]=0x02 give 0x0210 = 528.
-                return (UInt16)(Data[4] | (Data[5] << 8));
+                return (UInt16)(Data[indexOfFreeSpace] | (Data[indexOfFreeSpace + 1] << 8));
             }
 
             // Stored low byte first, matching the getter.
             set
             {
-                Data[4] = (byte)value;
-                Data[5] = (byte)(value >> 8);
+                Data[indexOfFreeSpace] = (byte)value;
+                Data[indexOfFreeSpace + 1] = (byte)(value >> 8);
             }
         }
 

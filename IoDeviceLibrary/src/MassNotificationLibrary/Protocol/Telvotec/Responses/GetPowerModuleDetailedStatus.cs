@@ -19,7 +19,7 @@ namespace MassNotificationLibrary.Protocol.Telvotec.Responses
         private const string className = "GetPowerModuleDetailedStatus";
 
         /// <summary>
-        /// This code is repeated as a literal in getData, so both places have to change together.
+        /// Command code of this reply; getData also writes it into the frame it builds.
         /// </summary>
         protected const byte COMMAND = 0x54;
 
@@ -163,8 +163,8 @@ namespace MassNotificationLibrary.Protocol.Telvotec.Responses
 
                 int i = 0;
 
-                data[i++] = 2;  // Prologue
-                data[i++] = 0x54;  // Command
+                data[i++] = MassNotificationConstants.START_OF_MESSAGE;  // Prologue
+                data[i++] = COMMAND;  // Command
 
                 // The length field counts the whole frame, for example a 9-byte payload gives 14,
                 // stored low byte first.
