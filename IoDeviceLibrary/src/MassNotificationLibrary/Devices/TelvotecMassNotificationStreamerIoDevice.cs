@@ -1157,12 +1157,12 @@ namespace MassNotificationLibrary.Devices
             }
 
             /// Check if sources need to be updated.
-            bool valu = false;
+            bool sourcesChanged = false;
             // The command is sent only when the new list differs from StreamSources in count or in
             // any entry, compared by position. An equal list returns without transmitting.
             if (audioStreamEndpoints.Count != StreamSources.Count)
             {
-                valu = true;
+                sourcesChanged = true;
             }
             else
             {
@@ -1170,13 +1170,13 @@ namespace MassNotificationLibrary.Devices
                 {
                     if (audioStreamEndpoints[i] != StreamSources[i])
                     {
-                        valu = true;
+                        sourcesChanged = true;
                         break;
                     }
                 }
             }
 
-            if (!valu)
+            if (!sourcesChanged)
             {
                 Debugging.TRACE_EVENT(TraceEventType.Warning, Debugging.MEASURE, className + message + ": StreamSources not modified");
                 return;
