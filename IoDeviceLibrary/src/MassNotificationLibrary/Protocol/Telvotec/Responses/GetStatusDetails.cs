@@ -103,12 +103,10 @@ namespace MassNotificationLibrary.Protocol.Telvotec.Responses
         }
         protected uint DriverStatus
         {
-            // indexOfLatitudeOld is 16, so here it works as a shift of 16 bits. Changing that
-            // constant would corrupt every four-byte field in this class.
-            get { return (Data[indexOfDriverStatus] | ((uint)Data[indexOfDriverStatus+1] << 8) | ((uint)Data[indexOfDriverStatus+2] << indexOfLatitudeOld) | ((uint)Data[indexOfDriverStatus+3] << 24) ); }
+            get { return (Data[indexOfDriverStatus] | ((uint)Data[indexOfDriverStatus+1] << 8) | ((uint)Data[indexOfDriverStatus+2] << 16) | ((uint)Data[indexOfDriverStatus+3] << 24) ); }
             set { Data[indexOfDriverStatus]   = (byte)value;
                 Data[indexOfDriverStatus +1] = (byte)(value >> 8);
-                Data[indexOfDriverStatus +2] = (byte)(value >> indexOfLatitudeOld);
+                Data[indexOfDriverStatus +2] = (byte)(value >> 16);
                 Data[indexOfDriverStatus +3] = (byte)(value >> 24); }
         }
         /// <summary>
@@ -117,18 +115,18 @@ namespace MassNotificationLibrary.Protocol.Telvotec.Responses
         /// </summary>
         protected int Latitude
         {
-            get { return Data[indexOfLatitude] | (Data[indexOfLatitude + 1] << 8) | (Data[indexOfLatitude + 2] << indexOfLatitudeOld) | (Data[indexOfLatitude + 3] << 24); }
+            get { return Data[indexOfLatitude] | (Data[indexOfLatitude + 1] << 8) | (Data[indexOfLatitude + 2] << 16) | (Data[indexOfLatitude + 3] << 24); }
             set { Data[indexOfLatitude]     = (byte)value;
                 Data[indexOfLatitude + 1] = (byte)(value >> 8);
-                Data[indexOfLatitude + 2] = (byte)(value >> indexOfLatitudeOld);
+                Data[indexOfLatitude + 2] = (byte)(value >> 16);
                 Data[indexOfLatitude + 3] = (byte)(value >> 24); }
         }
         protected int Longitude
         {
-            get { return Data[indexOfLongitude] | (Data[indexOfLongitude + 1] << 8) | (Data[indexOfLongitude + 2] << indexOfLatitudeOld) | (Data[indexOfLongitude + 3] << 24); }
+            get { return Data[indexOfLongitude] | (Data[indexOfLongitude + 1] << 8) | (Data[indexOfLongitude + 2] << 16) | (Data[indexOfLongitude + 3] << 24); }
             set { Data[indexOfLongitude]      = (byte)value;
                 Data[indexOfLongitude + 1]  = (byte)(value >> 8);
-                Data[indexOfLongitude + 2]  = (byte)(value >> indexOfLatitudeOld);
+                Data[indexOfLongitude + 2]  = (byte)(value >> 16);
                 Data[indexOfLongitude + 3]  = (byte)(value >> 24); }
         }
         protected int Heading
@@ -140,7 +138,7 @@ namespace MassNotificationLibrary.Protocol.Telvotec.Responses
                 {
                     return 0;
                 }
-                return (Data[indexOfHeading] | (Data[indexOfHeading + 1] << 8) | (Data[indexOfHeading + 2] << indexOfLatitudeOld) | (Data[indexOfHeading + 3] << 24));
+                return (Data[indexOfHeading] | (Data[indexOfHeading + 1] << 8) | (Data[indexOfHeading + 2] << 16) | (Data[indexOfHeading + 3] << 24));
             }
             set {
                 if (DataLength < TOTAL_LENGTH)
@@ -149,7 +147,7 @@ namespace MassNotificationLibrary.Protocol.Telvotec.Responses
                 }
                 Data[indexOfHeading]     = (byte)value;
                 Data[indexOfHeading + 1] = (byte)(value >> 8);
-                Data[indexOfHeading + 2] = (byte)(value >> indexOfLatitudeOld);
+                Data[indexOfHeading + 2] = (byte)(value >> 16);
                 Data[indexOfHeading + 3] = (byte)(value >> 24);
             }
         }
@@ -160,7 +158,7 @@ namespace MassNotificationLibrary.Protocol.Telvotec.Responses
                 {
                     return 0;
                 }
-                return (Data[indexOfElevation] | (Data[indexOfElevation + 1] << 8) | (Data[indexOfElevation + 2] << indexOfLatitudeOld) | (Data[indexOfElevation + 3] << 24));
+                return (Data[indexOfElevation] | (Data[indexOfElevation + 1] << 8) | (Data[indexOfElevation + 2] << 16) | (Data[indexOfElevation + 3] << 24));
             }
             set {
                 if (DataLength < TOTAL_LENGTH)
@@ -169,7 +167,7 @@ namespace MassNotificationLibrary.Protocol.Telvotec.Responses
                 }
                 Data[indexOfElevation]     = (byte)value;
                 Data[indexOfElevation + 1] = (byte)(value >> 8);
-                Data[indexOfElevation + 2] = (byte)(value >> indexOfLatitudeOld);
+                Data[indexOfElevation + 2] = (byte)(value >> 16);
                 Data[indexOfElevation + 3] = (byte)(value >> 24);
             }
         }
