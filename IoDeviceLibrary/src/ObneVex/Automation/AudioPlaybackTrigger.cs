@@ -381,7 +381,7 @@ namespace ObneVex.Automation
                     return false;
                 }
 
-                if ((bool)audioActive != AudioPlaybackState)
+                if (audioActive != AudioPlaybackState)
                 {
                     // Empty LastFailure on a state mismatch seems to mean the miss is not
                     // recorded, matching the "do not audit" notes below.
@@ -448,7 +448,7 @@ namespace ObneVex.Automation
             // The enum is written as its integer value and the bool as "True" or "False". ParseXml
             // reads both back with Int32.Parse and bool.Parse.
             WriteString(writer, XML_DeviceGuid, DeviceGuid.ToString());
-            WriteString(writer, XML_AudioPresetNumber, ((Int32)AudioPresetNumber).ToString());
+            WriteString(writer, XML_AudioPresetNumber, AudioPresetNumber.ToString());
             WriteString(writer, XML_AudioPlaybackType, ((Int32)AudioPlaybackType).ToString());
             WriteString(writer, XML_AudioPlaybackState, AudioPlaybackState.ToString());
 

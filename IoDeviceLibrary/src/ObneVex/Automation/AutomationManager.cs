@@ -47,7 +47,7 @@ namespace ObneVex.Automation
 
             // A null result from Create is treated as an invalid configuration entry and raised as
             // ArgumentNullException, so nothing is added.
-            IEvent _event = Event.Create(name, trigger, action, enabled, DeviceManager as Object);
+            IEvent _event = Event.Create(name, trigger, action, enabled, DeviceManager);
             if (_event == null)
             {
                 throw new ArgumentNullException(className + methodName + ": event == null");

@@ -203,7 +203,7 @@ namespace ObneVex.Automation
                 return;
             }
 
-            currentInputState = ioDevice.DigitalInputs[(Int32)(this.InputNumber - 1)];
+            currentInputState = ioDevice.DigitalInputs[this.InputNumber - 1];
 
             Armed = true;
         }

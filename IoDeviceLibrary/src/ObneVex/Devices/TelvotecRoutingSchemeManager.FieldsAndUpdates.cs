@@ -359,7 +359,7 @@ namespace ObneVex.Devices
             // put TELVOTEC control devices in multicast group
             //
             List<Guid> telvotecGuids = new List<Guid>();
-            NetworkDeviceEndPoint ipEndPoint = (NetworkDeviceEndPoint)Multicaster.RemoteEndPoint;
+            NetworkDeviceEndPoint ipEndPoint = Multicaster.RemoteEndPoint;
             // A remote end point starting with "255.255" is treated as broadcast. In that case no
             // stream source string can match, so membership is decided by the unit's audio
             // streamer port matching the end point's port. Units without an audio streamer are

@@ -1021,7 +1021,7 @@ namespace ObneVex.Devices
 
 						// The speed must fit both axes, so the smaller of the two limits is the
 						// cap. For example, pan 40 and tilt 30 give 30.
-						int maximumSpeed = (int)System.Math.Min((int)PanTilt.SpeedLimits.PanSpeed, (int)PanTilt.SpeedLimits.TiltSpeed);
+						int maximumSpeed = System.Math.Min((int)PanTilt.SpeedLimits.PanSpeed, (int)PanTilt.SpeedLimits.TiltSpeed);
 						if (row.Speed > maximumSpeed)
 						{
 								tourErrorText = "Speed must be less than or equal to " + maximumSpeed.ToString();
@@ -1030,7 +1030,7 @@ namespace ObneVex.Devices
 
 						if (row.Zoom < 1)
 						{
-								tourErrorText = "Zoom must be greater than or equal to " + ((int)1).ToString();
+								tourErrorText = "Zoom must be greater than or equal to " + 1.ToString();
 								throw new ArgumentOutOfRangeException(tourErrorText);
 						}
 

@@ -1149,7 +1149,7 @@ namespace ObneVex.Devices
                 // Maps attenuation in dB straight to a percentage. For example, -30 gives 70, 0
                 // gives 100 and -100 gives 0.
                 TelvotecGroupManager.VolumePercentage =
-                    100 + (int)volumePercentage;
+                    100 + volumePercentage;
 
                 // The same percentage is pushed to each listed device found in
                 // DeviceManager.DeviceList. Uids with no matching device are skipped silently.
@@ -1173,7 +1173,7 @@ namespace ObneVex.Devices
 
                         // set individual (not sure this is actually needed)
                         oDevice.VolumePercentage =
-                            100 + (int)volumePercentage;
+                            100 + volumePercentage;
                         // Only the first device with a matching Guid is updated.
                         break;
                     }
