@@ -258,8 +258,7 @@ namespace ObneVex.Devices
                 throw new ArgumentOutOfRangeException(className + METHOD + ": distance out of range: " + SplTargetDistance.ToString());
             }
 
-            var spl = GetSpl(SplTargetDistance, Gain, MaximumSplAtOneMeter);
-            return spl;
+            return GetSpl(SplTargetDistance, Gain, MaximumSplAtOneMeter);
         }
 
         /// <summary>
@@ -287,8 +286,7 @@ namespace ObneVex.Devices
                 throw new ArgumentOutOfRangeException(className + METHOD + ": distance out of range: " + distance.ToString());
             }
 
-            var spl = maximumSplAtOneMeter + gain - 20d * Math.Log10(distance);
-            return spl;
+            return maximumSplAtOneMeter + gain - 20d * Math.Log10(distance);
         }
 
         /// <summary>
@@ -840,8 +838,7 @@ namespace ObneVex.Devices
 
             // Returns the number of entries used, including those used by the base, so the caller
             // can move on to the next block.
-            int result = offset - startIndex;
-            return result;
+            return offset - startIndex;
         }
 
         #endregion Methods

@@ -49,10 +49,7 @@ namespace ObneVex.Protocol.Teensy.Responses
         {
             get
             {
-                string fwVersion;
-                fwVersion = Data[indexOfMpbFwVerMajor].ToString() + "." + Data[indexOfMpbFwVerMinor].ToString() + "." + Data[indexOfMpbFwVerRevision].ToString() + "." + Data[indexOfMpbFwVerBuild].ToString();
-
-                return fwVersion;
+                return Data[indexOfMpbFwVerMajor].ToString() + "." + Data[indexOfMpbFwVerMinor].ToString() + "." + Data[indexOfMpbFwVerRevision].ToString() + "." + Data[indexOfMpbFwVerBuild].ToString();
             }
             // Null or empty gives 0.0.0.0. A part that is not a byte (for example "300" or "x") is
             // stored as 0. Parts beyond the fourth are ignored, and missing parts are padded with
@@ -149,10 +146,7 @@ namespace ObneVex.Protocol.Teensy.Responses
         {
             get
             {
-                string fwVersion;
-                fwVersion = Data[indexOfPmbFwVerMajor].ToString() + "." + Data[indexOfPmbFwVerMinor].ToString() + "." + Data[indexOfPmbFwVerRevision].ToString() + "." + Data[indexOfPmbFwVerBuild].ToString();
-
-                return fwVersion;
+                return Data[indexOfPmbFwVerMajor].ToString() + "." + Data[indexOfPmbFwVerMinor].ToString() + "." + Data[indexOfPmbFwVerRevision].ToString() + "." + Data[indexOfPmbFwVerBuild].ToString();
             }
             set
             {
@@ -236,10 +230,7 @@ namespace ObneVex.Protocol.Teensy.Responses
         {
             get
             {
-                string fwVersion;
-                fwVersion = Data[indexOfApb1FwVerMajor].ToString() + "." + Data[indexOfApb1FwVerMinor].ToString() + "." + Data[indexOfApb1FwVerRevision].ToString() + "." + Data[indexOfApb1FwVerBuild].ToString();
-
-                return fwVersion;
+                return Data[indexOfApb1FwVerMajor].ToString() + "." + Data[indexOfApb1FwVerMinor].ToString() + "." + Data[indexOfApb1FwVerRevision].ToString() + "." + Data[indexOfApb1FwVerBuild].ToString();
             }
             set
             {
@@ -303,10 +294,7 @@ namespace ObneVex.Protocol.Teensy.Responses
         {
             get
             {
-                string fwVersion;
-                fwVersion = Data[indexOfApb2FwVerMajor].ToString() + "." + Data[indexOfApb2FwVerMinor].ToString() + "." + Data[indexOfApb2FwVerRevision].ToString() + "." + Data[indexOfApb2FwVerBuild].ToString();
-
-                return fwVersion;
+                return Data[indexOfApb2FwVerMajor].ToString() + "." + Data[indexOfApb2FwVerMinor].ToString() + "." + Data[indexOfApb2FwVerRevision].ToString() + "." + Data[indexOfApb2FwVerBuild].ToString();
             }
             set
             {
