@@ -301,11 +301,11 @@ namespace ObneVex.Devices
             // Being disconnected does not stop the update. The user may go on at their own risk.
             if (NotConnected)
             {
-                string messageBoxCaption = "The pan-tilt is not connected. Do you wish to proceed?";
-                string messageBoxCaption1 = "pan-tilt Firmware Update";
-                MessageBoxIcon messageBoxMessage = MessageBoxIcon.Exclamation;
+                string messageBoxText = "The pan-tilt is not connected. Do you wish to proceed?";
+                string messageBoxCaption = "pan-tilt Firmware Update";
+                MessageBoxIcon messageBoxIcon = MessageBoxIcon.Exclamation;
                 MessageBoxButtons messageBoxButton = MessageBoxButtons.YesNo;
-                DialogResult result = MessageBox.Show(messageBoxCaption, messageBoxCaption1, messageBoxButton, messageBoxMessage);
+                DialogResult result = MessageBox.Show(messageBoxText, messageBoxCaption, messageBoxButton, messageBoxIcon);
                 if (result != DialogResult.Yes)
                 {
                     Debugging.TRACE_EVENT(TraceEventType.Warning, Converters.ToInt32(TraceEventIdForApp.OP_FAILURE_ANTICIPATED), className + METHOD + ": pan-tilt not connected. User elected to quit.");
@@ -360,11 +360,11 @@ namespace ObneVex.Devices
             }
             if (firmwareFileUnrecognized)
             {
-                string messageBoxCaption = "The pan-tilt firmware file is not recognized. Do you wish to proceed?";
-                string messageBoxCaption1 = "pan-tilt Firmware Update";
-                MessageBoxIcon messageBoxMessage = MessageBoxIcon.Exclamation;
+                string messageBoxText = "The pan-tilt firmware file is not recognized. Do you wish to proceed?";
+                string messageBoxCaption = "pan-tilt Firmware Update";
+                MessageBoxIcon messageBoxIcon = MessageBoxIcon.Exclamation;
                 MessageBoxButtons messageBoxButton = MessageBoxButtons.YesNo;
-                DialogResult result = MessageBox.Show(messageBoxCaption, messageBoxCaption1, messageBoxButton, messageBoxMessage);
+                DialogResult result = MessageBox.Show(messageBoxText, messageBoxCaption, messageBoxButton, messageBoxIcon);
                 if (result != DialogResult.Yes)
                 {
                     Debugging.TRACE_EVENT(TraceEventType.Warning, Converters.ToInt32(TraceEventIdForApp.OP_FAILURE_ANTICIPATED), className + METHOD + ": pan-tilt firmware file is not recognized. User elected to quit.");
@@ -377,11 +377,11 @@ namespace ObneVex.Devices
             if (((newFirmwareVersionString.ToLower().Contains("rev_")) && (PanTiltServoDrive == PanTiltServoDriveType.Amc)) ||
                 ((newFirmwareVersionString.ToLower().Contains("rxd-")) && (PanTiltServoDrive == PanTiltServoDriveType.Elmo)))
             {
-                string messageBoxCaption = "The pan-tilt firmware file is not compatible with the current hardware. Do you wish to proceed?";
-                string messageBoxCaption1 = "pan-tilt Firmware Update";
-                MessageBoxIcon messageBoxMessage = MessageBoxIcon.Exclamation;
+                string messageBoxText = "The pan-tilt firmware file is not compatible with the current hardware. Do you wish to proceed?";
+                string messageBoxCaption = "pan-tilt Firmware Update";
+                MessageBoxIcon messageBoxIcon = MessageBoxIcon.Exclamation;
                 MessageBoxButtons messageBoxButton = MessageBoxButtons.YesNo;
-                DialogResult result = MessageBox.Show(messageBoxCaption, messageBoxCaption1, messageBoxButton, messageBoxMessage);
+                DialogResult result = MessageBox.Show(messageBoxText, messageBoxCaption, messageBoxButton, messageBoxIcon);
                 if (result != DialogResult.Yes)
                 {
                     Debugging.TRACE_EVENT(TraceEventType.Warning, Converters.ToInt32(TraceEventIdForApp.OP_FAILURE_ANTICIPATED), className + METHOD + ": pan-tilt firmware file is not compatible. User elected to quit.");
@@ -398,11 +398,11 @@ namespace ObneVex.Devices
             }
 
             {
-                string messageBoxCaption = "Are you sure you want to overwrite pan-tilt firmware version " + oldFirmwareVersionString + " with " + newFirmwareVersionString + "? This is your last chance to quit before the pan-tilt firmware is updated.";
-                string messageBoxCaption1 = "pan-tilt Firmware Update";
-                MessageBoxIcon messageBoxMessage = MessageBoxIcon.Question;
+                string messageBoxText = "Are you sure you want to overwrite pan-tilt firmware version " + oldFirmwareVersionString + " with " + newFirmwareVersionString + "? This is your last chance to quit before the pan-tilt firmware is updated.";
+                string messageBoxCaption = "pan-tilt Firmware Update";
+                MessageBoxIcon messageBoxIcon = MessageBoxIcon.Question;
                 MessageBoxButtons messageBoxButton = MessageBoxButtons.YesNo;
-                DialogResult result = MessageBox.Show(messageBoxCaption, messageBoxCaption1, messageBoxButton, messageBoxMessage);
+                DialogResult result = MessageBox.Show(messageBoxText, messageBoxCaption, messageBoxButton, messageBoxIcon);
                 if (result != DialogResult.Yes)
                 {
                     Debugging.TRACE_EVENT(TraceEventType.Warning, Converters.ToInt32(TraceEventIdForApp.OP_FAILURE_ANTICIPATED), className + METHOD + ": Last chance. User elected to quit.");
@@ -430,19 +430,19 @@ namespace ObneVex.Devices
                 System.Threading.Thread.Sleep(500);
             }
 
+            string messageBoxText2;
             string messageBoxCaption2;
-            string messageBoxCaption3;
             MessageBoxIcon messageBoxIcon2;
             MessageBoxButtons messageBoxButton2;
             if (firmwareUpdateResult == MoxaFirmwareUpdateResultType.Success)
             {
-                messageBoxCaption3 = "Update Complete";
+                messageBoxCaption2 = "Update Complete";
                 messageBoxIcon2 = MessageBoxIcon.Asterisk;
-                messageBoxCaption2 = "The pan-tilt firmware was successfully updated to version " + DeviceVersion;
+                messageBoxText2 = "The pan-tilt firmware was successfully updated to version " + DeviceVersion;
             }
             else
             {
-                messageBoxCaption3 = "Update Failed";
+                messageBoxCaption2 = "Update Failed";
                 messageBoxIcon2 = MessageBoxIcon.Error;
 
                 string prefix = string.Empty;
@@ -471,11 +471,11 @@ namespace ObneVex.Devices
                         prefix = "An unknown";
                         break;
                 }
-                messageBoxCaption2 = prefix + " error occurred during the pan-tilt firmware update process. The pan-tilt firmware was probably not updated successfully. Try resetting the pan-tilt or updating the firmware again to fix the problem.";
+                messageBoxText2 = prefix + " error occurred during the pan-tilt firmware update process. The pan-tilt firmware was probably not updated successfully. Try resetting the pan-tilt or updating the firmware again to fix the problem.";
             }
-            Debugging.TRACE_EVENT(TraceEventType.Stop, Converters.ToInt32(TraceEventIdForApp.OP_COMPLETE), className + METHOD + ": " + messageBoxCaption2);
+            Debugging.TRACE_EVENT(TraceEventType.Stop, Converters.ToInt32(TraceEventIdForApp.OP_COMPLETE), className + METHOD + ": " + messageBoxText2);
             messageBoxButton2 = MessageBoxButtons.OK;
-            MessageBox.Show(messageBoxCaption2, messageBoxCaption3, messageBoxButton2, messageBoxIcon2);
+            MessageBox.Show(messageBoxText2, messageBoxCaption2, messageBoxButton2, messageBoxIcon2);
         }
 
         /// <summary>
@@ -491,11 +491,11 @@ namespace ObneVex.Devices
             // connected.
             if (NotConnected)
             {
-                string messageBoxCaption = "The pan-tilt is not connected. Do you wish to proceed?";
-                string messageBoxCaption1 = "Delete Configuration File";
-                MessageBoxIcon messageBoxMessage = MessageBoxIcon.Exclamation;
+                string messageBoxText = "The pan-tilt is not connected. Do you wish to proceed?";
+                string messageBoxCaption = "Delete Configuration File";
+                MessageBoxIcon messageBoxIcon = MessageBoxIcon.Exclamation;
                 MessageBoxButtons messageBoxButton = MessageBoxButtons.YesNo;
-                DialogResult result = MessageBox.Show(messageBoxCaption, messageBoxCaption1, messageBoxButton, messageBoxMessage);
+                DialogResult result = MessageBox.Show(messageBoxText, messageBoxCaption, messageBoxButton, messageBoxIcon);
                 if (result != DialogResult.Yes)
                 {
                     Debugging.TRACE_EVENT(TraceEventType.Warning, Converters.ToInt32(TraceEventIdForApp.OP_FAILURE_ANTICIPATED), className + METHOD + ": pan-tilt not connected. User elected to quit.");
@@ -504,11 +504,11 @@ namespace ObneVex.Devices
             }
 
             {
-                string messageBoxCaption = "Are you sure you want to delete the pan-tilt configuration file? This is your last chance to quit before the pan-tilt configuration file is deleted.";
-                string messageBoxCaption1 = "pan-tilt Configuration File Delete";
-                MessageBoxIcon messageBoxMessage = MessageBoxIcon.Question;
+                string messageBoxText = "Are you sure you want to delete the pan-tilt configuration file? This is your last chance to quit before the pan-tilt configuration file is deleted.";
+                string messageBoxCaption = "pan-tilt Configuration File Delete";
+                MessageBoxIcon messageBoxIcon = MessageBoxIcon.Question;
                 MessageBoxButtons messageBoxButton = MessageBoxButtons.YesNo;
-                DialogResult result = MessageBox.Show(messageBoxCaption, messageBoxCaption1, messageBoxButton, messageBoxMessage);
+                DialogResult result = MessageBox.Show(messageBoxText, messageBoxCaption, messageBoxButton, messageBoxIcon);
                 if (result != DialogResult.Yes)
                 {
                     Debugging.TRACE_EVENT(TraceEventType.Warning, Converters.ToInt32(TraceEventIdForApp.OP_FAILURE_ANTICIPATED), className + METHOD + ": Last chance. User elected to quit.");
@@ -534,19 +534,19 @@ namespace ObneVex.Devices
                 System.Threading.Thread.Sleep(500);
             }
 
+            string messageBoxText2;
             string messageBoxCaption2;
-            string messageBoxCaption3;
             MessageBoxIcon messageBoxIcon2;
             MessageBoxButtons messageBoxButton2;
             if (firmwareUpdateResult == MoxaFirmwareUpdateResultType.Success)
             {
-                messageBoxCaption3 = "Delete Complete";
+                messageBoxCaption2 = "Delete Complete";
                 messageBoxIcon2 = MessageBoxIcon.Asterisk;
-                messageBoxCaption2 = "The pan-tilt configuration file was successfully deleted";
+                messageBoxText2 = "The pan-tilt configuration file was successfully deleted";
             }
             else
             {
-                messageBoxCaption3 = "Delete Failed";
+                messageBoxCaption2 = "Delete Failed";
                 messageBoxIcon2 = MessageBoxIcon.Error;
 
                 string prefix = string.Empty;
@@ -573,11 +573,11 @@ namespace ObneVex.Devices
                         prefix = "An unknown";
                         break;
                 }
-                messageBoxCaption2 = prefix + " error occurred during the pan-tilt configuration file delete process. The pan-tilt configuration file was probably not deleted successfully. Try resetting the pan-tilt or deleting the configuration file again to fix the problem.";
+                messageBoxText2 = prefix + " error occurred during the pan-tilt configuration file delete process. The pan-tilt configuration file was probably not deleted successfully. Try resetting the pan-tilt or deleting the configuration file again to fix the problem.";
             }
-            Debugging.TRACE_EVENT(TraceEventType.Stop, Converters.ToInt32(TraceEventIdForApp.OP_COMPLETE), className + METHOD + ": " + messageBoxCaption2);
+            Debugging.TRACE_EVENT(TraceEventType.Stop, Converters.ToInt32(TraceEventIdForApp.OP_COMPLETE), className + METHOD + ": " + messageBoxText2);
             messageBoxButton2 = MessageBoxButtons.OK;
-            MessageBox.Show(messageBoxCaption2, messageBoxCaption3, messageBoxButton2, messageBoxIcon2);
+            MessageBox.Show(messageBoxText2, messageBoxCaption2, messageBoxButton2, messageBoxIcon2);
         }
 
 
