@@ -151,9 +151,9 @@ namespace ObneVex.Devices
 
                     // Each entry in Uids must be an object such as {"uid": "..."}. Entries that
                     // are not objects are logged and skipped rather than failing the request.
-                    foreach (object obj2 in uidPairs)
+                    foreach (object uidPairObject in uidPairs)
                     {
-                        if (!(obj2 is Hashtable))
+                        if (!(uidPairObject is Hashtable))
                         {
                             Debugging.TRACE_EVENT(TraceEventType.Warning, 4,
                                 className + methodName +
@@ -162,10 +162,10 @@ namespace ObneVex.Devices
                         }
 
                         Hashtable
-                            hashtable2 = obj2 as Hashtable;
-                        foreach (object obj3 in hashtable2)
+                            uidPair = uidPairObject as Hashtable;
+                        foreach (object entryObject in uidPair)
                         {
-                            if (!(obj3 is DictionaryEntry))
+                            if (!(entryObject is DictionaryEntry))
                             {
                                 Debugging.TRACE_EVENT(TraceEventType.Warning, 4,
                                     className + methodName +
@@ -174,7 +174,7 @@ namespace ObneVex.Devices
                             }
 
                             DictionaryEntry
-                                de = (DictionaryEntry)obj3;
+                                de = (DictionaryEntry)entryObject;
 
                             if (!(de.Key is string))
                             {
@@ -290,9 +290,9 @@ namespace ObneVex.Devices
                 ArrayList
                     uidPairs = hashtable[uidKey] as ArrayList;
 
-                foreach (object obj2 in uidPairs)
+                foreach (object uidPairObject in uidPairs)
                 {
-                    if (!(obj2 is Hashtable))
+                    if (!(uidPairObject is Hashtable))
                     {
                         Debugging.TRACE_EVENT(TraceEventType.Warning, 4,
                             className + methodName +
@@ -301,10 +301,10 @@ namespace ObneVex.Devices
                     }
 
                     Hashtable
-                        hashtable2 = obj2 as Hashtable;
-                    foreach (object obj3 in hashtable2)
+                        uidPair = uidPairObject as Hashtable;
+                    foreach (object entryObject in uidPair)
                     {
-                        if (!(obj3 is DictionaryEntry))
+                        if (!(entryObject is DictionaryEntry))
                         {
                             Debugging.TRACE_EVENT(TraceEventType.Warning, 4,
                                 className + methodName +
@@ -313,7 +313,7 @@ namespace ObneVex.Devices
                         }
 
                         DictionaryEntry
-                            de = (DictionaryEntry)obj3;
+                            de = (DictionaryEntry)entryObject;
 
                         if (!(de.Key is string))
                         {
@@ -1080,15 +1080,15 @@ namespace ObneVex.Devices
                 uidList = null;
 
             // get uid list
-            foreach (object obj2 in hashtable)
+            foreach (object entryObject in hashtable)
             {
-                if (!(obj2 is DictionaryEntry))
+                if (!(entryObject is DictionaryEntry))
                 {
                     continue;
                 }
 
                 DictionaryEntry
-                    de = (DictionaryEntry)obj2;
+                    de = (DictionaryEntry)entryObject;
 
                 if (!(de.Key is string))
                 {

@@ -733,14 +733,14 @@ namespace ObneVex.Devices
                 {
                     Hashtable hashtable = obj as Hashtable;
 
-                    foreach (object obj0 in hashtable)
+                    foreach (object entryObject in hashtable)
                     {
-                        if (!(obj0 is DictionaryEntry))
+                        if (!(entryObject is DictionaryEntry))
                         {
                             continue;
                         }
 
-                        DictionaryEntry dictionaryEntry = (DictionaryEntry)obj0;
+                        DictionaryEntry dictionaryEntry = (DictionaryEntry)entryObject;
 
                         if (!(dictionaryEntry.Key is string))
                         {
