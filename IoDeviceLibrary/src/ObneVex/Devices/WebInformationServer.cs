@@ -531,13 +531,13 @@ namespace ObneVex.Devices
 
           root.Add("DevMgrPropChanged", objectHash);
 
-          String _json_2 = Json.JsonEncode(root);
-          if (String.IsNullOrEmpty(_json_2)) {
+          String rootJson = Json.JsonEncode(root);
+          if (String.IsNullOrEmpty(rootJson)) {
             Debugging.TRACE_EVENT(TraceEventType.Warning, Debugging.EventId.ProgramFlow, className+METHOD+": JsonEncode failed: "+propertyName);
             return;
           }
 
-          this.SendStreamData(_json_2);
+          this.SendStreamData(rootJson);
         }
         catch(Exception x)
         {
