@@ -486,7 +486,7 @@ namespace ObneVex.Devices
 			ClearTransmitBuffer();
 
 			// Gives the device reset timer a 5000 interval before the reset command is queued.
-			DeviceResetTimerInterval = 5000;
+			DeviceResetTimerInterval = MOXA_RESET_TIME;
 
 			PerformResetAndSelfTestCommand command = new PerformResetAndSelfTestCommand();
 			AddCommandToTransmitQueue(command);

@@ -43,7 +43,7 @@ namespace ObneVex.Devices
             this.restoringDefaults = false;
             this.ResponseTimeoutTimerInterval = DEFAULT_RESPONSE_TIMEOUT_TIMER_INTERVAL;
 
-            this.WebPagePort = 8060;
+            this.WebPagePort = MOXA_WEB_APP_PORT;
             this.FtpPort = MOXA_FTP_PORT;
             this.TelnetPort = MOXA_TELNET_PORT;
 
@@ -82,7 +82,7 @@ namespace ObneVex.Devices
             this.MachineDecelerationLimits = new PhysicsLimitType();
             this.InternalIpPortPingResponseIsValid = false;
             this.ErrorStatus = PanTiltLibrary.Devices.MoxaDevice.PanTiltErrorStatusType.None;
-            this.RemotePort = 10100;
+            this.RemotePort = MOXA_PAN_TILT_COMMAND_PORT;
             this.PanTiltServoDrive = PanTiltServoDriveType.Clearpath_SC;
             this.TourIsRunning = false;
 
@@ -121,7 +121,7 @@ namespace ObneVex.Devices
             this.backgroundWorkerFileDelete.DoWork += new System.ComponentModel.DoWorkEventHandler( backgroundWorkerFileDelete_DoWork );
             this.backgroundWorkerFileDelete.RunWorkerCompleted += new System.ComponentModel.RunWorkerCompletedEventHandler( backgroundWorkerFileDelete_RunWorkerCompleted );
 
-            this.DeviceResetTimerInterval = 5000;
+            this.DeviceResetTimerInterval = MOXA_RESET_TIME;
 
             this.StowOnClose = false;
             this.LastRawResponse = string.Empty;
@@ -222,8 +222,8 @@ namespace ObneVex.Devices
 
             // Math.Max(93, 50) gives 93, so the minimum SPL is 93. GainMinimum is then 93 - 151 =
             // -58.
-            this.MinimumSplAtOneMeter = Math.Max( 93, 50 );
-            this.MaximumSplAtOneMeter = 151;
+            this.MinimumSplAtOneMeter = Math.Max( MINIMUM_NXT_SPL_AT_1_METER_DB, 50 );
+            this.MaximumSplAtOneMeter = MAXIMUM_NXT_SPL_AT_1_METER_DB;
             this.GainMinimum = (int)( this.MinimumSplAtOneMeter - this.MaximumSplAtOneMeter);
 
 

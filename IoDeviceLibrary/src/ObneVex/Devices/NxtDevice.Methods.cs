@@ -411,7 +411,7 @@ namespace ObneVex.Devices
             }
             // Set before the worker starts so that the wait for the device to reset, in
             // milliseconds, covers the whole firmware update.
-            DeviceResetTimerInterval = 53000;
+            DeviceResetTimerInterval = DEFAULT_UPDATE_DURATION;
             Debugging.TRACE_EVENT(TraceEventType.Start, Converters.ToInt32(TraceEventIdForApp.OP_PROGRESS), className + METHOD + ": pan-tilt firmware update: old firmware=" + oldFirmwareVersionString + ", new firmware=" + newFirmwareVersionString);
 
             // The result starts as a failure, so any path that never records a result is reported
@@ -517,7 +517,7 @@ namespace ObneVex.Devices
             }
             // Set before the worker starts so that the wait for the device to reset, in
             // milliseconds, covers the deletion.
-            DeviceResetTimerInterval = 29000;
+            DeviceResetTimerInterval = DEFAULT_FILE_DELETE_DURATION;
             Debugging.TRACE_EVENT(TraceEventType.Start, Converters.ToInt32(TraceEventIdForApp.OP_PROGRESS), className + METHOD + ": Deleting pan-tilt Configuration File");
 
             firmwareUpdateResult = MoxaFirmwareUpdateResultType.Unknown_failure;

@@ -189,7 +189,7 @@ namespace ObneVex.Devices
                 this.CloseConnection( "firmware update" );
                 // A fixed 25 s wait gives the controller time to reboot before the first reconnect
                 // attempt.
-                Thread.Sleep( 25000 );
+                Thread.Sleep( MOXA_BOOTUP_TIME );
 
                 // Up to three connect attempts are made with no delay between them. Success is
                 // judged by NotConnected after the loop, not by the loop itself.
@@ -355,7 +355,7 @@ namespace ObneVex.Devices
                 this.CloseConnection( "file delete" );
                 // Same 25 s reboot wait as the firmware update, before up to three reconnect
                 // attempts.
-                Thread.Sleep( 25000 );
+                Thread.Sleep( MOXA_BOOTUP_TIME );
 
                 for( int retries = 0; retries < 3; ++retries )
                     {
