@@ -15,8 +15,8 @@ namespace ObneVex.Protocol.Athoc
 
         protected byte FrameBegin
         {
-            get { return Data[0]; }
-            set { Data[0] = value; }
+            get { return Data[Constants.INDEX_OF_FRAME_BEGIN]; }
+            set { Data[Constants.INDEX_OF_FRAME_BEGIN] = value; }
         }
 
         public string CapData { get; protected set; }
@@ -132,10 +132,10 @@ namespace ObneVex.Protocol.Athoc
 
                     Data = new byte[DataLength];// make frame_size one byte longer - to fit zero-termination
 
-                    FrameBegin = 0x1C;
+                    FrameBegin = Constants.FRAME_BEGIN;
 
                     indexOfFe = DataLength - 1;
-                    FrameEnd = 0x17;
+                    FrameEnd = Constants.FRAME_END;
 
                     // In the example, the end marker sits at 100, the checksum at 60..99, and ETX
                     // at 59.
@@ -163,7 +163,7 @@ namespace ObneVex.Protocol.Athoc
                         throw new System.FormatException("EOT: indexOfEtx>=DataLength: " + indexOfEtx.ToString() + ">=" + DataLength.ToString());
                     }
 
-                    EndOfText = 0x03;
+                    EndOfText = Constants.END_OF_TEXT;
 
                     // Fills indexes 1..capLength-1 with XML. Index capLength equals indexOfEtx-1
                     // and stays zero.
@@ -207,7 +207,7 @@ namespace ObneVex.Protocol.Athoc
                     // stopIndex is DataLength minus 42, and the hash covers stopIndex minus
                     // startIndex bytes, starting at index 1. The receiver uses the same formula,
                     // so both sides hash the same span.
-                    Checksum = Constants.CalculateChecksum(Data, 1, DataLength - (1 + 40 + 1), Key);
+                    Checksum = Constants.CalculateChecksum(Data, 1, DataLength - (1 + CHECKSUM_LENGTH + 1), Key);
 
                     // The checksum bytes are still zero at this point, so adding each hex
                     // character stores it as is.
@@ -223,17 +223,17 @@ namespace ObneVex.Protocol.Athoc
 
                     // These marker checks run after the checksum is written and confirm that no
                     // write ran past its field.
-                    if (EndOfText != 0x03)
+                    if (EndOfText != Constants.END_OF_TEXT)
                     {
                         throw new System.FormatException("ETX: " + EndOfText.ToString("X02"));
                     }
 
-                    if (FrameEnd != 0x17)
+                    if (FrameEnd != Constants.FRAME_END)
                     {
                         throw new System.FormatException("FE: " + FrameEnd.ToString("X02"));
                     }
 
-                    if (FrameBegin != 0x1C)
+                    if (FrameBegin != Constants.FRAME_BEGIN)
                     {
                         throw new System.FormatException("FB: " + FrameBegin.ToString("X02"));
                     }
@@ -267,7 +267,7 @@ namespace ObneVex.Protocol.Athoc
             const string methodName = "::UpdateChecksum";
             CommonLibrary.Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Verbose, 16, className + methodName);
 
-            Checksum = Constants.CalculateChecksum(Data, 1, DataLength - (1 + 40 + 1), Key);
+            Checksum = Constants.CalculateChecksum(Data, 1, DataLength - (1 + CHECKSUM_LENGTH + 1), Key);
         }
 
         protected override void InitializeProperties()
@@ -361,17 +361,17 @@ namespace ObneVex.Protocol.Athoc
 
             // Markers are checked before the checksum, so a badly framed message fails fast
             // without hashing.
-            if (EndOfText != 0x03)
+            if (EndOfText != Constants.END_OF_TEXT)
             {
                 throw new System.FormatException("ETX: " + EndOfText.ToString("X02"));
             }
 
-            if (FrameEnd != 0x17)
+            if (FrameEnd != Constants.FRAME_END)
             {
                 throw new System.FormatException("FE: " + FrameEnd.ToString("X02"));
             }
 
-            if (FrameBegin != 0x1C)
+            if (FrameBegin != Constants.FRAME_BEGIN)
             {
                 throw new System.FormatException("FB: " + FrameBegin.ToString("X02"));
             }
@@ -383,7 +383,7 @@ namespace ObneVex.Protocol.Athoc
             }
 
             // Hashes the copied Data from index 1, so the span matches for any startIndex.
-            string checksum = Constants.CalculateChecksum(Data, 1, DataLength - (1 + 40 + 1), Key);
+            string checksum = Constants.CalculateChecksum(Data, 1, DataLength - (1 + CHECKSUM_LENGTH + 1), Key);
 
             // Comparing hex strings is case-sensitive. The sender must use uppercase, as
             // CalculateChecksum does.
