@@ -356,7 +356,7 @@ namespace ObneVex.Protocol.Teensy.Responses
         /// <summary>
         /// Total message length is the 66-byte payload plus 5 further bytes.
         /// </summary>
-        public const int LENGTH = 66 + 5;
+        public const int LENGTH = dataLength + 5;
 
         /// <summary>
         /// Builds an empty reply of the standard payload size. The detail objects stay null because
