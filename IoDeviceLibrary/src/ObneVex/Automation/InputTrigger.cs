@@ -279,8 +279,8 @@ namespace ObneVex.Automation
             // 14 is the length of "digital input ", so indexStart points at the first digit. The
             // text is already lower case, so the ignore-case comparison has no effect.
             Int32 indexStart = trigger.IndexOf("digital input ", StringComparison.InvariantCultureIgnoreCase) + 14;
-            String temp = trigger.Substring(indexStart, trigger.IndexOf(' ', indexStart) - indexStart);
-            int inputNumber = Int32.Parse(temp);
+            String inputNumberString = trigger.Substring(indexStart, trigger.IndexOf(' ', indexStart) - indexStart);
+            int inputNumber = Int32.Parse(inputNumberString);
 
             // o must be an IDeviceManager, or the cast throws InvalidCastException.
             ICommunicationsDevice device = AutomationBase.getTelvotecDevice(trigger,

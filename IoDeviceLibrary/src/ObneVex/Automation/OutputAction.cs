@@ -164,12 +164,12 @@ namespace ObneVex.Automation
 			}
 
 			//get state
-			bool temp = true;
+			bool state = true;
 			// Only "deactivate" turns the state off; the prefix check above has already ensured
 			// one of the two words is present.
 			if(action.Contains("deactivate"))
 			{
-				temp = false;
+				state = false;
 			}
 
 			//get output type and number
@@ -193,8 +193,8 @@ namespace ObneVex.Automation
 
 			// The number runs from base_index up to the next space, so it must be followed by a
 			// space, as the " on " in ToString's text provides.
-			string temp_str = action.Substring(base_index, (action.IndexOf(' ', base_index) - base_index));
-			int temp_outNum = int.Parse(temp_str);
+			string numberString = action.Substring(base_index, (action.IndexOf(' ', base_index) - base_index));
+			int number = int.Parse(numberString);
 
 			//get device
 			ICommunicationsDevice device = AutomationBase.getTelvotecDevice(action, (IDeviceManager)o);
@@ -207,7 +207,7 @@ namespace ObneVex.Automation
 				throw new System.FormatException(className + methodName);
 			}
 
-			OutputState = temp;
+			OutputState = state;
 			if(!string.IsNullOrEmpty(telvotec.IoDevice.DeviceName))
 			{
 				Name = telvotec.IoDevice.DeviceName + " (" + telvotec.RemoteIpAddress + ")";
@@ -218,7 +218,7 @@ namespace ObneVex.Automation
 				Name = telvotec.RemoteIpAddress + " (" + telvotec.DeviceDescription + ")"; //unknown
 			}
 			DeviceGuid = telvotec.Guid;
-			OutputNumber = temp_outNum;
+			OutputNumber = number;
 			OutputType = outputType;
 		}
 
@@ -229,13 +229,13 @@ namespace ObneVex.Automation
 
 			// Every field, including Name, is copied into a new action, so changing the clone does
 			// not affect this one.
-			OutputAction temp = new OutputAction();
-			temp.Name = Name;
-			temp.OutputState = OutputState;
-			temp.DeviceGuid = DeviceGuid;
-			temp.OutputNumber = OutputNumber;
-			temp.OutputType = OutputType;
-			return temp;
+			OutputAction clone = new OutputAction();
+			clone.Name = Name;
+			clone.OutputState = OutputState;
+			clone.DeviceGuid = DeviceGuid;
+			clone.OutputNumber = OutputNumber;
+			clone.OutputType = OutputType;
+			return clone;
 		}
 
 		public override bool Execute(object sender, object o)
