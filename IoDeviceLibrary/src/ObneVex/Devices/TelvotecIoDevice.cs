@@ -1319,14 +1319,14 @@ namespace ObneVex.Devices
 
             RemoteIpAddress = propertiesList[ret++];
 
-            int iTmp;
-            bool valid = Int32.TryParse(propertiesList[ret++], out iTmp);
+            int remotePort;
+            bool valid = Int32.TryParse(propertiesList[ret++], out remotePort);
             if (!valid)
             {
-                iTmp = 0;
+                remotePort = 0;
                 Debugging.TRACE_EVENT(TraceEventType.Error, 0x00000002, className + MethodBaseName + ": failed to parse int");
             }
-            RemotePort = iTmp;
+            RemotePort = remotePort;
 
             // Deprecated, waste of time to parse this
             int webServerPort;
