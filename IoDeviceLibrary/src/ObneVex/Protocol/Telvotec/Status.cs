@@ -723,7 +723,7 @@ namespace ObneVex.Protocol.Telvotec
     public class DioAlerts : RestApiBase
     {
         private Boolean fan1RotorLocked;
-        private Boolean fan21RotorLocked;
+        private Boolean fan2RotorLocked;
         private Boolean alarmSwitch1Active;
         private Boolean alarmSwitch2Active;
         private Boolean mp3PlayerOn;
@@ -745,17 +745,17 @@ namespace ObneVex.Protocol.Telvotec
         }
 
         /// <summary>
-        /// This property reads and writes the field fan21RotorLocked. Its public name and its table
+        /// This property reads and writes the field fan2RotorLocked. Its public name and its table
         /// key are both "Fan2RotorLocked".
         /// </summary>
         public Boolean Fan2RotorLocked
         {
-            get { return fan21RotorLocked; }
+            get { return fan2RotorLocked; }
             protected set
             {
-                if (fan21RotorLocked != value)
+                if (fan2RotorLocked != value)
                 {
-                    fan21RotorLocked = value;
+                    fan2RotorLocked = value;
                     OnPropertyChanged("Fan2RotorLocked");
                 }
             }
