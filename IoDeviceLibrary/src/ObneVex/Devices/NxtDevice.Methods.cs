@@ -620,9 +620,9 @@ namespace ObneVex.Devices
             // Stopping comes first, so motion cannot continue under the old limits while the new
             // speed, acceleration and deceleration limits are being sent.
             ImmediateStop(); // would prefer to allow the device to decelerate at a controlled rate...
-            SetSpeedLimits(new SpeedLimitsType(60f, 60f));
-            SetAccelerationLimits(new AccelerationLimitsType(DEFAULT_MAXIMUM_PAN_ACCELERATION, 60f));
-            SetDecelerationLimits(new AccelerationLimitsType(DEFAULT_MAXIMUM_PAN_ACCELERATION, 60f));
+            SetSpeedLimits(new SpeedLimitsType(DEFAULT_MAXIMUM_PAN_SPEED, DEFAULT_MAXIMUM_TILT_SPEED));
+            SetAccelerationLimits(new AccelerationLimitsType(DEFAULT_MAXIMUM_PAN_ACCELERATION, DEFAULT_MAXIMUM_TILT_ACCELERATION));
+            SetDecelerationLimits(new AccelerationLimitsType(DEFAULT_MAXIMUM_PAN_ACCELERATION, DEFAULT_MAXIMUM_TILT_ACCELERATION));
             SetPanAndTiltAxisInversion(false);
             ClearOffsetCenter();
             ClearAllSetpoints();
