@@ -264,7 +264,7 @@ namespace AudioStreamerLibrary.Protocol.Barix
 
             initializeProperties();
 
-            Volume = (string)rootElement.Value;
+            Volume = rootElement.Value;
         }
 
         public override string ToString()
@@ -326,7 +326,7 @@ namespace AudioStreamerLibrary.Protocol.Barix
 
             initializeProperties();
 
-            Mute = (string)rootElement.Value;
+            Mute = rootElement.Value;
         }
 
         public override string ToString()
@@ -382,7 +382,7 @@ namespace AudioStreamerLibrary.Protocol.Barix
                 return;
             }
 
-            Balance = (string)rootElement.Value;
+            Balance = rootElement.Value;
         }
 
         public override string ToString()
@@ -430,7 +430,7 @@ namespace AudioStreamerLibrary.Protocol.Barix
                 return;
             }
 
-            Bass = (string)rootElement.Value;
+            Bass = rootElement.Value;
         }
 
         public override string ToString()
