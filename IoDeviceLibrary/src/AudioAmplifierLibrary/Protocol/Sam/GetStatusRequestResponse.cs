@@ -222,7 +222,7 @@ namespace AudioAmplifierLibrary.Protocol.Sam
 			uint fortyEightVoltAdcValue = (uint) Data[indexOfFortyEightVolt] * 256 + Data[indexOfFortyEightVolt+1];
 			FortyEightVolt = (48.0/624.0) * fortyEightVoltAdcValue;
 
-			StatusBits = (byte) Data[indexOfStatusBits];
+			StatusBits = Data[indexOfStatusBits];
 			// The nGPIO bits are active low, so a set bit means the input is low.
 			if ( (Data[indexOfStatusBits] & (byte) StatusBitsFieldType.nGPIO4) ==
 				(byte) StatusBitsFieldType.nGPIO4) {

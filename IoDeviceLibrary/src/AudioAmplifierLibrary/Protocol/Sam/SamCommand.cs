@@ -263,7 +263,7 @@ namespace AudioAmplifierLibrary.Protocol.Sam
 			Message = "";
 
 			for (int i = 0; i < DataLength; i++) {
-				Message += ((byte) Data[i]).ToString("X02");
+				Message += Data[i].ToString("X02");
 			}
 		}
 
@@ -314,7 +314,7 @@ namespace AudioAmplifierLibrary.Protocol.Sam
 			// ********** Create message **********
 			Message = "";
 			for (int i = startIndex; i < lastIndex; i++) {
-				Message += ((byte) dataBuffer[i]).ToString("X02");
+				Message += dataBuffer[i].ToString("X02");
 			}
 			
 			for (int bufferIndex = startIndex; bufferIndex < lastIndex; bufferIndex++) {
@@ -592,7 +592,7 @@ namespace AudioAmplifierLibrary.Protocol.Sam
 			Message = "";
 
 			for (int i = 0; i < DataLength; i++) {
-				Message += ((byte) Data[i]).ToString("X02");
+				Message += Data[i].ToString("X02");
 			}
 		}
 
@@ -626,7 +626,7 @@ namespace AudioAmplifierLibrary.Protocol.Sam
 			// ********** Create message **********
 			Message = "";
 			for (int i = startIndex; i < lastIndex; i++) {
-				Message += ((byte) dataBuffer[i]).ToString("X02");
+				Message += dataBuffer[i].ToString("X02");
 			}
 			Debugging.TRACE_EVENT(TraceEventType.Critical, 16, className+MethodName
 				+": "+Message);
