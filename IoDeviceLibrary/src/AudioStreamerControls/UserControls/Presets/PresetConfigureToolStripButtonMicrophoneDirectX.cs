@@ -140,7 +140,7 @@ namespace AudioStreamerControls.UserControls.Presets
 
                     // The index is zero-based but shown one-based, e.g. index 2 becomes "button
                     // 3".
-                    SetHotkeyText("button " + ((int)(index +1)).ToString());
+                    SetHotkeyText("button " + (index +1).ToString());
                 }
             }
 		}
