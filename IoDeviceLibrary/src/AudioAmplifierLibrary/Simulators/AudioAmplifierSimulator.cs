@@ -524,9 +524,7 @@ namespace AudioAmplifierLibrary.Devices
 
             // The one-meter maximum plus Gain (a negative attenuation), less 20 log10 of the
             // distance. With the defaults (153, a gain of -119, a distance of 1 m) it gives 34.
-            var maximumSpl = GetSpl(SplTargetDistance, Gain, MaximumSplAtOneMeter);
-
-            return maximumSpl;
+            return GetSpl(SplTargetDistance, Gain, MaximumSplAtOneMeter);
         }
 
         //-----------------------------------------------------
