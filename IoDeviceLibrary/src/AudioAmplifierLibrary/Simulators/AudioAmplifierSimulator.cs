@@ -972,7 +972,7 @@ namespace AudioAmplifierLibrary.Devices
                                 amplifierControlRegister[(int)amplifierType].SetRegister(registerType, response.RegisterValue);
                                 // The previous-state copy is updated only when the value just
                                 // stored differs from 0x00FFFFFF.
-                                if (amplifierControlRegister[(int)amplifierType].Register[(byte)registerType] != 0x00FFFFFF)  //I.E. Unknown state 0xFF is the initialized state.
+                                if (amplifierControlRegister[(int)amplifierType].Register[(byte)registerType] != AmplifierRegisterControlType.AMPLIFIER_REGISTER_VALUE_MUTE)  //I.E. Unknown state 0xFF is the initialized state.
                                 {
                                     amplifierControlRegisterPrevious[(int)amplifierType].SetRegister(registerType, response.RegisterValue);
                                 }
@@ -998,7 +998,7 @@ namespace AudioAmplifierLibrary.Devices
                             if (amplifierControlRegister[(int)amplifierType].Register[(byte)registerType] != response.RegisterValue)
                             {
                                 amplifierControlRegister[(int)amplifierType].SetRegister(registerType, response.RegisterValue);
-                                if (amplifierControlRegister[(int)amplifierType].Register[(byte)registerType] != 0x00FFFFFF)  //I.E. Unknown state 0xFF is the initialized state.
+                                if (amplifierControlRegister[(int)amplifierType].Register[(byte)registerType] != AmplifierRegisterControlType.AMPLIFIER_REGISTER_VALUE_MUTE)  //I.E. Unknown state 0xFF is the initialized state.
                                 {
                                     amplifierControlRegisterPrevious[(int)amplifierType].SetRegister(registerType, response.RegisterValue);
                                 }
@@ -1022,7 +1022,7 @@ namespace AudioAmplifierLibrary.Devices
                             if (amplifierControlRegister[(int)amplifierType].Register[(byte)registerType] != response.RegisterValue)
                             {
                                 amplifierControlRegister[(int)amplifierType].SetRegister(registerType, response.RegisterValue);
-                                if (amplifierControlRegister[(int)amplifierType].Register[(byte)registerType] != 0x00FFFFFF)  //I.E. Unknown state 0xFF is the initialized state.
+                                if (amplifierControlRegister[(int)amplifierType].Register[(byte)registerType] != AmplifierRegisterControlType.AMPLIFIER_REGISTER_VALUE_MUTE)  //I.E. Unknown state 0xFF is the initialized state.
                                 {
                                     amplifierControlRegisterPrevious[(int)amplifierType].SetRegister(registerType, response.RegisterValue);
                                 }
@@ -1045,7 +1045,7 @@ namespace AudioAmplifierLibrary.Devices
                             if (amplifierControlRegister[(int)amplifierType].Register[(byte)registerType] != response.RegisterValue)
                             {
                                 amplifierControlRegister[(int)amplifierType].SetRegister(registerType, response.RegisterValue);
-                                if (amplifierControlRegister[(int)amplifierType].Register[(byte)registerType] != 0x00FFFFFF)  //I.E. Unknown state 0xFF is the initialized state.
+                                if (amplifierControlRegister[(int)amplifierType].Register[(byte)registerType] != AmplifierRegisterControlType.AMPLIFIER_REGISTER_VALUE_MUTE)  //I.E. Unknown state 0xFF is the initialized state.
                                 {
                                     amplifierControlRegisterPrevious[(int)amplifierType].SetRegister(registerType, response.RegisterValue);
                                 }
