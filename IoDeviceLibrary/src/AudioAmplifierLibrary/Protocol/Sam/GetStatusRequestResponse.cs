@@ -102,7 +102,7 @@ namespace AudioAmplifierLibrary.Protocol.Sam
 			int    gain
 		,	double temperature		= 17.0
 		,	bool   mute				= true
-		,	byte   cmd				= 0xFD // GET_STATUS_REQUEST
+		,	byte   cmd				= GetStatusRequest.GET_STATUS_REQUEST
 		,	bool   notAcknowledge	= false
 		,	double fiveVolt			= 5.1
 		,	double twelveVolt		= 11.67
