@@ -819,8 +819,8 @@ namespace AudioStreamerControls.ToolStrips
 				int width = comboBox.Width;
 				foreach (string s in comboBox.Items)
 				{
-					SizeF vertScrollBarWidth = g.MeasureString(s, comboBox.Font);
-					int newWidth = (int)vertScrollBarWidth.Width;
+					SizeF textSize = g.MeasureString(s, comboBox.Font);
+					int newWidth = (int)textSize.Width;
 					if (width < newWidth)
 					{
 						width = newWidth;
