@@ -106,13 +106,13 @@ namespace AudioStreamerLibrary.Protocol.Barix
             }
 
             // where from the buffer we are reading from
-            int x = 0;
+            int offset = 0;
 
             // the number of bytes of the response that may be read
             int end = Math.Min(length, data.Length);
 
             // process the barix header
-            if (this.isTruncated(x, DISCOVERY_RESPONSE_DATA_HEADER.Length, end, methodName))
+            if (this.isTruncated(offset, DISCOVERY_RESPONSE_DATA_HEADER.Length, end, methodName))
             {
                 // A truncated response is not treated as an error. The constructor returns and
                 // keeps whatever properties were parsed so far.
@@ -122,8 +122,8 @@ namespace AudioStreamerLibrary.Protocol.Barix
             {
                 // Message collects the hex of every byte read, so each trace shows the response up
                 // to the point where parsing stopped.
-                this.Message += data[x].ToString("X02");
-                if (data[x++] != DISCOVERY_RESPONSE_DATA_HEADER[i])
+                this.Message += data[offset].ToString("X02");
+                if (data[offset++] != DISCOVERY_RESPONSE_DATA_HEADER[i])
                 {
                     CommonLibrary.Debugging.TRACE_EVENT(TraceEventType.Information, 8, "Invalid Barix Exstreamer Binary Discovery Protocol response: " + this.Message);
                     // A header mismatch stops parsing before any address is read.
@@ -132,76 +132,76 @@ namespace AudioStreamerLibrary.Protocol.Barix
             }
 
             // process the mac address
-            if (this.isTruncated(x, macAddressLength + ipAddressLength, end, methodName))
+            if (this.isTruncated(offset, macAddressLength + ipAddressLength, end, methodName))
             {
                 return;
             }
             // The header used bytes 0 to 4, so the MAC is read from 5 to 10 and the IP from 11 to
             // 14. The product id length is then at 15.
-            int imax = x + macAddressLength;
-            while (x < imax)
+            int imax = offset + macAddressLength;
+            while (offset < imax)
             {
                 // get the mac address
-                this.MacAddress = this.MacAddress + data[x].ToString("X02") + ":";
-                this.Message = this.Message + data[x++].ToString("X02");
+                this.MacAddress = this.MacAddress + data[offset].ToString("X02") + ":";
+                this.Message = this.Message + data[offset++].ToString("X02");
             } // end while loop, mac address
 
             // strip off the tailing colon
             this.MacAddress = this.MacAddress.Remove(this.MacAddress.LastIndexOf(":"));
 
-            imax = x + ipAddressLength;
-            while (x < imax)
+            imax = offset + ipAddressLength;
+            while (offset < imax)
             {
                 // get the ip address
-                this.Message += data[x].ToString("X02");
-                this.IpAddress = this.IpAddress + data[x++].ToString("D") + ".";
+                this.Message += data[offset].ToString("X02");
+                this.IpAddress = this.IpAddress + data[offset++].ToString("D") + ".";
             } // end while loop, ip address
 
             // strip off the traiing dot
             this.IpAddress = this.IpAddress.Remove(this.IpAddress.LastIndexOf("."));
 
             // product id
-            if (this.isTruncated(x, 1, end, methodName))
+            if (this.isTruncated(offset, 1, end, methodName))
             {
                 return;
             }
-            this.Message += data[x].ToString("X02");
+            this.Message += data[offset].ToString("X02");
             // The length prefix is a single byte, so the product id holds 0 to 255 bytes.
-            byte productIdLength = data[x++];
+            byte productIdLength = data[offset++];
             // offset + count must not pass end. A length of zero passes and leaves ProductId as it
             // was.
-            if (this.isTruncated(x, productIdLength, end, methodName))
+            if (this.isTruncated(offset, productIdLength, end, methodName))
             {
                 return;
             }
-            imax = productIdLength + x;
-            while (x < imax)
+            imax = productIdLength + offset;
+            while (offset < imax)
             {
-                this.Message += data[x].ToString("X02");
+                this.Message += data[offset].ToString("X02");
                 // The product id is kept as hex text, two digits per byte, not as characters.
                 // Bytes 41 42 give 4142.
-                this.ProductId = this.ProductId + data[x++].ToString("X02");
+                this.ProductId = this.ProductId + data[offset++].ToString("X02");
             } // end while loop, product id
 
             // hardware profile
-            if (this.isTruncated(x, 1, end, methodName))
+            if (this.isTruncated(offset, 1, end, methodName))
             {
                 return;
             }
-            this.Message += data[x].ToString("X02");
-            byte hardwareProflieLength = data[x++];
-            if (this.isTruncated(x, hardwareProflieLength, end, methodName))
+            this.Message += data[offset].ToString("X02");
+            byte hardwareProflieLength = data[offset++];
+            if (this.isTruncated(offset, hardwareProflieLength, end, methodName))
             {
                 return;
             }
             // imax stays at the end of the hardware profile after this loop, and the device type
             // lookup below depends on it.
-            imax = hardwareProflieLength + x;
-            while (x < imax)
+            imax = hardwareProflieLength + offset;
+            while (offset < imax)
             {
-                this.Message += data[x].ToString("X02");
+                this.Message += data[offset].ToString("X02");
                 // Like the product id, the hardware profile is hex text, two digits per byte.
-                this.HardwareProfile = this.HardwareProfile + data[x++].ToString("X02");
+                this.HardwareProfile = this.HardwareProfile + data[offset++].ToString("X02");
             } // end while loop, hardware profile
 
             // save the barix device type
@@ -224,49 +224,49 @@ namespace AudioStreamerLibrary.Protocol.Barix
             this.HardwareType = this.BarixDeviceType.ToString().Replace('_', ' ');
 
             // get the firmware version
-            if (this.isTruncated(x, 1, end, methodName))
+            if (this.isTruncated(offset, 1, end, methodName))
             {
                 return;
             }
-            this.Message += data[x].ToString("X02");
-            byte firmwareVersionLength = data[x++];
-            if (this.isTruncated(x, firmwareVersionLength, end, methodName))
+            this.Message += data[offset].ToString("X02");
+            byte firmwareVersionLength = data[offset++];
+            if (this.isTruncated(offset, firmwareVersionLength, end, methodName))
             {
                 return;
             }
-            imax = x + firmwareVersionLength;
+            imax = offset + firmwareVersionLength;
             // A new byte array starts zeroed, so the += below stores each byte unchanged.
             byte[] firmwareVersion = new Byte[firmwareVersionLength];
-            int z = 0;
-            while (x < imax)
+            int index = 0;
+            while (offset < imax)
             {
                 // get the firmware id
-                this.Message += data[x].ToString("X02");
-                firmwareVersion[z++] += data[x++];
+                this.Message += data[offset].ToString("X02");
+                firmwareVersion[index++] += data[offset++];
             } // end while loop, firmware version
 
-            z = firmwareVersion.Length - 1;
-            while (z >= 0)
+            index = firmwareVersion.Length - 1;
+            while (index >= 0)
             {
-                this.FirmwareVersion = this.FirmwareVersion + firmwareVersion[z--].ToString("X02");
+                this.FirmwareVersion = this.FirmwareVersion + firmwareVersion[index--].ToString("X02");
             }
 
             // get device name
-            if (this.isTruncated(x, 1, end, methodName))
+            if (this.isTruncated(offset, 1, end, methodName))
             {
                 return;
             }
-            this.Message += data[x].ToString("X02");
+            this.Message += data[offset].ToString("X02");
             // The device name has no truncation check. The loop stops at end as well as at the
             // stated length, so a cut-off name is kept as far as it arrived.
-            byte deviceNameLength = data[x++];
-            imax = x + deviceNameLength;
-            while ((x < end) && (x < imax))
+            byte deviceNameLength = data[offset++];
+            imax = offset + deviceNameLength;
+            while ((offset < end) && (offset < imax))
             {
-                this.Message += data[x].ToString("X02");
+                this.Message += data[offset].ToString("X02");
                 // Each byte becomes one char by its numeric value, so bytes above 127 map to the
                 // Latin-1 code points of the same number.
-                this.DeviceName = this.DeviceName + ((char)data[x++]).ToString();
+                this.DeviceName = this.DeviceName + ((char)data[offset++]).ToString();
             } // end while loop, device name
 
             // trace the properties
