@@ -549,7 +549,7 @@ namespace AudioStreamerLibrary.Protocol.Barix
 
             // The word is little-endian, low byte first. Port 8080 (0x1F90) is stored as 0x90 then
             // 0x1F.
-            return (int)(EepromTable[offset + 1] << 8 | EepromTable[offset]);
+            return EepromTable[offset + 1] << 8 | EepromTable[offset];
         }
         protected void SetWord(int offset, int value)
         {
