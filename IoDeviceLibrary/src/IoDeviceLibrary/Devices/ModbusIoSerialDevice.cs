@@ -164,7 +164,7 @@ namespace IoDeviceLibrary.Devices {
 			OnPropertyChanged((string)null);
 
 			try {
-				((IInterfaceSerial)SerialPort).Connect(portName, baudRate);
+				SerialPort.Connect(portName, baudRate);
 				if (SerialPort.Connected)
 					ConnectionState = ConnectionStateType.Connected;
 

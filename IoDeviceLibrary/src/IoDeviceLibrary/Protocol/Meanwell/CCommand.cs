@@ -38,7 +38,7 @@ namespace IoDeviceLibrary.Protocol.Meanwell
 			{
 				if (dataBuffer[index] == C_COMMAND)
 				{
-					Response = new DeviceMessage((byte[])dataBuffer, index, 1);
+					Response = new DeviceMessage(dataBuffer, index, 1);
 					WaitingForResponse = false; 
 					return index - startIndex + 1;
 				}

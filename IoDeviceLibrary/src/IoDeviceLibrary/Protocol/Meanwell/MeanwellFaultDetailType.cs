@@ -56,7 +56,7 @@ namespace IoDeviceLibrary.Protocol.Meanwell
 			set
 			{
 				if (value) FaultDetailRaw |= 0x00040000U; 
-				else FaultDetailRaw &=  unchecked((uint)~0x00040000U);
+				else FaultDetailRaw &=  unchecked(~0x00040000U);
 			}
 		}
 
@@ -67,7 +67,7 @@ namespace IoDeviceLibrary.Protocol.Meanwell
 			set
 			{
 				if (value) FaultDetailRaw |= 0x00020000U; 
-				else FaultDetailRaw &=  unchecked((uint)~0x00020000U);
+				else FaultDetailRaw &=  unchecked(~0x00020000U);
 			}
 		}
 	   
@@ -78,7 +78,7 @@ namespace IoDeviceLibrary.Protocol.Meanwell
 			set
 			{
 				if (value) FaultDetailRaw |= 0x00010000U; 
-				else FaultDetailRaw &=  unchecked((uint)~0x00010000U);
+				else FaultDetailRaw &=  unchecked(~0x00010000U);
 			}
 		}
 
@@ -88,7 +88,7 @@ namespace IoDeviceLibrary.Protocol.Meanwell
 			set
 			{
 				if (value) FaultDetailRaw |= 0x00008000U; 
-				else FaultDetailRaw &=  unchecked((uint)~0x00008000U);
+				else FaultDetailRaw &=  unchecked(~0x00008000U);
 			}
 		}
 	   
@@ -98,7 +98,7 @@ namespace IoDeviceLibrary.Protocol.Meanwell
 			set
 			{
 				if (value) FaultDetailRaw |= 0x00004000U; 
-				else FaultDetailRaw &=  unchecked((uint)~0x00004000U);
+				else FaultDetailRaw &=  unchecked(~0x00004000U);
 			}
 		}
 	   
@@ -108,7 +108,7 @@ namespace IoDeviceLibrary.Protocol.Meanwell
 			set
 			{
 				if (value) FaultDetailRaw |= 0x00002000U; 
-				else FaultDetailRaw &=  unchecked((uint)~0x00002000U);
+				else FaultDetailRaw &=  unchecked(~0x00002000U);
 			}
 		}
 	    
@@ -118,7 +118,7 @@ namespace IoDeviceLibrary.Protocol.Meanwell
 			set
 			{
 				if (value) FaultDetailRaw |= 0x00001000U; 
-				else FaultDetailRaw &=  unchecked((uint)~0x00001000U);
+				else FaultDetailRaw &=  unchecked(~0x00001000U);
 			}
 		}
 	   
@@ -129,7 +129,7 @@ namespace IoDeviceLibrary.Protocol.Meanwell
 			set
 			{
 				if (value) FaultDetailRaw |= 0x00000800U; 
-				else FaultDetailRaw &=  unchecked((uint)~0x00000800U);
+				else FaultDetailRaw &=  unchecked(~0x00000800U);
 			}
 		}
 
@@ -139,7 +139,7 @@ namespace IoDeviceLibrary.Protocol.Meanwell
 			set
 			{
 				if (value) FaultDetailRaw |= 0x00000400U; 
-				else FaultDetailRaw &=  unchecked((uint)~0x00000400U);
+				else FaultDetailRaw &=  unchecked(~0x00000400U);
 			}
 		}
 	   
@@ -149,7 +149,7 @@ namespace IoDeviceLibrary.Protocol.Meanwell
 			set
 			{
 				if (value) FaultDetailRaw |= 0x00000200U; 
-				else FaultDetailRaw &=  unchecked((uint)~0x00000200U);
+				else FaultDetailRaw &=  unchecked(~0x00000200U);
 			}
 		}
 	   
@@ -159,7 +159,7 @@ namespace IoDeviceLibrary.Protocol.Meanwell
 			set
 			{
 				if (value) FaultDetailRaw |= 0x00000100U; 
-				else FaultDetailRaw &=  unchecked((uint)~0x00000100U);
+				else FaultDetailRaw &=  unchecked(~0x00000100U);
 			}
 		}
 
@@ -169,7 +169,7 @@ namespace IoDeviceLibrary.Protocol.Meanwell
 			set
 			{
 				if (value) FaultDetailRaw |= 0x00000080U; 
-				else FaultDetailRaw &=  unchecked((uint)~0x00000080U);
+				else FaultDetailRaw &=  unchecked(~0x00000080U);
 			}
 		}
 	   
@@ -179,7 +179,7 @@ namespace IoDeviceLibrary.Protocol.Meanwell
 			set
 			{
 				if (value) FaultDetailRaw |= 0x00000040U; 
-				else FaultDetailRaw &=  unchecked((uint)~0x00000040U);
+				else FaultDetailRaw &=  unchecked(~0x00000040U);
 			}
 		}
 	   
@@ -189,7 +189,7 @@ namespace IoDeviceLibrary.Protocol.Meanwell
 			set
 			{
 				if (value) FaultDetailRaw |= 0x00000020U; 
-				else FaultDetailRaw &=  unchecked((uint)~0x00000020U);
+				else FaultDetailRaw &=  unchecked(~0x00000020U);
 			}
 		}
 	   
@@ -203,7 +203,7 @@ namespace IoDeviceLibrary.Protocol.Meanwell
 			set
 			{
 				if (value) FaultDetailRaw |= 0x00800000U; 
-				else FaultDetailRaw &=  unchecked((uint)~0x00800000U);
+				else FaultDetailRaw &=  unchecked(~0x00800000U);
 			}
 		}
 
@@ -214,7 +214,7 @@ namespace IoDeviceLibrary.Protocol.Meanwell
 			set
 			{
 				if (value) FaultDetailRaw |= 0x00000010U; 
-				else FaultDetailRaw &=  unchecked((uint)~0x00000010U);
+				else FaultDetailRaw &=  unchecked(~0x00000010U);
 			}
 		}
 
@@ -225,7 +225,7 @@ namespace IoDeviceLibrary.Protocol.Meanwell
 			set
 			{
 				if (value) FaultDetailRaw |= 0x00000008U; 
-				else FaultDetailRaw &=  unchecked((uint)~0x00000008U);
+				else FaultDetailRaw &=  unchecked(~0x00000008U);
 			}
 		}
 	    
@@ -236,7 +236,7 @@ namespace IoDeviceLibrary.Protocol.Meanwell
 			set
 			{
 				if (value) FaultDetailRaw |= 0x00000004U; 
-				else FaultDetailRaw &=  unchecked((uint)~0x00000004U);
+				else FaultDetailRaw &=  unchecked(~0x00000004U);
 			}
 		}
 	   
@@ -246,7 +246,7 @@ namespace IoDeviceLibrary.Protocol.Meanwell
 			set
 			{
 				if (value) FaultDetailRaw |= 0x00000002U; 
-				else FaultDetailRaw &=  unchecked((uint)~0x00000002U);
+				else FaultDetailRaw &=  unchecked(~0x00000002U);
 			}
 		}
 	    
@@ -256,7 +256,7 @@ namespace IoDeviceLibrary.Protocol.Meanwell
 			set
 			{
 				if (value) FaultDetailRaw |= 0x00000001U; 
-				else FaultDetailRaw &=  unchecked((uint)~0x00000001U);
+				else FaultDetailRaw &=  unchecked(~0x00000001U);
 			}
 		}
 	   

@@ -247,7 +247,7 @@ namespace IoDeviceLibrary.Devices.Teensy.Pmb
             /////////////////////////////
             try
             {
-                ((IInterfaceSerial) SerialPort).Connect(portName, baudRate);
+                SerialPort.Connect(portName, baudRate);
                 // If the call returns without throwing but the port still reports itself as not
                 // connected, the state stays at Connecting, not Cannot_Connect.
                 if (SerialPort.Connected) ConnectionState = ConnectionStateType.Connected;

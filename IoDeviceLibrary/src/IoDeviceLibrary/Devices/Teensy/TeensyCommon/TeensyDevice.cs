@@ -444,7 +444,7 @@ namespace IoDeviceLibrary.Devices.Teensy.TeensyCommon {
             this.UpdatePropertyValue("IsFaulted", false);
             this.UpdatePropertyValue("IsFatallyFaulted", false);
             this.UpdatePropertyValue("FirmwareUpdateRequired", false);
-            this.UpdatePropertyValue("FirmwareUpdateAttempts", (int)0);
+            this.UpdatePropertyValue("FirmwareUpdateAttempts", 0);
             this.UpdatePropertyValue("ConnectionState", ConnectionStateType.Not_Connected);
             this.UpdatePropertyValue("VdcIn", (Voltage)0.0);
             resetVersionInfo();
@@ -780,7 +780,7 @@ namespace IoDeviceLibrary.Devices.Teensy.TeensyCommon {
                 if (propValue == null)
                     throw new ArgumentOutOfRangeException("Property " + propertyName + " not found.");
                 else
-                    return (object)propValue;
+                    return propValue;
             }
         }
         public T GetProperty<T>(string propertyName)
@@ -798,7 +798,7 @@ namespace IoDeviceLibrary.Devices.Teensy.TeensyCommon {
                 if (propValue == null)
                     throw new ArgumentOutOfRangeException("Property " + propertyName + " not found.");
                 else
-                    return (T)propValue;
+                    return propValue;
             }
         }
         #endregion EXTERNAL INTERFACE METHODS

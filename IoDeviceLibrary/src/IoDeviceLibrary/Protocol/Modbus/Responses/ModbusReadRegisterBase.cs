@@ -20,7 +20,7 @@ namespace IoDeviceLibrary.Protocol.Modbus.Responses
         public Byte ValueCount
         {
             get { return Data[IndexOfData]; }
-            protected set { Data[IndexOfData] = (byte)value; }
+            protected set { Data[IndexOfData] = value; }
         }
 
         public ReadOnlyCollection<UInt16> Values
