@@ -588,28 +588,28 @@ namespace IoDeviceLibrary.Devices
             Debugging.TRACE_EVENT(TraceEventType.Verbose, Debugging.TraceLevels.Ctors, className + mName);
 
             //read relays/digital outs
-            int relayCount = 100;
+            int relayCount = MAX_RELAY_COUNT;
 
             // Coils from 0 cover relays 1 to 100, and inputs from 200 cover I/O indices 201
             // onward. Coils from 100 cover the digital-output states at indices 101 to
             // 200. Every poll queues all four reads again.
-            ReadCoils readPackage = new ReadCoils(0, relayCount, ModbusProtocolType.MODBUS_RTU, 1);
+            ReadCoils readPackage = new ReadCoils(RELAY_ADDRESS_OFFSET, relayCount, ModbusProtocolType.MODBUS_RTU, 1);
             AddCommandToTransmitQueue(readPackage);
 
             //read digital inputs
             int digitalInputCount = MAX_DIGITAL_INPUT_COUNT;
 
-            ReadDiscreteInputs inputPackage = new ReadDiscreteInputs(200, digitalInputCount, ModbusProtocolType.MODBUS_RTU, 1);
+            ReadDiscreteInputs inputPackage = new ReadDiscreteInputs(DIGITAL_INPUT_ADDRESS_OFFSET, digitalInputCount, ModbusProtocolType.MODBUS_RTU, 1);
             AddCommandToTransmitQueue(inputPackage);
 
             //read digital outputs
-            int digitalOutputCount = 100; 
+            int digitalOutputCount = MAX_DIGITAL_OUTPUT_COUNT; 
 
-            ReadCoils outputPackage = new ReadCoils(100, digitalOutputCount, ModbusProtocolType.MODBUS_RTU, 1);
+            ReadCoils outputPackage = new ReadCoils(DIGITAL_OUTPUT_ADDRESS_OFFSET, digitalOutputCount, ModbusProtocolType.MODBUS_RTU, 1);
             AddCommandToTransmitQueue(outputPackage);
 
             // Read analog inputs
-            int regCount = 100;
+            int regCount = MAX_ANALOG_INPUT_COUNT;
             // This is the only read whose reply marks startup complete.
             ReadMultipleHoldingRegisters readRegs = new ReadMultipleHoldingRegisters(ANALOG_INPUT_ADDRESS_OFFSET, regCount, ModbusProtocolType.MODBUS_RTU, 1);
             AddCommandToTransmitQueue(readRegs);

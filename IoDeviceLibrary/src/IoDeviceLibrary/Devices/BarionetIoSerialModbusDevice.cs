@@ -288,18 +288,18 @@ namespace IoDeviceLibrary.Devices
 			Debugging.TRACE_EVENT(TraceEventType.Verbose, (int)DebugTraceLevels.Parse, className + methodName);
 
 			// 00001 - 00100: relays
-			var readCoils = new ReadCoils(0, (ushort)100, ModbusProtocolType.MODBUS_RTU, 1);
+			var readCoils = new ReadCoils(RELAY_ADDRESS_OFFSET, MAX_RELAY_COUNT, ModbusProtocolType.MODBUS_RTU, 1);
 			this.AddCommandToTransmitQueue(readCoils);
 
 			// inputs from 00201
-			var readDiscreteInputs = new ReadDiscreteInputs(200, MAX_DIGITAL_INPUT_COUNT, ModbusProtocolType.MODBUS_RTU, 1);
+			var readDiscreteInputs = new ReadDiscreteInputs(DIGITAL_INPUT_ADDRESS_OFFSET, MAX_DIGITAL_INPUT_COUNT, ModbusProtocolType.MODBUS_RTU, 1);
 			this.AddCommandToTransmitQueue(readDiscreteInputs);
 
 			// 00101 - 00200: outputs
-			var readCoils2 = new ReadCoils(100, (ushort)100, ModbusProtocolType.MODBUS_RTU, 1);
+			var readCoils2 = new ReadCoils(DIGITAL_OUTPUT_ADDRESS_OFFSET, MAX_DIGITAL_OUTPUT_COUNT, ModbusProtocolType.MODBUS_RTU, 1);
 			this.AddCommandToTransmitQueue(readCoils2);
 
-			var readHoldingRegisters = new ReadMultipleHoldingRegisters(ANALOG_INPUT_ADDRESS_OFFSET, (ushort)100, ModbusProtocolType.MODBUS_RTU, 1);
+			var readHoldingRegisters = new ReadMultipleHoldingRegisters(ANALOG_INPUT_ADDRESS_OFFSET, MAX_ANALOG_INPUT_COUNT, ModbusProtocolType.MODBUS_RTU, 1);
 			this.AddCommandToTransmitQueue(readHoldingRegisters);
 		}
 
