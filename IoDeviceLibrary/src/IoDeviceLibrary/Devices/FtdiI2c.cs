@@ -273,7 +273,7 @@ namespace IoDeviceLibrary.Devices
 
                 // 0x20 clocks bytes in on the rising edge, MSB first. A length field of 0x0000
                 // means one byte, since MPSSE lengths are count minus one.
-                command[index++] = 0x20;    //Clock Data In on Up edge
+                command[index++] = MSB_RISING_EDGE_CLOCK_BYTE_IN;    //Clock Data In on Up edge
                 command[index++] = 0x00;
                 command[index++] = 0x00;    //Data length - 1 byte
 
@@ -287,7 +287,7 @@ namespace IoDeviceLibrary.Devices
 
                 // 0x13 clocks out bits on the falling edge, MSB first. Length 0x00 means a single
                 // bit, so only bit 7 of the following byte reaches SDA.
-                command[index++] = 0x13;    //Clock out Data bits
+                command[index++] = MSB_FALLING_EDGE_CLOCK_BIT_OUT;    //Clock out Data bits
                 command[index++] = 0x00;
                 if (ack)               
                 {
@@ -367,7 +367,7 @@ namespace IoDeviceLibrary.Devices
                 command[index++] = _directionOfLines;    //Make data out
 
                 // Clock out Device address
-                command[index++] = 0x11;
+                command[index++] = MSB_FALLING_EDGE_CLOCK_BYTE_OUT;
                 // The two length bytes 0x00 0x00 mean one byte. The address byte follows.
                 command[index++] = 0x00;
                 command[index++] = 0x00;
@@ -380,12 +380,12 @@ namespace IoDeviceLibrary.Devices
                 command[index++] = _directionOfLines;    //Make data Input
 
                 //Clock in ACK bit at Down Edge
-                command[index++] = 0x22;
+                command[index++] = MSB_RISING_EDGE_CLOCK_BIT_IN;
                 // The bit count is 0, meaning one bit.
                 command[index++] = 0x00;
 
                 //Clock in first Data byte
-                command[index++] = 0x20;
+                command[index++] = MSB_RISING_EDGE_CLOCK_BYTE_IN;
                 command[index++] = 0x00;
                 command[index++] = 0x00;
 
@@ -396,7 +396,7 @@ namespace IoDeviceLibrary.Devices
                 command[index++] = _directionOfLines;    //Make data out
 
                 //Clock out ACK Bit - Pull Data line and therefore SDA low for ACK from master.
-                command[index++] = 0x13;
+                command[index++] = MSB_FALLING_EDGE_CLOCK_BIT_OUT;
                 command[index++] = 0x00;
                 command[index++] = 0x00;
 
@@ -407,7 +407,7 @@ namespace IoDeviceLibrary.Devices
                 command[index++] = _directionOfLines;    //Make data Input
 
                 //Clock in second Data byte
-                command[index++] = 0x20;
+                command[index++] = MSB_RISING_EDGE_CLOCK_BYTE_IN;
                 command[index++] = 0x00;
                 command[index++] = 0x00;
 
@@ -418,7 +418,7 @@ namespace IoDeviceLibrary.Devices
                 command[index++] = _directionOfLines;    //Make data out
 
                 //Clock out NACK Bit - Put Data line and therefore SDA high for NACK from master.
-                command[index++] = 0x13;
+                command[index++] = MSB_FALLING_EDGE_CLOCK_BIT_OUT;
                 command[index++] = 0x00;
                 command[index++] = 0xFF;
 
@@ -499,7 +499,7 @@ namespace IoDeviceLibrary.Devices
                 command[index++] = _directionOfLines;    //Make data out
 
                 // Clock out Device address
-                command[index++] = 0x11;
+                command[index++] = MSB_FALLING_EDGE_CLOCK_BYTE_OUT;
                 command[index++] = 0x00;
                 command[index++] = 0x00;
                 command[index++] = Address;     //Address Byte with R/W bit set
@@ -513,7 +513,7 @@ namespace IoDeviceLibrary.Devices
 
                 // SDA is an input at this point, so the sampled bit is the slave's ACK (0) or NACK
                 // (1).
-                command[index++] = 0x22;    //Clock in one bit at Down Edge
+                command[index++] = MSB_RISING_EDGE_CLOCK_BIT_IN;    //Clock in one bit at Down Edge
                 command[index++] = 0x00;
 
                 #region Return Status Immediately
@@ -576,7 +576,7 @@ namespace IoDeviceLibrary.Devices
                 command[index++] = _directionOfLines;    //Make data out
 
                 // Clock data byte out on - ve Clock Edge MSB first.
-                command[index++] = 0x11;
+                command[index++] = MSB_FALLING_EDGE_CLOCK_BYTE_OUT;
                 command[index++] = 0x00;        //Length of x + 1 bytes (x = 0)
                 command[index++] = 0x00;
                 // Any byte value 0x00 to 0xFF is sent as is, MSB first.
@@ -589,7 +589,7 @@ namespace IoDeviceLibrary.Devices
                 command[index++] = _valueOfLines;
                 command[index++] = _directionOfLines;    //Floating Data line SDA and therefore SDA low for Ack from slave.
 
-                command[index++] = 0x22;    //Clock in one bit at Down Edge
+                command[index++] = MSB_RISING_EDGE_CLOCK_BIT_IN;    //Clock in one bit at Down Edge
                 command[index++] = 0x00;
 
                 #region Return Status Immediately
@@ -1148,12 +1148,12 @@ namespace IoDeviceLibrary.Devices
             int index = 0;
 
             // Clock in one byte of data
-            command[index++] = 0x20;
+            command[index++] = MSB_RISING_EDGE_CLOCK_BYTE_IN;
             command[index++] = 0x00;
             command[index++] = 0x00;
 
             // Clock out ACK / NACK
-            command[index++] = 0x13;
+            command[index++] = MSB_FALLING_EDGE_CLOCK_BIT_OUT;
             command[index++] = 0x00;
             // Bit 7 of the data byte is the ACK (0) or NACK (1) level.
             if (ack)
@@ -1204,7 +1204,7 @@ namespace IoDeviceLibrary.Devices
             Address |= 1;   //read=1
 
             // Clock out device address with read bit
-            command[index++] = 0x11;
+            command[index++] = MSB_FALLING_EDGE_CLOCK_BYTE_OUT;
             command[index++] = 0x00;
             command[index++] = 0x00;
             command[index++] = Address;
@@ -1217,16 +1217,16 @@ namespace IoDeviceLibrary.Devices
             command[index++] = _directionOfLines;
 
             // Float data line for ACK
-            command[index++] = 0x22;
+            command[index++] = MSB_RISING_EDGE_CLOCK_BIT_IN;
             command[index++] = 0x00;
 
             // Clock in first byte of data
-            command[index++] = 0x20;
+            command[index++] = MSB_RISING_EDGE_CLOCK_BYTE_IN;
             command[index++] = 0x00;
             command[index++] = 0x00;
 
             // Clock out ACK
-            command[index++] = 0x13;
+            command[index++] = MSB_FALLING_EDGE_CLOCK_BIT_OUT;
             command[index++] = 0x00;
             // 0x00 is ACK for the first byte, asking the slave for the next one.
             command[index++] = 0x00;
@@ -1237,12 +1237,12 @@ namespace IoDeviceLibrary.Devices
             command[index++] = _directionOfLines;
 
             // Clock in second byte of data
-            command[index++] = 0x20;
+            command[index++] = MSB_RISING_EDGE_CLOCK_BYTE_IN;
             command[index++] = 0x00;
             command[index++] = 0x00;
 
             // Clock out NACK
-            command[index++] = 0x13;
+            command[index++] = MSB_FALLING_EDGE_CLOCK_BIT_OUT;
             command[index++] = 0x00;
             // NACK after the second byte ends the slave's transmission.
             command[index++] = 0xFF;
@@ -1296,7 +1296,7 @@ namespace IoDeviceLibrary.Devices
             if (Read) Address |= 1;    //set to read
 
             // Clock out device address with read bit
-            command[index++] = 0x11;
+            command[index++] = MSB_FALLING_EDGE_CLOCK_BYTE_OUT;
             command[index++] = 0x00;
             command[index++] = 0x00;
             command[index++] = Address;
@@ -1309,7 +1309,7 @@ namespace IoDeviceLibrary.Devices
             command[index++] = _directionOfLines;
 
             // Float data line for ACK
-            command[index++] = 0x22;
+            command[index++] = MSB_RISING_EDGE_CLOCK_BIT_IN;
             command[index++] = 0x00;
 
             // Flush output buffer
@@ -1351,7 +1351,7 @@ namespace IoDeviceLibrary.Devices
             int index = 0;
 
             // Clock out data byte
-            command[index++] = 0x11;
+            command[index++] = MSB_FALLING_EDGE_CLOCK_BYTE_OUT;
             command[index++] = 0x00;
             command[index++] = 0x00;
             command[index++] = DataByteToSend;
@@ -1364,7 +1364,7 @@ namespace IoDeviceLibrary.Devices
             command[index++] = _directionOfLines;
 
             // Float data line for ACK
-            command[index++] = 0x22;
+            command[index++] = MSB_RISING_EDGE_CLOCK_BIT_IN;
             command[index++] = 0x00;
 
             // Flush output buffer
