@@ -34,9 +34,9 @@ namespace IoDeviceLibrary.Protocol.Modbus.Responses {
 			Version = string.Empty;
 			// The last two bytes of the reply are the received CRC, so only the bytes before them
 			// go into the computed one.
-			ushort sp = ModbusRtuCrc(Data, 0, DataLength - 2);
+			ushort calculatedCrc = ModbusRtuCrc(Data, 0, DataLength - 2);
 
-			if (modbusProtocol == ModbusProtocolType.MODBUS_RTU && Crc != sp) {
+			if (modbusProtocol == ModbusProtocolType.MODBUS_RTU && Crc != calculatedCrc) {
 				Debugging.TRACE_EVENT(TraceEventType.Warning, (int)Debugging.TraceLevel.ERROR, className + spparam + ": Invalid CRC: " + Message);
 				// A reply whose CRC does not match is rejected by throwing, so the caller's
 				// CreateResponse returns 0 and waits for more data.
