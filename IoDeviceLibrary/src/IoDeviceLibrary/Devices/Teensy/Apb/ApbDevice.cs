@@ -562,9 +562,7 @@ namespace IoDeviceLibrary.Devices.Teensy.Apb
             // The amplifier counts as active only when power, amp power and valid input voltage
             // are all on, it is not muted and an input mode is set. powerState is read here, not
             // the PowerState property, which maps to AmpPower.
-            bool status = (this.powerState && this.AmpPower && this.AmpMute == false && InputMode != ApbInputModeType.INPUTMODE_MUTE && this.ValidVin == true);
-
-            return status;
+            return this.powerState && this.AmpPower && this.AmpMute == false && InputMode != ApbInputModeType.INPUTMODE_MUTE && this.ValidVin == true;
 
         }
 

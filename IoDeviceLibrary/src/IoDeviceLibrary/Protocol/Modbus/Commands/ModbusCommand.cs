@@ -255,9 +255,7 @@ namespace IoDeviceLibrary.Protocol.Modbus.Commands
 			FunctionCode = functionCode;
 
 			for (int i = 0; i < data.Length; i++) {
-				byte	spByte		= data[i];
-
-				Data[i + indexOfData] = spByte;
+				Data[i + indexOfData] = data[i];
 			}
 
 			if (ModbusProtocol == ModbusProtocolType.MODBUS_RTU) {

@@ -65,8 +65,7 @@ namespace IoDeviceLibrary.Devices.Teensy.Utils.TeensyFlashUtility
       // Finally, check to see if we can even parse the json firmware metadata.
       try
       {
-        var metadata = this.parseFirmwareMetadata(firmwareMetadata);
-        return metadata;
+        return this.parseFirmwareMetadata(firmwareMetadata);
       }
       catch (Exception ex)
       {
