@@ -233,17 +233,17 @@ namespace IoDeviceLibrary.Devices.Teensy.Apb
 				if (command.Response is ApbStatusResponse)
 				{
 
-					ApbStatusResponse tmp = (ApbStatusResponse)command.Response;
+					ApbStatusResponse response = (ApbStatusResponse)command.Response;
 
-					this.UpdatePropertyValue("Power", tmp.PowerStatus);
-					this.UpdatePropertyValue("AmpPower", tmp.AmpPowerStatus);
-					this.UpdatePropertyValue("VoiceBoost", tmp.VoiceBoost);
-					this.UpdatePropertyValue("BeamWidth", Mapper.FromResponse(tmp.BeamWidth));
-					this.UpdatePropertyValue("InputMode", Mapper.FromCommandParameter(tmp.InputMode));
+					this.UpdatePropertyValue("Power", response.PowerStatus);
+					this.UpdatePropertyValue("AmpPower", response.AmpPowerStatus);
+					this.UpdatePropertyValue("VoiceBoost", response.VoiceBoost);
+					this.UpdatePropertyValue("BeamWidth", Mapper.FromResponse(response.BeamWidth));
+					this.UpdatePropertyValue("InputMode", Mapper.FromCommandParameter(response.InputMode));
                     this.UpdatePropertyValue("ValidVin", true);
-                    this.UpdatePropertyValue("SdCardPresent", tmp.SdCard);
+                    this.UpdatePropertyValue("SdCardPresent", response.SdCard);
 
-					ApbStatus status = Mapper.FromResponse(tmp);
+					ApbStatus status = Mapper.FromResponse(response);
 
 					VdcIn = status.VdcIn;
 
@@ -295,27 +295,27 @@ namespace IoDeviceLibrary.Devices.Teensy.Apb
 				else if (command.Response is ApbMonitorShowResponse)
 				{
 
-					ApbMonitorShowResponse tmp = (ApbMonitorShowResponse)command.Response;
+					ApbMonitorShowResponse response = (ApbMonitorShowResponse)command.Response;
 
-					ApbMonitor monitor = Mapper.FromResponse(tmp);
+					ApbMonitor monitor = Mapper.FromResponse(response);
 
 					this.UpdatePropertyValue("Monitor", monitor);
 				}
 				else if (command.Response is ApbGainShowResponse)
 				{
 
-					ApbGainShowResponse tmp = (ApbGainShowResponse)command.Response;
+					ApbGainShowResponse response = (ApbGainShowResponse)command.Response;
 
-					MixerChain gain = Mapper.FromResponse(tmp);
+					MixerChain gain = Mapper.FromResponse(response);
 
 					this.UpdatePropertyValue("Gain", gain);
 				}
 				else if (command.Response is ApbBoardResponse)
 				{
 
-					ApbBoardResponse tmp = (ApbBoardResponse)command.Response;
+					ApbBoardResponse response = (ApbBoardResponse)command.Response;
 
-					ApbPositionType position = Mapper.FromResponse(tmp.Position);
+					ApbPositionType position = Mapper.FromResponse(response.Position);
 
 					this.UpdatePropertyValue("ApbPosition", position);
 
