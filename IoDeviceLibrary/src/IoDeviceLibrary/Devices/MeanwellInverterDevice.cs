@@ -529,7 +529,7 @@ namespace IoDeviceLibrary.Devices
                 throw new InvalidOperationException("Meanwell not connected.");
             }
 
-            String temp1 = "Default settings not supported for Meanwell model: ";
+            String notSupportedMessage = "Default settings not supported for Meanwell model: ";
             MeanwellInverterConfigurationType defaultConfiguration;
             switch (MeanwellInverterConfiguration.MeanwellModel)
             {
@@ -537,29 +537,29 @@ namespace IoDeviceLibrary.Devices
                     defaultConfiguration = new MeanwellInverterConfigurationType(MeanwellInverterConfigurationType.DEFAULT_TN_1500_112, false);
                     break;
                 case MeanwellModelType.TN_1500_124:
-                    throw new NotSupportedException(temp1 + MeanwellInverterConfiguration.ModelName);
+                    throw new NotSupportedException(notSupportedMessage + MeanwellInverterConfiguration.ModelName);
                 case MeanwellModelType.TN_1500_148:
-                    throw new NotSupportedException(temp1 + MeanwellInverterConfiguration.ModelName);
+                    throw new NotSupportedException(notSupportedMessage + MeanwellInverterConfiguration.ModelName);
                 case MeanwellModelType.TN_1500_212:
-                    throw new NotSupportedException(temp1 + MeanwellInverterConfiguration.ModelName);
+                    throw new NotSupportedException(notSupportedMessage + MeanwellInverterConfiguration.ModelName);
                 case MeanwellModelType.TN_1500_224:
-                    throw new NotSupportedException(temp1 + MeanwellInverterConfiguration.ModelName);
+                    throw new NotSupportedException(notSupportedMessage + MeanwellInverterConfiguration.ModelName);
                 case MeanwellModelType.TN_1500_248:
-                    throw new NotSupportedException(temp1 + MeanwellInverterConfiguration.ModelName);
+                    throw new NotSupportedException(notSupportedMessage + MeanwellInverterConfiguration.ModelName);
                 case MeanwellModelType.TN_3000_112:
                     defaultConfiguration = new MeanwellInverterConfigurationType(MeanwellInverterConfigurationType.DEFAULT_TN_3000_112, false);
                     break;
                 case MeanwellModelType.TN_3000_124:
-                    throw new NotSupportedException(temp1 + MeanwellInverterConfiguration.ModelName);
+                    throw new NotSupportedException(notSupportedMessage + MeanwellInverterConfiguration.ModelName);
                 case MeanwellModelType.TN_3000_148:
-                    throw new NotSupportedException(temp1 + MeanwellInverterConfiguration.ModelName);
+                    throw new NotSupportedException(notSupportedMessage + MeanwellInverterConfiguration.ModelName);
                 case MeanwellModelType.TN_3000_212:
                     defaultConfiguration = new MeanwellInverterConfigurationType(MeanwellInverterConfigurationType.DEFAULT_TN_3000_212, false);
                     break;
                 case MeanwellModelType.TN_3000_224:
-                    throw new NotSupportedException(temp1 + MeanwellInverterConfiguration.ModelName);
+                    throw new NotSupportedException(notSupportedMessage + MeanwellInverterConfiguration.ModelName);
                 case MeanwellModelType.TN_3000_248:
-                    throw new NotSupportedException(temp1 + MeanwellInverterConfiguration.ModelName);
+                    throw new NotSupportedException(notSupportedMessage + MeanwellInverterConfiguration.ModelName);
 
                 default:
                     throw new NotSupportedException();

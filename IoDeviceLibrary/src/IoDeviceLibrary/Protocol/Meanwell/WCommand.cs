@@ -47,18 +47,18 @@ namespace IoDeviceLibrary.Protocol.Meanwell
                 );
 
             string
-            temp = string.Empty;
+            hexDump = string.Empty;
 
             // Trace-only hex dump of the outgoing block: each byte becomes two upper-case hex
             // digits and a space, so 0x57 becomes "57 ".
             for (int i = 0; i < DataLength; i++)
             {
-                temp += Data[i].ToString("X02") + " ";
+                hexDump += Data[i].ToString("X02") + " ";
             }
 
             Debugging.TRACE_EVENT(
                 TraceEventType.Critical, Debugging.DETAILED_LEVEL,
-                "WCommand: " + temp
+                "WCommand: " + hexDump
                 );
 
         }
@@ -88,16 +88,16 @@ namespace IoDeviceLibrary.Protocol.Meanwell
             // The configuration is parsed from the whole array, including the trailing bytes.
             InverterSettings = new MeanwellInverterConfigurationType(data, false);
             string
-            temp = string.Empty;
+            hexDump = string.Empty;
 
             for (int i = 0; i < DataLength; i++)
             {
-                temp += Data[i].ToString("X02") + " ";
+                hexDump += Data[i].ToString("X02") + " ";
             }
 
             Debugging.TRACE_EVENT(
                 TraceEventType.Critical, Debugging.DETAILED_LEVEL,
-                "WCommand: " + temp
+                "WCommand: " + hexDump
                 );
         }
 
