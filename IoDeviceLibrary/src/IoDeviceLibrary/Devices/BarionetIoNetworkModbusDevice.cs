@@ -501,13 +501,13 @@ namespace IoDeviceLibrary.Devices
             // These counts match the poll sizes in HandleStatusTimerElapsed: 100 coils, 100
             // digital outputs and 100 registers. Digital inputs use MAX_DIGITAL_INPUT_COUNT in
             // both places.
-            InitializeAnalogInputs(100);
+            InitializeAnalogInputs(MAX_ANALOG_INPUT_COUNT);
             InitializeAnalogOutputs(0);
             InitializeDigitalInputs(MAX_DIGITAL_INPUT_COUNT);
-            InitializeDigitalOutputs(100);
+            InitializeDigitalOutputs(MAX_DIGITAL_OUTPUT_COUNT);
             InitializeIrOutputs(0);
-            InitializeRelays(100);
-            InitializeTemperatureSensors(50);
+            InitializeRelays(MAX_RELAY_COUNT);
+            InitializeTemperatureSensors(MAX_TEMPERATURE_SENSOR_COUNT);
         }
 
         //-------------------------------------------------

@@ -207,13 +207,13 @@ namespace IoDeviceLibrary.Devices
 			// replaces DEFAULT_CONNECT_TIMEOUT.
 			this.LoadOptionSettings();
 
-			this.InitializeAnalogInputs(100);
+			this.InitializeAnalogInputs(MAX_ANALOG_INPUT_COUNT);
 			this.InitializeAnalogOutputs(0);
 			this.InitializeDigitalInputs(MAX_DIGITAL_INPUT_COUNT);
-			this.InitializeDigitalOutputs(100);
+			this.InitializeDigitalOutputs(MAX_DIGITAL_OUTPUT_COUNT);
 			this.InitializeIrOutputs(0);
-			this.InitializeRelays(100);
-			this.InitializeTemperatureSensors(50);
+			this.InitializeRelays(MAX_RELAY_COUNT);
+			this.InitializeTemperatureSensors(MAX_TEMPERATURE_SENSOR_COUNT);
 		}
 
 		protected override void StartupQuery()
