@@ -227,11 +227,11 @@ namespace IoDeviceLibrary.Devices
 			// queued ReadInputRegisters goes out after that first round.
 			this.HandleStatusTimerElapsed(null);
 
-			var readHoldingRegisters = (ushort)7;
+			var registerCount = (ushort)7;
 			// Seven input registers starting at zero-based address 59999, which is one-based
 			// number 60000 once processed below, so the results land on I/O numbers 60000-60006.
 			var startingAddress = (ushort)59999;
-			var command = new ReadInputRegisters(startingAddress, readHoldingRegisters, ModbusProtocolType.MODBUS_RTU, 1);
+			var command = new ReadInputRegisters(startingAddress, registerCount, ModbusProtocolType.MODBUS_RTU, 1);
 			this.AddCommandToTransmitQueue(command);
 		}
 
