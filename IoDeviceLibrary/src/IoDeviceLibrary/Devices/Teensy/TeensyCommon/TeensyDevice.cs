@@ -23,7 +23,7 @@ namespace IoDeviceLibrary.Devices.Teensy.TeensyCommon {
     using LogGetResponse = IoDeviceLibrary.Protocol.Teensy.Responses.TeensyCommon.LogGetResponse;
     using RtcGetResponse = IoDeviceLibrary.Protocol.Teensy.Responses.TeensyCommon.RtcGetResponse;
     using ControlInterfaceDevice = CommonLibrary.Devices.ControlInterfaceDevice;
-    using IInterfaceSerial = CommonLibrary.IO.InterfaceSerial;
+    using InterfaceSerial = CommonLibrary.IO.InterfaceSerial;
     using ConnectionStateType = CommonLibrary.Devices.ConnectionStateType;
     using static IoDeviceLibrary.Devices.Teensy.Apb.Enums;
     using IoDeviceLibrary.Devices.Teensy.Utils.TyCmdUtils;
@@ -228,7 +228,7 @@ namespace IoDeviceLibrary.Devices.Teensy.TeensyCommon {
         }
 
         protected virtual void logTeensyEvent(string eventDescription, TraceEventType eventType = TraceEventType.Warning) {
-            if(ControlPort != null) Debugging.TRACE_EVENT(eventType, (int)eventType, DeviceName + "Device (" + (ControlPort as IInterfaceSerial)?.PortName + ") -> " + eventDescription);
+            if(ControlPort != null) Debugging.TRACE_EVENT(eventType, (int)eventType, DeviceName + "Device (" + (ControlPort as InterfaceSerial)?.PortName + ") -> " + eventDescription);
             else Debugging.TRACE_EVENT(eventType, (int)eventType, DeviceName + "Device -> " + eventDescription);
         }
 
@@ -407,7 +407,7 @@ namespace IoDeviceLibrary.Devices.Teensy.TeensyCommon {
 
                 if(statusProperty != null) {
                     Debugging.TRACE_EVENT(TraceEventType.Verbose, (int)Debugging.ResultCodes.FUNCTION_ENTRY,
-                        DeviceName + "Device (" + (ControlPort as IInterfaceSerial)?.PortName + ") StatusChanged -> " + Newtonsoft.Json.JsonConvert.SerializeObject(statusProperty, Newtonsoft.Json.Formatting.None));
+                        DeviceName + "Device (" + (ControlPort as InterfaceSerial)?.PortName + ") StatusChanged -> " + Newtonsoft.Json.JsonConvert.SerializeObject(statusProperty, Newtonsoft.Json.Formatting.None));
                 } else if(noPreviousValue) {
                     logTeensyEvent("Property '" + propKey + "' changed from [] to [" + propValue.ToString() + "]", TraceEventType.Verbose);
                 } else {
@@ -696,7 +696,7 @@ namespace IoDeviceLibrary.Devices.Teensy.TeensyCommon {
             try {
                 TyCmdBoardReset boardReset = new TyCmdBoardReset();
                 // Uses the port name still held by ControlPort after CloseConnection.
-                boardReset.ResetBoard(((IInterfaceSerial)ControlPort).PortName);
+                boardReset.ResetBoard(((InterfaceSerial)ControlPort).PortName);
                 logTeensyEvent("HardResetBoard -> hard reset success", TraceEventType.Warning);
             } catch(Exception e) {
                 logTeensyEvent("HardResetBoard -> hard reset failed: [" + e.Message + "]", TraceEventType.Error);
