@@ -207,13 +207,13 @@ namespace IoDeviceLibrary.Devices
 			// replaces DEFAULT_CONNECT_TIMEOUT.
 			this.LoadOptionSettings();
 
-			this.InitializeAnalogInputs(100);
+			this.InitializeAnalogInputs(MAX_ANALOG_INPUT_COUNT);
 			this.InitializeAnalogOutputs(0);
 			this.InitializeDigitalInputs(MAX_DIGITAL_INPUT_COUNT);
-			this.InitializeDigitalOutputs(100);
+			this.InitializeDigitalOutputs(MAX_DIGITAL_OUTPUT_COUNT);
 			this.InitializeIrOutputs(0);
-			this.InitializeRelays(100);
-			this.InitializeTemperatureSensors(50);
+			this.InitializeRelays(MAX_RELAY_COUNT);
+			this.InitializeTemperatureSensors(MAX_TEMPERATURE_SENSOR_COUNT);
 		}
 
 		protected override void StartupQuery()
@@ -227,11 +227,11 @@ namespace IoDeviceLibrary.Devices
 			// queued ReadInputRegisters goes out after that first round.
 			this.HandleStatusTimerElapsed(null);
 
-			var readHoldingRegisters = (ushort)7;
+			var registerCount = (ushort)7;
 			// Seven input registers starting at zero-based address 59999, which is one-based
 			// number 60000 once processed below, so the results land on I/O numbers 60000-60006.
 			var startingAddress = (ushort)59999;
-			var command = new ReadInputRegisters(startingAddress, readHoldingRegisters, ModbusProtocolType.MODBUS_RTU, 1);
+			var command = new ReadInputRegisters(startingAddress, registerCount, ModbusProtocolType.MODBUS_RTU, 1);
 			this.AddCommandToTransmitQueue(command);
 		}
 
@@ -288,18 +288,18 @@ namespace IoDeviceLibrary.Devices
 			Debugging.TRACE_EVENT(TraceEventType.Verbose, (int)DebugTraceLevels.Parse, className + methodName);
 
 			// 00001 - 00100: relays
-			var readCoils = new ReadCoils(0, (ushort)100, ModbusProtocolType.MODBUS_RTU, 1);
+			var readCoils = new ReadCoils(RELAY_ADDRESS_OFFSET, MAX_RELAY_COUNT, ModbusProtocolType.MODBUS_RTU, 1);
 			this.AddCommandToTransmitQueue(readCoils);
 
 			// inputs from 00201
-			var readDiscreteInputs = new ReadDiscreteInputs(200, MAX_DIGITAL_INPUT_COUNT, ModbusProtocolType.MODBUS_RTU, 1);
+			var readDiscreteInputs = new ReadDiscreteInputs(DIGITAL_INPUT_ADDRESS_OFFSET, MAX_DIGITAL_INPUT_COUNT, ModbusProtocolType.MODBUS_RTU, 1);
 			this.AddCommandToTransmitQueue(readDiscreteInputs);
 
 			// 00101 - 00200: outputs
-			var readCoils2 = new ReadCoils(100, (ushort)100, ModbusProtocolType.MODBUS_RTU, 1);
+			var readCoils2 = new ReadCoils(DIGITAL_OUTPUT_ADDRESS_OFFSET, MAX_DIGITAL_OUTPUT_COUNT, ModbusProtocolType.MODBUS_RTU, 1);
 			this.AddCommandToTransmitQueue(readCoils2);
 
-			var readHoldingRegisters = new ReadMultipleHoldingRegisters(ANALOG_INPUT_ADDRESS_OFFSET, (ushort)100, ModbusProtocolType.MODBUS_RTU, 1);
+			var readHoldingRegisters = new ReadMultipleHoldingRegisters(ANALOG_INPUT_ADDRESS_OFFSET, MAX_ANALOG_INPUT_COUNT, ModbusProtocolType.MODBUS_RTU, 1);
 			this.AddCommandToTransmitQueue(readHoldingRegisters);
 		}
 

@@ -605,9 +605,9 @@ namespace MassNotificationLibrary.Simulators
                     temperature: TelvotecMassNotificationSimDevice.DEFAULT_TEMPERATURE,
                     batteryCharge: TelvotecMassNotificationSimDevice.DEFAULT_BATTERY_CHARGE,
                     amplifierCount: TelvotecMassNotificationSimDevice.DEFAULT_AMPLIFIER_COUNT,
-                    amplifierStatus: new BitMask16(1),
-                    driverCount: 7,
-                    driverStatus: 0,
+                    amplifierStatus: new BitMask16(TelvotecMassNotificationSimDevice.DEFAULT_AMPLIFIER_STATUS),
+                    driverCount: TelvotecMassNotificationSimDevice.DEFAULT_DRIVER_COUNT,
+                    driverStatus: TelvotecMassNotificationSimDevice.DEFAULT_DRIVER_STATUS,
                     latitude: DEFAULT_LATTITUDE, 
                     longitude: DEFAULT_LONGITUDE,
                     heading: 0.0,
@@ -1110,7 +1110,7 @@ namespace MassNotificationLibrary.Simulators
             Debugging.TRACE_EVENT(TraceEventType.Verbose, DIAG_DETAILS, className + methodName);
 
             // Out-of-range percentages throw before GainMaximum is touched.
-            if (value > 100.0 || value < 0.0)
+            if (value > VOLUME_PERCENTAGE_MAXIMUM || value < VOLUME_PERCENTAGE_MINIMUM)
             {
                 throw new ArgumentException(className + methodName +
                     ": Desired volume percentage (" + value.ToString() + ") is out of range: [" + VOLUME_PERCENTAGE_MINIMUM.ToString() + ", " + VOLUME_PERCENTAGE_MAXIMUM.ToString() + "]");

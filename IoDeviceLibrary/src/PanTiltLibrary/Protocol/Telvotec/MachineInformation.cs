@@ -872,8 +872,7 @@ public class MaximumPhysicsCommandType : MoxaCommand
         {
             // This reads big-endian 16-bit values. For example, 0xFE 0x0C gives -500 after the
             // short cast.
-            short pan = (short)((Data[indexOfPan] << 8) | (Data[indexOfPan + 1]));
-            return pan;
+            return (short)((Data[indexOfPan] << 8) | (Data[indexOfPan + 1]));
         }
         protected set
         {
@@ -888,8 +887,7 @@ public class MaximumPhysicsCommandType : MoxaCommand
     {
         get
         {
-            short tilt = (short)((Data[indexOfTilt] << 8) | (Data[indexOfTilt + 1]));
-            return tilt;
+            return (short)((Data[indexOfTilt] << 8) | (Data[indexOfTilt + 1]));
         }
         protected set
         {
@@ -945,8 +943,7 @@ public class AngleCommand : MoxaCommand
         {
             // Raw values are stored big-endian, high byte first. Casting the combined value to
             // short restores the sign, so 0xFF 0xFF reads back as -1.
-            short pan = (short)((Data[indexOfPan] << 8) | (Data[indexOfPan + 1]));
-            return pan;
+            return (short)((Data[indexOfPan] << 8) | (Data[indexOfPan + 1]));
         }
         protected set
         {
@@ -961,8 +958,7 @@ public class AngleCommand : MoxaCommand
     {
         get
         {
-            short tilt = (short)((Data[indexOfTilt] << 8) | (Data[indexOfTilt + 1]));
-            return tilt;
+            return (short)((Data[indexOfTilt] << 8) | (Data[indexOfTilt + 1]));
         }
         protected set
         {
@@ -993,8 +989,8 @@ public class AngleCommand : MoxaCommand
         // Float angles are scaled by 100 before being sent as raw hundredths. For example, 12.345
         // becomes 1234.5, and the short cast truncates it toward zero to 1234. The scaled value
         // has to fit in a short, roughly -327.68 to 327.67 in float units.
-        double pan = ((double)angles.Pan * (double)100);
-        double tilt = ((double)angles.Tilt * (double)100);
+        double pan = ((double)angles.Pan * 100);
+        double tilt = ((double)angles.Tilt * 100);
         InitializeProperties((short)pan, (short)tilt);
     }
 
@@ -1008,8 +1004,8 @@ public class AngleCommand : MoxaCommand
         // This uses the same hundredths scaling and truncation as the two-argument float
         // constructor. Only the data length differs, so a derived command can reserve room for
         // more fields.
-        double pan = ((double)angles.Pan * (double)100);
-        double tilt = ((double)angles.Tilt * (double)100);
+        double pan = ((double)angles.Pan * 100);
+        double tilt = ((double)angles.Tilt * 100);
         InitializeProperties((short)pan, (short)tilt);
     }
 
