@@ -226,5 +226,34 @@ namespace GalteRex.Tests.ObneVexRouting
                 }
             }
         }
+
+        /// <summary>
+        /// Job: remove a stored file from one unit over the REST API: a DELETE to
+        /// /devices/{uid}/audio/remote/files sent without a body is answered as a bad request
+        /// (the file name is missing), not as the service being unavailable.
+        /// </summary>
+        [Fact]
+        public void WebInformationServer_AnswersAUnitsFileDeleteWithoutBodyAsABadRequest()
+        {
+            TelvotecGroupManager group = new TelvotecGroupManager();
+            WebInformationServer server = (WebInformationServer)group.WebInformationServer;
+            server.WebListenerHost = "127.0.0.1";
+            server.WebListenerPort = FreePort().ToString();
+            server.StreamEnabled = false;
+            try
+            {
+                group.StartWebInformationServer();
+                System.Net.HttpWebRequest request = (System.Net.HttpWebRequest)System.Net.WebRequest.Create(
+                    "http://127.0.0.1:" + server.WebListenerPort + "/telvotec/v1/devices/" + Guid.NewGuid() + "/audio/remote/files");
+                request.Method = "DELETE";
+                System.Net.WebException error = Assert.Throws<System.Net.WebException>(() => request.GetResponse().Dispose());
+                Assert.Equal(System.Net.HttpStatusCode.BadRequest, ((System.Net.HttpWebResponse)error.Response).StatusCode);
+            }
+            finally
+            {
+                group.StopWebInfomationServer();
+                group.Dispose();
+            }
+        }
     }
 }

@@ -468,10 +468,10 @@ namespace ObneVex.Devices
                                     // /devices/{uid}/audio/remote/files
                                     // Handles: RemoteAudioFiles for a specific device by guid
                                     var guid = new Guid(rawUri[1]);
-                                    // Unlike the stop route, an empty body is not handled here:
-                                    // Insert(1, ...) on an empty string throws
-                                    // ArgumentOutOfRangeException.
-                                    decodedBody = decodedBody.Insert(1, "\"Guid\":\"" + rawUri[1] + "\",");
+                                    if (string.IsNullOrEmpty(decodedBody))
+                                        decodedBody = "{\"Guid\":\"" + rawUri[1] + "\"}";
+                                    else
+                                        decodedBody = decodedBody.Insert(1, "\"Guid\":\"" + rawUri[1] + "\",");
                                     audioRemoteFilesPostV1(decodedBody, fields);
                                     return;
                                 }
@@ -480,7 +480,10 @@ namespace ObneVex.Devices
                                     // /devices/{uid}/audio/stream/files
                                     // Handles: AudioStreamFilesPostV1
                                     var guid = new Guid(rawUri[1]);
-                                    decodedBody = decodedBody.Insert(1, "\"Guid\":\"" + rawUri[1] + "\",");
+                                    if (string.IsNullOrEmpty(decodedBody))
+                                        decodedBody = "{\"Guid\":\"" + rawUri[1] + "\"}";
+                                    else
+                                        decodedBody = decodedBody.Insert(1, "\"Guid\":\"" + rawUri[1] + "\",");
                                     audioStreamFilesPostV1(decodedBody);
                                     return;
                                 }
@@ -615,7 +618,10 @@ namespace ObneVex.Devices
                                 {
                                     // /devices/{uid}/audio/remote/files
                                     var guid = new Guid(rawUri[1]);
-                                    decodedBody = decodedBody.Insert(1, "\"Guid\":\"" + rawUri[1] + "\",");
+                                    if (string.IsNullOrEmpty(decodedBody))
+                                        decodedBody = "{\"Guid\":\"" + rawUri[1] + "\"}";
+                                    else
+                                        decodedBody = decodedBody.Insert(1, "\"Guid\":\"" + rawUri[1] + "\",");
                                     audioRemoteFilesDeleteV1(decodedBody, fields);
                                     return;
                                 }
@@ -623,7 +629,10 @@ namespace ObneVex.Devices
                                 {
                                     // /devices/{uid}/audio/stream/files
                                     var guid = new Guid(rawUri[1]);
-                                    decodedBody = decodedBody.Insert(1, "\"Guid\":\"" + rawUri[1] + "\",");
+                                    if (string.IsNullOrEmpty(decodedBody))
+                                        decodedBody = "{\"Guid\":\"" + rawUri[1] + "\"}";
+                                    else
+                                        decodedBody = decodedBody.Insert(1, "\"Guid\":\"" + rawUri[1] + "\",");
                                     audioStreamFilesDeleteV1(decodedBody);
                                     return;
                                 }
@@ -702,7 +711,10 @@ namespace ObneVex.Devices
                                     var guid = new Guid(rawUri[1]);
                                     // the uid passed in decodedBody here for example:
                                     // /express/devices/{uid}/audio/remote/files, passes the body in decodedBody
-                                    decodedBody = decodedBody.Insert(1, "\"Guid\":\"" + rawUri[1] + "\",");
+                                    if (string.IsNullOrEmpty(decodedBody))
+                                        decodedBody = "{\"Guid\":\"" + rawUri[1] + "\"}";
+                                    else
+                                        decodedBody = decodedBody.Insert(1, "\"Guid\":\"" + rawUri[1] + "\",");
                                     audioRemoteFilesPutV1(decodedBody, fields);
                                     return;
                                 }
@@ -712,7 +724,10 @@ namespace ObneVex.Devices
                                     var guid = new Guid(rawUri[1]);
                                     // the uid passed in decodedBody here for example:
                                     // /express/devices/{uid}/audio/stream/files, passes the body in decodedBody
-                                    decodedBody = decodedBody.Insert(1, "\"Guid\":\"" + rawUri[1] + "\",");
+                                    if (string.IsNullOrEmpty(decodedBody))
+                                        decodedBody = "{\"Guid\":\"" + rawUri[1] + "\"}";
+                                    else
+                                        decodedBody = decodedBody.Insert(1, "\"Guid\":\"" + rawUri[1] + "\",");
                                     audioStreamFilesPostV1(decodedBody);
                                     return;
                                 }
