@@ -255,5 +255,54 @@ namespace GalteRex.Tests.ObneVexRouting
                 group.Dispose();
             }
         }
+
+        /// <summary>
+        /// Job: remove a stored file from one unit over the REST API: a DELETE of alert.wav to
+        /// /devices/{uid}/audio/remote/files removes it from that unit only, not from the other
+        /// unit of the group.
+        /// </summary>
+        [Fact]
+        public void WebInformationServer_DeletesAUnitsFileOnThatUnitOnly()
+        {
+            int firstPort = FreePort(), secondPort = FreePort();
+            using (global::MassNotificationLibrary.Simulators.TelvotecMassNotificationSimulatorNetwork first = new global::MassNotificationLibrary.Simulators.TelvotecMassNotificationSimulatorNetwork())
+            using (global::MassNotificationLibrary.Simulators.TelvotecMassNotificationSimulatorNetwork second = new global::MassNotificationLibrary.Simulators.TelvotecMassNotificationSimulatorNetwork())
+            {
+                first.Connect("127.0.0.1", firstPort);
+                second.Connect("127.0.0.1", secondPort);
+                TelvotecMnsDeviceGen2 mast = TelvotecGroupTests.edgeUnit(firstPort, "mast");
+                TelvotecMnsDeviceGen2 gate = TelvotecGroupTests.edgeUnit(secondPort, "gate");
+                TelvotecGroupManager group = new TelvotecGroupManager();
+                group.AddDevice(mast);
+                group.AddDevice(gate);
+                WebInformationServer server = (WebInformationServer)group.WebInformationServer;
+                server.WebListenerHost = "127.0.0.1";
+                server.WebListenerPort = FreePort().ToString();
+                server.StreamEnabled = false;
+                try
+                {
+                    mast.Connect();
+                    gate.Connect();
+                    Assert.True(Until(() => mast.MassNotifierConnected && gate.MassNotifierConnected, 15000), "unit startup");
+                    group.StartWebInformationServer();
+                    using (System.Net.WebClient client = new System.Net.WebClient())
+                    {
+                        string reply = client.UploadString("http://127.0.0.1:" + server.WebListenerPort + "/telvotec/v1/devices/" + mast.Guid + "/audio/remote/files",
+                            "DELETE", "{\"FileName\":\"alert.wav\"}");
+                        Assert.Contains(mast.Guid + " deleting", reply);
+                        Assert.DoesNotContain(gate.Guid.ToString(), reply);
+                    }
+                }
+                finally
+                {
+                    group.StopWebInfomationServer();
+                    mast.Close("test done");
+                    gate.Close("test done");
+                    group.Dispose();
+                    first.Close("test done");
+                    second.Close("test done");
+                }
+            }
+        }
     }
 }

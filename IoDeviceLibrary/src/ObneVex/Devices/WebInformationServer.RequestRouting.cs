@@ -469,9 +469,9 @@ namespace ObneVex.Devices
                                     // Handles: RemoteAudioFiles for a specific device by guid
                                     var guid = new Guid(rawUri[1]);
                                     if (string.IsNullOrEmpty(decodedBody))
-                                        decodedBody = "{\"Guid\":\"" + rawUri[1] + "\"}";
+                                        decodedBody = "{\"Uids\":[{\"Uid\":\"" + rawUri[1] + "\"}]}";
                                     else
-                                        decodedBody = decodedBody.Insert(1, "\"Guid\":\"" + rawUri[1] + "\",");
+                                        decodedBody = decodedBody.Insert(1, "\"Uids\":[{\"Uid\":\"" + rawUri[1] + "\"}],");
                                     audioRemoteFilesPostV1(decodedBody, fields);
                                     return;
                                 }
@@ -619,9 +619,9 @@ namespace ObneVex.Devices
                                     // /devices/{uid}/audio/remote/files
                                     var guid = new Guid(rawUri[1]);
                                     if (string.IsNullOrEmpty(decodedBody))
-                                        decodedBody = "{\"Guid\":\"" + rawUri[1] + "\"}";
+                                        decodedBody = "{\"Uids\":[{\"Uid\":\"" + rawUri[1] + "\"}]}";
                                     else
-                                        decodedBody = decodedBody.Insert(1, "\"Guid\":\"" + rawUri[1] + "\",");
+                                        decodedBody = decodedBody.Insert(1, "\"Uids\":[{\"Uid\":\"" + rawUri[1] + "\"}],");
                                     audioRemoteFilesDeleteV1(decodedBody, fields);
                                     return;
                                 }
@@ -712,9 +712,9 @@ namespace ObneVex.Devices
                                     // the uid passed in decodedBody here for example:
                                     // /express/devices/{uid}/audio/remote/files, passes the body in decodedBody
                                     if (string.IsNullOrEmpty(decodedBody))
-                                        decodedBody = "{\"Guid\":\"" + rawUri[1] + "\"}";
+                                        decodedBody = "{\"Uids\":[{\"Uid\":\"" + rawUri[1] + "\"}]}";
                                     else
-                                        decodedBody = decodedBody.Insert(1, "\"Guid\":\"" + rawUri[1] + "\",");
+                                        decodedBody = decodedBody.Insert(1, "\"Uids\":[{\"Uid\":\"" + rawUri[1] + "\"}],");
                                     audioRemoteFilesPutV1(decodedBody, fields);
                                     return;
                                 }
