@@ -86,6 +86,38 @@ namespace GalteRex.Tests.CommonControls
         }
 
         /// <summary>
+        /// The map paints before a device manager is attached, as on the main window's Map tab:
+        /// it shows the map without devices and no failure.
+        /// </summary>
+        [Fact]
+        public void PaintsTheMapBeforeADeviceManagerIsAttached()
+        {
+            UiThread.Run(() =>
+            {
+                System.Exception failure = null;
+                System.Threading.ThreadExceptionEventHandler record = (sender, e) => failure = e.Exception;
+                Application.ThreadException += record;
+                try
+                {
+                    using (Form form = new Form())
+                    using (Navigator navigator = new Navigator())
+                    {
+                        navigator.Dock = DockStyle.Fill;
+                        form.Controls.Add(navigator);
+                        form.Show();
+                        navigator.Picture.Refresh();
+                        Application.DoEvents();
+                    }
+                }
+                finally
+                {
+                    Application.ThreadException -= record;
+                }
+                Assert.Null(failure);
+            });
+        }
+
+        /// <summary>
         /// The device picker opens on the manager's selected device, which it lists among the
         /// devices that have a place, also when devices without a place come before it.
         /// </summary>

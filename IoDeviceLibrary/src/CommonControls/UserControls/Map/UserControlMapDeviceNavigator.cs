@@ -142,8 +142,7 @@ namespace CommonControls.UserControls.Map
             {
                 if (this.DeviceManager == null)
                 {
-                    // Null without a manager. Callers such as DrawDevices dereference this, so a
-                    // manager must be attached before painting.
+                    // Null without a manager; DrawDevices then paints no devices.
                     return null;
                 }
 
@@ -739,6 +738,12 @@ namespace CommonControls.UserControls.Map
         protected virtual void DrawDevices(Graphics graphics)
         {
             Debugging.TRACE_EVENT(TraceEventType.Verbose, 16, className + "::DrawDevices");
+
+            // Without a device manager the map is painted without devices.
+            if (this.DeviceList == null)
+            {
+                return;
+            }
 
             for (Int32 index = 0; index < this.DeviceList.Count; index++)
             {
