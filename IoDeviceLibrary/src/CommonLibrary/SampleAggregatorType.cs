@@ -91,9 +91,7 @@ namespace CommonLibrary
         {
             string name = "::Clear";
             Debugging.TRACE_EVENT(TraceEventType.Verbose, TraceEventIDs.GENERAL, className + name);
-            maxValue = 0.0F;
-            minValue = 0.0F;
-            // Zeroes the stats before reporting, so Clear always reports min 0 and max 0.
+            // Reports the samples added since the last report, then zeroes the stats.
             OnMaximumCalculated();
             Reset();
         }

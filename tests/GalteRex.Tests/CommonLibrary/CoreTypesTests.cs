@@ -9,7 +9,7 @@ namespace GalteRex.Tests.CommonLibrary
     /// <summary>
     /// Error paths of the core types the devices rest on: constrained numbers refuse values out of
     /// their bounds, a device command's reply ends at its end byte across the ring buffer's end,
-    /// and invalid JSON reads as nothing.
+    /// invalid JSON reads as nothing, and a sample aggregator cleared early reports what it holds.
     /// </summary>
     public class CoreTypesTests
     {
@@ -50,6 +50,23 @@ namespace GalteRex.Tests.CommonLibrary
             command.Reset();
             Assert.True(command.WaitingForResponse);
             Assert.Null(command.Response);
+        }
+
+        [Fact]
+        public void SampleAggregatorClearReportsThePartialWindow()
+        {
+            global::CommonLibrary.SampleAggregatorType aggregator = new global::CommonLibrary.SampleAggregatorType();
+            aggregator.NotificationCount = 4;
+            global::CommonLibrary.MaxSampleEventArgs reported = null;
+            aggregator.MaximumCalculated += (sender, e) => reported = e;
+
+            aggregator.Add(-0.25f);
+            aggregator.Add(0.5f);
+            Assert.Null(reported);
+            aggregator.Clear();
+
+            Assert.Equal(-0.25f, reported.MinSample);
+            Assert.Equal(0.5f, reported.MaxSample);
         }
 
         [Theory]
