@@ -13,7 +13,8 @@ namespace GalteRex.Tests.CommonLibrary
 {
     /// <summary>
     /// The servers serve and answer on 127.0.0.1: the network device server over TCP and UDP, the
-    /// web socket listener, and the web request client against a local HTTP listener.
+    /// web socket listener, and the web request client against a local HTTP listener and a local
+    /// FTP server.
     /// </summary>
     public class ServersTests
     {
@@ -244,6 +245,82 @@ namespace GalteRex.Tests.CommonLibrary
                 }
                 Assert.True(serverThread.Join(5000));
                 Assert.Equal("{\"play\":\"siren.wav\"}", body);
+            }
+        }
+
+        /// <summary>
+        /// An FTP download longer than one read buffer arrives whole, in the result and in the
+        /// output file. The local server answers the client's SIZE session, then its RETR session.
+        /// </summary>
+        [Fact]
+        public void WebRequestClientDownloadsTheWholeFileOverFtp()
+        {
+            string file = new string('a', 2000) + new string('b', 2000) + new string('c', 1000);
+            string path = Path.Combine(Path.GetTempPath(), "webRequestClient-" + Guid.NewGuid().ToString("N") + ".txt");
+            TcpListener control = new TcpListener(IPAddress.Loopback, 0);
+            control.Start();
+            Thread serverThread = new Thread(() =>
+            {
+                for (int session = 0; session < 2; session++)
+                {
+                    using (TcpClient client = control.AcceptTcpClient())
+                    using (StreamReader reader = new StreamReader(client.GetStream(), Encoding.ASCII))
+                    using (StreamWriter writer = new StreamWriter(client.GetStream(), Encoding.ASCII) { AutoFlush = true, NewLine = "\r\n" })
+                    {
+                        TcpListener data = null;
+                        writer.WriteLine("220 ready");
+                        for (string line = reader.ReadLine(); line != null && !line.StartsWith("QUIT"); line = reader.ReadLine())
+                        {
+                            if (line.StartsWith("USER")) writer.WriteLine("331 password please");
+                            else if (line.StartsWith("PASS")) writer.WriteLine("230 logged in");
+                            else if (line.StartsWith("PWD")) writer.WriteLine("257 \"/\"");
+                            else if (line.StartsWith("SIZE")) writer.WriteLine("213 " + file.Length);
+                            else if (line.StartsWith("PASV"))
+                            {
+                                data = new TcpListener(IPAddress.Loopback, 0);
+                                data.Start();
+                                int port = ((IPEndPoint)data.LocalEndpoint).Port;
+                                writer.WriteLine("227 Entering Passive Mode (127,0,0,1," + (port / 256) + "," + (port % 256) + ")");
+                            }
+                            else if (line.StartsWith("RETR"))
+                            {
+                                writer.WriteLine("150 sending");
+                                using (TcpClient transfer = data.AcceptTcpClient())
+                                {
+                                    transfer.GetStream().Write(Encoding.ASCII.GetBytes(file), 0, file.Length);
+                                }
+                                data.Stop();
+                                writer.WriteLine("226 sent");
+                            }
+                            else writer.WriteLine("200 ok");
+                        }
+                        writer.WriteLine("221 bye");
+                    }
+                }
+            });
+            serverThread.IsBackground = true;
+            serverThread.Start();
+            try
+            {
+                string result = null;
+                using (ManualResetEventSlim completed = new ManualResetEventSlim())
+                {
+                    // Not disposed here: the client closes itself once it has reported completion.
+                    WebRequestClient client = new WebRequestClient();
+                    client.Uri = new Uri("ftp://127.0.0.1:" + ((IPEndPoint)control.LocalEndpoint).Port + "/notice.txt");
+                    client.OutputFilePath = path;
+                    client.RunWorkerCompleted += (sender, e) => { result = e.Error == null ? (string)e.Result : e.Error.ToString(); completed.Set(); };
+                    client.StartAsynchronousDownloadRequest();
+                    Assert.True(completed.Wait(10000), "download did not complete");
+                }
+                Assert.Equal(file, result);
+                Assert.True(TestWait.Until(() => new FileInfo(path).Length == file.Length), "file not written whole");
+                Assert.True(serverThread.Join(5000));
+            }
+            finally
+            {
+                control.Stop();
+                File.Delete(path);
             }
         }
     }

@@ -684,14 +684,15 @@ namespace CommonLibrary.Servers
             requestState.OutputStream.Write(requestState.Buffer, 
               requestState.BytesRead - bytesRead, bytesRead);
 
-          // Grow the buffer only for HTTP GET once the data has filled it and more is expected.
-          // The new size is double the old one, capped at TotalBytes: with a 6000-byte buffer and
-          // 20000 expected, it grows to 12000 and then to 20000.
+          // Grow the buffer for an FTP download or an HTTP GET once the data has filled it and
+          // more is expected. The new size is double the old one, capped at TotalBytes: with a
+          // 6000-byte buffer and 20000 expected, it grows to 12000 and then to 20000.
           if((requestState.BytesRead == requestState.Buffer.Length) &&
             (requestState.BytesRead < requestState.TotalBytes) &&
-            (requestState.Uri.Scheme == Uri.UriSchemeHttp) &&
+            ((requestState.Uri.Scheme == Uri.UriSchemeFtp) ||
+            ((requestState.Uri.Scheme == Uri.UriSchemeHttp) &&
             (requestState.Request != null) && 
-            (requestState.Request.Method == "GET"))
+            (requestState.Request.Method == "GET"))))
           {
             byte[] buffer = requestState.Buffer;
             Array.Resize(ref buffer, (int)Math.Min(requestState.TotalBytes, 
