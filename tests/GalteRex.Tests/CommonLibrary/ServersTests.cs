@@ -249,6 +249,45 @@ namespace GalteRex.Tests.CommonLibrary
         }
 
         /// <summary>
+        /// An asynchronous post reads back the server's answer alone, also when the answer is
+        /// shorter than the body sent.
+        /// </summary>
+        [Fact]
+        public void WebRequestClientPostsAsynchronouslyAndReadsTheShortAnswer()
+        {
+            int port = TestWait.FreePort();
+            using (HttpListener http = new HttpListener())
+            {
+                http.Prefixes.Add("http://127.0.0.1:" + port + "/api/");
+                http.Start();
+                Thread serverThread = new Thread(() =>
+                {
+                    HttpListenerContext context = http.GetContext();
+                    new StreamReader(context.Request.InputStream).ReadToEnd();
+                    byte[] answer = Encoding.UTF8.GetBytes("OK");
+                    context.Response.OutputStream.Write(answer, 0, answer.Length);
+                    context.Response.Close();
+                });
+                serverThread.IsBackground = true;
+                serverThread.Start();
+
+                string result = null;
+                using (ManualResetEventSlim completed = new ManualResetEventSlim())
+                {
+                    // Not disposed here: the client closes itself once it has reported completion.
+                    WebRequestClient client = new WebRequestClient();
+                    client.Uri = new Uri("http://127.0.0.1:" + port + "/api/play");
+                    client.Encoding = Encoding.UTF8;
+                    client.RunWorkerCompleted += (sender, e) => { result = e.Error == null ? (string)e.Result : e.Error.ToString(); completed.Set(); };
+                    client.StartAsynchronousDataPost("{\"play\":\"siren.wav\"}", false);
+                    Assert.True(completed.Wait(10000), "post did not complete");
+                }
+                Assert.Equal("OK", result);
+                Assert.True(serverThread.Join(5000));
+            }
+        }
+
+        /// <summary>
         /// An FTP download longer than one read buffer arrives whole, in the result and in the
         /// output file. The local server answers the client's SIZE session, then its RETR session.
         /// </summary>

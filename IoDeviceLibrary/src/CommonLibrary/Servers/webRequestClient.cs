@@ -386,6 +386,8 @@ namespace CommonLibrary.Servers
         { 
           requestStream.Write(state.Buffer, 0, state.Buffer.Length);
           requestStream.Close();
+          // The body is sent; onResponse sizes a fresh buffer for the reply.
+          state.Buffer = null;
 
           IAsyncResult result =
             request.BeginGetResponse(onResponse, state);
