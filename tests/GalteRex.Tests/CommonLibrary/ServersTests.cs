@@ -250,10 +250,10 @@ namespace GalteRex.Tests.CommonLibrary
 
         /// <summary>
         /// An asynchronous post reads back the server's answer alone, also when the answer is
-        /// shorter than the body sent.
+        /// shorter than the body sent, and reports the failure when no server answers.
         /// </summary>
         [Fact]
-        public void WebRequestClientPostsAsynchronouslyAndReadsTheShortAnswer()
+        public void WebRequestClientPostsAsynchronouslyAndReportsTheAnswerOrTheFailure()
         {
             int port = TestWait.FreePort();
             using (HttpListener http = new HttpListener())
@@ -285,6 +285,18 @@ namespace GalteRex.Tests.CommonLibrary
                 Assert.Equal("OK", result);
                 Assert.True(serverThread.Join(5000));
             }
+
+            // A post to a port where nothing listens reports its failure.
+            Exception failure = null;
+            using (ManualResetEventSlim completed = new ManualResetEventSlim())
+            {
+                WebRequestClient client = new WebRequestClient();
+                client.Uri = new Uri("http://127.0.0.1:" + TestWait.FreePort() + "/api/play");
+                client.RunWorkerCompleted += (sender, e) => { failure = e.Error; completed.Set(); };
+                client.StartAsynchronousDataPost("{\"play\":\"siren.wav\"}", false);
+                Assert.True(completed.Wait(10000), "failed post was not reported");
+            }
+            Assert.IsType<WebException>(failure);
         }
 
         /// <summary>

@@ -402,12 +402,20 @@ namespace CommonLibrary.Servers
 
         Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Error, 
           Debugging.TRACE_EVENT_ERROR, className + methodName + ": " + message);
+
+        if(state.RunWorkerCompleted != null)
+          state.RunWorkerCompleted(state, 
+            new RunWorkerCompletedEventArgs(null, ex, false));
       }
       catch(System.Exception ex)
       { 
         Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Error, 
           Debugging.TRACE_EVENT_ERROR, className + methodName + ": " + 
           ex.Message);
+
+        if(state.RunWorkerCompleted != null)
+          state.RunWorkerCompleted(state, 
+            new RunWorkerCompletedEventArgs(null, ex, false));
       }
     }
 
