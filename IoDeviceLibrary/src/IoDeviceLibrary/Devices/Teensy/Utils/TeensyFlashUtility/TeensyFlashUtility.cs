@@ -407,9 +407,8 @@ namespace IoDeviceLibrary.Devices.Teensy.Utils.TeensyFlashUtility
                     string.Format("TeensyUpdate --> Teensy {0} board ({1} of {2})  on {3} update failed because of an exception.", board.DeviceType, i, boards.Count, ((CommonLibrary.Devices.ISerialDevice)board).PortName));
               }
 
-              // After a flash attempt this flag holds whether the attempt succeeded, not whether
-              // an update is still needed.
-              board.FirmwareUpdateRequired = flashSuccess;
+              // A successful flash leaves no update required; a failed one still needs it.
+              board.FirmwareUpdateRequired = !flashSuccess;
               Debugging.TRACE_EVENT(TraceEventType.Warning, Debugging.EventLevel.High, "TeensyUpdate --> Teensy " + board.DeviceType + " board on " + ((CommonLibrary.Devices.ISerialDevice)board).PortName + " update finished. Reopening connection after 5 seconds");
               // Waits five seconds after flashing before reconnecting to the board.
               System.Threading.Thread.Sleep(5000);
