@@ -63,6 +63,18 @@ namespace GalteRex.Tests.IoDeviceLibrary
         }
 
         [Fact]
+        public void DetailedStatusBytesAreAsLongAsTheirDeclaredLengthAndReadBackWhole()
+        {
+            var status = new PowerModuleDetailedStatusType(global::CommonLibrary.Protocol.OperationalStatusType.ACTIVE, 0, 0, 13.2, 87, 120.0, 31.5, 118.0, 30.0, 60.0, 45, 13.5);
+            byte[] bytes = status.ToArray();
+
+            Assert.Equal(status.Length, bytes.Length);
+            var read = new PowerModuleDetailedStatusType();
+            Assert.Equal(bytes.Length, read.FromArray(bytes, 0));
+            Assert.Equal(status, read);
+        }
+
+        [Fact]
         public void ConfigurationReplyIsReadWithADotWhateverTheCulture()
         {
             CultureInfo culture = Thread.CurrentThread.CurrentCulture;

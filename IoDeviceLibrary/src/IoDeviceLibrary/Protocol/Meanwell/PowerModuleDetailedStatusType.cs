@@ -21,12 +21,12 @@ namespace IoDeviceLibrary.Protocol.Meanwell
 	public class PowerModuleDetailedStatusType : IoDeviceLibrary.Protocol.PowerModuleDetailedStatusType
 	{
 		private const string className = "PowerModuleDetailedStatusType";
-		private const int MEANWELL_DATA_LENGTH = 17;
+		private const int MEANWELL_DATA_LENGTH = 13;
 
 		/// <summary>
 		/// Hides the base DATA_LENGTH. InitializeProperties writes this value into Length.
 		/// </summary>
-		public new const int DATA_LENGTH = 29;
+		public new const int DATA_LENGTH = 25;
 
 		/// <summary>
 		/// These names serve as both XML element names and hashtable keys, so renaming one changes
