@@ -77,8 +77,8 @@ namespace IoDeviceLibrary.Protocol.Teensy.Responses.Apb
             else { throw new ArgumentException("Missing 'Power On/Off' parameter in "); }
             // - Fault Status
             if (payload.Contains("No faults")) { FaultCode = Enums.ApbFaultCodesParameterType.NO_FAULT; }
-            else if (payload.Contains("Output A open")) { FaultCode = Enums.ApbFaultCodesParameterType.NO_FAULT; }
-            else if (payload.Contains("Output B open")) { FaultCode = Enums.ApbFaultCodesParameterType.NO_FAULT; }
+            else if (payload.Contains("Output A open")) { FaultCode = Enums.ApbFaultCodesParameterType.OUTPUT_A_OPEN; }
+            else if (payload.Contains("Output B open")) { FaultCode = Enums.ApbFaultCodesParameterType.OUTPUT_B_OPEN; }
             else { FaultCode = Enums.ApbFaultCodesParameterType.NO_FAULT; }
             // - Voice Boost
             if (payload.Contains("VoiceBoost: On")) { VoiceBoost = true; }
