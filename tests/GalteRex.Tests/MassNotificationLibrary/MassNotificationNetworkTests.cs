@@ -4,6 +4,7 @@ using System.Net;
 using System.Net.Sockets;
 using System.Threading;
 using CommonLibrary.BaseTypes;
+using CommonLibrary.IO;
 using MassNotificationLibrary.Devices;
 using MassNotificationLibrary.Protocol.Telvotec;
 using MassNotificationLibrary.Protocol.Telvotec.Responses;
@@ -199,6 +200,67 @@ namespace GalteRex.Tests.MassNotificationLibrary
             device.Gain = -200;
             waitFor(() => device.Gain == TelvotecMassNotificationDevice.GAIN_MINIMUM);
             Assert.Equal(0.0, device.VolumePercentage);
+        }
+
+        /// <summary>
+        /// A unit with older firmware (before 1.5.32) whose I/O module answers the port list with
+        /// analog outputs only; its port values are read one by one.
+        /// </summary>
+        private sealed class AnalogOutputUnit : TelvotecMassNotificationSimulator
+        {
+            public AnalogOutputUnit()
+            {
+                ConfigurationType configuration = Configuration;
+                configuration.FwVersion = "1.5.1.0";
+                Configuration = configuration;
+            }
+
+            public void Connect(string ipAddress, int port)
+            {
+                ((IInterfaceSocketListener)InterfacePort).Connect(ipAddress, port);
+            }
+
+            protected override void InitializeProperties()
+            {
+                base.InitializeProperties();
+                InterfacePort = new InterfaceSocketListener();
+                ((IInterfaceSocketListener)InterfacePort).NetworkProtocol = NetworkProtocolType.TCP;
+                ((IInterfaceSocketListener)InterfacePort).Loopback = true;
+            }
+
+            public override bool IsStartOfMessage(byte data)
+            {
+                return base.IsStartOfMessage(data) || char.IsLetter((char)data);
+            }
+
+            protected override int ProcessReceivedData(byte[] dataBuffer, int startIndex, int stopIndex)
+            {
+                if (base.IsStartOfMessage(dataBuffer[startIndex]))
+                {
+                    return base.ProcessReceivedData(dataBuffer, startIndex, stopIndex);
+                }
+                if (System.Text.Encoding.ASCII.GetString(dataBuffer, startIndex, stopIndex - startIndex).StartsWith("iolist"))
+                {
+                    ListenerPort.AddMessageToTransmitQueue(new global::IoDeviceLibrary.Protocol.Barix.Responses.Iolist(0, 0, 2, 0, 0, 0, 0));
+                }
+                return stopIndex - startIndex;
+            }
+        }
+
+        [Fact]
+        public void OlderIoUnitWithOnlyAnalogOutputsCompletesStartup()
+        {
+            int port = IoDeviceLibrary.TestWait.FreePort();
+            using (AnalogOutputUnit unit = new AnalogOutputUnit())
+            using (TelvotecMassNotificationIoNetworkDevice ioDevice = new TelvotecMassNotificationIoNetworkDevice())
+            {
+                unit.Connect("127.0.0.1", port);
+                ioDevice.Connect("127.0.0.1", port);
+                waitFor(() => ioDevice.AnalogOutputCount == 2);
+                waitFor(() => ioDevice.StartupComplete);
+                ioDevice.Close("test done");
+                unit.Close("test done");
+            }
         }
     }
 }

@@ -1066,12 +1066,9 @@ namespace MassNotificationLibrary.Devices {
 										// Analog output values are not requested
 										for(i = 0; i<this.AnalogOutputCount; i++) {
 										}
-										// Analog outputs are never queried, yet having any makes
-										// ANALOG_OUTPUT the awaited type if no later type is
-										// queried. No reply in this method completes startup for
-										// that type.
+										// Analog outputs are never queried, so, as with IR outputs,
+										// no reply of that type is awaited.
 										if(i>0) {
-											this.startupCompleteIoType = IoDeviceLibrary.Devices.BarionetIoDevice.IoTypes.ANALOG_OUTPUT;
 										}
 										// Get the value for each digital output
 										for(i = 0; i<this.DigitalOutputCount; i++) {
