@@ -3,6 +3,7 @@ using MassNotificationLibrary.Protocol.Telvotec;
 using MassNotificationLibrary.Protocol.Telvotec.Commands;
 using MassNotificationLibrary.Protocol.Telvotec.Responses;
 using Xunit;
+using GetAvailabilityStatistics = MassNotificationLibrary.Protocol.Telvotec.Commands.GetAvailabilityStatistics;
 using GetCombinedStatusResponse = MassNotificationLibrary.Protocol.Telvotec.Responses.GetCombinedStatus;
 using GetStatus = MassNotificationLibrary.Protocol.Telvotec.Commands.GetStatus;
 using GetStatusDetailsResponse = MassNotificationLibrary.Protocol.Telvotec.Responses.GetStatusDetails;
@@ -29,6 +30,9 @@ namespace GalteRex.Tests.MassNotificationLibrary
             Assert.Equal(6, command.Data[2] | (command.Data[3] << 8));
             Assert.Equal(MassNotificationConstants.CalculateChecksum(command.Data, 0, 5), command.Checksum);
             Assert.Equal(-10, new SetVolume(command).Attenuation);
+
+            byte[] request = new GetAvailabilityStatistics(2).Data;
+            Assert.Equal(2, new GetAvailabilityStatistics(new MassNotificationCommand(request, 0, request.Length)).ClientIndex);
         }
 
         [Fact]

@@ -41,6 +41,8 @@ namespace MassNotificationLibrary.Protocol.Telvotec.Commands
             // Only the low 8 bits of the argument are kept, so for example 300 is sent as 44.
             ClientIndex = (byte)nicIndex;
 
+            UpdateChecksum();
+
             /* update command string with changes or default data */
             CreateMessageString();
         }
