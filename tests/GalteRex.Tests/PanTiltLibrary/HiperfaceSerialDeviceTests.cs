@@ -27,10 +27,14 @@ namespace GalteRex.Tests.PanTiltLibrary
         {
             private readonly List<byte[]> frames = new List<byte[]>();
             private readonly byte address;
+            private readonly bool echo;
 
-            public ScriptedEncoder(byte address)
+            /// <param name="echo">True for a shared line that sends each frame straight back
+            /// before the encoder's reply follows.</param>
+            public ScriptedEncoder(byte address, bool echo = false)
             {
                 this.address = address;
+                this.echo = echo;
                 Start();
             }
 
@@ -78,6 +82,11 @@ namespace GalteRex.Tests.PanTiltLibrary
                         done += count;
                     }
                     lock (frames) frames.Add((byte[])received.Clone());
+                    if (echo)
+                    {
+                        stream.Write(received, 0, 3);
+                        Thread.Sleep(50);
+                    }
                     if ((received[0] ^ received[1]) != received[2]) continue;
                     byte[] answer = reply(received[1]);
                     if (answer != null) stream.Write(answer, 0, answer.Length);
@@ -128,6 +137,22 @@ namespace GalteRex.Tests.PanTiltLibrary
                 device.ReadPosition();
                 Assert.True(TestWait.Until(() => device.Position == 0x00010203), "position command to the encoder's address not answered");
                 Assert.Equal(new byte[] { 0x40, 0x42, 0x40 ^ 0x42 }, encoder.Frames.Last());
+            }
+        }
+
+        [Fact]
+        public void RepliesAfterTheEchoOfASharedLineAreTakenPromptly()
+        {
+            using (ScriptedEncoder encoder = new ScriptedEncoder(0xFF, echo: true))
+            using (HiperfaceSerialDevice device = connect(encoder.Port))
+            {
+                Assert.True(TestWait.Until(() => device.StartupComplete, 2000), "analogue value reply not taken");
+                Assert.Equal(0x32, device.EncoderType);
+                Assert.Equal("123456789", device.SerialNumber);
+
+                device.ReadPosition();
+                Assert.True(TestWait.Until(() => device.Position == 0x00010203, 1000), "position reply not taken");
+                Assert.Equal(0, device.ResponseTimeouts);
             }
         }
     }

@@ -495,12 +495,10 @@ namespace PanTiltLibrary.Devices.MotorEncoders
                     return;
                 }
 
-                // An echo of the sent command is not a reply; the handler waits 1.5 s on the
-                // receive path and then drops it.
+                // An echo of the sent command is not a reply and is dropped.
                 if (hiperfaceCommand.ResponseIsEcho == true)
                 {
                     Debugging.TRACE_EVENT(TraceEventType.Critical, DebugManager.TRACE_INTERNAL_INFORMATION, className + MethodName + ": echo received.");
-                    System.Threading.Thread.Sleep(1500);
                     return;
                 }
 

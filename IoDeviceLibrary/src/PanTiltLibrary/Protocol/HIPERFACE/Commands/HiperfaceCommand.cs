@@ -92,7 +92,8 @@ namespace PanTiltLibrary.Protocol.HIPERFACE.Commands
             CommonLibrary.Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Verbose, 16, className + methodName);
 
             // On a shared line the sent frame can come straight back. A reply of the same length
-            // with identical bytes is treated as that echo and consumed whole.
+            // with identical bytes is treated as that echo and consumed whole; the command keeps
+            // waiting for the encoder's reply that follows it.
             if (dataLength == DataLength)
             {
                 int i = 0;
@@ -112,7 +113,6 @@ namespace PanTiltLibrary.Protocol.HIPERFACE.Commands
                 if (i == DataLength)// if we ran to the end of DataLength, then it's an echo.
                 {
                     ResponseIsEcho = true;
-                    WaitingForResponse = false;
 
                     return dataLength;
                 }
