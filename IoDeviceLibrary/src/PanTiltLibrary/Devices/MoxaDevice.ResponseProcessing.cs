@@ -605,9 +605,9 @@ namespace PanTiltLibrary.Devices
                         MachineDecelerationLimits = setMachineDecelerationLimitsResponse.PhysicsLimitProperty;
                         DecelerationLimits
                             = new AccelerationLimitsType((int)setMachineDecelerationLimitsResponse.DecelerationLimits.Pan,
-                                                         AccelerationMaximum.Pan,
+                                                         DecelerationMaximum.Pan,
                                                          (int)setMachineDecelerationLimitsResponse.DecelerationLimits.Tilt,
-                                                         AccelerationMaximum.Tilt);
+                                                         DecelerationMaximum.Tilt);
                         deviceMessage = ": SetMachineDecelerationLimitsResponse: "
                                       + "DecelerationLimits: " + DecelerationLimits.ToLongString()
                                       + ", " + command.Message;
