@@ -128,7 +128,7 @@ namespace PanTiltLibrary.Protocol.AMC.Commands
         /// Addresses a single two-byte status word at the given offset instead of the whole block.
         /// </summary>
         public DriveStatusHistoryClear(DriveStatusOffsetType offset)
-            : base(CMD_READ, INDEX, (byte)offset, 2)
+            : base(CMD_WRITE, INDEX, (byte)offset, 2)
         {
             const string methodName = "::DriveStatusHistoryClear";
             CommonLibrary.Debugging.TRACE_EVENT(TraceEventType.Verbose, 16, className + methodName);
