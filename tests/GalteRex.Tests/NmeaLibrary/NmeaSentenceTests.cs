@@ -51,6 +51,15 @@ namespace GalteRex.Tests.NmeaLibrary
         }
 
         [Fact]
+        public void GpsFixDataEndingInAStationIdIsRead()
+        {
+            Nmea0183Protocol sentence = Receive("GPGGA,123519,4807.038,N,01131.000,E,2,08,0.9,545.4,M,46.9,M,1.2,0031");
+            GlobalPositioningSystemFixData fix = new GlobalPositioningSystemFixData(sentence);
+            Assert.Equal(4807.038, fix.Latitude, 3);
+            Assert.Equal(1.2, fix.AgeOfDifferentialGpsData, 1);
+        }
+
+        [Fact]
         public void TrackedTargetIsReadFromTtmSentence()
         {
             TrackedTargetMessageSentence target = new TrackedTargetMessageSentence(

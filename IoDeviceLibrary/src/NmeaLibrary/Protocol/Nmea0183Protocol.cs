@@ -297,10 +297,10 @@ namespace NmeaLibrary.Protocol
 
             //process datafield and checksum (last)
             string temp2 = temp[temp.Length - 1];  // last message is field+"*"+checksum
-            // This branch applies when the final field is one character long. "K*4B" leaves "K" in
-            // the token array and "*4B" in temp2. On this path the final field is not appended to
-            // DataFields.
-            if (temp2[1] == '*') //then checksum might be in the same string (last datafield is empty)
+            // This branch applies when the final field is not empty. "K*4B" leaves "K" (and
+            // "12.5*4B" leaves "12.5") in the token array and "*4B" in temp2. On this path the final
+            // field is not appended to DataFields.
+            if (temp2.IndexOf('*') > 0) //then checksum is in the same string as the last datafield
             {
                 temp[temp.Length - 1] = temp[temp.Length - 1].Substring(0, temp[temp.Length - 1].IndexOf('*'));
 
