@@ -99,6 +99,25 @@ namespace GalteRex.Tests.SpotlightLibrary
         }
 
         [Fact]
+        public void AStrobePercentageOnAnOlderUnitIsKeptApartFromTheRate()
+        {
+            using (MaxaBeamStandIn spotlight = new MaxaBeamStandIn(0, false, 2.0f))
+            using (MaxaBeamNetworkDevice device = SpotlightTestDevices.Connect(new MaxaBeamNetworkDevice(), spotlight.Port))
+            {
+                Assert.True(TestWait.Until(() => device.StartupComplete), "startup not complete");
+                device.PowerState = true;
+                Assert.True(TestWait.Until(() => device.PowerState), "power not on");
+
+                device.StrobePercentage = 50;
+                Assert.Equal(50, device.StrobePercentage);
+                Assert.Equal(1, device.StrobeRate);
+
+                device.StrobeState = StrobeStateType.OnAtRateXX;
+                Assert.True(TestWait.Until(() => spotlight.StrobeRate == 1), "strobe rate not sent");
+            }
+        }
+
+        [Fact]
         public void ValuesOutOfRangeOrWithoutConnectionAreRefused()
         {
             using (MaxaBeamNetworkDevice device = new MaxaBeamNetworkDevice())

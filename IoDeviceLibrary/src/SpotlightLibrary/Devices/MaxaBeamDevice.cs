@@ -825,9 +825,7 @@ namespace SpotlightLibrary.Devices
 
             Debugging.TRACE_EVENT(TraceEventType.Warning, TraceLevel.LEVEL_2, function + ": value = " + percentage);
 
-            // The percentage goes through the strobe rate path, so on older units it is stored as
-            // the strobe rate.
-            updateStrobeRate(percentage);
+            updateStrobePercentage(percentage);
 
             if(this.strobeState != StrobeStateType.OnAtPercentageXX)
             {
@@ -1934,6 +1932,39 @@ namespace SpotlightLibrary.Devices
             // when the strobe is active.  Otherwise the beam level will
             // revert back to one, and the strobe rate will change from 2 Hz
             // to 23 Hz.
+            if (this.beamLevel != BeamLevelType.Normal)
+            {
+                if (this.versionNumber >= MINIMUM_DEVICE_VERSION)
+                {
+                    QueryBeamLevel();
+                }
+            }
+        }
+
+        /// <summary>
+        /// Older units cannot report the percentage, so the value sent is trusted and stored; newer
+        /// units are queried and their reply stores the real percentage.
+        /// </summary>
+        private void updateStrobePercentage(int percentage)
+        {
+            string function = className + "updateStrobePercentage";
+            Debugging.TRACE_EVENT(TraceEventType.Verbose, TraceLevel.LEVEL_6, function);
+
+            // update local value
+            if (this.strobePercentage != percentage)
+            {
+                if (this.versionNumber < MINIMUM_DEVICE_VERSION)
+                {
+                    this.strobePercentage = percentage;
+                    OnPropertyChanged("StrobePercentage");
+                }
+                else
+                {
+                    QueryStrobePercentage();
+                }
+            }
+
+            // As after a rate change, newer units are asked for the beam level the strobe left.
             if (this.beamLevel != BeamLevelType.Normal)
             {
                 if (this.versionNumber >= MINIMUM_DEVICE_VERSION)
