@@ -1,5 +1,8 @@
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
 using System.Xml;
+using CommonLibrary.Devices;
 using VideoStreamerLibrary.Devices;
 using Xunit;
 using VideoStreamerDataManager = VideoStreamerLibrary.DataManager;
@@ -60,6 +63,30 @@ namespace GalteRex.Tests.VideoStreamerLibrary
 
                 assertConfigured(copy);
                 Assert.Equal(1, rememberChanges);
+            }
+        }
+
+        [Fact]
+        public void DisplayOptionsTurnedOffStayOffWhenTheDeviceConnects()
+        {
+            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            try
+            {
+                using (VideoStreamerDevice device = configuredDevice())
+                {
+                    device.RemoteIpAddress = "127.0.0.1";
+                    device.RemotePort = ((IPEndPoint)listener.LocalEndpoint).Port;
+                    device.Connect();
+
+                    Assert.Equal(ConnectionStateType.Connected, device.ConnectionState);
+                    Assert.False(device.MaintainAspectRatio);
+                    Assert.False(device.StretchToFit);
+                }
+            }
+            finally
+            {
+                listener.Stop();
             }
         }
 

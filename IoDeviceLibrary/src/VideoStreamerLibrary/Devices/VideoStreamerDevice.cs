@@ -503,9 +503,8 @@ namespace VideoStreamerLibrary.Devices
         }
 
         /// <summary>
-        /// Resets the play and panel flags and the two display options through their fields, so no
-        /// change notifications fire. A stale true from an earlier session cannot stop Play or the
-        /// panel from starting again.
+        /// Resets the play and panel flags through their fields, so no change notifications fire. A
+        /// stale true from an earlier session cannot stop Play or the panel from starting again.
         /// </summary>
         protected override void OpenConnection()
         {
@@ -516,8 +515,6 @@ namespace VideoStreamerLibrary.Devices
             {
                 isPlaying = false;                  // Default state is Stopped, so we need to reinit the flag
                 videoPanelIsPlaying = false;        // Default state is Paused, so we re-init the flag 
-                maintainAspectRatio = true;
-                stretchToFit = true;
                 // The base open must run before the state check, since Play is only issued once
                 // the connection reports Connected.
                 base.OpenConnection();
