@@ -226,5 +226,83 @@ namespace GalteRex.Tests.ObneVexRouting
                 }
             }
         }
+
+        /// <summary>
+        /// Job: remove a stored file from one unit over the REST API: a DELETE to
+        /// /devices/{uid}/audio/remote/files sent without a body is answered as a bad request
+        /// (the file name is missing), not as the service being unavailable.
+        /// </summary>
+        [Fact]
+        public void WebInformationServer_AnswersAUnitsFileDeleteWithoutBodyAsABadRequest()
+        {
+            TelvotecGroupManager group = new TelvotecGroupManager();
+            WebInformationServer server = (WebInformationServer)group.WebInformationServer;
+            server.WebListenerHost = "127.0.0.1";
+            server.WebListenerPort = FreePort().ToString();
+            server.StreamEnabled = false;
+            try
+            {
+                group.StartWebInformationServer();
+                System.Net.HttpWebRequest request = (System.Net.HttpWebRequest)System.Net.WebRequest.Create(
+                    "http://127.0.0.1:" + server.WebListenerPort + "/telvotec/v1/devices/" + Guid.NewGuid() + "/audio/remote/files");
+                request.Method = "DELETE";
+                System.Net.WebException error = Assert.Throws<System.Net.WebException>(() => request.GetResponse().Dispose());
+                Assert.Equal(System.Net.HttpStatusCode.BadRequest, ((System.Net.HttpWebResponse)error.Response).StatusCode);
+            }
+            finally
+            {
+                group.StopWebInfomationServer();
+                group.Dispose();
+            }
+        }
+
+        /// <summary>
+        /// Job: remove a stored file from one unit over the REST API: a DELETE of alert.wav to
+        /// /devices/{uid}/audio/remote/files removes it from that unit only, not from the other
+        /// unit of the group.
+        /// </summary>
+        [Fact]
+        public void WebInformationServer_DeletesAUnitsFileOnThatUnitOnly()
+        {
+            int firstPort = FreePort(), secondPort = FreePort();
+            using (global::MassNotificationLibrary.Simulators.TelvotecMassNotificationSimulatorNetwork first = new global::MassNotificationLibrary.Simulators.TelvotecMassNotificationSimulatorNetwork())
+            using (global::MassNotificationLibrary.Simulators.TelvotecMassNotificationSimulatorNetwork second = new global::MassNotificationLibrary.Simulators.TelvotecMassNotificationSimulatorNetwork())
+            {
+                first.Connect("127.0.0.1", firstPort);
+                second.Connect("127.0.0.1", secondPort);
+                TelvotecMnsDeviceGen2 mast = TelvotecGroupTests.edgeUnit(firstPort, "mast");
+                TelvotecMnsDeviceGen2 gate = TelvotecGroupTests.edgeUnit(secondPort, "gate");
+                TelvotecGroupManager group = new TelvotecGroupManager();
+                group.AddDevice(mast);
+                group.AddDevice(gate);
+                WebInformationServer server = (WebInformationServer)group.WebInformationServer;
+                server.WebListenerHost = "127.0.0.1";
+                server.WebListenerPort = FreePort().ToString();
+                server.StreamEnabled = false;
+                try
+                {
+                    mast.Connect();
+                    gate.Connect();
+                    Assert.True(Until(() => mast.MassNotifierConnected && gate.MassNotifierConnected, 15000), "unit startup");
+                    group.StartWebInformationServer();
+                    using (System.Net.WebClient client = new System.Net.WebClient())
+                    {
+                        string reply = client.UploadString("http://127.0.0.1:" + server.WebListenerPort + "/telvotec/v1/devices/" + mast.Guid + "/audio/remote/files",
+                            "DELETE", "{\"FileName\":\"alert.wav\"}");
+                        Assert.Contains(mast.Guid + " deleting", reply);
+                        Assert.DoesNotContain(gate.Guid.ToString(), reply);
+                    }
+                }
+                finally
+                {
+                    group.StopWebInfomationServer();
+                    mast.Close("test done");
+                    gate.Close("test done");
+                    group.Dispose();
+                    first.Close("test done");
+                    second.Close("test done");
+                }
+            }
+        }
     }
 }

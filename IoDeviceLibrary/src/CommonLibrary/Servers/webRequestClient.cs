@@ -386,6 +386,8 @@ namespace CommonLibrary.Servers
         { 
           requestStream.Write(state.Buffer, 0, state.Buffer.Length);
           requestStream.Close();
+          // The body is sent; onResponse sizes a fresh buffer for the reply.
+          state.Buffer = null;
 
           IAsyncResult result =
             request.BeginGetResponse(onResponse, state);
@@ -400,12 +402,20 @@ namespace CommonLibrary.Servers
 
         Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Error, 
           Debugging.TRACE_EVENT_ERROR, className + methodName + ": " + message);
+
+        if(state.RunWorkerCompleted != null)
+          state.RunWorkerCompleted(state, 
+            new RunWorkerCompletedEventArgs(null, ex, false));
       }
       catch(System.Exception ex)
       { 
         Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Error, 
           Debugging.TRACE_EVENT_ERROR, className + methodName + ": " + 
           ex.Message);
+
+        if(state.RunWorkerCompleted != null)
+          state.RunWorkerCompleted(state, 
+            new RunWorkerCompletedEventArgs(null, ex, false));
       }
     }
 
@@ -684,14 +694,15 @@ namespace CommonLibrary.Servers
             requestState.OutputStream.Write(requestState.Buffer, 
               requestState.BytesRead - bytesRead, bytesRead);
 
-          // Grow the buffer only for HTTP GET once the data has filled it and more is expected.
-          // The new size is double the old one, capped at TotalBytes: with a 6000-byte buffer and
-          // 20000 expected, it grows to 12000 and then to 20000.
+          // Grow the buffer for an FTP download or an HTTP GET once the data has filled it and
+          // more is expected. The new size is double the old one, capped at TotalBytes: with a
+          // 6000-byte buffer and 20000 expected, it grows to 12000 and then to 20000.
           if((requestState.BytesRead == requestState.Buffer.Length) &&
             (requestState.BytesRead < requestState.TotalBytes) &&
-            (requestState.Uri.Scheme == Uri.UriSchemeHttp) &&
+            ((requestState.Uri.Scheme == Uri.UriSchemeFtp) ||
+            ((requestState.Uri.Scheme == Uri.UriSchemeHttp) &&
             (requestState.Request != null) && 
-            (requestState.Request.Method == "GET"))
+            (requestState.Request.Method == "GET"))))
           {
             byte[] buffer = requestState.Buffer;
             Array.Resize(ref buffer, (int)Math.Min(requestState.TotalBytes, 
