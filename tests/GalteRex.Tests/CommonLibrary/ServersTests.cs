@@ -300,6 +300,64 @@ namespace GalteRex.Tests.CommonLibrary
         }
 
         /// <summary>
+        /// Answers one request on 127.0.0.1 with the text, with or without a content length (the
+        /// end of the answer is then marked by closing the connection), and returns what the
+        /// client's completion reports.
+        /// </summary>
+        private static string answerAsynchronously(string text, bool withLength, Action<WebRequestClient, int> start)
+        {
+            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            Thread serverThread = new Thread(() =>
+            {
+                using (TcpClient connection = listener.AcceptTcpClient())
+                using (StreamReader reader = new StreamReader(connection.GetStream(), Encoding.ASCII))
+                {
+                    int bodyLength = 0;
+                    for (string line = reader.ReadLine(); !string.IsNullOrEmpty(line); line = reader.ReadLine())
+                    {
+                        if (line.StartsWith("Content-Length:")) bodyLength = int.Parse(line.Substring(15).Trim());
+                    }
+                    reader.Read(new char[bodyLength], 0, bodyLength);
+                    byte[] answer = Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nConnection: close\r\n" +
+                        (withLength ? "Content-Length: " + text.Length + "\r\n" : "") + "\r\n" + text);
+                    connection.GetStream().Write(answer, 0, answer.Length);
+                }
+            });
+            serverThread.IsBackground = true;
+            serverThread.Start();
+            try
+            {
+                string result = null;
+                using (ManualResetEventSlim completed = new ManualResetEventSlim())
+                {
+                    // Not disposed here: the client closes itself once it has reported completion.
+                    WebRequestClient client = new WebRequestClient();
+                    client.RunWorkerCompleted += (sender, e) => { result = e.Error == null ? (string)e.Result : e.Error.ToString(); completed.Set(); };
+                    start(client, ((IPEndPoint)listener.LocalEndpoint).Port);
+                    Assert.True(completed.Wait(10000), "request did not complete");
+                }
+                Assert.True(serverThread.Join(5000));
+                return result;
+            }
+            finally
+            {
+                listener.Stop();
+            }
+        }
+
+        [Fact]
+        public void WebRequestClientGetsAWholeLongAnswerSentWithoutALength()
+        {
+            string text = new string('a', 4000) + new string('b', 4000) + new string('c', 2000);
+            Assert.Equal(text, answerAsynchronously(text, false, (client, port) =>
+            {
+                client.Uri = new Uri("http://127.0.0.1:" + port + "/api/status");
+                client.StartAsynchronousDataGet(false);
+            }));
+        }
+
+        /// <summary>
         /// An FTP download longer than one read buffer arrives whole, in the result and in the
         /// output file. The local server answers the client's SIZE session, then its RETR session.
         /// </summary>

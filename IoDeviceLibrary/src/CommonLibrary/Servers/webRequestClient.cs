@@ -696,17 +696,22 @@ namespace CommonLibrary.Servers
 
           // Grow the buffer for an FTP download or an HTTP GET once the data has filled it and
           // more is expected. The new size is double the old one, capped at TotalBytes: with a
-          // 6000-byte buffer and 20000 expected, it grows to 12000 and then to 20000.
+          // 6000-byte buffer and 20000 expected, it grows to 12000 and then to 20000. An HTTP
+          // reply sent with no length may hold more than its UNKNOWN_RESPONSE_LENGTH stand-in,
+          // so its buffer doubles with no cap until a read returns nothing.
+          bool lengthUnknown = ((requestState.Response as HttpWebResponse) != null) &&
+            (requestState.Response.ContentLength == -1);
+
           if((requestState.BytesRead == requestState.Buffer.Length) &&
-            (requestState.BytesRead < requestState.TotalBytes) &&
+            ((requestState.BytesRead < requestState.TotalBytes) || lengthUnknown) &&
             ((requestState.Uri.Scheme == Uri.UriSchemeFtp) ||
             ((requestState.Uri.Scheme == Uri.UriSchemeHttp) &&
             (requestState.Request != null) && 
             (requestState.Request.Method == "GET"))))
           {
             byte[] buffer = requestState.Buffer;
-            Array.Resize(ref buffer, (int)Math.Min(requestState.TotalBytes, 
-              (long)buffer.Length * 2));
+            Array.Resize(ref buffer, lengthUnknown ? buffer.Length * 2 : 
+              (int)Math.Min(requestState.TotalBytes, (long)buffer.Length * 2));
             requestState.Buffer = buffer;
           }
 
