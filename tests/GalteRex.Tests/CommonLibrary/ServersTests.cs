@@ -357,6 +357,17 @@ namespace GalteRex.Tests.CommonLibrary
             }));
         }
 
+        [Fact]
+        public void WebRequestClientPostsAsynchronouslyAndGetsAWholeLongAnswer()
+        {
+            string text = new string('a', 4000) + new string('b', 4000) + new string('c', 2000);
+            Assert.Equal(text, answerAsynchronously(text, true, (client, port) =>
+            {
+                client.Uri = new Uri("http://127.0.0.1:" + port + "/api/play");
+                client.StartAsynchronousDataPost("{\"play\":\"siren.wav\"}", false);
+            }));
+        }
+
         /// <summary>
         /// An FTP download longer than one read buffer arrives whole, in the result and in the
         /// output file. The local server answers the client's SIZE session, then its RETR session.

@@ -694,11 +694,11 @@ namespace CommonLibrary.Servers
             requestState.OutputStream.Write(requestState.Buffer, 
               requestState.BytesRead - bytesRead, bytesRead);
 
-          // Grow the buffer for an FTP download or an HTTP GET once the data has filled it and
-          // more is expected. The new size is double the old one, capped at TotalBytes: with a
-          // 6000-byte buffer and 20000 expected, it grows to 12000 and then to 20000. An HTTP
-          // reply sent with no length may hold more than its UNKNOWN_RESPONSE_LENGTH stand-in,
-          // so its buffer doubles with no cap until a read returns nothing.
+          // Grow the buffer for an FTP download or the reply to an HTTP GET or POST once the data
+          // has filled it and more is expected. The new size is double the old one, capped at
+          // TotalBytes: with a 6000-byte buffer and 20000 expected, it grows to 12000 and then to
+          // 20000. An HTTP reply sent with no length may hold more than its UNKNOWN_RESPONSE_LENGTH
+          // stand-in, so its buffer doubles with no cap until a read returns nothing.
           bool lengthUnknown = ((requestState.Response as HttpWebResponse) != null) &&
             (requestState.Response.ContentLength == -1);
 
@@ -707,7 +707,7 @@ namespace CommonLibrary.Servers
             ((requestState.Uri.Scheme == Uri.UriSchemeFtp) ||
             ((requestState.Uri.Scheme == Uri.UriSchemeHttp) &&
             (requestState.Request != null) && 
-            (requestState.Request.Method == "GET"))))
+            ((requestState.Request.Method == "GET") || (requestState.Request.Method == "POST")))))
           {
             byte[] buffer = requestState.Buffer;
             Array.Resize(ref buffer, lengthUnknown ? buffer.Length * 2 : 
