@@ -2,6 +2,7 @@ using System.Collections;
 using System.Globalization;
 using System.Linq;
 using System.Threading;
+using System.Xml;
 using CommonLibrary.BaseTypes;
 using CommonLibrary.Protocol.JSON;
 using CommonLibrary.Protocol.XML.CAP;
@@ -79,6 +80,12 @@ namespace GalteRex.Tests.CommonLibrary
             Assert.Equal("xawTFEMnZGUK6sPMTWA1uWcXSeI=", reference.DigestValue);
             Assert.Equal("ul8c5qEo1aXDMrg9LZId", alert.Signature.SignatureValue);
             Assert.Equal("AQAB", alert.Signature.KeyInfo.KeyValue.RSAKeyValue.Exponent);
+        }
+
+        [Fact]
+        public void AlertCutShortIsRefused()
+        {
+            Assert.Throws<XmlException>(() => new Alert(SignedAlert.Substring(0, SignedAlert.IndexOf("</area>"))));
         }
 
         [Fact]

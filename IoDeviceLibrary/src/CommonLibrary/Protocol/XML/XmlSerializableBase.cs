@@ -189,6 +189,13 @@ namespace CommonLibrary.Protocol.XML
                             break;
                         }
                     } while (reader.Read());
+
+                    // A reader broken by malformed XML reads no further, so its error goes to the
+                    // caller instead of a partly read object.
+                    if (reader.ReadState == ReadState.Error)
+                    {
+                        throw xmlException;
+                    }
                 }
                 catch (Exception exception)
                 {
