@@ -6,6 +6,7 @@ using System.Xml;
 using CommonLibrary.BaseTypes;
 using CommonLibrary.Protocol.JSON;
 using CommonLibrary.Protocol.XML.CAP;
+using CommonLibrary.Protocol.XML.Security;
 using Xunit;
 
 namespace GalteRex.Tests.CommonLibrary
@@ -86,6 +87,16 @@ namespace GalteRex.Tests.CommonLibrary
         public void AlertCutShortIsRefused()
         {
             Assert.Throws<XmlException>(() => new Alert(SignedAlert.Substring(0, SignedAlert.IndexOf("</area>"))));
+        }
+
+        [Fact]
+        public void SignatureWithTwoObjectsIsSavedAsJsonAndReadBack()
+        {
+            Signature signature = new Alert(SignedAlert.Replace("</KeyInfo>", "</KeyInfo><Object>first</Object><Object>second</Object>")).Signature;
+            Signature copy = new Signature();
+            copy.ParseJson(signature.Stringify());
+            Assert.Equal(new[] { "first", "second" }, copy.Object);
+            Assert.True(copy.Equals(signature));
         }
 
         [Fact]

@@ -345,7 +345,8 @@ namespace CommonLibrary.Protocol.XML.Security
 
 		/// <summary>
 		/// Keys match the XML element names, so FromHashtable can map them back. Null SignedInfo
-		/// and KeyInfo are left out, while SignatureValue is always added.
+		/// and KeyInfo are left out, while SignatureValue is always added. The Object texts go in
+		/// one list under the Object key.
 		/// </summary>
 		protected override void ToHashtable( Hashtable hashtable )
 		{
@@ -365,10 +366,12 @@ namespace CommonLibrary.Protocol.XML.Security
 
 			if ( Object != null && Object.Length > 0 )
 			{
+				ArrayList list = new ArrayList();
 				foreach ( string item in Object )
 				{
-					hashtable.Add( XML_Object, item );
+					list.Add( item );
 				}
+				hashtable.Add( XML_Object, list );
 			}
 		}
 
@@ -404,8 +407,10 @@ namespace CommonLibrary.Protocol.XML.Security
 					break;
 
 				case XML_Object:
-					string obj = (string) entry.Value;
-					objectList.Add( obj );
+					foreach ( object obj in (ArrayList) entry.Value )
+					{
+						objectList.Add( (string) obj );
+					}
 					Debugging.TRACE_EVENT( TraceEventType.Verbose, 16, className + method + ":Object " + Object );
 					break;
 
