@@ -100,6 +100,17 @@ namespace GalteRex.Tests.CommonLibrary
         }
 
         [Fact]
+        public void SignedInfoWithTwoReferencesIsSavedAsJsonAndReadBack()
+        {
+            string reference = SignedAlert.Substring(SignedAlert.IndexOf("<Reference "), SignedAlert.IndexOf("</SignedInfo>") - SignedAlert.IndexOf("<Reference "));
+            SignedInfo signedInfo = new Alert(SignedAlert.Replace("</SignedInfo>", reference.Replace("URI=\"\"", "URI=\"#second\"") + "</SignedInfo>")).Signature.SignedInfo;
+            SignedInfo copy = new SignedInfo();
+            copy.ParseJson(signedInfo.Stringify());
+            Assert.Equal(new[] { "", "#second" }, copy.Reference.Select(r => r.URI));
+            Assert.True(copy.Equals(signedInfo));
+        }
+
+        [Fact]
         public void CircleIsWrittenAndReadAsJson()
         {
             Circle circle = new Circle();

@@ -272,7 +272,7 @@ namespace CommonLibrary.Protocol.XML.Security
 
 		/// <summary>
 		/// Keys are the XML element names so that FromHashtable can map them back. Null methods are
-		/// left out.
+		/// left out. The References go in one list under the Reference key.
 		/// </summary>
 		protected override void ToHashtable( Hashtable hashtable )
 		{
@@ -291,10 +291,12 @@ namespace CommonLibrary.Protocol.XML.Security
 
 			if ( Reference != null && Reference.Length > 0 )
 			{
+				ArrayList list = new ArrayList();
 				foreach ( Reference item in Reference )
 				{
-					hashtable.Add( XML_Reference, item.ToHashtable() );
+					list.Add( item.ToHashtable() );
 				}
+				hashtable.Add( XML_Reference, list );
 			}
 		}
 
@@ -323,9 +325,12 @@ namespace CommonLibrary.Protocol.XML.Security
 					break;
 
 				case XML_Reference:
-					var Reference = new CommonLibrary.Protocol.XML.Security.Reference();
-					Reference.FromHashtable( (Hashtable) entry.Value );
-					referenceList.Add( Reference );
+					foreach ( object item in (ArrayList) entry.Value )
+					{
+						var Reference = new CommonLibrary.Protocol.XML.Security.Reference();
+						Reference.FromHashtable( (Hashtable) item );
+						referenceList.Add( Reference );
+					}
 					break;
 
 				default:
