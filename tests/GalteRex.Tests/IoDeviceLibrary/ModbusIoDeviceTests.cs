@@ -28,6 +28,21 @@ namespace GalteRex.Tests.IoDeviceLibrary
         }
 
         [Fact]
+        public void ModbusIoNetworkDeviceWritesADigitalOutputAsACoil()
+        {
+            using (var standIn = new ModbusTcpStandIn())
+            using (var device = new ModbusIoNetworkDevice())
+            {
+                device.RemoteIpAddress = "127.0.0.1";
+                device.RemotePort = standIn.Port;
+                device.Connect();
+
+                device.SetDigitalOutput(2, true);
+                Assert.True(TestWait.Until(() => standIn.Coils[1]));
+            }
+        }
+
+        [Fact]
         public void WebRelayReadsRelayAndInputCoilsAndSetsItsRelay()
         {
             using (var standIn = new ModbusTcpStandIn())

@@ -319,7 +319,8 @@ namespace IoDeviceLibrary.Devices
 
             // The output command is only queued here. The stored digitalOutputs values are not
             // changed when the command is queued.
-            AddCommandToTransmitQueue(new IoDeviceLibrary.Protocol.Barix.Commands.SetDigitalOutput(outputNumber, value));
+            // Outputs are numbered from 1 and coils from 0, so output 1 writes coil 0.
+            AddCommandToTransmitQueue(new WriteSingleCoil(outputNumber - 1, value, ModbusProtocol, 1));
         }
 
         public virtual void SetRelay(int relayNumber, bool value)
@@ -328,7 +329,8 @@ namespace IoDeviceLibrary.Devices
             Debugging.TRACE_EVENT(TraceEventType.Information, (int)EventCode.Start, className + modName);
 
             // The relay command is only queued. The relays array does not change at this point.
-            AddCommandToTransmitQueue(new IoDeviceLibrary.Protocol.Barix.Commands.SetRelay(relayNumber, value));
+            // Relays are numbered from 1 and coils from 0, so relay 1 writes coil 0.
+            AddCommandToTransmitQueue(new WriteSingleCoil(relayNumber - 1, value, ModbusProtocol, 1));
         }
 
         public override void WriteXml(XmlWriter writer)
