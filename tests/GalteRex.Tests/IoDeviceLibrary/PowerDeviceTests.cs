@@ -66,5 +66,36 @@ namespace GalteRex.Tests.IoDeviceLibrary
                 Assert.Equal(96u, device.PercentFull);
             }
         }
+
+        [Fact]
+        public void BatteryDetailedStatusKeepsItsValuesThroughXmlAcrossCultures()
+        {
+            var status = new global::IoDeviceLibrary.Protocol.BatteryDetailedStatusType(
+                global::CommonLibrary.Protocol.OperationalStatusType.ACTIVE, 0, 0, 24.1 / 3, 0.1 + 0.2, 120, 12.5, 80);
+            var xml = new System.Text.StringBuilder();
+            System.Globalization.CultureInfo culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            try
+            {
+                // Written on a machine with a decimal comma, read on one with a decimal point.
+                System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+                using (var writer = System.Xml.XmlWriter.Create(xml))
+                {
+                    writer.WriteStartElement(global::IoDeviceLibrary.Protocol.BatteryDetailedStatusType.XML_BatteryDetails);
+                    status.WriteXml(writer);
+                    writer.WriteEndElement();
+                }
+                System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("en-US");
+                var copy = new global::IoDeviceLibrary.Protocol.BatteryDetailedStatusType();
+                copy.ReadXml(System.Xml.XmlReader.Create(new System.IO.StringReader(xml.ToString())));
+
+                Assert.Equal(status.Voltage, copy.Voltage);
+                Assert.Equal(status.BatteryCurrent, copy.BatteryCurrent);
+                Assert.Equal(status.LastCharge, copy.LastCharge);
+            }
+            finally
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+            }
+        }
     }
 }

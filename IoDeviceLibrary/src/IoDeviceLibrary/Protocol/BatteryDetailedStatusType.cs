@@ -285,12 +285,12 @@ namespace IoDeviceLibrary.Protocol
       // the byte and UInt16 parsing in ParseXml.
       WriteString(writer, XML_Status, ((byte)Status).ToString());
       WriteString(writer, XML_FaultDetail, ((UInt16)FaultDetail).ToString());
-      // The doubles use ToString() and ParseXml uses double.Parse, both under the current culture.
-      // Text written under one decimal separator may not parse under another.
-      WriteString(writer, XML_Voltage, Voltage.ToString());
-      WriteString(writer, XML_BatCurrent, BatteryCurrent.ToString());
+      // The doubles are written in round-trip form under the invariant culture, which ParseXml
+      // reads back, so the values survive unchanged whatever the machine's decimal separator.
+      WriteString(writer, XML_Voltage, Voltage.ToString("R", System.Globalization.CultureInfo.InvariantCulture));
+      WriteString(writer, XML_BatCurrent, BatteryCurrent.ToString("R", System.Globalization.CultureInfo.InvariantCulture));
       WriteString(writer, XML_Power, Power.ToString());
-      WriteString(writer, XML_LastCharge, LastCharge.ToString());
+      WriteString(writer, XML_LastCharge, LastCharge.ToString("R", System.Globalization.CultureInfo.InvariantCulture));
       // Reserved is never written here or read back in ParseXml, so it does not survive an XML
       // round trip, although Equals does compare it.
       WriteString(writer, XML_BatCharge, BatteryCharge.ToString());
@@ -405,14 +405,14 @@ namespace IoDeviceLibrary.Protocol
           break;
         case XML_Voltage:
           strTemp = GetXmlText(reader);
-          Voltage = double.Parse(strTemp);
+          Voltage = double.Parse(strTemp, System.Globalization.CultureInfo.InvariantCulture);
           Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Information,
             (int)TraceMessages.Entering,
             methodName + ": " + reader.Name + ": " + strTemp);
           break;
         case XML_BatCurrent:
           strTemp = GetXmlText(reader);
-          BatteryCurrent = double.Parse(strTemp);
+          BatteryCurrent = double.Parse(strTemp, System.Globalization.CultureInfo.InvariantCulture);
           Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Information,
             (int)TraceMessages.Entering,
             methodName + ": " + reader.Name + ": " + strTemp);
@@ -426,7 +426,7 @@ namespace IoDeviceLibrary.Protocol
           break;
         case XML_LastCharge:
           strTemp = GetXmlText(reader);
-          LastCharge = double.Parse(strTemp);
+          LastCharge = double.Parse(strTemp, System.Globalization.CultureInfo.InvariantCulture);
           Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Information,
             (int)TraceMessages.Entering,
             methodName + ": " + reader.Name + ": " + strTemp);
