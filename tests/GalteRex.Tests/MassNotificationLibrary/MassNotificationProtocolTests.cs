@@ -9,6 +9,8 @@ using GetStatus = MassNotificationLibrary.Protocol.Telvotec.Commands.GetStatus;
 using GetStatusDetailsResponse = MassNotificationLibrary.Protocol.Telvotec.Responses.GetStatusDetails;
 using GetStatusResponse = MassNotificationLibrary.Protocol.Telvotec.Responses.GetStatus;
 using SetVolume = MassNotificationLibrary.Protocol.Telvotec.Commands.SetVolume;
+using GetSatelliteTerminalConfiguration = MassNotificationLibrary.Protocol.Telvotec.Commands.GetSatelliteTerminalConfiguration;
+using SatelliteConfigurationResponse = MassNotificationLibrary.Protocol.Telvotec.Responses.GetSatelliteTerminalConfiguration;
 
 namespace GalteRex.Tests.MassNotificationLibrary
 {
@@ -118,6 +120,18 @@ namespace GalteRex.Tests.MassNotificationLibrary
             System.Threading.Tasks.Task<SetAudioStreamEndpoints> parse = System.Threading.Tasks.Task.Run(() => new SetAudioStreamEndpoints(received));
             Assert.True(parse.Wait(5000));
             Assert.Equal(8080, parse.Result.AudioStreamEndpoints[0].Port);
+        }
+
+        [Fact]
+        public void SatelliteConfigurationWithoutWifiStringsReadsBack()
+        {
+            SatelliteTerminalConfigurationType configuration = new SatelliteTerminalConfigurationType { PdpAddress = System.Net.IPAddress.Loopback, SwVersion = "1.2,3.4", WifiSsid = "net", WifiPassword = "secret" };
+            SatelliteConfigurationResponse reply = new SatelliteConfigurationResponse(configuration, GetSatelliteTerminalConfiguration.ConfigurationFlagsType.IncludeLongSwVersion);
+
+            SatelliteConfigurationResponse parsed = new SatelliteConfigurationResponse(new MassNotificationResponse(reply.Data, 0, reply.DataLength));
+            Assert.Equal("1.2,3.4", parsed.SwVersion);
+            Assert.Equal("", parsed.WifiSsid);
+            Assert.Equal("", parsed.WifiPassword);
         }
     }
 }

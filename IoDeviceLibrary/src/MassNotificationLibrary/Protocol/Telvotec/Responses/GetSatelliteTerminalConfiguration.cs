@@ -268,14 +268,14 @@ namespace MassNotificationLibrary.Protocol.Telvotec.Responses
                     if (!string.IsNullOrEmpty(configuration.WifiSsid)) {
                         dataLength += configuration.WifiSsid.Length;
                     }
-                    dataLength++;   // NULL terminate
                 }
+                dataLength++;   // NULL terminate, also written for an omitted SSID
                 if ((byte)(flags & ConfigurationFlags.IncludeWifiPassword) == (byte)ConfigurationFlags.IncludeWifiPassword) {
                     if (!string.IsNullOrEmpty(configuration.WifiPassword)) {
                         dataLength += configuration.WifiPassword.Length;
                     }
-                    dataLength++;   // NULL terminate
                 }
+                dataLength++;   // NULL terminate, also written for an omitted password
                 return dataLength;
             }
         }
