@@ -133,5 +133,16 @@ namespace GalteRex.Tests.MassNotificationLibrary
             Assert.Equal("", parsed.WifiSsid);
             Assert.Equal("", parsed.WifiPassword);
         }
+
+        [Fact]
+        public void SatelliteWifiNamesWithSpacesReadBackWhole()
+        {
+            SatelliteTerminalConfigurationType configuration = new SatelliteTerminalConfigurationType { PdpAddress = System.Net.IPAddress.Loopback, SwVersion = "3.4", WifiSsid = "field net", WifiPassword = "open sesame" };
+            SatelliteConfigurationResponse reply = new SatelliteConfigurationResponse(configuration, GetSatelliteTerminalConfiguration.ConfigurationFlagsType.GetAll);
+
+            SatelliteConfigurationResponse parsed = new SatelliteConfigurationResponse(new MassNotificationResponse(reply.Data, 0, reply.DataLength));
+            Assert.Equal("field net", parsed.Configuration.WifiSsid);
+            Assert.Equal("open sesame", parsed.Configuration.WifiPassword);
+        }
     }
 }

@@ -298,9 +298,9 @@ namespace MassNotificationLibrary.Protocol.Telvotec.Responses
 
             String lsSetting = String.Empty;
             int liPosition = 0;
-            // Reading stops at the end of Data or at any byte at or below a space. The terminator,
-            // spaces and control characters all end the string.
-            while (startIndex + liPosition < Data.Length && Data[startIndex + liPosition] > ' ') { // Space == 0x20
+            // Reading stops at the end of Data or at any byte below a space. The terminator and
+            // control characters end the string; a space is kept.
+            while (startIndex + liPosition < Data.Length && Data[startIndex + liPosition] >= ' ') { // Space == 0x20
                 lsSetting += (char)Data[startIndex + liPosition];
                 liPosition++;
             }
