@@ -123,6 +123,14 @@ namespace GalteRex.Tests.MassNotificationLibrary
         }
 
         [Fact]
+        public void CredentialsByteTravelsInItsOwnPayload()
+        {
+            Credentials command = new Credentials { CredentialsData = 3 };
+            Credentials parsed = new Credentials(new MassNotificationCommand(command.Data, 0, command.DataLength));
+            Assert.Equal(3, parsed.CredentialsData);
+        }
+
+        [Fact]
         public void SatelliteConfigurationWithoutWifiStringsReadsBack()
         {
             SatelliteTerminalConfigurationType configuration = new SatelliteTerminalConfigurationType { PdpAddress = System.Net.IPAddress.Loopback, SwVersion = "1.2,3.4", WifiSsid = "net", WifiPassword = "secret" };

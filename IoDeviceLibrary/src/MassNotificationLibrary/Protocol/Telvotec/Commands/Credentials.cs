@@ -27,17 +27,18 @@ namespace MassNotificationLibrary.Protocol.Telvotec.Commands
         public Byte CredentialsData
         {
             get { return Data[indexOfCredentialsData]; }
-            set { Data[indexOfCredentialsData] = value; }
+            set { Data[indexOfCredentialsData] = value; UpdateChecksum(); CreateMessageString(); }
         }
 
         #endregion
         #region ::CTORS:
 
-        public Credentials() : base(COMMAND)
+        public Credentials() : base(COMMAND, 1)
         {
             string methodName = "::Credentials";
             Debugging.TRACE_EVENT(TraceEventType.Verbose, (int)TraceEventId.Command, className + methodName);
 
+            UpdateChecksum();
             CreateMessageString();
         }
 
