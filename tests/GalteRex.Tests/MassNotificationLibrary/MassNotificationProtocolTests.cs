@@ -152,5 +152,17 @@ namespace GalteRex.Tests.MassNotificationLibrary
             Assert.Equal("field net", parsed.Configuration.WifiSsid);
             Assert.Equal("open sesame", parsed.Configuration.WifiPassword);
         }
+
+        [Fact]
+        public void CombinedStatusReadsPowerModuleFaultsFromXml()
+        {
+            CombinedStatusType status = new CombinedStatusType();
+            using (System.Xml.XmlReader reader = System.Xml.XmlReader.Create(new System.IO.StringReader("<CombinedStatus><PowerModFaultDetail>Power_Off, Charger_Com</PowerModFaultDetail></CombinedStatus>")))
+            {
+                status.ReadXml(reader);
+            }
+            Assert.True(status.PowerModuleFaultDetail.PowerOff);
+            Assert.True(status.PowerModuleFaultDetail.ChargerCom);
+        }
     }
 }
