@@ -164,5 +164,28 @@ namespace GalteRex.Tests.MassNotificationLibrary
             Assert.True(status.PowerModuleFaultDetail.PowerOff);
             Assert.True(status.PowerModuleFaultDetail.ChargerCom);
         }
+
+        [Fact]
+        public void CombinedStatusSurvivesJson()
+        {
+            CombinedStatusType sent = new CombinedStatusType
+            {
+                PowerModuleFaultDetail = new global::IoDeviceLibrary.Protocol.PowerModuleFaultsType(0x0001),
+                PowerModuleBatteryVoltage = 24.5,
+                SatelliteStatus = global::CommonLibrary.Protocol.OperationalStatusType.ACTIVE,
+                SatelliteState = LoginStateType.Online,
+                SatelliteFaultDetail = SatelliteTerminalFaultFlagsValueType.Gps_Not_Locked,
+                SatelliteRssi = -61.5
+            };
+            CombinedStatusType read = new CombinedStatusType();
+            read.ParseJson(sent.Stringify());
+
+            Assert.Equal(1u, read.PowerModuleFaultDetail.FaultsRaw);
+            Assert.Equal(24.5, read.PowerModuleBatteryVoltage);
+            Assert.Equal(global::CommonLibrary.Protocol.OperationalStatusType.ACTIVE, read.SatelliteStatus);
+            Assert.Equal(LoginStateType.Online, read.SatelliteState);
+            Assert.Equal(SatelliteTerminalFaultFlagsValueType.Gps_Not_Locked, read.SatelliteFaultDetail);
+            Assert.Equal(-61.5, read.SatelliteRssi);
+        }
     }
 }

@@ -444,10 +444,16 @@ namespace MassNotificationLibrary.Protocol.Telvotec
             // Masks go in as per-bit lists: 32 entries for drivers and 16 for amplifiers.
             hashtable.Add(XML_DriversActive, DriversActive.ToArrayList(32));
             hashtable.Add(XML_AmpsFaulted, AmpsFaulted.ToArrayList(16));
-            hashtable.Add(XML_PowerModuleFaultDetail, PowerModuleFaultDetail);
+            // The fault flags go in as their raw number, which FromHashtable reads back.
+            hashtable.Add(XML_PowerModuleFaultDetail, PowerModuleFaultDetail.FaultsRaw);
             hashtable.Add(XML_DriversFaulted, DriversFaulted.ToArrayList(32));
             hashtable.Add(XML_PowerModuleStatus, PowerModuleStatus);
             hashtable.Add(XML_PowerModuleState, PowerModuleState);
+            hashtable.Add(XML_PowerModuleBatteryVoltage, PowerModuleBatteryVoltage);
+            hashtable.Add(XML_SatelliteStatus, SatelliteStatus);
+            hashtable.Add(XML_SatelliteState, SatelliteState);
+            hashtable.Add(XML_SatelliteFaultDetail, SatelliteFaultDetail);
+            hashtable.Add(XML_SatelliteRssi, SatelliteRssi);
         }
 
         /// <summary>
@@ -488,6 +494,11 @@ namespace MassNotificationLibrary.Protocol.Telvotec
                 case XML_DriversFaulted:        if (entry.Value is ArrayList) DriversFaulted.FromArrayList(entry.Value as ArrayList); else DriversFaulted = (BitMask32)((UInt32)(Double)entry.Value);  break;
                 case XML_PowerModuleStatus:     PowerModuleStatus = (OperationalStatusType)(Byte)(Double)entry.Value;  break;
                 case XML_PowerModuleState:      PowerModuleState = (UInt16)(Double)entry.Value;  break;
+                case XML_PowerModuleBatteryVoltage: PowerModuleBatteryVoltage = (Double)entry.Value;  break;
+                case XML_SatelliteStatus:       SatelliteStatus = (OperationalStatusType)(Byte)(Double)entry.Value;  break;
+                case XML_SatelliteState:        SatelliteState = (LoginStateType)(UInt16)(Double)entry.Value;  break;
+                case XML_SatelliteFaultDetail:  SatelliteFaultDetail = (SatelliteTerminalFaultFlagsValueType)(UInt16)(Double)entry.Value;  break;
+                case XML_SatelliteRssi:         SatelliteRssi = (Double)entry.Value;  break;
 
                 default: base.FromHashtable(entry); break;
             }
