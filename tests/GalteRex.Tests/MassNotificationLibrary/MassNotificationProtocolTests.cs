@@ -123,11 +123,14 @@ namespace GalteRex.Tests.MassNotificationLibrary
         }
 
         [Fact]
-        public void CredentialsByteTravelsInItsOwnPayload()
+        public void CredentialsAndConnectBytesTravelInTheirOwnPayload()
         {
             Credentials command = new Credentials { CredentialsData = 3 };
             Credentials parsed = new Credentials(new MassNotificationCommand(command.Data, 0, command.DataLength));
             Assert.Equal(3, parsed.CredentialsData);
+
+            Connect connect = new Connect { ConnectData = 5 };
+            Assert.Equal(5, new Connect(new MassNotificationCommand(connect.Data, 0, connect.DataLength)).ConnectData);
         }
 
         [Fact]

@@ -28,17 +28,18 @@ namespace MassNotificationLibrary.Protocol.Telvotec.Commands
         public Byte ConnectData
         {
             get { return Data[indexOfConnectData]; }
-            set { Data[indexOfConnectData] = value; }
+            set { Data[indexOfConnectData] = value; UpdateChecksum(); CreateMessageString(); }
         }
 
         #endregion
         #region ::CTORS:
 
-        public Connect() : base(COMMAND)
+        public Connect() : base(COMMAND, 1)
         {
             string methodName = "::Connect";
             Debugging.TRACE_EVENT(TraceEventType.Verbose, (int)TraceEventId.Command, className + methodName);
 
+            UpdateChecksum();
             CreateMessageString();
         }
 
