@@ -89,8 +89,8 @@ namespace GalteRex.Tests.NmeaLibrary
         {
             withTcpRadar((device, link) =>
             {
-                // The parser's own example: no set, drift or speed.
-                link.Send(sentence("RAOSD,000.0,A,180.0,T,B,,,,K"));
+                // No set, drift or speed: the speed field is empty before its reference B, the units K last.
+                link.Send(sentence("RAOSD,000.0,A,180.0,T,,B,,,K"));
                 Assert.True(global::GalteRex.Tests.IoDeviceLibrary.TestWait.Until(() => device.Heading == 180.0), "the OSD sentence was dropped");
 
                 // With its units: the empty speed and drift keep their defaults.

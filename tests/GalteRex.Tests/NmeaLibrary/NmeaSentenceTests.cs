@@ -57,6 +57,7 @@ namespace GalteRex.Tests.NmeaLibrary
             GlobalPositioningSystemFixData fix = new GlobalPositioningSystemFixData(sentence);
             Assert.Equal(4807.038, fix.Latitude, 3);
             Assert.Equal(1.2, fix.AgeOfDifferentialGpsData, 1);
+            Assert.Equal("0031", fix.DifferentialReferenceStationID);
         }
 
         [Fact]

@@ -299,10 +299,11 @@ namespace NmeaLibrary.Protocol
             string temp2 = temp[temp.Length - 1];  // last message is field+"*"+checksum
             // This branch applies when the final field is not empty. "K*4B" leaves "K" (and
             // "12.5*4B" leaves "12.5") in the token array and "*4B" in temp2. On this path the final
-            // field is not appended to DataFields.
+            // field is appended to DataFields.
             if (temp2.IndexOf('*') > 0) //then checksum is in the same string as the last datafield
             {
                 temp[temp.Length - 1] = temp[temp.Length - 1].Substring(0, temp[temp.Length - 1].IndexOf('*'));
+                this.DataFields.Add(temp[temp.Length - 1]);
 
                 int z = temp2.IndexOf('*');
 
