@@ -94,6 +94,30 @@ namespace GalteRex.Tests.NAudio
         }
 
         /// <summary>
+        /// A detector disposed while another listens to the same audio input manager hears no more,
+        /// and the other still hears the key.
+        /// </summary>
+        [Fact]
+        public void DtmfDetector_DisposedWhileAnotherListensHearsNoMore()
+        {
+            DtmfDetector disposed = new DtmfDetector();
+            DtmfDetector listening = new DtmfDetector();
+            try
+            {
+                disposed.StartRecording();
+                listening.StartRecording();
+                disposed.Dispose();
+                Assert.Equal("Key5, ", detect(listening, record(new[] { DtmfKeys.Key5 }, 800, 1, 0.0006)));
+                Assert.Equal(string.Empty, disposed.DtmfKeyDetected);
+                Assert.False(disposed.IsActive);
+            }
+            finally
+            {
+                listening.StopRecording();
+            }
+        }
+
+        /// <summary>
         /// A digitally silent line (every sample 0, so every FFT bin 0) is no key: the pauses
         /// between the digits arm the detector for the next one.
         /// </summary>

@@ -153,8 +153,10 @@ namespace NAudio.Telvotec.Dsp {
     public override void                             Dispose () {
       string methodName = "::Dispose";
       Debugging.TRACE_EVENT ( TraceEventType.Verbose, 16, className + methodName );
+      base.Dispose ();
+      // AudioInputDeviceManager is a shared instance: only this detector's subscription is removed.
       if ( audioInputDeviceManager != null ) {
-        audioInputDeviceManager.Dispose ();
+        audioInputDeviceManager.PropertyChanged -= EventHandlerAudioDeviceManagerPropertyChanged;
         audioInputDeviceManager = null;
       }
     }
