@@ -977,6 +977,13 @@ namespace CameraControllerLibrary.Simulators
                             autoStable = (viscaInquiry as ViscaStabilizerModeInquiry).Mode;
 
                             OnPropertyChanged("AutoStable");
+
+                            // The EV7520 wide-end angle depends on the stabilizer state.
+                            if (CameraVersion.SonyModelId == ViscaVersion.SonyModelIdType.EV7520 ||
+                                CameraVersion.SonyModelId == ViscaVersion.SonyModelIdType.EV7520A)
+                            {
+                                this.HorizontalAngleOfViewWideEnd = autoStable ? 54.5 : 66.0;
+                            }
                         }
                     }
                     else if (viscaInquiry is ViscaFocusPositionInquiry)
@@ -1252,8 +1259,8 @@ namespace CameraControllerLibrary.Simulators
                                 this.rawDigitalZoomSeparate = ZoomConstants.RAW_ZOOM_DIGITAL_SEPARATE_MODE_EV7520;
 
 								// For EV7520 models, the wide-end angle depends on the stabilizer
-								// state at the moment the version reply is handled. It is only set
-								// in this branch.
+								// state at the moment the version reply is handled. A later
+								// stabilizer reply sets it again.
 								this.HorizontalAngleOfViewTeleEnd = 2.3;
 								if (AutoStable)
 								{
@@ -1463,6 +1470,13 @@ namespace CameraControllerLibrary.Simulators
                             autoStable = (viscaCommand as ViscaStabilizerCommand).Mode;
 
                             OnPropertyChanged("AutoStable");
+
+                            // The EV7520 wide-end angle depends on the stabilizer state.
+                            if (CameraVersion.SonyModelId == ViscaVersion.SonyModelIdType.EV7520 ||
+                                CameraVersion.SonyModelId == ViscaVersion.SonyModelIdType.EV7520A)
+                            {
+                                this.HorizontalAngleOfViewWideEnd = autoStable ? 54.5 : 66.0;
+                            }
                         }
                     }
 
