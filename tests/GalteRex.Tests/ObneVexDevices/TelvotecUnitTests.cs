@@ -243,6 +243,22 @@ namespace GalteRex.Tests.ObneVexDevices
             }
         }
 
+        /// <summary>
+        /// A 360X unit has an audio streamer and no router: while it is not connected it reports
+        /// power control, as its streamer firmware cannot be read yet.
+        /// </summary>
+        [Fact]
+        public void Nxt360XUnitWithItsStreamerReportsPowerControlWhileNotConnected()
+        {
+            using (TelvotecNxtDevice unit = new TelvotecNxtDevice())
+            {
+                unit.TelvotecType = TelvotecDeviceTypes.TELVOTEC_360X;
+                Assert.True(unit.HasAudioStreamer);
+                Assert.False(unit.HasRouter);
+                Assert.True(unit.HasPowerControl);
+            }
+        }
+
         [Fact]
         public void StatusFlagsWithTheSameFlagsFindEachOtherInAHashSet()
         {

@@ -146,10 +146,10 @@ namespace ObneVex.Devices
         {
             get
             {
-                // The Custom and 360X types have power control only with a router. While
-                // disconnected this is assumed to be true; once connected it is true only if the
-                // router reports an AC unit.
-                if (TelvotecType == TelvotecDeviceTypes.Custom || TelvotecType == TelvotecDeviceTypes.TELVOTEC_360X)
+                // The RX type has power control only with a router. While disconnected this is
+                // assumed to be true; once connected it is true only if the router reports an AC
+                // unit.
+                if (TelvotecType == TelvotecDeviceTypes.TELVOTEC_RX)
                 {
                     if (!HasRouter) return false;
                     if (NotConnected) return true;
