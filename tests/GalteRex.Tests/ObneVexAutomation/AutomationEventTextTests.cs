@@ -91,6 +91,30 @@ namespace GalteRex.Tests.ObneVexAutomation
         }
 
         /// <summary>
+        /// A CAP resource action whose end point is no multicast group (as a saved event can hold
+        /// it) is written without parentheses and still reads back.
+        /// </summary>
+        [Fact]
+        public void CapResourceActionTextWithAPlainEndPointReadsBack()
+        {
+            using (TelvotecGroupManager group = new TelvotecGroupManager())
+            {
+                MulticastAudioStreamDevice multicaster = (MulticastAudioStreamDevice)group.Multicaster;
+                multicaster.RemoteIpAddress = "127.0.0.1";
+                multicaster.RemotePort = 5004;
+                CapResourceAction written = new CapResourceAction(
+                    new NetworkDeviceEndPoint(multicaster.RemoteIpAddress, multicaster.RemotePort), 2, "siren", false);
+
+                group.AutomationManager.ImportEvent("cap", "CAP Alert: fire", written.ToString(), " enabled");
+
+                CapResourceAction read = Assert.IsType<CapResourceAction>(Assert.Single(group.AutomationManager.Events).Action);
+                Assert.Equal("127.0.0.1:5004", read.EndPoint.ToString());
+                Assert.Equal(2, read.RepeatCount);
+                Assert.Equal("siren", read.PrecursorSound);
+            }
+        }
+
+        /// <summary>
         /// A scheduled "Terminate audio playback" runs its stop on the group and leaves the
         /// multicaster's groups as they are.
         /// </summary>

@@ -230,9 +230,12 @@ namespace ObneVex.Automation
             {
                 throw new InvalidOperationException(className + METHOD);
             }
-            // find the end point
+            // find the end point: a multicast group's stands in parentheses, any other one
+            // right after "in "
             Int32 index1 = action.IndexOf('(') + 1;
-            string actionEndPoint = action.Substring(index1, action.IndexOf(')', index1) - index1);
+            string actionEndPoint = (index1 > 0)
+                ? action.Substring(index1, action.IndexOf(')', index1) - index1)
+                : action.Substring(DEFAULT_NAME.Length + " in ".Length).Split(' ')[0];
 
             Int32 repeatCount = 0;
             String preSound = String.Empty;
