@@ -91,11 +91,11 @@ namespace GalteRex.Tests.ObneVexAutomation
         }
 
         /// <summary>
-        /// A CAP resource action whose end point is no multicast group (as a saved event can hold
-        /// it) is written without parentheses and still reads back.
+        /// A CAP resource or audio playback action whose end point is no multicast group (as a
+        /// saved event can hold it) is written without parentheses and still reads back.
         /// </summary>
         [Fact]
-        public void CapResourceActionTextWithAPlainEndPointReadsBack()
+        public void ActionTextsWithAPlainEndPointReadBack()
         {
             using (TelvotecGroupManager group = new TelvotecGroupManager())
             {
@@ -111,6 +111,10 @@ namespace GalteRex.Tests.ObneVexAutomation
                 Assert.Equal("127.0.0.1:5004", read.EndPoint.ToString());
                 Assert.Equal(2, read.RepeatCount);
                 Assert.Equal("siren", read.PrecursorSound);
+
+                AudioPlaybackAction playback = new AudioPlaybackAction("play", new NetworkDeviceEndPoint(multicaster.RemoteIpAddress, multicaster.RemotePort), 2, true, AudioPlaybackType.multicast);
+                group.AutomationManager.ImportEvent("play", "CAP Alert: fire", playback.ToString(), " enabled");
+                Assert.Equal("127.0.0.1:5004", ((AudioPlaybackAction)group.AutomationManager.Events[1].Action).EndPoint.ToString());
             }
         }
 

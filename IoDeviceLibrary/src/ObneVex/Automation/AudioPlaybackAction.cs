@@ -336,9 +336,12 @@ namespace ObneVex.Automation
                     }
                     // The endpoint text is taken between the first '(' and the next ')'. For "play
                     // stream preset 3 in hall (a:1)" it is "a:1". Any earlier '(' in the group
-                    // name would be picked up instead.
+                    // name would be picked up instead. An end point that is no multicast group
+                    // has no parentheses and is the word after "in ".
                     startPos = action.IndexOf('(') + 1;
-                    string endPoint = action.Substring(startPos, action.IndexOf(')', startPos) - startPos);
+                    string endPoint = (startPos > 0)
+                        ? action.Substring(startPos, action.IndexOf(')', startPos) - startPos)
+                        : action.Substring(action.IndexOf(" in ") + " in ".Length).Split(' ')[0];
 
                     bool repeat = action.Contains("repeat");
 
@@ -399,7 +402,9 @@ namespace ObneVex.Automation
                     string str = action.Substring(startPos, action.IndexOf(' ', startPos) - startPos);
                     int index = Int32.Parse(str) - 1;
                     startPos = action.IndexOf('(') + 1;
-                    string endPoint = action.Substring(startPos, action.IndexOf(')', startPos) - startPos);
+                    string endPoint = (startPos > 0)
+                        ? action.Substring(startPos, action.IndexOf(')', startPos) - startPos)
+                        : action.Substring(action.IndexOf(" in ") + " in ".Length).Split(' ')[0];
 
                     // Repeat is detected anywhere in the text, so a group name containing "repeat"
                     // also sets it.
@@ -457,7 +462,9 @@ namespace ObneVex.Automation
                     string str = action.Substring(startPos, action.IndexOf(' ', startPos) - startPos);
                     int index = Int32.Parse(str) - 1;
                     startPos = action.IndexOf('(') + 1;
-                    string endPoint = action.Substring(startPos, action.IndexOf(')', startPos) - startPos);
+                    string endPoint = (startPos > 0)
+                        ? action.Substring(startPos, action.IndexOf(')', startPos) - startPos)
+                        : action.Substring(action.IndexOf(" in ") + " in ".Length).Split(' ')[0];
 
                     if (endPoint == multicaster.RemoteEndPoint.ToString())
                     {
