@@ -112,6 +112,16 @@ namespace GalteRex.Tests.PanTiltLibrary
         }
 
         [Fact]
+        public void FractionalSoftLimitBoundsTheRawPosition()
+        {
+            device.SetSoftLimit(AxisDirectionType.Clockwise, 12.5f);
+            TestWait.For(() => device.SoftLimits[(int)AxisDirectionType.Clockwise].AngleRaw.Value == 1250);
+            device.MoveToCoordinates(5.0f, 0.0f);
+            TestWait.For(() => device.OffsetCoordinates.Pan.Value == 5.0f);
+            Assert.Equal(1250, device.OffsetCoordinatesRaw.Pan.Maximum);
+        }
+
+        [Fact]
         public void FailedConfigFileDeleteKeepsItsFailure()
         {
             // Nothing listens on this port, so the telnet session of the delete fails.

@@ -105,20 +105,18 @@ namespace PanTiltLibrary.Protocol.Telvotec
             try
             {
                 {
-                    // The cast binds before the multiply, so the angle is truncated to whole units
-                    // first and then scaled by 100. For example, 12.75 becomes 12 and then 1200,
-                    // not 1275. AngleFloat is cast straight to int here, which relies on a
-                    // conversion defined on ConstrainedFloatType.
-                    int maximum = (int)softLimits[(int)AxisDirectionType.Clockwise].AngleFloat * 100;
-                    int minimum = (int)softLimits[(int)AxisDirectionType.Counterclockwise].AngleFloat * 100;
+                    // The angle is scaled by 100 and rounded before the cast, so its fraction is
+                    // kept: 12.75 becomes 1275. AngleFloat converts implicitly to float.
+                    int maximum = (int)Math.Round(softLimits[(int)AxisDirectionType.Clockwise].AngleFloat * 100);
+                    int minimum = (int)Math.Round(softLimits[(int)AxisDirectionType.Counterclockwise].AngleFloat * 100);
 
                     // Counterclockwise gives the lower pan bound and Clockwise the upper one. Tilt
                     // uses Down as the lower bound and Up as the upper one.
                     Pan = new PanAngleCoordinateRawType(panAngle, minimum, maximum);
                 }
                 {
-                    int maximum = (int)softLimits[(int)AxisDirectionType.Up].AngleFloat * 100;
-                    int minimum = (int)softLimits[(int)AxisDirectionType.Down].AngleFloat * 100;
+                    int maximum = (int)Math.Round(softLimits[(int)AxisDirectionType.Up].AngleFloat * 100);
+                    int minimum = (int)Math.Round(softLimits[(int)AxisDirectionType.Down].AngleFloat * 100);
 
                     Tilt = new TiltAngleCoordinateRawType(tiltAngle, minimum, maximum);
                 }
