@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.ComponentModel;
 using System.Reflection;
 using System.Threading;
@@ -119,6 +120,15 @@ namespace GalteRex.Tests.PanTiltLibrary
             device.MoveToCoordinates(5.0f, 0.0f);
             TestWait.For(() => device.OffsetCoordinates.Pan.Value == 5.0f);
             Assert.Equal(1250, device.OffsetCoordinatesRaw.Pan.Maximum);
+        }
+
+        [Fact]
+        public void EqualMachineStatusesShareOneSetEntry()
+        {
+            MachineStatusType reported = new MachineStatusType(standIn.MachineStatus);
+            TestWait.For(() => reported.Equals(device.MachineStatus));
+            HashSet<MachineStatusType> statuses = new HashSet<MachineStatusType> { device.MachineStatus };
+            Assert.Contains(reported, statuses);
         }
 
         [Fact]

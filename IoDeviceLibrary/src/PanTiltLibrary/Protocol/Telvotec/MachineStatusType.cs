@@ -471,15 +471,15 @@ namespace PanTiltLibrary.Protocol.Telvotec
         }
 
         /// <summary>
-        /// Returns the reference-based hash. Instances that are equal by value can hash
-        /// differently.
+        /// Returns the hash of the raw status word, so instances that are equal by value hash
+        /// alike.
         /// </summary>
         public override int GetHashCode()
         {
             const string method = "::GetHashCode";
             Debugging.TRACE_EVENT(System.Diagnostics.TraceEventType.Verbose, 16, className + method);
 
-            return base.GetHashCode();
+            return RawMachineStatus.GetHashCode();
         }
 
         public MachineStatusType Clone()
