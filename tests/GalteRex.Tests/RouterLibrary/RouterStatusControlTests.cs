@@ -23,6 +23,7 @@ namespace GalteRex.Tests.RouterLibrary
             {
                 device.MikroTikLoginUsername = "admin";
                 device.MikroTikLoginPassword = string.Empty;
+                router.Menus["/system/resource"][0]["total-memory"] = "4294967296";
 
                 global::GalteRex.Tests.CommonControls.UiThread.Run(() =>
                 {
@@ -38,6 +39,7 @@ namespace GalteRex.Tests.RouterLibrary
                         Assert.Equal("4C:5E:0C:11:22:33", status.MacAddress);
                         Assert.Equal("5.9", status.Version);
                         Assert.Equal("MikroTik", status.Platform);
+                        Assert.Equal(4294967296L, status.TotalMemory);
                         form.Close();
                     }
                 });

@@ -220,11 +220,11 @@ namespace RouterControls.UserControls
         [Browsable(false)]
         [EditorBrowsable(EditorBrowsableState.Advanced)]
 		[DesignerSerializationVisibility( DesignerSerializationVisibility.Hidden)]
-		public int FreeMemory
+		public long FreeMemory
 		{
 			get
 			{
-				return GetDataGridViewRowInt((int)RouterStatusFieldType.Free_Memory);
+				return (long)GetDataGridViewRowDouble((int)RouterStatusFieldType.Free_Memory);
 			}
 
 			private set
@@ -239,11 +239,11 @@ namespace RouterControls.UserControls
         [Browsable(false)]
         [EditorBrowsable(EditorBrowsableState.Advanced)]
 		[DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
-		public int TotalMemory
+		public long TotalMemory
 		{
 			get
 			{
-				return GetDataGridViewRowInt((int)RouterStatusFieldType.Total_Memory);
+				return (long)GetDataGridViewRowDouble((int)RouterStatusFieldType.Total_Memory);
 			}
 
 			private set
@@ -334,11 +334,11 @@ namespace RouterControls.UserControls
         [Browsable(false)]
         [EditorBrowsable(EditorBrowsableState.Advanced)]
 		[DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
-		public int FreeHddSpace
+		public long FreeHddSpace
 		{
 			get
 			{
-				return GetDataGridViewRowInt((int)RouterStatusFieldType.Free_HDD_Space);
+				return (long)GetDataGridViewRowDouble((int)RouterStatusFieldType.Free_HDD_Space);
 			}
 
 			private set
@@ -353,11 +353,11 @@ namespace RouterControls.UserControls
         [Browsable(false)]
         [EditorBrowsable(EditorBrowsableState.Advanced)]
 		[DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
-		public int TotalHddSpace
+		public long TotalHddSpace
 		{
 			get
 			{
-				return GetDataGridViewRowInt((int)RouterStatusFieldType.Total_HDD_Space);
+				return (long)GetDataGridViewRowDouble((int)RouterStatusFieldType.Total_HDD_Space);
 			}
 
 			private set

@@ -498,12 +498,12 @@ namespace RouterLibrary.Protocol.MikroTik
             get;
             private set;
         }
-        public int FreeMemory
+        public long FreeMemory
         {
             get;
             private set;
         }
-        public int TotalMemory
+        public long TotalMemory
         {
             get;
             private set;
@@ -528,12 +528,12 @@ namespace RouterLibrary.Protocol.MikroTik
             get;
             private set;
         }
-        public int FreeHddSpace
+        public long FreeHddSpace
         {
             get;
             private set;
         }
-        public int TotalHddSpace
+        public long TotalHddSpace
         {
             get;
             private set;
@@ -680,16 +680,15 @@ namespace RouterLibrary.Protocol.MikroTik
                             }
                             break;
                         case FREEMEMORY_FIELD:
-                            int tempFreeMemory;
-                            // A failed parse, including a value above int.MaxValue, leaves the out
-                            // value at 0. So "unparseable" and a real 0 cannot be told apart. The
-                            // same applies to each int field below.
-                            int.TryParse(strings[2], out tempFreeMemory);
+                            long tempFreeMemory;
+                            // A failed parse leaves the out value at 0. So "unparseable" and a real 0
+                            // cannot be told apart. The same applies to each number field below.
+                            long.TryParse(strings[2], out tempFreeMemory);
                             this.FreeMemory = tempFreeMemory;
                             break;
                         case TOTALMEMORY_FIELD:
-                            int tempTotalMemory;
-                            int.TryParse(strings[2], out tempTotalMemory);
+                            long tempTotalMemory;
+                            long.TryParse(strings[2], out tempTotalMemory);
                             this.TotalMemory = tempTotalMemory;
                             break;
                         case CPU_FIELD:
@@ -711,13 +710,13 @@ namespace RouterLibrary.Protocol.MikroTik
                             this.CpuLoad = tempCpuLoad;
                             break;
                         case FREEHDDSPACE_FIELD:
-                            int tempFreeHddSpace;
-                            int.TryParse(strings[2], out tempFreeHddSpace);
+                            long tempFreeHddSpace;
+                            long.TryParse(strings[2], out tempFreeHddSpace);
                             this.FreeHddSpace = tempFreeHddSpace;
                             break;
                         case TOTALHDDSPACE_FIELD:
-                            int tempTotalHddSpace;
-                            int.TryParse(strings[2], out tempTotalHddSpace);
+                            long tempTotalHddSpace;
+                            long.TryParse(strings[2], out tempTotalHddSpace);
                             this.TotalHddSpace = tempTotalHddSpace;
                             break;
                         case WRITESECTSINCEREBOOT_FIELD:
