@@ -78,7 +78,7 @@ namespace GalteRex.Tests.RouterLibrary
                             button.PerformClick();
                             Form window = Application.OpenForms.Cast<Form>().Single(f => f is SatelliteTerminalDeviceDialogGpsLocationInformation || f is SatelliteTerminalDeviceDialogWifiConfiguration);
                             window.Close();
-                            Assert.True(global::GalteRex.Tests.CommonControls.UiThread.Poll(() => window.IsDisposed));
+                            Assert.True(global::GalteRex.Tests.CommonControls.UiThread.Poll(() => window.IsDisposed && !Application.OpenForms.Cast<Form>().Contains(window)));
 
                             button.PerformClick();
                             Form reopened = Application.OpenForms.Cast<Form>().SingleOrDefault(f => f.GetType() == window.GetType());
