@@ -2,9 +2,11 @@ using System.Collections;
 using System.Globalization;
 using System.Linq;
 using System.Threading;
+using System.Xml;
 using CommonLibrary.BaseTypes;
 using CommonLibrary.Protocol.JSON;
 using CommonLibrary.Protocol.XML.CAP;
+using CommonLibrary.Protocol.XML.Security;
 using Xunit;
 
 namespace GalteRex.Tests.CommonLibrary
@@ -79,6 +81,33 @@ namespace GalteRex.Tests.CommonLibrary
             Assert.Equal("xawTFEMnZGUK6sPMTWA1uWcXSeI=", reference.DigestValue);
             Assert.Equal("ul8c5qEo1aXDMrg9LZId", alert.Signature.SignatureValue);
             Assert.Equal("AQAB", alert.Signature.KeyInfo.KeyValue.RSAKeyValue.Exponent);
+        }
+
+        [Fact]
+        public void AlertCutShortIsRefused()
+        {
+            Assert.Throws<XmlException>(() => new Alert(SignedAlert.Substring(0, SignedAlert.IndexOf("</area>"))));
+        }
+
+        [Fact]
+        public void SignatureWithTwoObjectsIsSavedAsJsonAndReadBack()
+        {
+            Signature signature = new Alert(SignedAlert.Replace("</KeyInfo>", "</KeyInfo><Object>first</Object><Object>second</Object>")).Signature;
+            Signature copy = new Signature();
+            copy.ParseJson(signature.Stringify());
+            Assert.Equal(new[] { "first", "second" }, copy.Object);
+            Assert.True(copy.Equals(signature));
+        }
+
+        [Fact]
+        public void SignedInfoWithTwoReferencesIsSavedAsJsonAndReadBack()
+        {
+            string reference = SignedAlert.Substring(SignedAlert.IndexOf("<Reference "), SignedAlert.IndexOf("</SignedInfo>") - SignedAlert.IndexOf("<Reference "));
+            SignedInfo signedInfo = new Alert(SignedAlert.Replace("</SignedInfo>", reference.Replace("URI=\"\"", "URI=\"#second\"") + "</SignedInfo>")).Signature.SignedInfo;
+            SignedInfo copy = new SignedInfo();
+            copy.ParseJson(signedInfo.Stringify());
+            Assert.Equal(new[] { "", "#second" }, copy.Reference.Select(r => r.URI));
+            Assert.True(copy.Equals(signedInfo));
         }
 
         [Fact]

@@ -9,6 +9,8 @@ using GetStatus = MassNotificationLibrary.Protocol.Telvotec.Commands.GetStatus;
 using GetStatusDetailsResponse = MassNotificationLibrary.Protocol.Telvotec.Responses.GetStatusDetails;
 using GetStatusResponse = MassNotificationLibrary.Protocol.Telvotec.Responses.GetStatus;
 using SetVolume = MassNotificationLibrary.Protocol.Telvotec.Commands.SetVolume;
+using GetSatelliteTerminalConfiguration = MassNotificationLibrary.Protocol.Telvotec.Commands.GetSatelliteTerminalConfiguration;
+using SatelliteConfigurationResponse = MassNotificationLibrary.Protocol.Telvotec.Responses.GetSatelliteTerminalConfiguration;
 
 namespace GalteRex.Tests.MassNotificationLibrary
 {
@@ -118,6 +120,75 @@ namespace GalteRex.Tests.MassNotificationLibrary
             System.Threading.Tasks.Task<SetAudioStreamEndpoints> parse = System.Threading.Tasks.Task.Run(() => new SetAudioStreamEndpoints(received));
             Assert.True(parse.Wait(5000));
             Assert.Equal(8080, parse.Result.AudioStreamEndpoints[0].Port);
+        }
+
+        [Fact]
+        public void CredentialsAndConnectBytesTravelInTheirOwnPayload()
+        {
+            Credentials command = new Credentials { CredentialsData = 3 };
+            Credentials parsed = new Credentials(new MassNotificationCommand(command.Data, 0, command.DataLength));
+            Assert.Equal(3, parsed.CredentialsData);
+
+            Connect connect = new Connect { ConnectData = 5 };
+            Assert.Equal(5, new Connect(new MassNotificationCommand(connect.Data, 0, connect.DataLength)).ConnectData);
+        }
+
+        [Fact]
+        public void SatelliteConfigurationWithoutWifiStringsReadsBack()
+        {
+            SatelliteTerminalConfigurationType configuration = new SatelliteTerminalConfigurationType { PdpAddress = System.Net.IPAddress.Loopback, SwVersion = "1.2,3.4", WifiSsid = "net", WifiPassword = "secret" };
+            SatelliteConfigurationResponse reply = new SatelliteConfigurationResponse(configuration, GetSatelliteTerminalConfiguration.ConfigurationFlagsType.IncludeLongSwVersion);
+
+            SatelliteConfigurationResponse parsed = new SatelliteConfigurationResponse(new MassNotificationResponse(reply.Data, 0, reply.DataLength));
+            Assert.Equal("1.2,3.4", parsed.SwVersion);
+            Assert.Equal("", parsed.WifiSsid);
+            Assert.Equal("", parsed.WifiPassword);
+        }
+
+        [Fact]
+        public void SatelliteWifiNamesWithSpacesReadBackWhole()
+        {
+            SatelliteTerminalConfigurationType configuration = new SatelliteTerminalConfigurationType { PdpAddress = System.Net.IPAddress.Loopback, SwVersion = "3.4", WifiSsid = "field net", WifiPassword = "open sesame" };
+            SatelliteConfigurationResponse reply = new SatelliteConfigurationResponse(configuration, GetSatelliteTerminalConfiguration.ConfigurationFlagsType.GetAll);
+
+            SatelliteConfigurationResponse parsed = new SatelliteConfigurationResponse(new MassNotificationResponse(reply.Data, 0, reply.DataLength));
+            Assert.Equal("field net", parsed.Configuration.WifiSsid);
+            Assert.Equal("open sesame", parsed.Configuration.WifiPassword);
+        }
+
+        [Fact]
+        public void CombinedStatusReadsPowerModuleFaultsFromXml()
+        {
+            CombinedStatusType status = new CombinedStatusType();
+            using (System.Xml.XmlReader reader = System.Xml.XmlReader.Create(new System.IO.StringReader("<CombinedStatus><PowerModFaultDetail>Power_Off, Charger_Com</PowerModFaultDetail></CombinedStatus>")))
+            {
+                status.ReadXml(reader);
+            }
+            Assert.True(status.PowerModuleFaultDetail.PowerOff);
+            Assert.True(status.PowerModuleFaultDetail.ChargerCom);
+        }
+
+        [Fact]
+        public void CombinedStatusSurvivesJson()
+        {
+            CombinedStatusType sent = new CombinedStatusType
+            {
+                PowerModuleFaultDetail = new global::IoDeviceLibrary.Protocol.PowerModuleFaultsType(0x0001),
+                PowerModuleBatteryVoltage = 24.5,
+                SatelliteStatus = global::CommonLibrary.Protocol.OperationalStatusType.ACTIVE,
+                SatelliteState = LoginStateType.Online,
+                SatelliteFaultDetail = SatelliteTerminalFaultFlagsValueType.Gps_Not_Locked,
+                SatelliteRssi = -61.5
+            };
+            CombinedStatusType read = new CombinedStatusType();
+            read.ParseJson(sent.Stringify());
+
+            Assert.Equal(1u, read.PowerModuleFaultDetail.FaultsRaw);
+            Assert.Equal(24.5, read.PowerModuleBatteryVoltage);
+            Assert.Equal(global::CommonLibrary.Protocol.OperationalStatusType.ACTIVE, read.SatelliteStatus);
+            Assert.Equal(LoginStateType.Online, read.SatelliteState);
+            Assert.Equal(SatelliteTerminalFaultFlagsValueType.Gps_Not_Locked, read.SatelliteFaultDetail);
+            Assert.Equal(-61.5, read.SatelliteRssi);
         }
     }
 }

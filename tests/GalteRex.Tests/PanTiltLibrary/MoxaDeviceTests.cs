@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.ComponentModel;
 using System.Reflection;
 using System.Threading;
@@ -109,6 +110,25 @@ namespace GalteRex.Tests.PanTiltLibrary
             device.SetOffsetAngle(2.5f, -1.0f);
             TestWait.For(() => standIn.OffsetPan == 250 && standIn.OffsetTilt == -100);
             TestWait.For(() => device.OffsetAngle.Pan.Value == 2.5f && device.OffsetAngle.Tilt.Value == -1.0f);
+        }
+
+        [Fact]
+        public void FractionalSoftLimitBoundsTheRawPosition()
+        {
+            device.SetSoftLimit(AxisDirectionType.Clockwise, 12.5f);
+            TestWait.For(() => device.SoftLimits[(int)AxisDirectionType.Clockwise].AngleRaw.Value == 1250);
+            device.MoveToCoordinates(5.0f, 0.0f);
+            TestWait.For(() => device.OffsetCoordinates.Pan.Value == 5.0f);
+            Assert.Equal(1250, device.OffsetCoordinatesRaw.Pan.Maximum);
+        }
+
+        [Fact]
+        public void EqualMachineStatusesShareOneSetEntry()
+        {
+            MachineStatusType reported = new MachineStatusType(standIn.MachineStatus);
+            TestWait.For(() => reported.Equals(device.MachineStatus));
+            HashSet<MachineStatusType> statuses = new HashSet<MachineStatusType> { device.MachineStatus };
+            Assert.Contains(reported, statuses);
         }
 
         [Fact]
