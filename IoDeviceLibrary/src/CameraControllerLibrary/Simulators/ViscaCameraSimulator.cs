@@ -978,12 +978,7 @@ namespace CameraControllerLibrary.Simulators
 
                             OnPropertyChanged("AutoStable");
 
-                            // The EV7520 wide-end angle depends on the stabilizer state.
-                            if (CameraVersion.SonyModelId == ViscaVersion.SonyModelIdType.EV7520 ||
-                                CameraVersion.SonyModelId == ViscaVersion.SonyModelIdType.EV7520A)
-                            {
-                                this.HorizontalAngleOfViewWideEnd = autoStable ? 54.5 : 66.0;
-                            }
+                            updateStabilizedWideEndAngle();
                         }
                     }
                     else if (viscaInquiry is ViscaFocusPositionInquiry)
@@ -1471,12 +1466,7 @@ namespace CameraControllerLibrary.Simulators
 
                             OnPropertyChanged("AutoStable");
 
-                            // The EV7520 wide-end angle depends on the stabilizer state.
-                            if (CameraVersion.SonyModelId == ViscaVersion.SonyModelIdType.EV7520 ||
-                                CameraVersion.SonyModelId == ViscaVersion.SonyModelIdType.EV7520A)
-                            {
-                                this.HorizontalAngleOfViewWideEnd = autoStable ? 54.5 : 66.0;
-                            }
+                            updateStabilizedWideEndAngle();
                         }
                     }
 
@@ -1697,6 +1687,18 @@ namespace CameraControllerLibrary.Simulators
             catch (Exception ex)
             {
                 Debugging.TRACE_EVENT(TraceEventType.Warning, (int)TraceEventType.Warning, className + mn + ": Failed to set camera auto focus state - " + ex.Message);
+            }
+        }
+
+        //=============================================================================
+        // The EV7520 wide-end angle depends on the stabilizer state, so a stabilizer reply sets it
+        // again after the version reply.
+        private void updateStabilizedWideEndAngle()
+        {
+            if (CameraVersion.SonyModelId == ViscaVersion.SonyModelIdType.EV7520 ||
+                CameraVersion.SonyModelId == ViscaVersion.SonyModelIdType.EV7520A)
+            {
+                this.HorizontalAngleOfViewWideEnd = autoStable ? 54.5 : 66.0;
             }
         }
 
