@@ -346,8 +346,12 @@ namespace GalteRex.Tests.CommonLibrary
             }
         }
 
+        /// <summary>
+        /// An answer longer than the client's 6000-byte buffer arrives whole: to a GET sent with
+        /// no length, and to an asynchronous POST.
+        /// </summary>
         [Fact]
-        public void WebRequestClientGetsAWholeLongAnswerSentWithoutALength()
+        public void WebRequestClientGetsAWholeLongAnswer()
         {
             string text = new string('a', 4000) + new string('b', 4000) + new string('c', 2000);
             Assert.Equal(text, answerAsynchronously(text, false, (client, port) =>
@@ -355,12 +359,6 @@ namespace GalteRex.Tests.CommonLibrary
                 client.Uri = new Uri("http://127.0.0.1:" + port + "/api/status");
                 client.StartAsynchronousDataGet(false);
             }));
-        }
-
-        [Fact]
-        public void WebRequestClientPostsAsynchronouslyAndGetsAWholeLongAnswer()
-        {
-            string text = new string('a', 4000) + new string('b', 4000) + new string('c', 2000);
             Assert.Equal(text, answerAsynchronously(text, true, (client, port) =>
             {
                 client.Uri = new Uri("http://127.0.0.1:" + port + "/api/play");
