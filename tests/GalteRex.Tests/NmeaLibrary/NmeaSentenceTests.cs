@@ -58,6 +58,10 @@ namespace GalteRex.Tests.NmeaLibrary
             Assert.Equal(4807.038, fix.Latitude, 3);
             Assert.Equal(1.2, fix.AgeOfDifferentialGpsData, 1);
             Assert.Equal("0031", fix.DifferentialReferenceStationID);
+            // The time field without a fraction, and with one or three fractional digits.
+            Assert.Equal(new TimeSpan(12, 35, 19), fix.UtcTime.TimeOfDay);
+            Assert.Equal(new TimeSpan(0, 12, 35, 19, 500), new GlobalPositioningSystemFixData(Receive("GPGGA,123519.5,,,,,0,00,,,M,,M,,")).UtcTime.TimeOfDay);
+            Assert.Equal(new TimeSpan(0, 12, 35, 19, 500), new GlobalPositioningSystemFixData(Receive("GPGGA,123519.500,,,,,0,00,,,M,,M,,")).UtcTime.TimeOfDay);
         }
 
         [Fact]

@@ -95,9 +95,10 @@ namespace NmeaLibrary.Protocol
             Debugging.TRACE_EVENT(TraceEventType.Verbose, (int)TraceEvents.Enter, className + methodName );
 
             string temp = value;
-            // Only a 9-character value gets colons inserted, e.g. "123519.50" becomes
-            // "12:35:19.50". Any other length, such as "123519", goes to TryParse unchanged.
-            if (temp.Length == 9) // contains the '.' fraction of a second symbol so needs to be parsed
+            // An hhmmss value, with or without a '.' fraction, gets colons inserted, e.g. "123519"
+            // becomes "12:35:19" and "123519.50" becomes "12:35:19.50". Any other form goes to
+            // TryParse unchanged.
+            if (temp.Length == 6 || (temp.Length > 6 && temp[6] == '.')) // hhmmss[.s...] needs its colons to be parsed
             {
                 temp = temp[0].ToString() + temp[1].ToString() + ":" + temp[2].ToString() + temp[3].ToString() +
                         ":" + temp.Substring(4);
