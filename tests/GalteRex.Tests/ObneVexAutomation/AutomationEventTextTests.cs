@@ -119,6 +119,27 @@ namespace GalteRex.Tests.ObneVexAutomation
         }
 
         /// <summary>
+        /// A CAP alert whose audio resource URI does not answer, or is no URI, fails the CAP
+        /// resource action with the reason instead of throwing out of it.
+        /// </summary>
+        [Fact]
+        public void CapResourceActionFailsForAnAudioUriItCannotRead()
+        {
+            using (TelvotecGroupManager group = new TelvotecGroupManager())
+            {
+                CapResourceAction action = new CapResourceAction(new NetworkDeviceEndPoint("127.0.0.1", 5004), 1);
+                foreach (string uri in new[] { "http://127.0.0.1:" + global::GalteRex.Tests.IoDeviceLibrary.TestWait.FreePort() + "/a.wav", "a.wav" })
+                {
+                    global::CommonLibrary.Protocol.XML.CAP.Alert alert = new global::CommonLibrary.Protocol.XML.CAP.Alert(
+                        "<alert xmlns=\"urn:oasis:names:tc:emergency:cap:1.2\"><identifier>F-2</identifier><info><event>Fire</event>" +
+                        "<resource><resourceDesc>audio</resourceDesc><mimeType>audio/x-wav</mimeType><uri>" + uri + "</uri></resource></info></alert>");
+                    Assert.False(action.Execute(group, alert));
+                    Assert.NotEmpty(action.LastFailure);
+                }
+            }
+        }
+
+        /// <summary>
         /// A scheduled "Terminate audio playback" runs its stop on the group and leaves the
         /// multicaster's groups as they are.
         /// </summary>

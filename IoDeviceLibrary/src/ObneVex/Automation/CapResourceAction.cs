@@ -367,16 +367,24 @@ namespace ObneVex.Automation
             }
             else if (!string.IsNullOrEmpty(alert.Info[0].Resource[0].Uri))
             {
-                Uri resourceUri = new Uri(alert.Info[0].Resource[0].Uri);
-                if (resourceUri.Scheme != Uri.UriSchemeHttp &&
-                    resourceUri.Scheme != Uri.UriSchemeHttps)
+                try
                 {
-                    Debugging.TRACE_EVENT(TraceEventType.Warning, (Int32)TraceMasks.ERROR,
-                        className + METHOD + ": unsupported resource URI scheme: " + resourceUri.Scheme);
-                    this.LastFailure = "unsupported resource URI scheme: " + resourceUri.Scheme;
+                    Uri resourceUri = new Uri(alert.Info[0].Resource[0].Uri);
+                    if (resourceUri.Scheme != Uri.UriSchemeHttp &&
+                        resourceUri.Scheme != Uri.UriSchemeHttps)
+                    {
+                        Debugging.TRACE_EVENT(TraceEventType.Warning, (Int32)TraceMasks.ERROR,
+                            className + METHOD + ": unsupported resource URI scheme: " + resourceUri.Scheme);
+                        this.LastFailure = "unsupported resource URI scheme: " + resourceUri.Scheme;
+                        return false;
+                    }
+                    resourceData = getByteArrayFromUri(resourceUri);
+                }
+                catch (Exception exception)
+                {
+                    this.LastFailure = exception.Message;
                     return false;
                 }
-                resourceData = getByteArrayFromUri(resourceUri);
             }
             else
             {
