@@ -5,6 +5,7 @@ using System.Net.Sockets;
 using System.Xml;
 using CommonLibrary.Devices;
 using IoDeviceLibrary.Devices;
+using MassNotificationLibrary.Devices;
 using MassNotificationLibrary.Simulators;
 using NAudio.Telvotec.AudioIo;
 using ObneVex.Devices;
@@ -107,6 +108,41 @@ namespace GalteRex.Tests.ObneVexDevices
                 Assert.True(unit.PowerState);
 
                 unit.Close("test done");
+                simulator.Close("test done");
+            }
+        }
+
+        /// <summary>
+        /// The sound level at one metre (drawn on the map) takes the level table's 5% step at or
+        /// below the volume: 47% gives the 45% step, not 0. The notifier keeps whole dB, so a 50%
+        /// volume reads back as 49.5% and still gives the 50% step.
+        /// </summary>
+        [Fact]
+        public void MnsUnitsReportTheSoundLevelOfTheVolumeStepAtOrBelowTheVolume()
+        {
+            int port;
+            using (TelvotecMassNotificationSimulatorNetwork simulator = startSimulator(out port))
+            using (TelvotecMnsDevice mns = new TelvotecMnsDevice(TelvotecDeviceTypes.Custom))
+            using (TelvotecMnsDeviceGen2 edge = new TelvotecMnsDeviceGen2())
+            {
+                mns.AddDevice(DeviceTypes.TELVOTEC_MNS);
+                foreach (TelvotecNetworkDevice unit in new TelvotecNetworkDevice[] { mns, edge })
+                {
+                    ITelvotecMassNotificationNetworkDevice notifier = ((ITelvotecMnsDevice)unit).MassNotifier;
+                    notifier.RemoteIpAddress = "127.0.0.1";
+                    notifier.RemotePort = port;
+                    unit.Connect();
+                    Assert.True(waitFor(() => unit.ConnectionState == ConnectionStateType.Connected));
+                    double maximum = TelvotecNetworkDevice.SpeakerMaxSpl[unit.SpeakerType];
+
+                    unit.VolumePercentage = 47;
+                    Assert.True(waitFor(() => Math.Abs(unit.VolumePercentage - 47) < 1));
+                    Assert.Equal(maximum * 0.875, unit.SplAtOneMeter, 6);
+                    unit.VolumePercentage = 50;
+                    Assert.True(waitFor(() => Math.Abs(unit.VolumePercentage - 50) < 1));
+                    Assert.Equal(maximum * 0.8883136094674556, unit.SplAtOneMeter, 6);
+                    unit.Close("test done");
+                }
                 simulator.Close("test done");
             }
         }

@@ -458,14 +458,15 @@ namespace ObneVex.Devices
 				try
 				{
 					// The table only has keys that are multiples of 5 from 0 to 100. The volume is
-					// first cut to a whole number, so 50.7 reads key 50 and gives 0.888… of the
-					// maximum.
-					spl = VolumePercentageOfMaxSpl[(int)VolumePercentage];
+					// rounded to a whole number, which turns a notifier's 49.5 (its whole-dB reading
+					// of 50) back into 50, and then cut to the step at or below it, so 47 reads key
+					// 45 and gives 0.875 of the maximum.
+					spl = VolumePercentageOfMaxSpl[(int)Math.Round(VolumePercentage) / 5 * 5];
 				}
 				catch (Exception)
 				{
-					// Second try with the exact double value. A volume such as 47 matches neither
-					// key, so spl stays 0, a warning is logged and the result is 0.
+					// Second try with the exact double value. A volume outside the table, such as 105,
+					// matches neither key, so spl stays 0, a warning is logged and the result is 0.
 					try
 					{
 						spl = VolumePercentageOfMaxSpl[VolumePercentage];

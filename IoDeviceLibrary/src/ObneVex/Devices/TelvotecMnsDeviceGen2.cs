@@ -251,8 +251,9 @@ namespace ObneVex.Devices
         /// <summary>
         /// This gives the SPL at one metre as the speaker's maximum SPL times the table fraction
         /// for the current volume. Example: at 50% the fraction is 0.8883, so a maximum of 120
-        /// gives about 106.6. The volume is first truncated to a whole number. Only exact table
-        /// keys (multiples of 5) are found; any other volume is traced, and 0 is returned.
+        /// gives about 106.6. The volume is rounded to a whole number (the notifier reads a set 50%
+        /// as 49.5%) and looked up at the table step (a multiple of 5) at or below it, so 47% gives
+        /// the 45% step; a volume outside the table is traced, and 0 is returned.
         /// </summary>
         [XmlIgnore]
         public override double SplAtOneMeter
@@ -264,7 +265,7 @@ namespace ObneVex.Devices
                 double volumePercentageOfMaximumSpl = 0.0;
                 try
                 {
-                    volumePercentageOfMaximumSpl = VolumePercentageOfMaxSpl[(int)VolumePercentage];
+                    volumePercentageOfMaximumSpl = VolumePercentageOfMaxSpl[(int)Math.Round(VolumePercentage) / 5 * 5];
                 }
                 catch (Exception)
                 {
@@ -2296,8 +2297,8 @@ namespace ObneVex.Devices
 
             // The keys are volume percentages in steps of 5 from 0 to 100. The values are the
             // fraction of the speaker's maximum SPL. The curve is steep at low volume (0.33 at
-            // 10%) and flat near the top (0.89 at 50%, 1.0 at 100%). SplAtOneMeter finds only
-            // exact keys.
+            // 10%) and flat near the top (0.89 at 50%, 1.0 at 100%). SplAtOneMeter reads the
+            // step at or below the volume.
             VolumePercentageOfMaxSpl = new Dictionary<double, double>();
             VolumePercentageOfMaxSpl.Add(0.0, 0.0);
             VolumePercentageOfMaxSpl.Add(5.0, 0.13856015779092704);
