@@ -145,7 +145,8 @@ namespace GalteRex.Tests.CommonControls
                         search.PerformClick();
                         Assert.Equal(DeviceManagerStateType.Searching, manager.State);
                         Assert.Equal(global::CommonControls.StringResourceManager.Instance.Cancel, search.Text);
-                        Assert.True(UiThread.Poll(() => discovered.Items.Count == 1), "nothing discovered");
+                        // The search itself runs three seconds before the list fills.
+                        Assert.True(UiThread.Poll(() => discovered.Items.Count == 1, 15), "nothing discovered");
                         Assert.Equal(new[] { "Alpha" }, items(discovered));
                         Assert.Equal(global::CommonControls.StringResourceManager.Instance.Search, search.Text);
 
