@@ -1476,21 +1476,21 @@ namespace MassNotificationLibrary.Devices
             {
                 case "RemotePort":
                     // The handler can run while InitializeProperties assigns StreamPort, so the
-                    // list is created here if it does not exist yet.
-                    if(audioStreamEndpoints == null)
-                    {
-                        audioStreamEndpoints = new List<string>();
-                    }
+                    // list is created here if it does not exist yet. A filled list is copied and
+                    // the copy replaces it, as in the GetAudioStreamSources reply, so a group that
+                    // enumerates StreamSources meanwhile is not changed under it.
+                    List<string> portEndpoints = audioStreamEndpoints == null ? new List<string>() : new List<string>(audioStreamEndpoints);
 
                     string endpointDescription = "255.255.255.255:" + StreamPort.ToString();
-                    if (audioStreamEndpoints.Count <= 0)
+                    if (portEndpoints.Count <= 0)
                     {
-                        audioStreamEndpoints.Add(endpointDescription);
+                        portEndpoints.Add(endpointDescription);
                     }
                     else
                     {
-                        audioStreamEndpoints[0] = endpointDescription;
+                        portEndpoints[0] = endpointDescription;
                     }
+                    audioStreamEndpoints = portEndpoints;
                     break;
                 case "DataStats":
                     OnPropertyChanged(@"StreamDataStats");
