@@ -338,10 +338,7 @@ namespace ObneVex.Automation
                     // stream preset 3 in hall (a:1)" it is "a:1". Any earlier '(' in the group
                     // name would be picked up instead. An end point that is no multicast group
                     // has no parentheses and is the word after "in ".
-                    startPos = action.IndexOf('(') + 1;
-                    string endPoint = (startPos > 0)
-                        ? action.Substring(startPos, action.IndexOf(')', startPos) - startPos)
-                        : action.Substring(action.IndexOf(" in ") + " in ".Length).Split(' ')[0];
+                    string endPoint = getEndPoint(action);
 
                     bool repeat = action.Contains("repeat");
 
@@ -401,10 +398,7 @@ namespace ObneVex.Automation
                     int startPos = action.IndexOf("preset ") + "preset ".Length;
                     string str = action.Substring(startPos, action.IndexOf(' ', startPos) - startPos);
                     int index = Int32.Parse(str) - 1;
-                    startPos = action.IndexOf('(') + 1;
-                    string endPoint = (startPos > 0)
-                        ? action.Substring(startPos, action.IndexOf(')', startPos) - startPos)
-                        : action.Substring(action.IndexOf(" in ") + " in ".Length).Split(' ')[0];
+                    string endPoint = getEndPoint(action);
 
                     // Repeat is detected anywhere in the text, so a group name containing "repeat"
                     // also sets it.
@@ -461,10 +455,7 @@ namespace ObneVex.Automation
                     int startPos = action.IndexOf("preset ") + "preset ".Length;
                     string str = action.Substring(startPos, action.IndexOf(' ', startPos) - startPos);
                     int index = Int32.Parse(str) - 1;
-                    startPos = action.IndexOf('(') + 1;
-                    string endPoint = (startPos > 0)
-                        ? action.Substring(startPos, action.IndexOf(')', startPos) - startPos)
-                        : action.Substring(action.IndexOf(" in ") + " in ".Length).Split(' ')[0];
+                    string endPoint = getEndPoint(action);
 
                     if (endPoint == multicaster.RemoteEndPoint.ToString())
                     {
@@ -940,6 +931,21 @@ namespace ObneVex.Automation
             preset.ParseJson(presets[index]);
 
             return preset;
+        }
+
+        /// <summary>
+        /// The end point text of an action: between the first '(' and the next ')' for a
+        /// multicast group, else the word after "in ".
+        /// </summary>
+        private static string getEndPoint(string action)
+        {
+            string operationName = "::getEndPoint";
+            Debugging.TRACE_EVENT(TraceEventType.Verbose, 16, className + operationName);
+
+            int startPos = action.IndexOf('(') + 1;
+            return (startPos > 0)
+                ? action.Substring(startPos, action.IndexOf(')', startPos) - startPos)
+                : action.Substring(action.IndexOf(" in ") + " in ".Length).Split(' ')[0];
         }
         #endregion private method
     }
